@@ -1,0 +1,9 @@
+namespace AlvoNor.Service.Common;
+
+/// <summary>
+/// ComputationType tells the service which calculation this input requests.
+/// </summary>
+public interface IServiceInputData
+{
+    ComputationTypeOptions ComputationType { get; }
+}

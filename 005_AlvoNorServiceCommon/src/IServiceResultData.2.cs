@@ -1,0 +1,9 @@
+namespace AlvoNor.Service.Common;
+
+/// <summary>
+/// ErrorCode is the shared failure signal across all service results.
+/// </summary>
+public interface IServiceResultData
+{
+    string ErrorCode { get; }
+}

@@ -1,0 +1,11 @@
+namespace AlvoNor.Products
+{
+  /// <summary>
+  /// Construction variant (horizontal, vertical).
+  /// </summary>
+  public enum Construction : byte
+  {
+    Horizontal,
+    Vertical
+  }
+}

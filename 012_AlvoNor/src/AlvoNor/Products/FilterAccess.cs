@@ -1,0 +1,11 @@
+namespace AlvoNor.Products
+{
+  /// <summary>
+  /// How filters are reached; DoorsWithHinges is 0, the default.
+  /// </summary>
+  public enum FilterAccess
+  {
+    DoorsWithHinges,
+    RemovablePanel
+  }
+}

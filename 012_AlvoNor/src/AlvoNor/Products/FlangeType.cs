@@ -1,0 +1,12 @@
+namespace AlvoNor.Products
+{
+  /// <summary>
+  /// Flange data
+  /// </summary>
+
+  public enum FlangeType
+  {
+    Flat,
+    WithEdge
+  }
+}

@@ -1,0 +1,56 @@
+using System;
+
+using ERI.Data;
+using LorsaRa.Physics;
+using LorsaRa.Products;
+using LorsaRa.Common;
+using LorsaRa.Data.XML;
+using LorsaRa.Common.XML;
+using LorsaRa.Common.PropertyDefinitions;
+using LorsaRa.Counterflow;
+using LorsaRa.Common.Unit;
+using LorsaRa.Common.Collections;
+using LorsaRa.Counterflow.Units;
+using LorsaRa.Counterflow.Description;
+using LorsaRa.Products.Specifications;
+using LorsaRa.Probes;
+using LorsaRa.Physics.Probes;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.HeatConduction;
+using LorsaRa.Counterflow.Phases;
+using LorsaRa.Products.HVAC;
+using LorsaRa.Math.LinearAlgebra.Geometry;
+using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
+using ERI.Counterflow.Core;
+using LorsaRa.Common.DataProcessing;
+
+namespace AlvoNor.Products.G3.DuoventCompact2018.Damper
+{
+    /// <summary>
+    /// Data class for component Damper
+    /// </summary>
+    public class Data : LorsaRa.Products.HVAC.Components.Damper.Data
+    {
+        /// <summary>
+        /// Width, Height and Depth all return -1 for this unit variant.
+        /// </summary>
+        public override double Width => -1;
+
+        public override double Height => -1;
+
+        public override double Depth => -1;
+        /// <summary>
+        /// Class of activator for data
+        /// </summary>
+        public new class Activator : LorsaRa.Products.HVAC.Components.Damper.Data.Activator
+        {
+            /// <summary>
+            /// Create object for auto-generated of data
+            /// </summary>
+            /// <param name="data"></param>
+            /// <returns></returns>
+            public override object CreateObject(IDeserializationData data) => new Data();
+        }
+    }
+
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using LorsaRa.Common;
+using LorsaRa.Common.Collections;
+using LorsaRa.Common.Contexts;
+using LorsaRa.Common.Specifications;
+using LorsaRa.Common.XML;
+using LorsaRa.Physics.Flows.Levels;
+using LorsaRa.Physics.States;
+using LorsaRa.Products;
+using LorsaRa.Products.Connections;
+using LorsaRa.Products.Electrical;
+using LorsaRa.Products.Electrical.Components.Actuator;
+using LorsaRa.Products.HVAC.Components;
+using LorsaRa.Products.HVAC.Components.Connections;
+using LorsaRa.Products.HVAC.Components.Damper;
+using LorsaRa.Products.HVAC.Components.Sealing;
+using LorsaRa.Products.Resources;
+using LorsaRa.Products.Resources.Images;
+using LorsaRa.Products.Resources.Images.Manufacturers;
+using LorsaRa.Products.Resources.Manufacturers;
+using LorsaRa.Products.Specifications;
+using LorsaRa.Products.Specifications.Connections;
+using static LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
+using LorsaRa.Products.HVAC.Components.Connections.Helpers;
+using LorsaRa.Products.HVAC.Components.Connections.ModelPort;
+using LorsaRa.Products.HVAC.Components.Connections.ModelPort.TubularPorts;
+
+namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Fan
+{
+    using System.Linq;
+    using LorsaRa.Common.PropertyDefinitions;
+    using LorsaRa.Common.Collections.QueryModel;
+    using LorsaRa.Common.Library;
+    using LorsaRa.Math;
+    using LorsaRa.Physics;
+    using LorsaRa.Physics.Flows;
+    using LorsaRa.Physics.Flows.Resistances;
+    using LorsaRa.Physics.PhysicsCalculations;
+    using LorsaRa.Physics.Pressures;
+    using LorsaRa.Products.Electrical.Components.Fuse;
+    using LorsaRa.Products.Electrical.Components.Terminal;
+    using LorsaRa.Products.Electrical.ConnectionBoxes;
+    using LorsaRa.Products.Electrical.Specify;
+    using LorsaRa.Products.Flows.Plc;
+    using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
+    using LorsaRa.Products.HVAC.Components.Connections.Ports;
+    using LorsaRa.Products.Regulators;
+    using Properties;
+    using AlvoNor.Products.G9.Universal.Helpers;
+    using G9.DIGIREG.Fan;
+    using G9.MINIREG.Fan;
+    using G9.Universal.Fan;
+
+    /// <summary>
+    /// The fan for this range. It limits the allowed regulators and keeps the regulator out of the
+    /// settings list.
+    /// </summary>
+    public class Specification : LorsaRa.Products.HVAC.Components.Fan.Specification
+    {
+        /// <summary>
+        /// The regulator property is removed from the editable settings, while all other base
+        /// settings pass through unchanged.
+        /// </summary>
+        public override IEnumerable<IProperty> SettingsProperties => LorsaRa.Common.Collections.Helper.Except(base.SettingsProperties, ProductRegulatorProperty);
+
+        /// <summary>
+        /// Only the DIGIREG, MINIREG and Universal fan regulators are valid. Any other type,
+        /// including null, returns false.
+        /// </summary>
+        public override bool IsValidRegulator(ISpecificationBase specification) => specification is AlvoNor.Products.G9.DIGIREG.Fan.Specification
+                                                                                   || specification is AlvoNor.Products.G9.MINIREG.Fan.Specification
+                                                                                   || specification is AlvoNor.Products.G9.Universal.Fan.Specification;
+
+        /// <summary>
+        /// Returning null means the fan has no 3D appearance factory.
+        /// </summary>
+        protected override LorsaRa.Products.Specifications.IProductAppearanceFactory CreateModel3DFactory() => null;
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Fan.Specification.Activator
+        {
+            public override object CreateObject(IDeserializationData data) => new Specification();
+        }
+    }
+}

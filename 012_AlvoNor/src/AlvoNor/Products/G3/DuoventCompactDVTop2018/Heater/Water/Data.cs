@@ -1,0 +1,44 @@
+using System;
+using LorsaRa.Common;
+using LorsaRa.Common.Collections;
+using LorsaRa.Common.XML;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry.D2;
+using LorsaRa.Modelling.Scene.Nodes.D2;
+using LorsaRa.Physics;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Products;
+using LorsaRa.Products.Electrical;
+using LorsaRa.Products.HVAC.Components.Connections;
+
+namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Heater.Water
+{
+    /// <summary>
+    /// Data for the water heater. It has no fixed geometry of its own.
+    /// </summary>
+    public class Data : LorsaRa.Products.HVAC.Components.Heater.Water.Data
+    {
+        /// <summary>
+        /// The value -1 is returned for every size, so no dimension is taken from this class.
+        /// </summary>
+        public override double Width => -1D;
+        public override double Height => -1D;
+        public override double Depth => -1D;
+
+        /// <summary>
+        /// This returns null, so no shape description is supplied from here.
+        /// </summary>
+        public ShapeDescription CreateShapeDescription()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Deserialization creates an empty Data for this range.
+        /// </summary>
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Water.Data.Activator
+        {
+            public override object CreateObject(IDeserializationData data) => new Data();
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using LorsaRa.Common.XML;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry.D3;
+using LorsaRa.Modelling.Scene.Nodes;
+using LorsaRa.Modelling.Scene.Nodes.D3;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
+using LorsaRa.Physics.Thermal;
+using LorsaRa.Products;
+using LorsaRa.Products.HVAC.Components.Cooler;
+using LorsaRa.Products.Regulators;
+using LorsaRa.Products.Specifications;
+using AlvoNor.Products.Properties;
+
+namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DirectEvaporator
+{
+    [Serializable()]
+    public class Specification : LorsaRa.Products.HVAC.Components.DirectEvaporator.Specification
+    {
+        public class Activator : LorsaRa.Products.HVAC.Components.DirectEvaporator.Specification.Activator
+        {
+            public override object CreateObject(IDeserializationData data)
+            {
+                return new Specification();
+            }
+        }
+
+        public override string Name
+        {
+            // The display name is the base name followed by the product series name, separated by
+            // a space.
+            get { return base.Name + " " + Resources.DuoventCompactRVTOP_SpecificationName; }
+        }
+
+        /// <summary>
+        /// Accepts any regulator specification without checking it.
+        /// </summary>
+        public override bool IsValidRegulator(ISpecificationBase specification)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Returns null, so no 3D model factory is created for this evaporator.
+        /// </summary>
+        protected override IProductAppearanceFactory CreateModel3DFactory()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace AlvoNor.Products.G3.DuoventCompactRVTOP.Recuperator;
+
+public enum Configuration
+{
+    Thermal,
+
+    Enthalpic,
+
+    Sorption,
+
+    /// <summary>
+    /// Unknown is 3 and last; default(Configuration) is Thermal (0), not Unknown.
+    /// </summary>
+    Unknown,
+}

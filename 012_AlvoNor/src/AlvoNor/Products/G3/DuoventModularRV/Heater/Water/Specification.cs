@@ -1,0 +1,66 @@
+using AlvoNor.Products;
+using LorsaRa.Application.Transactions;
+using LorsaRa.Common.Connections;
+using LorsaRa.Common.XML;
+using LorsaRa.Math;
+using LorsaRa.Math.Kinematics;
+using LorsaRa.Modelling;
+using LorsaRa.Modelling.Scene.Nodes;
+using LorsaRa.Modelling.Scene.Nodes.D3;
+using LorsaRa.Modelling.UML;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
+using LorsaRa.Physics.Flows.Characteristics.Temperature;
+using LorsaRa.Physics.Flows.Characteristics.Velocity;
+using LorsaRa.Physics.Flows.Exchangers.Heat;
+using LorsaRa.Physics.Flows.Methods.Pressure;
+using LorsaRa.Products;
+using LorsaRa.Products.Specifications.Principles.VectorBased;
+using AlvoNor.Products.Properties;
+using AlvoNor.Products.G3.DuoventModularRV.Fan;
+using LorsaRa.Products.Specifications;
+using LorsaRa.Products.Specifications.Flows;
+using LorsaRa.Products.Specifications.Sizing;
+using LorsaRa.Common.Contexts;
+using LorsaRa.Products.HVAC.Components.Heater.Water;
+using LorsaRa.Products.HVAC.Components;
+using LorsaRa.Products.Material;
+using LorsaRa.Products.HVAC.Design.Pipe.Material;
+using LorsaRa.Modelling.Scene.Materials;
+using LorsaRa.Products.Security;
+
+namespace AlvoNor.Products.G3.DuoventModularRV.Heater.Water
+{
+    /// <summary>
+    /// Water heater whose name carries the unit's suffix and which builds no 3D model of its own.
+    /// </summary>
+    public class Specification : LorsaRa.Products.HVAC.Components.Heater.Water.Specification
+    {
+        #region Specification
+
+        /// <summary>
+        /// Example: a base name of "Heater" becomes "Heater " followed by the resource text.
+        /// </summary>
+        public override string Name => $"{base.Name} {Resources.DuoventModularRV_SpecificationName}";
+
+        #endregion
+
+        #region 3D Model
+
+        protected override IProductAppearanceFactory CreateModel3DFactory()
+        {
+            // Returning null means no 3D appearance factory is created for this heater.
+            return null;
+        }
+
+        #endregion
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Water.Specification.Activator
+        {
+            public override object CreateObject(IDeserializationData data)
+            {
+                return new Specification();
+            }
+        }
+    }
+}

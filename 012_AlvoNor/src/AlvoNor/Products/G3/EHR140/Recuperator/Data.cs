@@ -1,0 +1,80 @@
+using LorsaRa.Common.XML;
+using LorsaRa.Math;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry.D2;
+using LorsaRa.Products;
+using LorsaRa.Products.Specifications;
+using System;
+
+namespace AlvoNor.Products.G3.EHR140.Recuperator
+{
+  /// <summary>
+  /// Holds the <see cref="Product"/> variable data for a <see cref="Specification"/>.
+  /// </summary>
+  public class Data : LorsaRa.Products.HVAC.Components.Recuperator.Data
+  {
+    #region - Construction -
+
+    #endregion
+
+    #region - Public Properties -
+
+    /// <summary>
+    /// Gets the depth of the recuperator.
+    /// </summary>
+    public override double Depth
+    {
+      // Size is not modelled for this part; -1 marks it unknown.
+      get { return -1; }
+    }
+
+    /// <summary>
+    /// Gets the height of the recuperator.
+    /// </summary>
+    public override double Height
+    {
+      get { return -1; }
+    }
+
+    /// <summary>
+    /// Gets the width of the recuperator.
+    /// </summary>
+    public override double Width
+    {
+      get { return -1; }
+    }
+
+
+    /// <summary>
+    /// This recuperator is always counterflow.
+    /// </summary>
+    public override LorsaRa.Products.HVAC.Components.Recuperator.Type Type
+    {
+      get { return LorsaRa.Products.HVAC.Components.Recuperator.Type.CounterFlow; }
+    }
+
+    /// <summary>
+    /// No shape is provided; callers get null.
+    /// </summary>
+    public ShapeDescription CreateShapeDescription()
+    {
+      return null;
+    }
+    #endregion
+
+    #region - Activator -
+
+    /// <summary>
+    /// Creates empty recuperator data on load.
+    /// </summary>
+    public new class Activator : LorsaRa.Products.HVAC.Components.Recuperator.Data.Activator
+    {
+      public override object CreateObject(IDeserializationData data)
+      {
+        return new Data();
+      }
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,52 @@
+using System;
+
+using LorsaRa.Common;
+using LorsaRa.Common.XML;
+using LorsaRa.Common.MetaData;
+using LorsaRa.Common.PropertyDefinitions;
+ using Properties = LorsaRa.Common.Properties;
+
+using LorsaRa.Math;
+using LorsaRa.Math.LinearAlgebra;
+
+using LorsaRa.Physics;
+using LorsaRa.Physics.Descriptions;
+using LorsaRa.Physics.Descriptions.FlowGeometry;
+using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
+
+using LorsaRa.Products;
+using LorsaRa.Products.Specifications;
+
+using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
+using Unit = LorsaRa.Common.UnitManaging.Unit;
+
+using AlvoNor.Products.Properties;
+using ERI.Counterflow.Core;
+
+namespace AlvoNor.Products.G3.EHR140.WiredControler
+{
+  /// <summary>
+  /// Holds the <see cref="Product"/> variable data for a <see cref="Specification"/>of a EHR140 wired controler.
+  /// </summary>
+  public class Data : LorsaRa.Products.Regulators.Data
+  {
+    #region - Construction -
+    
+    #endregion
+
+    #region - Activator -
+
+    /// <summary>
+    /// Creates empty data on load; this type adds no stored values.
+    /// </summary>
+    public new class Activator : LorsaRa.Products.Specifications.Data.Activator
+    {
+      public override object CreateObject(IDeserializationData data)
+      {
+        return new Data();
+      }
+    }
+
+    #endregion
+  }
+}

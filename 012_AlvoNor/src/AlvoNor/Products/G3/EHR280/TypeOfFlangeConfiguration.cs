@@ -1,0 +1,17 @@
+namespace AlvoNor.Products.G3.EHR280;
+
+/// <summary>
+///     Provides an enum that holds information about compabible components d/o electrcal component for our product
+/// </summary>
+public enum TypeOfFlangeConfiguration
+{
+    /// <summary>
+    /// Flange A AZ350x500 (VCP | Bypass(left) with AZ350x500(VCP) | DNS160 with G4 filter AZ350x13550 (VKP) and Fix-it
+    /// </summary>
+    H,
+
+    /// <summary>
+    /// Flange A AZ350x500 (VCP | Bypass (left) with AZ350x500 (VCP) | Post-heater 2xDNS160 with 2xFix-It
+    /// </summary>
+    D
+}

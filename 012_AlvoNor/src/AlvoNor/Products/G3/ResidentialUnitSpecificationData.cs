@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.CompilerServices;
+using LorsaRa.Common;
+using LorsaRa.Common.Collections;
+using LorsaRa.Common.Specifications;
+using LorsaRa.Common.Tools;
+using LorsaRa.Common.Values;
+using LorsaRa.Common.XML;
+using LorsaRa.Common.XML.Parsing;
+using LorsaRa.Data;
+using LorsaRa.Math;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Physics;
+using LorsaRa.Products;
+using LorsaRa.Products.HVAC;
+using LorsaRa.Products.HVAC.Components;
+using LorsaRa.Products.HVAC.Units.Recuperator;
+using LorsaRa.Products.Specifications;
+using static LorsaRa.Math.LinearAlgebra.Geometry.D2.PolyGonHelper;
+
+namespace AlvoNor.Products.G3
+{
+    /// <summary>
+    /// Empty abstract base that lets residential units share a common recuperator data type.
+    /// </summary>
+    public abstract class ResidentialUnitSpecificationData : LorsaRa.Products.HVAC.Units.Recuperator.Data
+    {
+
+    }
+}

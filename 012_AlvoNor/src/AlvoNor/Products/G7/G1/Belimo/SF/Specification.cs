@@ -1,0 +1,59 @@
+using LorsaRa.Common.Collections;
+using LorsaRa.Common.Extensions;
+using LorsaRa.Common.Validator;
+using LorsaRa.Common.XML;
+using LorsaRa.Data;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry.D2;
+using LorsaRa.Products;
+using LorsaRa.Products.CoordinateSystems.FlowModel;
+using LorsaRa.Products.Electrical.Components.Actuator;
+using LorsaRa.Products.Specifications;
+using LorsaRa.Products.SpecVar;
+
+namespace AlvoNor.Products.G7.G1.Belimo.SF;
+    
+/// <summary>
+/// Represents a specification for Belimo.
+/// </summary>
+public class Specification : LorsaRa.Products.Electrical.Components.Actuator.Specification, Products.G7.G1.Belimo.SF.ISpecification
+{
+    /// <inheritdoc/>
+    public void UpdateTypeAndPriceListKey()
+    {
+        // The price-list key is derived from the product type and must be refreshed before
+        // anything reads it.
+        Helper.SetPriceListKeyFromType(this);
+    }
+        
+    /// <inheritdoc/>
+    protected override bool SetToOwner(bool updateAppearances)
+    {
+        // The key is refreshed before the base attaches the item to its owner, so the owner never
+        // sees a stale key.
+        UpdateTypeAndPriceListKey();
+        return base.SetToOwner(updateAppearances);
+    }
+
+
+    /// <inheritdoc/>
+    protected override IProductAppearanceFactory CreateModel3DFactory()
+    {
+        // Each call builds a new factory bound to this specification.
+        return new Model3DFactory(this);
+    }
+
+    /// <summary>
+    /// This class is responsible for creating a new instance of a Specification object.
+    /// </summary>
+    public class Activator : ContextualSpecification.Activator
+    {
+        /// <inheritdoc />
+        public override object CreateObject(IDeserializationData data)
+        {
+            // Only an empty instance is created here; the stored values are filled in afterwards
+            // by the deserializer.
+            return new Specification();
+        }
+    }
+}

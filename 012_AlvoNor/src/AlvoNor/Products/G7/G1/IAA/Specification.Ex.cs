@@ -1,0 +1,95 @@
+using LorsaRa.Common;
+using LorsaRa.Common.Collections;
+using LorsaRa.Common.Comparer;
+using LorsaRa.Common.Comparer.Partial;
+using LorsaRa.Common.Comparer.Partial.Compositions;
+using LorsaRa.Common.Configuration;
+using LorsaRa.Common.Connections;
+using LorsaRa.Common.Contexts;
+using LorsaRa.Common.Drawing;
+using LorsaRa.Common.Filters;
+using LorsaRa.Common.IO;
+using LorsaRa.Common.Modelling;
+using LorsaRa.Common.PropertyDefinitions;
+using LorsaRa.Common.Specifications;
+using LorsaRa.Common.XML;
+using LorsaRa.Data;
+using LorsaRa.Data.Localization;
+using LorsaRa.Data.Offers;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry;
+using LorsaRa.Math.LinearAlgebra.Geometry.D2;
+using LorsaRa.Math.LinearAlgebra.Geometry.D3;
+using LorsaRa.Modelling.BoundingBoxes;
+using LorsaRa.Modelling.BoundingBoxes.Providers;
+using LorsaRa.Modelling.DisplaySwitching;
+using LorsaRa.Modelling.Dimensions;
+using LorsaRa.Modelling.Scene.Dimensions;
+using LorsaRa.Modelling.Scene.Materials;
+using LorsaRa.Modelling.Scene.Nodes;
+using LorsaRa.Physics;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
+using LorsaRa.Physics.Thermodynamics;
+using LorsaRa.Products.Connections;
+using LorsaRa.Products.Duct;
+using LorsaRa.Products.Duct.Components.Silencer;
+using LorsaRa.Products.HVAC;
+using LorsaRa.Products.HVAC.Components;
+using LorsaRa.Products.HVAC.Components.Duct;
+using LorsaRa.Products.HVAC.Components.Heater.Electric;
+using LorsaRa.Products.HVAC.Components.Silencer;
+using LorsaRa.Products.Light;
+using LorsaRa.Products.Modelling;
+using LorsaRa.Products.Regulators;
+using LorsaRa.Products.Specifications;
+using LorsaRa.Products.Specifications.Strategies;
+using ERI.Counterflow.Core;
+using System;
+using static LorsaRa.Products.HVAC.Components.Duct.Specification;
+using static LorsaRa.Products.Helper;
+using Lines = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Lines;
+using Point = LorsaRa.Common.Drawing.SerializablePoint;
+using Points = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Points;
+
+namespace AlvoNor.Products.G7.G1.IAA
+{
+    /// <summary>
+    /// Silencer specification class
+    /// </summary>
+    public class Specification : LorsaRa.Products.HVAC.Components.Silencer.Specification, ISpecification
+    {
+        #region nested types
+
+        /// <summary>
+        /// Define specification activator
+        /// </summary>
+        public new class Activator : LorsaRa.Products.HVAC.Components.Heater.Electric.Specification.Activator
+        {
+            /// <summary>
+            /// Creates this silencer specification, although the activator derives from the heater
+            /// activator.
+            /// </summary>
+            public override object CreateObject(IDeserializationData data) => new Specification();
+        }
+        #endregion nested types
+
+        /// <summary>
+        /// The price-list key comes from the current type. It is refreshed before the base attaches
+        /// to the owner.
+        /// </summary>
+        public void UpdateTypeAndPriceListKey() => Helper.SetPriceListKeyFromType(this);
+
+        /// <summary>
+        /// The appearance factory is the IAA Model3DFactory, which reads Specification.Data as the
+        /// IAA Data type.
+        /// </summary>
+        protected override LorsaRa.Products.Specifications.IProductAppearanceFactory CreateModel3DFactory() => new Model3DFactory(this);
+
+        protected override bool SetToOwner(bool updateAppearances)
+        {
+            UpdateTypeAndPriceListKey();
+            return base.SetToOwner(updateAppearances);
+        }
+    }
+}

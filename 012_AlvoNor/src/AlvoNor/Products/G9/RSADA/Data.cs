@@ -1,0 +1,15 @@
+using LorsaRa.Data;
+using LorsaRa.Data.Activation;
+using LorsaRa.Products;
+using LorsaRa.Products.Regulators;
+using LorsaRa.Products.Specifications;
+
+namespace AlvoNor.Products.G9.RSADA
+{
+    /// <summary>
+    /// Compound data with no members of its own.
+    /// </summary>
+    public class Data : CompoundData
+    {
+    }
+}

@@ -1,0 +1,46 @@
+using LorsaRa.Common.Connections;
+using LorsaRa.Common.Containments;
+using LorsaRa.Common.Results;
+using LorsaRa.Contexts;
+using LorsaRa.Data;
+using LorsaRa.Data.Activation;
+using LorsaRa.Data.Serialization;
+using LorsaRa.Modelling.Annotations;
+using LorsaRa.Modelling.Specifications;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Products;
+using LorsaRa.Products.HVAC.Components;
+using LorsaRa.Products.HVAC.Components.Sensor.Pressure;
+using LorsaRa.Products.Specifications;
+using LorsaRa.UI;
+using AlvoNor.Products.G9.Common;
+using System;
+using LorsaRa.Presentation.HVAC.Products;
+using System.Xml.Serialization;
+
+namespace AlvoNor.Products.G9.Sensor.Pressure
+{
+    /// <summary>
+    /// Pressure sensor whose price-list key follows its type.
+    /// </summary>
+    public class Specification : LorsaRa.Products.HVAC.Components.Sensor.Pressure.Specification, ISpecification
+    {
+		
+		public void UpdateTypeAndPriceListKey()
+		{
+            Helper.SetPriceListKeyFromType(this);
+        }
+		/// <summary>
+		/// Updates the key first, so the base call sees the fresh value.
+		/// </summary>
+		protected override bool SetToOwner(bool updateAppearances)
+		{
+            UpdateTypeAndPriceListKey();
+			return base.SetToOwner(updateAppearances);
+        }
+		public class Activator : LorsaRa.Products.Specifications.ContextualSpecification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace AlvoNor.Products
+{
+  /// <summary>
+  /// Design of the product (Standard, Lacquered, Pool design).
+  /// </summary>
+  public enum UnitDesign
+  {
+    StandardDesign,
+    LacqueredDesign,
+    PoolDesign,
+    SPMAG
+  }
+}

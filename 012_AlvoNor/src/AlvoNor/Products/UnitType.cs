@@ -1,0 +1,10 @@
+namespace AlvoNor.Products
+{
+  /// <summary>
+  /// Describes a product type (Inlet, Outlet, Recuperation).
+  /// </summary>
+  public enum UnitType
+  {
+    Inlet, Outlet, Recuperation
+  }
+}

@@ -1,0 +1,26 @@
+using LorsaRa.Common.XML;
+using LorsaRa.Data;
+using LorsaRa.Data.Helpers;
+using LorsaRa.Math;
+using LorsaRa.Math.LinearAlgebra.Geometry.D3;
+using LorsaRa.Math.LinearAlgebra.Operators;
+using LorsaRa.Modelling.Scene.Nodes.D3;
+
+namespace LorsaRa.Products.HVAC.Components.Filter
+{
+  /// <summary>
+  /// Filter classes.
+  /// </summary>
+  public enum FiltrationClasses : byte
+  {
+    G1,
+    G2,
+    G3,
+    G4,
+    M5,
+    M6,    
+    F7,
+    F8,
+    F9
+  }
+}

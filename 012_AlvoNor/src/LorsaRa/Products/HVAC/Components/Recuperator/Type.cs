@@ -1,0 +1,12 @@
+namespace LorsaRa.Products.HVAC.Components.Recuperator
+{
+  /// <summary>
+  /// Types of the recuperators.
+  /// </summary>
+  public enum Type
+  { 
+    CrossPlate,
+    CounterFlow,
+    Rotational
+  }
+}
