@@ -3,7 +3,7 @@ namespace AlvoNor.Service.Common;
 /// <summary>
 /// ComputationType tells the service which calculation this input requests.
 /// </summary>
-public interface IServiceInputData
+public partial interface IServiceInputData
 {
     ComputationTypeOptions ComputationType { get; }
 }

@@ -3,7 +3,7 @@ namespace AlvoNor.Service.Common
     /// <summary>
     /// Every input reports its ComputationType through IComputationType.
     /// </summary>
-    public interface IServiceInputData : IComputationType
+    public partial interface IServiceInputData : IComputationType
     {
     }
 }

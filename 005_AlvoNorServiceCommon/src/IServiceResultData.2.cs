@@ -3,7 +3,6 @@ namespace AlvoNor.Service.Common;
 /// <summary>
 /// ErrorCode is the shared failure signal across all service results.
 /// </summary>
-public interface IServiceResultData
+public partial interface IServiceResultData
 {
-    string ErrorCode { get; }
 }

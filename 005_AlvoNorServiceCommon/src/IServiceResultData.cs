@@ -3,7 +3,7 @@ namespace AlvoNor.Service.Common
     /// <summary>
     /// Implemented only by the Leelcoil results. Helper checks ErrorCode but takes no action on it.
     /// </summary>
-    public interface IServiceResultData
+    public partial interface IServiceResultData
     {
         string ErrorCode { get; set; }
     }
