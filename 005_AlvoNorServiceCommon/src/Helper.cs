@@ -11,7 +11,7 @@ namespace AlvoNor.Service.Common
         /// Connector, is swallowed and default(ResultType) is returned: null for class results, and
         /// IsValid false for struct results.
         /// </summary>
-        public static ResultType ProcessWithService<InputType, ResultType>(InputType data)
+        public static ResultType ProcessWithService<InputType, ResultType>(this InputType data)
             where InputType : IServiceInputData where ResultType : new()
         {
             try

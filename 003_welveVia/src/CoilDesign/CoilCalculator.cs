@@ -146,7 +146,7 @@ namespace CoilDesign
                 {
                     requiredPower = variables.TH_TOT_PW_RQ * 1000;
                 }
-                ParameterCache cache = ParameterCache.c10dcf9c16874410414ce7a913ed2b59b();
+                ParameterCache cache = ParameterCache.GetInstance();
                 int savedNv = variables.NV;
                 double savedNp = variables.NumberP;
                 double savedNr = variables.NumberR;
@@ -164,7 +164,7 @@ namespace CoilDesign
                 }
                 if (savedNr == -999999)
                 {
-                    variables.NumberR = cache.cc8f68d19047f073a82233f33b59fbbbb(StringTable.c6ef523d98b82b457ad9a53aa1d71d33a(1148));
+                    variables.NumberR = cache.GetParameterValue(StringTable.c6ef523d98b82b457ad9a53aa1d71d33a(1148));
                 }
                 welveVia.XML_T_FREON freon = welveVia.XML_T_FREON_REFRIG.GetInstance().FindFreon(variables.TH_REFR);
                 int minPasses = variables.OP_35;
@@ -981,11 +981,11 @@ namespace CoilDesign
             welveVia.ResultsLANBENOR.TH_LGD = stateDensity;
             double enthalpyDifference = welveVia.ResultsLANBENOR.TH_EGH - welveVia.ResultsLANBENOR.TH_LGH;
             double reservedValue = 0;
-            if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 1)
+            if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
             {
                 psychro.CalculateDryCoilHeatTransfer(welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
             }
-            else if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 2)
+            else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
             {
                 psychro.CalculateWetCoilHeatTransfer(welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
             }
@@ -1124,11 +1124,11 @@ namespace CoilDesign
             double flow5 = 0;
             double previousFlowResidual = 0;
             double reservedValue = 0;
-            if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 1)
+            if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
             {
                 psychro.CalculateDryCoilHeatTransfer(welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
             }
-            else if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 2)
+            else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
             {
                 psychro.CalculateWetCoilHeatTransfer(welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
             }
@@ -1372,11 +1372,11 @@ namespace CoilDesign
             welveVia.ResultsLANBENOR.CHARGECC *= welveVia.ResultsLANBENOR.NV;
             welveVia.ResultsLANBENOR.TH_MAS_F_FL = massFlow * welveVia.ResultsLANBENOR.NV * 3600;
             double airPressureDrop = 0;
-            if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 1)
+            if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
             {
                 psychro.CalculateApdHeatTransferAlt(1, welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out airPressureDrop);
             }
-            else if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 2)
+            else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
             {
                 psychro.CalculateApdHeatTransferAlt(1, welveVia.ResultsLANBENOR.TH_EAT_DB, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out airPressureDrop);
             }
@@ -1577,13 +1577,13 @@ namespace CoilDesign
                 if (welveVia.ResultsLANBENOR.IALF == 0)
                 {
                     PsychrometricCoil psychro = new PsychrometricCoil();
-                    if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 1)
+                    if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
                     {
                         psychro.CalculateDryCoilHeatTransfer(meanAirTemperature, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB,
                             welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000.0, welveVia.ResultsLANBENOR.DM_FL / 1000.0,
                             welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000.0, welveVia.ResultsLANBENOR.DM_LP / 1000.0, out welveVia.ResultsLANBENOR.ALFAA);
                     }
-                    else if (welveVia.ResultsLANBENOR.ALFAAR_LLOYD == 2)
+                    else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
                     {
                         psychro.CalculateWetCoilHeatTransfer(meanAirTemperature, welveVia.ResultsLANBENOR.TH_EAT_WB, welveVia.ResultsLANBENOR.TH_A_PB,
                             welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000.0, welveVia.ResultsLANBENOR.DM_FL / 1000.0,

@@ -69,13 +69,13 @@ namespace CoilDesign
                 }
                 if (variables.DimensionPgSc == -999999.0)
                 {
-                    variables.DimensionPgSc = ParameterCache.GetInstance().GetValue(StringTable.GetString(2231));
+                    variables.DimensionPgSc = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2231));
                 }
-                if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2240))))
+                if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2240))))
                 {
                     if (variables.DimensionXSpM == -999999.0)
                     {
-                        variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2240)));
+                        variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2240)));
                     }
                 }
                 if (variables.NU_TU_SALT == -999999.0)
@@ -132,8 +132,8 @@ namespace CoilDesign
                 variables.VMAX_SG = freon.VMAX_SG;
                 variables.VMAX_LQ = freon.VMAX_LQ;
                 variables.RDP_C = freon.RDP_C;
-                variables.DimensionXaCop = ParameterCache.GetInstance().GetValue(StringTable.GetString(2263));
-                variables.DimensionXpCop = ParameterCache.GetInstance().GetValue(StringTable.GetString(2263));
+                variables.DimensionXaCop = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2263));
+                variables.DimensionXpCop = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2263));
                 variables.RANGE = 0;
                 // A positive option code selects a circuit record whose NC overrides the coil
                 // count set at the top of this method.
@@ -242,8 +242,8 @@ namespace CoilDesign
                 {
                     return false;
                 }
-                double firstTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2384)));
-                double secondTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2968)));
+                double firstTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2384)));
+                double secondTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2968)));
                 // The OK drop is the required drop raised by the larger of the two configured
                 // tolerances. Example: required 20 with tolerances 10 and 15 gives 20 * 1.15 = 23.
                 variables.TH_FPD_OK = variables.TH_FPD_RQ + variables.TH_FPD_RQ * (Math.Max(firstTolerance, secondTolerance) / 100.0);
@@ -255,7 +255,7 @@ namespace CoilDesign
                     variables.TH_TOT_PW_MX = variables.TH_TOT_PW_RQ * (1.0 + variables.TH_HIG_PW_OK);
                     variables.TH_TOT_PW_MN = variables.TH_TOT_PW_RQ * (1.0 - variables.TH_LOW_PW_OK);
                 }
-                string configuredValue = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2456));
+                string configuredValue = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2456));
                 PressureValues = new List<double>();
                 if (variables.PA != -999999.0 && !variables.PA_MIN)
                 {
@@ -285,7 +285,7 @@ namespace CoilDesign
                 }
                 else if (variables.CALCOLO_VERIFICA)
                 {
-                    PressureValues.Add(ParameterCache.GetInstance().GetValue(StringTable.GetString(2500)));
+                    PressureValues.Add(ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2500)));
                 }
                 else
                 {
@@ -298,7 +298,7 @@ namespace CoilDesign
                     }
                     else
                     {
-                        list = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2509), StringTable.GetString(2997));
+                        list = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2509), StringTable.GetString(2997));
                     }
                     bool hasValue = false;
                     foreach (string entry in list)
@@ -450,7 +450,7 @@ namespace CoilDesign
                         double feedCount = variables.NALIM_PREL;
                         double headerPressureDrop = variables.DPCOLL_PREL;
                         double circuitPressureDrop = variables.DPR_PREL;
-                        double lengthFactor = (variables.TH_LFT == -999999.0) ? 1.0 : ParameterCache.GetInstance().GetValue(StringTable.GetString(1157));
+                        double lengthFactor = (variables.TH_LFT == -999999.0) ? 1.0 : ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1157));
                         // This is a first estimate of the circuit count taken from the preliminary
                         // drops. The header term scales the header drop by the squared ratio of
                         // the preliminary bore to the actual bore (outer diameter minus two
@@ -638,7 +638,7 @@ namespace CoilDesign
                 {
                     // Without a given fin length, the configured allowance is subtracted from the
                     // total length to look up the tube work.
-                    tubeLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetValue(StringTable.GetString(1076));
+                    tubeLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1076));
                 }
                 ArrayList tubeWorks = welveVia.XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, tubeLength);
                 if (tubeWorks.Count > 0)
@@ -681,25 +681,25 @@ namespace CoilDesign
                     pressure = variables.ThEvapPressureSg;
                     temperature = 0.0;
                     mode = 1;
-                    welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                    welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                     if (errorMessage != "")
                     {
                         return false;
                     }
-                    suctionTemperature = temperature + welveVia.ResultsLANBENOR.Helpers.TemperatureGlide + welveVia.ResultsLANBENOR.absoluteZero;
+                    suctionTemperature = temperature + welveVia.ResultsLANBENOR.Helpers.LatentHeat + welveVia.ResultsLANBENOR.absoluteZero;
                 }
                 pressure = 0.0;
                 temperature = suctionTemperature - welveVia.ResultsLANBENOR.absoluteZero;
                 mode = 6;
                 density = 0.0;
                 enthalpy = 0.0;
-                welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                 if (errorMessage != "")
                 {
                     return false;
                 }
                 double suctionPressure = pressure;
-                double glide = welveVia.ResultsLANBENOR.Helpers.TemperatureGlide;
+                double glide = welveVia.ResultsLANBENOR.Helpers.LatentHeat;
                 double vaporEnthalpy = 0.0;
                 double vaporDensity = 0.0;
                 // A superheat below 0.1 counts as none, so saturated vapour properties are used.
@@ -709,7 +709,7 @@ namespace CoilDesign
                     mode = 1;
                     temperature = 0.0;
                     pressure = suctionPressure;
-                    welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                    welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                     vaporEnthalpy = welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy;
                     vaporDensity = welveVia.ResultsLANBENOR.Helpers.VaporDensity;
                 }
@@ -719,7 +719,7 @@ namespace CoilDesign
                     mode = 1;
                     temperature = superheatedTemperature - welveVia.ResultsLANBENOR.absoluteZero;
                     pressure = suctionPressure;
-                    welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                    welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                     vaporEnthalpy = enthalpy;
                     vaporDensity = density;
                 }
@@ -739,19 +739,19 @@ namespace CoilDesign
                     mode = 1;
                     temperature = variables.ThermalTc - welveVia.ResultsLANBENOR.absoluteZero;
                     pressure = 0.0;
-                    welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                    welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                     if (errorMessage != "")
                     {
                         return false;
                     }
-                    liquidEnthalpy = welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy;
+                    liquidEnthalpy = welveVia.ResultsLANBENOR.Helpers.LowerTemperature;
                     // With subcooling, the liquid enthalpy is taken at the condensing temperature
                     // minus the subcooling.
                     if (variables.TH_DT_SUB > 0.0)
                     {
                         double subcooledTemperature = variables.ThermalTc - variables.TH_DT_SUB - welveVia.ResultsLANBENOR.absoluteZero;
                         mode = 1;
-                        welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref subcooledTemperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                        welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref subcooledTemperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                         if (errorMessage != "")
                         {
                             return false;
@@ -851,7 +851,7 @@ namespace CoilDesign
             }
             catch (Exception ex)
             {
-                MessageLog.LogException(ex, ParameterCache.GetInstance().LogPath);
+                MessageLog.LogException(ex, ParameterCache.GetInstance().LogFilePath);
                 return false;
             }
         }
@@ -863,15 +863,15 @@ namespace CoilDesign
                 ParameterCache parameters = ParameterCache.GetInstance();
                 CoilSegmentSolver solver = new CoilSegmentSolver();
                 List<double> configuredValues = new List<double>();
-                foreach (string s in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2751), StringTable.GetString(2760)))
+                foreach (string s in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2751), StringTable.GetString(2760)))
                 {
                     configuredValues.Add(ValidationHelper.ParseDecimal(s));
                 }
                 bool searching = true;
                 int rowIndex = CurrentIndex + 1;
                 double numberR = 0.0;
-                double referenceValue = parameters.GetValue(StringTable.GetString(2592));
-                double latentValue = parameters.GetValue(StringTable.GetString(2771));
+                double referenceValue = parameters.GetParameterValue(StringTable.GetString(2592));
+                double latentValue = parameters.GetParameterValue(StringTable.GetString(2771));
                 List<double> processedPitches = new List<double>();
                 List<string> triedCombinations = new List<string>();
                 // Example: 24 tubes per row times 4 rows gives 96 tubes. With OP_35 = 2 that
@@ -881,7 +881,7 @@ namespace CoilDesign
                 int minPasses = variables.OP_35;
                 bool noSolutionYet = true;
                 double requestedPasses = variables.NumberP;
-                double pressureDropMargin = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.GetString(2427)));
+                double pressureDropMargin = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2427)));
                 while (searching)
                 {
                     // The row count advances only when nothing has succeeded yet or every pitch
@@ -1014,7 +1014,7 @@ namespace CoilDesign
                                 candidate.NU_RA_UT = fin.NU_RA_NAS;
                                 candidate.CONSUMO_NASTRO_X_RANGO = fin.DM_LAR_NAS / candidate.NU_RA_UT;
                                 candidate.ALETTA = fin;
-                                double pitchAllowance = parameters.GetValue(StringTable.GetString(2813));
+                                double pitchAllowance = parameters.GetParameterValue(StringTable.GetString(2813));
                                 // The number of fin columns is fin length divided by pitch, times
                                 // the total tube count (turns times rows).
                                 candidate.NU_COL_TOT = candidate.DM_FL / candidate.PA * (candidate.TurnsNt * candidate.NumberR);
@@ -1229,7 +1229,7 @@ namespace CoilDesign
             }
             catch (Exception ex)
             {
-                MessageLog.LogException(ex, ParameterCache.GetInstance().LogPath);
+                MessageLog.LogException(ex, ParameterCache.GetInstance().LogFilePath);
                 result = false;
             }
             return result;
@@ -1383,12 +1383,12 @@ namespace CoilDesign
                 }
                 welveVia.ResultsLANBENOR.DN_COLL1 = welveVia.ResultsLANBENOR.CollectorTubeOne.Id.ToString();
                 ParameterCache parameters = ParameterCache.GetInstance();
-                welveVia.ResultsLANBENOR.DM_LG_TU_M1 = parameters.GetValue(StringTable.GetString(2905));
+                welveVia.ResultsLANBENOR.DM_LG_TU_M1 = parameters.GetParameterValue(StringTable.GetString(2905));
                 welveVia.ResultsLANBENOR.VEL_SG = welveVia.ResultsLANBENOR.RMF1 / welveVia.ResultsLANBENOR.TH_ED_SG / (Math.Pow((welveVia.ResultsLANBENOR.DM_DIA_C1 - 2.0 * welveVia.ResultsLANBENOR.CollectorTubeOne.SP_COLL) / 1000.0, 2.0) * 3.141592653589793 / 4.0);
                 welveVia.ResultsLANBENOR.NU_COLL1 = welveVia.ResultsLANBENOR.NC;
                 welveVia.ResultsLANBENOR.NU_MAN1 = (int)welveVia.ResultsLANBENOR.NC;
-                double targetPressureDrop = parameters.GetValue(StringTable.GetString(3042));
-                double capillaryFactor = parameters.GetValue(StringTable.GetString(3051));
+                double targetPressureDrop = parameters.GetParameterValue(StringTable.GetString(3042));
+                double capillaryFactor = parameters.GetParameterValue(StringTable.GetString(3051));
                 if (welveVia.ResultsLANBENOR.NV / welveVia.ResultsLANBENOR.NC == 1.0)
                 {
                     welveVia.ResultsLANBENOR.NU_CAP = 0.0;
@@ -1396,7 +1396,7 @@ namespace CoilDesign
                     welveVia.ResultsLANBENOR.NU_COLL1 = 0.0;
                     welveVia.ResultsLANBENOR.DN_COLL1 = welveVia.ResultsLANBENOR.CollectorTubeOne.Id.ToString();
                     welveVia.ResultsLANBENOR.NU_DI_NVI = 0.0;
-                    welveVia.ResultsLANBENOR.DM_LG_TU_M1 = parameters.GetValue(StringTable.GetString(2905));
+                    welveVia.ResultsLANBENOR.DM_LG_TU_M1 = parameters.GetParameterValue(StringTable.GetString(2905));
                     welveVia.ResultsLANBENOR.SP_COLL1 = welveVia.ResultsLANBENOR.CollectorTubeOne.SP_COLL;
                     return true;
                 }
@@ -1490,13 +1490,13 @@ namespace CoilDesign
                         enthalpy = 0.0;
                         phase = 0;
                         errorMessage = "";
-                        welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                        welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                         liquidDensity = welveVia.ResultsLANBENOR.Helpers.LiquidDensity;
                         vaporDensity = welveVia.ResultsLANBENOR.Helpers.VaporDensity;
                         liquidViscosity = welveVia.ResultsLANBENOR.Helpers.LiquidViscosity;
                         vaporViscosity = welveVia.ResultsLANBENOR.Helpers.VaporViscosity;
                         surfaceTension = welveVia.ResultsLANBENOR.Helpers.SurfaceTension;
-                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                         // Quality is kept strictly between 0 and 1 so that the power terms and the
                         // mixture averages below stay finite.
                         if (quality <= 0.0)
@@ -1513,7 +1513,7 @@ namespace CoilDesign
                             capillaryDiameter = (capillaryTube.CoilDiameter - 2.0 * capillaryTube.SP_COLL) / 1000.0;
                             diameterFromSize = true;
                         }
-                        welveVia.ResultsLANBENOR.Helpers.CapillaryPressureDrop(welveVia.ResultsLANBENOR.RMF, quality, capillaryDiameter, welveVia.ResultsLANBENOR.DM_LG_CAP / 1000.0, liquidDensity, vaporDensity, liquidViscosity, vaporViscosity, surfaceTension, ref calculatedDrop, ref capillaryCharge, ref capillaryVelocity);
+                        welveVia.ResultsLANBENOR.Helpers.ComputeCondenserHtc(welveVia.ResultsLANBENOR.RMF, quality, capillaryDiameter, welveVia.ResultsLANBENOR.DM_LG_CAP / 1000.0, liquidDensity, vaporDensity, liquidViscosity, vaporViscosity, surfaceTension, ref calculatedDrop, ref capillaryCharge, ref capillaryVelocity);
                         previousDrop = currentDrop;
                         currentDrop = calculatedDrop;
                     }
@@ -1650,12 +1650,12 @@ namespace CoilDesign
                 {
                     welveVia.ResultsLANBENOR.DM_DMAX_PK = upperDistribution.DM_DMAX_PK;
                 }
-                double nozzleCoefficient = parameters.GetValue(StringTable.GetString(3116));
-                double flowExponent = parameters.GetValue(StringTable.GetString(3125));
-                double densityExponent = parameters.GetValue(StringTable.GetString(3134));
-                double qualityExponent = parameters.GetValue(StringTable.GetString(3143));
-                double viscosityExponent = parameters.GetValue(StringTable.GetString(3152));
-                double nozzleMargin = parameters.GetValue(StringTable.GetString(3161));
+                double nozzleCoefficient = parameters.GetParameterValue(StringTable.GetString(3116));
+                double flowExponent = parameters.GetParameterValue(StringTable.GetString(3125));
+                double densityExponent = parameters.GetParameterValue(StringTable.GetString(3134));
+                double qualityExponent = parameters.GetParameterValue(StringTable.GetString(3143));
+                double viscosityExponent = parameters.GetParameterValue(StringTable.GetString(3152));
+                double nozzleMargin = parameters.GetParameterValue(StringTable.GetString(3161));
                 if (welveVia.ResultsLANBENOR.OP_67 > 2 && lowerDistribution != null)
                 {
                     ArrayList nozzles = welveVia.XML_T_NOZZLES.GetInstance().GetNozzlesByBody(lowerDistribution.BODY);
@@ -1669,12 +1669,12 @@ namespace CoilDesign
                         enthalpy = 0.0;
                         phase = 0;
                         errorMessage = "";
-                        welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                        welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                         liquidDensity = welveVia.ResultsLANBENOR.Helpers.LiquidDensity;
                         vaporDensity = welveVia.ResultsLANBENOR.Helpers.VaporDensity;
                         liquidViscosity = welveVia.ResultsLANBENOR.Helpers.LiquidViscosity;
                         vaporViscosity = welveVia.ResultsLANBENOR.Helpers.VaporViscosity;
-                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                         if (quality <= 0.0)
                         {
                             quality = 1E-08;
@@ -1721,12 +1721,12 @@ namespace CoilDesign
                         enthalpy = 0.0;
                         phase = 0;
                         errorMessage = "";
-                        welveVia.ResultsLANBENOR.Helpers.ComputeState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
+                        welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(mode, ref temperature, ref pressure, ref density, ref enthalpy, out phase, out errorMessage);
                         liquidDensity = welveVia.ResultsLANBENOR.Helpers.LiquidDensity;
                         vaporDensity = welveVia.ResultsLANBENOR.Helpers.VaporDensity;
                         liquidViscosity = welveVia.ResultsLANBENOR.Helpers.LiquidViscosity;
                         vaporViscosity = welveVia.ResultsLANBENOR.Helpers.VaporViscosity;
-                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                        quality = (welveVia.ResultsLANBENOR.TH_EH_LQ - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                         if (quality <= 0.0)
                         {
                             quality = 1E-08;
@@ -1759,8 +1759,8 @@ namespace CoilDesign
                 {
                     welveVia.ResultsLANBENOR.DM_DIA_C3 = welveVia.ResultsLANBENOR.DM_D_AT_DIST1;
                 }
-                double copperDose = parameters.GetValue(StringTable.GetString(2914));
-                double headerTubeLength = parameters.GetValue(StringTable.GetString(2905)) / 100.0;
+                double copperDose = parameters.GetParameterValue(StringTable.GetString(2914));
+                double headerTubeLength = parameters.GetParameterValue(StringTable.GetString(2905)) / 100.0;
                 double nipLength = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.GetString(909), welveVia.ResultsLANBENOR.SURF);
                 double headerLength = 1.0;
                 if (welveVia.ResultsLANBENOR.OP_64 == 1)

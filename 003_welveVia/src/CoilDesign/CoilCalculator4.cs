@@ -85,7 +85,7 @@ namespace CoilDesign
 				}
 				if (variables.DimensionPgSc == -999999)
 				{
-					variables.DimensionPgSc = ParameterCache.GetInstance().GetParameter(StringTable.Get(2231));
+					variables.DimensionPgSc = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2231));
 				}
 				if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(3179))))
 				{
@@ -100,8 +100,8 @@ namespace CoilDesign
 				}
 				variables.COIL_USE = StringTable.Get(1257);
 				ParameterCache parameters = ParameterCache.GetInstance();
-				variables.DimensionXaCop = parameters.GetParameter(StringTable.Get(2263));
-				variables.DimensionXpCop = parameters.GetParameter(StringTable.Get(2263));
+				variables.DimensionXaCop = parameters.GetParameterValue(StringTable.Get(2263));
+				variables.DimensionXpCop = parameters.GetParameterValue(StringTable.Get(2263));
 
 				if (variables.CALC_TYPE == -999999)
 				{
@@ -144,7 +144,7 @@ namespace CoilDesign
 					}
 					if (variables.TH_FPD_RQ == 0 || variables.TH_FPD_RQ == -999999)
 					{
-						variables.TH_FPD_RQ = parameters.GetParameter(StringTable.Get(1112));
+						variables.TH_FPD_RQ = parameters.GetParameterValue(StringTable.Get(1112));
 					}
 				}
 
@@ -355,7 +355,7 @@ namespace CoilDesign
 				}
 				else if (variables.CALCOLO_VERIFICA)
 				{
-					PressureList.Add(ParameterCache.GetInstance().GetParameter(StringTable.Get(2500)));
+					PressureList.Add(ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2500)));
 				}
 				else
 				{
@@ -602,8 +602,8 @@ namespace CoilDesign
 			try
 			{
 				ParameterCache parameters = ParameterCache.GetInstance();
-				parameters.GetParameter(StringTable.Get(3292));
-				parameters.GetParameter(StringTable.Get(3301));
+				parameters.GetParameterValue(StringTable.Get(3292));
+				parameters.GetParameterValue(StringTable.Get(3301));
 				CoilCalculator5 calculator = new CoilCalculator5();
 				if (variables.CALCOLO_VERIFICA)
 				{
@@ -762,7 +762,7 @@ namespace CoilDesign
 				{
 					// With no fin length given, a parameter allowance is taken off the total
 					// length only to pick the tube tables. The exact fin length is set at the end.
-					finLength = (double)variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameter(StringTable.Get(1076));
+					finLength = (double)variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
 				}
 				ArrayList arrayList = XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, finLength);
 				if (arrayList.Count > 0)
@@ -880,11 +880,11 @@ namespace CoilDesign
 				// changes which rows and pitches get searched.
 				int nrPosition = nrIndex + 1;
 				double rowCount = 0;
-				parameters.GetParameter(StringTable.Get(3348));
-				parameters.GetParameter(StringTable.Get(3357));
-				parameters.GetParameter(StringTable.Get(3366));
-				parameters.GetParameter(StringTable.Get(3375));
-				parameters.GetParameter(StringTable.Get(3384));
+				parameters.GetParameterValue(StringTable.Get(3348));
+				parameters.GetParameterValue(StringTable.Get(3357));
+				parameters.GetParameterValue(StringTable.Get(3366));
+				parameters.GetParameterValue(StringTable.Get(3375));
+				parameters.GetParameterValue(StringTable.Get(3384));
 				bool pitchOutOfRange = false;
 				List<double> testedPitches = new List<double>();
 				int nextCircuits = 0;
@@ -1007,7 +1007,7 @@ namespace CoilDesign
 							candidate.NU_RA_UT = fin.NU_RA_NAS;
 							candidate.CONSUMO_NASTRO_X_RANGO = fin.DM_LAR_NAS / candidate.NU_RA_UT;
 							candidate.ALETTA = fin;
-							double collarFactor = parameters.GetParameter(StringTable.Get(2813));
+							double collarFactor = parameters.GetParameterValue(StringTable.Get(2813));
 							// Collar count = fin length / fin pitch * tubes in the face. For
 							// example, DM_FL = 1000, PA = 2.5, TurnsNt = 20 and NumberR = 4 give
 							// 400 * 80 = 32000.
@@ -1064,7 +1064,7 @@ namespace CoilDesign
 							{
 								if (candidate.TH_LFT != -999999)
 								{
-									correction = (ResultsLANBENOR.PF7 != 0.0) ? ResultsLANBENOR.PF7 : parameters.GetParameter(StringTable.Get(1157));
+									correction = (ResultsLANBENOR.PF7 != 0.0) ? ResultsLANBENOR.PF7 : parameters.GetParameterValue(StringTable.Get(1157));
 								}
 								// When the drop is too high, the new count rounds up, giving more
 								// circuits. The lower-drop branch below rounds down instead. The
@@ -1089,7 +1089,7 @@ namespace CoilDesign
 							{
 								if (candidate.TH_LFT != -999999)
 								{
-									correction = (ResultsLANBENOR.PF8 != 0.0) ? ResultsLANBENOR.PF8 : parameters.GetParameter(StringTable.Get(1166));
+									correction = (ResultsLANBENOR.PF8 != 0.0) ? ResultsLANBENOR.PF8 : parameters.GetParameterValue(StringTable.Get(1166));
 								}
 								nextCircuits = (int)Math.Floor(candidate.NV * correction * circuitScale);
 								if (!triedCircuits.Contains(nextCircuits))
@@ -1115,11 +1115,11 @@ namespace CoilDesign
 								{
 									// rowFactor = 1 - 1 / NumberR^p. For example, NumberR = 4 and
 									// p = 2 give 1 - 1/16 = 0.9375.
-									rowFactor = 1.0 - 1.0 / Math.Pow(candidate.NumberR, (ResultsLANBENOR.PF1 != 0.0) ? ResultsLANBENOR.PF1 : parameters.GetParameter(StringTable.Get(1175)));
+									rowFactor = 1.0 - 1.0 / Math.Pow(candidate.NumberR, (ResultsLANBENOR.PF1 != 0.0) ? ResultsLANBENOR.PF1 : parameters.GetParameterValue(StringTable.Get(1175)));
 								}
 								else
 								{
-									rowFactor = 1.0 - 1.0 / Math.Pow(candidate.NumberR, (ResultsLANBENOR.PF2 != 0.0) ? ResultsLANBENOR.PF2 : parameters.GetParameter(StringTable.Get(1175)));
+									rowFactor = 1.0 - 1.0 / Math.Pow(candidate.NumberR, (ResultsLANBENOR.PF2 != 0.0) ? ResultsLANBENOR.PF2 : parameters.GetParameterValue(StringTable.Get(1175)));
 								}
 								nextCircuits = (int)Math.Round(candidate.NV * rowFactor * circuitScale);
 							}
@@ -1134,7 +1134,7 @@ namespace CoilDesign
 									double pitchFactor = 1.0;
 									if (ResultsLANBENOR.IMODO == 1)
 									{
-										pitchFactor = Math.Pow(pitch / pressureList[pitchPosition + 1], (ResultsLANBENOR.PF5 != 0.0) ? ResultsLANBENOR.PF5 : parameters.GetParameter(StringTable.Get(1175)));
+										pitchFactor = Math.Pow(pitch / pressureList[pitchPosition + 1], (ResultsLANBENOR.PF5 != 0.0) ? ResultsLANBENOR.PF5 : parameters.GetParameterValue(StringTable.Get(1175)));
 									}
 									else
 									{
@@ -1353,8 +1353,8 @@ namespace CoilDesign
 							break;
 					}
 				}
-				parameters.GetParameter(StringTable.Get(2914));
-				fA = parameters.GetParameter(StringTable.Get(2905)) / 100;
+				parameters.GetParameterValue(StringTable.Get(2914));
+				fA = parameters.GetParameterValue(StringTable.Get(2905)) / 100;
 				double num4 = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.Get(1257), welveVia.ResultsLANBENOR.SURF);
 				num = 1;
 				if (welveVia.ResultsLANBENOR.OP_64 == 1)

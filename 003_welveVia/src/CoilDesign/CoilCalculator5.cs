@@ -194,7 +194,7 @@ namespace CoilDesign
                         // allowance.
                         if (finnedLength == -999999d)
                         {
-                            finnedLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetValue(StringTable.GetString(1076));
+                            finnedLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1076));
                         }
                         // The air density is computed only when it is not given. The inlet state
                         // is taken from relative humidity first, otherwise from the humidity
@@ -248,10 +248,10 @@ namespace CoilDesign
                 // base factor (skipped when OP_31 is 2), a viscosity correction against the
                 // reference value 0.00100274, and an increase of √(reference drop / required drop)
                 // that is never below 1. The result is halved when OP_31 is 4.
-                double baseFactor = parameters.GetValue(StringTable.GetString(1085));
-                double viscosityExponent = parameters.GetValue(StringTable.GetString(1094));
-                double referencePressureDrop = parameters.GetValue(StringTable.GetString(1103));
-                parameters.GetValue(StringTable.GetString(1112));
+                double baseFactor = parameters.GetParameterValue(StringTable.GetString(1085));
+                double viscosityExponent = parameters.GetParameterValue(StringTable.GetString(1094));
+                double referencePressureDrop = parameters.GetParameterValue(StringTable.GetString(1103));
+                parameters.GetParameterValue(StringTable.GetString(1112));
                 double flowFactor = 1d;
                 if (variables.OP_31 != 2)
                 {
@@ -288,9 +288,9 @@ namespace CoilDesign
                 int originalCircuits = 0;
                 double originalRows = 0d;
                 double originalFinPitch = 0d;
-                double tolerance = parameters.GetValue(StringTable.GetString(1121));
-                double tubeDropFraction = parameters.GetValue(StringTable.GetString(1130));
-                double velocityFactor = parameters.GetValue(StringTable.GetString(1139));
+                double tolerance = parameters.GetParameterValue(StringTable.GetString(1121));
+                double tubeDropFraction = parameters.GetParameterValue(StringTable.GetString(1130));
+                double velocityFactor = parameters.GetParameterValue(StringTable.GetString(1139));
                 // The starting circuit count comes from a reference velocity in one tube (mass
                 // flow per circuit = velocity × π/4 × d² × density), checked against the target
                 // share of the pressure drop carried by the tubes.
@@ -330,7 +330,7 @@ namespace CoilDesign
                 }
                 if (originalRows == -999999d)
                 {
-                    variables.NumberR = parameters.GetValue(StringTable.GetString(1148));
+                    variables.NumberR = parameters.GetParameterValue(StringTable.GetString(1148));
                 }
                 // NV is the int field compared with the sentinel, so this branch runs only when
                 // the caller passed −999999 circuits. The circuit count is then searched for;
@@ -431,7 +431,7 @@ namespace CoilDesign
                         {
                             if (ResultsLANBENOR.IMODO == 1)
                             {
-                                correction = ResultsLANBENOR.PF7 != 0d ? ResultsLANBENOR.PF7 : parameters.GetValue(StringTable.GetString(1157));
+                                correction = ResultsLANBENOR.PF7 != 0d ? ResultsLANBENOR.PF7 : parameters.GetParameterValue(StringTable.GetString(1157));
                             }
                             // The circuit count is rescaled by the cube root of the
                             // tube-plus-nipple drop over the drop left after the header terms;
@@ -457,7 +457,7 @@ namespace CoilDesign
                         {
                             if (ResultsLANBENOR.IMODO == 1)
                             {
-                                correction = ResultsLANBENOR.PF8 != 0d ? ResultsLANBENOR.PF8 : parameters.GetValue(StringTable.GetString(1166));
+                                correction = ResultsLANBENOR.PF8 != 0d ? ResultsLANBENOR.PF8 : parameters.GetParameterValue(StringTable.GetString(1166));
                             }
                             variables.NV = (int)Math.Floor(variables.NV * correction * Math.Pow((ResultsLANBENOR.TH_FPD_TUB + ResultsLANBENOR.DPH2 * 9806d / 1000d * 2d) / (variables.TH_FPD_RQ - (ResultsLANBENOR.DPH1 + ResultsLANBENOR.DPH3 + ResultsLANBENOR.DPH4) * 9806d / 1000d * 2d), exponent));
                             if (triedConfigurations.Contains(variables.NumberR.ToString() + variables.NV.ToString()))
@@ -488,11 +488,11 @@ namespace CoilDesign
                             double rowFactor = 1d;
                             if (ResultsLANBENOR.IMODO == 1)
                             {
-                                rowFactor = 1d - 1d / Math.Pow(variables.NumberR, ResultsLANBENOR.PF1 != 0d ? ResultsLANBENOR.PF1 : parameters.GetValue(StringTable.GetString(1175)));
+                                rowFactor = 1d - 1d / Math.Pow(variables.NumberR, ResultsLANBENOR.PF1 != 0d ? ResultsLANBENOR.PF1 : parameters.GetParameterValue(StringTable.GetString(1175)));
                             }
                             else
                             {
-                                rowFactor = 1d - 1d / Math.Pow(variables.NumberR, ResultsLANBENOR.PF2 != 0d ? ResultsLANBENOR.PF2 : parameters.GetValue(StringTable.GetString(1175)));
+                                rowFactor = 1d - 1d / Math.Pow(variables.NumberR, ResultsLANBENOR.PF2 != 0d ? ResultsLANBENOR.PF2 : parameters.GetParameterValue(StringTable.GetString(1175)));
                             }
                             variables.NV = (int)Math.Round(variables.NV * rowFactor * Math.Pow((ResultsLANBENOR.TH_FPD_TUB + ResultsLANBENOR.DPH2 * 9806d / 1000d * 2d) / (variables.TH_FPD_RQ - (ResultsLANBENOR.DPH1 + ResultsLANBENOR.DPH3 + ResultsLANBENOR.DPH4) * 9806d / 1000d * 2d), exponent));
                             variables.NumberR -= 1d;
@@ -514,11 +514,11 @@ namespace CoilDesign
                             double rowFactor = 1d;
                             if (ResultsLANBENOR.IMODO == 1)
                             {
-                                rowFactor = 1d + 1d / Math.Pow(variables.NumberR + 1d, ResultsLANBENOR.PF3 != 0d ? ResultsLANBENOR.PF3 : parameters.GetValue(StringTable.GetString(1175)));
+                                rowFactor = 1d + 1d / Math.Pow(variables.NumberR + 1d, ResultsLANBENOR.PF3 != 0d ? ResultsLANBENOR.PF3 : parameters.GetParameterValue(StringTable.GetString(1175)));
                             }
                             else
                             {
-                                rowFactor = 1d + 1d / Math.Pow(variables.NumberR + 1d, ResultsLANBENOR.PF4 != 0d ? ResultsLANBENOR.PF4 : parameters.GetValue(StringTable.GetString(1175)));
+                                rowFactor = 1d + 1d / Math.Pow(variables.NumberR + 1d, ResultsLANBENOR.PF4 != 0d ? ResultsLANBENOR.PF4 : parameters.GetParameterValue(StringTable.GetString(1175)));
                             }
                             variables.NumberR += 1d;
                             variables.NV = (int)Math.Round(variables.NV * rowFactor * Math.Pow((ResultsLANBENOR.TH_FPD_TUB + ResultsLANBENOR.DPH2 * 9806d / 1000d * 2d) / (variables.TH_FPD_RQ - (ResultsLANBENOR.DPH1 + ResultsLANBENOR.DPH3 + ResultsLANBENOR.DPH4) * 9806d / 1000d * 2d), exponent));
@@ -1341,10 +1341,10 @@ namespace CoilDesign
                 if (ResultsLANBENOR.OP_HDR_SZ_ID == 0 || ResultsLANBENOR.OP_HDR_SZ_ID == -999999d)
                 {
                     ParameterCache parameters = ParameterCache.GetInstance();
-                    double baseFactor = parameters.GetValue(StringTable.GetString(1085));
-                    double viscosityExponent = parameters.GetValue(StringTable.GetString(1094));
-                    double referencePressureDrop = parameters.GetValue(StringTable.GetString(1103));
-                    parameters.GetValue(StringTable.GetString(1112));
+                    double baseFactor = parameters.GetParameterValue(StringTable.GetString(1085));
+                    double viscosityExponent = parameters.GetParameterValue(StringTable.GetString(1094));
+                    double referencePressureDrop = parameters.GetParameterValue(StringTable.GetString(1103));
+                    parameters.GetParameterValue(StringTable.GetString(1112));
                     double flowFactor = 1d;
                     if (ResultsLANBENOR.OP_31 != 2d)
                     {

@@ -56,7 +56,7 @@ namespace CoilDesign
 				// relative humidity was given.
 				if ((variables.TH_EAT_WB == (-999999)) && (variables.TH_EAU_ABS == (-999999)) && (variables.TH_EAU_REL == (-999999)))
 					variables.TH_EAU_REL = 50;
-				variables.TH_PERC_FPD_MIN = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2200)));
+				variables.TH_PERC_FPD_MIN = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2200)));
 				if (variables.TH_PERC_FPD_MIN == 0)
 					variables.TH_PERC_FPD_MIN = 20;
 				// The oversize request is divided by 10, not 100, into a fraction. A value of 0 or
@@ -80,11 +80,11 @@ namespace CoilDesign
 				if (variables.DimensionLgC2 == (-999999))
 					variables.DimensionLgC2 = 0;
 				if (variables.DimensionPgSc == (-999999))
-					variables.DimensionPgSc = ParameterCache.GetInstance().GetParameter(StringTable.Get(2231));
-				if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2240))))
+					variables.DimensionPgSc = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2231));
+				if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2240))))
 					if (variables.DimensionXSpM == (-999999))
 					{
-						variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2240)));
+						variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2240)));
 					}
 				if (variables.NU_TU_SALT == (-999999))
 					variables.NU_TU_SALT = 0;
@@ -125,8 +125,8 @@ namespace CoilDesign
 					variables.TH_HIG_PW_OK = variables.TH_HIG_PW_OK / 100.0;
 				else
 					variables.TH_HIG_PW_OK = 0;
-				variables.DimensionXaCop = ParameterCache.GetInstance().GetParameter(StringTable.Get(2263));
-				variables.DimensionXpCop = ParameterCache.GetInstance().GetParameter(StringTable.Get(2263));
+				variables.DimensionXaCop = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2263));
+				variables.DimensionXpCop = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2263));
 				variables.RANGE = 0;
 				// Choosing a circuit split also fixes CoilCount from that split's NC.
 				// ApplyCircuitSplit reads SUDDCIRC_COLL without a null check.
@@ -220,8 +220,8 @@ namespace CoilDesign
 				error = ValidationHelper.ValidateInputs(variables, StringTable.Get(1714));
 				if (error != "")
 					return false;
-				double ee3f61567c3c47ace8de9536258f2b11f = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2384)));
-				double ec0e1ab527d651724025fee6f75c5c3b0 = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2427)));
+				double ee3f61567c3c47ace8de9536258f2b11f = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2384)));
+				double ec0e1ab527d651724025fee6f75c5c3b0 = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2427)));
 				// The acceptable drop is the required drop raised by the larger of two configured
 				// percentages. For example, 25 with a 10% margin gives 27.5.
 				variables.TH_FPD_OK = variables.TH_FPD_RQ + variables.TH_FPD_RQ * (Math.Max(ee3f61567c3c47ace8de9536258f2b11f, ec0e1ab527d651724025fee6f75c5c3b0) / 100);
@@ -234,7 +234,7 @@ namespace CoilDesign
 					variables.TH_TOT_PW_MX = variables.TH_TOT_PW_RQ * (1 + variables.TH_HIG_PW_OK);
 					variables.TH_TOT_PW_MN = variables.TH_TOT_PW_RQ * (1 - variables.TH_LOW_PW_OK);
 				}
-				string filename = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2456));
+				string filename = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2456));
 				PressureCandidates = new List<double>();
 				// A fixed pitch is used alone. With PA_MIN set, the pitch and the next one or two
 				// table entries are used. Verification mode uses the configured default. Otherwise
@@ -264,7 +264,7 @@ namespace CoilDesign
 				}
 				else if (variables.CALCOLO_VERIFICA == true && variables.PA_MIN == false)
 				{
-					PressureCandidates.Add(ParameterCache.GetInstance().GetParameter(StringTable.Get(2500)));
+					PressureCandidates.Add(ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2500)));
 				}
 				else if (variables.PA_MIN == true)
 				{
@@ -290,7 +290,7 @@ namespace CoilDesign
 					}
 					else
 					{
-						palist = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2509), StringTable.Get(2524));
+						palist = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2509), StringTable.Get(2524));
 					}
 					bool dati = false;
 					foreach (string papres in palist)
@@ -453,7 +453,7 @@ namespace CoilDesign
 		{
 			try
 			{
-				double sgmin = ParameterCache.GetInstance().GetParameter(StringTable.Get(1076));
+				double sgmin = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
 				if (variables.DM_FH_MAX > 0)
 				{
 					// For example, a maximum of 1000 with a tube pitch of 25 gives 40 tubes and a
@@ -547,8 +547,8 @@ namespace CoilDesign
 				bool bSPIWithout = false;
 				if (!variables.CALCOLO_VERIFICA)
 				{
-					double sgmin = ParameterCache.GetInstance().GetParameter(StringTable.Get(1076));
-					double lmax = ParameterCache.GetInstance().GetParameter(StringTable.Get(2554));
+					double sgmin = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
+					double lmax = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2554));
 					if (variables.DM_FL <= 0)
 					{
 						if (variables.DM_LG_TOT < lmax)
@@ -734,12 +734,12 @@ namespace CoilDesign
 				// Long bends are needed only if any pass or special bend exists. Otherwise the
 				// short span is enough.
 				variables.DM_IAX_MAX_RB = (variables.TOTALE_SP + variables.TOTALE_PO) == 0 ? variables.MAX_INTERAX_CURVA_CORTA : variables.MAX_INTERAX_CURVA_LUNGA;
-				variables.DimensionXRbMx = (variables.NU_RB_PT + variables.NU_RB_SP) == 0 ? variables.GEOMETRIA.DM_X_RB_ST : variables.GEOMETRIA.DM_X_RB_PT + Math.Truncate((variables.DM_IAX_MAX_RB - 2) * (variables.GEOMETRIA.DM_DIA_TB + ParameterCache.GetInstance().GetParameter(StringTable.Get(2563))));
+				variables.DimensionXRbMx = (variables.NU_RB_PT + variables.NU_RB_SP) == 0 ? variables.GEOMETRIA.DM_X_RB_ST : variables.GEOMETRIA.DM_X_RB_PT + Math.Truncate((variables.DM_IAX_MAX_RB - 2) * (variables.GEOMETRIA.DM_DIA_TB + ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2563))));
 				double fl = 0;
 				if (variables.DM_FL > 0)
 					fl = variables.DM_FL;
 				else
-					fl = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameter(StringTable.Get(1076));
+					fl = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
 				var mandrinaturacoll = welveVia.XML_T_MANDRINATURE.GetInstance().SelectBestMatch(variables.COIL_USE, variables.GEOM, variables.NumberR, fl, variables.TurnsNt, variables.OperationOption01, variables.OperationOption09, variables.LAV_TUBO_MA_HP_ST_Y.MA_HP_ST, variables.LAV_TUBO_MA_HP_PT_Y.MA_HP_PT);
 				// Exactly one tooling match is required. Either none or several is an error.
 				if (mandrinaturacoll.Count == 1)
@@ -770,14 +770,14 @@ namespace CoilDesign
 			try
 			{
 				ParameterCache GB = ParameterCache.GetInstance();
-				double f1m = GB.GetParameter(StringTable.Get(2583));
-				double scambio = GB.GetParameter(StringTable.Get(2592));
-				double pgas = GB.GetParameter(StringTable.Get(2601));
-				double pgco = GB.GetParameter(StringTable.Get(2610));
-				double pglu = GB.GetParameter(StringTable.Get(2619));
-				double xpmx = GB.GetParameter(StringTable.Get(2628));
-				double delta = GB.GetParameter(StringTable.Get(2637));
-				double Lunghezzatubo = GB.GetParameter(StringTable.Get(2646));
+				double f1m = GB.GetParameterValue(StringTable.Get(2583));
+				double scambio = GB.GetParameterValue(StringTable.Get(2592));
+				double pgas = GB.GetParameterValue(StringTable.Get(2601));
+				double pgco = GB.GetParameterValue(StringTable.Get(2610));
+				double pglu = GB.GetParameterValue(StringTable.Get(2619));
+				double xpmx = GB.GetParameterValue(StringTable.Get(2628));
+				double delta = GB.GetParameterValue(StringTable.Get(2637));
+				double Lunghezzatubo = GB.GetParameterValue(StringTable.Get(2646));
 				int plant = XML_T_OPTIONS.GetInstance().FindOptionId(StringTable.Get(1233), StringTable.Get(1244));
 				if (variables.SUDDCIRC_COLL.ID == 1)
 				{
@@ -958,15 +958,15 @@ namespace CoilDesign
 			try
 			{
 				ParameterCache GB = ParameterCache.GetInstance();
-				double scambio = GB.GetParameter(StringTable.Get(2655));
-				double pgas = GB.GetParameter(StringTable.Get(2664));
-				double delta = GB.GetParameter(StringTable.Get(2263));
-				double pgco = GB.GetParameter(StringTable.Get(2673));
-				double pglu = GB.GetParameter(StringTable.Get(2563));
-				double xpmx = GB.GetParameter(StringTable.Get(2682));
-				double Lunghezzatubo = GB.GetParameter(StringTable.Get(2691));
-				double pglus = GB.GetParameter(StringTable.Get(2700));
-				double pgmax = GB.GetParameter(StringTable.Get(2709));
+				double scambio = GB.GetParameterValue(StringTable.Get(2655));
+				double pgas = GB.GetParameterValue(StringTable.Get(2664));
+				double delta = GB.GetParameterValue(StringTable.Get(2263));
+				double pgco = GB.GetParameterValue(StringTable.Get(2673));
+				double pglu = GB.GetParameterValue(StringTable.Get(2563));
+				double xpmx = GB.GetParameterValue(StringTable.Get(2682));
+				double Lunghezzatubo = GB.GetParameterValue(StringTable.Get(2691));
+				double pglus = GB.GetParameterValue(StringTable.Get(2700));
+				double pgmax = GB.GetParameterValue(StringTable.Get(2709));
 				if (variables.DmPgluSpk == -999999)
 				{
 					if (variables.OP_41 == 2)
@@ -1160,12 +1160,12 @@ namespace CoilDesign
 			try
 			{
 				ParameterCache GB = ParameterCache.GetInstance();
-				double f1m = GB.GetParameter(StringTable.Get(2655));
-				double scambio = GB.GetParameter(StringTable.Get(2664));
-				double pgco = GB.GetParameter(StringTable.Get(2673));
-				double pgma = GB.GetParameter(StringTable.Get(2563));
-				double xpmx = GB.GetParameter(StringTable.Get(2682));
-				double lunghezzatubo = GB.GetParameter(StringTable.Get(2691));
+				double f1m = GB.GetParameterValue(StringTable.Get(2655));
+				double scambio = GB.GetParameterValue(StringTable.Get(2664));
+				double pgco = GB.GetParameterValue(StringTable.Get(2673));
+				double pgma = GB.GetParameterValue(StringTable.Get(2563));
+				double xpmx = GB.GetParameterValue(StringTable.Get(2682));
+				double lunghezzatubo = GB.GetParameterValue(StringTable.Get(2691));
 				return true;
 			}
 			catch (Exception ex)
@@ -1181,15 +1181,15 @@ namespace CoilDesign
 				ParameterCache GB = ParameterCache.GetInstance();
 				CoilCalculator calculator = new CoilCalculator();
 				List<double> listapa = new List<double>();
-				foreach (string filenamecheckIndpr7 in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigPath, StringTable.Get(2751), StringTable.Get(2760)))
+				foreach (string filenamecheckIndpr7 in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2751), StringTable.Get(2760)))
 				{
 					listapa.Add(ValidationHelper.ParseDecimal(filenamecheckIndpr7));
 				}
 				bool a = true;
 				int i = rowIndex + 1;
 				double rowsnumber = 0;
-				double pgcoab = GB.GetParameter(StringTable.Get(2592));
-				double d1pres = GB.GetParameter(StringTable.Get(2771));
+				double pgcoab = GB.GetParameterValue(StringTable.Get(2592));
+				double d1pres = GB.GetParameterValue(StringTable.Get(2771));
 				bool utilizzoTotaleMassimo = false;
 				List<double> louTemptyPA = new List<double>();
 				List<string> lOUTcheck = new List<string>();
@@ -1342,7 +1342,7 @@ namespace CoilDesign
 								tempVARIABLE.NU_RA_UT = aletta.NU_RA_NAS;
 								tempVARIABLE.CONSUMO_NASTRO_X_RANGO = aletta.DM_LAR_NAS / tempVARIABLE.NU_RA_UT;
 								tempVARIABLE.ALETTA = aletta;
-								double lunghezzatubo = GB.GetParameter(StringTable.Get(2813));
+								double lunghezzatubo = GB.GetParameterValue(StringTable.Get(2813));
 								// NU_COL_TOT is the number of fins over the whole coil, that is
 								// finned length / pitch × tube count. For example, 1000 / 2.5 × 40
 								// = 16000.
@@ -1593,7 +1593,7 @@ namespace CoilDesign
 				{
 					rmaxpression = 200;
 				}
-				double scambioinoxfino = welveVia.Geometries.GetInstance().GetTubeDiameter(welveVia.ResultsLANBENOR.GEOM_LLOYD, StringTable.Get(909));
+				double scambioinoxfino = welveVia.Geometries.GetInstance().GetTubeDiameter(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.Get(909));
 				string sSetfinale = StringTable.Get(2902);
 				// A single circuit per collector uses the plain tube diameter and needs no
 				// collector sizing, so the method returns early.
@@ -1615,7 +1615,7 @@ namespace CoilDesign
 							ResultsLANBENOR.CollectorTubeOne = (welveVia.XML_T_TUBO_COLLETT)rettubtub[ri22];
 					}
 				}
-				ResultsLANBENOR.DM_LG_TU_M1 = ParameterCache.GetInstance().GetParameter(StringTable.Get(2905));
+				ResultsLANBENOR.DM_LG_TU_M1 = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2905));
 				if (ResultsLANBENOR.NV / welveVia.ResultsLANBENOR.NC == 1)
 				{
 					ResultsLANBENOR.NU_CAP = 0;
@@ -1624,7 +1624,7 @@ namespace CoilDesign
 					ResultsLANBENOR.DN_COLL1 = ResultsLANBENOR.CollectorTubeOne.Id.ToString();
 					ResultsLANBENOR.NU_DI_NVI = 0;
 					ResultsLANBENOR.SP_COLL1 = ResultsLANBENOR.CollectorTubeOne.SP_COLL;
-					ResultsLANBENOR.DM_LG_TU_M1 = ParameterCache.GetInstance().GetParameter(StringTable.Get(2905));
+					ResultsLANBENOR.DM_LG_TU_M1 = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2905));
 					return true;
 				}
 				if (ResultsLANBENOR.DPS_HG == 0)
@@ -1695,9 +1695,9 @@ namespace CoilDesign
 					ResultsLANBENOR.DN_COLL3 = ResultsLANBENOR.CollectorTubeTwo.Id.ToString();
 				}
 				ParameterCache GB = ParameterCache.GetInstance();
-				double diamCurvaC = GB.GetParameter(StringTable.Get(2914));
-				double diametroTubo = GB.GetParameter(StringTable.Get(2905)) / 100;
-				double thicknesESfin = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_LLOYD, StringTable.Get(1714), welveVia.ResultsLANBENOR.SURF);
+				double diamCurvaC = GB.GetParameterValue(StringTable.Get(2914));
+				double diametroTubo = GB.GetParameterValue(StringTable.Get(2905)) / 100;
+				double thicknesESfin = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.Get(1714), welveVia.ResultsLANBENOR.SURF);
 				double offsetrettilineo = 1;
 				if (ResultsLANBENOR.OP_64 == 1)
 				{

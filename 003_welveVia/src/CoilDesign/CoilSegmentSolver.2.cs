@@ -59,7 +59,7 @@ namespace CoilDesign
             double propertyAux2 = 0d;
             // Mode 6 gives the fluid pressure from its temperature in kelvin. That pressure
             // becomes the reference for the drop added at the end of each pass.
-            ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref kelvinTemperature, ref pressure, ref propertyAux1, ref propertyAux2, out errorCode, out errorMessage);
+            ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref kelvinTemperature, ref pressure, ref propertyAux1, ref propertyAux2, out errorCode, out errorMessage);
             fluidPressure = pressure;
             PsychrometricCoil psychro = new PsychrometricCoil();
 
@@ -72,7 +72,7 @@ namespace CoilDesign
                 // This is a first guess for the outlet air temperature from an energy balance with
                 // dry air heat 0.24 × 4186 J/(kg·K). The segment surface temperature at the air
                 // outlet end depends on it.
-                airOutletTemperature = airInletTemperature - fluidMassFlow * (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.FluidSpecificHeat / (airMassFlow * 0.24 * 4186d);
+                airOutletTemperature = airInletTemperature - fluidMassFlow * (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.LiquidSpecificHeat / (airMassFlow * 0.24 * 4186d);
                 double dewPoint = psychro.DewPointOfMixture(airInletTemperature, airInletWetBulb, airPressure);
                 double inletEnthalpy = psychro.SaturationEnthalpy(airInletWetBulb, airPressure);
                 // The inlet humidity ratio is capped at TH_EAU_ABS, so the condensate and frost
@@ -95,7 +95,7 @@ namespace CoilDesign
                     psychro.CalculateCoilFilmCoefficient(airInletTemperature, airInletWetBulb, airPressure, airSideInput1, airSideInput2, airSideInput3, airSideInput4, ResultsLANBENOR.GEOM, airSideInput5, airSideInput6, airSideInput7, out airSideCoefficient);
                 }
 
-                ResultsLANBENOR.Helpers.InternalCoefficient(fluidMassFlow, fluidTemperature, out internalCoefficient);
+                ResultsLANBENOR.Helpers.ComputeSinglePhaseGasHtc(fluidMassFlow, fluidTemperature, out internalCoefficient);
                 // The pass works with the original outlet temperature even if an earlier pass
                 // shortened it to the split point.
                 outletTemperature = initialOutletTemperature;
@@ -124,7 +124,7 @@ namespace CoilDesign
                     + Math.Log((ResultsLANBENOR.TDE + ResultsLANBENOR.DM_SPV) / ResultsLANBENOR.TDE) / (2d * Math.PI * ResultsLANBENOR.TH_VCON * (tubeLength / ResultsLANBENOR.NV))
                     + ResultsLANBENOR.TH_FIN_FF / ResultsLANBENOR.RA1
                     + 1d / (ResultsLANBENOR.RA1 * airSideCoefficient * surfaceEfficiency));
-                totalHeat = (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.FluidSpecificHeat * fluidMassFlow;
+                totalHeat = (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.LiquidSpecificHeat * fluidMassFlow;
                 // Each surface temperature lies between the air and the fluid in the ratio of dry
                 // conductance to air film conductance. The air inlet end faces the fluid outlet,
                 // so the flow is counterflow.
@@ -181,7 +181,7 @@ namespace CoilDesign
                 {
                     // batteria parzialmente bagnata
                     double fluidTemperatureRise = outletTemperature - fluidTemperature;
-                    double airTemperatureDrop = fluidTemperatureRise * fluidMassFlow * ResultsLANBENOR.Helpers.FluidSpecificHeat / airMassFlow / specificHeat;
+                    double airTemperatureDrop = fluidTemperatureRise * fluidMassFlow * ResultsLANBENOR.Helpers.LiquidSpecificHeat / airMassFlow / specificHeat;
                     // The split point is found by linear interpolation on surface temperature. For
                     // example, with the surface at 12 at the inlet, 4 at the outlet and a dew
                     // point of 10, the split lies (12−10)/(12−4) = 25% along from the air inlet.
@@ -200,10 +200,10 @@ namespace CoilDesign
                         {
                             meanDifference = (differenceIn - differenceOut) / Math.Log(differenceIn / differenceOut);
                         }
-                        dryHeat = (outletTemperature - splitFluidTemperature) * fluidMassFlow * ResultsLANBENOR.Helpers.FluidSpecificHeat;
+                        dryHeat = (outletTemperature - splitFluidTemperature) * fluidMassFlow * ResultsLANBENOR.Helpers.LiquidSpecificHeat;
                         double area = dryHeat / meanDifference / dryConductance;
                         dryArea = Math.Max(area, 0d);
-                        double splitEnthalpy = inletAirEnthalpy - (outletTemperature - splitFluidTemperature) * ResultsLANBENOR.Helpers.FluidSpecificHeat * fluidMassFlow / airMassFlow;
+                        double splitEnthalpy = inletAirEnthalpy - (outletTemperature - splitFluidTemperature) * ResultsLANBENOR.Helpers.LiquidSpecificHeat * fluidMassFlow / airMassFlow;
                         // From here on the wet loop treats the split point as the segment inlet:
                         // the fluid outlet and the air enthalpy both start there, and dryHeat is
                         // added back at 244.
@@ -222,7 +222,7 @@ namespace CoilDesign
                         // Any frost heat found on the previous round is taken out of the air
                         // enthalpy drop, because the latent heat of fusion is not carried by the
                         // fluid.
-                        outletEnthalpy = inletAirEnthalpy - (fluidMassFlow * ResultsLANBENOR.Helpers.FluidSpecificHeat * (outletTemperature - fluidTemperature) - previousFrostHeat) / airMassFlow;
+                        outletEnthalpy = inletAirEnthalpy - (fluidMassFlow * ResultsLANBENOR.Helpers.LiquidSpecificHeat * (outletTemperature - fluidTemperature) - previousFrostHeat) / airMassFlow;
                         double meanEnthalpy = (inletAirEnthalpy + outletEnthalpy) / 2d;
                         double meanFluidTemperature = (outletTemperature + fluidTemperature) / 2d;
                         double saturationEnthalpy = psychro.SaturationEnthalpy(meanFluidTemperature, airPressure);
@@ -302,7 +302,7 @@ namespace CoilDesign
                             // totalHeat is recomputed for the wet part only, because the wet area
                             // must not include the dry part's heat. dryHeat is then added to give
                             // the segment total.
-                            totalHeat = (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.FluidSpecificHeat * fluidMassFlow;
+                            totalHeat = (outletTemperature - fluidTemperature) * ResultsLANBENOR.Helpers.LiquidSpecificHeat * fluidMassFlow;
                             double area = totalHeat / meanEnthalpyDifference / wetConductance;
                             wetArea = Math.Max(area, 0d);
                             totalHeat = totalHeat + dryHeat;
@@ -336,14 +336,14 @@ namespace CoilDesign
                 double totalArea = dryArea + wetArea;
                 // The pressure drop uses the total outer area together with the current fluid
                 // temperature and flowLength.
-                ResultsLANBENOR.Helpers.FluidPressureDrop(fluidMassFlow, totalArea, fluidTemperature, flowLength, out pressureDrop, out pressureDropDetail);
+                ResultsLANBENOR.Helpers.ComputeSuperheatedGasHtc(fluidMassFlow, totalArea, fluidTemperature, flowLength, out pressureDrop, out pressureDropDetail);
                 propertyMode = 1;
                 pressure = fluidPressure + pressureDrop;
                 kelvinTemperature = 0d;
                 // Mode 1 is the reverse lookup, giving the saturation temperature from the
                 // pressure. kelvinTemperature is cleared because here it is an output.
-                ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref kelvinTemperature, ref pressure, ref propertyAux1, ref propertyAux2, out errorCode, out errorMessage);
-                double newFluidTemperature = kelvinTemperature + ResultsLANBENOR.absoluteZero + offsetFactor * ResultsLANBENOR.Helpers.TemperatureOffset;
+                ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref kelvinTemperature, ref pressure, ref propertyAux1, ref propertyAux2, out errorCode, out errorMessage);
+                double newFluidTemperature = kelvinTemperature + ResultsLANBENOR.absoluteZero + offsetFactor * ResultsLANBENOR.Helpers.LatentHeat;
                 // The 0.1 tolerance on the fluid temperature is the only exit of the outer loop
                 // other than a failure. There is no limit on the number of passes.
                 if (Math.Abs(fluidTemperature - newFluidTemperature) > 0.1)

@@ -40,7 +40,7 @@ namespace CoilDesign
 
             double airSpecificHeat = g.HumidAirSpecificHeat(airInletTemp, airInletWetBulb, atmosphericPressure); 
             if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1) { g.CalculateDryCoilHeatTransfer(airInletTemp, airInletWetBulb, atmosphericPressure, airSideParam1, airSideParam2, airSideParam3, airSideParam4, welveVia.ResultsLANBENOR.GEOM, airSideParam5, airSideParam6, airSideParam7, out airSideCoefficient); } else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2) { g.CalculateWetCoilHeatTransfer(airInletTemp, airInletWetBulb, atmosphericPressure, airSideParam1, airSideParam2, airSideParam3, airSideParam4, welveVia.ResultsLANBENOR.GEOM, airSideParam5, airSideParam6, airSideParam7, out airSideCoefficient); } else { g.CalculateCoilFilmCoefficient(airInletTemp, airInletWetBulb, atmosphericPressure, airSideParam1, airSideParam2, airSideParam3, airSideParam4, welveVia.ResultsLANBENOR.GEOM, airSideParam5, airSideParam6, airSideParam7, out airSideCoefficient); } 
-            welveVia.ResultsLANBENOR.Helpers.ComputeWaterSideCoefficient(waterMassFlow, waterInletTemp, out waterSideCoefficient); 
+            welveVia.ResultsLANBENOR.Helpers.ComputeSinglePhaseGasHtc(waterMassFlow, waterInletTemp, out waterSideCoefficient); 
             double secantFactor = 1.0; 
             double finEfficiency; 
             double surfaceEffectiveness = 0; 
@@ -87,7 +87,7 @@ namespace CoilDesign
                 else
                 {
                     double waterRise = waterOutlet - waterInletTemp; 
-                    double airDrop = waterRise * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.WaterSpecificHeat / airMassFlow / airSpecificHeat; 
+                    double airDrop = waterRise * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat / airMassFlow / airSpecificHeat; 
                     // Surface temperature is taken as linear along the segment. The fraction (Tin
                     // - dew)/(Tin - Tout) places the boundary, so Tin = 12, Tout = 4 and dew = 10
                     // puts it at 0.25 of the rise.
@@ -102,10 +102,10 @@ namespace CoilDesign
                         return;
                     }
                     if (Math.Abs(deltaIn / deltaOut - 1) > 0.001) { meanDelta = (deltaIn - deltaOut) / Math.Log(deltaIn / deltaOut); }
-                    dryHeatDuty = (waterInletTemp - waterBoundaryTemp) * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.WaterSpecificHeat; 
+                    dryHeatDuty = (waterInletTemp - waterBoundaryTemp) * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat; 
                     double area = dryHeatDuty / meanDelta / overallCoefficient; 
                     dryArea = Math.Max(area, 0); 
-                    double boundaryEnthalpy = inletEnthalpy - (waterOutlet - waterBoundaryTemp) * welveVia.ResultsLANBENOR.Helpers.WaterSpecificHeat * waterMassFlow / airMassFlow; 
+                    double boundaryEnthalpy = inletEnthalpy - (waterOutlet - waterBoundaryTemp) * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat * waterMassFlow / airMassFlow; 
                     // The wet part starts at the boundary state, so the water inlet and air
                     // enthalpy are reassigned here. waterInletTemp keeps the boundary value
                     // through the pressure-drop call as well.
@@ -182,14 +182,14 @@ namespace CoilDesign
                 }
                 // The wet duty is recomputed from the water rise over the wet part only, and the
                 // dry part's duty is then added back.
-                heatDuty = (waterOutlet - waterInletTemp) * welveVia.ResultsLANBENOR.Helpers.WaterSpecificHeat * waterMassFlow;
+                heatDuty = (waterOutlet - waterInletTemp) * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat * waterMassFlow;
                 double area = heatDuty / meanEnthalpyDelta / wetCoefficient;
                 wetArea = Math.Max(area, 0);
                 heatDuty = heatDuty + dryHeatDuty;
             }
 
             double totalArea = dryArea + wetArea; 
-            welveVia.ResultsLANBENOR.Helpers.ComputePressureDrop(waterMassFlow, totalArea, waterInletTemp, pressureDropInput, out segmentPressureDrop, out pressureDropDetail); 
+            welveVia.ResultsLANBENOR.Helpers.ComputeSuperheatedGasHtc(waterMassFlow, totalArea, waterInletTemp, pressureDropInput, out segmentPressureDrop, out pressureDropDetail); 
             totalPressureDrop = (previousPressureDrop + segmentPressureDrop); 
         }
 

@@ -39,19 +39,19 @@ namespace CoilDesign
                 double propertyOut1 = 0;
                 double propertyOut2 = 0;
 
-                welveVia.ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
+                welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
                 if (errorMessage != "") return;
-                double qualityOut = (enthalpyOut - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                double qualityOut = (enthalpyOut - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                 // Outlet temperature is the saturation temperature plus the glide weighted by
                 // outlet quality, moved to the absolute scale. Quality 0.5 with a 4 K glide adds 2
                 // K.
-                fluidTempOut = satTemp + welveVia.ResultsLANBENOR.Helpers.TemperatureGlide * qualityOut + welveVia.ResultsLANBENOR.absoluteZero;
+                fluidTempOut = satTemp + welveVia.ResultsLANBENOR.Helpers.LatentHeat * qualityOut + welveVia.ResultsLANBENOR.absoluteZero;
 
                 satTemp = 0;
                 propertyPressure = pressureIn;
-                welveVia.ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
+                welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
                 if (errorMessage != "") return;
-                double qualityIn = (enthalpyIn - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                double qualityIn = (enthalpyIn - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                 dryArea = 0;
                 wetArea = 0;
 
@@ -70,14 +70,14 @@ namespace CoilDesign
                 // mean. Otherwise the loop breaks and the case is flagged.
                 if (!(fluidTempMean > airTempMean))
                 {
-                    double qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                    double qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                     // Quality is capped at 1 so superheated states are treated as saturated vapour
                     // in the side-factor fit.
                     if (qualityMean > 1) qualityMean = 1;
                     propertyMode = 1;
                     satTemp = 0;
                     propertyPressure = pressureMean;
-                    welveVia.ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
+                    welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
                     PsychrometricCoil psychro = new PsychrometricCoil();
                     double dewPoint = psychro.DewPointOfMixture(airTempIn, airWetBulbIn, airPressure);
                     double humidityIn = Math.Min(welveVia.ResultsLANBENOR.TH_EAU_ABS, psychro.HumidityRatio(airTempIn, airWetBulbIn, airPressure));
@@ -158,7 +158,7 @@ namespace CoilDesign
 
                                 enthalpyMean = (enthalpyStart + enthalpySplit) / 2;
                                 fluidTempMean = (fluidTempStart + fluidTempSplit) / 2;
-                                qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                                qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                                 airTempMean = (airTempIn + airTempSplit) / 2;
                                 // A reversed mean difference on the dry part cannot be sized, so
                                 // it fails.
@@ -199,7 +199,7 @@ namespace CoilDesign
                                 airEnthalpyMean = (airEnthalpyStart + airEnthalpyOut) / 2;
                                 fluidTempMean = (fluidTempStart + fluidTempOut) / 2;
                                 enthalpyMean = (enthalpyStart + enthalpyOut) / 2;
-                                qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LiquidEnthalpy);
+                                qualityMean = (enthalpyMean - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                                 // If the saturated-air enthalpy at the refrigerant mean exceeds
                                 // the air mean enthalpy, there is no enthalpy driving force, so
                                 // the case fails.
@@ -268,9 +268,9 @@ namespace CoilDesign
 
                         // The pressure drop uses the combined wetted and dry area of the segment.
                         double totalArea = dryArea + wetArea;
-                        welveVia.ResultsLANBENOR.Helpers.PressureDrop(fluidMassFlow, qualityOut, qualityIn, totalArea,
-                          welveVia.ResultsLANBENOR.Helpers.DropParameter1, welveVia.ResultsLANBENOR.Helpers.DropParameter2, welveVia.ResultsLANBENOR.Helpers.DropParameter3,
-                          welveVia.ResultsLANBENOR.Helpers.DropParameter4, dropFactor, welveVia.ResultsLANBENOR.Helpers.DropParameter5, out pressureDrop, ref pressureDropState);
+                        welveVia.ResultsLANBENOR.Helpers.ComputeFilmCondensationHtc(fluidMassFlow, qualityOut, qualityIn, totalArea,
+                          welveVia.ResultsLANBENOR.Helpers.LiquidDensity, welveVia.ResultsLANBENOR.Helpers.VaporDensity, welveVia.ResultsLANBENOR.Helpers.LiquidViscosity,
+                          welveVia.ResultsLANBENOR.Helpers.VaporViscosity, dropFactor, welveVia.ResultsLANBENOR.Helpers.SurfaceTension, out pressureDrop, ref pressureDropState);
                         // A NaN drop is treated as zero, so the pressure stays finite.
                         if (double.IsNaN(pressureDrop))
                         {
@@ -292,8 +292,8 @@ namespace CoilDesign
                         propertyMode = 1;
                         propertyPressure = pressureOut;
                         satTemp = 0;
-                        welveVia.ResultsLANBENOR.Helpers.FluidProperties(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
-                        double newFluidTempOut = satTemp + welveVia.ResultsLANBENOR.absoluteZero + welveVia.ResultsLANBENOR.Helpers.TemperatureGlide * qualityOut;
+                        welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref satTemp, ref propertyPressure, ref propertyOut1, ref propertyOut2, out errorCode, out errorMessage);
+                        double newFluidTempOut = satTemp + welveVia.ResultsLANBENOR.absoluteZero + welveVia.ResultsLANBENOR.Helpers.LatentHeat * qualityOut;
                         // The outer loop repeats until the outlet temperature moves less than 0.1
                         // K between passes.
                         if (Math.Abs(fluidTempOut - newFluidTempOut) > 0.1)

@@ -42,15 +42,15 @@ namespace CoilDesign
 				double propertyPressure = refrigerantInletPressure;
 				double extraProperty1 = 0.0;
 				double extraProperty2 = 0.0;
-				ResultsLANBENOR.Helpers.GetSaturationProperties(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
-				double inletQuality = (inletEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
+				ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
+				double inletQuality = (inletEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
 				saturationTemperature = 0.0;
 				propertyPressure = refrigerantOutletPressure;
-				ResultsLANBENOR.Helpers.GetSaturationProperties(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
-				refrigerantOutletQuality = (refrigerantOutletEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
+				ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
+				refrigerantOutletQuality = (refrigerantOutletEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
 				// The outlet temperature follows the glide in proportion to quality, so a blend
 				// with glide 5 at quality 0.6 sits 3 above the saturation temperature.
-				refrigerantOutletTemperature = saturationTemperature + ResultsLANBENOR.Helpers.TemperatureGlide * refrigerantOutletQuality + ResultsLANBENOR.absoluteZero;
+				refrigerantOutletTemperature = saturationTemperature + ResultsLANBENOR.Helpers.LatentHeat * refrigerantOutletQuality + ResultsLANBENOR.absoluteZero;
 				dryArea = 0.0;
 				wetArea = 0.0;
 				double partialHeatLoad = 0.0;
@@ -70,8 +70,8 @@ namespace CoilDesign
 				propertyMode = 1;
 				saturationTemperature = 0.0;
 				propertyPressure = averagePressure;
-				ResultsLANBENOR.Helpers.GetSaturationProperties(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
-				double averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
+				ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
+				double averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
 				// Quality is capped at 1 so superheated averages are treated as saturated vapour
 				// for the coefficient calculation.
 				if (averageQuality > 1.0)
@@ -114,7 +114,7 @@ namespace CoilDesign
 					double splitAirTemperature = airInletDryBulb - airTemperatureDrop * (surfaceTemperatureIn - dewPoint) / (surfaceTemperatureIn - surfaceTemperatureOut);
 					averageEnthalpy = (inletEnthalpy + splitEnthalpy) / 2.0;
 					averageRefrigerantTemperature = (inletTemperature + splitTemperature) / 2.0;
-					averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
+					averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
 					averageAirTemperature = (airInletDryBulb + splitAirTemperature) / 2.0;
 					if (averageAirTemperature < averageRefrigerantTemperature)
 					{
@@ -178,7 +178,7 @@ namespace CoilDesign
 						double averageAirEnthalpy = (segmentAirInletEnthalpy + segmentAirOutletEnthalpy) / 2.0;
 						averageRefrigerantTemperature = (refrigerantOutletTemperature + refrigerantInletTemperature) / 2.0;
 						averageEnthalpy = (refrigerantOutletEnthalpy + refrigerantInletEnthalpy) / 2.0;
-						averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
+						averageQuality = (averageEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
 						// A saturated-air enthalpy at the refrigerant temperature above the air
 						// enthalpy means no driving potential for a wet coil, so the call ends
 						// with IFLAG set to 2.
@@ -240,7 +240,7 @@ namespace CoilDesign
 					heatLoad += partialHeatLoad;
 				}
 				double totalArea = dryArea + wetArea;
-				ResultsLANBENOR.Helpers.CalculatePressureDrop(refrigerantMassFlow, inletQuality, refrigerantOutletQuality, totalArea, ResultsLANBENOR.Helpers.LiquidDensity, ResultsLANBENOR.Helpers.VaporDensity, ResultsLANBENOR.Helpers.LiquidViscosity, ResultsLANBENOR.Helpers.VaporViscosity, tubeDiameter, ResultsLANBENOR.Helpers.SurfaceTension, out pressureDrop, ref pressureDropDetail);
+				ResultsLANBENOR.Helpers.ComputeFilmCondensationHtc(refrigerantMassFlow, inletQuality, refrigerantOutletQuality, totalArea, ResultsLANBENOR.Helpers.LiquidDensity, ResultsLANBENOR.Helpers.VaporDensity, ResultsLANBENOR.Helpers.LiquidViscosity, ResultsLANBENOR.Helpers.VaporViscosity, tubeDiameter, ResultsLANBENOR.Helpers.SurfaceTension, out pressureDrop, ref pressureDropDetail);
 				double previousOutletPressure = refrigerantOutletPressure;
 				// The outlet pressure is always rebuilt from the inlet pressure and the newly
 				// computed drop, not accumulated from the previous estimate.
@@ -250,9 +250,9 @@ namespace CoilDesign
 				propertyMode = 1;
 				propertyPressure = refrigerantOutletPressure;
 				saturationTemperature = 0.0;
-				ResultsLANBENOR.Helpers.GetSaturationProperties(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
-				refrigerantOutletQuality = (refrigerantOutletEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LiquidEnthalpy);
-				double computedOutletTemperature = saturationTemperature + ResultsLANBENOR.absoluteZero + ResultsLANBENOR.Helpers.TemperatureGlide * refrigerantOutletQuality;
+				ResultsLANBENOR.Helpers.InterpolateRefrigerantState(propertyMode, ref saturationTemperature, ref propertyPressure, ref extraProperty1, ref extraProperty2, out errorCode, out errorMessage);
+				refrigerantOutletQuality = (refrigerantOutletEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature) / (ResultsLANBENOR.Helpers.VaporEnthalpy - ResultsLANBENOR.Helpers.LowerTemperature);
+				double computedOutletTemperature = saturationTemperature + ResultsLANBENOR.absoluteZero + ResultsLANBENOR.Helpers.LatentHeat * refrigerantOutletQuality;
 				if (Math.Abs(refrigerantOutletTemperature - computedOutletTemperature) > 0.1)
 				{
 					if (iteration <= 20)

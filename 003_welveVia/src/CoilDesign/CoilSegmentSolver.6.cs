@@ -53,7 +53,7 @@ namespace CoilDesign
                 // This difference is passed on, so its sign follows the current trial.
                 double temperatureDifference = wallTemperature - wallTemperatureGuess;
                 double heatLoad = outerHeat;
-                welveVia.ResultsLANBENOR.Helpers.ComputeInnerCoefficient(
+                welveVia.ResultsLANBENOR.Helpers.ComputeEvaporationHtc(
                     tubeNumber, location, wallTemperatureGuess, temperatureDifference,
                     heatFlux, heatLoad, fluidVelocity, welveVia.ResultsLANBENOR.IMIX, true,
                     out outerCoefficient, out iterations, out message);
@@ -237,7 +237,7 @@ namespace CoilDesign
                     {
                         heatLoad = 10.0;
                     }
-                    welveVia.ResultsLANBENOR.Helpers.ComputeInnerCoefficient(
+                    welveVia.ResultsLANBENOR.Helpers.ComputeEvaporationHtc(
                         tubeNumber, location, wallTemperatureGuess, temperatureDifference,
                         heatFlux, heatLoad, fluidVelocity, welveVia.ResultsLANBENOR.IMIX, false,
                         out outerCoefficient, out iterations, out message);
@@ -246,7 +246,7 @@ namespace CoilDesign
                 else
                 {
                     double singlePhaseCoefficient;
-                    welveVia.ResultsLANBENOR.Helpers.ComputeSinglePhaseCoefficient(
+                    welveVia.ResultsLANBENOR.Helpers.ComputeSinglePhaseGasHtc(
                         location, wallTemperatureGuess, out singlePhaseCoefficient);
                     insideCoefficient = singlePhaseCoefficient;
                 }

@@ -370,11 +370,11 @@ namespace CoilDesign
                         AREA_CUM = new List<double>();
                         POWER_CUM = new List<double>();
 
-                        if (ResultsLANBENOR.ALFAAR_LLOYD == 1)
+                        if (ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
                         {
                             saturate.CalculateDryCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP, out ResultsLANBENOR.ALFAA);
                         }
-                        else if (ResultsLANBENOR.ALFAAR_LLOYD == 2)
+                        else if (ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
                         {
                             saturate.CalculateWetCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP, out ResultsLANBENOR.ALFAA);
                         }
@@ -889,11 +889,11 @@ namespace CoilDesign
             {
                 ResultsLANBENOR.IFLAG = 1;
             }
-            if (ResultsLANBENOR.ALFAAR_LLOYD == 1)
+            if (ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
             {
                 saturate.CalculateApdHeatTransferAlt(1, TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, out DPARIA);
             }
-            else if (ResultsLANBENOR.ALFAAR_LLOYD == 2)
+            else if (ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
             {
                 saturate.CalculateApdHeatTransferAlt(1, TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, out DPARIA);
             }

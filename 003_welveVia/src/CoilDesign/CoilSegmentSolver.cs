@@ -175,7 +175,7 @@ namespace CoilDesign
 				}
 				if (originalNR == -999999)
 				{
-					variables.NumberR = cache.GetValue(StringTable.GetString(1148));
+					variables.NumberR = cache.GetParameterValue(StringTable.GetString(1148));
 				}
 				welveVia.XML_T_FREON freon = welveVia.XML_T_FREON_REFRIG.GetInstance().FindFreon(variables.TH_REFR);
 				int circuitStep = variables.OP_35;

@@ -48,8 +48,8 @@ namespace CoilDesign
                 if (errorMessage != "")
                     return false;
 
-                Double firstTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ParametersXml, StringTable.GetString(2384)));
-                Double secondTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ParametersXml, StringTable.GetString(2427)));
+                Double firstTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2384)));
+                Double secondTolerance = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2427)));
                 // The accepted pressure drop is the required value raised by the larger of the two
                 // configured percentages. Example: required 30 with tolerances 5 and 10 gives 30 +
                 // 30 * 0.10 = 33.
@@ -67,7 +67,7 @@ namespace CoilDesign
                     variables.TH_TOT_PW_MN = variables.TH_TOT_PW_RQ * (1 - variables.TH_LOW_PW_OK);
                 }
 
-                String configValue = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ParametersXml, StringTable.GetString(2456));
+                String configValue = ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2456));
 
                 #endregion
 
@@ -121,7 +121,7 @@ namespace CoilDesign
                 }
                 else if (variables.CALCOLO_VERIFICA && variables.PA_MIN == false)
                 {                   
-                    Candidates.Add(ParameterCache.GetInstance().GetDouble(StringTable.GetString(2500)));
+                    Candidates.Add(ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2500)));
                 }
                 else
                 {
@@ -137,7 +137,7 @@ namespace CoilDesign
                     if (variables.OPT_FS_CD != "")
                         finSpaceCodes = variables.OPT_FS_CD.Split(';').ToList();
                     else
-                        finSpaceCodes = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ParametersXml, StringTable.GetString(2509), StringTable.GetString(2934));
+                        finSpaceCodes = ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2509), StringTable.GetString(2934));
 
 
                     Boolean hasCodes = false;
@@ -370,7 +370,7 @@ namespace CoilDesign
             try
             {
 
-                Double lengthOffset = ParameterCache.GetInstance().GetDouble(StringTable.GetString(1076));
+                Double lengthOffset = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1076));
                 //
                 // Calcolo bancali
                 //

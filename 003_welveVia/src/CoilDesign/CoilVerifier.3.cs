@@ -13,11 +13,11 @@ namespace CoilDesign
             {
                 bool restoreFinLength = false;
                 ParameterCache cache = ParameterCache.GetInstance();
-                CoilCalculator2 calculator = new CoilCalculator2();
+                CoilCalculator5 calculator = new CoilCalculator5();
                 if (!variables.CALCOLO_VERIFICA)
                 {
-                    double lengthMargin = cache.GetDouble(StringTable.GetString(1076));
-                    double lengthThreshold = cache.GetDouble(StringTable.GetString(2554));
+                    double lengthMargin = cache.GetParameterValue(StringTable.GetString(1076));
+                    double lengthThreshold = cache.GetParameterValue(StringTable.GetString(2554));
                     if (!(variables.DM_FL > 0d))
                     {
                         if (variables.DM_LG_TOT < lengthThreshold)
@@ -36,7 +36,7 @@ namespace CoilDesign
                     }
                 }
 
-                calculator.SizeCoil(ref variables, ref errorMessage);
+                calculator.SizeCircuit(ref variables, ref errorMessage);
                 // Any message from the sizing call means failure; the message is left as set by
                 // the calculator.
                 if (errorMessage == "")
@@ -140,7 +140,7 @@ namespace CoilDesign
 
                     if (resetNv)
                     {
-                        variables.NV = -999999d;
+                        variables.NV = -999999;
                     }
                 }
                 else
@@ -271,7 +271,7 @@ namespace CoilDesign
                 variables.DM_IAX_MAX_RB = ((variables.TOTALE_SP + variables.TOTALE_PO) == 0.0) ? variables.MAX_INTERAX_CURVA_CORTA : variables.MAX_INTERAX_CURVA_LUNGA;
                 // X size grows from the long-bend base by the tube diameter plus a cached
                 // clearance for each pitch step above two, truncated to whole units.
-                variables.DimensionXRbMx = ((variables.NU_RB_PT + variables.NU_RB_SP) == 0.0) ? variables.GEOMETRIA.DM_X_RB_ST : (variables.GEOMETRIA.DM_X_RB_PT + Math.Truncate((variables.DM_IAX_MAX_RB - 2.0) * (variables.GEOMETRIA.DM_DIA_TB + ParameterCache.GetInstance().GetDouble(StringTable.GetString(2563)))));
+                variables.DimensionXRbMx = ((variables.NU_RB_PT + variables.NU_RB_SP) == 0.0) ? variables.GEOMETRIA.DM_X_RB_ST : (variables.GEOMETRIA.DM_X_RB_PT + Math.Truncate((variables.DM_IAX_MAX_RB - 2.0) * (variables.GEOMETRIA.DM_DIA_TB + ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(2563)))));
                 double finLength = 0.0;
                 if (variables.DM_FL > 0.0)
                 {
@@ -279,7 +279,7 @@ namespace CoilDesign
                 }
                 else
                 {
-                    finLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetDouble(StringTable.GetString(1076));
+                    finLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1076));
                 }
 
                 ArrayList matches = XML_T_MANDRINATURE.GetInstance().SelectBestMatch(variables.COIL_USE, variables.GEOM, variables.NumberR, finLength, variables.TurnsNt, variables.OperationOption01, variables.OperationOption09, variables.LAV_TUBO_MA_HP_ST_Y.MA_HP_ST, variables.LAV_TUBO_MA_HP_PT_Y.MA_HP_PT);

@@ -10,14 +10,14 @@ namespace CoilDesign
             try
             {
                 ParameterCache parameters = ParameterCache.GetInstance();
-                double jumpTurns = parameters.GetValue(StringTable.GetString(2583));
-                double minimumTurnsPerPass = parameters.GetValue(StringTable.GetString(2592));
-                parameters.GetValue(StringTable.GetString(2601));
-                parameters.GetValue(StringTable.GetString(2610));
-                parameters.GetValue(StringTable.GetString(2619));
-                parameters.GetValue(StringTable.GetString(2628));
-                parameters.GetValue(StringTable.GetString(2637));
-                parameters.GetValue(StringTable.GetString(2646));
+                double jumpTurns = parameters.GetParameterValue(StringTable.GetString(2583));
+                double minimumTurnsPerPass = parameters.GetParameterValue(StringTable.GetString(2592));
+                parameters.GetParameterValue(StringTable.GetString(2601));
+                parameters.GetParameterValue(StringTable.GetString(2610));
+                parameters.GetParameterValue(StringTable.GetString(2619));
+                parameters.GetParameterValue(StringTable.GetString(2628));
+                parameters.GetParameterValue(StringTable.GetString(2637));
+                parameters.GetParameterValue(StringTable.GetString(2646));
                 welveVia.XML_T_OPTIONS.GetInstance().FindOptionId(StringTable.GetString(1233), StringTable.GetString(1244));
                 // A layout ID outside 1 to 6 leaves all these fields as they were.
                 if (variables.SUDDCIRC_COLL.ID == 1)

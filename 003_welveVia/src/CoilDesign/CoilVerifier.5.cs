@@ -17,15 +17,15 @@ namespace CoilDesign {
             try
             {
                 ParameterCache parameters = ParameterCache.GetInstance();
-                double extraOffset = parameters.GetDouble(StringTable.GetString(2655));
-                double defaultLength = parameters.GetDouble(StringTable.GetString(2664));
-                double fixedLength = parameters.GetDouble(StringTable.GetString(2263));
-                double alternateLength = parameters.GetDouble(StringTable.GetString(2673));
-                double tubeGap = parameters.GetDouble(StringTable.GetString(2563));
-                double headerSize = parameters.GetDouble(StringTable.GetString(2682));
-                double reserveValue = parameters.GetDouble(StringTable.GetString(2691));
-                double additionalLength = parameters.GetDouble(StringTable.GetString(2700));
-                double auxiliaryValue = parameters.GetDouble(StringTable.GetString(2709));
+                double extraOffset = parameters.GetParameterValue(StringTable.GetString(2655));
+                double defaultLength = parameters.GetParameterValue(StringTable.GetString(2664));
+                double fixedLength = parameters.GetParameterValue(StringTable.GetString(2263));
+                double alternateLength = parameters.GetParameterValue(StringTable.GetString(2673));
+                double tubeGap = parameters.GetParameterValue(StringTable.GetString(2563));
+                double headerSize = parameters.GetParameterValue(StringTable.GetString(2682));
+                double reserveValue = parameters.GetParameterValue(StringTable.GetString(2691));
+                double additionalLength = parameters.GetParameterValue(StringTable.GetString(2700));
+                double auxiliaryValue = parameters.GetParameterValue(StringTable.GetString(2709));
                 if (variables.DmPgluSpk == -999999)
                 {
                     if (variables.OP_41 == 2)
@@ -280,12 +280,12 @@ namespace CoilDesign {
             try
             {
                 ParameterCache parameters = ParameterCache.GetInstance();
-                double extraOffset = parameters.GetDouble(StringTable.GetString(2655));
-                double defaultLength = parameters.GetDouble(StringTable.GetString(2664));
-                parameters.GetDouble(StringTable.GetString(2673));
-                double tubeGap = parameters.GetDouble(StringTable.GetString(2563));
-                double headerSize = parameters.GetDouble(StringTable.GetString(2682));
-                double reserveValue = parameters.GetDouble(StringTable.GetString(2691));
+                double extraOffset = parameters.GetParameterValue(StringTable.GetString(2655));
+                double defaultLength = parameters.GetParameterValue(StringTable.GetString(2664));
+                parameters.GetParameterValue(StringTable.GetString(2673));
+                double tubeGap = parameters.GetParameterValue(StringTable.GetString(2563));
+                double headerSize = parameters.GetParameterValue(StringTable.GetString(2682));
+                double reserveValue = parameters.GetParameterValue(StringTable.GetString(2691));
                 return true;
             }
             catch (Exception ex)

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml.Serialization;
-using OemBat;
-using myCoil3;
 using welveVia;
 
 namespace CoilDesign{
@@ -22,17 +20,17 @@ internal partial class CoilVerifier
         try
         {
             ParameterCache _Path = ParameterCache.GetInstance();
-            CoilCalculator2 calculator = new CoilCalculator2();
+            CoilCalculator5 calculator = new CoilCalculator5();
             candidatePitches = new List<double>();
 
-            foreach (string value in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().XmlPath, StringTable.GetString(2751), StringTable.GetString(2760)))
+            foreach (string value in ValidationHelper.LoadXmlValues(ParameterCache.GetInstance().ConfigFilePath, StringTable.GetString(2751), StringTable.GetString(2760)))
                 candidatePitches.Add(ValidationHelper.ParseDecimal(value));
 
             bool searching = true;
             int rowIndex = startIndex + 1;
             double rows = 0.0;
-            double firstParameter = _Path.GetValue(StringTable.GetString(2592));
-            double secondParameter = _Path.GetValue(StringTable.GetString(2771));
+            double firstParameter = _Path.GetParameterValue(StringTable.GetString(2592));
+            double secondParameter = _Path.GetParameterValue(StringTable.GetString(2771));
             List<double> excludedPitches = new List<double>();
             List<string> triedKeys = new List<string>();
             // Seeds the tube and pass limits from the starting row ratio so they are defined even
@@ -190,7 +188,7 @@ internal partial class CoilVerifier
                             trial.CONSUMO_NASTRO_X_RANGO = fin.DM_LAR_NAS / trial.NU_RA_UT;
                             trial.ALETTA = fin;
 
-                            double pitchFactor = _Path.GetValue(StringTable.GetString(2813));
+                            double pitchFactor = _Path.GetParameterValue(StringTable.GetString(2813));
                             // Fin count is fin length over pitch, times tubes across all rows.
                             trial.NU_COL_TOT = (trial.DM_FL / trial.PA) * (trial.TurnsNt * trial.NumberR);
                             // Strip weight is fin mass per area × fin count × strip width per row
@@ -202,7 +200,7 @@ internal partial class CoilVerifier
 
                         if (trial.CALCOLO_VERIFICA == false)
                         {
-                            int _Stato1 = calculator.SolveCoilMode(trial, ref errorMessage);
+                            int _Stato1 = calculator.RunCoilCalculation(trial, ref errorMessage);
 
                             // The key joins pitch, rows and passes as plain text and is used to
                             // avoid retrying a combination; the parts are not separated.
@@ -229,7 +227,7 @@ internal partial class CoilVerifier
                         }
                         else
                         {
-                            int _Stato2 = calculator.SolveCoilMode(trial, ref errorMessage);
+                            int _Stato2 = calculator.RunCoilCalculation(trial, ref errorMessage);
                         }
 
                         CopyResultsToVariables(ref trial);

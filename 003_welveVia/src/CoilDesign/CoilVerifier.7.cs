@@ -75,7 +75,7 @@ namespace CoilDesign
 
         int index;
         string tipoCambio;
-        double DM_DIA_TU = Geometries.GetInstance().GetTubeDiameter(ResultsLANBENOR.GEOM_LLOYD, "3/8");
+        double DM_DIA_TU = Geometries.GetInstance().GetTubeDiameter(ResultsLANBENOR.GEOM_ZENLETIX, "3/8");
 
         tipoCambio = "Plain";
 
@@ -186,18 +186,18 @@ namespace CoilDesign
         // Property call with index 6 at 45 degrees, given in kelvin by subtracting absoluteZero.
         // Its outputs go into the same ref variables, and the next call at 75 degrees overwrites
         // them.
-        ResultsLANBENOR.Helpers.BDCPROPS(index, ref PERDITA_CORRENTE, ref ENTALPIA_VAP, ref TITOLO_VAP, ref ENTROPIA_VAP,
+        ResultsLANBENOR.Helpers.InterpolateRefrigerantState(index, ref PERDITA_CORRENTE, ref ENTALPIA_VAP, ref TITOLO_VAP, ref ENTROPIA_VAP,
           out NU_TIP_OUTPUT, out strMessage);
 
         index = 1;
 
         PERDITA_CORRENTE = 75.0 - ResultsLANBENOR.absoluteZero;
 
-        ResultsLANBENOR.Helpers.BDCPROPS(index, ref PERDITA_CORRENTE, ref ENTALPIA_VAP, ref TITOLO_VAP, ref ENTROPIA_VAP,
+        ResultsLANBENOR.Helpers.InterpolateRefrigerantState(index, ref PERDITA_CORRENTE, ref ENTALPIA_VAP, ref TITOLO_VAP, ref ENTROPIA_VAP,
           out NU_TIP_OUTPUT, out strMessage);
 
         double HUM_SPEC_LQ_LIST_CIBUS_2 = TITOLO_VAP;
-        double HUM_SPEC_LQ_LIST_CIBUS_4 = ResultsLANBENOR.Helpers.TITOLO_LQ;
+        double HUM_SPEC_LQ_LIST_CIBUS_4 = ResultsLANBENOR.Helpers.LiquidDensity;
         // The gas density is clamped to no more than TH_CD_HG before sizing the hot-gas header.
         double Hsp2 = Math.Min(HUM_SPEC_LQ_LIST_CIBUS_2, ResultsLANBENOR.TH_CD_HG);
         double Hsp3 = Math.Max(HUM_SPEC_LQ_LIST_CIBUS_4, ResultsLANBENOR.TH_CM_HG);
@@ -278,7 +278,7 @@ namespace CoilDesign
         ParameterCache configCodice = ParameterCache.GetInstance();
         double VV = configCodice.GetConfig("DI_STANDARD_USCITA_COLLETTORE");
         DA = configCodice.GetConfig("DM_LG_TU_M1") / 100;
-        DZ = Geometries.GetInstance().GetNipLength(ResultsLANBENOR.GEOM_LLOYD, "F.D.", ResultsLANBENOR.SURF);
+        DZ = Geometries.GetInstance().GetNipLength(ResultsLANBENOR.GEOM_ZENLETIX, "F.D.", ResultsLANBENOR.SURF);
 
         MM = 1.0;
 

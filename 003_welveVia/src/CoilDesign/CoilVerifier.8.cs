@@ -4,7 +4,7 @@ using welveVia;
 
 namespace CoilDesign
 {
-    class CoilVerifier
+    partial class CoilVerifier
     {
         internal static bool TryCalculateCoilCategory(ref Variables variables, ref string errorMessage)
         {

@@ -183,7 +183,7 @@ namespace CoilDesign
 			variables.VEL_HG = ResultsLANBENOR.VEL_HG;
 			variables.VEL_LQ = ResultsLANBENOR.VEL_LQ;
             // CollectorTubeOne must be non-null at this point, otherwise this line throws.
-            variables.DM_X_AF = ResultsLANBENOR.CollectorTubeOne.DM_X_AF;
+            variables.DM_X_AF = ResultsLANBENOR.CollectorTubeOne.AfterDiameter;
 		}
 	}
 }

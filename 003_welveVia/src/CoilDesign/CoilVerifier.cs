@@ -7,7 +7,7 @@ namespace CoilDesign {
     /// Holds candidate pitches, row ratios and a start index as static state shared by every
     /// caller, so concurrent coil runs see each other's lists.
     /// </summary>
-    internal class CoilVerifier {
+    internal partial class CoilVerifier {
         private static List<double> candidatePitches = new List<double>();
         private static List<double> secondaryValues = new List<double>();
         private static int startIndex = 0;
@@ -48,7 +48,7 @@ namespace CoilDesign {
 
                 // percentuale minima di perdita di carico letta dalla configurazione
                 //
-                variables.TH_PERC_FPD_MIN = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFile, StringTable.Get(2200)));
+                variables.TH_PERC_FPD_MIN = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2200)));
                 // A config value of 0, or one that parses to 0, falls back to 20 percent.
                 if (variables.TH_PERC_FPD_MIN == 0)
                     variables.TH_PERC_FPD_MIN = 20;
@@ -85,12 +85,12 @@ namespace CoilDesign {
                     variables.DimensionLgC2 = 0;
 
                 if (variables.DimensionPgSc == -999999)
-                    variables.DimensionPgSc = ParameterCache.GetInstance().GetValue(StringTable.Get(2231));
+                    variables.DimensionPgSc = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2231));
 
                 // fattore di sporco esterno ai tubi
-                if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFile, StringTable.Get(2240)))
+                if (ValidationHelper.IsDecimalText(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2240)))
                     && (variables.DimensionXSpM == -999999))
-                    variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFile, StringTable.Get(2240)));
+                    variables.DimensionXSpM = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2240)));
 
                 // nusselt glicole
                 if (variables.NU_TU_SALT == -999999)
@@ -145,9 +145,9 @@ namespace CoilDesign {
                 else variables.TH_HIG_PW_OK = 0;
 
                 // valori COP letti dalla configurazione
-                variables.DimensionXaCop = ParameterCache.GetInstance().GetValue(StringTable.Get(2263));
+                variables.DimensionXaCop = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2263));
                 // Both COP values are read with the same table key, so they always start equal.
-                variables.DimensionXpCop = ParameterCache.GetInstance().GetValue(StringTable.Get(2263));
+                variables.DimensionXpCop = ParameterCache.GetInstance().GetParameterValue(StringTable.Get(2263));
                 variables.RANGE = 0;
 
                 // segnala i valori NP e NV inseriti

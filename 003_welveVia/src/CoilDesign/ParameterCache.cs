@@ -11,7 +11,7 @@ namespace CoilDesign
     /// Process-wide singleton holding unit labels, value limits, file paths and the plant parameter
     /// table; build it only through GetInstance so the paths and parameter list are set up once.
     /// </summary>
-    internal class ParameterCache
+    internal partial class ParameterCache
     {
         // constants for all the code dll
         internal const string UnitMm = "mm";

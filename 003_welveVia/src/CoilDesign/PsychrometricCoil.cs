@@ -487,7 +487,7 @@ namespace CoilDesign {
 						// A zero in K_XJ_LV means it has not been loaded. The first call reads it
 						// from the parameter cache and later calls reuse it.
 						if (ResultsLANBENOR.K_XJ_LV == 0.0) {
-							ResultsLANBENOR.K_XJ_LV = cache.GetDouble(StringTable.GetString(858));
+							ResultsLANBENOR.K_XJ_LV = cache.GetParameterValue(StringTable.GetString(858));
 						}
 						colburn = Math.Max(louverColburn * ResultsLANBENOR.K_XJ_FIN, plainColburn * ResultsLANBENOR.K_XJ_LV);
 						// Between LIM1_PA and LIM2_PA the enhanced factor fades linearly into the
@@ -504,7 +504,7 @@ namespace CoilDesign {
 					}
 					else if (finType == 3) {
 						if (ResultsLANBENOR.K_XJ_VW == 0.0) {
-							ResultsLANBENOR.K_XJ_VW = cache.GetDouble(StringTable.GetString(867));
+							ResultsLANBENOR.K_XJ_VW = cache.GetParameterValue(StringTable.GetString(867));
 						}
 						// K_XJ_SUP is the ratio of sqrt(XF²+PD²) to XF, so with PD = 0 it is 1.
 						ResultsLANBENOR.K_XJ_SUP = Math.Sqrt(Math.Pow(ResultsLANBENOR.XF, 2.0) + Math.Pow(ResultsLANBENOR.PD, 2.0)) / ResultsLANBENOR.XF;
@@ -518,7 +518,7 @@ namespace CoilDesign {
 					}
 					else if (finType == 4) {
 						if (ResultsLANBENOR.K_XJ_SW == 0.0) {
-							ResultsLANBENOR.K_XJ_SW = cache.GetDouble(StringTable.GetString(876));
+							ResultsLANBENOR.K_XJ_SW = cache.GetParameterValue(StringTable.GetString(876));
 						}
 						// The arc-length ratio goes through Asin. Its argument must stay within
 						// [-1, 1], or Asin gives NaN and colburn becomes NaN.
@@ -535,9 +535,9 @@ namespace CoilDesign {
 						colburn *= layoutRatio;
 					}
 					double lowerVelocity;
-					lowerVelocity = ParameterCache.GetInstance().GetDouble(StringTable.GetString(888));
+					lowerVelocity = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(888));
 					double upperVelocity;
-					upperVelocity = ParameterCache.GetInstance().GetDouble(StringTable.GetString(897));
+					upperVelocity = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(897));
 					// Below lowerVelocity only the plain-fin factor is used. Between the two
 					// velocities the factor is blended linearly. For example, with limits 1 and 3
 					// and a velocity of 2, the result is half plain and half enhanced. At
@@ -680,7 +680,7 @@ namespace CoilDesign {
 			// fills SURF, but only when SURF is still empty.
 			if (ResultsLANBENOR.K0_GEOM == 0.0 && ResultsLANBENOR.K1_GEOM == 0.0 && ResultsLANBENOR.K2_GEOM == 0.0 && ResultsLANBENOR.K3_GEOM == 0.0 && ResultsLANBENOR.K5_GEOM == 0.0 && ResultsLANBENOR.K6_GEOM == 0.0) {
 				Geometry geometry;
-				geometry = Geometries.GetInstance().FindGeometry(ResultsLANBENOR.GEOM_LLOYD, ResultsLANBENOR.GEOM);
+				geometry = Geometries.GetInstance().FindGeometry(ResultsLANBENOR.GEOM_ZENLETIX, ResultsLANBENOR.GEOM);
 				ResultsLANBENOR.K0_GEOM = geometry.K0;
 				ResultsLANBENOR.K1_GEOM = geometry.K1;
 				ResultsLANBENOR.K2_GEOM = geometry.K2;
@@ -1059,14 +1059,14 @@ namespace CoilDesign {
 					expH = -2.0585 * Math.Pow(finPitch / ResultsLANBENOR.PT, 1.67) * Math.Log(reynolds);
 					expI = 0.1036 * Math.Log(ResultsLANBENOR.PL / ResultsLANBENOR.PT);
 					louverFriction = 0.06393 * Math.Pow(reynolds, expE) * Math.Pow(finPitch / collarDiameter, expF) * Math.Pow(hydraulicDiameter / collarDiameter, expG) * Math.Pow(louverHeight / louverPitch, expH) * Math.Pow(ResultsLANBENOR.NR, expI) * Math.Pow(Math.Log(reynolds) - 4.0, -1.093);
-					// For louvre fins whose GEOM_LLOYD matches none of the three listed strings,
+					// For louvre fins whose GEOM_ZENLETIX matches none of the three listed strings,
 					// the break leaves friction at 0, so the dry pressure drop comes out as 0.
-					if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(912)) {
+					if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(912)) {
 						friction = louverFriction * 6.125 * (0.7113 * Math.Pow(velocity, 0.21)) / Math.Pow(reynolds, 0.279);
 					}
 					else {
-						if (!(ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(919))) {
-							if (!(ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(926))) {
+						if (!(ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(919))) {
+							if (!(ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(926))) {
 								break;
 							}
 						}
@@ -1082,11 +1082,11 @@ namespace CoilDesign {
 					expB = -0.562 * Math.Pow(Math.Log(reynolds), -0.0923) * Math.Pow(ResultsLANBENOR.NR, 0.013);
 					expC = 0.302 * Math.Pow(reynolds, 0.03) * Math.Pow(ResultsLANBENOR.PT / collarDiameter, 0.026);
 					expD = -0.306 + 3.63 * ResultsLANBENOR.PD / ResultsLANBENOR.XF;
-					// For wavy fins, a GEOM_LLOYD not listed here leaves friction at 0.
-					if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(933) || (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(940) || ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(947))) {
+					// For wavy fins, a GEOM_ZENLETIX not listed here leaves friction at 0.
+					if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(933) || (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(940) || ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(947))) {
 						friction = 0.2036 * Math.Pow(reynolds, expA) * Math.Pow(ResultsLANBENOR.PD / ResultsLANBENOR.XF, expB) * Math.Pow(effectivePitch / ResultsLANBENOR.PL, expC) * Math.Pow(ResultsLANBENOR.PL / collarDiameter, expD) * Math.Pow(collarDiameter / hydraulicDiameter, 0.383) * Math.Pow(ResultsLANBENOR.PL / ResultsLANBENOR.PT, -0.247);
 					}
-					else if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(954)) {
+					else if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(954)) {
 						friction = 0.2452 * Math.Pow(reynolds, expA) * Math.Pow(ResultsLANBENOR.PD / ResultsLANBENOR.XF, expB) * Math.Pow(effectivePitch / ResultsLANBENOR.PL, expC) * Math.Pow(ResultsLANBENOR.PL / collarDiameter, expD) * Math.Pow(collarDiameter / hydraulicDiameter, 0.383) * Math.Pow(ResultsLANBENOR.PL / ResultsLANBENOR.PT, -0.247);
 					}
 					break;
@@ -1100,13 +1100,13 @@ namespace CoilDesign {
 					tubeFriction = 21.3 * Math.Pow(pitchRatio - 1.0, -0.33) * Math.Pow(reynolds, -0.525);
 					finFriction = 0.635 * Math.Pow(reynolds, -0.521) * Math.Pow(ResultsLANBENOR.PT / ResultsLANBENOR.TDE, 1.318);
 					tubeTerm = 1.12 * tubeFriction * ResultsLANBENOR.NR * tubeSpacingArea / tubeCrossSection / 8.0;
-					if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(961)) {
+					if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(961)) {
 						friction = 0.7 * Math.Pow(ResultsLANBENOR.PD / ResultsLANBENOR.XF, -0.55) * finFriction * ResultsLANBENOR.AF / totalArea + tubeTerm * (1.0 - ResultsLANBENOR.AF / totalArea) * (1.0 - ResultsLANBENOR.SPA / finPitch);
 					}
-					else if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(919)) {
+					else if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(919)) {
 						friction = Math.Pow(ResultsLANBENOR.PD / ResultsLANBENOR.XF, -0.55) * finFriction * ResultsLANBENOR.AF / totalArea + tubeTerm * (1.0 - ResultsLANBENOR.AF / totalArea) * (1.0 - ResultsLANBENOR.SPA / finPitch);
 					}
-					else if (ResultsLANBENOR.GEOM_LLOYD == StringTable.GetString(968)) {
+					else if (ResultsLANBENOR.GEOM_ZENLETIX == StringTable.GetString(968)) {
 						tubeFriction = 1.42 * Math.Pow(pitchRatio - 1.0, -0.33) * Math.Pow(reynolds, -0.525);
 						finFriction = 0.508 * Math.Pow(reynolds, -0.521) * Math.Pow(ResultsLANBENOR.PT / ResultsLANBENOR.TDE, 1.318);
 						tubeTerm = tubeFriction * ResultsLANBENOR.NR * tubeSpacingArea / tubeCrossSection / 8.0;
@@ -1415,8 +1415,8 @@ namespace CoilDesign {
 				wetFactor = 1.488 * Math.Pow(reynolds, wetExpA) + Math.Pow(finPitch / collarDiameter, wetExpB) * Math.Pow(ResultsLANBENOR.PT / collarDiameter, wetExpC) * Math.Pow(Math.Pow(ResultsLANBENOR.PT / ResultsLANBENOR.PL, wetExpD), -2.0 * Math.Pow(relativeHumidity, 2.0)) + 3.0 * relativeHumidity;
 				// These two reads discard their results. The same values are read again into
 				// wetCoefA and wetCoefB further down.
-				ParameterCache.GetInstance().GetDouble(StringTable.GetString(975));
-				ParameterCache.GetInstance().GetDouble(StringTable.GetString(984));
+				ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(975));
+				ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(984));
 				pressureDrop = ResultsLANBENOR.TH_APD_DRY * wetFactor * ResultsLANBENOR.K_DPA_WET;
 				ResultsLANBENOR.TH_APD_WET = pressureDrop;
 			}
@@ -1436,7 +1436,7 @@ namespace CoilDesign {
 			// coefficients really are all zero is therefore looked up again on every call.
 			if (ResultsLANBENOR.K11_GEOM == 0.0 && ResultsLANBENOR.K12_GEOM == 0.0 && ResultsLANBENOR.K13_GEOM == 0.0) {
 				Geometry geometry;
-				geometry = Geometries.GetInstance().FindGeometry(ResultsLANBENOR.GEOM_LLOYD, ResultsLANBENOR.GEOM);
+				geometry = Geometries.GetInstance().FindGeometry(ResultsLANBENOR.GEOM_ZENLETIX, ResultsLANBENOR.GEOM);
 				ResultsLANBENOR.K11_GEOM = geometry.K11;
 				ResultsLANBENOR.K12_GEOM = geometry.K12;
 				ResultsLANBENOR.K13_GEOM = geometry.K13;
@@ -1457,17 +1457,17 @@ namespace CoilDesign {
 				double pressureFactor;
 				pressureFactor = 1.0;
 				double wetCoefA;
-				wetCoefA = ParameterCache.GetInstance().GetDouble(StringTable.GetString(975));
+				wetCoefA = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(975));
 				double wetCoefB;
-				wetCoefB = ParameterCache.GetInstance().GetDouble(StringTable.GetString(984));
+				wetCoefB = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(984));
 				double wetCoefC;
-				wetCoefC = ParameterCache.GetInstance().GetDouble(StringTable.GetString(996));
+				wetCoefC = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(996));
 				double wetCoefD;
-				wetCoefD = ParameterCache.GetInstance().GetDouble(StringTable.GetString(1005));
+				wetCoefD = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1005));
 				double wetCoefE;
-				wetCoefE = ParameterCache.GetInstance().GetDouble(StringTable.GetString(1014));
+				wetCoefE = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1014));
 				double wetCoefF;
-				wetCoefF = ParameterCache.GetInstance().GetDouble(StringTable.GetString(1023));
+				wetCoefF = ParameterCache.GetInstance().GetParameterValue(StringTable.GetString(1023));
 				double condensateFlow;
 				// The 3600 turns a per-second condensate flow into a per-hour one, since
 				// TH_MAS_MA_FL times a humidity-ratio difference is mass per unit time.

@@ -9,7 +9,7 @@ namespace CoilDesign
     /// InterpolateRefrigerantState writes all public fields, and ComputeEvaporationHtc reads them,
     /// so the order in which those two are called matters.
     /// </summary>
-    internal class RefrigerantHeatExchanger
+    internal partial class RefrigerantHeatExchanger
     {
         double tableCriticalPressure;
         double tableCriticalTemperature;

@@ -311,9 +311,9 @@ namespace CoilDesign
             try
             {
                 string value = "";
-                if (ParameterCache.GetInstance().JsonParameters != "")
+                if (ParameterCache.GetInstance().ConfigJson != "")
                 {
-                    FindJsonValue(ParameterCache.GetInstance().JsonParameters, key, ref value);
+                    FindJsonValue(ParameterCache.GetInstance().ConfigJson, key, ref value);
                     if (value != "") return value;
                 }
 
@@ -337,7 +337,7 @@ namespace CoilDesign
             try
             {
                 string value = "";
-                return FindJsonValue(ParameterCache.GetInstance().JsonParameters, key, ref value);
+                return FindJsonValue(ParameterCache.GetInstance().ConfigJson, key, ref value);
             }
             catch
             {
@@ -422,11 +422,11 @@ namespace CoilDesign
             List<String> values = new List<string>();
             try
             {
-                if (ParameterCache.GetInstance().JsonParameters != "")
+                if (ParameterCache.GetInstance().ConfigJson != "")
                 {
                     // ParseCommaSeparatedList can return null, which would throw here and make
                     // this method return null.
-                    values = ValidationHelper.ParseCommaSeparatedList(ParameterCache.GetInstance().JsonParameters, attributeName);
+                    values = ValidationHelper.ParseCommaSeparatedList(ParameterCache.GetInstance().ConfigJson, attributeName);
                     if (values.Count != 0)
                     {
                         return values;

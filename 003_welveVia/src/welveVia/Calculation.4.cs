@@ -19,15 +19,15 @@ namespace welveVia
         public string ReadResult(int ResultIndex)
         {
             string res = "";
-            // ResultIndex is 1-based: index 1 reads AllResult[0]. When the index is past the end
+            // ResultIndex is 1-based: index 1 reads Items[0]. When the index is past the end
             // of the list, nothing is checked and an empty string is returned.
-            if (ResultIndex <= coilStore.AllResult.Count)
+            if (ResultIndex <= coilStore.Items.Count)
             {
                 // Every warning below is written into ResultsLANBENOR.dicWarning by key. Assigning
                 // through the indexer means a code raised twice keeps one entry and never throws
                 // on a duplicate key. The dictionary is not cleared in this method, so the "err"
                 // field lists every non-empty entry it holds at output time.
-                Variables ris = coilStore.AllResult[ResultIndex - 1];
+                Variables ris = coilStore.Items[ResultIndex - 1];
                 // Limits against the requested values apply only when CALCOLO_VERIFICA is false.
                 // The speed, geometry and circuit checks after this block run in both cases.
                 if (!ris.CALCOLO_VERIFICA)
@@ -291,7 +291,7 @@ namespace welveVia
                 "\"NDB\":\"" + NDB.ToString() + "\"," +
                 "\"JOINTDIST\":\"" + JOINTDIST + "\"," +
                 "\"TH_CT_SC\":\"" + Math.Round(ris.ThermalCtSc, 1) + "\"," +
-                "\"TD_DIA\":\"" + ris.TUBO_COLLETTORE.DE_DN_CO + "\"," +
+                "\"TD_DIA\":\"" + ris.TUBO_COLLETTORE.NominalDiameter + "\"," +
                 "\"DN_COLL1\":\"" + ris.DN_COLL1 + "\"," +
                 "\"CODICE_BATTERIA\":\"" + ris.CODICE_BATTERIA + "\"," +
                 "\"GEOM\":\"" + ris.GEOM + "\"," +
@@ -345,7 +345,7 @@ namespace welveVia
                 "\"TH_REF_SLM\":\"" + ris.TH_REF_SLM + "\"," +
                 "\"TH_FLUID\":\"" + (ris.TH_FLUID != "" ? ris.TH_FLUID : XML_T_FLUID_TYPES.GetInstance().GetFluidTypeCode(ris.ILIQ)) + "\"," +
                 "\"TH_FL_PERC\":\"" + ris.TH_FL_PERC + "\"," +
-                "\"TUBO_COLLETTORE\":\"" + ris.TUBO_COLLETTORE.MTL_ATT_FIL + "\"," +
+                "\"TUBO_COLLETTORE\":\"" + ris.TUBO_COLLETTORE.FilterAttachMaterial + "\"," +
                 "\"M_HD_MTL\":\"" + ris.HeadMaterial + "\"," +
                 "\"OP_01\":\"" + ris.OperationOption01 + "\"," +
                 "\"OP_02\":\"" + ris.OperationOption02 + "\"," +

@@ -7,8 +7,6 @@ namespace welveVia
 {
 	public partial class Calculation
 	{
-		public int Count { get; }
-
 		#region ritorno risultati
 
 

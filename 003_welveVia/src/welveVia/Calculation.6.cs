@@ -9,7 +9,7 @@ namespace welveVia
     /// Turns the built-in reference catalogues into ADO.NET tables, one catalogue per call, keyed
     /// by an exact catalogue name.
     /// </summary>
-    public class Calculation
+    public partial class Calculation
     {
         /// <summary>
         /// Ritorna una tabella del database richiesto come parametro
@@ -665,7 +665,7 @@ namespace welveVia
             }
             else if (table_name == "XML_T_SUDD_CIRCUITO")
             {
-                // Circuit splits: the NodeCount property fills the NC column. SPLIT holds text,
+                // Circuit splits: the NC property fills the NC column. SPLIT holds text,
                 // and SPLIT1 to SPLIT4 hold doubles.
                 List<XML_T_SUDD_CIRCUITO> sudd_circuiti = XML_T_SUDD_CIRCUITI.GetInstance().SuddCircuitiList;
                 DataColumn id = dt.Columns.Add("ID", typeof(Int32));
@@ -679,7 +679,7 @@ namespace welveVia
                 foreach (XML_T_SUDD_CIRCUITO item in sudd_circuiti)
                 {
                     DataRow row = dt.Rows.Add(item.ID,
-                        item.NodeCount,
+                        item.NC,
                         item.SPLIT,
                         item.SPLIT1,
                         item.SPLIT2,

@@ -8,8 +8,6 @@ namespace welveVia
 {
     public partial class Calculation
     {
-        private VariableList coilStore;
-
         /// <summary>
         /// Picks one input path by the first known value in the order bubble, dew, mean
         /// temperature, enthalpy, then pressure with T, H or S; -999999 marks an unknown input.

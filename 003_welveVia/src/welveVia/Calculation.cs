@@ -24,7 +24,7 @@ namespace welveVia
             XML_T_LAV_TUBI.GetInstance();
             XML_T_MANDRINATURE.GetInstance();
             XML_T_OPTIONS.GetInstance();
-            ParameterCache.c10dcf9c16874410414ce7a913ed2b59b();
+            ParameterCache.GetInstance();
             XML_T_PLANTS.GetInstance();
             XML_T_PRESSE.GetInstance();
             XML_T_SUDD_CIRCUITI.GetInstance();

@@ -39,13 +39,13 @@ catch
 // A missing config or data file is only logged and the calculation still proceeds. The run itself
 // then has to cope with the absent file.
 CoilDesign.MessageLog log=new CoilDesign.MessageLog();
-if(!System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().ConfigFile))
+if(!System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().ConfigFilePath))
 {
-log.AppendLine(CoilDesign.PropertyResources.config,CoilDesign.ParameterCache.GetInstance().ConfigFile);
+log.AppendLine(CoilDesign.PropertyResources.config,CoilDesign.ParameterCache.GetInstance().ConfigFilePath);
 }
-if(!System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().DataFile))
+if(!System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().DataFilePath))
 {
-log.AppendLine(CoilDesign.PropertyResources.Data,CoilDesign.ParameterCache.GetInstance().DataFile);
+log.AppendLine(CoilDesign.PropertyResources.Data,CoilDesign.ParameterCache.GetInstance().DataFilePath);
 }ResultsLANBENOR.Reset();
 // The request is rewritten by plain text replacement before it is parsed, so the JSON names match
 // what Variables and ParseMeasureRecord read. Each Replace is ordinal and case-sensitive and
@@ -260,13 +260,13 @@ if(System.IO.File.Exists(lockFile))
 {
 System.IO.File.Delete(lockFile);
 }
-if(System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().DataFile))
+if(System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().DataFilePath))
 {
-System.IO.File.Delete(CoilDesign.ParameterCache.GetInstance().DataFile);
+System.IO.File.Delete(CoilDesign.ParameterCache.GetInstance().DataFilePath);
 }
-if(System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().ConfigFile))
+if(System.IO.File.Exists(CoilDesign.ParameterCache.GetInstance().ConfigFilePath))
 {
-System.IO.File.Delete(CoilDesign.ParameterCache.GetInstance().ConfigFile);
+System.IO.File.Delete(CoilDesign.ParameterCache.GetInstance().ConfigFilePath);
 }
 return result;
 }

@@ -1,6 +1,5 @@
 namespace welveVia
 {
-    [System.Runtime.Serialization.DataContractAttribute()]
     internal partial class Variables
     {
         #region LETTURA ALBERO

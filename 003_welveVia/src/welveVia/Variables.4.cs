@@ -6,7 +6,6 @@ namespace welveVia
     /// <summary>
     /// classe delle variabili di calcolo
     /// </summary>
-    [DataContract]
     internal partial class Variables
     {
         /// <summary>

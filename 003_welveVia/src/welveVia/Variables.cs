@@ -10,7 +10,7 @@ namespace welveVia
     /// marked.
     /// </summary>
     [ DataContractAttribute() ]
-    internal class Variables
+    internal partial class Variables
     {
         private double pressureDropLiquid;
 
@@ -214,120 +214,6 @@ namespace welveVia
         private XML_T_SUDD_CIRCUITO circuitSplitterSecondary;
 
         private bool isCalculated;
-
-        /// <summary>
-        /// These properties are internal with public setters, so any code in the assembly can
-        /// overwrite them after construction. The defaults below are only starting values.
-        /// </summary>
-        internal string USER_ID { get; set; }
-
-        internal double DM_DIA_C_TMP { get; set; }
-
-        internal string DM_PK4 { get; set; }
-
-        internal XML_T_ALETTA ALETTA { get; set; }
-
-        internal XML_T_TUBO_SCAMBIO TUBO_SCAMBIO { get; set; }
-
-        internal string TH_FLUID { get; set; }
-
-        internal double TH_FL_PERC { get; set; }
-
-        internal double TH_FL_PERC_V { get; set; }
-
-        internal int OP_40 { get; set; }
-
-        internal int OperationOption08 { get; set; }
-
-        internal int OperationOption14 { get; set; }
-
-        internal double ThCpDownstream { get; set; }
-
-        internal double ThStartSuctionSg { get; set; }
-
-        internal double TH_EV_T_MID { get; set; }
-
-        internal double ThEvapPressureDown { get; set; }
-
-        internal double ThEvapPressureSg { get; set; }
-
-        internal double ThSuperheatHtg { get; set; }
-
-        internal double ThRpdRequired { get; set; }
-
-        internal double ThStartSuctionHg { get; set; }
-
-        internal double TH_DESUP_HTG { get; set; }
-
-        internal double THP_COND_T { get; set; }
-
-        internal double THP_SUBCOOL { get; set; }
-
-        internal double TH_CD_T_MID { get; set; }
-
-        internal double ValueA { get; set; }
-
-        internal string CatalogPed { get; set; }
-
-        internal int ID_FAN { get; set; }
-
-        internal int NU_VENT { get; set; }
-
-        internal double ThermalSensitivityPw { get; set; }
-
-        internal double TH_LAT_PW { get; set; }
-
-        internal double ThermalSensitivityHta { get; set; }
-
-        internal double TH_LAT_HTA { get; set; }
-
-        internal double ThermalTotalHta { get; set; }
-
-        internal double DisplacementArea { get; set; }
-
-        internal double TH_ACON { get; set; }
-
-        internal double AlphaA { get; set; }
-
-        internal double ThermalCpHg { get; set; }
-
-        internal double Coefficient1 { get; set; }
-
-        internal double Coefficient2 { get; set; }
-
-        internal int PhaseCount { get; set; }
-
-        internal double COEFF1_E1 { get; set; }
-
-        internal double COEFF2_E1 { get; set; }
-
-        internal double EXP_E1 { get; set; }
-
-        internal double TH_OVERSURF { get; set; }
-
-        internal double OP_VENT { get; set; }
-
-        internal string NAMER { get; set; }
-
-        internal double T { get; set; }
-
-        internal double TBB { get; set; }
-
-        internal double TMP { get; set; }
-
-        internal double TDW { get; set; }
-
-        internal double P { get; set; }
-
-        internal double H { get; set; }
-
-        internal double HBB { get; set; }
-
-        internal double S { get; set; }
-
-        internal double X { get; set; }
-
-        internal CoilDesign.RefrigerantHeatExchanger REFRIG { get; set; }
 
         /// <summary>
         /// These texts start empty through their initializers, before the constructor body runs. An

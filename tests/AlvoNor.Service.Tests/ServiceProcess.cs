@@ -1,0 +1,76 @@
+using System.Diagnostics;
+using AlvoNor.Core;
+using AlvoNor.Core.WPF;
+
+namespace LorsaRa.Common
+{
+    /// <summary>
+    /// The one member of the framework's application log that ServiceConnector calls; the
+    /// exceptions are kept for the tests to show.
+    /// </summary>
+    internal class ApplicationLog
+    {
+        public static ApplicationLog Instance { get; } = new ApplicationLog();
+
+        public List<Exception> Exceptions { get; } = new List<Exception>();
+
+        public void AddException(Exception ex)
+        {
+            lock (Exceptions)
+                Exceptions.Add(ex);
+        }
+    }
+}
+
+namespace AlvoNor.Service.Tests
+{
+    /// <summary>
+    /// Starts the built service (AlvoNor.Service.dll, copied beside the tests) as its own process,
+    /// as ProcessService does with Service/AlvoNor.Service.exe in the program, and stops the one it
+    /// started.
+    /// </summary>
+    public sealed class ServiceProcess : IProcessService, IDisposable
+    {
+        private Process _process;
+
+        public ServiceConnector Connector { get; }
+
+        public ServiceProcess()
+        {
+            Connector = new ServiceConnector(this);
+            StartProcess();
+        }
+
+        public void StartProcess()
+        {
+            StopProcess();
+            var host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet";
+            var service = Path.Combine(AppContext.BaseDirectory, "AlvoNor.Service.dll");
+            _process = Process.Start(new ProcessStartInfo(host) { ArgumentList = { service }, UseShellExecute = false, CreateNoWindow = true });
+        }
+
+        public void StopProcess()
+        {
+            if (_process == null)
+                return;
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+                _process.WaitForExit();
+            }
+            _process.Dispose();
+            _process = null;
+        }
+
+        public void Dispose()
+        {
+            StopProcess();
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class ServiceCollection : ICollectionFixture<ServiceProcess>
+    {
+        public const string Name = "AlvoNor.Service process";
+    }
+}
