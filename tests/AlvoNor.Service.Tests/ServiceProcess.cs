@@ -2,26 +2,6 @@ using System.Diagnostics;
 using AlvoNor.Core;
 using AlvoNor.Core.WPF;
 
-namespace LorsaRa.Common
-{
-    /// <summary>
-    /// The one member of the framework's application log that ServiceConnector calls; the
-    /// exceptions are kept for the tests to show.
-    /// </summary>
-    internal class ApplicationLog
-    {
-        public static ApplicationLog Instance { get; } = new ApplicationLog();
-
-        public List<Exception> Exceptions { get; } = new List<Exception>();
-
-        public void AddException(Exception ex)
-        {
-            lock (Exceptions)
-                Exceptions.Add(ex);
-        }
-    }
-}
-
 namespace AlvoNor.Service.Tests
 {
     /// <summary>
