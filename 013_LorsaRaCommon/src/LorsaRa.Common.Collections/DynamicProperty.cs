@@ -334,7 +334,7 @@ namespace LorsaRa.Common.Collections
 
         IProperty IProperty.CloneWithForcedMetadata(MetadataCollection metadata) => Property.CloneWithForcedMetadata(metadata);
 
-        object IProperty.this[object owner, string context = null]
+        object IProperty.this[object owner, string context]
         {
             get => Property[owner, context];
             set => Property[owner, context] = value;
