@@ -197,6 +197,20 @@ namespace LorsaRa.Common.Tests
         }
 
         [Fact]
+        public void EnumWriterLeavesATypeThatWritesItselfReadable()
+        {
+            // The user settings writer registers it for contact classes too.
+            var writer = new Writer();
+            writer.AddEnumXmlWriter<Kind>();
+            writer.AddEnumXmlWriter<Node>();
+
+            var read = RoundTrip(new Node { Name = "n", Kind = Kind.Special }, writer);
+
+            Assert.Equal("n", read.Name);
+            Assert.Equal(Kind.Special, read.Kind);
+        }
+
+        [Fact]
         public void MissingValueThrowsAndTheDefaultOverloadFallsBack()
         {
             var reader = CreateReader();
@@ -241,12 +255,31 @@ namespace LorsaRa.Common.Tests
             Assert.False(read.Contains(ComputedProperty));
         }
 
+        private class Loose : ISerializable
+        {
+            public void Serialize(ISerializationData data) => data.Add("loose", "Name");
+        }
+
+        [Fact]
+        public void TypeIsReadByTheActivatorItDeclaresWhenNoneIsRegistered()
+        {
+            // As the update job reads its file index: only the basic types are registered.
+            var reader = new Reader();
+            reader.Initializators.Add(r => Common.Helper.AddXMLBasicTypeDeserializators(r.Version, r.Activators, r.XmlParsers));
+            string xml = XML.Helper.SerializeToString(new[] { new Node { Name = "a", Position = new Point(1, 2) } }, new Writer());
+
+            var read = (Node[])XML.Helper.DeserializeFromString(xml, reader);
+
+            Assert.Equal("a", read[0].Name);
+            Assert.Equal(new Point(1, 2), read[0].Position);
+        }
+
         [Fact]
         public void TypeWithoutActivatorCannotBeRead()
         {
-            string xml = XML.Helper.SerializeToString(new Node(), new Writer());
+            string xml = XML.Helper.SerializeToString(new Loose(), new Writer());
             var ex = Assert.Throws<InvalidOperationException>(() => XML.Helper.DeserializeFromString(xml, new Reader()));
-            Assert.Contains(typeof(Node).ToString(), ex.Message);
+            Assert.Contains(typeof(Loose).ToString(), ex.Message);
         }
     }
 }

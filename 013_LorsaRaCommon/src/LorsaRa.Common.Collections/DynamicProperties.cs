@@ -67,6 +67,9 @@ namespace LorsaRa.Common.Collections
         /// <summary>True when <paramref name="property"/> holds a value set on this object.</summary>
         public bool Contains(DynamicProperty property) => property != null && _values.ContainsKey(property);
 
+        /// <summary>As <see cref="Contains"/>.</summary>
+        public bool ContainsKey(DynamicProperty property) => Contains(property);
+
         /// <summary>Reads the value set on this object.</summary>
         public bool TryGetValue(DynamicProperty property, out object value)
         {
@@ -118,6 +121,20 @@ namespace LorsaRa.Common.Collections
         public T Value<T>(DynamicProperty property)
         {
             object value = GetValue(property);
+            return value is T t ? t : (T)TypeHelper.ConvertTo(value, typeof(T));
+        }
+
+        /// <summary>
+        /// The value of <paramref name="property"/> as <typeparamref name="T"/>, or
+        /// <paramref name="defaultValue"/> when it holds none (nor a default value).
+        /// </summary>
+        public T ValueOrDefault<T>(DynamicProperty property, T defaultValue)
+        {
+            object value = GetValue(property, false);
+            if (value == null)
+            {
+                return defaultValue;
+            }
             return value is T t ? t : (T)TypeHelper.ConvertTo(value, typeof(T));
         }
 

@@ -129,6 +129,12 @@ namespace LorsaRa.Common.Collections
             return source.Where(i => !items.Contains(i));
         }
 
+        /// <summary>The items that are not null.</summary>
+        public static IEnumerable<T> NonNull<T>(this IEnumerable<T> items)
+        {
+            return items.Where(i => i != null);
+        }
+
         /// <summary>The items followed by <paramref name="items"/>.</summary>
         public static IEnumerable<T> Concat<T>(this IEnumerable<T> source, params T[] items)
         {
@@ -145,6 +151,12 @@ namespace LorsaRa.Common.Collections
         public static bool Contains<T>(IEnumerable<T> items, T item, IEqualityComparer<T> comparer)
         {
             return items != null && items.Contains(item, comparer ?? EqualityComparer<T>.Default);
+        }
+
+        /// <summary>The value stored under <paramref name="key"/>, or <paramref name="defaultValue"/> when there is none.</summary>
+        public static TValue Value<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default)
+        {
+            return key != null && dictionary.TryGetValue(key, out TValue value) ? value : defaultValue;
         }
 
         /// <summary>The first item, or <paramref name="defaultValue"/> when there is none.</summary>

@@ -105,6 +105,18 @@ namespace LorsaRa.Common.Connections
             }
         }
 
+        /// <summary>True when a connection ends at the port (<see cref="IConnectionPort.InputConnections"/>).</summary>
+        public static bool IsInputConnected(this IConnectionPort port)
+        {
+            return port.InputConnections?.Any() == true;
+        }
+
+        /// <summary>True when a connection starts at the port (<see cref="IConnectionPort.OutputConnections"/>).</summary>
+        public static bool IsOutputConnected(this IConnectionPort port)
+        {
+            return port.OutputConnections?.Any() == true;
+        }
+
         /// <summary>True when a single connection joins the two ports.</summary>
         public static bool IsDirectlyConnectedTo(this IConnectionPort port, IConnectionPort other)
         {
@@ -160,7 +172,7 @@ namespace LorsaRa.Common.Connections
         /// The paths that start at each of <paramref name="ports"/> no connection ends at, and
         /// follow the connections to the ports no connection starts at (one path per branch).
         /// </summary>
-        public static List<ConnectionPath> FindConnectionPaths(IEnumerable<IConnectionPort> ports)
+        public static List<ConnectionPath> FindConnectionPaths(this IEnumerable<IConnectionPort> ports)
         {
             var paths = new List<ConnectionPath>();
             if (ports == null)

@@ -125,6 +125,39 @@ namespace LorsaRa.Common.Events
         }
 
         /// <summary>
+        /// As <see cref="SetValue{T}(string, T, ref T)"/>; <paramref name="registerSubChange"/> says
+        /// whether changes of the new value are passed on.
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, T value, ref T field, bool registerSubChange)
+        {
+            return SetValue(propertyName, !EqualityComparer<T>.Default.Equals(field, value), value, ref field, registerSubChange);
+        }
+
+        /// <summary>
+        /// When <paramref name="value"/> differs from <paramref name="oldValue"/>, stores it with
+        /// <paramref name="setter"/> and reports the change (passing on the new value's changes
+        /// with <paramref name="registerSubChange"/>).
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, T value, T oldValue, Action<T> setter, bool registerSubChange = true)
+        {
+            if (EqualityComparer<T>.Default.Equals(value, oldValue))
+            {
+                return false;
+            }
+            if (registerSubChange)
+            {
+                RegisterSubChange(false, oldValue, propertyName);
+            }
+            setter?.Invoke(value);
+            if (registerSubChange)
+            {
+                RegisterSubChange(true, value, propertyName);
+            }
+            OnPropertyChanged(propertyName, value, oldValue);
+            return true;
+        }
+
+        /// <summary>
         /// Sets <paramref name="field"/> of the calling property to <paramref name="value"/> and
         /// reports the change when the value differs.
         /// </summary>
@@ -249,15 +282,37 @@ namespace LorsaRa.Common.Events
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>Reports a change of <paramref name="propertyName"/>.</summary>
-        protected void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged(string propertyName, object newValue = null, object oldValue = null)
         {
-            DoOnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            DoOnPropertyChanged(propertyName, newValue, oldValue);
+        }
+
+        /// <summary>Called for each reported change; the base raises <see cref="PropertyChanged"/>.</summary>
+        protected virtual void DoOnPropertyChanged(string propertyName, object newValue = null, object oldValue = null)
+        {
+            DoOnPropertyChanged(new PropertyChangedEventArgs(propertyName, newValue, oldValue));
         }
 
         /// <summary>Raises <see cref="PropertyChanged"/>.</summary>
         protected virtual void DoOnPropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
         {
             PropertyChanged?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// Sets <paramref name="field"/> to <paramref name="value"/> and reports the change when
+        /// <paramref name="changed"/> is true.
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, bool changed, T value, ref T field)
+        {
+            if (!changed)
+            {
+                return false;
+            }
+            T oldValue = field;
+            field = value;
+            OnPropertyChanged(propertyName, value, oldValue);
+            return true;
         }
     }
 }

@@ -444,6 +444,14 @@ namespace LorsaRa.Common.Properties {
             }
         }
         /// <summary>
+        /// Looks up a localized string similar to Browse.
+        /// </summary>
+        public static string PathEditor_BrowseCommand {
+            get {
+                return ResourceManager.GetString("PathEditor_BrowseCommand", resourceCulture);
+            }
+        }
+        /// <summary>
         /// Looks up a localized string similar to Open.
         /// </summary>
         public static string UIDocuments_OpenCommand {

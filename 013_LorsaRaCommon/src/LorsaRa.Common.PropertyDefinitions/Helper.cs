@@ -131,6 +131,13 @@ namespace LorsaRa.Common.PropertyDefinitions
         }
 
         /// <summary>Sets the display name of the property; returns the property.</summary>
+        public static T Name<T>(this T property, object name)
+            where T : IProperty
+        {
+            return SetName(property, name);
+        }
+
+        /// <summary>Sets the display name of the property; returns the property.</summary>
         public static T SetName<T>(this T property, object name)
             where T : IProperty
         {
@@ -177,6 +184,25 @@ namespace LorsaRa.Common.PropertyDefinitions
                 default:
                     return name.ToString();
             }
+        }
+
+        /// <summary>
+        /// The display name followed by the shortcut of the quality the value is shown in, e.g.
+        /// "Length [mm]"; the display name alone for a property without a quality.
+        /// </summary>
+        public static string NameWithQualityFromMetadata(this IProperty property, object owner, string context = null)
+        {
+            string name = NameWithMetadata(property, owner, context);
+            string shortcut = ShortcutWithQualityFromMetadata(property, owner, context);
+            return shortcut == null ? name : string.Format("{0} [{1}]", name, shortcut);
+        }
+
+        /// <summary>The shortcut of the quality the value is shown in, e.g. "mm"; null for a property without a quality.</summary>
+        public static string ShortcutWithQualityFromMetadata(this IProperty property, object owner, string context = null)
+        {
+            ValidationHelper.ValidateNonNullArgument(property, nameof(property));
+            Common.Helper.GetQualityAndDisplayQuality(property.Metadata, owner, context, out _, out Qualities.IQuality displayQuality);
+            return displayQuality == null ? null : Qualities.Helper.FormatQualityShortcut(displayQuality.Shortcut);
         }
 
         /// <summary>The value type on <paramref name="owner"/>, or <see cref="object"/> when it cannot be told.</summary>

@@ -161,6 +161,12 @@ namespace LorsaRa.Common.PropertyDefinitions
         {
         }
 
+        /// <summary>An empty property named <paramref name="name"/>, with metadata of its own.</summary>
+        public EmptyProperty(string name)
+            : base(new MetadataCollection(), name)
+        {
+        }
+
         public override bool IsValidOwner(object owner) => true;
 
         protected override Type GetOwnerType() => typeof(object);

@@ -215,11 +215,17 @@ namespace LorsaRa.Common.XML
             xmlWriter.WriteString(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
-        /// <summary>Registers a writer that writes the enum <typeparamref name="T"/> by name.</summary>
+        /// <summary>
+        /// Registers a writer that writes values of <typeparamref name="T"/> (an enum) by their
+        /// <see cref="object.ToString"/>. A type that writes itself (<see cref="ISerializable"/>,
+        /// e.g. a contact) keeps doing so, as its activator reads it back from its values.
+        /// </summary>
         public static void AddEnumXmlWriter<T>(this IWriter writer)
-            where T : struct, Enum
         {
-            writer.XmlWriters[typeof(T)] = ToStringWriter;
+            if (!typeof(ISerializable).IsAssignableFrom(typeof(T)))
+            {
+                writer.XmlWriters[typeof(T)] = ToStringWriter;
+            }
         }
 
         /// <summary>Registers the serializator of <see cref="List{T}"/>.</summary>

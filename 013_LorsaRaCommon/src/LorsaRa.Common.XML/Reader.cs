@@ -9,8 +9,8 @@ namespace LorsaRa.Common.XML
     /// <summary>
     /// Reads a document written by <see cref="Writer"/> and builds its objects: simple values by
     /// the registered parsers or the built-in ones, other objects by the activator registered
-    /// under their type name; enums, arrays, lists and dictionaries with no activator registered
-    /// are built from their type.
+    /// under their type name, else by the Activator class the type declares; enums, arrays, lists
+    /// and dictionaries with no activator registered are built from their type.
     /// </summary>
     public class Reader : IReader
     {
@@ -148,6 +148,12 @@ namespace LorsaRa.Common.XML
             }
             Type type = Helper.ResolveType(typeName)
                 ?? throw new InvalidOperationException($"No activator is registered for {typeName} and the type cannot be found.");
+            activator = CreateNestedActivator(type);
+            if (activator != null)
+            {
+                Activators[typeName] = activator;
+                return Activate(activator, data, id);
+            }
             if (type.IsEnum)
             {
                 return Enum.Parse(type, element.Value);
@@ -195,6 +201,32 @@ namespace LorsaRa.Common.XML
                 }
             }
             throw new InvalidOperationException($"No activator is registered for {typeName}.");
+        }
+
+        /// <summary>
+        /// The activator the type declares itself: its public nested class Activator (of the same
+        /// type arguments), or null when it declares none.
+        /// </summary>
+        private static IObjectActivator CreateNestedActivator(Type type)
+        {
+            Type nested = type.GetNestedType("Activator");
+            if (nested == null)
+            {
+                return null;
+            }
+            if (nested.IsGenericTypeDefinition)
+            {
+                if (!type.IsGenericType || nested.GetGenericArguments().Length != type.GetGenericArguments().Length)
+                {
+                    return null;
+                }
+                nested = nested.MakeGenericType(type.GetGenericArguments());
+            }
+            if (nested.IsAbstract || !typeof(IObjectActivator).IsAssignableFrom(nested) || nested.GetConstructor(Type.EmptyTypes) == null)
+            {
+                return null;
+            }
+            return (IObjectActivator)System.Activator.CreateInstance(nested);
         }
 
         private object Activate(IObjectActivator activator, DeserializationData data, string id)

@@ -27,15 +27,6 @@ namespace LorsaRa.Common
             return new DelegateEqualityComparer<T>((a, b) => equals(a, b), getHashCode);
         }
 
-        /// <summary>
-        /// An equality comparer that calls <paramref name="equals"/>; see the generic overload.
-        /// </summary>
-        public static IEqualityComparer<T> ToEqualityComparer<T>(Func<T, T, bool> equals, Func<T, int> getHashCode = null)
-        {
-            ValidationHelper.ValidateNonNullArgument(equals, nameof(equals));
-            return new DelegateEqualityComparer<T>(equals, getHashCode);
-        }
-
         private sealed class DelegateEqualityComparer<T> : IEqualityComparer<T>
         {
             private readonly Func<T, T, bool> _equals;

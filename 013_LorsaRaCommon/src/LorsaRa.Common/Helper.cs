@@ -99,7 +99,7 @@ namespace LorsaRa.Common
         /// An identifier made from two: their bytes added one by one (modulo 256), e.g. the id of
         /// a port of one product made from the product's id and the port's id.
         /// </summary>
-        public static Guid Add(Guid a, Guid b)
+        public static Guid Add(this Guid a, Guid b)
         {
             byte[] x = a.ToByteArray();
             byte[] y = b.ToByteArray();
@@ -144,6 +144,23 @@ namespace LorsaRa.Common
             return multiple == 0 ? value : System.Math.Ceiling(value / multiple) * multiple;
         }
 
+        /// <summary>
+        /// The quality a property's value is stored in and the one it is shown in, for
+        /// <paramref name="owner"/> in <paramref name="context"/>: the display quality is the
+        /// one set in the metadata, else the application's display quality of the quality's
+        /// quantity, else the quality itself.
+        /// </summary>
+        public static void GetQualityAndDisplayQuality(MetadataCollection metadata, object owner, string context, out Qualities.IQuality quality, out Qualities.IQuality displayQuality)
+        {
+            quality = Metadata.Quality.GetValue(metadata, owner, context);
+            displayQuality = Metadata.DisplayQuality.GetValue(metadata, owner, context);
+            if (displayQuality == null && quality is IHaveContext<Guid> haveContext && haveContext.Context != null)
+            {
+                AppInitialization.Instance?.ContextToDisplayQuality.TryGetValue(haveContext.Context, out displayQuality);
+            }
+            displayQuality ??= quality;
+        }
+
         #region XML
 
         /// <summary>Registers the activators of this assembly's types with a reader.</summary>
@@ -162,6 +179,8 @@ namespace LorsaRa.Common
             activators[typeof(Containments.DoubleInterval).ToString()] = new Containments.DoubleInterval.Activator();
             activators[typeof(Containments.EnumerableContainment<double>).ToString()] = new Containments.EnumerableContainment<double>.Activator();
             activators[typeof(Containments.DoubleToleranceContainment).ToString()] = new Containments.DoubleToleranceContainment.Activator();
+            activators[typeof(Qualities.Quality<double>).ToString()] = new Qualities.Quality<double>.Activator();
+            activators[typeof(ServerTools.ApplicationVersion).ToString()] = new ServerTools.ApplicationVersion.Activator();
             XML.Helper.AddNotifyChangeListActivator<IContext<string>>(activators);
             XML.Helper.AddNotifyChangeListWithCurrentActivator<IContext<string>>(activators);
             XML.Helper.AddArrayActivator<IContext<string>>(activators);

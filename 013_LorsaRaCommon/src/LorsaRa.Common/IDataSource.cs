@@ -9,10 +9,10 @@ namespace LorsaRa.Common
         string Name { get; }
 
         /// <summary>Version of the stored data.</summary>
-        int Version { get; }
+        System.Version Version { get; }
 
         /// <summary>The stored items of type <typeparamref name="T"/>.</summary>
-        IEnumerable<T> Query<T>();
+        IQueryable<T> Query<T>();
 
         /// <summary>The stored items of <paramref name="type"/>.</summary>
         System.Collections.IEnumerable Query(Type type);

@@ -51,4 +51,17 @@ namespace LorsaRa.Common
         Height = 2,
         Both = Width | Height,
     }
+
+    /// <summary>
+    /// How a view is zoomed to a box: to its height, to all its extents, to the extent that
+    /// needs the most room at the view's aspect ratio (combined), or keeping the proportions
+    /// of both the box and the view (preserve both).
+    /// </summary>
+    public enum SizeModes3D
+    {
+        Height,
+        All,
+        Combined,
+        PreserveBoth,
+    }
 }

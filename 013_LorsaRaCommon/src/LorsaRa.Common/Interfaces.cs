@@ -154,7 +154,48 @@ namespace LorsaRa.Common
     {
         string Name { get; }
 
-        IUriContainer Uri { get; }
+        IUri Uri { get; }
+    }
+
+    /// <summary>An address with a display name, e.g. a product's data sheet.</summary>
+    public class NamedUri : INamedUri, XML.ISerializable
+    {
+        /// <summary>The property of the name.</summary>
+        public static readonly PropertyDefinitions.IProperty NameProperty = PropertyDefinitions.Helper.PropertyOf<NamedUri>(nameof(Name), false);
+
+        /// <summary>The property of the address.</summary>
+        public static readonly PropertyDefinitions.IProperty UriProperty = PropertyDefinitions.Helper.PropertyOf<NamedUri>(nameof(Uri), false);
+
+        public NamedUri(string name, IUri uri)
+        {
+            Name = name;
+            Uri = uri;
+        }
+
+        public string Name { get; }
+
+        public IUri Uri { get; }
+
+        public override string ToString() => Name ?? Uri?.Value?.ToString();
+
+        public void Serialize(XML.ISerializationData data)
+        {
+            data.Add(Name, nameof(Name));
+            data.AddReferenceType(Uri, nameof(Uri));
+        }
+
+        /// <summary>Builds a <see cref="NamedUri"/> back.</summary>
+        public class Activator : XML.IObjectActivator
+        {
+            public bool CanFillProperties => false;
+
+            public object CreateObject(XML.IDeserializationData data)
+            {
+                return new NamedUri(data.GetPropertyValue<string>(nameof(Name), null), data.GetPropertyValue<IUri>(nameof(Uri), null));
+            }
+
+            public void FillProperties(XML.IDeserializationData data, object item) => throw new NotSupportedException();
+        }
     }
 
     /// <summary>An item that can be selected.</summary>

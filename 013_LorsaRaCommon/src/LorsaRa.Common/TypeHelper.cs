@@ -47,6 +47,48 @@ namespace LorsaRa.Common
         }
 
         /// <summary>
+        /// <see cref="ConvertTo(object, Type)"/> to <typeparamref name="T"/>.
+        /// </summary>
+        public static T ConvertTo<T>(this object value)
+        {
+            return (T)ConvertTo(value, typeof(T));
+        }
+
+        /// <summary>
+        /// True when values of <paramref name="from"/> convert to <paramref name="to"/> as
+        /// <see cref="ConvertTo(object, Type)"/> does it (assignment, enum, type converters).
+        /// </summary>
+        public static bool CanConvertTo(this Type from, Type to)
+        {
+            ValidationHelper.ValidateNonNullArgument(from, nameof(from));
+            ValidationHelper.ValidateNonNullArgument(to, nameof(to));
+            Type target = Nullable.GetUnderlyingType(to) ?? to;
+            return to.IsAssignableFrom(from)
+                || (target.IsEnum && (from == typeof(string) || from.IsPrimitive))
+                || TypeDescriptor.GetConverter(target).CanConvertFrom(from)
+                || TypeDescriptor.GetConverter(from).CanConvertTo(target);
+        }
+
+        /// <summary>
+        /// The type, its base types up to <see cref="object"/>, then its interfaces: the order in
+        /// which something registered per type is looked for.
+        /// </summary>
+        public static IEnumerable<Type> Types(this Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                yield return t;
+            }
+            if (type != null)
+            {
+                foreach (Type i in type.GetInterfaces())
+                {
+                    yield return i;
+                }
+            }
+        }
+
+        /// <summary>
         /// Converts <paramref name="value"/> to <paramref name="type"/>: assignable values pass
         /// unchanged, then enums, type converters and <see cref="IConvertible"/> are tried.
         /// </summary>

@@ -5,7 +5,7 @@ namespace LorsaRa.Common
     /// <summary>
     /// Holds an address.
     /// </summary>
-    public interface IUriContainer
+    public interface IUri
     {
         /// <summary>The address.</summary>
         Uri Value { get; }
@@ -16,7 +16,7 @@ namespace LorsaRa.Common
     /// set once (e.g. to the data folder) and every relative address of <typeparamref name="T"/>
     /// resolves against it. Without a base the relative address is the value.
     /// </summary>
-    public class StaticBaseAndDefaultUriContainer<T> : IUriContainer, ISerializable
+    public class StaticBaseAndDefaultUriContainer<T> : IUri, ISerializable
     {
         public StaticBaseAndDefaultUriContainer(Uri relativeUri)
         {
@@ -110,6 +110,15 @@ namespace LorsaRa.Common
         /// <summary>True when <paramref name="state"/> is one of <see cref="ValidStates"/>.</summary>
         public bool IsValidState(T state) => ValidStates == null || ValidStates.Contains(state);
 
-        public abstract void Serialize(ISerializationData data);
+        /// <summary>The display name of <paramref name="state"/>: the state's value as text.</summary>
+        public virtual IName GetStateName(T state)
+        {
+            return new NameDescription(Convert.ToString(state, System.Globalization.CultureInfo.CurrentCulture));
+        }
+
+        /// <summary>Writes nothing: the valid states are derived, not stored.</summary>
+        public virtual void Serialize(ISerializationData data)
+        {
+        }
     }
 }

@@ -57,7 +57,7 @@ namespace LorsaRa.Common
         /// Throws when <paramref name="value"/> is not of type <typeparamref name="T"/>; null passes
         /// only when <paramref name="allowNull"/> is set.
         /// </summary>
-        public static void ValidateArgument<T>(object value, string name, bool allowNull)
+        public static void ValidateArgument<T>(this object value, string name, bool allowNull = false)
         {
             if (value is null)
             {

@@ -60,13 +60,13 @@ namespace LorsaRa.Data
 
         #endregion
 
-        private IUriContainer _uri;
+        private IUri _uri;
 
         public ImageAppearance()
         {
         }
 
-        public ImageAppearance(IUriContainer uri)
+        public ImageAppearance(IUri uri)
         {
             _uri = uri;
         }
@@ -74,7 +74,7 @@ namespace LorsaRa.Data
         /// <summary>
         /// Where the image is; its <c>Value</c> is the address.
         /// </summary>
-        public IUriContainer Uri
+        public IUri Uri
         {
             get => _uri;
             set => SetValue(nameof(Uri), !ReferenceEquals(_uri, value), value, ref _uri);
@@ -101,7 +101,7 @@ namespace LorsaRa.Data
             public override void FillProperties(IDeserializationData data, object item)
             {
                 base.FillProperties(data, item);
-                ((ImageAppearance)item).Uri = data.GetPropertyValue<IUriContainer>(nameof(Uri), null);
+                ((ImageAppearance)item).Uri = data.GetPropertyValue<IUri>(nameof(Uri), null);
             }
         }
     }

@@ -47,13 +47,5 @@ namespace LorsaRa.Data
         protected abstract bool GetIsAvailable();
 
         #endregion
-
-        #region IDataSource members
-
-        int IDataSource.Version => Version?.Major ?? 0;
-
-        IEnumerable<T> IDataSource.Query<T>() => Query<T>();
-
-        #endregion
     }
 }
