@@ -19,6 +19,8 @@ namespace LorsaRa.Common.Tests
             var bc = Connections.Helper.Connect(this, b, c);
             var cd = Connections.Helper.Connect(this, c, d);
 
+            Assert.Same(bc, Assert.Single(b.InputConnections));
+            Assert.Same(ab, Assert.Single(b.OutputConnections));
             Assert.Equal(new IConnection[] { bc, cd }, b.ConnectionsBetweenPorts(d));
             Assert.Null(d.ConnectionsBetweenPorts(a));
             var path = Assert.Single(Connections.Helper.FindConnectionPaths(new[] { a, b, c, d }));

@@ -20,10 +20,13 @@ namespace LorsaRa.Common.Tests
         }
 
         [Fact]
-        public void IntervalThatIsNotWritableRefusesChanges()
+        public void IntervalMadeReadOnlyRefusesChangesAndOneMadeWithFalseTakesThem()
         {
-            var fixedInterval = new Interval<double>(0, true, 1, true, false);
+            var fixedInterval = new Interval<double>(0, true, 1, true, true);
             Assert.Throws<InvalidOperationException>(() => fixedInterval.Set(0, true, 2, true));
+            var domain = new Interval<double>(0, true, double.MaxValue, true, false);
+            domain.ToValue = 0.5;
+            Assert.Equal(0.5, domain.ToValue);
 
             var copy = fixedInterval.Clone();
             copy.Set(2, false, 4, true);

@@ -116,5 +116,16 @@ namespace LorsaRa.Common.Tests
 
             Assert.Contains("CoreTests.Other.CoreTests.Width", seen);
         }
+
+        [Fact]
+        public void IndexOfSearchesFromTheEndWhenAskedAndThrowsOnlyWhenAsked()
+        {
+            var components = new List<string> { "damper", "filter", "heater", "filter" };
+
+            Assert.Equal(1, components.IndexOf(c => c == "filter"));
+            Assert.Equal(3, components.IndexOf(c => c == "filter", true));
+            Assert.Equal(-1, components.IndexOf(c => c == "cooler", true));
+            Assert.Throws<InvalidOperationException>(() => components.IndexOf(c => c == "cooler", throwOnNotFound: true));
+        }
     }
 }

@@ -16,6 +16,37 @@ namespace LorsaRa.Common.Tests
             public double Width { get; set; } = 1.0;
         }
 
+        private class Filter : Events.NotifyPropertyChange
+        {
+            private double _flow;
+            private object _selected;
+            public List<string> Callbacks { get; } = new();
+
+            public double Flow { get => _flow; set => SetValue(nameof(Flow), value != _flow, value, ref _flow, raiseOnPropertyChangedCallback: true); }
+
+            public object Selected { get => _selected; set => SetValue(nameof(Selected), value, ref _selected, raiseOnPropertyChangedCallback: false); }
+
+            protected override void DoOnPropertyChanged(string propertyName, object newValue = null, object oldValue = null)
+            {
+                Callbacks.Add(propertyName);
+                base.DoOnPropertyChanged(propertyName, newValue, oldValue);
+            }
+        }
+
+        [Fact]
+        public void SetValueWithoutCallbackRaisesTheEventButSkipsTheSubclassCallback()
+        {
+            var filter = new Filter();
+            var raised = new List<string>();
+            filter.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            filter.Flow = 2.0;
+            filter.Selected = "unit";
+
+            Assert.Equal(new[] { "Flow", "Selected" }, raised);
+            Assert.Equal(new[] { "Flow" }, filter.Callbacks);
+        }
+
         [Fact]
         public void SubPropertyReadsAndWritesThroughTheParentValue()
         {

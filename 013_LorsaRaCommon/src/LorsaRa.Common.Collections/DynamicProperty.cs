@@ -86,6 +86,15 @@ namespace LorsaRa.Common.Collections
             return property;
         }
 
+        /// <summary>
+        /// Registers a property of owners of <paramref name="ownerType"/> (of
+        /// <see cref="DynamicProperties"/> when null) whose default is that of <typeparamref name="T"/>.
+        /// </summary>
+        public static DynamicProperty Register<T>(string name, Type ownerType)
+        {
+            return Register(name, ownerType ?? typeof(DynamicProperties), typeof(T), default(T), true, false, null);
+        }
+
         /// <summary>Registers a property of owners of <paramref name="ownerType"/>.</summary>
         public static DynamicProperty Register<T>(string name, Type ownerType, T defaultValue, bool isSerializable = false, Func<object, object> coerceValue = null)
         {

@@ -173,25 +173,31 @@ namespace LorsaRa.Common.Collections
         }
 
         /// <summary>
-        /// Index of the first item <paramref name="predicate"/> accepts; -1, or an exception when
-        /// <paramref name="throwIfNotFound"/> is set, when none does.
+        /// Index of the first item <paramref name="predicate"/> accepts (of the last one with
+        /// <paramref name="inverseSearch"/>); -1, or an exception when
+        /// <paramref name="throwOnNotFound"/> is set, when none does.
         /// </summary>
-        public static int IndexOf<T>(this IEnumerable<T> items, Func<T, bool> predicate, bool throwIfNotFound = false)
+        public static int IndexOf<T>(this IEnumerable<T> items, Func<T, bool> predicate, bool inverseSearch = false, bool throwOnNotFound = false)
         {
             int index = 0;
+            int found = -1;
             foreach (T item in items)
             {
                 if (predicate(item))
                 {
-                    return index;
+                    found = index;
+                    if (!inverseSearch)
+                    {
+                        break;
+                    }
                 }
                 index++;
             }
-            if (throwIfNotFound)
+            if (found < 0 && throwOnNotFound)
             {
                 throw new InvalidOperationException("No item matches the predicate.");
             }
-            return -1;
+            return found;
         }
 
         /// <summary>The indexes of the items <paramref name="predicate"/> accepts.</summary>
@@ -215,12 +221,15 @@ namespace LorsaRa.Common.Collections
         }
 
         /// <summary>Moves the item at <paramref name="oldIndex"/> to <paramref name="newIndex"/>.</summary>
-        public static void Move(IList list, int oldIndex, int newIndex)
+        public static void Move(this IList list, int oldIndex, int newIndex)
         {
             object item = list[oldIndex];
             list.RemoveAt(oldIndex);
             list.Insert(newIndex, item);
         }
+
+        /// <summary>The lines joined into one text, one line each.</summary>
+        public static string ToText(this IEnumerable<string> lines) => lines == null ? null : string.Join(Environment.NewLine, lines);
 
         /// <summary>Replaces each item by what <paramref name="transform"/> makes of it.</summary>
         public static void Transform<T>(IList<T> list, Func<T, T> transform)

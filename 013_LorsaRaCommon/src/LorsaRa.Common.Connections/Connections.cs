@@ -22,10 +22,11 @@ namespace LorsaRa.Common.Connections
         /// <summary>All connections of the port.</summary>
         IEnumerable<IConnection> Connections { get; }
 
-        /// <summary>The connections that end at this port (whose <see cref="IConnection.Output"/> it is).</summary>
+        /// <summary>The connections whose <see cref="IConnection.Input"/> this port is (they start here,
+        /// e.g. the flow through a product from its inlet port).</summary>
         IEnumerable<IConnection> InputConnections { get; }
 
-        /// <summary>The connections that start at this port (whose <see cref="IConnection.Input"/> it is).</summary>
+        /// <summary>The connections whose <see cref="IConnection.Output"/> this port is (they end here).</summary>
         IEnumerable<IConnection> OutputConnections { get; }
     }
 
@@ -130,29 +131,29 @@ namespace LorsaRa.Common.Connections
 
         public object Owner { get; private set; }
 
-        /// <summary>Largest number of connections that may end at the port.</summary>
+        /// <summary>Largest number of <see cref="InputConnections"/> (starting at the port).</summary>
         public int MaxInputConnections { get; }
 
-        /// <summary>Largest number of connections that may start at the port.</summary>
+        /// <summary>Largest number of <see cref="OutputConnections"/> (ending at the port).</summary>
         public int MaxOutputConnections { get; }
 
         public DynamicProperties DP => _dp;
 
         public IEnumerable<IConnection> Connections => _connections;
 
-        public IEnumerable<IConnection> InputConnections => _connections.Where(c => ReferenceEquals(c.Output, this));
+        public IEnumerable<IConnection> InputConnections => _connections.Where(c => ReferenceEquals(c.Input, this));
 
-        public IEnumerable<IConnection> OutputConnections => _connections.Where(c => ReferenceEquals(c.Input, this));
+        public IEnumerable<IConnection> OutputConnections => _connections.Where(c => ReferenceEquals(c.Output, this));
 
         internal void AddConnection(IConnection connection)
         {
-            if (ReferenceEquals(connection.Output, this) && InputConnections.Count() >= MaxInputConnections)
+            if (ReferenceEquals(connection.Input, this) && InputConnections.Count() >= MaxInputConnections)
             {
-                throw new InvalidOperationException($"The port {Id} takes at most {MaxInputConnections} incoming connection(s).");
+                throw new InvalidOperationException($"The port {Id} takes at most {MaxInputConnections} input connection(s).");
             }
-            if (ReferenceEquals(connection.Input, this) && OutputConnections.Count() >= MaxOutputConnections)
+            if (ReferenceEquals(connection.Output, this) && OutputConnections.Count() >= MaxOutputConnections)
             {
-                throw new InvalidOperationException($"The port {Id} takes at most {MaxOutputConnections} outgoing connection(s).");
+                throw new InvalidOperationException($"The port {Id} takes at most {MaxOutputConnections} output connection(s).");
             }
             _connections.Add(connection);
             OnPropertyChanged(nameof(Connections));

@@ -105,13 +105,13 @@ namespace LorsaRa.Common.Connections
             }
         }
 
-        /// <summary>True when a connection ends at the port (<see cref="IConnectionPort.InputConnections"/>).</summary>
+        /// <summary>True when a connection starts at the port (<see cref="IConnectionPort.InputConnections"/>).</summary>
         public static bool IsInputConnected(this IConnectionPort port)
         {
             return port.InputConnections?.Any() == true;
         }
 
-        /// <summary>True when a connection starts at the port (<see cref="IConnectionPort.OutputConnections"/>).</summary>
+        /// <summary>True when a connection ends at the port (<see cref="IConnectionPort.OutputConnections"/>).</summary>
         public static bool IsOutputConnected(this IConnectionPort port)
         {
             return port.OutputConnections?.Any() == true;
@@ -144,7 +144,7 @@ namespace LorsaRa.Common.Connections
             while (queue.Count > 0)
             {
                 var port = queue.Dequeue();
-                foreach (var connection in port.OutputConnections)
+                foreach (var connection in port.InputConnections)
                 {
                     var next = connection.Output;
                     if (next == null || previous.ContainsKey(next))
@@ -179,7 +179,7 @@ namespace LorsaRa.Common.Connections
             {
                 return paths;
             }
-            foreach (var port in ports.Where(p => p != null && !p.InputConnections.Any() && p.OutputConnections.Any()))
+            foreach (var port in ports.Where(p => p != null && !p.OutputConnections.Any() && p.InputConnections.Any()))
             {
                 Follow(port, port, new List<IConnection>(), new HashSet<IConnectionPort>(ReferenceEqualityComparer.Instance), paths);
             }
@@ -189,7 +189,7 @@ namespace LorsaRa.Common.Connections
         private static void Follow(IConnectionPort start, IConnectionPort port, List<IConnection> chain, HashSet<IConnectionPort> visited, List<ConnectionPath> paths)
         {
             visited.Add(port);
-            var outputs = port.OutputConnections.Where(c => c.Output != null && !visited.Contains(c.Output)).ToArray();
+            var outputs = port.InputConnections.Where(c => c.Output != null && !visited.Contains(c.Output)).ToArray();
             if (outputs.Length == 0)
             {
                 if (chain.Count > 0)

@@ -43,7 +43,7 @@ namespace LorsaRa.Common.Containments
 
     /// <summary>
     /// The values between <see cref="FromValue"/> and <see cref="ToValue"/>; each bound is
-    /// included or not. An interval made not writable refuses changes.
+    /// included or not. An interval made read-only refuses changes.
     /// </summary>
     public class Interval<T> : IIntervalWritable<T>, ICloneable, ISerializable
     {
@@ -52,13 +52,13 @@ namespace LorsaRa.Common.Containments
         private bool _includingFrom;
         private bool _includingTo;
 
-        public Interval(T fromValue, bool includingFrom, T toValue, bool includingTo, bool isWritable = true)
+        public Interval(T fromValue, bool includingFrom, T toValue, bool includingTo, bool isReadOnly = false)
         {
             _fromValue = fromValue;
             _includingFrom = includingFrom;
             _toValue = toValue;
             _includingTo = includingTo;
-            IsWritable = isWritable;
+            IsWritable = !isReadOnly;
         }
 
         /// <summary>The interval of all values: from the smallest to the largest value of <typeparamref name="T"/>, both included.</summary>
@@ -68,7 +68,7 @@ namespace LorsaRa.Common.Containments
             {
                 object min = Bound("NegativeInfinity") ?? Bound("MinValue");
                 object max = Bound("PositiveInfinity") ?? Bound("MaxValue");
-                return new Interval<T>(min is T from ? from : default, true, max is T to ? to : default, true, false);
+                return new Interval<T>(min is T from ? from : default, true, max is T to ? to : default, true, true);
             }
         }
 
@@ -139,7 +139,7 @@ namespace LorsaRa.Common.Containments
         }
 
         /// <summary>A writable copy.</summary>
-        public Interval<T> Clone() => new Interval<T>(_fromValue, _includingFrom, _toValue, _includingTo, true);
+        public Interval<T> Clone() => new Interval<T>(_fromValue, _includingFrom, _toValue, _includingTo, false);
 
         object ICloneable.Clone() => Clone();
 
@@ -175,7 +175,7 @@ namespace LorsaRa.Common.Containments
             {
                 return new Interval<T>(data.GetPropertyValue<T>(nameof(FromValue)), data.GetPropertyValue(nameof(IncludingFrom), true),
                                        data.GetPropertyValue<T>(nameof(ToValue)), data.GetPropertyValue(nameof(IncludingTo), true),
-                                       data.GetPropertyValue(nameof(IsWritable), true));
+                                       !data.GetPropertyValue(nameof(IsWritable), true));
             }
 
             public void FillProperties(IDeserializationData data, object item) => throw new NotSupportedException();
@@ -187,8 +187,8 @@ namespace LorsaRa.Common.Containments
     /// </summary>
     public class DoubleInterval : Interval<double>
     {
-        public DoubleInterval(double fromValue, bool includingFrom, double toValue, bool includingTo, bool isWritable = true)
-            : base(fromValue, includingFrom, toValue, includingTo, isWritable)
+        public DoubleInterval(double fromValue, bool includingFrom, double toValue, bool includingTo, bool isReadOnly = false)
+            : base(fromValue, includingFrom, toValue, includingTo, isReadOnly)
         {
         }
 
@@ -199,7 +199,7 @@ namespace LorsaRa.Common.Containments
         }
 
         /// <summary>All doubles.</summary>
-        public static new DoubleInterval Full => new DoubleInterval(double.NegativeInfinity, true, double.PositiveInfinity, true, false);
+        public static new DoubleInterval Full => new DoubleInterval(double.NegativeInfinity, true, double.PositiveInfinity, true, true);
 
         /// <summary>Builds a <see cref="DoubleInterval"/> back.</summary>
         public new class Activator : Interval<double>.Activator
@@ -207,7 +207,7 @@ namespace LorsaRa.Common.Containments
             public override object CreateObject(IDeserializationData data)
             {
                 var interval = (Interval<double>)base.CreateObject(data);
-                return new DoubleInterval(interval.FromValue, interval.IncludingFrom, interval.ToValue, interval.IncludingTo, interval.IsWritable);
+                return new DoubleInterval(interval.FromValue, interval.IncludingFrom, interval.ToValue, interval.IncludingTo, !interval.IsWritable);
             }
         }
     }

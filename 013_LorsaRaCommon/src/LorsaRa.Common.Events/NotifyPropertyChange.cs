@@ -91,27 +91,46 @@ namespace LorsaRa.Common.Events
 
         /// <summary>
         /// Sets <paramref name="field"/> to <paramref name="value"/> and reports the change when
-        /// <paramref name="changed"/> is true. With <paramref name="registerSubChange"/>, changes of
-        /// the new value are passed on as changes of <paramref name="propertyName"/>.
+        /// <paramref name="setFlag"/> is true. With <paramref name="registerSubChange"/>, changes of
+        /// the new value are passed on as changes of <paramref name="name"/>; without
+        /// <paramref name="raiseOnPropertyChangedCallback"/>, the change is raised without calling
+        /// <see cref="DoOnPropertyChanged(string, object, object)"/>.
         /// </summary>
-        protected bool SetValue<T>(string propertyName, bool changed, T value, ref T field, bool registerSubChange = true)
+        protected bool SetValue<T>(string name, bool setFlag, T value, ref T field, bool registerSubChange = true, bool raiseOnPropertyChangedCallback = true)
         {
-            if (!changed)
+            if (!setFlag)
             {
                 return false;
             }
             T oldValue = field;
             if (registerSubChange)
             {
-                RegisterSubChange(false, oldValue, propertyName);
+                RegisterSubChange(false, oldValue, name);
             }
             field = value;
             if (registerSubChange)
             {
-                RegisterSubChange(true, value, propertyName);
+                RegisterSubChange(true, value, name);
             }
-            OnPropertyChanged(propertyName, value, oldValue);
+            RaisePropertyChanged(name, value, oldValue, raiseOnPropertyChangedCallback);
             return true;
+        }
+
+        /// <summary>
+        /// Reports a change of <paramref name="propertyName"/>; without
+        /// <paramref name="raiseOnPropertyChangedCallback"/>, <see cref="PropertyChanged"/> is
+        /// raised without calling <see cref="DoOnPropertyChanged(string, object, object)"/>.
+        /// </summary>
+        private void RaisePropertyChanged(string propertyName, object newValue, object oldValue, bool raiseOnPropertyChangedCallback)
+        {
+            if (raiseOnPropertyChangedCallback)
+            {
+                OnPropertyChanged(propertyName, newValue, oldValue);
+            }
+            else
+            {
+                OnPropertyChanged(new PropertyChangedEventArgs(propertyName, newValue, oldValue));
+            }
         }
 
         /// <summary>
@@ -126,11 +145,12 @@ namespace LorsaRa.Common.Events
 
         /// <summary>
         /// As <see cref="SetValue{T}(string, T, ref T)"/>; <paramref name="registerSubChange"/> says
-        /// whether changes of the new value are passed on.
+        /// whether changes of the new value are passed on, <paramref name="raiseOnPropertyChangedCallback"/>
+        /// whether <see cref="DoOnPropertyChanged(string, object, object)"/> is called.
         /// </summary>
-        protected bool SetValue<T>(string propertyName, T value, ref T field, bool registerSubChange)
+        protected bool SetValue<T>(string propertyName, T value, ref T field, bool registerSubChange = true, bool raiseOnPropertyChangedCallback = true)
         {
-            return SetValue(propertyName, !EqualityComparer<T>.Default.Equals(field, value), value, ref field, registerSubChange);
+            return SetValue(propertyName, !EqualityComparer<T>.Default.Equals(field, value), value, ref field, registerSubChange, raiseOnPropertyChangedCallback);
         }
 
         /// <summary>
@@ -154,6 +174,22 @@ namespace LorsaRa.Common.Events
                 RegisterSubChange(true, value, propertyName);
             }
             OnPropertyChanged(propertyName, value, oldValue);
+            return true;
+        }
+
+        /// <summary>
+        /// When <paramref name="setFlag"/> is true, stores <paramref name="value"/> with
+        /// <paramref name="setter"/> and reports the change from <paramref name="oldValue"/>
+        /// (see <see cref="SetValue{T}(string, bool, T, ref T, bool, bool)"/>).
+        /// </summary>
+        protected bool SetValue<T>(string name, bool setFlag, T value, T oldValue, Action<T> setter, bool raiseOnPropertyChangedCallback = true)
+        {
+            if (!setFlag)
+            {
+                return false;
+            }
+            setter?.Invoke(value);
+            RaisePropertyChanged(name, value, oldValue, raiseOnPropertyChangedCallback);
             return true;
         }
 
@@ -255,9 +291,6 @@ namespace LorsaRa.Common.Events
 
         /// <summary>A copy of this object made for <paramref name="context"/>.</summary>
         public object Clone(object context) => DoClone(context);
-
-        /// <summary>A copy of this object made for <paramref name="context"/>.</summary>
-        public object CloneWithContext(object context) => DoClone(context);
 
         /// <summary>
         /// Makes the copy; the base copies the fields and gives the copy no listeners and no

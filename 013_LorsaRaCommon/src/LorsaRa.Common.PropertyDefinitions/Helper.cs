@@ -12,13 +12,26 @@ namespace LorsaRa.Common.PropertyDefinitions
         public static PropertiesComparer GroupNameComparer => PropertiesGroupNameComparer.Instance;
 
         /// <summary>
-        /// The property <paramref name="name"/> of <typeparamref name="T"/>; writable when
+        /// The property <paramref name="propertyName"/> of <typeparamref name="T"/>; writable when
         /// <paramref name="canWrite"/> is set, <paramref name="getOnly"/> is not and the CLR
-        /// property has a public setter.
+        /// property has a public setter. <paramref name="isReadOnly"/> sets <see cref="Metadata.IsReadOnly"/>;
+        /// <paramref name="name"/> (else <paramref name="desc"/>) is the display name
+        /// (<see cref="Metadata.Name"/>). Nothing reads <paramref name="hasPersistence"/> and
+        /// <paramref name="neverTranslate"/>; they are taken as the callers pass them.
         /// </summary>
-        public static PropertyWithDescriptor PropertyOf<T>(string name, bool canWrite = true, bool getOnly = false, MetadataCollection metadata = null)
+        public static PropertyWithDescriptor PropertyOf<T>(string propertyName, bool canWrite = true, bool getOnly = false, MetadataCollection metadata = null,
+            bool hasPersistence = false, bool isReadOnly = false, bool neverTranslate = false, object name = null, object desc = null)
         {
-            return new PropertyWithDescriptor(typeof(T), name, canWrite, getOnly, metadata);
+            var property = new PropertyWithDescriptor(typeof(T), propertyName, canWrite, getOnly, metadata);
+            if (isReadOnly)
+            {
+                Metadata.IsReadOnly[property.Metadata] = true;
+            }
+            if ((name ?? desc) != null)
+            {
+                Metadata.Name.SetValue(property.Metadata, name ?? desc);
+            }
+            return property;
         }
 
         /// <summary>The property of <typeparamref name="T"/> that <paramref name="selector"/> reads, e.g. <c>(T t) =&gt; t.Width</c>.</summary>
@@ -31,7 +44,7 @@ namespace LorsaRa.Common.PropertyDefinitions
             return PropertyOf<T>(member.Member.Name, canWrite, getOnly, metadata);
         }
 
-        /// <summary>As <see cref="PropertyOf{T}(string, bool, bool, MetadataCollection)"/>, with a display name.</summary>
+        /// <summary>As <see cref="PropertyOf{T}(string, bool, bool, MetadataCollection, bool, bool, bool, object, object)"/>, with a display name.</summary>
         public static PropertyWithDescriptor PropertyOf<T>(string name, bool canWrite, bool getOnly, object displayName, MetadataCollection metadata = null)
         {
             var property = PropertyOf<T>(name, canWrite, getOnly, metadata);

@@ -45,6 +45,15 @@ namespace LorsaRa.Common.XML
     }
 
     /// <summary>
+    /// Marks the nested <see cref="IObjectActivator"/> class that the <see cref="Reader"/> uses to
+    /// build the declaring type back (before a nested class named Activator).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class ActivatorAttribute : Attribute
+    {
+    }
+
+    /// <summary>
     /// Reads a value of one type from the XML element that holds it. The reader is positioned on
     /// the element's start.
     /// </summary>

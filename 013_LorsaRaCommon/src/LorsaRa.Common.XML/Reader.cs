@@ -204,12 +204,13 @@ namespace LorsaRa.Common.XML
         }
 
         /// <summary>
-        /// The activator the type declares itself: its public nested class Activator (of the same
-        /// type arguments), or null when it declares none.
+        /// The activator the type declares itself: its public nested class marked
+        /// <see cref="ActivatorAttribute"/>, else its nested class Activator (of the same type
+        /// arguments), or null when it declares none.
         /// </summary>
         private static IObjectActivator CreateNestedActivator(Type type)
         {
-            Type nested = type.GetNestedType("Activator");
+            Type nested = type.GetNestedTypes().FirstOrDefault(t => t.IsDefined(typeof(ActivatorAttribute), false)) ?? type.GetNestedType("Activator");
             if (nested == null)
             {
                 return null;

@@ -66,6 +66,12 @@ namespace LorsaRa.Common
             return CloneWithContext(value, null);
         }
 
+        /// <summary><paramref name="value"/> as a <typeparamref name="T"/>; the default when it is none.</summary>
+        public static T As<T>(this object value) => value is T t ? t : default;
+
+        /// <summary><paramref name="value"/> as a <typeparamref name="T"/>; <paramref name="defaultValue"/> when it is none.</summary>
+        public static T AsOrValue<T>(this object value, T defaultValue) => value is T t ? t : defaultValue;
+
         /// <summary>
         /// <paramref name="value"/> formatted with <paramref name="format"/>; a number is first
         /// rounded to the decimals the format shows (away from zero), so that halves do not

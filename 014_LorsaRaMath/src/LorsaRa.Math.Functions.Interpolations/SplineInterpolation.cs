@@ -45,7 +45,7 @@ namespace LorsaRa.Math.Functions.Interpolations
         public bool AllowExtrapolation { get; set; } = true;
 
         /// <summary>The points' range when the spline does not extrapolate, else all numbers.</summary>
-        public override IContainment<double> Domain => AllowExtrapolation || Points.Count == 0 ? DoubleInterval.Full : new Interval<double>(MinX, true, MaxX, true, false);
+        public override IContainment<double> Domain => AllowExtrapolation || Points.Count == 0 ? DoubleInterval.Full : new Interval<double>(MinX, true, MaxX, true, true);
 
         /// <summary>Smallest X1 of the points.</summary>
         public double MinX => Points.Count == 0 ? double.NaN : Points[0].X1;
