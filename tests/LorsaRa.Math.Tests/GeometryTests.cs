@@ -60,6 +60,24 @@ namespace LorsaRa.Math.Tests
         }
 
         [Fact]
+        public void BoundingBoxes_MergeIntoANewBoxAndTransformInPlace()
+        {
+            var first = new BoundingBox(Vector3.Zero, new Vector3(1, 1, 1));
+            IBoundingBox<Vector3>[] boxes = { first, new BoundingBox(), new BoundingBox(new Vector3(5, 0, 0), new Vector3(1, 1, 1)) };
+            var merged = boxes.Merge();
+            Assert.IsType<BoundingBox>(merged);
+            Assert.Equal(new Vector3(-1, -1, -1), merged.MinCorner);
+            Assert.Equal(new Vector3(6, 1, 1), merged.MaxCorner);
+            Assert.Equal(new Vector3(1, 1, 1), first.MaxCorner);
+            Assert.Null(new IBoundingBox<Vector3>[] { new BoundingBox() }.Merge());
+
+            IBoundingBox<Vector2> view = new D2.BoundingBox(new Vector2(1, 0), new Vector2(2, 1));
+            view.Transform(MatrixD2.Rotation(System.Math.PI / 2));
+            Assert.True(new Vector2(-1, -1).Equals(view.MinCorner, 1e-12));
+            Assert.True(new Vector2(1, 3).Equals(view.MaxCorner, 1e-12));
+        }
+
+        [Fact]
         public void CuboidMesh_IsClosedWithSixOutwardFaces()
         {
             var cuboid = new Cuboid(2, 3, 4);

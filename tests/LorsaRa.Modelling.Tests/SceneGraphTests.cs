@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using LorsaRa.Common;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene;
@@ -127,6 +128,40 @@ namespace LorsaRa.Modelling.Tests
             // The copy's transformation is its own.
             leafCopy.Transform(MatrixD3.Translation(1, 0, 0));
             AssertNear(new Vector3(1, 2, 3), leaf.GlobalTransformation.TransformPoint(Vector3.Zero));
+        }
+
+        [Fact]
+        public void PickingStartsAtTheNearestTaggedAncestor()
+        {
+            var leaf = new GroupNode();
+            var product = new GroupNode(leaf) { Tag = "product" };
+            var root = new GroupNode(product) { Tag = "project" };
+
+            Assert.Same(product, leaf.FindParent(n => (n as ISceneNode<Vector3>)?.Tag != null));
+            Assert.Same(root, root.FindParent(n => (n as ISceneNode<Vector3>)?.Tag != null));
+            Assert.Null(leaf.FindParent(n => (n as ISceneNode<Vector3>)?.Tag is int));
+        }
+
+        [Fact]
+        public void ASchemaCopiedInto3DKeepsItsPlaceInThePlaneZ0()
+        {
+            var rectangle = new Math.LinearAlgebra.Geometry.D2.Rectangle(new Size2(2, 1)).Node2D();
+            rectangle.Transform(MatrixD2.Translation(3, 1));
+            rectangle.Tag = "box";
+            var line = new Math.LinearAlgebra.Geometry.D2.Polyline(new[] { new Vector2(0, 0), new Vector2(1, 1) }).Node2D();
+            var schema = new Scene.Nodes.D2.GroupNode(rectangle, line);
+
+            var copy = schema.ConvertTo3D();
+            Assert.Equal(2, copy.Children.Count);
+            var box = (IGeometryNode<Vector3>)copy.Children[0];
+            Assert.Equal("box", box.Tag);
+            Assert.IsType<PolygonMesh>(box.Geometry);
+            AssertNear(new Vector3(2, 0.5, 0), box.GlobalBoundingBox.MinCorner);
+            AssertNear(new Vector3(4, 1.5, 0), box.GlobalBoundingBox.MaxCorner);
+            // Boxes of 3D nodes are 3D boxes, and so are their clones.
+            Assert.IsType<BoundingBox>(box.GlobalBoundingBox.Clone());
+            var polyline = Assert.IsType<PolylineMesh>(((IGeometryNode<Vector3>)copy.Children[1]).Geometry);
+            AssertNear(new Vector3(1, 1, 0), polyline.Points.Last());
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace LorsaRa.Physics.Tests
             Assert.True(FlowConnectionReactor.Solve(new[] { path }, null, Context));
 
             Assert.Equal(250.0, path.Output.GetFlow(Context).StaticPressure(), 6);
-            Assert.Equal(1.0, connection.PressureState(Context));
+            Assert.Equal(1.0, Pressure.Processor.PressureState(connection, Context));
         }
 
         [Fact]

@@ -51,6 +51,17 @@ namespace LorsaRa.Products.Tests
         }
 
         [Fact]
+        public void ProductsBetweenPortsGivesTheComponentsAlongTheBranchInFlowOrder()
+        {
+            var (unit, first, second) = CreateUnit();
+            var path = Assert.Single(ConnectionsHelper.FindConnectionPaths(unit.Ports()));
+
+            Assert.Equal(new[] { unit, first, second }, path.Input.ProductsBetweenPorts(path.Output, true));
+            Assert.Equal(new[] { first, second }, path.Input.ProductsBetweenPorts(path.Output, false));
+            Assert.Empty(path.Output.ProductsBetweenPorts(path.Input, true));
+        }
+
+        [Fact]
         public void ChangingTheDataSetsTheSpecificationToItsOwnerAgain()
         {
             var (unit, first, second) = CreateUnit();

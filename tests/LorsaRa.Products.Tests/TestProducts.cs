@@ -69,7 +69,7 @@ namespace LorsaRa.Products.Tests
 
         public DuctData()
         {
-            Air = new PressureData { InputPortData = new PortData(), OutputPortData = new PortData() };
+            Air = new PressureData { InputPortData = new Specifications.PortData(), OutputPortData = new Specifications.PortData() };
         }
 
         public double Width

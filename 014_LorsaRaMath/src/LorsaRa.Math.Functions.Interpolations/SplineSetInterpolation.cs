@@ -10,7 +10,7 @@ namespace LorsaRa.Math.Functions.Interpolations
     /// </summary>
     public partial class SplineSetItem
     {
-        public SplineSetItem(SplineInterpolation spline, double value, string name)
+        public SplineSetItem(SplineInterpolation spline, double value, string name = null)
         {
             Spline = spline;
             Value = value;

@@ -21,9 +21,9 @@ namespace LorsaRa.Math.LinearAlgebra.Geometry
     }
 
     /// <summary>
-    /// An axis-aligned box.
+    /// An axis-aligned box; a clone is a box of the same kind.
     /// </summary>
-    public interface IBoundingBox<T> : IBoundingRegion<T>
+    public interface IBoundingBox<T> : IBoundingRegion<T>, ICloneable
         where T : struct, IVector<T, double>
     {
         /// <summary>The centre.</summary>
@@ -47,6 +47,9 @@ namespace LorsaRa.Math.LinearAlgebra.Geometry
 
         /// <summary>The axis-aligned box around this box's corners moved by <paramref name="transformation"/>.</summary>
         IBoundingBox<T> TransformClone(ITransformation<T, double> transformation);
+
+        /// <summary>Moves this box to the axis-aligned box around its corners moved by <paramref name="transformation"/>.</summary>
+        void Transform(ITransformation<T, double> transformation);
     }
 
     /// <summary>
@@ -221,11 +224,65 @@ namespace LorsaRa.Math.LinearAlgebra.Geometry
             _max = box.MaxCorner;
         }
 
+        /// <summary>A copy of the box, of the same kind.</summary>
+        public object Clone()
+        {
+            var copy = CreateEmpty();
+            copy.Include(this);
+            return copy;
+        }
+
         /// <summary>A new empty box of the same kind.</summary>
-        protected virtual BoundingBox<T> CreateEmpty() => new BoundingBox<T>();
+        protected virtual BoundingBox<T> CreateEmpty() => Create();
+
+        /// <summary>A new empty box of the kind for <typeparamref name="T"/>: a D2 or D3 box for 2D or 3D vectors.</summary>
+        public static BoundingBox<T> Create()
+        {
+            if (typeof(T) == typeof(Vector3))
+            {
+                return (BoundingBox<T>)(object)new D3.BoundingBox();
+            }
+            if (typeof(T) == typeof(Vector2))
+            {
+                return (BoundingBox<T>)(object)new D2.BoundingBox();
+            }
+            return new BoundingBox<T>();
+        }
 
         public override string ToString() => IsEmpty ? "empty" : $"{_min} - {_max}";
 
         #endregion
+    }
+
+    /// <summary>
+    /// Operations on sets of bounding boxes.
+    /// </summary>
+    public static class BoundingBoxExtensions
+    {
+        /// <summary>
+        /// A new box holding every non-empty box of <paramref name="boxes"/> (the kind of the first one);
+        /// null when there is none.
+        /// </summary>
+        public static IBoundingBox<T> Merge<T>(this IEnumerable<IBoundingBox<T>> boxes)
+            where T : struct, IVector<T, double>
+        {
+            IBoundingBox<T> result = null;
+            foreach (var box in boxes)
+            {
+                if (box == null || box.IsEmpty)
+                {
+                    continue;
+                }
+                if (result == null)
+                {
+                    result = box.TransformClone(null);
+                }
+                else
+                {
+                    result.Include(box);
+                }
+            }
+            return result;
+        }
     }
 }

@@ -161,6 +161,9 @@ namespace LorsaRa.Math.LinearAlgebra
         /// <summary>Turns the vector to the opposite direction.</summary>
         public void Negate() => this = -this;
 
+        /// <summary>Multiplies every component by <paramref name="factor"/>.</summary>
+        public void Product(double factor) => this = new Vector3(X1 * factor, X2 * factor, X3 * factor);
+
         /// <summary>Replaces each component by its absolute value.</summary>
         public void Abs() => this = new Vector3(System.Math.Abs(X1), System.Math.Abs(X2), System.Math.Abs(X3));
 

@@ -219,24 +219,6 @@ namespace LorsaRa.Physics.Flows.Connections
             return connection.Processors().Select(p => p.Characteristic).OfType<T>().FirstOrDefault();
         }
 
-        /// <summary>
-        /// The pressure state of the connection in the context.
-        /// </summary>
-        public static double PressureState(this IConnection connection, string context)
-        {
-            return Characteristics.Pressure.Processor.PressureState(connection, context);
-        }
-
-        public static void SetPressureState(this IConnection connection, string context, double state)
-        {
-            Characteristics.Pressure.Processor.SetPressureState(connection, context, state);
-        }
-
-        public static void SetWaterHeatingStateState(this IConnection connection, string context, double state)
-        {
-            Characteristics.Heating.Water.AirProcessor.SetWaterHeatingState(connection, context, state);
-        }
-
         public static void SetWaterCoolingState(this IConnection connection, string context, double state)
         {
             Characteristics.Cooling.Water.AirProcessor.SetWaterCoolingState(connection, context, state);

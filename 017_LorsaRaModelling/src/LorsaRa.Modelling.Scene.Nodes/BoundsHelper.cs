@@ -14,7 +14,11 @@ namespace LorsaRa.Modelling.Scene.Nodes
         public static IBoundingBox<V> FromPoints<V>(IEnumerable<V> points)
             where V : struct, IVector<V, double>
         {
-            var box = new BoundingBox<V>(points);
+            var box = BoundingBox<V>.Create();
+            foreach (var point in points)
+            {
+                box.Include(point);
+            }
             return box.IsEmpty ? null : box;
         }
 
@@ -36,7 +40,7 @@ namespace LorsaRa.Modelling.Scene.Nodes
         public static IBoundingBox<V> Merge<V>(IEnumerable<IBoundingBox<V>> boxes)
             where V : struct, IVector<V, double>
         {
-            var result = new BoundingBox<V>();
+            var result = BoundingBox<V>.Create();
             foreach (var box in boxes)
             {
                 if (box != null && !box.IsEmpty)

@@ -138,6 +138,24 @@ namespace LorsaRa.Modelling.Scene.Nodes
             return node?.BoundingBox;
         }
 
+        /// <summary>
+        /// The box around the node in its own coordinates (with its children's when
+        /// <paramref name="includeChildren"/>, only of what is shown when <paramref name="visibleOnly"/>),
+        /// taken by <paramref name="transformation"/> (null: identity); null for no node or an empty box.
+        /// </summary>
+        public static IBoundingBox<V> GetBoundingBox<V>(ISceneNode<V> node, bool includeChildren, bool visibleOnly, ITransformation<V, double> transformation)
+            where V : struct, IVector<V, double>
+        {
+            if (node == null)
+            {
+                return null;
+            }
+            var local = node is SceneNode<V> sceneNode
+                ? sceneNode.GetLocalBoundingBox(includeChildren, visibleOnly)
+                : BoundsHelper.Transform(node.BoundingBox, node.InverseTransformation);
+            return BoundsHelper.Transform(local, transformation);
+        }
+
         /// <summary>The centre of the node's box in world coordinates (the origin of the node when it has no box).</summary>
         public static V GetCenterInWorldSpace<V>(this ISceneNode<V> node)
             where V : struct, IVector<V, double>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
@@ -13,11 +14,11 @@ namespace LorsaRa.Modelling.Scene.Nodes
     /// from its own coordinates to its parent's; the transformations compose down the tree to world
     /// coordinates (<see cref="GlobalTransformation"/>).
     /// </summary>
-    public interface ISceneNode<V> : ISceneItem, INotifyPropertyChanged, IHaveDynamicProperties, IChildren<ISceneNode<V>>
+    public interface ISceneNode<V> : ISceneItem, INotifyPropertyChanged, IHaveDynamicProperties, IChildren<ISceneNode<V>>, IParent<ISceneNode<V>>
         where V : struct, IVector<V, double>
     {
         /// <summary>The node whose <see cref="Children"/> hold this one; null for a root.</summary>
-        ISceneNode<V> Parent { get; }
+        new ISceneNode<V> Parent { get; }
 
         /// <summary>The child nodes; adding a node makes this node its parent.</summary>
         new SceneNodeCollection<V> Children { get; }

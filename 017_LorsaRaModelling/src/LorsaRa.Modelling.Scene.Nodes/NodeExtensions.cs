@@ -30,5 +30,12 @@ namespace LorsaRa.Modelling.Scene.Nodes
         {
             return Helper.Node(geometry, material);
         }
+
+        /// <summary>A node drawing <paramref name="geometry"/> with the view mode's default material.</summary>
+        public static GeometryNode<IGeometry<V>, V> CreateNode<V>(this IGeometry<V> geometry)
+            where V : struct, IVector<V, double>
+        {
+            return Helper.Node(geometry);
+        }
     }
 }

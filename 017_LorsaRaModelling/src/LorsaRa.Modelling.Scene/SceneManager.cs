@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -61,10 +62,10 @@ namespace LorsaRa.Modelling.Scene
         }
 
         /// <summary>The highlighted nodes (e.g. under the mouse).</summary>
-        public IList<ISceneNode<V>> HighlightedNodes { get; } = new List<ISceneNode<V>>();
+        public ObservableCollection<ISceneNode<V>> HighlightedNodes { get; } = new ObservableCollection<ISceneNode<V>>();
 
         /// <summary>The selected nodes.</summary>
-        public IList<ISceneNode<V>> SelectedNodes { get; } = new List<ISceneNode<V>>();
+        public ObservableCollection<ISceneNode<V>> SelectedNodes { get; } = new ObservableCollection<ISceneNode<V>>();
 
         /// <summary>
         /// Where picking starts: the nodes for which it is true are candidates (null: every node).

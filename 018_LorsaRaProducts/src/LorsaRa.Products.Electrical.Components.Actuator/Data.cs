@@ -5,14 +5,13 @@ using LorsaRa.Products.Specifications;
 namespace LorsaRa.Products.Electrical.Components.Actuator
 {
     /// <summary>
-    /// Base of the data of actuators: the shape, the shaft port and the overall dimensions
-    /// (negative when unknown).
+    /// Base of the data of actuators: the shape (<see cref="Components.Data"/>), the shaft port
+    /// and the overall dimensions (negative when unknown).
     /// </summary>
-    public abstract class Data : Specifications.Data
+    public abstract class Data : Components.Data
     {
         #region Fields
 
-        private ShapeDescription _shapeDescription;
         private PortData _shaftPortData = new PortData();
 
         #endregion
@@ -27,13 +26,6 @@ namespace LorsaRa.Products.Electrical.Components.Actuator
         #endregion
 
         #region Properties
-
-        /// <summary>The shape whose dimensions give the actuator's size.</summary>
-        public ShapeDescription ShapeDescription
-        {
-            get => _shapeDescription;
-            set => SetValue(nameof(ShapeDescription), !ReferenceEquals(value, _shapeDescription), value, ref _shapeDescription, true);
-        }
 
         /// <summary>The data of the shaft port.</summary>
         public PortData ShaftPortData
@@ -70,7 +62,7 @@ namespace LorsaRa.Products.Electrical.Components.Actuator
         protected override void OnSubChanged(object sender, EventArgs e, object data)
         {
             base.OnSubChanged(sender, e, data);
-            if (ReferenceEquals(sender, _shapeDescription) && NeedToUpdatePortRegions(LorsaRa.Common.Events.Helper.PropertyName(e)))
+            if (ReferenceEquals(sender, ShapeDescription) && NeedToUpdatePortRegions(LorsaRa.Common.Events.Helper.PropertyName(e)))
             {
                 UpdatePortRegions();
             }
@@ -79,16 +71,13 @@ namespace LorsaRa.Products.Electrical.Components.Actuator
         public override void Serialize(ISerializationData data)
         {
             base.Serialize(data);
-            data.AddReferenceType(_shapeDescription, nameof(ShapeDescription));
             data.AddReferenceType(_shaftPortData, nameof(ShaftPortData));
         }
 
         protected override object DoClone(object context)
         {
             var clone = (Data)base.DoClone(context);
-            clone._shapeDescription = LorsaRa.Common.Helper.CloneWithContext(_shapeDescription, context);
             clone._shaftPortData = LorsaRa.Common.Helper.CloneWithContext(_shaftPortData, context);
-            clone.RegisterSubChange(true, clone._shapeDescription, nameof(ShapeDescription));
             clone.RegisterSubChange(true, clone._shaftPortData, nameof(ShaftPortData));
             return clone;
         }
@@ -97,17 +86,14 @@ namespace LorsaRa.Products.Electrical.Components.Actuator
 
         #region Class Activator
 
-        public new abstract class Activator : Specifications.Data.Activator
+        public new abstract class Activator : Components.Data.Activator
         {
             public override void FillProperties(IDeserializationData data, object item)
             {
                 base.FillProperties(data, item);
                 var target = (Data)item;
-                target.RegisterSubChange(false, target._shapeDescription, nameof(ShapeDescription));
                 target.RegisterSubChange(false, target._shaftPortData, nameof(ShaftPortData));
-                target._shapeDescription = data.GetPropertyValue(nameof(ShapeDescription), null) as ShapeDescription;
                 target._shaftPortData = data.GetPropertyValue(nameof(ShaftPortData), null) as PortData ?? target._shaftPortData;
-                target.RegisterSubChange(true, target._shapeDescription, nameof(ShapeDescription));
                 target.RegisterSubChange(true, target._shaftPortData, nameof(ShaftPortData));
                 target.UpdatePortRegions();
             }

@@ -116,6 +116,15 @@ namespace LorsaRa.Products.Electrical.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Shape description.
+        /// </summary>
+        public static string Data_ShapeDescription {
+            get {
+                return ResourceManager.GetString("Data_ShapeDescription", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Electrical.
         /// </summary>
         public static string Group_Electrical {

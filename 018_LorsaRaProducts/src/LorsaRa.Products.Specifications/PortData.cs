@@ -77,6 +77,9 @@ namespace LorsaRa.Products.Specifications
             }
         }
 
+        /// <summary>A copy of the port data made within <paramref name="context"/>.</summary>
+        public PortData CloneWithContext(object context) => (PortData)DoClone(context);
+
         protected override object DoClone(object context)
         {
             var clone = (PortData)base.DoClone(context);

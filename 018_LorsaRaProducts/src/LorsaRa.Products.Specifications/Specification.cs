@@ -138,6 +138,16 @@ namespace LorsaRa.Products.Specifications
         public void SetState(string context, double state) => LorsaRa.Physics.Flows.Helper.SetState(this, context, state);
 
         /// <summary>
+        /// The operating state of <paramref name="owner"/> in the context; lets derived classes call
+        /// <see cref="LorsaRa.Physics.Flows.Helper.State"/> unqualified, which the instance
+        /// <see cref="State(string)"/> would otherwise hide.
+        /// </summary>
+        protected static double State(IHaveDynamicProperties owner, string context = null) => LorsaRa.Physics.Flows.Helper.State(owner, context);
+
+        /// <summary>Sets the operating state of <paramref name="owner"/> in the context.</summary>
+        protected static void SetState(IHaveDynamicProperties owner, string context, double state) => LorsaRa.Physics.Flows.Helper.SetState(owner, context, state);
+
+        /// <summary>
         /// Sets <paramref name="field"/> and reports the change when the value differs from the
         /// field's.
         /// </summary>

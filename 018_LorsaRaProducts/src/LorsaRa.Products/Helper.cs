@@ -57,7 +57,7 @@ namespace LorsaRa.Products
         public static readonly DynamicProperty ProducerProperty = Register<string>("Producer", null, true, "Product_Producer");
         public static readonly DynamicProperty MemoProperty = Register<string>("Memo", null, true, "Product_Memo");
         public static readonly DynamicProperty GroupsProperty = Register<Group[]>("Groups", null, true, "Product_Groups");
-        public static readonly DynamicProperty DataSheetsUrisProperty = Register<Uri[]>("DataSheetsUris", null, true, "Product_DataSheetsUris");
+        public static readonly DynamicProperty DataSheetsUrisProperty = Register<IMultiCulture<INamedUri>[]>("DataSheetsUris", null, true, "Product_DataSheetsUris");
 
         private static DynamicProperty Register<T>(string name, T defaultValue, bool isSerializable, string resourceKey)
         {
@@ -116,7 +116,7 @@ namespace LorsaRa.Products
         public static void SetImmediateRevolutions(this IHaveDynamicProperties owner, string context, double value) => owner.DP.SetValue(ImmediateRevolutionsProperty.ForContext(context), value);
 
         /// <summary>The addresses of the data sheets of the product; empty when it has none.</summary>
-        public static IEnumerable<Uri> DataSheetUris(this IHaveDynamicProperties owner) => owner.DP.Value<Uri[]>(DataSheetsUrisProperty) ?? Enumerable.Empty<Uri>();
+        public static IEnumerable<IMultiCulture<INamedUri>> DataSheetUris(this IHaveDynamicProperties owner) => owner.DP.Value<IMultiCulture<INamedUri>[]>(DataSheetsUrisProperty) ?? Enumerable.Empty<IMultiCulture<INamedUri>>();
 
         #endregion
 
@@ -316,6 +316,44 @@ namespace LorsaRa.Products
         public static IProperty SpecificationProperty(this IProperty property) =>
             LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(Product.SpecificationProperty, property);
 
+        /// <summary>
+        /// The property <paramref name="property"/> of the specification of the product held by
+        /// <paramref name="productProperty"/>, reached from the owner of that property.
+        /// </summary>
+        public static IProperty SpecificationProperty(this IProperty property, IProperty productProperty) =>
+            LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(productProperty, property.SpecificationProperty());
+
+        /// <summary>
+        /// The products whose ports lie on the connections that lead, in the flow direction, from
+        /// <paramref name="input"/> to <paramref name="output"/>, in flow order; the owners of the
+        /// two end ports only with <paramref name="includeEnds"/>. Empty when no chain joins them.
+        /// </summary>
+        public static IEnumerable<Product> ProductsBetweenPorts(this IConnectionPort input, IConnectionPort output, bool includeEnds)
+        {
+            var connections = input.ConnectionsBetweenPorts(output);
+            var products = new List<Product>();
+            if (connections == null)
+            {
+                return products;
+            }
+            var ports = new List<IConnectionPort> { input };
+            foreach (var connection in connections)
+            {
+                ports.Add(connection.Input);
+                ports.Add(connection.Output);
+            }
+            ports.Add(output);
+            foreach (var port in ports)
+            {
+                if (port?.Owner is Product product && !products.Contains(product)
+                    && (includeEnds || (!ReferenceEquals(product, input.Owner) && !ReferenceEquals(product, output.Owner))))
+                {
+                    products.Add(product);
+                }
+            }
+            return products;
+        }
+
         /// <summary>Clears the regulated product of the regulator <paramref name="regulator"/>.</summary>
         public static void UnsetRegulatedProduct(this Product regulator)
         {
@@ -364,6 +402,7 @@ namespace LorsaRa.Products
         {
             activators[typeof(Product).ToString()] = new Product.Activator();
             activators[typeof(PortData).ToString()] = new PortData.Activator();
+            activators[typeof(Specifications.Flows.PortData).ToString()] = new Specifications.Flows.PortData.Activator();
             activators[typeof(Specifications.ConnectionData).ToString()] = new Specifications.ConnectionData.Activator();
             activators[typeof(Specifications.Flows.PressureData).ToString()] = new Specifications.Flows.PressureData.Activator();
             activators[typeof(UniversalCompoundSpecification).ToString()] = new UniversalCompoundSpecification.Activator();

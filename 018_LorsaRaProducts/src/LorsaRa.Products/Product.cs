@@ -135,8 +135,21 @@ namespace LorsaRa.Products
         /// <summary>The value of <paramref name="property"/>; null (or an exception with <paramref name="throwIfNotSet"/>) when the product holds none.</summary>
         public object GetValue(DynamicProperty property, bool throwIfNotSet) => DP.GetValue(property, throwIfNotSet);
 
-        /// <summary>The value of <paramref name="property"/>, or null when the product holds none.</summary>
-        public object GetDynamicPropertyValue(DynamicProperty property) => DP.GetValue(property, false);
+        /// <summary>The value of <paramref name="property"/>, typed as the stored value; null when the product holds none.</summary>
+        public dynamic GetDynamicPropertyValue(DynamicProperty property) => DP.GetValue(property, false);
+
+        /// <summary>
+        /// True when the specification is a <typeparamref name="T"/> (the type of
+        /// <paramref name="typeSample"/>, e.g. <c>default(T)</c>) and a
+        /// <typeparamref name="TSpecification"/>; <paramref name="specification"/> is then the
+        /// specification, else null.
+        /// </summary>
+        public bool TypeIs<T, TSpecification>(T typeSample, out TSpecification specification)
+            where TSpecification : class
+        {
+            specification = Specification is T ? Specification as TSpecification : null;
+            return specification != null;
+        }
 
         /// <summary>Removes the value of <paramref name="property"/> and reports the change.</summary>
         public bool ClearValue(DynamicProperty property) => DP.ClearValue(property);
