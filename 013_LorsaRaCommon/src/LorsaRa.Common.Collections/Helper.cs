@@ -397,6 +397,13 @@ namespace LorsaRa.Common.Collections
             return owner.DP.Value<T>(property);
         }
 
+        /// <summary>The value of <paramref name="property"/> on the owner, typed at run time (for calls without a type argument).</summary>
+        public static dynamic Value(this IHaveDynamicProperties owner, DynamicProperty property)
+        {
+            ValidationHelper.ValidateNonNullArgument(owner, nameof(owner));
+            return owner.DP.GetValue(property);
+        }
+
         /// <summary>Sets the value of <paramref name="property"/> on the owner.</summary>
         public static void SetValue<T>(this IHaveDynamicProperties owner, DynamicProperty property, T value)
         {
