@@ -12,8 +12,6 @@ namespace AlvoNor.Core
 	using LorsaRa.Common.Connections;
 	using LorsaRa.Data;
 	using LorsaRa.Products;
-	using LorsaRa.Products.Catalogs;
-	using LorsaRa.Products.Collections;
 	using AlvoNor.Products;
 
 	/// <summary>

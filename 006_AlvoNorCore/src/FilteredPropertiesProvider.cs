@@ -5,17 +5,15 @@ namespace AlvoNor.Core
 	using System.Linq;
 	using LorsaRa.Common;
 	using LorsaRa.Common.Collections;
-	using LorsaRa.Common.Collections.DynamicProperty;
+	using static LorsaRa.Common.Collections.DynamicProperty;
 	using LorsaRa.Common.Connections;
 	using LorsaRa.Common.PropertyDefinitions;
 	using LorsaRa.Math.Connections;
 	using LorsaRa.Physics.Flows.Connections;
 	using LorsaRa.Physics.Noises;
 	using LorsaRa.Products;
-	using LorsaRa.Products.Collections;
-	using LorsaRa.Products.Helper;
+	using static LorsaRa.Products.Helper;
 	using LorsaRa.Products.HVAC.Components.Filter;
-	using LorsaRa.Products.HVAC.Units.DigiReg;
 	using LorsaRa.Products.HVAC.Units.Universal;
 
 	public class FilteredPropertiesProvider : FilteredAvailablePropertiesProvider

@@ -7,7 +7,7 @@ using LorsaRa.Common.Containments;
 using LorsaRa.Common.MVVM.Validation;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI;
+using static LorsaRa.Common.Qualities.SI;
 using LorsaRa.Data;
 using LorsaRa.Math.Connections;
 using LorsaRa.Math.Functions;

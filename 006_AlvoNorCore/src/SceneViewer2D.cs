@@ -6,17 +6,9 @@ using System.ComponentModel;
 
 using LorsaRa.Common;
 using LorsaRa.Common.Events;
-using LorsaRa.Common.Geometry;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Media;
-using LorsaRa.Common.Rendering;
-using LorsaRa.Common.Rendering.Rasters;
-using LorsaRa.Common.Commands;
 
 using LorsaRa.Data;
-using LorsaRa.Data.Rendering;
-using LorsaRa.Data.Rendering.Renderables;
-using LorsaRa.Data.Structures;
 
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
@@ -25,37 +17,15 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Structures;
 using LorsaRa.Modelling.Scene.Views;
-using LorsaRa.Modelling.Scene.Payloads;
-using LorsaRa.Modelling.Scene.Renderables;
-using LorsaRa.Modelling.Scene.Renderables.Primitives;
 using LorsaRa.Modelling.Scene.D2;
 
-using LorsaRa.Products.Graphs;
-using LorsaRa.Products.Graphs.Nodes;
-using LorsaRa.Products.Electrical.Units.Reporting;
-using LorsaRa.Products.Electrical.Units.Protection;
 
-using AlvoNor.Products.Graphs.Renderables;
-using AlvoNor.Products.Graphs.Renderables.Primitives;
-using AlvoNor.Products.Structures;
-using AlvoNor.Products.Graphs;
-using LorsaRa.Products.Graphs.Views;
-using AlvoNor.Products.Graphs.Views;
-using LorsaRa.Modelling.Scene.Nodes.Payloads;
 
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Units.Universal;
-using LorsaRa.Products.Electrical.Units.Cables;
-using LorsaRa.Products.Electrical.Units.Distribution;
-using LorsaRa.Products.Electrical.Units.Devices;
-using LorsaRa.Products.Electrical.Units.Machines;
 
-using LorsaRa.Products.Electrical.Subgroups;
-using LorsaRa.Products.Electrical.Subgroups.Scenes;
-using LorsaRa.Products.Electrical.Subgroups.Scenes.CommandEntities;
 
 namespace AlvoNor.Core
 {

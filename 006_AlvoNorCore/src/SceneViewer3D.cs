@@ -1,7 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Modelling.Scene.BoundingRegionConverter;
-using LorsaRa.Modelling.Scene.Configurators;
 using LorsaRa.Modelling.Scene.Nodes;
 using AlvoNor.Products;
 using System;

@@ -3,7 +3,6 @@ namespace AlvoNor.Core
     using LorsaRa.Common;
     using LorsaRa.Common.Documents;
     using LorsaRa.Common.MVVM;
-    using LorsaRa.Common.Persistence;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -10,7 +10,7 @@ using AlvoNor.Products;
 using LorsaRa.Math;
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Qualities.Units;
+using static LorsaRa.Common.Qualities.Units;
 using LorsaRa.Math.Functions.Interpolations;
 using AlvoNor.Products.FANselect;
 using LorsaRa.Products.Specifications;

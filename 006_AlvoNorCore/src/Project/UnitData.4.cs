@@ -12,7 +12,6 @@ using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.Regulators;
 using AlvoNor.Core.Notifications;
 using AlvoNor.Core.OemBat;
-using AlvoNor.Core.Project.Helpers;
 using AlvoNor.Products.G7.G1.ESU;
 using AlvoNor.Products.UU;
 using Product = LorsaRa.Products.Product;

@@ -7,9 +7,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.Events;
-using LorsaRa.Common.Sets;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.Connections;
@@ -19,13 +17,9 @@ using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Physics.Noises;
 using LorsaRa.Products;
-using LorsaRa.Products.Calculations;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Electrical.Specifications.Fuses;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Units.Universal;
-using LorsaRa.Products.Modelling;
-using AlvoNor.Core.DTO.Project;
 
 namespace AlvoNor.Core.Project
 {

@@ -10,9 +10,7 @@ namespace AlvoNor.Core.Report
     using LorsaRa.Physics.Flows.Connections;
     using LorsaRa.Products;
     using LorsaRa.Products.HVAC.Components.DirectEvaporator;
-    using AlvoNor.Core.Computation;
     using AlvoNor.Core.Project;
-    using LorsaRa.Products.Electrical.Components.CableConnector;
 
     /// <summary>
     /// Read-only report column holding the condensate mass flow between two ports for one context.

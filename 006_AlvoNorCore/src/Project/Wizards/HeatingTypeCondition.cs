@@ -1,7 +1,6 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Conditions.PropertyMatchCondition;
 using LorsaRa.Products;
 
 using AlvoNor.Core.Properties;

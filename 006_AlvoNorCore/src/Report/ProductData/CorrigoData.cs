@@ -2,12 +2,10 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.GenericControlUnit;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
 using AlvoNor.Products.G9.CORRIGO;
 using AlvoNor.Products.G9.CORRIGO.ElectricHeater;
-using AlvoNor.Products.G9.DIGIREG.RemoteControl;
 using System.Collections.Generic;
 using CORRIGO = AlvoNor.Products.G9.CORRIGO;
 

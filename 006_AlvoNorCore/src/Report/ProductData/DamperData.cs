@@ -2,7 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.GenericControlUnit;
 using LorsaRa.Products.HVAC.Components;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;

@@ -2,7 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.GenericControlUnit;
 using LorsaRa.Products.HVAC.Components.WaterMixingValve;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;

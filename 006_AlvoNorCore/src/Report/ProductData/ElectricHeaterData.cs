@@ -1,12 +1,10 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DataTypes;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.ElectricHeater;
 using AlvoNor.Core.Project;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DataTypes;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Fan;

@@ -1,6 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DataTypes;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Physics.Flows.Connections;

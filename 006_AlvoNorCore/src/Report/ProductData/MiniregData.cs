@@ -5,7 +5,6 @@ using LorsaRa.Common.Specifications;
 using LorsaRa.Data;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.WaterMixingValve;
-using AlvoNor.Core.DesignSteps;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Properties;
 using AlvoNor.Products;

@@ -8,7 +8,6 @@ using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using AlvoNor.Core.DataModel;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
 using AlvoNor.Products.G3.DuoventCompactRV2018;

@@ -9,7 +9,6 @@ using LorsaRa.Products.HVAC.Components.Cooler.Water;
 using LorsaRa.Physics.Flows.Characteristics.Cooling.Water;
 using LorsaRa.Physics.Flows.Connections;
 using AlvoNor.Core.Project;
-using AlvoNor.Core.Products;
 using AlvoNor.Products;
 
 namespace AlvoNor.Core.Report.ProductData;
