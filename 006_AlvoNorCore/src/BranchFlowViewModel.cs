@@ -1,4 +1,5 @@
 using LorsaRa.Common;
+using LorsaRa.Common.Collections;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.PropertyDefinitions;
 using AlvoNor.Core.Project;

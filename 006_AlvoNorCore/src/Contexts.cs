@@ -80,11 +80,11 @@ namespace AlvoNor.Core
           new MultiCultureContext<string>(SummerContextId,
             new ResourceValue<string>("Summer")),
           new MultiCultureContext<string>(WinterWithoutRecuperationContextId,
-            Helper.Invariant("WinterWithoutRecuperation")),
+            LorsaRa.Common.Collections.Helper.Invariant("WinterWithoutRecuperation")),
           new MultiCultureContext<string>(SummerWithoutRecuperationContextId,
-            Helper.Invariant("SummerWithoutRecuperation")),
+            LorsaRa.Common.Collections.Helper.Invariant("SummerWithoutRecuperation")),
           new MultiCultureContext<string>(WinterWithoutRecuperationAndDirectEvaporationId,
-            Helper.Invariant("WinterWithoutRecuperationAndDirectEvaporation")),
+            LorsaRa.Common.Collections.Helper.Invariant("WinterWithoutRecuperationAndDirectEvaporation")),
         };
 
       return contexts;

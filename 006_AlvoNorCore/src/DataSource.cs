@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
+using Data = LorsaRa.Data.Data;
 
 namespace AlvoNor.Core
 {

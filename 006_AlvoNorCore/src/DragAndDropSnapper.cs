@@ -17,7 +17,7 @@ using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Specifications;
-using static LorsaRa.Products.Specifications.UniversalCompoundSpecificationData;
+using ConnectionData = LorsaRa.Products.Specifications.UniversalCompoundSpecificationData.ConnectionData;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
 using System;
@@ -25,6 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Spec = LorsaRa.Products.HVAC.Units.Universal.Specification;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core
 {

@@ -5,7 +5,7 @@ namespace AlvoNor.Core
 	using System.Linq;
 	using LorsaRa.Common;
 	using LorsaRa.Common.Collections;
-	using static LorsaRa.Common.Collections.DynamicProperty;
+	using RegisteredProperty = LorsaRa.Common.Collections.DynamicProperty.RegisteredProperty;
 	using LorsaRa.Common.Connections;
 	using LorsaRa.Common.PropertyDefinitions;
 	using LorsaRa.Math.Connections;

@@ -286,7 +286,7 @@ namespace AlvoNor.Core
 			var backgroundMaterial = new LorsaRa.Modelling.Scene.Materials.CurveMaterial<Vector2>(1, new ColorBrush(LorsaRa.Common.Colors.Colors.Black), null, AlvoNor.Products.Helper.SurfaceMeshParametes2D);
 			var defaulMaterial = new LorsaRa.Modelling.Scene.Materials.SurfaceMaterial<Vector2>(SurfaceModes.Line, new ColorBrush(LorsaRa.Common.Colors.Colors.LightGray), Products.Helper.SurfaceMeshParametes2D, backgroundMaterial);
 			var textMaterial = new LorsaRa.Modelling.Scene.Materials.TextMaterial<Vector2>("Arial", 8, new ColorSRGB(0, 200, 0));
-			var sceneActivityMode = new SceneViewMode<Vector2>(defaulMaterial, textMaterial: textMaterial);
+			var sceneActivityMode = new LorsaRa.Modelling.Scene.SceneViewMode<Vector2>(defaulMaterial, textMaterial: textMaterial);
 			return sceneActivityMode;
 		}
 		/// <summary>
@@ -441,7 +441,7 @@ namespace AlvoNor.Core
 		/// <param name="output">The output.</param>
 		/// <param name="context">The context.</param>
 		/// <returns>System.Double.</returns>
-		public static double GetStaticPressureDrop(IConnectionPort input, IConnectionPort output, string context)
+		public static double GetStaticPressureDrop(this IConnectionPort input, IConnectionPort output, string context)
 		{
 			var inPress = GetStaticPressure(input, context, false);
 			var outPress = GetStaticPressure(output, context, false);
@@ -1128,7 +1128,7 @@ namespace AlvoNor.Core
 			}
 			var res = new ConditionGroup<Product>(LogicalMultaryOperators.And);
 			res.Children.Add(ProductContainerCondition.Instance);
-			res.Children.Add(new ProductSpecificationCondition(specifications: specifications));
+			res.Children.Add(new ProductSpecificationCondition(specifications: specifications.ToArray()));
 			res.Children.Add(new LorsaRa.Common.Conditions.PredicateCondition<Product>(p =>
 			{
 
@@ -1471,7 +1471,7 @@ namespace AlvoNor.Core
 		/// <param name="forTooltip">if set to <c>true</c> [for tooltip].</param>
 		/// <returns>System.String.</returns>
 		/// <exception cref="System.ArgumentNullException">unitData</exception>
-		public static string GetProductDescription(UnitData unitData, Product product, string context, bool forTooltip = false)
+		public static string GetProductDescription(this UnitData unitData, Product product, string context, bool forTooltip = false)
 		{
 			ValidationHelper.ValidateNonNullArgument(unitData, "unitData");
 			if (product == null)
@@ -1707,7 +1707,7 @@ namespace AlvoNor.Core
 		/// </summary>
 		/// <param name="branch">The branch.</param>
 		/// <returns>LorsaRa.Common.Colors.IColor.</returns>
-		public static IColor GetBranchBrush(Branch branch)
+		public static IColor GetBranchBrush(this Branch branch)
 		{
 			if (branch == null)
 			{

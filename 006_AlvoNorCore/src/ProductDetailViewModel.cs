@@ -24,6 +24,7 @@ using PressureCharacteristic = LorsaRa.Physics.Flows.Characteristics.Pressure.IC
 using PressureProcessor = LorsaRa.Physics.Flows.Characteristics.Pressure.Processor;
 using RecuperationProcessor = LorsaRa.Physics.Flows.Characteristics.Recuperation.Processor;
 using WaterMixingValveSpecification = LorsaRa.Products.HVAC.Components.WaterMixingValve.Specification;
+using GraphCharacteristic = LorsaRa.Physics.Flows.Characteristics.Heating.Electric.GraphCharacteristic;
 namespace AlvoNor.Core
 {
 

@@ -48,7 +48,7 @@ public class SpecificationTypeComparer : IComparer<Product>
 
         // The cast picks the common ISpecification Name, since the product interface shares the
         // name ISpecification.
-        c = ((LorsaRa.Common.Specifications.ISpecification)xs).Name.CompareTo(((LorsaRa.Common.Specifications.ISpecification)ys).Name);
+        c = ((LorsaRa.Products.Specifications.ISpecification)xs).Name.CompareTo(((LorsaRa.Products.Specifications.ISpecification)ys).Name);
 
         if(c != 0)
         {

@@ -15,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using LorsaRa = AlvoNor.Products.Properties.Resources;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core
 {
@@ -304,7 +304,7 @@ namespace AlvoNor.Core
                     {
                         tooltip = "InputOutput";
                         branch = null;
-                        branchName = LorsaRa.Inlet + ", " + LorsaRa.Outlet;
+                        branchName = AlvoNor.Products.Properties.Resources.Inlet + ", " + AlvoNor.Products.Properties.Resources.Outlet;
                     }
 
                     // Arguments are passed in constructor order (branchName, name, tooltip), so

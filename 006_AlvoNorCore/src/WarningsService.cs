@@ -395,7 +395,7 @@ namespace AlvoNor.Core
                         contextId = Contexts.WinterContextId;
                     }
 
-                    string contextName = unit.Contexts.First(c => c.Id == contextId).Name;
+                    var contextName = unit.Contexts.First(c => c.Id == contextId).Name;
 
                     // These unit families use the 2018 limit text; every other unit uses the 2016
                     // text.

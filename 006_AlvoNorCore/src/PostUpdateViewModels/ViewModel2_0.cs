@@ -100,7 +100,7 @@ namespace AlvoNor.Core.PostUpdateViewModels
 		protected override void InitCommands()
 		{
 			// Closing only navigates back; nothing is saved or remembered here.
-			Helper.AddCloseCommand(Commands, OnClose);
+			LorsaRa.Common.MVVM.Helper.AddCloseCommand(Commands, OnClose);
 		}
 		//======================================================
 		private void OnClose()

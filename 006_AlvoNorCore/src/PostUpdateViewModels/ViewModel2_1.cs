@@ -113,7 +113,7 @@ namespace AlvoNor.Core.PostUpdateViewModels
 		protected override void InitCommands()
 		{
 			// The close command only returns to the previous view.
-			Helper.AddCloseCommand(Commands, OnClose);
+			LorsaRa.Common.MVVM.Helper.AddCloseCommand(Commands, OnClose);
 		}
 		//======================================================
 		private void OnClose()

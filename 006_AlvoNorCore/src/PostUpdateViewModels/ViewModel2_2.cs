@@ -134,7 +134,7 @@ namespace AlvoNor.Core.PostUpdateViewModels
         /// </summary>
         protected override void InitCommands()
         {
-            Helper.AddCloseCommand(Commands, OnClose, null);
+            LorsaRa.Common.MVVM.Helper.AddCloseCommand(Commands, OnClose, null);
         }
 
         /// <summary>

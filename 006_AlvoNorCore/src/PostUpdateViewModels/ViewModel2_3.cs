@@ -115,7 +115,7 @@ namespace AlvoNor.Core.PostUpdateViewModels
         /// </summary>
         protected override void InitCommands()
         {
-            Helper.AddCloseCommand(Commands, OnClose, null);
+            LorsaRa.Common.MVVM.Helper.AddCloseCommand(Commands, OnClose, null);
         }
 
         void OnClose()

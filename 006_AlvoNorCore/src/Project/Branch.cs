@@ -37,6 +37,8 @@ using LorsaRa.Physics.Noises;
 using AlvoNor.Core.Properties;
 using static System.Math;
 using ICharacteristic = LorsaRa.Physics.Flows.Characteristics.Pressure.ICharacteristic;
+using GraphCharacteristic = LorsaRa.Physics.Flows.Characteristics.GraphCharacteristic;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core.Project
 {
@@ -2099,7 +2101,7 @@ namespace AlvoNor.Core.Project
             {
               Double oldValue = regulator.State(contextId);
               double state2 = 0.0;
-              forceRegulatorOff = heaterRegulator.ComputeState(flow, RequestedOutputTemperature, heaterData.Characteristic as LorsaRa.Physics.Flows.Characteristics.Heating.Electric.ICharacteristic, contextId, ref state2);
+              forceRegulatorOff = heaterRegulator.ComputeState(flow, RequestedOutputTemperature, heaterData.Characteristic as LorsaRa.Physics.Flows.Characteristics.Heating.Electric.ICharacteristic, contextId, out state2);
               // The result is true when any regulator state moved by more than 1e-6. Callers can
               // use this to decide whether another pass is needed.
               state |= !DoubleHelper.Equal(oldValue, state2, 1E-6);
@@ -2324,7 +2326,7 @@ namespace AlvoNor.Core.Project
           IInterval<double> domainOfCharacteristic = pressureCharacteristic?.Domain as IInterval<double>;
 
           domain.Set(Math.Max(domain.FromValue, domainOfCharacteristic.FromValue), true,
-                     Math.Min(domain.ToValue, domainOfCharacteristic.ToValue), true, true);
+                     Math.Min(domain.ToValue, domainOfCharacteristic.ToValue), true);
         }
       }
 
@@ -2351,7 +2353,7 @@ namespace AlvoNor.Core.Project
           if (volumeFlowInterval != null)
           {
             domain.Set(Math.Max(domain.FromValue, volumeFlowInterval.FromValue), true,
-                       Math.Min(domain.ToValue, volumeFlowInterval.ToValue), true, true);
+                       Math.Min(domain.ToValue, volumeFlowInterval.ToValue), true);
           }
         }
       }

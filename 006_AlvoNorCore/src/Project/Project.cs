@@ -13,10 +13,12 @@ using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Core.Report;
+using ProductData = AlvoNor.Core.Report.ProductData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Project
 {

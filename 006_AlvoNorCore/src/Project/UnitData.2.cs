@@ -60,6 +60,7 @@ using WaterCoolerSpecification = LorsaRa.Products.HVAC.Components.Cooler.Water.S
 using FlangeConnectorSpecification = LorsaRa.Products.HVAC.Components.FlangeConnector.Specification;
 using DamperSpecification = LorsaRa.Products.HVAC.Components.Damper.Specification;
 using static AlvoNor.Products.Helper;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
 namespace AlvoNor.Core.Project
 {
@@ -195,7 +196,7 @@ namespace AlvoNor.Core.Project
                 {
                     // A missing info entry leaves info null, and the text then ends in an empty
                     // suffix after the dash.
-                    Helper.InfoDictionary.TryGetValue(placement.ToString(), out var info);
+                    Helper.InfoDictionary.TryGetValue(placement.ToString(), out object info);
                     return new[] { $"{AlvoNor.Products.Properties.Resources.RegulatorPlacement}: {placement} - {info}" };
                 }
 
@@ -555,9 +556,9 @@ namespace AlvoNor.Core.Project
             }
         }
 
-        public INoise WinterAmbienceNoise => GetAmbienceNoise(Contexts.WinterContextId);
+        public INoise WinterAmbienceNoise => GetAmbienceNoise(Core.Contexts.WinterContextId);
 
-        public INoise SummerAmbienceNoise => GetAmbienceNoise(Contexts.SummerContextId);
+        public INoise SummerAmbienceNoise => GetAmbienceNoise(Core.Contexts.SummerContextId);
 
         public INoise CasingNoise => AmbienceNoisePressure;
 

@@ -299,17 +299,17 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
             if (regulator != null)
             {
                 IEnumerable<IMultiCulture<INamedUri>> dataSheets = null;
-                if (regulator.Specification is DIGIREG.Specification)
+                if (regulator.Specification is AlvoNor.Products.G9.DIGIREG.Specification)
                 {
-                    dataSheets = (regulator.Specification as DIGIREG.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.DIGIREG.Specification).Data.ControlUnit.DataSheetUris();
                 }
-                else if (regulator.Specification is MINIREG.Specification)
+                else if (regulator.Specification is AlvoNor.Products.G9.MINIREG.Specification)
                 {
-                    dataSheets = (regulator.Specification as MINIREG.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.MINIREG.Specification).Data.ControlUnit.DataSheetUris();
                 }
-                else if (regulator.Specification is CORRIGO.Specification)
+                else if (regulator.Specification is AlvoNor.Products.G9.CORRIGO.Specification)
                 {
-                    dataSheets = (regulator.Specification as CORRIGO.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.CORRIGO.Specification).Data.ControlUnit.DataSheetUris();
                 }
 
                 if (dataSheets != null)
@@ -331,7 +331,7 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 
         // These units also contribute every .png data sheet of the unit itself, on top of any
         // regulator diagrams found above.
-        if (unitWithRegulator is DOMEO210FL.Specification or IDEO450.Specification or EHR325.Specification)
+        if (unitWithRegulator is AlvoNor.Products.G3.DOMEO210FL.Specification or AlvoNor.Products.G3.IDEO450.Specification or AlvoNor.Products.G3.EHR325.Specification)
         {
             var dataSheets = hvacUnit.DataSheetUris();
             if (dataSheets != null)
@@ -353,12 +353,12 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
                 }
             }
         }
-        else if (unitWithRegulator is EHR140.Specification)
+        else if (unitWithRegulator is AlvoNor.Products.G3.EHR140.Specification)
         {
             var dataSheets = hvacUnit.DataSheetUris();
             // The EHR140 scheme depends on the remote-controller setting: a remote unit takes
             // sheets ending "Scheme.png", otherwise "SchemeWired.png".
-            string fileEnd = (unitWithRegulator as EHR140.Specification).Data.UseRemoteControler
+            string fileEnd = (unitWithRegulator as AlvoNor.Products.G3.EHR140.Specification).Data.UseRemoteControler
                 ? "Scheme.png"
                 : "SchemeWired.png";
             if (dataSheets != null)
@@ -408,9 +408,9 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
         }
 
         IEnumerable<IMultiCulture<INamedUri>> dataSheets = null;
-        if (regulator.Specification is DIGIREG.Specification)
+        if (regulator.Specification is AlvoNor.Products.G9.DIGIREG.Specification)
         {
-            dataSheets = (regulator.Specification as DIGIREG.Specification)?.Data?.ControlUnit?.
+            dataSheets = (regulator.Specification as AlvoNor.Products.G9.DIGIREG.Specification)?.Data?.ControlUnit?.
                 DataSheetUris();
         }
 

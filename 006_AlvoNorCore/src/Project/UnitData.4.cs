@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;

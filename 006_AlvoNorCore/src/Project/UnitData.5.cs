@@ -40,6 +40,7 @@ using AlvoNor.Core;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Report.ProductData;
 using AlvoNor.Core.Notifications;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core.Project
 {
@@ -295,7 +296,7 @@ namespace AlvoNor.Core.Project
 			}
 
 			// regenerate warnings first before we regenerate texts
-			this.WarningsService.RegenerateWarnings(this);
+			WarningsService.RegenerateWarnings(this);
 
 			// regenerate description
 			this.RegenerateDescription();

@@ -39,6 +39,7 @@ using Helper = LorsaRa.Physics.Flows.Connections.Helper;
 using LorsaRa.Common.Specifications;
 using System.Collections;
 using System.Runtime.CompilerServices;
+using Type = System.Type;
 
 
 namespace AlvoNor.Core.Project

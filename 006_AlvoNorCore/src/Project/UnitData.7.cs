@@ -20,6 +20,7 @@ using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Units.Universal;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Project
 {

@@ -10,7 +10,6 @@ using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI.Attributes;
 using static LorsaRa.Common.Qualities.SI.Base;
 using static LorsaRa.Common.Qualities.SI.Prefixes;
 using LorsaRa.Common.XML;

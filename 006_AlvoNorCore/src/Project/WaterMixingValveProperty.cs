@@ -5,6 +5,7 @@ using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Regulators;
 using AlvoNor.Products;
+using Specification = LorsaRa.Products.HVAC.Units.Universal.Specification;
 
 namespace AlvoNor.Core.Project
 {
@@ -69,7 +70,7 @@ namespace AlvoNor.Core.Project
                     // connected, so the coil never holds two valves at once.
                     Products.Helper.RemoveComponent(_unitSpecification,
                         existingItem as Product, false);
-                    ((Owner.Specification as ISpecificationWithRegulator).Regulator = null);
+                    (Owner.Specification as ISpecificationWithRegulator).Regulator = null;
                 }
 
                 // Any value that is not a Product, null included, only clears the valve.
@@ -163,7 +164,7 @@ namespace AlvoNor.Core.Project
                 {
                     Products.Helper.RemoveComponent(_unitSpecification,
                         existingItem as Product, false);
-                    ((Owner.Specification as ISpecificationWithRegulator).Regulator = null);
+                    (Owner.Specification as ISpecificationWithRegulator).Regulator = null;
                     changed = true;
                 }
 

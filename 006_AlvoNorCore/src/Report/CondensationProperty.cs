@@ -34,12 +34,12 @@ namespace AlvoNor.Core.Report
             PropertiesNameComparer.Instance.PropertyMap[this.Name] = 10;
             var metaData = this.Metadata;
 
-            Metadata.Name.SetValue(metaData, new ResourceValue<string>("Condensation"));
-            Metadata.Quality.SetValue(metaData, Units.KilogramPerSecond);
-            Metadata.DisplayQuality.SetValue(metaData, Units.KilogramPerHour);
-            Metadata.Group[metaData] = LorsaRa.Common.Properties.Resources.Group_Technical;
-            Metadata.IsReadOnly[metaData] = true;
-            Metadata.NumberFormat[metaData] = "F1";
+            LorsaRa.Common.Metadata.Name.SetValue(metaData, new ResourceValue<string>("Condensation"));
+            LorsaRa.Common.Metadata.Quality.SetValue(metaData, Units.KilogramPerSecond);
+            LorsaRa.Common.Metadata.DisplayQuality.SetValue(metaData, Units.KilogramPerHour);
+            LorsaRa.Common.Metadata.Group[metaData] = LorsaRa.Common.Properties.Resources.Group_Technical;
+            LorsaRa.Common.Metadata.IsReadOnly[metaData] = true;
+            LorsaRa.Common.Metadata.NumberFormat[metaData] = "F1";
         }
 
         protected override object GetDefaultValue(object owner)
@@ -55,7 +55,7 @@ namespace AlvoNor.Core.Report
         protected override bool GetValue(object owner, out object value, bool throwExceptionIfNotFound)
         {
             // Recomputed on every read from the current port flows, and the owner is ignored.
-            value = Helper.Condesation(this._inputPort, this._outputPort, this._context);
+            value = AlvoNor.Core.Helper.Condesation(this._inputPort, this._outputPort, this._context);
             return true;
         }
 

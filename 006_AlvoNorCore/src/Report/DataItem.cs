@@ -11,7 +11,7 @@ namespace AlvoNor.Core.Report
     {
         #region Constructor
 
-        public DataItem(string dataTemplateId, string name, Project.Project project, UnitData unitData)
+        public DataItem(string dataTemplateId, string name, Project.Project project, UnitData unitData = null)
         {
             ValidationHelper.ValidateNonNullOrEmptyArgument(dataTemplateId, "dataTemplateId");
             ValidationHelper.ValidateNonNullArgument(project, "project");

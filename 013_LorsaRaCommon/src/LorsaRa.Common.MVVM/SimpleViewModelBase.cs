@@ -149,9 +149,9 @@ namespace LorsaRa.Common.MVVM
             FocusRequested?.Invoke(this, EventArgs.Empty);
         }
 
-        public void NavigateBack(bool? result = null)
+        public void NavigateBack(bool? isSuccessful = null)
         {
-            NavigateBackRequested?.Invoke(this, new ValueEventArgs<bool?>(result));
+            NavigateBackRequested?.Invoke(this, new ValueEventArgs<bool?>(isSuccessful));
         }
 
         protected abstract void InitCommands();

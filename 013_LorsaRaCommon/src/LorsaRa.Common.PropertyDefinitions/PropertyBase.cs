@@ -104,6 +104,9 @@ namespace LorsaRa.Common.PropertyDefinitions
             set => InContext(context).SetValue(owner, value);
         }
 
+        /// <summary>The value of <paramref name="owner"/>, or <paramref name="defaultValue"/> when it has none (as 006 reads flow limits).</summary>
+        public object this[object owner, object defaultValue] => TryGetValue(owner, out object value) ? value : defaultValue;
+
         /// <summary>The property that reads and writes the values of <paramref name="context"/>; this one by default.</summary>
         protected virtual IProperty InContext(string context) => this;
 

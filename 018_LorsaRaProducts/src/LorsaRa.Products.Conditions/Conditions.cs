@@ -1,3 +1,4 @@
+using LorsaRa.Common.Connections;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.XML;
 
@@ -97,5 +98,21 @@ namespace LorsaRa.Products.Conditions
         {
             public override object CreateObject(IDeserializationData data) => new ProductContainerCondition();
         }
+    }
+
+    /// <summary>
+    /// Accepts the products whose ports satisfy a condition on ports (as 006 wraps the flow
+    /// conditions of its wizards, a FlowConditionGroup).
+    /// </summary>
+    public class PortProviderCondition : Condition<Product>
+    {
+        public PortProviderCondition(ICondition<IEnumerable<IConnectionPort>> portCondition)
+        {
+            PortCondition = portCondition;
+        }
+
+        public ICondition<IEnumerable<IConnectionPort>> PortCondition { get; }
+
+        public override bool IsSatisfied(Product item) => item != null && (PortCondition == null || PortCondition.IsSatisfied(item.Ports()));
     }
 }

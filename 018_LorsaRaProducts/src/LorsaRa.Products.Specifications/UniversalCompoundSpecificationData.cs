@@ -157,10 +157,10 @@ namespace LorsaRa.Products.Specifications
             public bool IsSingleton => _outputProduct == null;
 
             /// <summary>The product the flow leaves (the only product of a singleton).</summary>
-            public Product InputProduct => _inputProduct;
+            public Product InputProduct { get => _inputProduct; set { _inputProduct = value; _inputProductPort = null; } }
 
             /// <summary>The product the flow enters; null for a singleton.</summary>
-            public Product OutputProduct => _outputProduct;
+            public Product OutputProduct { get => _outputProduct; set { _outputProduct = value; _outputProductPort = null; } }
 
             /// <summary>The port of <see cref="InputProduct"/>, found among its ports by identifier.</summary>
             public IConnectionPort InputProductPort => _inputProductPort = FindPort(_inputProduct, _inputProductPort, _inputProductPortId);
@@ -169,10 +169,10 @@ namespace LorsaRa.Products.Specifications
             public IConnectionPort OutputProductPort => _outputProductPort = FindPort(_outputProduct, _outputProductPort, _outputProductPortId);
 
             /// <summary>The identifier of <see cref="InputProductPort"/>.</summary>
-            public Guid InputProductPortId => _inputProductPort?.Id ?? _inputProductPortId;
+            public Guid InputProductPortId { get => _inputProductPort?.Id ?? _inputProductPortId; set { _inputProductPortId = value; _inputProductPort = null; } }
 
             /// <summary>The identifier of <see cref="OutputProductPort"/>.</summary>
-            public Guid OutputProductPortId => _outputProductPort?.Id ?? _outputProductPortId;
+            public Guid OutputProductPortId { get => _outputProductPort?.Id ?? _outputProductPortId; set { _outputProductPortId = value; _outputProductPort = null; } }
 
             /// <summary>The products of the join.</summary>
             public IEnumerable<Product> Products

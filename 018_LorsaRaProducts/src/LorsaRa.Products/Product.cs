@@ -263,6 +263,20 @@ namespace LorsaRa.Products
 
         public override string ToString() => Type?.Current ?? base.ToString();
 
+        /// <summary>
+        /// Orders products by their type (the catalogue model), then by number; 0 for the same
+        /// model, as 006 compares a candidate regulator with the one it replaces.
+        /// </summary>
+        public int CompareTo(Product other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+            int c = string.CompareOrdinal(Type?.Value, other.Type?.Value);
+            return c != 0 ? c : string.CompareOrdinal(Number, other.Number);
+        }
+
         #endregion
 
         #region Class ContentList

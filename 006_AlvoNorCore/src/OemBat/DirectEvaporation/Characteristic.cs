@@ -7,7 +7,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.DirectEvaporation;
 
-using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty<LorsaRa.Common.Collections.IHaveDynamicProperties>;
 
 namespace AlvoNor.Core.OemBat.DirectEvaporation
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using LorsaRa.Common.Collections;
 using LorsaRa.Products;
 using AlvoNor.Core.Properties;
 

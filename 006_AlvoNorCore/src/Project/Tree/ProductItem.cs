@@ -3,6 +3,7 @@ using LorsaRa.Common.Events;
 using LorsaRa.Products;
 using System;
 using System.ComponentModel;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Project.Tree
 {

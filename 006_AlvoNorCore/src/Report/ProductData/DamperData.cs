@@ -12,6 +12,7 @@ using System.Linq;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Events;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Report.ProductData
 {

@@ -120,7 +120,7 @@ namespace AlvoNor.Core.Report.ProductData
 		/// <summary>
 		/// Gets humidity data.
 		/// </summary>
-		public System.Collections.Generic.IEnumerable<AlvoNor.Core.Report.ProductData.HumidityLine> HumidityData => GetHumidityData(Context);
+		public System.Collections.Generic.IEnumerable<AlvoNor.Core.HumidityLine> HumidityData => GetHumidityData(Context);
 
 		/// <summary>
 		/// Gets report liquid temperature.
@@ -138,7 +138,7 @@ namespace AlvoNor.Core.Report.ProductData
 		/// <returns>
 		/// Returns humidity data.
 		/// </returns>
-		public System.Collections.Generic.IEnumerable<AlvoNor.Core.Report.ProductData.HumidityLine> GetHumidityData(string contextId)
+		public System.Collections.Generic.IEnumerable<AlvoNor.Core.HumidityLine> GetHumidityData(string contextId)
 		{
 			// While the air flow is invalid the sequence is empty, and the humidity chart gets no
 			// line.

@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Linq;
 using DesignProductHelper = AlvoNor.Products.Helper;
 using ProductHelper = LorsaRa.Products.Helper;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Report.ProductData
 {

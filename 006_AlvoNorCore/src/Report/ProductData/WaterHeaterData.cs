@@ -18,6 +18,7 @@ using AlvoNor.Core.Project;
 using AlvoNor.Core.Properties;
 using AlvoNor.Products;
 using AlvoNor.Service.Common;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Report.ProductData
 {

@@ -19,7 +19,7 @@ namespace AlvoNor.Core.Report.ProductData
 			get
 			{
 				// Returns null when the specification is of another type or has no pump.
-				LorsaRa.Products.Product pump = (Value.Specification as WaterMixingValve.Specification)?.Pump;
+				LorsaRa.Products.Product pump = (Value.Specification as LorsaRa.Products.HVAC.Components.WaterMixingValve.Specification)?.Pump;
 				return pump?.Type.CurrentOrDefault();
 			}
 		}

@@ -5,7 +5,6 @@ using AlvoNor.Service.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 
-using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty<LorsaRa.Common.Collections.IHaveDynamicProperties>;
 
 namespace AlvoNor.Core.OemBat.Heating.Water
 {

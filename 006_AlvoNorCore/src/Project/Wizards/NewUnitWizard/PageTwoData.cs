@@ -28,6 +28,7 @@ using LorsaRa.Products.Conditions;
 using LorsaRa.Products.HVAC.Components;
 using AlvoNor.Core.Properties;
 using AlvoNor.Products;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 {
@@ -213,7 +214,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			_productProperties.Add(LorsaRa.Products.Helper.HeightProperty.Property);
 			_productProperties.Add(LorsaRa.Products.Helper.DepthProperty.Property);
 			_project = project;
-			base.DataSource = DataSource.Instance;
+			base.DataSource = AlvoNor.Core.DataSource.Instance;
 			// This temporary predicate ignores validation, tooltip, flow and text changes during
 			// construction. Line 243 replaces it with one that skips only tooltip changes.
 			base.SkipConditionChangePredicate = (string propertyName) => propertyName.EndsWith("IsValid") || propertyName.EndsWith("ToolTip") || propertyName.Contains(".Flow") || propertyName.EndsWith(".Text");
@@ -790,7 +791,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 				FiltrationCondition.G4 = false;
 				FiltrationCondition.F5 = false;
 				FiltrationCondition.F7 = true;
-				DataSource.Instance.CurrentOptions.UnitType = UnitType.SummerWinterUnit;
+				AlvoNor.Core.DataSource.Instance.CurrentOptions.UnitType = UnitType.SummerWinterUnit;
 				break;
 			case Category.RecuperationUnit:
 				if (!(base.Comparer is CompoundComparer))
@@ -804,15 +805,15 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 				FiltrationCondition.G4 = true;
 				FiltrationCondition.F5 = false;
 				FiltrationCondition.F7 = false;
-				DataSource.Instance.CurrentOptions.UnitType = UnitType.RecirculationUnit;
-				DataSource.Instance.CurrentOptions.RemoteControler = false;
+				AlvoNor.Core.DataSource.Instance.CurrentOptions.UnitType = UnitType.RecirculationUnit;
+				AlvoNor.Core.DataSource.Instance.CurrentOptions.RemoteControler = false;
 				break;
 			case Category.ResidencyRecuperationUnit:
 				if (!(base.Comparer is ProductMaxFlowComparer))
 				{
 					base.Comparer = new ProductMaxFlowComparer();
 				}
-				DataSource.Instance.CurrentOptions.UnitType = UnitType.RecirculationUnit;
+				AlvoNor.Core.DataSource.Instance.CurrentOptions.UnitType = UnitType.RecirculationUnit;
 				break;
 			case Category.Catalog:
 				base.Comparer = SpecificationTypeComparer.Instance;
