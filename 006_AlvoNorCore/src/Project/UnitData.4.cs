@@ -425,6 +425,53 @@ namespace AlvoNor.Core.Project
 
         #endregion
 
+        #region Siphon handling
+
+        /// <summary>
+        /// Keeps the siphons the unit asks for (a type and a count each, see
+        /// <see cref="AlvoNor.Products.ISpecificationWithSiphon.RequiredSiphons"/>) among the
+        /// accessories. When the siphons present differ, they are removed and the required ones
+        /// are taken from the catalogue and added, marked as generated; a unit that asks for none
+        /// keeps none. It returns true if the design changed.
+        /// </summary>
+        public bool EnsureSiphon()
+        {
+            Tuple<string, int>[] requiredSiphons = (HVACUnit?.Specification as AlvoNor.Products.ISpecificationWithSiphon)?.RequiredSiphons ?? Array.Empty<Tuple<string, int>>();
+            Product[] existingSiphons = Accessories.Where(c => c.Specification is AlvoNor.Products.G8.G4.Siphon.Specification).ToArray();
+
+            var requiredTypes = requiredSiphons.SelectMany(s => Enumerable.Repeat(s.Item1, s.Item2)).OrderBy(t => t, StringComparer.Ordinal);
+            if (requiredTypes.SequenceEqual(existingSiphons.Select(s => s.Type?.Value).OrderBy(t => t, StringComparer.Ordinal)))
+            {
+                return false;
+            }
+
+            bool success = false;
+            foreach (Product siphon in existingSiphons)
+            {
+                success |= Helper.RemoveComponent(this, siphon, false);
+            }
+
+            foreach (Tuple<string, int> requiredSiphon in requiredSiphons)
+            {
+                Product catalogueSiphon = DataSource.Instance?.Query<Product>().AsEnumerable().FirstOrDefault(p => p.Specification is AlvoNor.Products.G8.G4.Siphon.Specification && p.Type?.Value == requiredSiphon.Item1);
+                for (int i = 0; catalogueSiphon != null && i < requiredSiphon.Item2; i++)
+                {
+                    Product newSiphon = catalogueSiphon.Clone();
+                    newSiphon.SetValueFast(AlvoNor.Products.Helper.IsGeneratedComponentProperty, true);
+                    success |= Helper.InsertComponent(Specification, null, newSiphon, false) != null;
+                }
+            }
+
+            if (success)
+            {
+                Specification.Set(Specification.Owner, true);
+            }
+
+            return success;
+        }
+
+        #endregion
+
         #region Condensation unit handling
 
         /// <summary>

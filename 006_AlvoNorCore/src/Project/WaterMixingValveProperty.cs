@@ -106,7 +106,7 @@ namespace AlvoNor.Core.Project
         {
             if (owner == Owner)
             {
-                var connections = _unitSpecification.Data.ProductConnectionData(Owner, null);
+                var connections = _unitSpecification.Data.ProductConnectionData(Owner);
                 if (connections != null)
                 {
                     foreach (var connection in connections)

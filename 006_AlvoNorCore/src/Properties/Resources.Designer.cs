@@ -391,6 +391,13 @@ namespace AlvoNor.Core.Properties
                 return ResourceManager.GetString("ConfirmClickUninstallation", resourceCulture);
             }
         }
+        public static string ConstructionDesign
+        {
+            get
+            {
+                return ResourceManager.GetString("ConstructionDesign", resourceCulture);
+            }
+        }
         public static string ConstructionDoesNotAffectSelection
         {
             get
@@ -494,6 +501,13 @@ namespace AlvoNor.Core.Properties
             get
             {
                 return ResourceManager.GetString("DefaultUnitName", resourceCulture);
+            }
+        }
+        public static string Digireg_MainBreakerType
+        {
+            get
+            {
+                return ResourceManager.GetString("Digireg_MainBreakerType", resourceCulture);
             }
         }
         public static string Dimensions
@@ -704,6 +718,13 @@ namespace AlvoNor.Core.Properties
             get
             {
                 return ResourceManager.GetString("ElectricHeating", resourceCulture);
+            }
+        }
+        public static string Group_Dimensions
+        {
+            get
+            {
+                return ResourceManager.GetString("Group_Dimensions", resourceCulture);
             }
         }
         public static string RallavelProjects
@@ -3266,6 +3287,13 @@ namespace AlvoNor.Core.Properties
             get
             {
                 return ResourceManager.GetString("WaterWithPropylenGlycol", resourceCulture);
+            }
+        }
+        public static string Weight
+        {
+            get
+            {
+                return ResourceManager.GetString("Weight", resourceCulture);
             }
         }
         public static string WeightWithRoof
