@@ -32,6 +32,13 @@ namespace AlvoNor.Core
     /// </summary>
     public static DeploymentManager Instance;
 
+    /// <summary>
+    /// Base address of the update server; each application has its folder below it. It is a
+    /// setting: the environment variable ALVONOR_UPDATE_SERVER overrides the default (for tries,
+    /// e.g. stubs/UpdateServer on this machine). Read when a manager is created.
+    /// </summary>
+    public static string UpdateServerAddress { get; set; } = Environment.GetEnvironmentVariable("ALVONOR_UPDATE_SERVER") ?? "https://installations.lorsara.cz/";
+
     #region fields
 
     private StringBuilder _stringBuilder = new StringBuilder();
@@ -59,7 +66,7 @@ namespace AlvoNor.Core
       _availableVersions = new List<ApplicationVersion>();
       // The application name is used as a URL path segment, so a beta name points at its own
       // folder on the server.
-      _remoteDataPath = "https://installations.lorsara.cz/" + _applicationName + "/";
+      _remoteDataPath = UpdateServerAddress.TrimEnd('/') + "/" + _applicationName + "/";
       _remoteDataDirectoryName = _applicationName;
 
       string tempDirectory = TempDirectory;

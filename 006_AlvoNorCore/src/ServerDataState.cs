@@ -1,13 +1,19 @@
 namespace AlvoNor.Core
 {
     /// <summary>
-    /// State of the local copy of server data relative to the server.
+    /// State of the local copy of server data relative to the server. 008 names the same states
+    /// differently (the aliases below).
     /// </summary>
     public enum ServerDataState
     {
         Invalid,
         Updating,
         Valid,
-        UpdatesAvailable
+        UpdatesAvailable,
+        DownloadComplete,
+        InvalidData = Invalid,
+        Verifying = Updating,
+        UpToDate = Valid,
+        UpdateAvailable = UpdatesAvailable
     }
 }
