@@ -5,6 +5,7 @@ using LorsaRa.UI.WPF;
 using AlvoNor.Core;
 using AlvoNor.Core.WPF;
 using AlvoNor.Core.Bugs;
+using UIHelper = LorsaRa.UI.WPF.Helper;
 
 namespace VentiCAD
 {
@@ -52,6 +53,12 @@ namespace VentiCAD
 
         #region Overrides
 
+        protected override void Init()
+        {
+            base.Init();
+            StartupUri = new Uri("pack://application:,,,/AlvoNor.Core.WPF;component/MainWindow.xaml", UriKind.RelativeOrAbsolute);
+        }
+
         protected override AppInitialization CreateInitializationClass()
         {
             return new AlvoNorInitialization(
@@ -63,7 +70,7 @@ namespace VentiCAD
         {
             // The executable path is quoted so a path containing spaces stays one argument when
             // the process restarts.
-            Helper.RestartCurrentProcessWithQuestion(ApplicationInfo.Instance.Name, null,
+            UIHelper.RestartCurrentProcessWithQuestion(ApplicationInfo.Instance.Name, null,
                 "\"" + ApplicationInfo.Instance.Path + "\"");
         }
 
