@@ -7,8 +7,8 @@ namespace LorsaRa.Common.Collections
 {
     /// <summary>
     /// A list that reports its changes as collection changes and as property changes: "Count",
-    /// "Item[]" with an <see cref="IndexedItemsChangedEventArgs{TIndex}"/> for a replaced item,
-    /// and "Item[].Property" for a change of an item that reports changes itself.
+    /// "Item[Int32]" with an <see cref="IndexedItemsChangedEventArgs{TIndex}"/> for a replaced item,
+    /// and "Item[Int32].Property" for a change of an item that reports changes itself.
     /// </summary>
     public class NotifyChangeList<T> : NotifyPropertyChange, IList<T>, IList, IReadOnlyList<T>, INotifyCollectionChanged, ISerializable
     {
@@ -16,7 +16,7 @@ namespace LorsaRa.Common.Collections
 
         /// <summary>
         /// A list; with <paramref name="notifyItemsSubchanges"/>, changes of items that report
-        /// changes are passed on as "Item[].Property"; with <paramref name="autoRemoveDestroyedItems"/>,
+        /// changes are passed on as "Item[Int32].Property"; with <paramref name="autoRemoveDestroyedItems"/>,
         /// setting an item to null removes it instead of keeping a null entry.
         /// </summary>
         public NotifyChangeList(bool notifyItemsSubchanges = true, bool autoRemoveDestroyedItems = false)
@@ -55,7 +55,7 @@ namespace LorsaRa.Common.Collections
         {
             if (!DontNotifyItemsSubchanges)
             {
-                RegisterSubChange(register, item, "Item[]");
+                RegisterSubChange(register, item, "Item[Int32]");
             }
         }
 
@@ -139,7 +139,7 @@ namespace LorsaRa.Common.Collections
             _items.RemoveAt(oldIndex);
             _items.Insert(newIndex, item);
             OnItemsChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, item, newIndex, oldIndex));
-            OnPropertyChanged("Item[]");
+            OnPropertyChanged("Item[Int32]");
         }
 
         public void Clear()

@@ -55,12 +55,13 @@ namespace LorsaRa.Common.Events
     }
 
     /// <summary>
-    /// An item of an indexed collection was replaced, added or removed.
+    /// An item of an indexed collection was replaced, added or removed; named "Item[Int32]" for
+    /// an int index, as indexers are named.
     /// </summary>
     public class IndexedItemsChangedEventArgs<TIndex> : PropertyChangedEventArgs
     {
         public IndexedItemsChangedEventArgs(TIndex index, object newValue, object oldValue)
-            : base("Item[]", newValue, oldValue)
+            : base("Item[" + typeof(TIndex).Name + "]", newValue, oldValue)
         {
             Index = index;
         }
