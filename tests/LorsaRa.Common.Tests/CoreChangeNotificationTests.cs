@@ -50,5 +50,17 @@ namespace LorsaRa.Common.Tests
             second.Name = "b";
             Assert.Contains(owner.Changes, c => c.PropertyName == "Products.Item[Int32].Name");
         }
+
+        [Fact]
+        public void ChangeOfAContentItemReachesTheOwner()
+        {
+            var owner = new Owner();
+            var part = new Part();
+            owner.Products.Add(new ItemQuantity<Part>(part));
+
+            part.Name = "a";
+
+            Assert.Contains(owner.Changes, c => c.PropertyName == "Products.Item[Int32].Item.Name");
+        }
     }
 }

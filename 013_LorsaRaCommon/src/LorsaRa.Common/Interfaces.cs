@@ -94,8 +94,11 @@ namespace LorsaRa.Common
         new TQuantity Quantity { get; set; }
     }
 
-    /// <summary>An item and how many of it.</summary>
-    public class ItemQuantity<TItem, TQuantity> : IItemQuantity<TItem, TQuantity>
+    /// <summary>
+    /// An item and how many of it; while anyone listens, changes of the item are passed on as
+    /// "Item.Property".
+    /// </summary>
+    public class ItemQuantity<TItem, TQuantity> : IItemQuantity<TItem, TQuantity>, INotifyPropertyChanged
     {
         /// <summary>The property of the item.</summary>
         public static readonly PropertyDefinitions.IProperty ItemProperty = PropertyDefinitions.Helper.PropertyOf<ItemQuantity<TItem, TQuantity>>(nameof(Item), false);
@@ -112,6 +115,33 @@ namespace LorsaRa.Common
         public TItem Item { get; }
 
         public TQuantity Quantity { get; }
+
+        private PropertyChangedEventHandler _propertyChanged;
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            add
+            {
+                if (_propertyChanged == null && Item is INotifyPropertyChanged item)
+                {
+                    item.PropertyChanged += OnItemPropertyChanged;
+                }
+                _propertyChanged += value;
+            }
+            remove
+            {
+                _propertyChanged -= value;
+                if (_propertyChanged == null && Item is INotifyPropertyChanged item)
+                {
+                    item.PropertyChanged -= OnItemPropertyChanged;
+                }
+            }
+        }
+
+        private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            _propertyChanged?.Invoke(this, new Events.PropertyChangedEventArgs(string.IsNullOrEmpty(e.PropertyName) ? nameof(Item) : nameof(Item) + "." + e.PropertyName, e));
+        }
 
         public override string ToString() => $"{Quantity} × {Item}";
     }
