@@ -1,3 +1,4 @@
+using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Events;
 
@@ -115,6 +116,18 @@ namespace LorsaRa.Common.Tests
             b.SetValue(WidthProperty, 2.0);
 
             Assert.Contains("CoreTests.Other.CoreTests.Width", seen);
+        }
+
+        [Fact]
+        public void SettingRegisteredAsEnabledCanBeEditedThroughItsProperty()
+        {
+            var offerNumber = DynamicProperty.Register<string>("CoreTests.OfferNumber", null, true, null, true);
+            IProperty property = offerNumber.Property;
+            var owner = new Owner();
+
+            Assert.False(property.IsReadOnly(owner));
+            property.SetValue(owner, "N-1");
+            Assert.Equal("N-1", owner.Value<string>(offerNumber));
         }
 
         [Fact]

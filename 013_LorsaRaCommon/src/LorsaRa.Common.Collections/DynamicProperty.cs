@@ -74,14 +74,15 @@ namespace LorsaRa.Common.Collections
 
         /// <summary>
         /// Registers a property of <see cref="DynamicProperties"/>; <paramref name="isSerializable"/>
-        /// says whether its values are stored in documents.
+        /// says whether its values are stored in documents, <paramref name="isEnabled"/> whether
+        /// editors let it be edited (<see cref="Metadata.IsEnabled"/>).
         /// </summary>
-        public static DynamicProperty Register<T>(string name, T defaultValue, bool isSerializable = false, Func<object, object> coerceValue = null, bool isReadOnly = false)
+        public static DynamicProperty Register<T>(string name, T defaultValue, bool isSerializable = false, Func<object, object> coerceValue = null, bool isEnabled = true)
         {
             var property = Register(name, typeof(DynamicProperties), typeof(T), defaultValue, true, isSerializable, coerceValue);
-            if (isReadOnly)
+            if (!isEnabled)
             {
-                Common.Metadata.IsReadOnly[property.Metadata] = true;
+                Common.Metadata.IsEnabled[property.Metadata] = false;
             }
             return property;
         }
