@@ -231,6 +231,12 @@ namespace LorsaRa.Common.Collections
         /// <summary>The lines joined into one text, one line each.</summary>
         public static string ToText(this IEnumerable<string> lines) => lines == null ? null : string.Join(Environment.NewLine, lines);
 
+        /// <summary>
+        /// The texts that <paramref name="selector"/> makes of the items (their own text when null)
+        /// joined with <paramref name="separator"/>.
+        /// </summary>
+        public static string ToText<T>(this IEnumerable<T> items, Func<T, string> selector, string separator) => items == null ? null : string.Join(separator, items.Select(i => selector != null ? selector(i) : i?.ToString()));
+
         /// <summary>Replaces each item by what <paramref name="transform"/> makes of it.</summary>
         public static void Transform<T>(IList<T> list, Func<T, T> transform)
         {
