@@ -6,7 +6,7 @@ using LorsaRa.Common.Properties;
 namespace LorsaRa.Common.Documents
 {
     /// <summary>
-    /// The commands New, Open, Save, SaveAs and Close over <see cref="Documents"/>; the file
+    /// The commands New, Open, Save, SaveAs, Close, SaveAll, CloseAll and CloseAllButCurrent over <see cref="Documents"/>; the file
     /// dialogs and questions go through <see cref="NavigationService.Current"/>.
     /// </summary>
     public class DocumentsViewModel : SimpleViewModelBase<Documents>
@@ -29,6 +29,9 @@ namespace LorsaRa.Common.Documents
             Commands.Add<object>(OnSave, OnCanSave, "Save", Resources.UIDocuments_SaveCommand);
             Commands.Add<object>(OnSaveAs, OnCanSave, "SaveAs", Resources.UIDocuments_SaveAsCommand);
             Commands.Add<object>(OnClose, OnCanSave, "Close", Resources.UIDocuments_CloseCommand);
+            Commands.Add<object>(OnSaveAll, p => Model.Count > 0, "SaveAll", Resources.UIDocuments_SaveAllCommand);
+            Commands.Add<object>(OnCloseAll, p => Model.Count > 0, "CloseAll", Resources.UIDocuments_CloseAllCommand);
+            Commands.Add<object>(OnCloseAllButCurrent, p => Model.Count > 1, "CloseAllButCurrent", Resources.UIDocuments_CloseAllButCurrentCommand);
         }
 
         /// <summary>
@@ -150,6 +153,24 @@ namespace LorsaRa.Common.Documents
         private void OnClose(object parameter)
         {
             CloseDocument(parameter as IDocument ?? Model.Current);
+        }
+
+        /// <summary>Saves the changed documents; stops when one is not saved.</summary>
+        private void OnSaveAll(object parameter)
+        {
+            Model.Where(d => d.IsChanged).ToArray().All(d => SaveDocument(d, false));
+        }
+
+        /// <summary>Closes the documents; stops when the user cancels one.</summary>
+        private void OnCloseAll(object parameter)
+        {
+            Model.ToArray().All(CloseDocument);
+        }
+
+        /// <summary>Closes the documents but the current one; stops when the user cancels one.</summary>
+        private void OnCloseAllButCurrent(object parameter)
+        {
+            Model.Where(d => !ReferenceEquals(d, Model.Current)).ToArray().All(CloseDocument);
         }
 
         #endregion

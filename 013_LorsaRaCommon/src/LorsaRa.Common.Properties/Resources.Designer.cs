@@ -436,6 +436,30 @@ namespace LorsaRa.Common.Properties {
             }
         }
         /// <summary>
+        /// Looks up a localized string similar to Close all.
+        /// </summary>
+        public static string UIDocuments_CloseAllCommand {
+            get {
+                return ResourceManager.GetString("UIDocuments_CloseAllCommand", resourceCulture);
+            }
+        }
+        /// <summary>
+        /// Looks up a localized string similar to Close all but current.
+        /// </summary>
+        public static string UIDocuments_CloseAllButCurrentCommand {
+            get {
+                return ResourceManager.GetString("UIDocuments_CloseAllButCurrentCommand", resourceCulture);
+            }
+        }
+        /// <summary>
+        /// Looks up a localized string similar to Save all.
+        /// </summary>
+        public static string UIDocuments_SaveAllCommand {
+            get {
+                return ResourceManager.GetString("UIDocuments_SaveAllCommand", resourceCulture);
+            }
+        }
+        /// <summary>
         /// Looks up a localized string similar to New.
         /// </summary>
         public static string UIDocuments_NewCommand {
