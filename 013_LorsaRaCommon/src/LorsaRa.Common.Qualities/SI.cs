@@ -17,8 +17,9 @@ namespace LorsaRa.Common.Qualities
         public static class Base
         {
             public static readonly Quality<double> Meter = Create("01", "metre", "m", Quantities.Length, new Dimension(1, 0, 0));
-            public static readonly Quality<double> Kilogram = Create("02", "kilogram", "kg", Quantities.Mass, new Dimension(0, 1, 0));
             public static readonly Quality<double> Gram = Create("03", "gram", "g", Quantities.Mass, new Dimension(0, 1, 0), 1E-3);
+            /// <summary>g · kilo: the same unit as <c>Gram.Multiply(Prefixes.Kilo)</c>.</summary>
+            public static readonly Quality<double> Kilogram = Gram.Multiply(Prefixes.Kilo);
             public static readonly Quality<double> Kelvin = Create("04", "kelvin", "K", Quantities.Temperature, new Dimension(0, 0, 0, 0, 1), minValue: 0.0);
             public static readonly Quality<double> Ampere = Create("05", "ampere", "A", Quantities.ElectricCurrent, new Dimension(0, 0, 0, 1));
         }
