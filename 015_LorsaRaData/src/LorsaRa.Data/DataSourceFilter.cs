@@ -185,7 +185,9 @@ namespace LorsaRa.Data
 
             lock (_lock)
             {
-                _loadTask = publish;
+                // Wait waits for the load itself: the publishing needs the main thread, which may
+                // be the one that waits.
+                _loadTask = load;
             }
         }
 
