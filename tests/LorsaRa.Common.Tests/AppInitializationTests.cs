@@ -160,6 +160,60 @@ namespace LorsaRa.Common.Tests
             }
         }
 
+        /// <summary>A window origin as the UI stores it: a struct with no parameterless constructor.</summary>
+        public struct Origin
+        {
+            public Origin(double x, double y)
+            {
+                X = x;
+                Y = y;
+            }
+
+            public double X { get; set; }
+
+            public double Y { get; set; }
+        }
+
+        public enum Mode
+        {
+            Normal,
+            Maximized
+        }
+
+        /// <summary>Written, but nothing can build it back.</summary>
+        public class Unreadable : LorsaRa.Common.XML.ISerializable
+        {
+            public Unreadable(int value)
+            {
+            }
+
+            public void Serialize(LorsaRa.Common.XML.ISerializationData data)
+            {
+            }
+        }
+
+        [Fact]
+        public void UserSettings_WindowStateRoundTrips_AndABadSettingLosesOnlyItself()
+        {
+            var writing = new TestInitialization();
+            writing.Init();
+            writing.UserSettings["MainWindow"] = new IUserSettings[]
+            {
+                new ValueUserSettings<Origin>("Origin", new Origin(10.5, double.NaN)),
+                new ValueUserSettings<Mode>("State", Mode.Maximized),
+                new ValueUserSettings<object>("Unwritable", new object()),
+                new ValueUserSettings<Unreadable>("Unreadable", new Unreadable(1)),
+            };
+
+            var reading = new TestInitialization(writing.Serialize());
+            reading.Init();
+            var stored = reading.TryGetUserSettings("MainWindow");
+
+            Assert.Equal(new Origin(10.5, double.NaN), SettingsHelper.GetSettingsValue(stored, "Origin", default(Origin)));
+            Assert.Equal(Mode.Maximized, SettingsHelper.GetSettingsValue(stored, "State", Mode.Normal));
+            Assert.Equal(2, System.Linq.Enumerable.Count(stored));
+        }
+
         [Fact]
         public void ParseUserSettings_UnreadableText_LeavesNoSettingsButReportsLoaded()
         {

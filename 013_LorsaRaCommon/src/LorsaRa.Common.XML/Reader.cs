@@ -9,8 +9,8 @@ namespace LorsaRa.Common.XML
     /// <summary>
     /// Reads a document written by <see cref="Writer"/> and builds its objects: simple values by
     /// the registered parsers or the built-in ones, other objects by the activator registered
-    /// under their type name, else by the Activator class the type declares; enums, arrays, lists
-    /// and dictionaries with no activator registered are built from their type.
+    /// under their type name, else by the Activator class the type declares; enums, arrays, lists,
+    /// dictionaries and structs with no activator registered are built from their type.
     /// </summary>
     public class Reader : IReader
     {
@@ -168,6 +168,17 @@ namespace LorsaRa.Common.XML
                     array.SetValue(Helper.ConvertValue(items[i], elementType), i);
                 }
                 return Register(id, array);
+            }
+            if (type.IsValueType)
+            {
+                // A struct written by its properties is set up from its default value.
+                object instance = System.Activator.CreateInstance(type);
+                foreach (var value in element.Elements(Writer.ValueElement))
+                {
+                    PropertyInfo property = type.GetProperty((string)value.Attribute(Writer.NameAttribute));
+                    property?.SetValue(instance, Helper.ConvertValue(ReadValue(value), property.PropertyType));
+                }
+                return instance;
             }
             if (!type.IsAbstract && !type.IsInterface && type.GetConstructor(Type.EmptyTypes) != null)
             {

@@ -6,7 +6,8 @@ namespace LorsaRa.Common.XML
 {
     /// <summary>
     /// Writes objects to XML: simple values as text, <see cref="ISerializable"/> objects as the
-    /// named values they add, collections as items and dictionaries as key/value entries. Each
+    /// named values they add, collections as items, dictionaries as key/value entries and other
+    /// structs as their public settable properties. Each
     /// value carries its type name (<see cref="Type.ToString"/>), which the <see cref="Reader"/>
     /// finds its activator or parser by. An object written twice is written once and referenced
     /// by id afterwards, unless it is added by value.
@@ -132,6 +133,14 @@ namespace LorsaRa.Common.XML
                 foreach (object item in enumerable)
                 {
                     data.AddItem(item, serializationType);
+                }
+            }
+            else if (type.IsValueType)
+            {
+                // A struct with no writer is written by its public properties that can be set back.
+                foreach (var property in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Where(p => p.GetSetMethod() != null && p.GetGetMethod() != null && p.GetIndexParameters().Length == 0))
+                {
+                    data.Add(property.GetValue(value), property.Name);
                 }
             }
             else

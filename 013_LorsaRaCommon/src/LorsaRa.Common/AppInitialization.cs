@@ -219,7 +219,7 @@ namespace LorsaRa.Common
             UserSettingsReader = new Reader();
             UserSettingsReader.Initializators.Add(reader =>
             {
-                reader.Activators.AddDictionaryActivator<string, IUserSettings[]>();
+                reader.Activators.AddDictionaryActivator<string, string[]>();
                 reader.Activators.AddArrayActivator<IUserSettings>();
                 reader.Activators.AddListActivator<IUserSettings>();
                 AddValueUserSettingsActivator<bool>(reader);
@@ -251,7 +251,8 @@ namespace LorsaRa.Common
         /// <summary>
         /// Replaces the user settings with those in <paramref name="serializedUserSettings"/>, as
         /// <see cref="SerializeUserSettings"/> wrote them. Empty or unreadable text leaves no
-        /// settings; the failure is logged. Raises <see cref="UserSettingsLoaded"/>.
+        /// settings, an unreadable setting leaves out only itself; failures are logged. Raises
+        /// <see cref="UserSettingsLoaded"/>.
         /// </summary>
         protected void ParseUserSettings(string serializedUserSettings)
         {
@@ -260,12 +261,12 @@ namespace LorsaRa.Common
             {
                 try
                 {
-                    var stored = LorsaRa.Common.XML.Helper.DeserializeFromString(serializedUserSettings, UserSettingsReader) as IEnumerable<KeyValuePair<string, IUserSettings[]>>;
+                    var stored = LorsaRa.Common.XML.Helper.DeserializeFromString(serializedUserSettings, UserSettingsReader) as IEnumerable<KeyValuePair<string, string[]>>;
                     if (stored != null)
                     {
                         foreach (var pair in stored)
                         {
-                            UserSettings[pair.Key] = pair.Value;
+                            UserSettings[pair.Key] = pair.Value.Select(s => TryConvert(() => LorsaRa.Common.XML.Helper.DeserializeFromString(s, UserSettingsReader) as IUserSettings)).Where(s => s != null).ToArray();
                         }
                     }
                 }
@@ -279,14 +280,30 @@ namespace LorsaRa.Common
         }
 
         /// <summary>
-        /// The user settings as text for <see cref="ParseUserSettings"/>.
+        /// The user settings as text for <see cref="ParseUserSettings"/>, each setting as text of
+        /// its own; a setting that cannot be written is left out and the failure logged.
         /// </summary>
         protected string SerializeUserSettings()
         {
             var stored = UserSettings
                 .Where(pair => pair.Value != null)
-                .ToDictionary(pair => pair.Key, pair => pair.Value.Where(s => s != null).ToArray());
+                .ToDictionary(pair => pair.Key, pair => pair.Value.Where(s => s != null).Select(s => TryConvert(() => LorsaRa.Common.XML.Helper.SerializeToString(s, UserSettingsWriter))).Where(s => s != null).ToArray());
             return LorsaRa.Common.XML.Helper.SerializeToString(stored, UserSettingsWriter);
+        }
+
+        /// <summary>What <paramref name="convert"/> gives, or null when it fails (the failure logged).</summary>
+        private static T TryConvert<T>(Func<T> convert)
+            where T : class
+        {
+            try
+            {
+                return convert();
+            }
+            catch (Exception ex)
+            {
+                ApplicationLog.Instance.AddException(ex);
+                return null;
+            }
         }
 
         private static void AddValueUserSettingsActivator<T>(IReader reader)
