@@ -56,7 +56,7 @@ namespace LorsaRa.Common.Tests
         }
 
         [Fact]
-        public void Open_AsNew_GivesAChangedCopyWithoutAFile()
+        public void Open_AsNew_RestoresAChangedCopyThatKeepsItsFile()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".note");
             try
@@ -67,7 +67,7 @@ namespace LorsaRa.Common.Tests
 
                 var copy = documents.Open(true, new Uri(file)).Single();
 
-                Assert.True(copy.IsNew);
+                Assert.Equal(new Uri(file), copy.Uri);
                 Assert.True(copy.IsChanged);
                 Assert.Equal(2, documents.Count);
                 Assert.Single(documents.Recent);

@@ -79,9 +79,9 @@ namespace LorsaRa.Common.Documents
 
         /// <summary>
         /// Opens the files with the factory of their extension; a file already open is only made
-        /// current. With <paramref name="asNew"/> the documents are opened as unsaved copies (no
-        /// file, changed) and stay out of the recent files. Returns the documents; the last one is
-        /// current.
+        /// current. With <paramref name="asNew"/> (restoring backups) each file is opened again as
+        /// a changed copy that keeps its file and stays out of the recent files. Returns the
+        /// documents; the last one is current.
         /// </summary>
         public IDocument[] Open(bool asNew, params Uri[] uris)
         {
@@ -96,8 +96,6 @@ namespace LorsaRa.Common.Documents
                     document = factory.Open(uri);
                     if (asNew)
                     {
-                        document.Name = System.IO.Path.GetFileName(uri.LocalPath);
-                        document.Uri = null;
                         document.IsChanged = true;
                     }
                     else
