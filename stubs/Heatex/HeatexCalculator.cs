@@ -24,7 +24,8 @@ namespace Heatex
         /// <summary>
         /// Computes both outlet states. The warm stream dries down to saturation at its outlet
         /// temperature; the heat of the water condensed there goes, by the same effectiveness, to
-        /// the cold stream, which the "without condensation" efficiencies leave out.
+        /// the cold stream and the rest back to the warm stream; the "without condensation"
+        /// efficiencies leave it out.
         /// </summary>
         public static void Compute(double totalWidth, double numberOfPlates, double atmosphericPressure,
             double warmMassFlow, double warmTemperature, double warmMoisture,
@@ -46,17 +47,18 @@ namespace Heatex
             double effectiveness = 1.0 - Math.Exp(Math.Pow(ntu, 0.22) / cr * (Math.Exp(-cr * Math.Pow(ntu, 0.78)) - 1.0));
 
             double dryHeat = effectiveness * cMin * (warmTemperature - coldTemperature);
-            warmOutTemperature = warmTemperature - dryHeat / cWarm;
+            double warmOutDry = warmTemperature - dryHeat / cWarm;
             double coldOutDry = coldTemperature + dryHeat / cCold;
 
             // Condensation on the warm side below its dew point.
-            warmOutMoisture = Math.Min(warmMoisture, SaturationMoisture(warmOutTemperature, atmosphericPressure));
+            warmOutMoisture = Math.Min(warmMoisture, SaturationMoisture(warmOutDry, atmosphericPressure));
             double condensateHeat = warmMassFlow * (warmMoisture - warmOutMoisture) * LatentHeat;
             coldOutTemperature = coldOutDry + effectiveness * condensateHeat / cCold;
+            warmOutTemperature = warmOutDry + (1.0 - effectiveness) * condensateHeat / cWarm;
 
             double span = warmTemperature - coldTemperature;
             warmEfficiency = span == 0 ? 0 : (warmTemperature - warmOutTemperature) / span * 100.0;
-            warmEfficiencyDry = warmEfficiency;
+            warmEfficiencyDry = span == 0 ? 0 : (warmTemperature - warmOutDry) / span * 100.0;
             coldEfficiency = span == 0 ? 0 : (coldOutTemperature - coldTemperature) / span * 100.0;
             coldEfficiencyDry = span == 0 ? 0 : (coldOutDry - coldTemperature) / span * 100.0;
         }

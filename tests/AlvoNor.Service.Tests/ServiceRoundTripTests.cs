@@ -52,6 +52,24 @@ namespace AlvoNor.Service.Tests
         }
 
         [Fact]
+        public void HeatexWithCondensationReleasesWhatItGains()
+        {
+            // Winter: exhaust 22 °C / 6.6 g/kg, supply -10 °C / 1.5 g/kg, 1000 m³/h each.
+            var input = Plates(0.33);
+            input.WarmAirMassFlow = 0.33;
+            input.WarmAirAbsoluteMoisture = 0.0066;
+            input.ColdAirTemperature = 263.15;
+            input.ColdAirAbsoluteMoisture = 0.0015;
+            var result = Process<HeatexInputData, HeatexInteroptResultData>(input);
+
+            double released = 0.33 * (1006 + 0.0066 * 1860) * (295.15 - result.WarmAirTemperature) + 0.33 * (0.0066 - result.WarmAirAbsoluteMoisture) * 2.5e6;
+            double gained = 0.33 * (1006 + 0.0015 * 1860) * (result.ColdAirTemperature - 263.15);
+            Assert.True(result.WarmAirAbsoluteMoisture < 0.0066);
+            Assert.Equal(released, gained, gained * 0.005);
+            Assert.True(result.WarmAirEfficiencyWithoutCondensation > result.WarmAirEfficiency);
+        }
+
+        [Fact]
         public void FailedCalculationIsAnsweredInvalidAndServiceGoesOn()
         {
             var failed = Process<HeatexInputData, HeatexInteroptResultData>(Plates(0));
