@@ -33,7 +33,8 @@ namespace RV
 
         /// <summary>
         /// Computes both outlet states. Enthalpic (hygroscopic) wheels move moisture with 85 % of
-        /// the temperature effectiveness; others move only what condenses on the cold matrix.
+        /// the temperature effectiveness, and at least what condenses on the cold matrix; others
+        /// move only what condenses. Neither outlet holds more than saturation; the rest drains.
         /// </summary>
         public static void Compute(double diameter, bool purge, byte enthalpic, byte waveHeight, byte sealing,
             double atmosphericPressure, double warmVolumeFlow, double warmTemperature, double warmHumidity,
@@ -64,13 +65,13 @@ namespace RV
             double warmMoisture = Moisture(warmTemperature, warmHumidity, atmosphericPressure);
             double coldMoisture = Moisture(coldTemperature, coldHumidity, atmosphericPressure);
             double moistureEffectiveness = enthalpic != 0 ? 0.85 * effectiveness : 0.0;
-            // Without sorption, moisture above saturation at the cold inlet condenses on the matrix
-            // and is taken up by the supply air.
-            if (moistureEffectiveness == 0 && warmMoisture > SaturationMoisture(coldTemperature, atmosphericPressure))
-                moistureEffectiveness = effectiveness * (warmMoisture - SaturationMoisture(coldTemperature, atmosphericPressure)) / (warmMoisture - coldMoisture);
+            // Moisture above saturation at the cold inlet condenses on the matrix and is taken up
+            // by the supply air, with or without sorption.
+            if (warmMoisture > SaturationMoisture(coldTemperature, atmosphericPressure))
+                moistureEffectiveness = Math.Max(moistureEffectiveness, effectiveness * (warmMoisture - SaturationMoisture(coldTemperature, atmosphericPressure)) / (warmMoisture - coldMoisture));
             double moistureSpan = warmMoisture - coldMoisture;
-            double coldOutMoisture = coldMoisture + moistureEffectiveness * cMin / coldVolumeFlow * moistureSpan;
-            double warmOutMoisture = warmMoisture - moistureEffectiveness * cMin / warmVolumeFlow * moistureSpan;
+            double coldOutMoisture = Math.Min(coldMoisture + moistureEffectiveness * cMin / coldVolumeFlow * moistureSpan, SaturationMoisture(coldOutTemperature, atmosphericPressure));
+            double warmOutMoisture = Math.Min(warmMoisture - moistureEffectiveness * cMin / warmVolumeFlow * moistureSpan, SaturationMoisture(warmOutTemperature, atmosphericPressure));
 
             coldOutHumidity = RelativeHumidity(coldOutTemperature, coldOutMoisture, atmosphericPressure);
             warmOutHumidity = RelativeHumidity(warmOutTemperature, warmOutMoisture, atmosphericPressure);
@@ -98,12 +99,12 @@ namespace RV
         }
 
         /// <summary>
-        /// Relative humidity of the moisture at the temperature, at most 100 %.
+        /// Relative humidity of the moisture at the temperature.
         /// </summary>
         private static double RelativeHumidity(double temperature, double moisture, double pressure)
         {
             double pv = moisture * pressure / (0.622 + moisture);
-            return Math.Min(100.0, pv / SaturationPressure(temperature) * 100.0);
+            return pv / SaturationPressure(temperature) * 100.0;
         }
     }
 }

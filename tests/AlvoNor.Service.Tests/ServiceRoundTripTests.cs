@@ -124,6 +124,35 @@ namespace AlvoNor.Service.Tests
         }
 
         [Fact]
+        public void EnthalpicWheelMovesAtLeastThePlainWheelsMoistureAndNoOutletExceedsSaturation()
+        {
+            // Winter: supply 1000 m³/h at -10 °C / 90 %, exhaust 1000 m³/h at 22 °C / 40 %.
+            RVInputData Wheel(byte enthalpic) => new RVInputData
+            {
+                Diameter = 1.2,
+                Enthalpic = enthalpic,
+                WaveHeight = 1,
+                Sealing = 1,
+                AtmosphericPressure = 101325,
+                WarmAirVolumeFlow = 1000 / 3600.0,
+                WarmAirTemperature = 295.15,
+                WarmAirRelativeHumidity = 40,
+                ColdAirVolumeFlow = 1000 / 3600.0,
+                ColdAirTemperature = 263.15,
+                ColdAirRelativeHumidity = 90,
+            };
+            var enthalpic = Process<RVInputData, RVInteroptResultData>(Wheel(1));
+            var plain = Process<RVInputData, RVInteroptResultData>(Wheel(0));
+
+            Assert.True(enthalpic.HumidityEfficiency >= plain.HumidityEfficiency - 1e-9);
+            foreach (var result in new[] { enthalpic, plain })
+            {
+                Assert.InRange(result.WarmAirRelativeHumidity, 0, 100 + 1e-6);
+                Assert.InRange(result.ColdAirRelativeHumidity, 0, 100 + 1e-6);
+            }
+        }
+
+        [Fact]
         public void DBCoilsAnswersTheRequestedWaterOutletTemperature()
         {
             var result = Process<DBCoilsInputData, DBCoilsResultData>(new DBCoilsInputData
