@@ -65,12 +65,13 @@ namespace FANselect
         }
 
         /// <summary>
-        /// The ErP tier (fan regulation 327/2011, static efficiency, 0.125 to 10 kW) that the
-        /// overall efficiency meets: "2015" (grade 62), "2013" (grade 58) or "".
+        /// The ErP tier (fan regulation 327/2011, centrifugal backward-curved fan without housing,
+        /// static efficiency, 0.125 to 10 kW) that the overall efficiency meets: "2015" (grade 62),
+        /// "2013" (grade 58) or "".
         /// </summary>
         private static string ErpClass(double efficiency, double kilowatts)
         {
-            double basis = 2.74 * Math.Log(Math.Min(Math.Max(kilowatts, 0.125), 10.0)) - 6.33;
+            double basis = 4.56 * Math.Log(Math.Min(Math.Max(kilowatts, 0.125), 10.0)) - 10.5;
             if (efficiency >= basis + 62)
                 return "2015";
             return efficiency >= basis + 58 ? "2013" : "";
