@@ -6,8 +6,9 @@ using LorsaRa.Common.Properties;
 namespace LorsaRa.Common.Documents
 {
     /// <summary>
-    /// The commands New, Open, Save, SaveAs, Close, SaveAll, CloseAll and CloseAllButCurrent over <see cref="Documents"/>; the file
-    /// dialogs and questions go through <see cref="NavigationService.Current"/>.
+    /// The commands New, Open, Save, SaveAs, Close, SaveAll, CloseAll and CloseAllButCurrent over
+    /// <see cref="Documents"/>; the file dialogs and questions go through
+    /// <see cref="NavigationService.Current"/>.
     /// </summary>
     public class DocumentsViewModel : SimpleViewModelBase<Documents>
     {
