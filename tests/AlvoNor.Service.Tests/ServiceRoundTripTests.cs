@@ -52,6 +52,24 @@ namespace AlvoNor.Service.Tests
         }
 
         [Fact]
+        public void HeatexWithCondensationReleasesWhatItGains()
+        {
+            // Winter: exhaust 22 °C / 6.6 g/kg, supply -10 °C / 1.5 g/kg, 1000 m³/h each.
+            var input = Plates(0.33);
+            input.WarmAirMassFlow = 0.33;
+            input.WarmAirAbsoluteMoisture = 0.0066;
+            input.ColdAirTemperature = 263.15;
+            input.ColdAirAbsoluteMoisture = 0.0015;
+            var result = Process<HeatexInputData, HeatexInteroptResultData>(input);
+
+            double released = 0.33 * (1006 + 0.0066 * 1860) * (295.15 - result.WarmAirTemperature) + 0.33 * (0.0066 - result.WarmAirAbsoluteMoisture) * 2.5e6;
+            double gained = 0.33 * (1006 + 0.0015 * 1860) * (result.ColdAirTemperature - 263.15);
+            Assert.True(result.WarmAirAbsoluteMoisture < 0.0066);
+            Assert.Equal(released, gained, gained * 0.005);
+            Assert.True(result.WarmAirEfficiencyWithoutCondensation > result.WarmAirEfficiency);
+        }
+
+        [Fact]
         public void FailedCalculationIsAnsweredInvalidAndServiceGoesOn()
         {
             var failed = Process<HeatexInputData, HeatexInteroptResultData>(Plates(0));
@@ -103,6 +121,35 @@ namespace AlvoNor.Service.Tests
             Assert.InRange(result.WarmAirTemperature, 263.15, 294.15);
             Assert.InRange(result.Efficiency, 45, 100);
             Assert.InRange(result.HumidityEfficiency, 1, result.Efficiency);
+        }
+
+        [Fact]
+        public void EnthalpicWheelMovesAtLeastThePlainWheelsMoistureAndNoOutletExceedsSaturation()
+        {
+            // Winter: supply 1000 m³/h at -10 °C / 90 %, exhaust 1000 m³/h at 22 °C / 40 %.
+            RVInputData Wheel(byte enthalpic) => new RVInputData
+            {
+                Diameter = 1.2,
+                Enthalpic = enthalpic,
+                WaveHeight = 1,
+                Sealing = 1,
+                AtmosphericPressure = 101325,
+                WarmAirVolumeFlow = 1000 / 3600.0,
+                WarmAirTemperature = 295.15,
+                WarmAirRelativeHumidity = 40,
+                ColdAirVolumeFlow = 1000 / 3600.0,
+                ColdAirTemperature = 263.15,
+                ColdAirRelativeHumidity = 90,
+            };
+            var enthalpic = Process<RVInputData, RVInteroptResultData>(Wheel(1));
+            var plain = Process<RVInputData, RVInteroptResultData>(Wheel(0));
+
+            Assert.True(enthalpic.HumidityEfficiency >= plain.HumidityEfficiency - 1e-9);
+            foreach (var result in new[] { enthalpic, plain })
+            {
+                Assert.InRange(result.WarmAirRelativeHumidity, 0, 100 + 1e-6);
+                Assert.InRange(result.ColdAirRelativeHumidity, 0, 100 + 1e-6);
+            }
         }
 
         [Fact]
