@@ -48,9 +48,6 @@ namespace LorsaRa.Common.Qualities
 
         public Guid Id { get; }
 
-        /// <summary>The quality itself, as 006, 008 and 012 name a unit (<c>CubicMeterPerSecond.Instance</c>).</summary>
-        public Quality<T> Instance => this;
-
         public string Name { get; }
 
         public string Shortcut { get; }
