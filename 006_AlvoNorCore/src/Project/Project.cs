@@ -492,7 +492,7 @@ namespace AlvoNor.Core.Project
 
             // A unit with a heater always starts in the winter context, whatever context is
             // current.
-            if (product.Specification is UnitWithHeater.Specification)
+            if (product.Specification is LorsaRa.Products.HVAC.Units.UnitWithHeater.Specification)
             {
                 defaultContext = AlvoNor.Core.Contexts.WinterContextId;
             }

@@ -24,5 +24,9 @@ namespace LorsaRa.Modelling.Properties
         }
 
         public static CultureInfo Culture { get; set; }
+
+        public static string CameraView_Front => ResourceManager.GetString("CameraView_Front", Culture);
+
+        public static string CameraView_Top => ResourceManager.GetString("CameraView_Top", Culture);
     }
 }
