@@ -1,3 +1,4 @@
+using LorsaRa.Common;
 using LorsaRa.Common.Documents;
 using AlvoNor.Core.PostUpdateViewModels;
 
@@ -35,7 +36,11 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void PostUpdatePage_CloseCommand_ClosesIt()
         {
+            // The program selects the culture at start; the page's texts follow it.
+            CultureSelector.InitialCultureName = "en";
+            CultureSelector.Initialize();
             var page = new ViewModel2_3();
+            Assert.NotNull(page.Header);
             bool? closed = null;
             page.NavigateBackRequested += (sender, e) => closed = e.Value;
 

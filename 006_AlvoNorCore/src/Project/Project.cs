@@ -68,7 +68,7 @@ namespace AlvoNor.Core.Project
                 project.ReportSettings = (ReportSettingsData)data.GetPropertyValue("ReportSettings");
                 // A file without a Products entry yields null here, and the project then keeps its
                 // empty unit list.
-                IEnumerable<UnitData> units = data.GetPropertyValue("Products") as IEnumerable<UnitData>;
+                IEnumerable<UnitData> units = data.GetPropertyValue("Products", null) as IEnumerable<UnitData>;
                 if (units != null)
                 {
                     project.Products.Add(units);
