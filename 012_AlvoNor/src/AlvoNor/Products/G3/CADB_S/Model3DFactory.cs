@@ -2,18 +2,13 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Modelling.Scene.Color;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Units;
-using AlvoNor.Products.Common;
-using AlvoNor.Products.G3.Common;
 using AlvoNor.Service.Common;
-using ERI.CounterFlow.Core;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using System.Linq;
 
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.PropertyDefinitions;
  using Properties = LorsaRa.Common.Properties;
 
@@ -13,8 +12,6 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 
 using LorsaRa.Physics;
-using LorsaRa.Physics.Descriptions;
-using LorsaRa.Physics.Descriptions.FlowGeometry;
 using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
 
 using LorsaRa.Products;
@@ -25,7 +22,6 @@ using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 using AlvoNor.Products.Properties;
 using AlvoNor.Products.G3.EHR140;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EASY220
 {

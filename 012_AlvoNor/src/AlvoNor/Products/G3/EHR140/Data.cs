@@ -1,5 +1,4 @@
 using AlvoNor.Service.Common;
-using AlvoNor.Service.Common.Specifications;
 using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
@@ -8,17 +7,9 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Properties;
-using LorsaRa.Common.Subtypes;
 using LorsaRa.Modelling;
 using LorsaRa.Products;
-using LorsaRa.Products.Geometric;
-using LorsaRa.Products.HVAC.AirFlow;
-using LorsaRa.Products.HVAC.Units.Misc;
-using LorsaRa.Products.Semantic;
-using LorsaRa.Products.Semantic.Attributes;
-using LorsaRa.Products.Semantic.Pathways;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Supplies;
 
 namespace AlvoNor.Products.G3.EHR140
 {

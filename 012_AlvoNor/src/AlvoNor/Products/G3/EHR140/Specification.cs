@@ -6,17 +6,14 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.Conditions;
 using Properties = LorsaRa.Common.Properties;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.Collections;
-using LorsaRa.Physics.Descriptions;
 
 using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
 using Unit = LorsaRa.Common.UnitManaging.Unit;
 
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140
 {

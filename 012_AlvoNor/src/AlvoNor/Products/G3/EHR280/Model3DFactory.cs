@@ -5,7 +5,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Styles;
 
 namespace AlvoNor.Products.G3.EHR280;
 

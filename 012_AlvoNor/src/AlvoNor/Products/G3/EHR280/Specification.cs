@@ -8,17 +8,11 @@ using LorsaRa.Common.XML;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Wirings;
-using LorsaRa.Products.Electrical.Wirings.Loads.Converters;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Products.HVAC.Flow.Md.Components;
-using LorsaRa.Products.HVAC.Topologies;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using AlvoNor.Products.Helper;
 using AlvoNor.Service.Common;
-using Specificator.Dtg.Configurator;
 using System.Collections.Generic;
 using Resources = Properties.Resources;
 

@@ -2,32 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common;
-using LorsaRa.Common.Annotations;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Expressions.Constants;
-using LorsaRa.Data.Expressions.Functions;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Conditions.Rules;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Components.Wire;
-using AlvoNor.Products.Conpacks.Midi2Conpack;
 
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Electrical.Components.Filter;
 
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Recuperator;
-using LorsaRa.Products.HVAC.Units.Sealer;
-using LorsaRa.Products.HVAC.Regulators;
 using LorsaRa.Products.Specifications;
 
 using AlvoNor.Products;
@@ -35,15 +26,10 @@ using AlvoNor.Products.G3;
 using AlvoNor.Products.G3.EHR325.Actuator;
 using AlvoNor.Products.G3.EHR325.Fan;
 using AlvoNor.Products.G3.EHR325.Filter;
-using AlvoNor.Products.G3.EHR325.RoofSealSet;
 
-using AlvoNor.Products.Regulators;
-using AlvoNor.Products.Conpacks.MidiConpack;
-using AlvoNor.Products.Conpacks.BasicConpack;
 using AlvoNor.Products.Properties;
 using AlvoNor.Products.Helper.Filter;
 
-using LorsaRa.Products.ModelInterfaces;
 namespace AlvoNor.Products.G3.EHR300
 {
     /// <summary>

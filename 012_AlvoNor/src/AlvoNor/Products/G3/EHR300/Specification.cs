@@ -11,7 +11,6 @@ using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Variants;
 using AlvoNor.Products.G3.EHR300;
 using AlvoNor.Products.G7.G1.MBE_AFP;
 using AlvoNor.Products.G9.CTR07;

@@ -4,33 +4,18 @@ using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using LorsaRa.Data;
-using LorsaRa.Services;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Math;
-using LorsaRa.Common.Observers;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Count;
-using LorsaRa.Products.Storage;
-using LorsaRa.Products.Storage.Category;
-using LorsaRa.Services.Testing;
-using LorsaRa.Units;
 
-using LorsaRa.Common.Math.Randomization;
-using LorsaRa.Common.Helper;
-using LorsaRa.Common.IO;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Products.HVAC.Regions;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Common.LoggingService;
-using LorsaRa.Products.Electrical.Components.Connection;
-using LorsaRa.Products.Electrical.Components.ControlDevice;
 
 
 namespace AlvoNor.Products.G3.EHR325

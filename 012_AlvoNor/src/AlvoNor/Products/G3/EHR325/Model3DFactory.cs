@@ -4,8 +4,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Dimensions.D3;
-using LorsaRa.Modelling.Drawing;
-using LorsaRa.Modelling.Dynamic.Dimensions;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;

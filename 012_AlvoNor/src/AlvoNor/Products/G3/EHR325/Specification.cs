@@ -1,18 +1,13 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.DataSource;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Containers.Conpack;
 using LorsaRa.Products.Specifications;
 using System.Collections.Generic;
 using AlvoNor.Products.G3.EHR325.Actuator;
 using AlvoNor.Products.G3.EHR325.Recuperator;
-using AlvoNor.Products.G3.EHR325.RoofSealSet;
-using AlvoNor.Products.Conpacks.MidiConpack;
-using AlvoNor.Products.Conpacks.Midi2Conpack;
 using AlvoNor.Products.G3.EHR325.Filter;
 using MBE_BFP = AlvoNor.Products.G7.G1.MBE_BFP;
 using MBE_MFP = AlvoNor.Products.G7.G1.MBE_MFP;
@@ -21,7 +16,6 @@ using AlvoNor.Products.G3.EHR325.Regulator;
 using AlvoNor.Products.G9.DIGIREG;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.HVAC.Units.Recuperator;
-using LorsaRa.Products.HVAC.Units.Sealer;
 using AlvoNor.Products.G9.MINIREG;
 
 namespace AlvoNor.Products.G3.EHR325

@@ -9,8 +9,6 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Units.Recuperator.Data;
-using LorsaRa.Products.Physical;
 using LorsaRa.Products.Specifications;
 
 using AlvoNor.Products.Properties;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using LorsaRa.Data;
-using LorsaRa.Services;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Observers;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Products;
@@ -16,15 +14,9 @@ using LorsaRa.Products.HVAC.Components.Roof;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Count;
-using LorsaRa.Products.Storage;
-using LorsaRa.Products.Storage.Category;
-using LorsaRa.Services.Testing;
-using LorsaRa.Units;
 
 using LorsaRa.Common.XML;
 using LorsaRa.Products.HVAC.Components.Filter;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR480
 {

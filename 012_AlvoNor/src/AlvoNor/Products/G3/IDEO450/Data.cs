@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DeclarationsByMethods;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
@@ -12,25 +11,10 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Communication;
-using LorsaRa.Products.Components;
-using LorsaRa.Products.Components.DuctPorts;
-using LorsaRa.Products.Description;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Electrical.Simulation;
 using LorsaRa.Products.HVAC.Components.Heater;
-using LorsaRa.Products.HVAC.Components.Heater.Electrical;
-using LorsaRa.Products.HVAC.CommonAir;
-using LorsaRa.Products.HVAC.Components.Heater.DesignData;
-using LorsaRa.Products.HVAC.DamperData;
-using LorsaRa.Products.HVAC.Json;
-using LorsaRa.Products.PostCalculation;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Status;
 using AlvoNor.Service.Common;
-using ERI.Counterflow.Core;
-using ERI.Counterflow.Core.Counterflow;
-using ERI.Counterflow.Core.Counterflow.Energy;
 
 namespace AlvoNor.Products.G3.IDEO450
 {

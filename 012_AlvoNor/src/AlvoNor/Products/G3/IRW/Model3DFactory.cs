@@ -5,7 +5,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.Scene.Nodes.Dimensions;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Service.Common;
 

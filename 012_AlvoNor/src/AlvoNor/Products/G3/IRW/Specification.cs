@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using LorsaRa.Common;
-using LorsaRa.Common.DeclarationsByMethods;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
@@ -10,18 +9,10 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Communication;
-using LorsaRa.Products.Components.DuctPorts;
-using LorsaRa.Products.Description;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.HVAC.Power;
-using LorsaRa.Products.PostCalculation;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Status;
 using AlvoNor.Service.Common;
-using ERI.Counterflow.Core;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Electrical.Simulation;
 
 namespace AlvoNor.Products.G3.IRW
 {

@@ -5,15 +5,10 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math;
-using LorsaRa.Math.Factors;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Modelling.Dimensioning;
-using LorsaRa.Modelling.Images;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Units;
-using LorsaRa.Services;
 using AlvoNor.Products.G3.LORVILIA.Filter;
 
 namespace AlvoNor.Products.G3.LORVILIA

@@ -12,7 +12,6 @@ using LorsaRa.Physics.Flows.Intervals;
 using LorsaRa.Products;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Components.Regulator;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Units.Recuperator;

@@ -16,7 +16,6 @@ using LorsaRa.Physics;
 
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Specifications;
 
 namespace AlvoNor.Products.G3.RRW
 {

@@ -13,7 +13,6 @@ using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Physics;
 
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Specifications;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 
 namespace AlvoNor.Products.G3.RRW

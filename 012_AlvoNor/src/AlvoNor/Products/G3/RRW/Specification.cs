@@ -1,9 +1,7 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Values;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.XML.Parsing;
 
 using LorsaRa.Data;
 
@@ -11,10 +9,8 @@ using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Tools;
 
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Modelling.Rendering.Styles;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 
@@ -23,7 +19,6 @@ using LorsaRa.Physics;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Specifications;
 
 namespace AlvoNor.Products.G3.RRW
 {

@@ -3,11 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common;
-using LorsaRa.Common.Resources;
 using LorsaRa.Products;
 using LorsaRa.Products.Properties;
 using LorsaRa.Common.Collections;
-using LorsaRa.Products.QueryExpressions;
 
 namespace AlvoNor.Products.G9.CORRIGO
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Utilities;
 using LorsaRa.Common.XML;
 
 using LorsaRa.Products;

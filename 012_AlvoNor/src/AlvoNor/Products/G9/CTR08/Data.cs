@@ -4,7 +4,6 @@ using LorsaRa.Common.XML;
 using System.Collections.Generic;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Products.Utilities;
 using AlvoNor.Products.G9.CTR08.Fan;
 
 namespace AlvoNor.Products.G9.CTR08

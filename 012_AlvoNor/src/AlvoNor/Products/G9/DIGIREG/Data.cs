@@ -4,15 +4,11 @@ using System.Linq;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.ValidationRules;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math;
-using LorsaRa.Math.Data;
 using LorsaRa.Physics;
-using LorsaRa.Physics.Data;
 using LorsaRa.Products;
-using LorsaRa.Products.Data;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G9.DIGIREG

@@ -5,7 +5,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;

@@ -1,12 +1,10 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.ComponentModel;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Products;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Specifications.Data;
 using System;
 using System.Collections.Generic;
 

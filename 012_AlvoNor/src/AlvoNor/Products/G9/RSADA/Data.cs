@@ -1,5 +1,4 @@
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using LorsaRa.Products;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;

@@ -1,9 +1,6 @@
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Contexts;
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Flows.Characteristics.Mixing;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.Regulators;

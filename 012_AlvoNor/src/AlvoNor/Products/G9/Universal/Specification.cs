@@ -1,5 +1,4 @@
 using LorsaRa.Data;
-using LorsaRa.Modelling.Specifications;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using LorsaRa.Products.HVAC.Components.Fan;
@@ -10,7 +9,6 @@ using LorsaRa.Products.HVAC.Units.UnitWithHeater;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using System;
-using AlvoNor.Common;
 using AlvoNor.Products.G9;
 using AlvoNor.Products.G9.Universal.DirectEvaporator;
 using AlvoNor.Products.G9.Universal.ElectricHeater;

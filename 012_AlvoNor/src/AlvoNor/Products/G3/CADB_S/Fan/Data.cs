@@ -1,8 +1,6 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products.HVAC.Components.Fan;
-using LorsaRa.Products.HVAC.Units.Currents.Fan;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Model3D;
 
 namespace AlvoNor.Products.G3.CADB_S.Fan
 {

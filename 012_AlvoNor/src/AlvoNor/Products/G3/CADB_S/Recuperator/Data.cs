@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
-using LorsaRa.Common.Annotations;
-using LorsaRa.Common.Insights;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
@@ -11,7 +9,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Units.CTU;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G3.CADB_S.Recuperator

@@ -1,4 +1,3 @@
-using LorsaRa.Common.Annotations;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.Specifications;

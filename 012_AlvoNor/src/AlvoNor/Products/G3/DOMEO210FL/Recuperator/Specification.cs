@@ -7,8 +7,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Components.Regulator.FanRegulator;
-using LorsaRa.Products.HVAC.Units.FanRegulation;
 using LorsaRa.Products.Specifications;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;

@@ -1,21 +1,17 @@
 using System;
 using LorsaRa.Common;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Descriptors;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Regulators.FanRegulatorControl;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.Containments;
-using LorsaRa.Products.Heaters.ElectricHeater;
 
 namespace AlvoNor.Products.G3.DOMEO210FL.Regulator
 {

@@ -1,10 +1,8 @@
 using AlvoNor.Products.G9.DIGIREG.Fan;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Symbols;
 using LorsaRa.Products;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Services;
 using LorsaRa.Products.Specifications;
 using System.Collections.Generic;
 

@@ -1,19 +1,14 @@
 using LorsaRa.Common;
-using LorsaRa.Common.Data;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Transformations;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Catalog;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.ProductsLib.PEF;
-using LorsaRa.Products.HVAC.Tools;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G3.Duovent.Recuperator

@@ -5,7 +5,6 @@ using LorsaRa.Common.Containments;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Electrical.Specifications;
 using LorsaRa.Products.Regulators;
 
 #endregion

@@ -1,9 +1,6 @@
-using LorsaRa.Common.Util;
 using LorsaRa.Common.XML;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Physics.Descriptions;
-using LorsaRa.Physics.Descriptions.FlowGeometry;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using System;

@@ -5,16 +5,12 @@ using LorsaRa.Common;
 
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using Properties = LorsaRa.Common.Properties;
 
 using LorsaRa.Math.LinearAlgebra;
 using AlvoNor.Products.Properties;
-using LorsaRa.Common.UnitManaging;
-using LorsaRa.Common.Localization;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Equations;
 using Unit = LorsaRa.Common.UnitManaging.Unit;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.Specifications;

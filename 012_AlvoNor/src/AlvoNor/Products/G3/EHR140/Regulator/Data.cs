@@ -2,7 +2,6 @@ using System;
 
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.PropertyDefinitions;
 using Properties = LorsaRa.Common.Properties;
 
@@ -10,7 +9,6 @@ using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 
 using LorsaRa.Physics;
-using LorsaRa.Physics.Descriptions;
 using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
 
 using LorsaRa.Products;
@@ -21,7 +19,6 @@ using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 using AlvoNor.Products.Properties;
 using AlvoNor.Products.G3.EASY220;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140.Regulator
 {

@@ -2,7 +2,6 @@ using System;
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using Properties = LorsaRa.Common.Properties;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math;
@@ -11,9 +10,7 @@ using AlvoNor.Products.Properties;
 using LorsaRa.Data;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.UnitManaging;
 using LorsaRa.Physics.Flows;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140.Regulator
 {

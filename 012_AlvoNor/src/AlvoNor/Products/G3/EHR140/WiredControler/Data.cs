@@ -2,7 +2,6 @@ using System;
 
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.PropertyDefinitions;
  using Properties = LorsaRa.Common.Properties;
 
@@ -10,8 +9,6 @@ using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 
 using LorsaRa.Physics;
-using LorsaRa.Physics.Descriptions;
-using LorsaRa.Physics.Descriptions.FlowGeometry;
 using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
 
 using LorsaRa.Products;
@@ -21,7 +18,6 @@ using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
 using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 using AlvoNor.Products.Properties;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140.WiredControler
 {

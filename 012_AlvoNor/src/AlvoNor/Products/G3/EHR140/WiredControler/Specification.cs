@@ -5,7 +5,6 @@ using LorsaRa.Math;
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.Conditions;
 using Properties = LorsaRa.Common.Properties;
 using AlvoNor.Products.Properties;
@@ -14,14 +13,12 @@ using LorsaRa.Common.Collections;
 using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
 using Unit = LorsaRa.Common.UnitManaging.Unit;
 
-using LorsaRa.Physics.Descriptions;
 
 using LorsaRa.Data;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Common.Containments;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140.WiredControler
 {

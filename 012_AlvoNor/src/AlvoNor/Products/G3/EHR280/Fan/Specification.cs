@@ -12,8 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using global::AlvoNor.Products.G9.DIGIREG;
 using global::AlvoNor.Products.G9.MINIREG;
-using global::AlvoNor.Products.G9.MINIREG.MI;
-using Specificator.Dtg.Configurator;
 
 /// <summary>
 /// The specification for the EHR280's fan.

@@ -4,15 +4,11 @@ using LorsaRa.Common;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics;
-using LorsaRa.Products.Electrical.Wirings;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using Resources = Properties.Resources;
 
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Products.Electrical.Wirings.Loads;
-using Elektro.Core.Products.Components;
-using ERI.Counterflow;
 using LorsaRa.Common.Collections;
 
 public class Data : LorsaRa.Products.Regulators.Data

@@ -6,13 +6,9 @@ using LorsaRa.Common.Containments;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Wirings;
-using LorsaRa.Products.Electrical.Wirings.Loads;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G9.MINIREG;
-using AlvoNor.Products.G9.MINIREG.MI;
-using Specificator.Dtg.Configurator;
 using Resources = Properties.Resources;
 
 /// <summary>

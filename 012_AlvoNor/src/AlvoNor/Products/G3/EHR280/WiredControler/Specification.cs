@@ -5,7 +5,6 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Wirings;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using Resources = Properties.Resources;

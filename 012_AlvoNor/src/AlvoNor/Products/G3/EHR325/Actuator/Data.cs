@@ -4,14 +4,10 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Components.Filter;
-using LorsaRa.Products.Electrical.Components.Pist;
-using LorsaRa.Products.Electrical.Components.Wire;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Fan;
-using AlvoNor.Products.Conpacks.BasicConpack;
 using AlvoNor.Products.Properties;
 using LorsaRa.Products.Specifications;
 

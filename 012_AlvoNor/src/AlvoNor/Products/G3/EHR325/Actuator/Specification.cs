@@ -1,4 +1,3 @@
-using AlvoNor.Products.Conpacks.MidiConpack;
 using LorsaRa.Common;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.XML;

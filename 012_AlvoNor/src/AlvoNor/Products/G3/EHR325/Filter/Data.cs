@@ -3,7 +3,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.Fan;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Units;

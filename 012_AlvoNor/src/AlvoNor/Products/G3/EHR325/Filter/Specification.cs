@@ -2,7 +2,6 @@ using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.Properties;
-using AlvoNor.Products.XML;
 
 namespace AlvoNor.Products.G3.EHR325.Filter
 {

@@ -3,13 +3,11 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.Fan;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.HVAC.Units;
 using AlvoNor.Products.Properties;
 using LorsaRa.Products.HVAC;
-using AlvoNor.Products.XML;
 
 namespace AlvoNor.Products.G3.EHR325.Recuperator
 {

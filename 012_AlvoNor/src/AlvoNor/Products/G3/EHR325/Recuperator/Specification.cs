@@ -3,15 +3,12 @@ using LorsaRa.Common.Conditions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.Fan;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G3.EHR325.Actuator;
 using AlvoNor.Products.G3.EHR325.Filter;
-using AlvoNor.Products.G3.EHR325.RoofSealSet;
 using AlvoNor.Products.G9.MINIREG.Fan;
 using AlvoNor.Products.G9.DIGIREG.Fan;
-using AlvoNor.Products.XML;
 
 namespace AlvoNor.Products.G3.EHR325.Recuperator
 {

@@ -1,6 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Math;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;

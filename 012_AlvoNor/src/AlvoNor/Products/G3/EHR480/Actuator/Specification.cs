@@ -7,11 +7,8 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Products;
-using LorsaRa.Products.Storage;
-using LorsaRa.Common.Observers;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using ERI.Counterflow.Core;
 using Actuator = LorsaRa.Products.Electrical.Components.Actuator;
 
 namespace AlvoNor.Products.G3.EHR480.Actuator

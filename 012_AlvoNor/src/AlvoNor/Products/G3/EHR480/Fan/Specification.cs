@@ -6,7 +6,6 @@ using LorsaRa.Products.Specifications;
 using System;
 using System.Collections.Generic;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Services;
 using MINIREG = AlvoNor.Products.G9.MINIREG.Fan;
 using DIGIREG = AlvoNor.Products.G9.DIGIREG.Fan;
 

@@ -8,11 +8,8 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Products;
-using LorsaRa.Products.Storage;
-using LorsaRa.Common.Observers;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR480.Filter
 {

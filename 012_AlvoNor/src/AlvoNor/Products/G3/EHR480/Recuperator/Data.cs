@@ -1,6 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Math;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Common.XML;
 using System;

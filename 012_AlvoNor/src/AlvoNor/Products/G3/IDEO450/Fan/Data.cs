@@ -1,5 +1,4 @@
 using LorsaRa.Common.XML;
-using LorsaRa.Math.LinearAlgebra.BoundingVolumes;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Products.HVAC.Units;

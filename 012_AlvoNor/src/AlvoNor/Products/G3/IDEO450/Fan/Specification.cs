@@ -4,7 +4,6 @@ using System.Linq;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Physics.Quantities.Units;
 using AlvoNor.Products.G9.DIGIREG.Fan;
 using AlvoNor.Products.G9.MINIREG.Fan;
 using LorsaRa.Products.HVAC.Components.Fan;

@@ -1,11 +1,6 @@
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Mappings;
 using LorsaRa.Math;
-using LorsaRa.Products.UI.Gui.Dialogs;
-using LorsaRa.Products.Graph;
-using LorsaRa.Products.Model3D;
-using ERI.Counterflow.Core;
 using AlvoNor.Products.G3.LORVILIA.Filter;
 
 namespace AlvoNor.Products.G3.LORVILIA.Filter

@@ -2,10 +2,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Math;
-using LorsaRa.Products.Model3D;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.UI.Gui.Design;
-using LorsaRa.Products.Graph;
 using AlvoNor.Products.G3.LORVILIA.Filter;
 
 namespace AlvoNor.Products.G3.LORVILIA.Filter

@@ -1,6 +1,4 @@
 using System;
-using LorsaRa.Common.Modeling.D3;
-using LorsaRa.Common.Modeling.D3.Materials;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.Specifications;

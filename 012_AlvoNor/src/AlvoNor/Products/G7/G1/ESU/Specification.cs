@@ -2,8 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI.Derived;
-using LorsaRa.Common.Qualities.Units;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;

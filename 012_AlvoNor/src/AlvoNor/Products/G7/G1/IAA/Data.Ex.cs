@@ -6,7 +6,6 @@ using static LorsaRa.Products.Helper;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Localization;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry;

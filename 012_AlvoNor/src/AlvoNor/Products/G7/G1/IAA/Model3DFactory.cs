@@ -9,7 +9,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Common.Collections;
 using static LorsaRa.Products.HVAC.Components.Helper;
-using LorsaRa.Products.Modelling;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

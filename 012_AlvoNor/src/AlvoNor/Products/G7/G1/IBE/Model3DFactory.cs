@@ -8,7 +8,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Common.Collections;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Data.Localization;
 using LorsaRa.Data;
 using LorsaRa.Products.HVAC.Components.Silencer;
 using static LorsaRa.Products.HVAC.Components.Helper;

@@ -4,7 +4,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using ERI.Counterflow.Data.Dimensions;
 using System;
 using System.Collections.Generic;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
@@ -13,7 +12,6 @@ using Cuboid = LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid;
 using IGeometry = LorsaRa.Math.LinearAlgebra.Geometry.D3.IGeometry;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Modelling.Scene.Materials;
-using LorsaRa.Products.Specifications.Dimensions;
 
 namespace AlvoNor.Products.G7.G1.IBW
 {

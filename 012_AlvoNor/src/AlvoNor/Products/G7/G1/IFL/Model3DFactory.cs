@@ -8,9 +8,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using AlvoNor.Products.Builders;
-using AlvoNor.Products.Models.Dimensions.ObtevioDimensions;
-using AlvoNor.Service.Product.Specifications;
 using IFLData = AlvoNor.Products.G7.G1.IFL.Data;
 
 namespace AlvoNor.Products.G7.G1.IFL;

@@ -1,4 +1,3 @@
-using AlvoNor.Service.Product.Specifications;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Components.Filter;

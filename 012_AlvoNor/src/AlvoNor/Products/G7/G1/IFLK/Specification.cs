@@ -1,4 +1,3 @@
-using AlvoNor.Service.Product.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;

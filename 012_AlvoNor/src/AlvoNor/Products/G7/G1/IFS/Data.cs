@@ -7,8 +7,6 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
-using LorsaRa.HVAC.Properties;
-using LorsaRa.Math.Helpers;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
@@ -18,7 +16,6 @@ using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Flange;
-using LorsaRa.Products.HVAC.Components.Grilles.BraceGrille.SquareGrilles.SquareGrille;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G7.G1.IFS;

@@ -8,7 +8,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Data;
 using LorsaRa.Products;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G7.G1.IJK {
     /// <summary>

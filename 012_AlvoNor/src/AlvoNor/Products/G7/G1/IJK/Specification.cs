@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Id;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;

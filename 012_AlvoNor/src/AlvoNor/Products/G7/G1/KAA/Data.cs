@@ -13,7 +13,6 @@ using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.Specifications;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G7.G1.KAA {
     /// <summary>

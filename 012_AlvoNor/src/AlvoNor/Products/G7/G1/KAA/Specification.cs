@@ -4,7 +4,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Components;
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G7.G1.KAA {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common.Collections;
 using LorsaRa.Data;
-using ERI.Counterflow.Core.Geometry;
 using XMLHelper = LorsaRa.Common.Collections.XMLHelper;
 using LorsaRa;
 using LorsaRa.Common.PropertyDefinitions;
@@ -17,7 +16,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
-using LorsaRa.Products.HVAC.Components.Valves.Damper;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G7.G1.MBE_AFP

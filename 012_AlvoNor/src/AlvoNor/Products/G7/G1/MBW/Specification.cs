@@ -2,9 +2,7 @@ using System;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Collections;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using LorsaRa.Products.PriceLists;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G7.G1.MBW

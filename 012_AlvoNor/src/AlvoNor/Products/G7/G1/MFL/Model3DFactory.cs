@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DataFiles;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;

@@ -1,9 +1,5 @@
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.ComponentModel;
-using LorsaRa.Common.Drawings;
-using LorsaRa.Common.Notification;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;

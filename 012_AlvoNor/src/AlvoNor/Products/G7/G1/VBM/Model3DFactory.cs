@@ -3,12 +3,10 @@ using LorsaRa.Data;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Modelling.Scene.Appearance;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.FlangeConnector;
-using AlvoNor.Common;
 using System;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
 

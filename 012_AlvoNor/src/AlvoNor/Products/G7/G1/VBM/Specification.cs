@@ -1,4 +1,3 @@
-using AlvoNor.Products.Integrations.UI3;
 using System;
 
 namespace AlvoNor.Products.G7.G1.VBM

@@ -7,7 +7,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Modelling.Scene.Nodes.Transformations;
 
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;

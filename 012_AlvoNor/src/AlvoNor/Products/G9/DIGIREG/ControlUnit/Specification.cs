@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Supply.Components;
 
 namespace AlvoNor.Products.G9.DIGIREG.ControlUnit
 {

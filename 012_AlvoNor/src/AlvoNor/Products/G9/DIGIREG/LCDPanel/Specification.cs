@@ -2,10 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
-using LorsaRa.Products.HVAC.Components.Britec.Air;
-using LorsaRa.Products.HVAC.Components.Britec.Air.Functions;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Supply.Components;
 using ThermalSensor = LorsaRa.Products.HVAC.Components.Sensor.Thermal;
 using LorsaRa.Products.HVAC.Components.Sensor.Thermal;
 

@@ -4,13 +4,10 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Physics.Fluids;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.DirectEvaporation;
 using System;
 using LorsaRa.Common.Containments;
-using LorsaRa.Core;
-using LorsaRa.Products.Electric;
 using LorsaRa.Products.Regulators;
 
 namespace AlvoNor.Products.G9.MINIREG.DirectEvaporator

@@ -1,7 +1,6 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Common.Collections;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Data;
 using LorsaRa.Common;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Data;

@@ -1,4 +1,3 @@
-using LorsaRa.Data.Activation;
 using LorsaRa.Products.HVAC.Components.Sensor.Pressure;
 using AlvoNor.Products.G9;
 using System;

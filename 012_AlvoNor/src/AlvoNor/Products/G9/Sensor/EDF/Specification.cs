@@ -1,26 +1,14 @@
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Results;
-using LorsaRa.Contexts;
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
-using LorsaRa.Data.Serialization;
-using LorsaRa.Modelling.Annotations;
-using LorsaRa.Modelling.Specifications;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Flows.Characteristics.HumidityExchange;
-using LorsaRa.Presentation.HVAC.Products;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.Humidifier.WaterSteam;
 using LorsaRa.Products.HVAC.Components.Sensor;
 using LorsaRa.Products.HVAC.Components.Sensor.Pressure;
 using LorsaRa.Products.Specifications;
-using LorsaRa.UI;
-using AlvoNor.Products.G9.Common;
 using System;
 using System.Collections.Generic;
-using LorsaRa.Data.Serialization;
 
 namespace AlvoNor.Products.G9.Sensor.EDF
 {

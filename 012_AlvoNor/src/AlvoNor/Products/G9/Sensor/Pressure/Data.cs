@@ -1,5 +1,4 @@
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using System;
 
 namespace AlvoNor.Products.G9.Sensor.Pressure

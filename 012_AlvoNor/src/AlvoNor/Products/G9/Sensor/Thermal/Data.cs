@@ -1,5 +1,4 @@
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Sensor.Thermal;
 using LorsaRa.Products.Specifications;

@@ -1,5 +1,4 @@
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using LorsaRa.Products.Regulators;

@@ -1,22 +1,14 @@
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Results;
-using LorsaRa.Contexts;
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
-using LorsaRa.Data.Serialization;
-using LorsaRa.Modelling.Annotations;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
 using LorsaRa.Physics.Flows.Helper.Extensions;
-using LorsaRa.Presentation.HVAC.Products;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
-using LorsaRa.Products.HVAC.Units.WaterCoolingSurface;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +17,6 @@ using AlvoNor.Products.G9.Universal.ElectricHeater;
 using static LorsaRa.Physics.Flows.Characteristics.DirectEvaporation.Specification;
 using LorsaRa.Physics.Flows.Characteristics.DirectEvaporation;
 using static LorsaRa.Physics.Flows.Helper.Extensions.Flow;
-using LorsaRa.Common.Modeling;
 
 namespace AlvoNor.Products.G9.Universal.DirectEvaporator
 {

@@ -1,7 +1,5 @@
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
 using LorsaRa.Products;
-using LorsaRa.Products.Fan;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using System;

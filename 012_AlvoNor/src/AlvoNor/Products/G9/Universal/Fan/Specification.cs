@@ -1,21 +1,12 @@
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Results;
-using LorsaRa.Contexts;
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
-using LorsaRa.Data.Serialization;
-using LorsaRa.Modelling.Annotations;
-using LorsaRa.Modelling.Specifications;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products;
-using LorsaRa.Products.Fan;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Revision;
-using LorsaRa.UI;
 using System;
 
 namespace AlvoNor.Products.G9.Universal.Fan

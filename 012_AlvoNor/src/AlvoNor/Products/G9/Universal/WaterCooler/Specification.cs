@@ -1,28 +1,18 @@
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Results;
-using LorsaRa.Contexts;
 using LorsaRa.Data;
-using LorsaRa.Data.Activation;
-using LorsaRa.Data.Serialization;
-using LorsaRa.Modelling.Annotations;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
 using LorsaRa.Physics.Flows.Helper.Extensions;
-using LorsaRa.Presentation.HVAC.Products;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Units.WaterCoolingSurface;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.UI;
 using System;
 using System.Xml.Serialization;
 using LorsaRa.Common;
-using LorsaRa.Common.Helper;
 using LorsaRa.Common.XML;
 using LorsaRa.Modelling;
-using LorsaRa.Modelling.Specifications;
 
 namespace AlvoNor.Products.G9.Universal.WaterCooler
 {

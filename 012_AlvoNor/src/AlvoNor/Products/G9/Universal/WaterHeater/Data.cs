@@ -1,5 +1,3 @@
-using LorsaRa.Data.Activation;
-using LorsaRa.Modelling.Specifications;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
 using LorsaRa.Physics.Flows.Helper.Extensions;
 using LorsaRa.Products;

@@ -1,13 +1,10 @@
-using LorsaRa.Common.Annotations;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Products.HVAC.Units;
-using LorsaRa.Products.HVAC.Units.Currents.Heater;
 using LorsaRa.Products.HVAC.Units.UnitWithHeater;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Model3D;
 
 namespace AlvoNor.Products.G3.CADB_S.Heater.Electric
 {

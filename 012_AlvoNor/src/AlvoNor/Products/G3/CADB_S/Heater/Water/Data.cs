@@ -1,4 +1,3 @@
-using LorsaRa.Common.Annotations;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra.Geometry;
@@ -7,8 +6,6 @@ using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Units;
-using LorsaRa.Products.HVAC.Units.Currents.Heater;
-using LorsaRa.Products.HVAC.Units.Currents.Heater.Water;
 using LorsaRa.Products.HVAC.Units.UnitWithHeater;
 using LorsaRa.Products.Specifications;
 

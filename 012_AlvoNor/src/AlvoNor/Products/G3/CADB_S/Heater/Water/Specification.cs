@@ -1,7 +1,5 @@
-using LorsaRa.Common.Annotations;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Model3D;
 
 namespace AlvoNor.Products.G3.CADB_S.Heater.Water
 {

@@ -1,13 +1,8 @@
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Mappings;
 using LorsaRa.Math;
 using LorsaRa.Physics;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.UI.Gui.Dialogs;
-using LorsaRa.Products.Graph;
-using LorsaRa.Products.Model3D;
-using ERI.Counterflow.Core;
 using System;
 using LorsaRa.Products.Regulators;
 using AlvoNor.Products.G3.LORVILIA.Heater.Electric;

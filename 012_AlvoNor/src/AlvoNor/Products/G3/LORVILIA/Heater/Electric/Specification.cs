@@ -3,10 +3,7 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Math;
 using LorsaRa.Physics;
-using LorsaRa.Products.Model3D;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.UI.Gui.Design;
-using LorsaRa.Products.Graph;
 using LorsaRa.Products.Regulators;
 using AlvoNor.Products.G3.LORVILIA.Heater.Electric;
 

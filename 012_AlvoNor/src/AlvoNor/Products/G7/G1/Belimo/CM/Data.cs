@@ -16,7 +16,6 @@ namespace AlvoNor.Products.G7.G1.Belimo.CM
     using Electrical = LorsaRa.Products.Electrical.Components;
     using LorsaRa.Products.Electrical.Components.Actuator;
     using AlvoNor.Products.G7.G1.Belimo.GM;
-    using LorsaRa.Modelling.Model;
 
     /// <summary>
     /// Actuator with configurable dimensions. Unlike the other actuators, its constructor does not

@@ -10,12 +10,10 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Physics;
 
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Modelling.Rendering.Styles;
 using LorsaRa.Modelling.Scene.Nodes;
 
 using LorsaRa.Products.Specifications;
 
-using AlvoNor.Services.Common;
 
 using Data = AlvoNor.Products.G7.G1.Belimo.CM.Data;
 

@@ -1,6 +1,5 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Axes;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.Specifications;
 

@@ -3,7 +3,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
-using LorsaRa.Products.Axes;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
 
 namespace AlvoNor.Products.G7.G1.Belimo.NF

@@ -1,15 +1,11 @@
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Extensions;
-using LorsaRa.Common.Validator;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products;
-using LorsaRa.Products.CoordinateSystems.FlowModel;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.SpecVar;
 
 namespace AlvoNor.Products.G7.G1.Belimo.SF;
     

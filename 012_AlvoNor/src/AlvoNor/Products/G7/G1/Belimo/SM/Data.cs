@@ -1,8 +1,4 @@
 using LorsaRa.Common;
-using LorsaRa.Common.Drawing;
-using LorsaRa.Common.IO;
-using LorsaRa.Common.Localization;
-using LorsaRa.Common.Modeling.D3;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;

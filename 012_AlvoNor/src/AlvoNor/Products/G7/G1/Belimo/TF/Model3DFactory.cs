@@ -1,5 +1,3 @@
-using LorsaRa.Common.Modeling.D3;
-using LorsaRa.Common.Modeling.D3.Materials;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;

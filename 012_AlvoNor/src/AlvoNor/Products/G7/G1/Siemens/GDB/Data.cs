@@ -7,7 +7,6 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene;
-using LorsaRa.Modelling.Appearances.Rendering;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
@@ -16,8 +15,6 @@ using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.Specifications;
 using Specification = LorsaRa.Products.Electrical.Components.Actuator.Specification;
 using LorsaRa.Math;
-using LorsaRa.Modelling.Appearances.RenderProperties;
-using LorsaRa.Products.Electrical.Components.Pump;
 
 namespace AlvoNor.Products.G7.G1.Siemens.GDB
 {

@@ -5,8 +5,6 @@ using LorsaRa.Data;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Modelling.Appearances.BimAppearances;
-using LorsaRa.Modelling.Appearances.Rendering;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene;
@@ -16,7 +14,6 @@ using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.ElectricalLayout;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G7.G1.Siemens.GDB;
 

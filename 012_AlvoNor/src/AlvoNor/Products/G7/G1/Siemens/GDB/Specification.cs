@@ -12,8 +12,6 @@ using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Electrical.Components;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.ElectricalLayout;
-using LorsaRa.Products.ElectricalLayout.Model;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products.G7.G1.Siemens.GDB
