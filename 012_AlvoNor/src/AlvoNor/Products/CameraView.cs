@@ -11,6 +11,19 @@ namespace AlvoNor.Products
     RightView,
     FrontView,
     RearView,
-    PerspectiveView
+    PerspectiveView,
+    Top = TopView,
+    Bottom = BottomView,
+    Left = LeftView,
+    Right = RightView,
+    Front = FrontView,
+    Rear = RearView,
+    Back = RearView,
+    Nominal = FrontView,
+    Side = RightView,
+    Perspective = PerspectiveView,
+    IsometricView = PerspectiveView,
+    Isometric = PerspectiveView,
+    Axonometric = PerspectiveView
   }
 }

@@ -6,6 +6,9 @@ namespace AlvoNor.Products
   public enum Construction : byte
   {
     Horizontal,
-    Vertical
+    Vertical,
+    Wall,
+    Casing,
+    Front
   }
 }

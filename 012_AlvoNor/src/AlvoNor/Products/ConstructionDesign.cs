@@ -6,6 +6,10 @@ namespace AlvoNor.Products
   public enum ConstructionDesign : byte
   {
     FloorDesign,
-    CeilingDesign
+    CeilingDesign,
+    Horizontal,
+    Normal = FloorDesign,
+    StandardDesign = FloorDesign,
+    Service = CeilingDesign
   }
 }

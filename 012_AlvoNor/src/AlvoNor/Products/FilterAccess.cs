@@ -6,6 +6,9 @@ namespace AlvoNor.Products
   public enum FilterAccess
   {
     DoorsWithHinges,
-    RemovablePanel
+    RemovablePanel,
+    FilterOnTheLeftSide,
+    None,
+    Left = FilterOnTheLeftSide
   }
 }

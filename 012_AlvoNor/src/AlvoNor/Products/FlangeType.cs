@@ -7,6 +7,7 @@ namespace AlvoNor.Products
   public enum FlangeType
   {
     Flat,
-    WithEdge
+    WithEdge,
+    AdjustableFlange
   }
 }

@@ -8,5 +8,9 @@ namespace AlvoNor.Products
     Water,
     WaterWithEthylenGlycol,
     WaterWithPropylenGlykol,
+    Steam,
+    SteamWater,
+    AirWater,
+    None,
   }
 }

@@ -273,6 +273,14 @@ namespace AlvoNor.Products
             CAV = 1,
             COP = 2,
             MultiStateMotor = 3,
+            NotSpecified = 4,
+            PowerCharacteristicsOfMotor = 5,
+            Error = 6,
+            Rev100 = 7,
+            Rev160 = 8,
+            Rev230 = 9,
+            ConstantVolumeFlow = CAV,
+            ConstantPressure = COP,
         }
     }
 }

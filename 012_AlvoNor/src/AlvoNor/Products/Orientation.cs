@@ -6,6 +6,7 @@ namespace AlvoNor.Products
   public enum Orientation : byte
   {
     Left,
-    Right
+    Right,
+    Upwards
   }
 }

@@ -9,6 +9,15 @@ namespace AlvoNor.Products
     ModbusRTU,
     ModbusRTUWithControler,
     Ethernet,
-    BACnet
+    BACnet,
+    ModbusTCP,
+    BUS,
+    FromRecuperatorSensors,
+    Automatic,
+    Regulator,
+    PID,
+    ModbusRtu = ModbusRTU,
+    ModbusRtuWithControler = ModbusRTUWithControler,
+    ETHERNET = Ethernet
   }
 }

@@ -5,6 +5,8 @@ namespace AlvoNor.Products
   /// </summary>
   public enum RegulatorPlacement
   { 
-    A, C, D 
+    A, C, D,
+    ExternalyConnected, FlangeA, Inside, L, SupplyCamera,
+    TypeC = C, TypeD = D, External = ExternalyConnected
   }
 }

@@ -8,6 +8,11 @@ namespace AlvoNor.Products
     StandardDesign,
     LacqueredDesign,
     PoolDesign,
-    SPMAG
+    SPMAG,
+    Standard = StandardDesign,
+    Normal = StandardDesign,
+    RegularDesign = StandardDesign,
+    Lacquered = LacqueredDesign,
+    Basin = PoolDesign
   }
 }

@@ -5,6 +5,9 @@ namespace AlvoNor.Products
   /// </summary>
   public enum UnitType
   {
-    Inlet, Outlet, Recuperation
+    Inlet, Outlet, Recuperation,
+    SummerWinterUnit = Inlet,
+    RecirculationUnit = Recuperation,
+    ResidencyRecuperationUnit = Recuperation
   }
 }

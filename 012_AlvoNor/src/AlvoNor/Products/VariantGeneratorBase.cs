@@ -201,13 +201,18 @@ namespace AlvoNor.Products
             {
                 NoCooler,
                 WaterCooler,
-                DirectEvaporator
+                DirectEvaporator,
+                None = NoCooler,
+                Water = WaterCooler
             }
             public enum HeaterType
             {
                 NoHeater,
                 WaterHeater,
-                ElectricHeater
+                ElectricHeater,
+                None = NoHeater,
+                Water = WaterHeater,
+                Electric = ElectricHeater
             }
         }
     }

@@ -21,6 +21,13 @@ namespace LorsaRa.Products.HVAC.Components.Filter
     M6,    
     F7,
     F8,
-    F9
+    F9,
+    G1G2,
+    G3G4,
+    Gm,
+    Gs,
+    Fm,
+    Fs,
+    F5 = M5
   }
 }

@@ -7,6 +7,10 @@ namespace LorsaRa.Products.HVAC.Components.Recuperator
   { 
     CrossPlate,
     CounterFlow,
-    Rotational
+    Rotational,
+    RotoCondensation,
+    CrossFlow = CrossPlate,
+    Rotating = Rotational,
+    PartialCounterFlow = Rotational
   }
 }
