@@ -15,7 +15,7 @@ namespace LorsaRa.Products.Specifications
         #region Properties
 
         /// <summary>The specification that holds the data, or null.</summary>
-        public ISpecification Specification { get; internal set; }
+        public ISpecification Specification { get; set; }
 
         /// <summary>The properties of the data shown to the user; none by default.</summary>
         public virtual IEnumerable<IProperty> AvailableProperties => Enumerable.Empty<IProperty>();

@@ -28,9 +28,11 @@ namespace LorsaRa.Products
 
         /// <summary>
         /// A factory of the model of <paramref name="specification"/>'s owner; with
-        /// <paramref name="addAsDefault"/> the model is the owner's default appearance.
+        /// <paramref name="addAsDefault"/> the model is the owner's default appearance. The base
+        /// reads none of the further flags that subclasses name; they are taken as callers pass them.
         /// </summary>
-        protected Model3DFactory(ISpecification specification, bool addAsDefault = false)
+        protected Model3DFactory(ISpecification specification, bool addAsDefault = false, bool hideBranchesByEmptyLineLength = false, bool useBoundingBoxSize = false,
+            bool withOwnerProperties = false, bool createDefaultNode = false, bool doDisposeMode = false, bool fullyparametric = false, bool reverseShapeTriangleVertices = false)
         {
             Specification = specification;
             AddAsDefault = addAsDefault;

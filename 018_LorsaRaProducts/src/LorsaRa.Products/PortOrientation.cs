@@ -16,8 +16,9 @@ namespace LorsaRa.Products
         /// A port at <paramref name="position"/> facing <paramref name="normal"/>;
         /// <paramref name="vertAxis"/> fixes its rotation about the normal (none when default) and
         /// <paramref name="checkDirection"/> says that a connected port must face the opposite way.
+        /// Nothing reads <paramref name="augmentPortData"/>; it is taken as callers pass it.
         /// </summary>
-        public PortOrientation(T position, T normal, T vertAxis = default, bool checkDirection = false)
+        public PortOrientation(T position, T normal, T vertAxis = default, bool checkDirection = false, bool augmentPortData = false)
         {
             Position = position;
             Direction = normal;

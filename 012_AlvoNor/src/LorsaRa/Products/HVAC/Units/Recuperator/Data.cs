@@ -292,11 +292,11 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator {
         }
 
         /// <summary>
-        /// inlet selects the inlet or exhaust path. Throws if the chosen path has neither list,
+        /// air selects the inlet (default) or exhaust path. Throws if the chosen path has neither list,
         /// because AirInletComponents and AirExhaustComponents are null then.
         /// </summary>
-        public IEnumerable<Product> FindComponents<T>(bool inlet) where T : ComponentSpecification {
-            if(inlet) {
+        public IEnumerable<Product> FindComponents<T>(bool air = true) where T : ComponentSpecification {
+            if(air) {
                 return AirInletComponents.Where(p => { return p.Specification is T; });
             }
             return AirExhaustComponents.Where(p => { return p.Specification is T; });
@@ -327,14 +327,14 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator {
         /// Returns the live list for the chosen path and side, so edits go straight into this
         /// unit's data. Returns null if that list was never set.
         /// </summary>
-        public IList<Product> EnsureEditableComponents(bool inlet, bool input) {
-            if(inlet) {
-                if(input) {
+        public IList<Product> EnsureEditableComponents(bool airInlet = true, bool air = true) {
+            if(airInlet) {
+                if(air) {
                     return AirInletInputComponents;
                 }
                 return AirInletOutputComponents;
             }
-            if(input) {
+            if(air) {
                 return AirExhaustInputComponents;
             }
             return AirExhaustOutputComponents;
