@@ -13,59 +13,32 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Math.LinearAlgebra.Geometry.Channels;
-using LorsaRa.Math.Contexts;
 
 using LorsaRa.Data;
 
-using LorsaRa.Physics.Contexts;
-using LorsaRa.Physics.Flow;
 using LorsaRa.Physics.Noises;
-using LorsaRa.Physics.IAQ;
 
 using LorsaRa.Common;
 
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Equipments;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.AirCooledCondenser;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.HVAC.Components.Cooling;
 using LorsaRa.Products.HVAC.Components.Cooler;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Products.HVAC.Components.Fan.Specification;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
-using LorsaRa.Products.HVAC.Components.Humidifier;
-using LorsaRa.Products.HVAC.Components.Motor;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Components.VariableRefrigerantFlow;
-using LorsaRa.Products.HVAC.Components.WaterToAirHeater;
-using LorsaRa.Products.HVAC.Components.WaterCooledCondenser;
-using LorsaRa.Products.HVAC.Equipment;
-using LorsaRa.Products.HVAC.Equipment.AirConditioning;
-using LorsaRa.Products.HVAC.Equipment.AirConditioning.Service;
 using LorsaRa.Products.Electrical.Components;
-using LorsaRa.Products.Electrical.Components.Breaker;
-using LorsaRa.Products.Electrical.Components.Connector;
-using LorsaRa.Products.Electrical.Components.Power;
-using LorsaRa.Products.Electrical.Components.Terminal;
-using LorsaRa.Products.Electrical.Components.Transformer;
-using LorsaRa.Products.Electrical.Services;
-using LorsaRa.Products.ProductCatalog;
-using LorsaRa.Products.HVAC.Services.PerformanceNorms.EN308;
-using LorsaRa.ProductTypes;
 
 using AlvoNor.Products.Properties;
 
 using LorsaRa.Modelling;
-using LorsaRa.Modelling.Components;
 
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products.HVAC.Components.Damper;
-using LorsaRa.Products.HVAC.ESUSelection;
 
 using System.Linq;
 
@@ -86,9 +59,7 @@ namespace AlvoNor.Products
 	using Products.G3.EHR325;
 	using Products.G3.EHR480;
 	using Products.G3.IDEO450;
-	using Products.G3.RHE;
 	using Products.G7.G1.ESU;
-	using Products.G7.G3;
 
 	public static partial class Helper
 	{

@@ -7,29 +7,14 @@ using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Viewing;
-using LorsaRa.Products.Attributes;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Math.LinearAlgebra.FloatingPoint;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.LinearAlgebra.Plane;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Noises;
-using LorsaRa.Physics.Serializing;
 using LorsaRa.Products;
-using LorsaRa.Products.Common;
-using LorsaRa.Products.Grouping;
-using LorsaRa.Products.Termination;
-using LorsaRa.Products.Serializing;
-using LorsaRa.Products.Rules;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Common;
-using Counterflow.Core;
-using Counterflow.Core.Definition;
-using Counterflow.Core.Definition.CF;
-using AlvoNor.Products.Enables;
 
 namespace AlvoNor.Products
 {

@@ -13,28 +13,15 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Electrical.ExtensionMethods;
 using LorsaRa.Common.Connections;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Physics.Flows.Connections;
 
-using ERI.Counterflow.Common;
-using ERI.Counterflow.Products;
-using ERI.Counterflow.Products.Electrical;
 using Vector3 = LorsaRa.Math.LinearAlgebra.Vector3;
-using ERI.Counterflow.Products.Plumbing;
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Products.Plumbing;
 using Convert = System.Convert;
-using LorsaRa.Product.Gas.ExtensionMethods;
-using ERI.Counterflow.Products.Construction;
 using Assembly = System.Reflection.Assembly;
-using Color = ERI.Counterflow.Common.Color;
-using ExternalAccess = ERI.Counterflow.Products.ExternalAccess;
 using LorsaRa.Physics;
-using ConvectorSurface = ERI.Counterflow.Products.ConvectorSurface;
-using Water = LorsaRa.Physics.Material.Fluids.Definitions.Water;
-using Thickness = ERI.Counterflow.Products.Construction.Thickness;
 namespace AlvoNor.Products
 {
     public static partial class Helper

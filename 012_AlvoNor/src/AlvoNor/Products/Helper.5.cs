@@ -7,56 +7,26 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.LinearAlgebra.Geometry.D1;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Data;
-using LorsaRa.Data.Query;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Units.Recuperator;
-using LorsaRa.Products.Airholes;
-using LorsaRa.Products.Airholes.TRRegister;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.HVAC.Units.SLO;
-using LorsaRa.Products.HVAC.Units.Recuperator.Constants;
 using LorsaRa.Products.HVAC.Units.Recuperator.Data.Electrical;
-using LorsaRa.Products.HVAC.Units.SL.Moudle.Constants;
 using RecuperatorUnitData = LorsaRa.Products.HVAC.Units.Recuperator.Specification;
 using RecuperatorData = LorsaRa.Products.HVAC.Units.Recuperator.Data;
-using ERI.Counterflow.Core.Model;
-using ERI.Counterflow.Core.Model.Components;
-using ERI.Counterflow.Core.Model.Graph;
-using ERI.Counterflow.Core.Model.Elements.MaterialProperties;
-using ERI.Counterflow.Core.Model.Elements;
 
-using AlvoNor.Products.MVAC.TRRegister;
-using AlvoNor.Products.MVAC.Airhole;
-using LorsaRa.Products.Electrical.Components.Motor;
-using ERI.Counterflow.Core.Settings.Cabin;
 
-using AlvoNor.Products.G9.CO2;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.HVAC.Containers.Specification;
-using LorsaRa.Products.G9;
-using LorsaRa.Products.Specifications.Factories;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Products.HVAC.Units.Recuperator.Constants.PhysicalLayer;
-using LorsaRa.Products.Electrical.Components.Fuse;
-using LorsaRa.Products.G9.DIGIREG;
-using DLER.Products.Electrical;
-using LorsaRa.Products.G9.MINIREG;
-using LorsaRa.Products.G9.FanRegulator;
 using LorsaRa.Products.Electrical.Components;
-using LorsaRa.Products.Units.Protectors;
 using LorsaRa.Physics;
 using Data = LorsaRa.Products.HVAC.Units.Recuperator.Data;
-using LorsaRa.Products.Articles;
 
 namespace AlvoNor.Products
 {
-    using static ERI.Counterflow.Core.Model.Components.MahleBEP500Handler;
-
     public static partial class Helper
     {
         public static void EnsureBypassActuator(this LorsaRa.Products.HVAC.Units.Recuperator.Specification recuperatorUnitSpecification)

@@ -11,8 +11,6 @@ using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Physics.Flows.Intervals;
 using LorsaRa.Physics.Materials.Intervals;
 using LorsaRa.Products;
-using LorsaRa.Products.Materials;
-using LorsaRa.Products.Schematic.Symbols;
 using Line = LorsaRa.Math.LinearAlgebra.Geometry.D2.Line;
 using Polygon = LorsaRa.Math.LinearAlgebra.Geometry.D3.Polygon;
 using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;

@@ -1,7 +1,5 @@
 #nullable enable
 
-using LorsaRa.Common.CustomIconCatalogs;
-using LorsaRa.Common.TextMetadata;
 using LorsaRa.Math;
 using LorsaRa.Physics;
 using System;
@@ -12,8 +10,6 @@ using LorsaRa.Common.Colors;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Common;
 using LorsaRa.Modelling.Materials;
-using LorsaRa.Common.Localization;
-using LorsaRa.Common.Resources;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
@@ -21,14 +17,7 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.Collections;
-using LorsaRa.Physics.Thermodynamics;
-using LorsaRa.Physics.Units;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Visuals;
-using LorsaRa.Common.Attributes;
-using Texts = LorsaRa.Products.Resources.Texts;
-using CommonTexts = LorsaRa.Common.Resources.Texts;
-using LorsaRa.Physics.Units.Times;
 using LorsaRa.Common.Conditions;
 using static LorsaRa.Products.Helper;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;

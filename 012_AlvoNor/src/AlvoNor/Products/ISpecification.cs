@@ -4,18 +4,12 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Data;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Flows.Characteristics.Temperature;
 using LorsaRa.Physics.Flows.Characteristics.Heating;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.Humidification;
 using LorsaRa.Physics.Flows.Characteristics.DirectEvaporation;
-using LorsaRa.Physics.Flows.Networks;
-using LorsaRa.Physics.Flows.Networks.Simple;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.Zones.Ventilation.Elements;
 using LorsaRa.Products.Specifications;
 
 namespace AlvoNor.Products

@@ -4,7 +4,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Physics.Flows.Connections;
-using LorsaRa.Physics.Flows.Containments;
 using AlvoNor.Service.Common;
 using ERICEC;
 using ERICEC.Entities;

@@ -4,7 +4,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Physics.Flows.Connections;
-using LorsaRa.Physics.Flows.Containments;
 using AlvoNor.Service.Common;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.Object;
-using LorsaRa.Common.Diagnostics.Exceptions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Physics.Units;
-using LorsaRa.Physics.Units.Measuring;
-using LorsaRa.Products.Specifications.Measuring;
 using LorsaRa.Products.Specifications;
 
 namespace LorsaRa.Products.HVAC.Components;

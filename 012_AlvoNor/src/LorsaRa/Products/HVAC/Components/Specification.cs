@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using LorsaRa.Common;
 using LorsaRa.Common.Events;
-using LorsaRa.Common.Collections.Object;
-using LorsaRa.Common.Diagnostics.Exceptions;
 using LorsaRa.Common.XML;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Physics.Units;
-using LorsaRa.Physics.Units.Measuring;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Connections;
 
 namespace LorsaRa.Products.HVAC.Components;
 

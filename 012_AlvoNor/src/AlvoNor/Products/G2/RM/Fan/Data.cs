@@ -2,7 +2,6 @@ using System;
 
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes.D3;
@@ -12,7 +11,6 @@ using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Math.LinearAlgebra.Operators;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Dimensions;

@@ -3,7 +3,6 @@ using System;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.Nodes.D3;

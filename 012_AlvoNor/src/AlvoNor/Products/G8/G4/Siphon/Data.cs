@@ -14,12 +14,8 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Modelling.Scene.Nodes.Transformations;
-using LorsaRa.Modelling.Scene.ShapeBuilders.D2;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Data.Utilities;
 using LorsaRa.Data;
-using LorsaRa.Common.Utilities;
 
 namespace AlvoNor.Products.G8.G4.Siphon
 {

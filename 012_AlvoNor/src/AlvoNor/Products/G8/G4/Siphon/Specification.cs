@@ -1,4 +1,3 @@
-using AlvoNor.Products.Integrations.UI3;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using LorsaRa.Common.Serialization;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Noises.Characteristics;

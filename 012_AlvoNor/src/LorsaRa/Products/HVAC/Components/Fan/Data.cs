@@ -3,7 +3,6 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Noises.Characteristics;
-using LorsaRa.Physics.Noises.DataSources.Libraries;
 using LorsaRa.Physics.Properties;
 using LorsaRa.Products.Specifications.Flows;
 using System;

@@ -1,4 +1,3 @@
-using LorsaRa.Common.Serialization;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Scene.Nodes;

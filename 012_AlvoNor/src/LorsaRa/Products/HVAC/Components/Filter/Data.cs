@@ -2,7 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Products.Filters;
 using LorsaRa.Products.Specifications.Flows;
 using System.Collections.Generic;
 

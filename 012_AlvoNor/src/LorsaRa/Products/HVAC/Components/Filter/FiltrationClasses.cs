@@ -1,9 +1,7 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Operators;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 
 namespace LorsaRa.Products.HVAC.Components.Filter

@@ -13,8 +13,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Electricity;
-using LorsaRa.Products.Specifications.Electricity.ElectricDefinition;
 using LorsaRa.Products.Specifications.Flows;
 using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty;
 using Resources = AlvoNor.Products.Properties.Resources;

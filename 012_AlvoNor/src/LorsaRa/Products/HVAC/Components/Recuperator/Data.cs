@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using LorsaRa.Common;
-using LorsaRa.Common.Helpers;
 
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows.Characteristics;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Physics.Units;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Dynamic;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
-using LorsaRa.Physics.Units.Values;
 using static LorsaRa.Common.PropertyDefinitions.Helper;
 
 namespace LorsaRa.Products.HVAC.Components.Recuperator

@@ -1,5 +1,4 @@
 using System;
-using LorsaRa.Common.Changes;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Specifications;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using LorsaRa.Common;
-using LorsaRa.Common.Changes;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;

@@ -11,7 +11,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Products.MaterialsLibrary;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 using AlvoNor.Products.Properties;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.Object;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 

@@ -1,9 +1,5 @@
 using System;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.Object;
-using LorsaRa.Common.Diagnostics.Exceptions;
-using LorsaRa.Common.IO;
-using LorsaRa.Common.Resources;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
@@ -11,13 +7,8 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Physics.Processes;
-using LorsaRa.Physics.Units.Measuring;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Electrical;
-using LorsaRa.Products.Specifications.Measuring;
-using LorsaRa.Products.Specifications.Visualization;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Products;
 

@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 
 using LorsaRa.Common;
-using LorsaRa.Common.Changes;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Math.LinearAlgebra.Physics;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
-using LorsaRa.Products.Collections;
 using LorsaRa.Products.HVAC.Components.Pump;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;

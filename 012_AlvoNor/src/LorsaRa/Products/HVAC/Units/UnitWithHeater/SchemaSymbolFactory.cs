@@ -1,14 +1,11 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Reflection;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Scene;
-using LorsaRa.Modelling.Scene.MeshProxy;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.Scene.Transformations;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Physics.Flows.Conditions;
 using LorsaRa.Products;

@@ -4,17 +4,13 @@ using System.Linq;
 
 using LorsaRa.Common;
 using LorsaRa.Common.Connections;
-using LorsaRa.Common.Math;
 using LorsaRa.Math.Connections;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling;
-using LorsaRa.Modelling.Appearance;
 using LorsaRa.Modelling.Scene;
-using LorsaRa.Modelling.Scene.MeshProxy;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.Scene.Transformations;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Conditions;
 using LorsaRa.Physics.Flows.Connections;

@@ -1,5 +1,4 @@
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 

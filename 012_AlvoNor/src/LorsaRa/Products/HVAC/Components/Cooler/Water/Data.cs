@@ -1,10 +1,8 @@
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Exceptions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Products.HVAC.Components.Body;
 using LorsaRa.Products.Specifications;
 using System.Collections.Generic;
 using System.Linq;

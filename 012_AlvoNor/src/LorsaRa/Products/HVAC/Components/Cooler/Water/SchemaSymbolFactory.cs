@@ -1,12 +1,7 @@
-using LorsaRa.Common.AKMs;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Modelling.Scene.Nodes.D2.Appearances;
-using LorsaRa.Modelling.Scene.Nodes.D2.Appearances.Text;
-using LorsaRa.MXML.Scene;
-using LorsaRa.Products.HVAC.Components.Body;
 using LorsaRa.Products.Specifications;
 using System;
 

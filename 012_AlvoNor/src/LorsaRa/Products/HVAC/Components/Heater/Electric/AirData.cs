@@ -8,7 +8,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
 using LorsaRa.Physics.Flows.Connections;
 
-using ERI.Counterflow.Core.Specifications.Flows;
 using LorsaRa.Products.Specifications.Flows;
 
 namespace LorsaRa.Products.HVAC.Components.Heater.Electric;

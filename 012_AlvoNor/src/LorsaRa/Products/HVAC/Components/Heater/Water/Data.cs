@@ -5,8 +5,6 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Properties;
-using LorsaRa.Common.Service;
-using LorsaRa.Common.UnitsOfMeasure;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;

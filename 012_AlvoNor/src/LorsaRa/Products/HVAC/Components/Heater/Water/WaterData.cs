@@ -2,11 +2,9 @@ using System.Collections.Generic;
 
 using LorsaRa.Common.Collections;
 
-using LorsaRa.Physics.Constants;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products.Specifications.Flows;
 
-using ERI.Counterflow.Core.Specifications.Flows;
 
 namespace LorsaRa.Products.HVAC.Components.Heater.Water;
 

@@ -1,10 +1,8 @@
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Math.LinearAlgebra.Physics;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Products;
-using LorsaRa.Products.Specifications.Characteristics.Physics;
 
 using Helper = AlvoNor.Products.Helper;
 using NodeHelper = LorsaRa.Modelling.Scene.Nodes.Helper;
