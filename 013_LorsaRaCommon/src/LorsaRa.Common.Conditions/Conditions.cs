@@ -263,6 +263,39 @@ namespace LorsaRa.Common.Conditions
 
         public override bool IsAlwaysSatisfied() => !_isNegated && Condition.IsAlwaysSatisfied();
     }
+
+    /// <summary>
+    /// Satisfied by the items whose value of <see cref="Property"/> satisfies <see cref="Condition"/>;
+    /// an item without a value of the property is not.
+    /// </summary>
+    public class PropertyCondition<T, V> : Condition<T>
+    {
+        public PropertyCondition(PropertyDefinitions.IProperty property, ICondition<V> condition)
+        {
+            ValidationHelper.ValidateNonNullArgument(property, nameof(property));
+            ValidationHelper.ValidateNonNullArgument(condition, nameof(condition));
+            Property = property;
+            Condition = condition;
+        }
+
+        public PropertyDefinitions.IProperty Property { get; }
+
+        public ICondition<V> Condition { get; }
+
+        /// <summary>Reads the value of <see cref="Property"/> of <paramref name="item"/>; false when it has none of type <typeparamref name="V"/>.</summary>
+        protected bool GetValue(T item, out V value)
+        {
+            if (Property.TryGetValue(item, out object result) && result is V typed)
+            {
+                value = typed;
+                return true;
+            }
+            value = default;
+            return false;
+        }
+
+        public override bool IsSatisfied(T item) => GetValue(item, out V value) && Condition.IsSatisfied(value);
+    }
 }
 
 namespace LorsaRa.Common.Conditions

@@ -96,6 +96,9 @@ namespace LorsaRa.Common.Qualities
             return baseValue >= MinValue && baseValue <= MaxValue;
         }
 
+        /// <summary>The unit itself, as callers that name a unit like a type read it (<c>Watt.Instance</c>).</summary>
+        public Quality<T> Instance => this;
+
         /// <summary>
         /// The unit with a prefix, e.g. W · kilo = kW. Name and shortcut default to the prefixed
         /// ones; <paramref name="offset"/> is the offset of the new unit.

@@ -31,6 +31,7 @@ namespace LorsaRa.Common.Qualities
         public static readonly IContext<Guid> Concentration = Create("6C0B4A52-3C0E-4E4B-9B8E-0A1F6E6A0010", "Concentration");
         public static readonly IContext<Guid> HumidityRatio = Create("6C0B4A52-3C0E-4E4B-9B8E-0A1F6E6A0011", "HumidityRatio");
         public static readonly IContext<Guid> SpecificEnthalpy = Create("6C0B4A52-3C0E-4E4B-9B8E-0A1F6E6A0012", "SpecificEnthalpy");
+        public static readonly IContext<Guid> SoundLevel = Create("6C0B4A52-3C0E-4E4B-9B8E-0A1F6E6A0013", "SoundLevel");
 
         private static readonly ConcurrentDictionary<Guid, IContext<Guid>> _differences = new ConcurrentDictionary<Guid, IContext<Guid>>();
         private static readonly ConcurrentDictionary<Dimension, IContext<Guid>> _quotients = new ConcurrentDictionary<Dimension, IContext<Guid>>();

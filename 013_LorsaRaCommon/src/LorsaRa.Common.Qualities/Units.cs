@@ -17,5 +17,7 @@ namespace LorsaRa.Common.Qualities
         public static readonly Quality<double> MeterOfWaterGauge = SI.Create("27", "metre of water gauge", "mWG", Quantities.Pressure, new Dimension(-1, 1, -2), 9806.65);
         /// <summary>Volume concentration in parts per million, e.g. of CO₂ in air.</summary>
         public static readonly Quality<double> ContentVolume = SI.Create("28", "parts per million", "ppm", Quantities.Concentration, Dimension.None, 1E-6, 0.0, 0.0, 1.0);
+        /// <summary>A-weighted sound level.</summary>
+        public static readonly Quality<double> DeciBell_A = SI.Create("29", "decibel A-weighted", "dB(A)", Quantities.SoundLevel, Dimension.None);
     }
 }

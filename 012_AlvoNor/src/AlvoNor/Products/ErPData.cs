@@ -5,8 +5,8 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Common.Qualities.SI;
-using LorsaRa.Common.Qualities.SI.Derived;
+using static LorsaRa.Common.Qualities.SI.Derived;
+using static LorsaRa.Common.Qualities.Units;
 using LorsaRa.Common.Qualities;
 using System.Collections.Generic;
 using LorsaRa.Common.XML;
@@ -105,7 +105,7 @@ namespace AlvoNor.Products
             Metadata.Quality[property.Metadata] = Watt.Instance;
             // The stored value stays in watts, but it is shown in kilowatts. For example, 1250 W
             // displays as "1.250" with the F3 format.
-            Metadata.DisplayQuality[property.Metadata] = Watt.Instance.Multiply(SI.Prefixes.Instance.Kilo);
+            Metadata.DisplayQuality[property.Metadata] = Watt.Instance.Multiply(SI.Prefixes.Kilo);
             Metadata.NumberFormat[property.Metadata] = "F3";
 
             property = SFPProperty = PropertyDefinitions.Helper.PropertyOf<ErPData>("SFP", true, false,

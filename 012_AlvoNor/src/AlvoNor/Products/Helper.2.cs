@@ -28,7 +28,7 @@ using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.HVAC.Components.Cooler;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Fan;
-using LorsaRa.Products.HVAC.Components.Fan.Specification;
+using static LorsaRa.Products.HVAC.Components.Fan.Specification;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.Electrical.Components;
@@ -72,7 +72,7 @@ namespace AlvoNor.Products
 		{
 			IsCableWithStarProperty = DynamicProperty.Register("IsCableWithStar", false, true);
 
-			FlangeTypeProperty = DynamicProperty.Register("FlangeType", FlangeType.Flat, true);
+			FlangeTypeProperty = DynamicProperty.Register("FlangeType", Products.FlangeType.Flat, true);
 			CountProperty = DynamicProperty.Register<int>("Count", typeof(Product), 1, true);
 
 			CondensateDrainProperty = DynamicProperty.Register<string>("CondensateDrain", typeof(Product), null, true);
@@ -551,7 +551,7 @@ namespace AlvoNor.Products
 			ERPSatisfyingTypes = new System.Type[]
 			{
 				typeof(G3.CADB_S.Specification),
-				typeof(G3.RHE.Specification),
+				typeof(G3.LORVILIA.Specification),
 				typeof(G3.DuoventCompact2018.Specification),
 				typeof(G3.DuoventCompactDVTop2018.Specification),
 				typeof(G3.DuoventCompactRV2018.Specification),

@@ -87,7 +87,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(InletBranchLinePointsProperty);
 		}
 
-		public static void SetInletBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> inletBranchLinePoints)
+		public static void SetInletBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] inletBranchLinePoints)
 		{
 			sceneNode.SetValue(InletBranchLinePointsProperty, inletBranchLinePoints);
 		}
@@ -97,7 +97,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(OutletBranchLinePointsProperty);
 		}
 
-		public static void SetOutletBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> outletBranchLinePoints)
+		public static void SetOutletBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] outletBranchLinePoints)
 		{
 			sceneNode.SetValue(OutletBranchLinePointsProperty, outletBranchLinePoints);
 		}
@@ -107,7 +107,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(CirculationBranchLinePointsProperty);
 		}
 
-		public static void SetCirculationBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> branchLinePoints)
+		public static void SetCirculationBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] branchLinePoints)
 		{
 			sceneNode.SetValue(CirculationBranchLinePointsProperty, branchLinePoints);
 		}

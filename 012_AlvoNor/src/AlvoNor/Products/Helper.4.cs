@@ -18,6 +18,7 @@ using LorsaRa.Products.Regulators;
 using LorsaRa.Physics.Flows.Connections;
 
 using Vector3 = LorsaRa.Math.LinearAlgebra.Vector3;
+using MatrixD3 = LorsaRa.Math.LinearAlgebra.MatrixD3;
 using LorsaRa.Modelling.Dimensions;
 using Convert = System.Convert;
 using Assembly = System.Reflection.Assembly;

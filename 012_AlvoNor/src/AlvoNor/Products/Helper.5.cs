@@ -13,9 +13,9 @@ using LorsaRa.Data;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.HVAC.Units.Recuperator.Data.Electrical;
 using RecuperatorUnitData = LorsaRa.Products.HVAC.Units.Recuperator.Specification;
 using RecuperatorData = LorsaRa.Products.HVAC.Units.Recuperator.Data;
+using BoundingBox = LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox;
 
 
 using LorsaRa.Products.Specifications;

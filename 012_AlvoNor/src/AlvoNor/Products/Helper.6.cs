@@ -50,6 +50,9 @@ using Recuperator = LorsaRa.Products.HVAC.Units.Recuperator;
 using Units = LorsaRa.Products.HVAC.Units;
 using Universal = AlvoNor.Products.G9.Universal;
 using DimensionData3ModelingHelper = LorsaRa.Modelling.Dimensions.D3.Helper;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using BoundingBox = LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox;
 
 namespace AlvoNor.Products
 {
@@ -504,7 +507,7 @@ namespace AlvoNor.Products
                 (parent.Specification as UniversalCompoundSpecification).RemoveComponent(waterMixingValve);
         }
 
-        public static IBoundingBox<Vector3> MainBoxBoundingBox(ISceneNode<Vector3> node, bool includeFeets)
+        public static IBoundingBox<Vector3> MainBoxBoundingBox(ISceneNode<Vector3> node, bool includeFeets = false)
         {
             if (node == null)
                 return null;

@@ -17,6 +17,7 @@ using LorsaRa.Physics.Noises;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
+using PortData = LorsaRa.Products.Specifications.PortData;
 using LorsaRa.Common.XML;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
 using Fan = LorsaRa.Products.HVAC.Components.Fan;

@@ -10,6 +10,7 @@ using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using AlvoNor.Service.Common;
 using System.Collections;
+using Point3 = LorsaRa.Math.LinearAlgebra.Vector3;
 
 namespace AlvoNor.Products
 {
@@ -153,12 +154,7 @@ namespace AlvoNor.Products
       new DynamicProperty("HygieneMinimum", typeof(double));
     public static readonly DynamicProperty NumberOfControlersProperty =
       new DynamicProperty("NumberOfControlers", typeof(int));
-    /// <summary>
-    /// The list holds IRegulationComponent items, so any implementation of that interface can sit
-    /// in it.
-    /// </summary>
-    public static readonly DynamicProperty AvailableControlersProperty =
-      new DynamicProperty("AvailableControlers", typeof(List<IRegulationComponent>));
+    public static readonly DynamicProperty AvailableControlersProperty;
     public static readonly DynamicProperty RegulationMainSystemProperty =
       new DynamicProperty("RegulationMainSystem", typeof(RegulationMainSystem));
     public static readonly DynamicProperty DesiredCO2ConcentrationProperty =

@@ -4,7 +4,7 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.Events;
-using LorsaRa.Common.Metadata;
+using static LorsaRa.Common.Metadata;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;

@@ -203,9 +203,9 @@ namespace AlvoNor.Products
         protected static IProperty CreateProperty2(string name)
         {
             UniversalShapeDescription.Property property = new UniversalShapeDescription.Property(name);
-            LorsaRa.Common.Metadata.IsReadOnlyValueAccess[property.Metadata] = new bool?(false);
-            LorsaRa.Common.Metadata.IsReadOnlyValue[property.Metadata] = new bool?(false);
-            LorsaRa.Common.Metadata.IsReadOnly[property.Metadata] = new bool?(false);
+            LorsaRa.Common.Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
+            LorsaRa.Common.Metadata.IsReadOnlyValue[property.Metadata] = false;
+            LorsaRa.Common.Metadata.IsReadOnly[property.Metadata] = false;
             LorsaRa.Common.Metadata.Quality[property.Metadata] = LorsaRa.Common.Qualities.SI.Base.Meter;
             LorsaRa.Common.Metadata.DisplayQuality[property.Metadata] = LorsaRa.Common.Qualities.SI.Base.Meter.Multiply(LorsaRa.Common.Qualities.SI.Prefixes.Milli, null, null, 0.0);
             return property;

@@ -87,7 +87,7 @@ namespace AlvoNor.Products.RV
       if (state == 0.0)
       {
         if (outletOutputFlow == null)
-          outletOutputFlow = Helper.CloneOrDefault(outletInputFlow);
+          outletOutputFlow = LorsaRa.Physics.Flows.Connections.Helper.CloneOrDefault(outletInputFlow);
         RecuperationCharacteristic.AddDefaultPropertyValues(propertyValues);
         return true;
       }
@@ -124,7 +124,7 @@ namespace AlvoNor.Products.RV
       inletOutputFlow.SetTemperatureFast(interoptResultData.ColdAirTemperature);
       inletOutputFlow.SetRelativeHumidityFast(interoptResultData.ColdAirRelativeHumidity);
       if (outletOutputFlow == null)
-        outletOutputFlow = Helper.CloneOrDefault(outletInputFlow);
+        outletOutputFlow = LorsaRa.Physics.Flows.Connections.Helper.CloneOrDefault(outletInputFlow);
       outletOutputFlow.SetTemperatureFast(interoptResultData.WarmAirTemperature);
       outletOutputFlow.SetRelativeHumidityFast(interoptResultData.WarmAirRelativeHumidity);
       // A null list skips all reporting, including the recovery figures, but the output flows are

@@ -39,7 +39,7 @@ namespace AlvoNor.Products.UU
             {
                 return null;
             }
-            DynamicProperty property = Products.UU.Helper.TotalNominalCoolingPowerProperty;
+            DynamicProperty property = Products.Helper.TotalNominalCoolingPowerProperty;
             // Sorting lets the first unit above the request be the smallest sufficient one.
             units.Sort((LorsaRa.Products.Product a, LorsaRa.Products.Product b) => LorsaRa.Common.Collections.Helper.Value<double>(a, property).CompareTo(LorsaRa.Common.Collections.Helper.Value<double>(b, property)));
             for (int i = 0; i < units.Count; i++)
