@@ -13,7 +13,6 @@ using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
-using static LorsaRa.Math.LinearAlgebra.Geometry.D2.PolyGonHelper;
 
 namespace AlvoNor.Products.G3
 {

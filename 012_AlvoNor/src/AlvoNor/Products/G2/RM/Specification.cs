@@ -283,7 +283,7 @@ namespace AlvoNor.Products.G2.RM
                 if (product.Type == null)
                     return false;
 
-                var digiregUnitType = G9.Helper.DigiregUnitType(specification.Owner);
+                var digiregUnitType = AlvoNor.Products.Helper.DigiregUnitType(specification.Owner);
                 if (string.IsNullOrEmpty(digiregUnitType))
                     return false;
 

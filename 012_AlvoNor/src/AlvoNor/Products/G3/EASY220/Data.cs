@@ -12,13 +12,10 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 
 using LorsaRa.Physics;
-using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
 
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 
-using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 using AlvoNor.Products.Properties;
 using AlvoNor.Products.G3.EHR140;

@@ -11,8 +11,6 @@ using Properties = LorsaRa.Common.Properties;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.Collections;
 
-using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 
 namespace AlvoNor.Products.G3.EHR140

@@ -15,6 +15,7 @@ using LorsaRa.Products.Specifications;
 using AlvoNor.Service.Common;
 using System.Collections.Generic;
 using Resources = Properties.Resources;
+using Helper = AlvoNor.Products.Helper;
 
 /// <summary>
 /// The specification for the EHR280 recuperation unit

@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using AlvoNor.Products.G3.EHR325.Actuator;
 using AlvoNor.Products.G3.EHR325.Recuperator;
 using AlvoNor.Products.G3.EHR325.Filter;
-using MBE_BFP = AlvoNor.Products.G7.G1.MBE_BFP;
-using MBE_MFP = AlvoNor.Products.G7.G1.MBE_MFP;
 using MBE_AFP = AlvoNor.Products.G7.G1.MBE_AFP;
 using AlvoNor.Products.G3.EHR325.Regulator;
 using AlvoNor.Products.G9.DIGIREG;

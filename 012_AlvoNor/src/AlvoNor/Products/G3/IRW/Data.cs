@@ -4,6 +4,7 @@ using Geom = LorsaRa.Math.LinearAlgebra.Geometry;
 
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.IRW
 {

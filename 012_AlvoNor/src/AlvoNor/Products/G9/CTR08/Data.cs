@@ -88,9 +88,9 @@ namespace AlvoNor.Products.G9.CTR08
 				// Fan.Specification that is not in multi-state motor mode. Regulators of any other
 				// type are left out.
 				if (ControlUnit != null) yield return ControlUnit;
-				if (InletFanRegulator != null && InletFanRegulator.Specification is Fan.Specification aSpec1 && aSpec1.RevolutionControlType != G9.CTR08.Helper.RevolutionControl.MultiStateMotor)
+				if (InletFanRegulator != null && InletFanRegulator.Specification is Fan.Specification aSpec1 && aSpec1.RevolutionControlType != Helper.RevolutionControl.MultiStateMotor)
 					yield return InletFanRegulator;
-				if (ExhaustFanRegulator != null && ExhaustFanRegulator.Specification is Fan.Specification aSpec2 && aSpec2.RevolutionControlType != G9.CTR08.Helper.RevolutionControl.MultiStateMotor)
+				if (ExhaustFanRegulator != null && ExhaustFanRegulator.Specification is Fan.Specification aSpec2 && aSpec2.RevolutionControlType != Helper.RevolutionControl.MultiStateMotor)
 					yield return ExhaustFanRegulator;
 			}
 		}

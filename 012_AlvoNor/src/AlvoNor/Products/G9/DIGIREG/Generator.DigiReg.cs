@@ -150,7 +150,7 @@ namespace AlvoNor.Products.G9.DIGIREG
 			string s9s11CableType,
 			string s6s7CableType,
 			string actuatorsCalbeType,
-			AlvoNor.Products.G9.DIGIREG.Helper.RevolutionControl revolutionControlType,
+			AlvoNor.Products.Helper.RevolutionControl revolutionControlType,
 			RegulatorPlacement[] allowedRegulatorPlacements
 		)
 		{

@@ -21,7 +21,7 @@ using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G9.FanRegulator;
 using static LorsaRa.Common.Collections.Helper;
 using static LorsaRa.Common.PropertyDefinitions.Helper;
-using static AlvoNor.Products.G9.DIGIREG.Helper;
+using static AlvoNor.Products.Helper;
 
 namespace AlvoNor.Products.G9.DIGIREG
 {

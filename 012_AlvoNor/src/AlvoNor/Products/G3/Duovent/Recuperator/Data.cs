@@ -1,6 +1,7 @@
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using System.Xml.Serialization;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.Duovent.Recuperator
 {

@@ -11,7 +11,6 @@ using LorsaRa.Math.LinearAlgebra;
 using AlvoNor.Products.Properties;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Components.Fan;

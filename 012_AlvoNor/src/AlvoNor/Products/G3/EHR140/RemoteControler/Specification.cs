@@ -10,8 +10,6 @@ using Properties = LorsaRa.Common.Properties;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.Collections;
 
-using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 
 using LorsaRa.Data;

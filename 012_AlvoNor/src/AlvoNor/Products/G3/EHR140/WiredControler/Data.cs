@@ -9,13 +9,10 @@ using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 
 using LorsaRa.Physics;
-using DescriptionProperties = LorsaRa.Physics.Descriptions.Properties;
 
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 
-using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 
 using AlvoNor.Products.Properties;
 

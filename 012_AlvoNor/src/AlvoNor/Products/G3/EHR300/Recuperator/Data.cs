@@ -2,6 +2,7 @@ using LorsaRa.Common;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Common.XML;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.EHR300.Recuperator
 {

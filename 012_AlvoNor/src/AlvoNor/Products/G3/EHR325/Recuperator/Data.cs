@@ -8,6 +8,7 @@ using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.HVAC.Units;
 using AlvoNor.Products.Properties;
 using LorsaRa.Products.HVAC;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.EHR325.Recuperator
 {

@@ -3,6 +3,7 @@ using LorsaRa.Products.Specifications;
 
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.HVAC.Components;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.RADB.Recuperator
 {

@@ -14,7 +14,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products.HVAC.Components.Silencer;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
-using Point = LorsaRa.Common.Drawing.SerializablePoint;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

@@ -8,7 +8,7 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Common.Collections;
-using static LorsaRa.Products.HVAC.Components.Helper;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

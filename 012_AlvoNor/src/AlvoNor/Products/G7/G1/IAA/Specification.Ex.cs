@@ -24,11 +24,7 @@ using LorsaRa.Products.HVAC.Components.Silencer;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using System;
-using static LorsaRa.Products.HVAC.Components.Duct.Specification;
 using static LorsaRa.Products.Helper;
-using Lines = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Lines;
-using Point = LorsaRa.Common.Drawing.SerializablePoint;
-using Points = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Points;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

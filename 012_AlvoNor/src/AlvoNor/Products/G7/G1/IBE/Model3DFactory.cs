@@ -10,7 +10,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Data;
 using LorsaRa.Products.HVAC.Components.Silencer;
-using static LorsaRa.Products.HVAC.Components.Helper;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G7.G1.IBE
 {

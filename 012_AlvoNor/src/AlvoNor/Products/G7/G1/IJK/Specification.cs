@@ -14,7 +14,6 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Damper;
 using LorsaRa.Products.Specifications;
-using ISpecification = AlvoNor.Products.G7.G1.IJK.ISpecification;
 
 namespace AlvoNor.Products.G7.G1.IJK;
 

@@ -13,6 +13,7 @@ using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.Specifications;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
 namespace AlvoNor.Products.G7.G1.KAA {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common.Collections;
 using LorsaRa.Data;
-using XMLHelper = LorsaRa.Common.Collections.XMLHelper;
 using LorsaRa;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;

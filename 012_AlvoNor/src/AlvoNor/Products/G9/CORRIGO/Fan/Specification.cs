@@ -70,7 +70,7 @@ namespace AlvoNor.Products.G9.CORRIGO.Fan
 			{
 				var state = 1d;
 
-				if (RevolutionControlType == AlvoNor.Products.G9.Helper.RevolutionControl.MultiStateMotor)
+				if (RevolutionControlType == AlvoNor.Products.Helper.RevolutionControl.MultiStateMotor)
 				{
 					// A multi-state motor takes the first discrete speed whose pressure exceeds
 					// the requirement. If none does, it falls through to the continuous search,
@@ -154,7 +154,7 @@ namespace AlvoNor.Products.G9.CORRIGO.Fan
 
 		private void UpdateValidStates()
 		{
-			if (RevolutionControlType == AlvoNor.Products.G9.Helper.RevolutionControl.MultiStateMotor)
+			if (RevolutionControlType == AlvoNor.Products.Helper.RevolutionControl.MultiStateMotor)
 			{
 				if (RegulatedProduct != null)
 				{

@@ -32,8 +32,8 @@ namespace AlvoNor.Products.G9.CORRIGO.LCDPanel
 			if (specification != null && specification.Owner != null)
 			{
 				// Add symbol
-				var size = AlvoNor.Products.G9.Helper.SymbolSize;
-				var spacing = AlvoNor.Products.G9.Helper.SymbolSpacing;
+				var size = AlvoNor.Products.Helper.SymbolSize;
+				var spacing = AlvoNor.Products.Helper.SymbolSpacing;
 
 				// The offset puts the label half a symbol plus one spacing to the right and a
 				// quarter symbol down. For example, with size 20 and spacing 5, that is (15, 5).

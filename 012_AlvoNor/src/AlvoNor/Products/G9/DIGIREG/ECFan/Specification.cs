@@ -19,7 +19,6 @@ using AlvoNor.Products.Properties;
 using LorsaRa.Common.Events;
 using Electrical = LorsaRa.Products.Electrical;
 using FanRegulator = AlvoNor.Products.G9.FanRegulator;
-using AWF = LorsaRa.Products.HVAC.Components.Britec.Air.Functions;
 
 namespace AlvoNor.Products.G9.DIGIREG.ECFan
 {

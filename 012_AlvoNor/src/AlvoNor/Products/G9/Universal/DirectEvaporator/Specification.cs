@@ -3,7 +3,6 @@ using LorsaRa.Common.Containments;
 using LorsaRa.Data;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
-using LorsaRa.Physics.Flows.Helper.Extensions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
@@ -14,9 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Physics.Flows.Characteristics;
 using AlvoNor.Products.G9.Universal.ElectricHeater;
-using static LorsaRa.Physics.Flows.Characteristics.DirectEvaporation.Specification;
 using LorsaRa.Physics.Flows.Characteristics.DirectEvaporation;
-using static LorsaRa.Physics.Flows.Helper.Extensions.Flow;
 
 namespace AlvoNor.Products.G9.Universal.DirectEvaporator
 {

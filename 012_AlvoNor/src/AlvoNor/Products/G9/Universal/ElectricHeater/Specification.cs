@@ -1,6 +1,5 @@
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
-using LorsaRa.Physics.Flows.Helper.Extensions;
 using LorsaRa.Data;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;

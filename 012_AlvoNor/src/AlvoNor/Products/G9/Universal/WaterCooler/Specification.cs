@@ -3,7 +3,6 @@ using LorsaRa.Common.Containments;
 using LorsaRa.Data;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
-using LorsaRa.Physics.Flows.Helper.Extensions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.Regulators;

@@ -1,5 +1,4 @@
 using LorsaRa.Physics.Flows.Characteristics.Heating.Electric;
-using LorsaRa.Physics.Flows.Helper.Extensions;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.WaterMixingValve;

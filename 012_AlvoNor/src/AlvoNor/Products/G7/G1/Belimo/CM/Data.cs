@@ -16,6 +16,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.CM
     using Electrical = LorsaRa.Products.Electrical.Components;
     using LorsaRa.Products.Electrical.Components.Actuator;
     using AlvoNor.Products.G7.G1.Belimo.GM;
+    using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
     /// <summary>
     /// Actuator with configurable dimensions. Unlike the other actuators, its constructor does not

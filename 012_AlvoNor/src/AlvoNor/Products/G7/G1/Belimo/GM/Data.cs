@@ -14,6 +14,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.GM
     using LorsaRa.Products;
 
     using Electrical = LorsaRa.Products.Electrical.Components;
+    using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
     /// <summary>
     /// Configurable actuator whose outer size comes from the named shape dimensions.

@@ -4,6 +4,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.GM
     using LorsaRa.Common.XML;
     using LorsaRa.Products;
     using LorsaRa.Products.Specifications;
+    using Helper = AlvoNor.Products.Helper;
 
     /// <summary>
     /// Uses the base actuator Data type and has no typed Data property.

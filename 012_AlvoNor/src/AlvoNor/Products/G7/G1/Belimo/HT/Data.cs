@@ -9,6 +9,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.HT
     using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 
     using Electrical = LorsaRa.Products.Electrical.Components;
+    using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
     /// <summary>
     /// Fixed-size actuator. Its size is constant and it has no configurable shape.

@@ -4,6 +4,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.HT
     using LorsaRa.Common.XML;
     using LorsaRa.Products;
     using LorsaRa.Products.Specifications;
+    using Helper = AlvoNor.Products.Helper;
 
     /// <summary>
     /// The setter casts to the base actuator data type, so any value assigned has to be of that

@@ -4,6 +4,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.LF
     using LorsaRa.Common.XML;
     using LorsaRa.Products;
     using LorsaRa.Products.Specifications;
+    using Helper = AlvoNor.Products.Helper;
 
     /// <summary>
     /// Each time the specification is set to its owner, the price-list key is taken again from the

@@ -12,7 +12,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.NM;
 /// <summary>
 /// Represents a specification for Belimo.
 /// </summary>
-public class Specification : LorsaRa.Products.Electrical.Components.Actuator.Specification, Products.G7.G1.Belimo.NM.ISpecification
+public class Specification : LorsaRa.Products.Electrical.Components.Actuator.Specification, ISpecification
 {
     /// <inheritdoc/>
     public new Data Data 

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
 namespace AlvoNor.Products.G7.G1.Belimo.TF
 {
