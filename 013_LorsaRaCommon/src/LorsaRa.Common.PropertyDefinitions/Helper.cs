@@ -44,6 +44,10 @@ namespace LorsaRa.Common.PropertyDefinitions
             return PropertyOf<T>(member.Member.Name, canWrite, getOnly, metadata);
         }
 
+        /// <summary>As <see cref="PropertyOf{T, TValue}"/>, written with one type argument, e.g. <c>PropertyOf&lt;Data&gt;(p =&gt; p.Heater)</c>.</summary>
+        public static PropertyWithDescriptor PropertyOf<T>(System.Linq.Expressions.Expression<Func<T, object>> selector, bool canWrite = true, bool getOnly = false, MetadataCollection metadata = null) =>
+            PropertyOf<T, object>(selector, canWrite, getOnly, metadata);
+
         /// <summary>As <see cref="PropertyOf{T}(string, bool, bool, MetadataCollection, bool, bool, bool, object, object)"/>, with a display name.</summary>
         public static PropertyWithDescriptor PropertyOf<T>(string name, bool canWrite, bool getOnly, object displayName, MetadataCollection metadata = null)
         {

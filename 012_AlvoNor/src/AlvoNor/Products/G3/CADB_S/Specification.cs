@@ -1,4 +1,5 @@
 using LorsaRa.Common;
+using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;

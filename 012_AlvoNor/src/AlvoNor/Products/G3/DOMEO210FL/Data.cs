@@ -9,6 +9,7 @@ using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using System.Collections.Generic;
 using System.Linq;
+using LorsaRa.Common.XML;
 
 namespace AlvoNor.Products.G3.DOMEO210FL
 {

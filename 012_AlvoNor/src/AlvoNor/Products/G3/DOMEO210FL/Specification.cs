@@ -19,6 +19,7 @@ using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G3.DOMEO210FL.Actuator;
 using System.Collections.Generic;
+using LorsaRa.Common.XML;
 
 namespace AlvoNor.Products.G3.DOMEO210FL
 {

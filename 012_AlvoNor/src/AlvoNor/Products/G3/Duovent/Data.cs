@@ -14,6 +14,7 @@ using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
+using PropertyDefinitions = LorsaRa.Common.PropertyDefinitions;
 
 namespace AlvoNor.Products.G3.Duovent
 {
@@ -148,7 +149,7 @@ namespace AlvoNor.Products.G3.Duovent
       {
         if (Specification != null)
         {
-          if (Specification.Construction != Specification.ConstructionType.Horizontal)
+          if (Specification.Construction != AlvoNor.Products.Construction.Horizontal)
           {
             return ShapeDescription.VerticalShapeDescription.C;
           }
@@ -171,7 +172,7 @@ namespace AlvoNor.Products.G3.Duovent
       {
         if (Specification != null)
         {
-          if (Specification.Construction != Specification.ConstructionType.Horizontal)
+          if (Specification.Construction != AlvoNor.Products.Construction.Horizontal)
           {
             return ShapeDescription.VerticalShapeDescription.A + ShapeDescription.VerticalShapeDescription.F;
           }
@@ -194,7 +195,7 @@ namespace AlvoNor.Products.G3.Duovent
       {
         if (Specification != null)
         {
-          if (Specification.Construction != Specification.ConstructionType.Horizontal)
+          if (Specification.Construction != AlvoNor.Products.Construction.Horizontal)
           {
             return ShapeDescription.VerticalShapeDescription.B;
           }

@@ -2,6 +2,7 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
+using LorsaRa.Products;
 
 namespace AlvoNor.Products.G3.Duovent;
 

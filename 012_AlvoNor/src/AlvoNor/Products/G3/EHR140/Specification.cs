@@ -40,7 +40,7 @@ namespace AlvoNor.Products.G3.EHR140
     /// <summary>
     /// The <see cref="IProperty"/> used to access the <see cref="Data.InletFilter"/> property.
     /// </summary>
-    public readonly static IProperty InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Products.Specifications.Specification.DataProperty, Data.InletFilterProperty);
+    public readonly static IProperty InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.InletFilterProperty));
 
     /// <summary>
     /// Registers display and editability metadata once per type, before any instance exposes these

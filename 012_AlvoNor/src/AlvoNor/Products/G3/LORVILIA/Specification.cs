@@ -17,6 +17,7 @@ using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
 using FiltrationClasses = LorsaRa.Products.HVAC.Components.Filter.FiltrationClasses;
+using LorsaRa.Common.Containments;
 
 namespace AlvoNor.Products.G3.LORVILIA
 {

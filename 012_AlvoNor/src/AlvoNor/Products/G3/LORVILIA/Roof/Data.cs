@@ -8,6 +8,7 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Roof;
 using HVAC_Roof = AlvoNor.Products.G3.LORVILIA.Roof;
+using LorsaRa.Data;
 
 namespace AlvoNor.Products.G3.LORVILIA.Roof
 {

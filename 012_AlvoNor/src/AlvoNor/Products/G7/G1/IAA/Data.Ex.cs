@@ -14,6 +14,7 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products.HVAC.Components.Silencer;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
+using LorsaRa.Common.PropertyDefinitions;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

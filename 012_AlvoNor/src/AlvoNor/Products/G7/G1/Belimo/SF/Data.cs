@@ -6,6 +6,8 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.Specifications;
+using LorsaRa.Common;
+using LorsaRa.Common.PropertyDefinitions;
 
 namespace AlvoNor.Products.G7.G1.Belimo.SF;
 
