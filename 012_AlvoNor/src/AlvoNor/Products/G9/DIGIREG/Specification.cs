@@ -33,7 +33,7 @@ namespace AlvoNor.Products.G9.DIGIREG
         {
             // Exposed as a sub-property of the owning product's specification so the settings grid
             // can bind to it through the product.
-            IProperty property = SubProperty(LorsaRa.Products.Product.SpecificationProperty, PropertyOf<Specification>("RevolutionControlType"));
+            IProperty property = SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>("RevolutionControlType"));
             RevolutionControlTypeProperty = property;
             Metadata.Group[property.Metadata] = Properties.Resources.MARSystem;
             Metadata.Name.SetValue(property.Metadata, new ResourceValue<string>("RevolutionControlType"));
@@ -266,7 +266,7 @@ namespace AlvoNor.Products.G9.DIGIREG
             {
                 // An empty or missing control unit type leaves the owner's type unchanged, but the
                 // price list key is still refreshed from it.
-                var controlUnitPriceListKey = CurrentOrDefault(Data.ControlUnit.Type);
+                var controlUnitPriceListKey = Data.ControlUnit.Type.CurrentOrDefault();
                 if (!string.IsNullOrEmpty(controlUnitPriceListKey))
                     Owner.Type = Invariant(controlUnitPriceListKey);
             }
