@@ -103,11 +103,12 @@ namespace LorsaRa.Common.Collections
 
         /// <summary>
         /// Registers a property with no default value: an owner that never set it does not
-        /// <see cref="DynamicProperties.Contains"/> it.
+        /// <see cref="DynamicProperties.Contains"/> it. Nothing reads <paramref name="flag"/>; it is
+        /// taken as callers pass it.
         /// </summary>
-        public static DynamicProperty RegisterUnset<T>(string name, Type ownerType, bool isReadOnly = false, bool isSerializable = false)
+        public static DynamicProperty RegisterUnset<T>(string name, Type ownerType, bool isReadOnly = false, bool isSerializable = false, Func<object, object> coerceValue = null, bool flag = false)
         {
-            var property = Register(name, ownerType, typeof(T), default(T), false, isSerializable, null);
+            var property = Register(name, ownerType, typeof(T), default(T), false, isSerializable, coerceValue);
             if (isReadOnly)
             {
                 Common.Metadata.IsReadOnly[property.Metadata] = true;

@@ -268,7 +268,7 @@ namespace LorsaRa.Common.Collections
         public static List<T> CloneOnlyList<T>(this IEnumerable<T> items) => new List<T>(items);
 
         /// <summary>A new list with a clone of each item.</summary>
-        public static List<T> Clone<T>(this IList<T> items)
+        public static List<T> Clone<T>(this IEnumerable<T> items)
         {
             return items?.Select(i => Common.Helper.CloneOrDefault(i)).ToList();
         }

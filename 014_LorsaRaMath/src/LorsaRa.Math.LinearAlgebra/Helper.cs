@@ -92,10 +92,10 @@ namespace LorsaRa.Math.LinearAlgebra
         }
 
         /// <summary>True when the components of the two vectors differ by at most <paramref name="tolerance"/>.</summary>
-        public static bool VectorEqual(Vector3 a, Vector3 b, double tolerance) => a.Equals(b, tolerance);
+        public static bool VectorEqual(this Vector3 a, Vector3 b, double tolerance) => a.Equals(b, tolerance);
 
         /// <summary>True when the components of the two vectors differ by at most <paramref name="tolerance"/>.</summary>
-        public static bool VectorEqual(Vector2 a, Vector2 b, double tolerance) => a.Equals(b, tolerance);
+        public static bool VectorEqual(this Vector2 a, Vector2 b, double tolerance) => a.Equals(b, tolerance);
 
         /// <summary>The mean of the points (NaN for none).</summary>
         public static Vector3 Average(IEnumerable<Vector3> points)

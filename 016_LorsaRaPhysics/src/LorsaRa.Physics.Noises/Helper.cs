@@ -62,9 +62,12 @@ namespace LorsaRa.Physics.Noises
             return owner.DP.Value<Characteristics.ICharacteristic>(AmbienceNoiseProperty);
         }
 
-        public static void SetAmbienceNoiseCharacteristic(this IHaveDynamicProperties owner, Characteristics.ICharacteristic characteristic)
+        /// <summary>Sets the ambience noise of <paramref name="owner"/>; true when it changed.</summary>
+        public static bool SetAmbienceNoiseCharacteristic(this IHaveDynamicProperties owner, Characteristics.ICharacteristic characteristic)
         {
+            bool changed = !Equals(owner.AmbienceNoiseCharacteristic(), characteristic);
             owner.DP.SetValue(AmbienceNoiseProperty, characteristic);
+            return changed;
         }
 
         /// <summary>

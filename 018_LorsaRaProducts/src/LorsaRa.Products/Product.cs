@@ -270,6 +270,8 @@ namespace LorsaRa.Products
         /// <summary>The components of a product with their quantities.</summary>
         public class ContentList : NotifyChangeList<IItemQuantity<Product, double>>
         {
+            /// <summary>Adds one piece of <paramref name="product"/>; nothing reads <paramref name="flag"/>, it is taken as callers pass it.</summary>
+            public void Add(Product product, bool flag) => Add(new ItemQuantity<Product, double>(product, 1));
         }
 
         #endregion

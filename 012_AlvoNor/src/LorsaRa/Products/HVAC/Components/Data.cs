@@ -4,6 +4,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Specifications;
+using Resources = AlvoNor.Products.Properties.Resources;
 
 namespace LorsaRa.Products.HVAC.Components;
 

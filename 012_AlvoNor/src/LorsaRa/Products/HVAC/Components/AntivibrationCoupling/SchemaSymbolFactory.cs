@@ -5,6 +5,7 @@ namespace LorsaRa.Products.HVAC.Components.AntivibrationCoupling
     using LorsaRa.Modelling.Scene.Nodes.D2;
     using System;
     using LorsaRa.Products;
+    using Helper = LorsaRa.Products.Helper;
 
     public class SchemaSymbolFactory :
         LorsaRa.Products.SchemaSymbolFactory
@@ -20,12 +21,12 @@ namespace LorsaRa.Products.HVAC.Components.AntivibrationCoupling
             LorsaRa.Products.HVAC.Components.AntivibrationCoupling.Data data = Specification.Data as LorsaRa.Products.HVAC.Components.AntivibrationCoupling.Data;
 
             data.Air.InputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty]
-                = new LorsaRa.Products.HVAC.Components.PortOrientation<Vector2>(
+                = new LorsaRa.Products.PortOrientation<Vector2>(
                     AlvoNor.Products.Helper.SymbolLeftPortPosition,
                     Vector2.E1);
 
             data.Air.OutputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty]
-                = new LorsaRa.Products.HVAC.Components.PortOrientation<Vector2>(
+                = new LorsaRa.Products.PortOrientation<Vector2>(
                     AlvoNor.Products.Helper.SymbolRightPortPosition,
                     Vector2.E1);
 

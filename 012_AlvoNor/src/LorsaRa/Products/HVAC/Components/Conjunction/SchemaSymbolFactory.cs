@@ -4,6 +4,7 @@ namespace LorsaRa.Products.HVAC.Components.Conjunction
     using LorsaRa.Modelling.Scene.Nodes.D2;
     using LorsaRa.Math.LinearAlgebra;
     using LorsaRa.Products;
+    using Helper = LorsaRa.Products.Helper;
 
     public class SchemaSymbolFactory :
         LorsaRa.Products.SchemaSymbolFactory
@@ -22,12 +23,12 @@ namespace LorsaRa.Products.HVAC.Components.Conjunction
             // Input on the left and output on the right, both oriented along E1, so air flows left
             // to right through the symbol.
             data.Air.InputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty]
-                = new LorsaRa.Products.HVAC.Components.PortOrientation<Vector2>(
+                = new LorsaRa.Products.PortOrientation<Vector2>(
                     AlvoNor.Products.Helper.SymbolLeftPortPosition,
                     Vector2.E1);
 
             data.Air.OutputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty]
-                = new LorsaRa.Products.HVAC.Components.PortOrientation<Vector2>(
+                = new LorsaRa.Products.PortOrientation<Vector2>(
                     AlvoNor.Products.Helper.SymbolRightPortPosition,
                     Vector2.E1);
 

@@ -7,6 +7,7 @@ using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 #endregion
 

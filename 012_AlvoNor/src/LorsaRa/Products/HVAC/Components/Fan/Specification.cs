@@ -190,7 +190,7 @@ namespace LorsaRa.Products.HVAC.Components.Fan
 
             if (property.DefaultContextProperty == FlowsHelper.StateProperty)
             {
-                Ports[0].InputConnections.First().SetPressureState(property.Context, newValue);
+                Ports[0].InputConnections.First().SetPressureState(property.Context, (double)newValue);
             }
         }
 

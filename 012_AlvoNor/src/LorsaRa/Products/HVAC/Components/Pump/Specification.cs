@@ -16,6 +16,9 @@ using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty;
 using Resources = AlvoNor.Products.Properties.Resources;
+using LorsaRa.Common.Collections;
+using Collections = LorsaRa.Common.Collections;
+using Flows = LorsaRa.Physics.Flows;
 
 namespace LorsaRa.Products.HVAC.Components.Pump
 {

@@ -4,6 +4,7 @@ using LorsaRa.Products.Specifications;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common.Collections;
 using System;

@@ -15,6 +15,8 @@ using LorsaRa.Products.Specifications.Flows;
 using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty;
 using Helper2 = LorsaRa.Products.Connections.Helper;
 using Resources = AlvoNor.Products.Properties.Resources;
+using LorsaRa.Common.Collections;
+using Flows = LorsaRa.Physics.Flows;
 
 namespace LorsaRa.Products.HVAC.Components.Recuperator
 {

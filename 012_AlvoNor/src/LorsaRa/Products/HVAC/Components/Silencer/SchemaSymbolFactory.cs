@@ -28,10 +28,10 @@ namespace LorsaRa.Products.HVAC.Components.Silencer
 
 			// Input port anchors at the symbol's left point and output at its right, both oriented
 			// along E1.
-			data.Air.InputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(Helper.SymbolLeftPortPosition, Vector2.E1);
-			data.Air.OutputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(Helper.SymbolRightPortPosition, Vector2.E1);
+			data.Air.InputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(AlvoNor.Products.Helper.SymbolLeftPortPosition, Vector2.E1);
+			data.Air.OutputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(AlvoNor.Products.Helper.SymbolRightPortPosition, Vector2.E1);
 
-			double size = Helper.SymbolSize;
+			double size = AlvoNor.Products.Helper.SymbolSize;
 			double halfSize = size / 2;
 			// With SymbolSize 8: halfSize 4, separation 1, quarterSize 2; the rectangle is 4 wide
 			// by 8 high, and the strokes are 1 long, at y = ±3 from x = -2 and at y = 0 from x =
@@ -59,7 +59,7 @@ namespace LorsaRa.Products.HVAC.Components.Silencer
 
 
 			return new GroupNode(
-				Helper.CreateSymbolBorderNode(-halfSize / 2, halfSize / 2),
+				AlvoNor.Products.Helper.CreateSymbolBorderNode(-halfSize / 2, halfSize / 2),
 				NodeHelper.Node2D(outRectangle)
 				,NodeHelper.Node2D(inMesh)
 			);

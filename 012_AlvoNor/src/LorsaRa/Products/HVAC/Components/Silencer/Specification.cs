@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using LorsaRa.Common;
+using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Specifications;

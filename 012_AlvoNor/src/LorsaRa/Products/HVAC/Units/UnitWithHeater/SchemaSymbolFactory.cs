@@ -5,7 +5,6 @@ using LorsaRa.Modelling;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Physics.Flows.Conditions;
 using LorsaRa.Products;

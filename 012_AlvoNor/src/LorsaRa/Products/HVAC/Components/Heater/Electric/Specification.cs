@@ -187,7 +187,7 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Electric
 
             if (property.DefaultContextProperty == Physics.Flows.Helper.StateProperty)
             {
-                Processor.SetElectricHeatingState(Ports[0].InputConnections.First(), property.Context, newValue);
+                Processor.SetElectricHeatingState(Ports[0].InputConnections.First(), property.Context, (double)newValue);
             }
         }
 

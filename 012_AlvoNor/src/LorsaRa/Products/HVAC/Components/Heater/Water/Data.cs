@@ -15,6 +15,7 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Water;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products.Specifications.Flows;
+using Collections = LorsaRa.Common.Collections;
 
 namespace LorsaRa.Products.HVAC.Components.Heater.Water
 {

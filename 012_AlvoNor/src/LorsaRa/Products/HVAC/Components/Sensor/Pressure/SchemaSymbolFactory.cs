@@ -38,9 +38,9 @@ namespace LorsaRa.Products.HVAC.Components.Sensor.Pressure
 				return null;
 			}
 
-			double symbolSize = Helper.SymbolSize;
+			double symbolSize = AlvoNor.Products.Helper.SymbolSize;
 
-			double innerSize = Helper.SymbolSize / 3;
+			double innerSize = AlvoNor.Products.Helper.SymbolSize / 3;
 
 			double sectionHeight = symbolSize / 3;
 

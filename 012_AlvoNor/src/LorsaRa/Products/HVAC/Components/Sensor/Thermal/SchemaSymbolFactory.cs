@@ -32,7 +32,7 @@ namespace LorsaRa.Products.HVAC.Components.Sensor.Thermal
 		{
 			// With SymbolSize 7.5: s = 1 and the ellipse is centred at (0, 3.75); the stem runs
 			// from the origin to y = 3.25, stopping s/2 below the centre.
-			double symbolSize = Helper.SymbolSize;
+			double symbolSize = AlvoNor.Products.Helper.SymbolSize;
 			double s = symbolSize / 7.5;
 			Vector2 p = new Vector2(0, symbolSize / 2);
 
