@@ -11,7 +11,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products;
-using LorsaRa.Products.Schedules;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 

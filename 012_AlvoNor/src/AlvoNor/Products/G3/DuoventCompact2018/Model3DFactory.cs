@@ -4,23 +4,17 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Dimensions.D3;
-using LorsaRa.Modelling.Layers;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using AlvoNor.Products.G6.DuoventGComfortWithMinireg;
 using AlvoNor.Products.G9.MINIREG;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common.Collections;
 using AlvoNor.Products.G3.DuoventCompactDVTop2018;
-using AlvoNor.Products.G3.DuoventCompact2018.Heater.Electrical;
-using AlvoNor.Products.G9.CompactSensor.SensorFrost;
-using AlvoNor.Products.G9.CompactSensor.SensorCO2;
-using AlvoNor.Products.G9.DuoSensor;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018

@@ -18,8 +18,6 @@ using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Common.TypeConverters;
-using LorsaRa.Common.Visiting;
 using AlvoNor.Products.Properties;
 using DIGIREG = AlvoNor.Products.G9.DIGIREG;
 using Universal = AlvoNor.Products.G9.Universal;

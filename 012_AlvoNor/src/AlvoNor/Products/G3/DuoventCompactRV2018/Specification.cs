@@ -28,12 +28,10 @@ using AlvoNor.Products.G3.DuoventCompactRV2018.Roof;
 using AlvoNor.Products.G9.Universal;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Data.Specifications;
 using Spec = LorsaRa.Products.HVAC.Components.Recuperator.Specification;
 using LorsaRa.Common.Specifications;
 using System;
 using ISpecificationOld = LorsaRa.Products.Specifications.ISpecification;
-using IProductGenerator = LorsaRa.Products.Specifications.IProductGenerator;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018
 {

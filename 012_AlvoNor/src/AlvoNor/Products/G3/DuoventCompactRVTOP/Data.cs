@@ -18,7 +18,6 @@ using AlvoNor.Products.Properties;
 using LorsaRa.Products.HVAC.Components.Damper;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Math.Common;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 {

@@ -7,7 +7,6 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
     using LorsaRa.Math.LinearAlgebra.Geometry.D2;
     using LorsaRa.Math.LinearAlgebra.Geometry.D3;
     using LorsaRa.Modelling.Dimensions;
-    using LorsaRa.Modelling.Interactives;
     using LorsaRa.Modelling.Scene.Materials;
     using LorsaRa.Modelling.Scene.Nodes;
     using LorsaRa.Modelling.Scene.Nodes.D3;

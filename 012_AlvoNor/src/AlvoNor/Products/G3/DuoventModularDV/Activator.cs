@@ -1,18 +1,12 @@
 using System;
 using LorsaRa.Common;
-using LorsaRa.Common.Localization;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling;
-using LorsaRa.Products.Filters;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Filters.Components;
-using LorsaRa.Products.Filters.Containers;
 using AlvoNor.Products.ERI;
-using AlvoNor.Products.ERI.FanApplication;
-using CapitalRecovery = AlvoNor.Products.ERI.CapitalRecovery;
 
 namespace AlvoNor.Products.G3.DuoventModularDV
 {

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.MetadataKeys;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Physics.Quantities.Electrics;
-using LorsaRa.Products.Electrical.Cables;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.ThermalLosses;
 
 namespace AlvoNor.Products.G3.DuoventModularRV;
 

@@ -4,7 +4,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.VariantGeneration;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
 

@@ -32,7 +32,6 @@ using AlvoNor.Products.G3.DuoventModularRV.Recuperator;
 using AlvoNor.Products.G3.DuoventModularRV.Roof;
 using AlvoNor.Products.G9.DIGIREG;
 using LorsaRa.Products.HVAC.Components.Heater;
-using LorsaRa.Common.Compare;
 using System.Linq.Expressions;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using AlvoNor.Products.G9.Universal;

@@ -1,45 +1,25 @@
 using System;
 using System.Collections.Generic;
 
-using ERI.Data;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Common;
-using LorsaRa.Data.XML;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Counterflow;
-using LorsaRa.Common.Unit;
 using LorsaRa.Common.Collections;
-using LorsaRa.Counterflow.Units;
-using LorsaRa.Counterflow.Description;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Probes;
-using LorsaRa.Physics.Probes;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.HeatConduction;
-using LorsaRa.Counterflow.Phases;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector;
+using static LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene;
-using LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryCurve;
 using LorsaRa.Modelling.Scene.Materials;
-using LorsaRa.Modelling.World;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Fields;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Math.Plotting.Geometry.D3;
-using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
-using LorsaRa.Data.Resources;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Counterflow.Probes;
-using LorsaRa.Counterflow.Phases.Definitions;
-using ERI.Counterflow.Core;
-using LorsaRa.Common.DataProcessing;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO
 {

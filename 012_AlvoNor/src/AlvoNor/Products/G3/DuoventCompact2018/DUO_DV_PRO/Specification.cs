@@ -1,23 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-using ERI.Data;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Common;
-using LorsaRa.Data.XML;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Unit;
-using LorsaRa.Physics.Probes;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Counterflow.Phases;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
 using LorsaRa.Products.Specifications.Flows;
-using ERI.Counterflow.Core;
-using LorsaRa.Common.DataProcessing;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO
 {

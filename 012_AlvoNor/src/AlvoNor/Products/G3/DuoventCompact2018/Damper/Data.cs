@@ -1,28 +1,15 @@
 using System;
 
-using ERI.Data;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Common;
-using LorsaRa.Data.XML;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Counterflow;
-using LorsaRa.Common.Unit;
 using LorsaRa.Common.Collections;
-using LorsaRa.Counterflow.Units;
-using LorsaRa.Counterflow.Description;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Probes;
-using LorsaRa.Physics.Probes;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.HeatConduction;
-using LorsaRa.Counterflow.Phases;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
-using ERI.Counterflow.Core;
-using LorsaRa.Common.DataProcessing;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Damper
 {

@@ -1,22 +1,12 @@
 using System;
 
-using ERI.Data;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Common;
-using LorsaRa.Data.XML;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Probes;
-using LorsaRa.Physics.Probes;
-using LorsaRa.Common.Unit;
-using LorsaRa.Counterflow.Phases;
-using LorsaRa.Products.Electrical.Components.Fan.PressureFan1;
 using LorsaRa.Products.HVAC;
-using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using ERI.Counterflow.Core;
-using LorsaRa.Common.DataProcessing;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Damper
 {

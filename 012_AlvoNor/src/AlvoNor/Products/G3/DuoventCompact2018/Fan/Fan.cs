@@ -6,7 +6,6 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Utils;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Fan
 {

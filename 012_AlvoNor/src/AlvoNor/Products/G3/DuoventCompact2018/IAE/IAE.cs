@@ -10,7 +10,6 @@ using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Utils;
 using ProductHelper = LorsaRa.Products.Helper;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.IAE

@@ -1,4 +1,3 @@
-using LorsaRa.Common.Serializing;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.HVAC.Components;
 

@@ -9,7 +9,7 @@ using LorsaRa.Products;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using static AlvoNor.Products.G3.DuoventCompact2018.Mount.Helper;
+using static AlvoNor.Products.Helper;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Mount
 {

@@ -5,7 +5,7 @@ using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products;
-using static AlvoNor.Products.G3.DuoventCompact2018.Mount.Helper;
+using static AlvoNor.Products.Helper;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Mount
 {

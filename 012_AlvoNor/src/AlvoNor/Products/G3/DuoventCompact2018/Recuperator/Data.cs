@@ -1,7 +1,6 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using AlvoNor.Products.Electrical;
 using System;
 using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 

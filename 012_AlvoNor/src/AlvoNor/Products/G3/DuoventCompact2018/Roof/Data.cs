@@ -1,7 +1,6 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Roof;
-using AlvoNor.Products.Electrical;
 using System;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Roof

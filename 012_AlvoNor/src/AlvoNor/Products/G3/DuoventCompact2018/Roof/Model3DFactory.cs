@@ -5,11 +5,7 @@ using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
-using LorsaRa.Products.Appearances;
-using LorsaRa.Products.HVAC.Appearance;
 using LorsaRa.Products.HVAC.Components;
-using AlvoNor.Products.Electrical;
-using ERI.Counterflow.Core;
 using System.Collections.Generic;
 using static LorsaRa.Products.HVAC.Components.Roof.Data;
 

@@ -3,7 +3,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.Specifications;
-using AlvoNor.Products.Electrical;
 using System;
 using static LorsaRa.Products.HVAC.Components.Roof.Data;
 

@@ -1,42 +1,22 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Resources.Images;
-using LorsaRa.Products.Resources.Images.Manufacturers;
-using LorsaRa.Products.Resources.Manufacturers;
-using LorsaRa.Products.Resources;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Connections;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using System;
-using LorsaRa.Products.HVAC.Components.Connections;
 using static LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.Contexts;
-using LorsaRa.Physics.Flows.Levels;
-using LorsaRa.Physics.States;
 using LorsaRa.Products.Connections;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.Sealing;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Damper
 {
-    using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
     using LorsaRa.Common.PropertyDefinitions;
-    using LorsaRa.Common.Collections.QueryModel;
-    using LorsaRa.Common.Library;
     using LorsaRa.Math;
     using LorsaRa.Physics;
     using LorsaRa.Physics.Flows;
-    using LorsaRa.Physics.Flows.Resistances;
-    using LorsaRa.Physics.PhysicsCalculations;
-    using LorsaRa.Physics.Pressures;
-    using LorsaRa.Products.Electrical.Components.Fuse;
-    using LorsaRa.Products.Electrical.Components.Terminal;
-    using LorsaRa.Products.Electrical.ConnectionBoxes;
-    using LorsaRa.Products.Electrical.Specify;
-    using LorsaRa.Products.Flows.Plc;
     using LorsaRa.Products.Regulators;
     using Properties;
 

@@ -9,9 +9,6 @@ using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.HVAC.Components.Connections;
-using LorsaRa.Products.HVAC.Components.Connections.Ports;
-using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.DirectEvaporator
 {

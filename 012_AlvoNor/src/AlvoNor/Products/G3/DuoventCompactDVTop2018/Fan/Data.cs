@@ -9,7 +9,6 @@ using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.HVAC.Components.Connections;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Fan
 {

@@ -9,10 +9,7 @@ using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.HVAC.Components.Connections;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Products.HVAC.Components.Connections.Ports;
-using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Filter
 {

@@ -3,37 +3,19 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Physics.Flows.Levels;
 using LorsaRa.Products;
 using LorsaRa.Products.Connections;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.Connections;
-using LorsaRa.Products.HVAC.Components.Connections.Ports;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using LorsaRa.Products.HVAC.Components.Sealing;
-using LorsaRa.Products.Resources;
-using LorsaRa.Products.Resources.Images;
-using LorsaRa.Products.Resources.Images.Manufacturers;
-using LorsaRa.Products.Resources.Manufacturers;
-using LorsaRa.Products.Flows.Plc;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Filter
 {
-    using LorsaRa.Common.Collections.QueryModel;
     using LorsaRa.Common.Specifications;
-    using LorsaRa.Products.Connections.Specify;
-    using LorsaRa.Products.HVAC.Components.Connections.ModelPort;
-    using LorsaRa.Products.HVAC.Components.Connections.ModelPort.TubularPorts;
     using LorsaRa.Products.Specifications;
-    using LorsaRa.Products.Electrical.Components.Controls.Plc;
-    using LorsaRa.Products.Specifications.Connections;
-    using LorsaRa.Products.Electrical.Specify;
     using LorsaRa.Products.Regulators;
     using LorsaRa.Products.HVAC.Components.Filter;
-    using LorsaRa.Physics.States;
-    using LorsaRa.Physics.Flows.Resistances;
 
     /// <summary>
     /// The filter for this range. Its price-list key is built from the owner's unit type and the

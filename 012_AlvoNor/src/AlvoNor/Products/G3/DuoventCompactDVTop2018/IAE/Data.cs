@@ -1,7 +1,6 @@
 #region using
 
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.UI.UiControls.Common;
 
 using Spt = LorsaRa.Products.Specifications;
 

@@ -7,8 +7,6 @@ using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.Connections;
-using LorsaRa.Products.HVAC.Components.Connections.Helpers;
 using static LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.IAE

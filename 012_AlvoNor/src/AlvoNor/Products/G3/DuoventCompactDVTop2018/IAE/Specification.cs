@@ -6,14 +6,8 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.Connections;
-using LorsaRa.Products.HVAC.Components.Connections.ModelPort.TubularPorts;
-using LorsaRa.Products.HVAC.Components.Connections.Ports;
-using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Connections;
 using AlvoNor.Products.G9;
-using AlvoNor.Products.G9.Universal.Helpers;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.IAE
 {

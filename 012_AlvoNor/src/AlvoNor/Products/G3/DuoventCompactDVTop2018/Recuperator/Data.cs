@@ -2,13 +2,11 @@
 
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.HVAC.CAD;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.UI.UiControls.Common;
 
 using Spt = LorsaRa.Products.Specifications;
 

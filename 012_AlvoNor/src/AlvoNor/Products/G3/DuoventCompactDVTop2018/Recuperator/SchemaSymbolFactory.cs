@@ -1,7 +1,6 @@
 #region using
 
 using LorsaRa.Common.Collections;
-using LorsaRa.HVAC.CAD;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
@@ -9,7 +8,6 @@ using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using ERI.Counterflow.Core;
 using System;
 using System.Linq;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;

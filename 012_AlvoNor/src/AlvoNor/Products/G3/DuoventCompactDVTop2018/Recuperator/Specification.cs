@@ -1,18 +1,12 @@
 #region using
 
 using LorsaRa.Common;
-using LorsaRa.HVAC.Algorithm;
-using LorsaRa.HVAC.CAD;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products.Connections;
 using LorsaRa.Products.Specifications;
-using LorsaRa.UI.UiControls.Common;
-using LorsaRa.Solver.NonLinear;
 
 using Spt = LorsaRa.Products.Specifications;
-using ERI.Counterflow.Core;
-using LorsaRa.Physics.Heat.Thermodynamics;
 
 #endregion
 

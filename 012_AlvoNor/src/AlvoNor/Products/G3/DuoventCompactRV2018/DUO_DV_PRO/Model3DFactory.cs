@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector;
+using static LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;

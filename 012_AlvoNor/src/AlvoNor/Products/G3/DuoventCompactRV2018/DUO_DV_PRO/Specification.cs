@@ -1,20 +1,14 @@
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.ComponentModel;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Modelling.Coordinates;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Circuits;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Layouts;
-using LorsaRa.Products.Specifications.Locations;
 using PropertyMetadata = LorsaRa.Common.Metadata;
-using LorsaRa.Products.HVAC.Constraints;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.XML;
 

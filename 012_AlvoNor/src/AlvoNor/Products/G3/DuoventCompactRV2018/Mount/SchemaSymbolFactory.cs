@@ -1,4 +1,3 @@
-using LorsaRa.Physics.Flows.Characteristics.MassFlow;
 using LorsaRa.Products;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018.Mount

@@ -10,14 +10,12 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.ContextualSpecification;
+using static LorsaRa.Products.Specifications.ContextualSpecification;
 using AlvoNor.Products.Properties;
 using System.Collections.Generic;
-using LorsaRa.Common.Collections.Descriptions;
 using LorsaRa.Common.Connections;
 using LorsaRa.Products.Specifications.Flows;
 using LorsaRa.Common;
-using LorsaRa.Common.Functionality;
 using LorsaRa.Products.HVAC.Components.AntivibrationCoupling;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018.Mount

@@ -1,12 +1,7 @@
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
-using LorsaRa.Physics.Flows.Measurements.Composition.Humidity;
-using LorsaRa.Physics.Flows.Measurements.Composition.None;
-using LorsaRa.Physics.Flows.Measurements.Pressure;
-using LorsaRa.Physics.Flows.Measurements.Temperature;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Components.Recuperator.Dependencies;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018.Recuperator
 {

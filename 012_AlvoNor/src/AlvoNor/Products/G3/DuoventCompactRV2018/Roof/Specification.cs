@@ -2,10 +2,8 @@ using System;
 
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Enhancement;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Validation;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Roof;

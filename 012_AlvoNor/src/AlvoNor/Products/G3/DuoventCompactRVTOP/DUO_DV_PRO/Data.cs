@@ -3,9 +3,7 @@ using LorsaRa.Products.HVAC.Components;
 using System;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Products.HVAC.Components.Window;
 using LorsaRa.Products.HVAC.Components.Damper;
-using LorsaRa.Product.HVAC.Ends;
 using LorsaRa.Common.Collections;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO

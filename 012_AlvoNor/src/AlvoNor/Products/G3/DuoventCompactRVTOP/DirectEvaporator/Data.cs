@@ -3,7 +3,6 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Thermal;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;

@@ -9,7 +9,6 @@ using LorsaRa.Products;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common.XML;
 using LorsaRa.Products.HVAC.Components.Fan;
-using LorsaRa.Product.HVAC.Components.Fan;
 using LorsaRa.Products.HVAC.Components;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.Fan

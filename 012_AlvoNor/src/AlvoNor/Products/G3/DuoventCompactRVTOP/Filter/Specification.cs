@@ -1,17 +1,11 @@
 using System;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.XML;
-using LorsaRa.Products.G3.Duovent.Filter;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Core;
 using LorsaRa.Products;
-using LorsaRa.Products.G3.Duovent.V.Seals.Foam4.RegularWindow;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common;
 using AlvoNor.Products.G3.DuoventCompactRVTOP;
-using LorsaRa.Products.G3.Duovent.Filter.Bag;
-using LorsaRa.Products.G3.Duovent.Filter.BagTo.AlvoNor.Rectangular.Flat;
-using AlvoNor.Products.FILTR_DuoventCompactRV;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.Filter
 {

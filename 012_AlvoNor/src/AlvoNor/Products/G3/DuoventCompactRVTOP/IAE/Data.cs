@@ -4,13 +4,11 @@ using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common;
-using LorsaRa.Product.HVAC.Components;
 using AlvoNor.Products.RV;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products.HVAC.Components.AntivibrationCoupling;
-using LorsaRa.Products.HVAC.Components.Window;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products;
 

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.XML;
-using LorsaRa.Config;
-using LorsaRa.Products.Gadgets.IconDesign;
 using LorsaRa.Products;
 using LorsaRa.Common.PropertyDefinitions;
 using AlvoNor.Products.G3.DuoventCompactRVTOP;
 using LorsaRa.Common.Collections;
 using AlvoNor.Service.Common;
-using LorsaRa.Products.G3.Duovent.Recuperator.Rotational;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Properties;
 using LorsaRa.Math.LinearAlgebra;
@@ -19,23 +16,15 @@ using LorsaRa.Modelling.Scene;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Products.HVAC.Components.Regenerator.RotationalRegenerator;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Regulators.CustomModbus;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Physics.Flows;
-using LorsaRa.Common.Settings;
 using AlvoNor.Products.RV;
 using LorsaRa.Modelling.Scene.Nodes.D2;
-using LorsaRa.Products.Electrical.Thermodynamics;
 using AlvoNor.Products.G3.DuoventCompactRVTOP.Recuperator;
-using LorsaRa.Common.LoadingOperations;
-using LorsaRa.Products.Regulators.DigiReg;
-using LorsaRa.Products.Regulators.MiniReg;
-using LorsaRa.Products.Regulators.Universal;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.Recuperator
 {

@@ -1,22 +1,14 @@
 using System;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
-using LorsaRa.Common.Products;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using AlvoNor.Products.Properties;
-using LorsaRa.Physics.Calculations.Thermodynamics.Airs;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.Resistance;
-using LorsaRa.Physics.Units;
-using LorsaRa.Products.Flows.Connections;
 using LorsaRa.Products.HVAC.Components.Damper;
-using LorsaRa.Products.HVAC.Connections.Damper;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Services.Configurators;
-using LorsaRa.Products.Specifications.Services.Editors;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.Damper
 {

@@ -4,7 +4,6 @@ using LorsaRa.Common.XML;
 using AlvoNor.Products.Properties;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
-using LorsaRa.Products.Pricing;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;

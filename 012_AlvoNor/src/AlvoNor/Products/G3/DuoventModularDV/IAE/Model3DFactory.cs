@@ -5,7 +5,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products;
 using System;
 using System.Collections.Generic;
-using AlvoNor.Products.G3.Contour.IAE;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.IAE
 {

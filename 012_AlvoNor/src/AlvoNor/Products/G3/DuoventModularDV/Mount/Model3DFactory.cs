@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AlvoNor.Products.G3.Contour.Mount;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Math.LinearAlgebra;
 

@@ -5,10 +5,8 @@ using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.VolumeFlowRate;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Data.Units.Base;
 using LorsaRa.Common.Collections;
 using AlvoNor.Products.Properties;
 

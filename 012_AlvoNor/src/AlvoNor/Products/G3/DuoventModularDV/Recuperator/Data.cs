@@ -3,9 +3,7 @@ using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.Housing;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Internal.Abstractions;
 using System;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.Recuperator

@@ -1,7 +1,5 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Products.Events;
-using LorsaRa.Products.HVAC.Ducts;
 using System;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.Roof

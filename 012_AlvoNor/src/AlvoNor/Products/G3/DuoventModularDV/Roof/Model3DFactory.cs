@@ -8,7 +8,6 @@ using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.Housing;
 using LorsaRa.Products.HVAC.Components.Roof;
 using System.Collections.Generic;
 

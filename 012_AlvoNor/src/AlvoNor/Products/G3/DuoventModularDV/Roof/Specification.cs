@@ -1,11 +1,8 @@
 using LorsaRa.Common;
-using LorsaRa.Common.Systems;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.Ducts;
 using LorsaRa.Products.HVAC.Components.Roof;
-using LorsaRa.Products.Installations.HVAC;
 using LorsaRa.Products.Specifications;
 using System;
 

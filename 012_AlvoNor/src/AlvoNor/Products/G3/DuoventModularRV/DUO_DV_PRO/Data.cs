@@ -3,7 +3,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Sizing;
 
 namespace AlvoNor.Products.G3.DuoventModularRV.DUO_DV_PRO;
 /// <summary>

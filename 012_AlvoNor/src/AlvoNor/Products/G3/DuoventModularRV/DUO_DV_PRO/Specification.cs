@@ -1,27 +1,20 @@
-using LorsaRa.Application.Transactions;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.XML;
-using LorsaRa.Math.LinearAlgebra.Kinematics;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.Material;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Products.Specifications.Sizing;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Common.Collections;
-using LorsaRa.Physics.Flows.Characteristics.Velocity;
-using LorsaRa.Products.HVAC.Design.Pipe.Material;
 using AlvoNor.Products.Properties;
 using LorsaRa.Math;
 using LorsaRa.Modelling;
 using SpecCommon = LorsaRa.Products.HVAC.Components.Specification;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Products.Security;
 
 namespace AlvoNor.Products.G3.DuoventModularRV.DUO_DV_PRO;
 /// <summary>

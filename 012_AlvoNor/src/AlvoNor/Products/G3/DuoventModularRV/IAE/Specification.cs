@@ -1,13 +1,9 @@
 using System;
 
 using LorsaRa.Products;
-using LorsaRa.Products.Referers;
-using LorsaRa.Products.Security;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.Properties;
 using LorsaRa.Data;
-using LorsaRa.Products.Specifications.Electrical.Powers;
-using LorsaRa.Database.QueryModel;
 using LorsaRa.Common.XML;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Modelling.Scene.Materials;
@@ -16,14 +12,11 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Common.Collections;
 using AlvoNor.Products.G9.DIGIREG;
 using AlvoNor.Products.G9.MINIREG;
-using LorsaRa.Physics.Flows.Characteristics.Velocity;
 using AlvoNor.Products.G9.Universal;
 using LorsaRa.Modelling;
 using LorsaRa.Common;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Methods.Pressure;
 using LorsaRa.Math;
-using LorsaRa.Physics.Flows.Characteristics.Flow;
 
 
 

@@ -1,27 +1,11 @@
 using System;
-using ERI.Data;
 using LorsaRa.Physics;
 using LorsaRa.Products;
 using LorsaRa.Common;
-using LorsaRa.Data.XML;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.DataProcessing;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Counterflow;
-using LorsaRa.Probes;
-using LorsaRa.Physics.Probes;
-using LorsaRa.Common.Unit;
-using LorsaRa.Product.Data.Resources;
-using LorsaRa.Product.Probes;
-using LorsaRa.Counterflow.Phases;
-using LorsaRa.Counterflow.Probes;
-using LorsaRa.Products.Electrical.Components.Fan.PressureFan1;
 using LorsaRa.Products.HVAC;
-using LorsaRa.Counterflow.Phases.Definitions;
-using LorsaRa.Counterflow.Properties;
-using LorsaRa.Products.Physical;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Math.Plotting.Geometry.D3.MarkupLanguage;
 
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Cooler.Water

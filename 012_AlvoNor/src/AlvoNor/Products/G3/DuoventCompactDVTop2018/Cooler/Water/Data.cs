@@ -1,6 +1,5 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.Connections.ModelPort.TubularPorts;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Cooler.Water
 {
@@ -8,12 +7,8 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Cooler.Water
     using LorsaRa.Math;
     using LorsaRa.Math.LinearAlgebra;
     using LorsaRa.Physics;
-    using LorsaRa.Physics.PhysicsCalculations;
-    using LorsaRa.Products.HVAC.Components.Connections;
     using LorsaRa.Products.HVAC.Components.Heater.Water;
     using LorsaRa.Products.HVAC.Components.Cooler.Water;
-    using LorsaRa.Products.HVAC.Components.Connections.Ports;
-    using LorsaRa.Products.HVAC.Components.Connections.Ports.Plc;
 
     /// <summary>
     /// Data for the water cooler. It has no fixed geometry of its own.

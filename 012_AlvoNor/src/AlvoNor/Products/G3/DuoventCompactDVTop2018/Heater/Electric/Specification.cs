@@ -7,7 +7,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using LorsaRa.Products.HVAC.Components.Connections.Ports;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.PropertyDefinitions;

@@ -1,15 +1,10 @@
 using LorsaRa;
 using LorsaRa.Common;
-using LorsaRa.Common.MultiCultureXML;
 using LorsaRa.Common.XML;
 using LorsaRa.Modelling;
-using LorsaRa.Modelling.Coordinates;
-using LorsaRa.Objects;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Layouts;
-using LorsaRa.Products.Specifications.Locations;
 using AlvoNor.Products.Properties;
 using System;
 using PropertyMetadata = LorsaRa.Common.Metadata;

@@ -5,7 +5,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Thermal;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Cooler;
 using LorsaRa.Products.Regulators;

@@ -8,8 +8,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Products;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common.XML;
-using LorsaRa.Product.HVAC.Components;
-using LorsaRa.Product.HVAC.Components.Heater;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 

@@ -5,7 +5,6 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Heater;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using AlvoNor.Products.G3.ALTHERMUX_DS.Heater.Water;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.Heater.Water
 {

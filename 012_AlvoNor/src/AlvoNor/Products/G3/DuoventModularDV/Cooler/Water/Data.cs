@@ -1,27 +1,15 @@
 using System;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
-using LorsaRa.Common.Products;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
-using LorsaRa.Math.Common;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using AlvoNor.Products.Properties;
-using LorsaRa.Physics.Calculations.Thermodynamics.Airs;
-using LorsaRa.Physics.Calculations.Thermodynamics.WetVapour;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.Resistance;
-using LorsaRa.Physics.Units;
-using LorsaRa.Products.Components.Cooler;
-using LorsaRa.Products.Flows.Connections.Water.Connections;
 using LorsaRa.Products.HVAC.Components.Cooler.Water;
-using LorsaRa.Products.HVAC.Connections.Cooler;
-using LorsaRa.Products.Reporting.Tables.Properties;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Services.Configurators;
-using LorsaRa.Products.Specifications.Services.Editors;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.Cooler.Water
 {

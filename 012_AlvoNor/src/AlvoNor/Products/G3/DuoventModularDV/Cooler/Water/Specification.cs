@@ -2,13 +2,10 @@ using System;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 using AlvoNor.Products.Properties;
-using LorsaRa.Physics.Units;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Cooler.Water;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Calculations.Projection;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Pricing;
 using LorsaRa.Products.Specifications.Flows;
 
 namespace AlvoNor.Products.G3.DuoventModularDV.Cooler.Water

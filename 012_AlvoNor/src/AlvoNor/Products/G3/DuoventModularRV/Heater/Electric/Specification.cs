@@ -1,34 +1,22 @@
 using AlvoNor.Products;
-using LorsaRa.Application.Transactions;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 using LorsaRa.Math;
-using LorsaRa.Math.Kinematics;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.UML;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.Temperature;
-using LorsaRa.Physics.Flows.Characteristics.Velocity;
-using LorsaRa.Physics.Flows.Exchangers.Heat;
-using LorsaRa.Physics.Flows.Methods.Pressure;
 using LorsaRa.Products;
-using LorsaRa.Products.Specifications.Principles.VectorBased;
 using AlvoNor.Products.Properties;
 using AlvoNor.Products.G3.DuoventModularRV.Fan;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Sizing;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.Material;
-using LorsaRa.Products.HVAC.Design.Pipe.Material;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Security;
 
 namespace AlvoNor.Products.G3.DuoventModularRV.Heater.Electric
 {

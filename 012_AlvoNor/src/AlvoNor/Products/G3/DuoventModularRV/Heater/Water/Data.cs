@@ -1,6 +1,5 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Specifications.Sizing;
 
 namespace AlvoNor.Products.G3.DuoventModularRV.Heater.Water;
 
