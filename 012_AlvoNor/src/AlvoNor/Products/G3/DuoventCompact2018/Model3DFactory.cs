@@ -16,6 +16,9 @@ using System.Linq;
 using LorsaRa.Common.Collections;
 using AlvoNor.Products.G3.DuoventCompactDVTop2018;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Polygon = LorsaRa.Math.LinearAlgebra.Geometry.D3.Polygon;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018
 {

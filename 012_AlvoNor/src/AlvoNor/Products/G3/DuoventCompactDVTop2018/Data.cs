@@ -9,6 +9,7 @@ using LorsaRa.Products.Specifications.Flows;
 using AlvoNor.Products.Properties;
 using System.Linq;
 using PropertyMetadata = LorsaRa.Common.Metadata;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018 {
 	/// <summary>

@@ -23,6 +23,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RelativePositions = LorsaRa.Common.RelativePositions;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 #endregion
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 {

@@ -24,6 +24,8 @@ using AlvoNor.Products.G3.DuoventCompactRV2018.Filter;
 using AlvoNor.Products.G3.DuoventCompactRV2018.Heater.Water;
 using AlvoNor.Products.G3.DuoventCompactRV2018.Heater.Electric;
 using AlvoNor.Products.G3.DuoventCompactRV2018.DirectEvaporator;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018
 {

@@ -18,6 +18,7 @@ using AlvoNor.Products.Properties;
 using LorsaRa.Products.HVAC.Components.Damper;
 using LorsaRa.Products.HVAC.Components.Fan;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 {

@@ -1,3 +1,5 @@
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 {
     using LorsaRa.Common.Collections;

@@ -12,6 +12,8 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 namespace AlvoNor.Products.G3.DuoventModularRV;
 

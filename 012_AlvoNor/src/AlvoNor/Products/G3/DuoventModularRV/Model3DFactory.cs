@@ -19,6 +19,9 @@ using CollectionsHelper = LorsaRa.Common.Collections.Helper;
 using SceneNodeHelper = LorsaRa.Modelling.Scene.Nodes.Helper;
 using MeshHelper = LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper;
 using Size3 = LorsaRa.Math.LinearAlgebra.Size3;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Polygon = LorsaRa.Math.LinearAlgebra.Geometry.D3.Polygon;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G3.DuoventModularRV {
     public class Model3DFactory : LorsaRa.Products.Model3DFactory {

@@ -16,6 +16,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Filter
     using LorsaRa.Products.Specifications;
     using LorsaRa.Products.Regulators;
     using LorsaRa.Products.HVAC.Components.Filter;
+    using ISpecification = AlvoNor.Products.ISpecification;
 
     /// <summary>
     /// The filter for this range. Its price-list key is built from the owner's unit type and the

@@ -9,6 +9,7 @@ using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 
 using Spt = LorsaRa.Products.Specifications;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 #endregion
 

@@ -2,6 +2,7 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018.Recuperator
 {

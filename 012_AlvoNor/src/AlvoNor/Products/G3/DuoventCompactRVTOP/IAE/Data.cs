@@ -11,6 +11,7 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products.HVAC.Components.AntivibrationCoupling;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.IAE
 {
