@@ -44,6 +44,10 @@ namespace LorsaRa.Common.PropertyDefinitions
             return PropertyOf<T>(member.Member.Name, canWrite, getOnly, metadata);
         }
 
+        /// <summary>The property that <paramref name="selector"/> reads, with a display name.</summary>
+        public static PropertyWithDescriptor PropertyOf<T, TValue>(System.Linq.Expressions.Expression<Func<T, TValue>> selector, bool canWrite, object displayName) =>
+            PropertyOf<T>(PropertyOf(selector).Name, canWrite, false, displayName);
+
         /// <summary>As <see cref="PropertyOf{T}(string, bool, bool, MetadataCollection, bool, bool, bool, object, object)"/>, with a display name.</summary>
         public static PropertyWithDescriptor PropertyOf<T>(string name, bool canWrite, bool getOnly, object displayName, MetadataCollection metadata = null)
         {

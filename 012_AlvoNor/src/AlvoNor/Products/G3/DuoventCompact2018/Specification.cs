@@ -1137,7 +1137,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         protected override Boolean IsSetRequired(EventArgs args, String propertyName)
         {
             // T-21721 Calculated Weight
-            return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == nameof(OpenBypass) ||
+            return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == "OpenBypass" ||
                    propertyName == Helper.UnitDesignProperty.Property.Name || propertyName == Helper.FilterAccessProperty.Property.Name || propertyName == Helper.IsDismountableProperty.Property.Name ||
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirQualitySensorProperty.Property.Name}" || 
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirHumiditySensorProperty.Property.Name}" || 

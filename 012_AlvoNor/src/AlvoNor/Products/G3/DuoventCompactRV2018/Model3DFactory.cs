@@ -395,9 +395,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             GenerateWaterConnectionsPositions(specification, width, height, depth, out Vector3[] waterHeaterPositions, out Vector3[] waterCoolerPositions);
             Vector3[] dirs = null;
             Vector3 directionTest;
-            // Basic construction labels get six leader directions and are offset along +X. Other
+            // Vertical (basic) construction labels get six leader directions and are offset along +X. Other
             // constructions get four directions and are offset upward.
-            if (specification.Construction == TypeOfConstruction.Basic)
+            if (specification.Construction == Construction.Vertical)
             {
                 dirs = new Vector3[] { new Vector3(0, 1, 1),
                 new Vector3(0, 1, -1),

@@ -883,8 +883,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             {
                 // Registers the recuperator characteristic with both flag values, so changes to it
                 // are tracked in both modes.
-                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
-                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
+                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
+                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
             }
 
             return true;

@@ -598,9 +598,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 
             Vector3[] directions = null;
             Vector3 offsetDirection;
-            // Combined construction offers six leader directions, some of them along X, and shifts
+            // Vertical (combined) construction offers six leader directions, some of them along X, and shifts
             // the anchor along E1. Other constructions use four directions and shift along E2.
-            if (specification.Construction == TypeOfConstruction.Combined)
+            if (specification.Construction == Construction.Vertical)
             {
                 directions = new[]
                 {

@@ -848,11 +848,11 @@ namespace AlvoNor.Products.G3.DuoventModularDV
         {
             return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign)
                    || propertyName == nameof(UnitDesign) || propertyName == nameof(FlangeConfiguration)
-                   || propertyName == nameof(FilterAccess)|| propertyName == nameof(IsDismountable)
+                   || propertyName == nameof(FilterAccess)|| propertyName == "IsDismountable"
                    || propertyName == (nameof(Regulator) + '.' + "AirQualitySensor")
                    || propertyName == (nameof(Regulator) + '.' + "AirHumiditySensor")
                    || propertyName == (nameof(Regulator) + '.' + "HygieneMinimum")
-                   || propertyName == nameof(ExteriorDesign)
+                   || propertyName == "ExteriorDesign"
                 || base.IsSetRequired(args, propertyName);
         }
 

@@ -535,7 +535,7 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
             Vector3[] directions = null;
             Vector3 direction;
 
-            if (specification.Construction == ConstuctionType.Vertical) {
+            if (specification.Construction == Construction.Vertical) {
                 directions = new [] { new Vector3(0, 1, 1), new Vector3(0, 1, -1), new Vector3(0, -1, 1), new Vector3(0, -1, -1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) };
                 direction = Vector3.E1;
             }

@@ -35,6 +35,7 @@ using LorsaRa.Products.HVAC.Components.Heater;
 using System.Linq.Expressions;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using AlvoNor.Products.G9.Universal;
+using static LorsaRa.Common.PropertyDefinitions.Helper;
 
 
 namespace AlvoNor.Products.G3.DuoventModularRV
