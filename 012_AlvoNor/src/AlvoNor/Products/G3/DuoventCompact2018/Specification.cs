@@ -6,20 +6,16 @@ using System.Text;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Helpers;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.HVAC.Components.Cooler.Direct;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Components.Regulator;
 using LorsaRa.Products.HVAC.Components.Roof;
-using LorsaRa.Products.HVAC.Units.DirectCooling;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
@@ -1141,7 +1137,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         protected override Boolean IsSetRequired(EventArgs args, String propertyName)
         {
             // T-21721 Calculated Weight
-            return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == nameof(OpenBypass) ||
+            return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == "OpenBypass" ||
                    propertyName == Helper.UnitDesignProperty.Property.Name || propertyName == Helper.FilterAccessProperty.Property.Name || propertyName == Helper.IsDismountableProperty.Property.Name ||
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirQualitySensorProperty.Property.Name}" || 
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirHumiditySensorProperty.Property.Name}" || 

@@ -3,14 +3,13 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Modelling.Coordinates;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using LorsaRa.Products.Specifications.Locations;
 using AlvoNor.Products.Properties;
 using System.Linq;
 using PropertyMetadata = LorsaRa.Common.Metadata;
+using PortData = LorsaRa.Products.Specifications.PortData;
 
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018 {
 	/// <summary>

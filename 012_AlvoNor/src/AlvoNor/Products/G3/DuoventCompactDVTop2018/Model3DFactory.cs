@@ -6,12 +6,10 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Geometry.Generators;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene.Materials;
-using LorsaRa.Modelling.Scene.Meshes;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
@@ -25,6 +23,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RelativePositions = LorsaRa.Common.RelativePositions;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 #endregion
 namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 {

@@ -19,6 +19,9 @@ using CollectionsHelper = LorsaRa.Common.Collections.Helper;
 using SceneNodeHelper = LorsaRa.Modelling.Scene.Nodes.Helper;
 using MeshHelper = LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper;
 using Size3 = LorsaRa.Math.LinearAlgebra.Size3;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using Polygon = LorsaRa.Math.LinearAlgebra.Geometry.D3.Polygon;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G3.DuoventModularRV {
     public class Model3DFactory : LorsaRa.Products.Model3DFactory {
@@ -532,7 +535,7 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
             Vector3[] directions = null;
             Vector3 direction;
 
-            if (specification.Construction == ConstuctionType.Vertical) {
+            if (specification.Construction == Construction.Vertical) {
                 directions = new [] { new Vector3(0, 1, 1), new Vector3(0, 1, -1), new Vector3(0, -1, 1), new Vector3(0, -1, -1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) };
                 direction = Vector3.E1;
             }
