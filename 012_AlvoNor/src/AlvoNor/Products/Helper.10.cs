@@ -51,6 +51,9 @@ namespace AlvoNor.Products
     public static T Value<T>(IHaveDynamicProperties owner, DynamicProperty property) =>
       LorsaRa.Common.Collections.Helper.Value<T>(owner, property);
 
+    public static dynamic Value(IHaveDynamicProperties owner, DynamicProperty property) =>
+      LorsaRa.Common.Collections.Helper.Value(owner, property);
+
     public static InvariantValue<T> Invariant<T>(T value) => LorsaRa.Common.Collections.Helper.Invariant(value);
 
     #endregion

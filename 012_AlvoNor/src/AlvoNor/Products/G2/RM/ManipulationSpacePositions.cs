@@ -6,6 +6,7 @@ namespace AlvoNor.Products.G2.RM
   public enum ManipulationSpacePositions : int
   {
     H1,
-    H2
+    H2,
+    Left = H1
   }
 }

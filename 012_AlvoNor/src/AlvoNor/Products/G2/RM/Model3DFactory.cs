@@ -8,6 +8,7 @@ using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
+using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 
 using static LorsaRa.Products.Helper;

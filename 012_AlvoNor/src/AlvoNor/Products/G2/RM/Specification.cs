@@ -25,6 +25,7 @@ using FlowHelper = LorsaRa.Physics.Flows.Helper;
 using FlowIntervalHelper = LorsaRa.Physics.Flows.Intervals.Helper;
 using FilterSpecification = AlvoNor.Products.G2.RM.Filter.Specification;
 using WaterHeaterSpecification = AlvoNor.Products.G2.RM.Heater.Water.Specification;
+using UnitWithHeater = LorsaRa.Products.HVAC.Units.UnitWithHeater;
 
 namespace AlvoNor.Products.G2.RM
 {
@@ -215,7 +216,7 @@ namespace AlvoNor.Products.G2.RM
                     if (!(p.Specification is WaterHeaterSpecification))
                         return false;
 
-                    var unitType = G2.Helper.UnitType(p);
+                    var unitType = Helper.UnitType(p);
                     if (string.IsNullOrEmpty(unitType))
                         return false;
 
@@ -307,7 +308,7 @@ namespace AlvoNor.Products.G2.RM
             // to CreateTypeOrPriceListKey changes both at once.
             string typeOrPriceListKey = CreateTypeOrPriceListKey();
             product.Type = typeOrPriceListKey.Invariant();
-            G2.Helper.SetPriceListKey(product, typeOrPriceListKey);
+            Helper.SetPriceListKey(product, typeOrPriceListKey);
         }
 
         public IVariantGenerator CreateGenerator(IDataSource dataSource)
@@ -896,7 +897,7 @@ namespace AlvoNor.Products.G2.RM
                 builder.Append(filterSpecification.FiltrationClass);
             }
 
-            var regulationString = G2.Helper.GetRegulationString(Regulator);
+            var regulationString = Helper.GetRegulationString(Regulator);
             if (regulationString != null)
                 builder.Append(regulationString);
 
@@ -908,7 +909,7 @@ namespace AlvoNor.Products.G2.RM
             if (size >= 2400)
             {
                 // Every orientation other than Left is written as "P".
-                if (Orientation == UnitWithHeater.Orientation.Left)
+                if (Orientation == Orientation.Left)
                     builder.Append(" L");
                 else
                     builder.Append(" P");

@@ -92,6 +92,21 @@ namespace AlvoNor.Products.G9.DIGIREG
 		}
 
 		/// <summary>
+		/// The same variant description under the names G2 RM gives the parts, in the same order:
+		/// control panel, fan regulators, pressure sensors S9, S11, S6, S7, thermal sensors S13, S1,
+		/// S2, S4, S5, S10, the icing sensor S3, the actuators and the heater regulator. The damper
+		/// actuator has no place in a variant; it is taken as callers pass it.
+		/// </summary>
+		public static Data CreateData<T>(string name, string cntrlPanelTgCU, string cntrlPanelTemplateName, string controlPanelLcd,
+			string magnetChrgDt, string magnetWaterPhBatt, string magnetWaterPhDt, string magnetWaterCooling,
+			string sensorExT, string sensorLCD, string sensorRoom, string sensorExCondition, string sensorNightUse, string sensorT2, string sensorT2Wl,
+			string actuatorFM, string actuatorDM, string voltageDivider, Helper.RevolutionControl revolutionControl, object clapetActuator)
+		{
+			return CreateData<T>(name, cntrlPanelTgCU, cntrlPanelTemplateName, controlPanelLcd, magnetChrgDt, magnetWaterPhBatt, magnetWaterPhDt, magnetWaterCooling,
+				sensorExT, sensorLCD, sensorRoom, sensorExCondition, sensorNightUse, sensorT2, sensorT2Wl, actuatorFM, actuatorDM, voltageDivider, revolutionControl);
+		}
+
+		/// <summary>
 		/// Derives the cooler regulator type from the heater regulator type by replacing the text
 		/// after the last space with "A". For example, "XY 12" gives "XY A". It returns null for
 		/// null input, for input with no space, and for input whose only space is at index 0.
