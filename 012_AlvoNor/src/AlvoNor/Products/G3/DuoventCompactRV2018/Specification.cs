@@ -28,12 +28,10 @@ using AlvoNor.Products.G3.DuoventCompactRV2018.Roof;
 using AlvoNor.Products.G9.Universal;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Data.Specifications;
 using Spec = LorsaRa.Products.HVAC.Components.Recuperator.Specification;
 using LorsaRa.Common.Specifications;
 using System;
 using ISpecificationOld = LorsaRa.Products.Specifications.ISpecification;
-using IProductGenerator = LorsaRa.Products.Specifications.IProductGenerator;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018
 {
@@ -885,8 +883,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             {
                 // Registers the recuperator characteristic with both flag values, so changes to it
                 // are tracked in both modes.
-                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
-                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
+                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
+                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
             }
 
             return true;

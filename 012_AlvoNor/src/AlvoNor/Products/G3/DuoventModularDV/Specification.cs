@@ -9,39 +9,22 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Dimensioning;
-using LorsaRa.Common.Model3DS;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Toolkit.DataClassification;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
 using LorsaRa.Products.Conditions;
-using LorsaRa.Products.Data;
-using LorsaRa.Products.Dimensioning;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Components.Relay;
-using LorsaRa.Products.Electrical.Components.Transformer;
-using LorsaRa.Products.Electrical.Components.Vent.DC;
-using LorsaRa.Products.Electrical.Containers;
-using LorsaRa.Products.Electrical.Containers.BUELO;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Mounting;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Variants;
 using AlvoNor.Products.ERI;
 using AlvoNor.Service.Common;
-using AlvoNor.Service.Common.Localization;
-using AlvoNor.Service.Common.Patterns;
-using AlvoNor.Service.Common.Products.Associations;
-using CapitalRecovery = AlvoNor.Products.ERI.CapitalRecovery;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
 using ISpecification = LorsaRa.Products.Specifications.ISpecification;
-using AlvoNor.Products.ERI.FanApplication;
 
 #endregion
 
@@ -865,11 +848,11 @@ namespace AlvoNor.Products.G3.DuoventModularDV
         {
             return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign)
                    || propertyName == nameof(UnitDesign) || propertyName == nameof(FlangeConfiguration)
-                   || propertyName == nameof(FilterAccess)|| propertyName == nameof(IsDismountable)
+                   || propertyName == nameof(FilterAccess)|| propertyName == "IsDismountable"
                    || propertyName == (nameof(Regulator) + '.' + "AirQualitySensor")
                    || propertyName == (nameof(Regulator) + '.' + "AirHumiditySensor")
                    || propertyName == (nameof(Regulator) + '.' + "HygieneMinimum")
-                   || propertyName == nameof(ExteriorDesign)
+                   || propertyName == "ExteriorDesign"
                 || base.IsSetRequired(args, propertyName);
         }
 
