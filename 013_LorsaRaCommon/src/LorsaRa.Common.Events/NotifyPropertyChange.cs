@@ -203,6 +203,15 @@ namespace LorsaRa.Common.Events
         }
 
         /// <summary>
+        /// Sets <paramref name="field"/> of the calling property to <paramref name="value"/>; the
+        /// caller tells whether it <paramref name="changed"/>.
+        /// </summary>
+        protected bool SetValue<T>(bool changed, T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            return SetValue(propertyName, changed, value, ref field);
+        }
+
+        /// <summary>
         /// Starts (<paramref name="register"/> true) or stops passing on the changes of
         /// <paramref name="sub"/>; <paramref name="data"/> names it in the passed-on change.
         /// </summary>

@@ -67,6 +67,21 @@ namespace AlvoNor.Products.G9.CTR07
         #region public Methods / Propoerties
 
         /// <summary>
+        /// The revolution control of the fan regulators, which their fan fixes; either regulator
+        /// gives it, and with neither there is no value to report.
+        /// </summary>
+        public Helper.RevolutionControl RevolutionControlType
+        {
+            get
+            {
+                Product regulator = Data.InletFanRegulator ?? Data.ExhaustFanRegulator;
+                if (regulator == null)
+                    throw new InvalidOperationException();
+                return (regulator.Specification as Fan.Specification).RevolutionControlType;
+            }
+        }
+
+        /// <summary>
         /// Copies the control unit's type onto the owner and then derives the price-list key from
         /// it, so the type must be set first. An empty or missing type leaves the owner's type
         /// unchanged, but the key is still recomputed.

@@ -5,7 +5,7 @@ using AlvoNor.Products.G9.DIGIREG;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AlvoNor.Products.G9.MINIREG.ECFan;
+using AlvoNor.Products.G9.MINIREG.ECFan;
 
 namespace AlvoNor.Products.G9.MINIREG
 {

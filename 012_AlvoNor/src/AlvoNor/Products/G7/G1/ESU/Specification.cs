@@ -16,6 +16,8 @@ using LorsaRa.Physics.Flows.Characteristics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static LorsaRa.Common.Qualities.SI.Derived;
+using static LorsaRa.Common.Qualities.Units;
 
 
 namespace AlvoNor.Products.G7.G1.ESU
