@@ -22,6 +22,15 @@ namespace LorsaRa.Modelling.Scene.Nodes
         /// <summary>The node whose children these are.</summary>
         public ISceneNode<V> Owner { get; }
 
+        /// <summary>Adds each of <paramref name="nodes"/>, in order.</summary>
+        public void AddRange(System.Collections.Generic.IEnumerable<ISceneNode<V>> nodes)
+        {
+            foreach (var node in nodes)
+            {
+                Add(node);
+            }
+        }
+
         /// <inheritdoc/>
         protected override void InsertItem(int index, ISceneNode<V> item)
         {

@@ -84,7 +84,6 @@ namespace AlvoNor.Products.G3.CADB_S
 
             var baseNode = new GroupNode { };
             
-            string baseClassSceneNodeKey = Helper.BaseClassSceneNodeKey;
             var shapeDes = data.ShapeDescription;
             IdSceneNode<Vector3> inletOutputNode = null;
             IdSceneNode<Vector3> inletInputNode = null;
@@ -237,9 +236,9 @@ namespace AlvoNor.Products.G3.CADB_S
         private IEnumerable<ISceneNode<Vector3>> CreateHorizontalFeetNodes(Specification specification, double depth, double width, double height)
         {
             var feetGeometry = Products.Helper.CreateFeetGeometry2(
-                laenge: 0.14,
-                thickness: 0.005,
-                height: 0.050);
+                feetWidth: 0.14,
+                plateWidth: 0.005,
+                feetHeight: 0.050);
 
             var inletOutputfeetNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(feetGeometry, null);
             inletOutputfeetNode.Transform(MatrixD3.Translation(new Vector3(width / -2.0, height / -2.0, depth / -2.0)));

@@ -142,7 +142,7 @@ namespace AlvoNor.Products.G3.DOMEO210FL
             #endregion geometry
             // Branch line points are set after all children are added, because they are derived
             // from the finished group.
-            Helper.SetInletOutletBranchLinePoints(inletInputPort, inletOutputPort, exhaustInputPort, exhaustOutputPort, rez);
+            Helper.SetInletOutletBranchLinePoints(inletInputPort, inletOutputPort, exhaustInputPort, exhaustOutputPort, rez, width);
             return rez;
         }
         #endregion       

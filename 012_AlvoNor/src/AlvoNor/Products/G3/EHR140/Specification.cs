@@ -140,6 +140,26 @@ namespace AlvoNor.Products.G3.EHR140
     private Construction _construction = default(Construction);
 
     /// <summary>
+    /// The construction under the name its changes are raised with (see <see cref="Construction"/>).
+    /// </summary>
+    public Construction Orientation
+    {
+      get { return Construction; }
+      set { Construction = value; }
+    }
+
+    /// <summary>
+    /// The flange configuration that <see cref="FlangeConfigurationProperty"/> names, of the same
+    /// type as the EHR280's.
+    /// </summary>
+    public EHR280.TypeOfFlangeConfiguration FlangeConfiguration
+    {
+      get { return _flangeConfiguration; }
+      set { SetValue(nameof(FlangeConfiguration), _flangeConfiguration != value, value, ref _flangeConfiguration); }
+    }
+    private EHR280.TypeOfFlangeConfiguration _flangeConfiguration;
+
+    /// <summary>
     /// An enumeration of all construction which can be applied on this unit.
     /// </summary>
     public IEnumerable<Construction> ValidConstructions

@@ -38,9 +38,9 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
         Helper.AddPortsDimensionsData(
             list,
             ports,
-            valueDelegate: Helper.ValueDelegate,
+            rectangleValueDelegate: Helper.ValueDelegate,
             ellipseValueDelegate: Helper.EllipseValueDelegate,
-            distanceValueDelegate: Helper.ValueDelegate);
+            anchorValueDelegate: Helper.ValueDelegate);
 
         if (((Specification)Specification).Orientation==Orientation.Left)
         {

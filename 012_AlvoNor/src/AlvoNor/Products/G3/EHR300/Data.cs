@@ -28,7 +28,6 @@ using AlvoNor.Products.G3.EHR325.Fan;
 using AlvoNor.Products.G3.EHR325.Filter;
 
 using AlvoNor.Products.Properties;
-using AlvoNor.Products.Helper.Filter;
 
 namespace AlvoNor.Products.G3.EHR300
 {

@@ -124,7 +124,7 @@ namespace AlvoNor.Products.G3.EHR480 {
 
       // Clearance volumes for service access are added on the manipulation-space layer and depend
       // on installation orientation.
-      if (specification.ConstructionDesign == EHR480.Specification._ConstructionDesign.Vertical) {
+      if (specification.ConstructionDesign == AlvoNor.Products.ConstructionDesign.FloorDesign) {
         const double constructionWidth = 0.200; // 20 cm
         const double constructionHeight = 0.400; // 40 cm
         const double constructionDepth = 1.300; // 130 cm

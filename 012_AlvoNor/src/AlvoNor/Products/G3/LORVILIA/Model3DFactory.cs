@@ -37,7 +37,7 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       // their own.
       Func<double, string> rectFieldValue = Helper.ValueDelegate;
       // No tolerance text getter is supplied, so none is passed on.
-      Func<double, string> unitTolTextGetter = (Func<double, string>) null;
+      string unitTolTextGetter = null;
       Helper.AddPortsDimensionsData(dimDataList, portData1, fieldValue, ellipseFieldValue, rectFieldValue, unitTolTextGetter);
       // The bounding-box dimensions are appended to the same list after the port dimensions, and
       // the whole list is then stored on the node.

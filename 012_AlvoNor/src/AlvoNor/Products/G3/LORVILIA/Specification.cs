@@ -582,7 +582,7 @@ namespace AlvoNor.Products.G3.LORVILIA
 
                 // The specification is cloned in the same cloning context and attached to a copy
                 // of the product made without a specification.
-                var specification = Original.Specification.Clone<ISpecification>(CloningContext) as Specification;
+                var specification = Original.Specification.CloneWithContext(CloningContext) as Specification;
                 // Settings are made with set suppressed, so the changes are not applied one by
                 // one.
                 using (specification.SuppressSpecificationSet(false))
@@ -607,7 +607,7 @@ namespace AlvoNor.Products.G3.LORVILIA
                                 // First throws if the data source holds no water heater matching
                                 // the new size and construction. The match is checked after
                                 // Construction has been set.
-                                specification.Data.Heater = DataSource.Query<Product>().First(p => condition.IsSatisfied(p)).Clone<Product>(CloningContext);
+                                specification.Data.Heater = DataSource.Query<Product>().First(p => condition.IsSatisfied(p)).CloneWithContext(CloningContext);
 
                                 break;
                             }

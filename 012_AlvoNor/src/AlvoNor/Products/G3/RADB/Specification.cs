@@ -432,7 +432,7 @@ namespace AlvoNor.Products.G3.RADB
 
       // The cast assumes the rated voltage is stored as a double; another stored type would throw
       // here.
-      var unitVoltage = (double)((LorsaRa.Common.Collections.DynamicProperties)mainFan)[LorsaRa.Products.Helper.RatedVoltageProperty];
+      var unitVoltage = (double)mainFan[LorsaRa.Products.Helper.RatedVoltageProperty];
       if (unitVoltage == 230)
       {
         type = "RADB-";

@@ -4,6 +4,7 @@ using LorsaRa.Common.XML;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Components.Recuperator;
 using LorsaRa.Products.Specifications;
+using Type = LorsaRa.Products.HVAC.Components.Recuperator.Type;
 
 #endregion
 

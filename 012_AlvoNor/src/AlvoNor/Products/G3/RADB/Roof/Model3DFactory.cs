@@ -29,7 +29,7 @@ namespace AlvoNor.Products.G3.RADB.Roof
       var parent = this.Specification.Data as AlvoNor.Products.G3.RADB.Roof.Data;
       var shape = parent.ShapeDescription;
 
-      ((Dictionary<DynamicProperty, object>)(parent.MountPointPortData.AditionalPortProperties))[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] =
+      parent.MountPointPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] =
           new PortOrientation<Vector3>(new Vector3(0, 0, 0), Vector3.E2);
 
       // set the parent node

@@ -127,7 +127,7 @@ namespace AlvoNor.Products.G7.G1.IBE
             // than 7 characters, or a non-numeric code, throws.
             int type = int.Parse(hier.Substring(4, 3));
             // Power is converted from W to kW, so 22500 W becomes 22.5.
-            double pb = InputPower(product) / 1000.0;
+            double pb = product.InputPower() / 1000.0;
             // The power checks use exact double equality, so the power must match the listed kW
             // exactly. Any other power falls through to the last value of its size.
             switch (type)

@@ -63,7 +63,7 @@ namespace AlvoNor.Products.G7.G1.MSKT
             regulationPart.Transform(MatrixD3.Translation(0, shaftYOffset + grilleHeight, 0));
 
             var regulationShaftCircle = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(new Cylinder(new Size2(shape.D1, shape.D1), productData.Depth),
-                Helper.MaterialToViewHvacDXY3DPart);
+                null);
             // Turns the cylinder about X by 90 degrees so its axis lies along Z, the air flow
             // direction used by the ports.
             regulationShaftCircle.Transform(MatrixD3.Rotation(Vector3.E1, System.Math.PI / 2));
@@ -126,7 +126,7 @@ namespace AlvoNor.Products.G7.G1.MSKT
 
             Helper.AddPortsDimensionsData(dimensionDatas, portDimensionDatas,
                 Helper.ValueDelegate, Helper.EllipseValueDelegate, Helper.ValueDelegate);
-            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionDatas, view2D: false);
+            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionDatas);
 
             sceneNode.SetDimensionData(dimensionDatas);
         }

@@ -1,5 +1,6 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Containments;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.Regulators;
 
 namespace AlvoNor.Products.G3.RADB.Regulator.Fan
@@ -40,6 +41,28 @@ namespace AlvoNor.Products.G3.RADB.Regulator.Fan
                 return new NameDescription("V3");
             }          
             return null;
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Picks the slowest of the valid states (listed in ascending order) whose pressure
+        /// exceeds the request, as the other multi-state fan regulators do; if none does, the
+        /// fastest state is used.
+        /// </summary>
+        public void ComputeState(double requestedVolumeFlow, double requestedPressureGradient, IVolumeFlowDependantCharacteristic characteristic, string context)
+        {
+            foreach (var state in Data.ValidStates)
+            {
+                if (characteristic.VolumeFlowToPressureGradient(state, requestedVolumeFlow) > requestedPressureGradient)
+                {
+                    SetState(context, state);
+                    return;
+                }
+            }
+            SetState(context, Data.ValidStates.Last());
         }
 
         #endregion

@@ -59,7 +59,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.CM
             // Gate of 0.9C by 0.25C, turned upright about E1, then by 45 degrees about E2, and
             // placed at 0.75A, which is 0.021 with the defaults.
             var lPressureGate = new Rectangle(new Size2(0.9 * shape.C, 0.25 * shape.C));
-            lPressureGate.Transform(MatrixD3.Rotation(Vector3.E1, Constants.Angle.Perpendicular));
+            lPressureGate.Transform(MatrixD3.Rotation(Vector3.E1, MathHelper.PIOver2));
             lPressureGate.Transform(MatrixD3.Rotation(Vector3.E2, System.Math.PI / 4));
             lPressureGate.Transform(MatrixD3.Translation(0.0, shape.A * 0.75, 0.0));
             node.Children.Add(lPressureGate.Node3D());
