@@ -22,7 +22,7 @@ namespace AlvoNor.Products.G3.EHR325
     /// Configurable specification of the unit; offers horizontal and vertical builds and decides
     /// which regulator, bypass actuator and roof parts fit.
     /// </summary>
-    public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specification, ISpecificationWithConstruction
+    public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specification, ISpecificationWithConstruction, IVariantGeneratorSource
     {
         /// <summary>
         /// Reaches the inlet filter through the owning product's specification data, so it always
