@@ -68,5 +68,19 @@ namespace AlvoNor.Products
     public static void SetWeight(IHaveDynamicProperties owner, double value) => LorsaRa.Products.Helper.SetWeight(owner, value);
 
     #endregion
+
+    #region unit decors
+
+    /// <summary>
+    /// Rows of decor rectangles that <see cref="GenerateRectanglesFrontBack"/> draws on the front and back
+    /// faces (the callers pass it as the count): three on big units, two on the smaller ones.
+    /// </summary>
+    public enum FrontBackRectRows
+    {
+      RightLeft = 2,
+      LeftRight = 3
+    }
+
+    #endregion
   }
 }

@@ -298,7 +298,7 @@ public static partial class Helper
         return new LorsaRa.Modelling.Scene.Nodes.D3.GroupNode(topConnectionBlade.Node3D(), bottomConnectionBlade.Node3D(), leftConnectionBlade.Node3D(), rightConnectionBlade.Node3D());
     }
 
-    public static void GenerateRectanglesFrontBack(double width, double height, double depth, ISceneNode<Vector3> node, CurveMaterial<Vector3> grayMaterial, int count)
+    public static void GenerateRectanglesFrontBack(double width, double height, double depth, ISceneNode<Vector3> node, CurveMaterial<Vector3> grayMaterial, int count = 2)
     {
         // The 0.1 reduction in each size leaves a gap between neighbouring rectangles and around
         // the edge.

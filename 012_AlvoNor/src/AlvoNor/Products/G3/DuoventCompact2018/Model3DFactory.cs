@@ -565,7 +565,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             GenerateWaterConnections(specification, shape, node, width, height, depth);
 
             // Feet nodes are generated only if the Roof is not attached, or if we have the horizontal roof. Only special roof has feets nodes
-            if (specification.Roof == null || (specification.Roof.Specification as AlvoNor.Products.G3.DuoventCompact2018.Roof.Specification).RoofType == Roof.RoofTypeEnum.Roof)
+            if (specification.Roof == null || (specification.Roof.Specification as AlvoNor.Products.G3.DuoventCompact2018.Roof.Specification).RoofType == Roof.RoofType.A)
             {
                 if (specification.Construction == Construction.Horizontal)
                 {

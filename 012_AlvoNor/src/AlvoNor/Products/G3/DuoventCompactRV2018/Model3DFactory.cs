@@ -151,7 +151,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             var compactRoofSpec = spec.Roof?.Specification as AlvoNor.Products.G3.DuoventCompactRV2018.Roof.Specification;
             // Feet are drawn only when there is no roof or when the roof is closed. Other roof
             // types get none.
-            if (compactRoofSpec == null || compactRoofSpec.RoofType == AlvoNor.Products.G3.DuoventCompactRV2018.Roof.TypeOfRoof.ClosedRoof)
+            if (compactRoofSpec == null || compactRoofSpec.RoofType == AlvoNor.Products.G3.DuoventCompactRV2018.Roof.RoofType.A)
                 AddFeetNodes(spec, shape, depth, width, height, g);
 
             var cylinder = new Cylinder(0.0256, _waterExhaustHeight, true);

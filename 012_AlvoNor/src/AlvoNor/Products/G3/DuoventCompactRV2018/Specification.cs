@@ -1210,7 +1210,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
                 // The roof key only distinguishes "heater and cooler" from the rest. A single
                 // heater or a single cooler counts the same as none.
                 var key = new RoofWeightKey(UnitSize, heaterConfig == HeaterConfig.HeaterAndCooler, hasAirMixOrCirc);
-                if (roof.RoofType == RoofType.RoofpackA)
+                if (roof.RoofType == RoofType.A)
                 {
                     // The indexer throws if the size is missing from the roof tables. All six
                     // sizes are filled in InitRoofWeights.

@@ -1,5 +1,3 @@
-using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
-using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 {
     using LorsaRa.Common.Collections;
@@ -22,6 +20,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
     using AlvoNor.Products.G3.DuoventCompactDVTop2018.Heater.Water;
 
     using Helper = AlvoNor.Products.Helper;
+    using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+    using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
 
     /// <summary>
     /// Creates Model3D for DuoventR type of air handling unit.

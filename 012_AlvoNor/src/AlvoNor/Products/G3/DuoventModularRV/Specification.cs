@@ -36,6 +36,7 @@ using System.Linq.Expressions;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using AlvoNor.Products.G9.Universal;
 using static LorsaRa.Common.PropertyDefinitions.Helper;
+using static AlvoNor.Products.Helper;
 
 
 namespace AlvoNor.Products.G3.DuoventModularRV

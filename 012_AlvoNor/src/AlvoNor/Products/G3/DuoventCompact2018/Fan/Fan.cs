@@ -6,6 +6,7 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
+using LorsaRa.Common.XML;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.Fan
 {

@@ -11,6 +11,7 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using ProductHelper = LorsaRa.Products.Helper;
+using LorsaRa.Common.XML;
 
 namespace AlvoNor.Products.G3.DuoventCompact2018.IAE
 {
