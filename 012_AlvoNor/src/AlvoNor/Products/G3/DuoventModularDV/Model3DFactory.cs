@@ -164,7 +164,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
 
             var node = new GroupNode();
 
-            var heaterSpecification = modularData.Heater?.Specification as Heater.Electrical.Specification; // heaters for modular models must be electrical!
+            var heaterSpecification = modularData.Heater?.Specification as Heater.Electric.Specification; // heaters for modular models must be electrical!
 
             GetDimensions(modularSpecification, out Double width, out Double height, out Double depth, out Double depth1, out Double depth2, out Double depth3, out var flangeDepth, out var flangeWidth, out var flangeHeight);
 

@@ -25,6 +25,7 @@ using AlvoNor.Products.ERI;
 using AlvoNor.Service.Common;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
 using ISpecification = LorsaRa.Products.Specifications.ISpecification;
+using LorsaRa.Products.Specifications;
 
 #endregion
 

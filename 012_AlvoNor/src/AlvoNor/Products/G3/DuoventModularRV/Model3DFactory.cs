@@ -22,6 +22,7 @@ using Size3 = LorsaRa.Math.LinearAlgebra.Size3;
 using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 using Polygon = LorsaRa.Math.LinearAlgebra.Geometry.D3.Polygon;
 using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
+using LorsaRa.Common.Collections;
 
 namespace AlvoNor.Products.G3.DuoventModularRV {
     public class Model3DFactory : LorsaRa.Products.Model3DFactory {

@@ -11,6 +11,7 @@ using LorsaRa.Products.Specifications;
 using System;
 using System.Linq;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
+using LorsaRa.Math.LinearAlgebra.Geometry;
 
 #endregion
 

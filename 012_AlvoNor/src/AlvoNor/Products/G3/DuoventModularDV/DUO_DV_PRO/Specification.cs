@@ -16,7 +16,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.DUO_DV_PRO
 	/// Transition piece of the modular unit; it can be reversed and keeps its own pressure state
 	/// per context.
 	/// </summary>
-	public class Specification : LorsaRa.Products.HVAC.Components.Specification, IReversibleSpecification
+	public class Specification : LorsaRa.Products.HVAC.Components.Specification, ISpecification, IReversibleSpecification
 	{
 		public class Activator : ContextualSpecification.Activator
 		{
@@ -98,7 +98,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.DUO_DV_PRO
 
 		public void UpdateTypeAndPriceListKey()
 		{
-			DUO_DV_PRO.Helper.SetPriceListKeyFromType(this);
+			Helper.SetPriceListKeyFromType(this);
 		}
 
 		protected override IProductAppearanceFactory CreateModel3DFactory()

@@ -16,7 +16,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Mount
     /// Specification for the weather louvre mount. It cannot be rotated, and reversing it swaps the
     /// input and output and renames the type to IN/OUT.
     /// </summary>
-    public class Specification : LorsaRa.Products.HVAC.Components.Specification, LorsaRa.Products.HVAC.Components.ISpecification, ISpecificationWithRotationRestriction, IReversibleSpecification
+    public class Specification : LorsaRa.Products.HVAC.Components.Specification, ISpecification, ISpecificationWithRotationRestriction, IReversibleSpecification
     {
         public new Data Data
         {
