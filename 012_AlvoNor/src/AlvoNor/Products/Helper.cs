@@ -1,34 +1,16 @@
-using LorsaRa.Algorithms.Search.InformationRetrieval;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Colors;
-using LorsaRa.Common.Display.Parameters;
-using LorsaRa.Common.Input;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Resources;
-using LorsaRa.Common.UserManagement;
 using LorsaRa.Data;
-using LorsaRa.Data.Expressions;
-using LorsaRa.Data.Queries;
-using LorsaRa.Data.Serialization;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.LinearAlgebra.Graphs;
-using LorsaRa.Modelling.Compartments;
-using LorsaRa.Modelling.Graphs;
-using LorsaRa.Modelling.Graphs.Typology;
-using LorsaRa.Physics.Dynamics.SoundPropagation;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Ventilation;
-using LorsaRa.Products.Ventilation.Graphs;
-using LorsaRa.Products.WaterConnections;
-using LorsaRa.Providers;
 using AlvoNor.Service.Common;
-using AlvoNor.Service.Common.ExportData;
-using ERI.Counterflow.Core;
 using System.Collections;
+using Point3 = LorsaRa.Math.LinearAlgebra.Vector3;
 
 namespace AlvoNor.Products
 {
@@ -172,12 +154,7 @@ namespace AlvoNor.Products
       new DynamicProperty("HygieneMinimum", typeof(double));
     public static readonly DynamicProperty NumberOfControlersProperty =
       new DynamicProperty("NumberOfControlers", typeof(int));
-    /// <summary>
-    /// The list holds IRegulationComponent items, so any implementation of that interface can sit
-    /// in it.
-    /// </summary>
-    public static readonly DynamicProperty AvailableControlersProperty =
-      new DynamicProperty("AvailableControlers", typeof(List<IRegulationComponent>));
+    public static readonly DynamicProperty AvailableControlersProperty;
     public static readonly DynamicProperty RegulationMainSystemProperty =
       new DynamicProperty("RegulationMainSystem", typeof(RegulationMainSystem));
     public static readonly DynamicProperty DesiredCO2ConcentrationProperty =

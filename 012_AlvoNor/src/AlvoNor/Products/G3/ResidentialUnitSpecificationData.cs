@@ -3,10 +3,7 @@ using System.Runtime.CompilerServices;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Tools;
-using LorsaRa.Common.Values;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.XML.Parsing;
 using LorsaRa.Data;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
@@ -16,7 +13,6 @@ using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Specifications;
-using static LorsaRa.Math.LinearAlgebra.Geometry.D2.PolyGonHelper;
 
 namespace AlvoNor.Products.G3
 {

@@ -8,10 +8,9 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Common.Collections;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Data.Localization;
 using LorsaRa.Data;
 using LorsaRa.Products.HVAC.Components.Silencer;
-using static LorsaRa.Products.HVAC.Components.Helper;
+using PolygonMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh;
 
 namespace AlvoNor.Products.G7.G1.IBE
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Id;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
@@ -15,7 +14,6 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components.Damper;
 using LorsaRa.Products.Specifications;
-using ISpecification = AlvoNor.Products.G7.G1.IJK.ISpecification;
 
 namespace AlvoNor.Products.G7.G1.IJK;
 

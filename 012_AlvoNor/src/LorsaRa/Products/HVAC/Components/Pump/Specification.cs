@@ -13,11 +13,12 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Electricity;
-using LorsaRa.Products.Specifications.Electricity.ElectricDefinition;
 using LorsaRa.Products.Specifications.Flows;
 using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty;
 using Resources = AlvoNor.Products.Properties.Resources;
+using LorsaRa.Common.Collections;
+using Collections = LorsaRa.Common.Collections;
+using Flows = LorsaRa.Physics.Flows;
 
 namespace LorsaRa.Products.HVAC.Components.Pump
 {

@@ -5,8 +5,6 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Properties;
-using LorsaRa.Common.Service;
-using LorsaRa.Common.UnitsOfMeasure;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
@@ -17,6 +15,7 @@ using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating.Water;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products.Specifications.Flows;
+using Collections = LorsaRa.Common.Collections;
 
 namespace LorsaRa.Products.HVAC.Components.Heater.Water
 {
