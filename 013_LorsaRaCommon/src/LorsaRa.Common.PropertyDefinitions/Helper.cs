@@ -44,6 +44,10 @@ namespace LorsaRa.Common.PropertyDefinitions
             return PropertyOf<T>(member.Member.Name, canWrite, getOnly, metadata);
         }
 
+        /// <summary>As <see cref="PropertyOf{T, TValue}"/>, written with one type argument, e.g. <c>PropertyOf&lt;Data&gt;(p =&gt; p.Heater)</c>.</summary>
+        public static PropertyWithDescriptor PropertyOf<T>(System.Linq.Expressions.Expression<Func<T, object>> selector, bool canWrite = true, bool getOnly = false, MetadataCollection metadata = null) =>
+            PropertyOf<T, object>(selector, canWrite, getOnly, metadata);
+
         /// <summary>The property that <paramref name="selector"/> reads, with a display name.</summary>
         public static PropertyWithDescriptor PropertyOf<T, TValue>(System.Linq.Expressions.Expression<Func<T, TValue>> selector, bool canWrite, object displayName) =>
             PropertyOf<T>(PropertyOf(selector).Name, canWrite, false, displayName);
