@@ -19,6 +19,12 @@ namespace LorsaRa.Math
         /// </summary>
         public static readonly DynamicProperty IsDifferenceProperty = DynamicProperty.Register("IsDifference", false);
 
+        /// <summary>The square root of <paramref name="value"/>.</summary>
+        public static double Sqrt(this double value) => System.Math.Sqrt(value);
+
+        /// <summary><paramref name="value"/> raised to <paramref name="power"/>.</summary>
+        public static double Power(this double value, double power) => System.Math.Pow(value, power);
+
         /// <summary>
         /// Registers the parsers of vectors, sizes and matrices (text before document version 4,
         /// binary from then on) and the activators of the stored math types.

@@ -254,7 +254,7 @@ namespace AlvoNor.Products
             }
         }
 
-        public static void SetPriceListKeyFromType(ISpecification specification)
+        public static void SetPriceListKeyFromType(this ISpecification specification)
         {
             var product = specification.Owner;
             if (product == null) return;

@@ -226,7 +226,7 @@ namespace AlvoNor.Products
         /// <summary>
         /// Designs other than the three listed add nothing to the type code.
         /// </summary>
-        public static void AddUnitDesignCode(this LorsaRa.Common.Collections.DynamicProperties specification, StringBuilder sb)
+        public static void AddUnitDesignCode(this IHaveDynamicProperties specification, StringBuilder sb)
         {
             var unitDesign = specification.Value<UnitDesign>(UnitDesignProperty);
             if (unitDesign == UnitDesign.PoolDesign)

@@ -22,7 +22,7 @@ namespace AlvoNor.Products
         /// so later changes to that array show through Anchors. If no anchors are passed, the array
         /// is empty.
         /// </summary>
-        public PortDimensionData(IRegion region, PortOrientation<Vector3> orientation, bool isInput, params Tuple<Vector3, Vector3>[] anchors)
+        public PortDimensionData(IRegion region, PortOrientation<Vector3> orientation, bool isInput = false, params Tuple<Vector3, Vector3>[] anchors)
         {
             ValidationHelper.ValidateNonNullArgument(region, "region");
             ValidationHelper.ValidateNonNullArgument(orientation, "orientation");

@@ -1173,7 +1173,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                                 type = type.Substring(0, type.Length - 1);
                             }
 
-                            var cooler = Helper.DataSource.Query<Product>().FirstOrDefault(p =>
+                            var cooler = Helper.DataSource.Query<Product>().AsEnumerable().FirstOrDefault(p =>
                             {
                                 var pType = p.Type.CurrentOrDefault();
 
@@ -1202,7 +1202,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                                 type = type.Substring(0, type.Length - 1);
                             }
 
-                            var heater = Helper.DataSource.Query<Product>().FirstOrDefault(p =>
+                            var heater = Helper.DataSource.Query<Product>().AsEnumerable().FirstOrDefault(p =>
                             {
                                 var pType = p.Type.CurrentOrDefault();
 
@@ -1327,7 +1327,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 }
 
                 if (filterChanged)
-                    ((LorsaRa.Products.Specifications.Specification)this).SetToOwner(true);
+                    base.SetToOwner(true);
             }
             else if (UnitSize == 800)
             {
@@ -1340,7 +1340,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 }
 
                 if (filterChanged)
-                    ((LorsaRa.Products.Specifications.Specification)this).SetToOwner(true);
+                    base.SetToOwner(true);
             }
 
             // Weight is computed last, after the roof, heater, cooler and regulator have been

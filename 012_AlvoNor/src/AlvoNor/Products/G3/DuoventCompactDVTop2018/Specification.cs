@@ -497,7 +497,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 				{
 					return;
 				}
-				SetValue("FlangeConfiguration", value, out _flangeConfiguration);
+				SetValue("FlangeConfiguration", value, ref _flangeConfiguration);
 			}
 		}
 
@@ -530,7 +530,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 			{
 				// The change flag is computed before the field is assigned, so notification
 				// happens only on a real change.
-				SetValue("UnitSize", _unitSize != value, value, out _unitSize);
+				SetValue("UnitSize", _unitSize != value, value, ref _unitSize);
 			}
 		}
 
@@ -606,7 +606,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 				// themselves are added or removed in DoOnPropertyChanged.
 				using (SuppressSpecificationSet())
 				{
-					SetValue("HasInletDamper", value, out _hasInletDamper, false);
+					SetValue("HasInletDamper", value, ref _hasInletDamper, false);
 				}
 			}
 		}
@@ -631,7 +631,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 
 				using (SuppressSpecificationSet())
 				{
-					SetValue("HasOutletDamper", value, out _hasInletDamper, false);
+					SetValue("HasOutletDamper", value, ref _hasInletDamper, false);
 				}
 			}
 		}

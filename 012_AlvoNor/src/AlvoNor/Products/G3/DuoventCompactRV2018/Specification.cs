@@ -571,6 +571,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             get { return _AvailableUnitDesigns; }
         }
 
+        /// <summary>The unit design, as Helper.UnitDesignProperty holds it.</summary>
+        public UnitDesign UnitDesign => this.Value<UnitDesign>(Helper.UnitDesignProperty);
+
         public CameraView DelineationView => CameraView.FrontView;
         public CameraView ElevationView => CameraView.LeftView;
         public CameraView FloorPlanView => CameraView.TopView;

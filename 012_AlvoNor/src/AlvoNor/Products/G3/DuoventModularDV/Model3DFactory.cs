@@ -72,12 +72,12 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // Bounding box dimensions are added for the whole node first. The loop then adds them
             // for each child tagged with the bounding box group, skipping children that report no
             // box.
-            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionsData, leftSide: true, rightSide: true, front: true);
+            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionsData, true, true, true);
             foreach (var child in sceneNode.Children.Where(n => String.Equals(Helper.BoundingBoxGroup, Helper.BoundingBoxDimesionsGroup(n))))
             {
                 var boundingBox = ((LorsaRa.Math.LinearAlgebra.Geometry.IHaveBoundingRegion<Vector3>)child).BoundingBox;
                 if (boundingBox != null)
-                { Helper.AddCuboidDimensionData(dimensionsData, boundingBox, Helper.BoundingBoxGroup, leftSide: true, rightSide: true, front: true); }
+                { Helper.AddCuboidDimensionData(dimensionsData, boundingBox, Helper.BoundingBoxGroup, true, true, true); }
             }
 
             // width2 stays 0 when there is no clearance node, and the label then sits on the left
@@ -183,7 +183,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
 
             // One open box geometry is made once. Each flange gets its own node from it, so each
             // translation applies to that flange only.
-            var openBoxNode = Helper.CreateOpenBoxNode(size: new (flangeWidth / 2, flangeHeight / 2, flangeDepth / 2), thickness: 0.02);
+            var openBoxNode = Helper.CreateOpenBoxNode(new (flangeWidth / 2, flangeHeight / 2, flangeDepth / 2), 0.02);
             for (var i = 0; i < flangeNodes.Length; i++)
             {
                 flangeNodes[i] = openBoxNode.Node3D();
@@ -468,7 +468,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // heater
             if (waterHeaterPositions != null)
             {
-                var waterHeaterConnectionNode = waterConnectionCylinder.Node3D(materialHot);
+                ISceneNode<Vector3> waterHeaterConnectionNode = waterConnectionCylinder.Node3D(materialHot);
                 waterHeaterConnectionNode.Transform(MatrixD3.Translation(waterHeaterPositions[0]));
                 node.Children.Add(waterHeaterConnectionNode);
 
@@ -498,7 +498,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // cooler
             if (waterCoolerPositions != null)
             {
-                var waterCoolerConnectionNode = waterConnectionCylinder.Node3D(materialCold);
+                ISceneNode<Vector3> waterCoolerConnectionNode = waterConnectionCylinder.Node3D(materialCold);
                 waterCoolerConnectionNode.Transform(MatrixD3.Translation(waterCoolerPositions[0]));
                 node.Children.Add(waterCoolerConnectionNode);
 

@@ -26,6 +26,7 @@ using AlvoNor.Service.Common;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
 using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 using LorsaRa.Products.Specifications;
+using static LorsaRa.Common.PropertyDefinitions.Helper;
 
 #endregion
 
@@ -70,7 +71,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             IProperty property;
 
             FlangeConfigurationProperty = property =
-                Property<Specification>(nameof(FlangeConfiguration)).Group(AlvoNor.Products.Properties.Resources.Group_Construction).SpecificationProperty();
+                PropertyOf<Specification>(nameof(FlangeConfiguration)).Group(AlvoNor.Products.Properties.Resources.Group_Construction).SpecificationProperty();
             // These three flags leave the property editable as a whole while the value itself is
             // marked read-only; the same pattern is repeated for both filter properties below.
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -90,14 +91,14 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // HasOutletDamperProperty is bound to the HasInletDamper member and
             // HasInletDamperProperty to HasOutletDamper; both members share one backing field, so
             // either binding reads the same flag.
-            HasOutletDamperProperty = property = Property<Specification>(nameof(HasInletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Outlet);
-            HasInletDamperProperty = property = Property<Specification>(nameof(HasOutletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Inlet);
+            HasOutletDamperProperty = property = PropertyOf<Specification>(nameof(HasInletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Outlet);
+            HasInletDamperProperty = property = PropertyOf<Specification>(nameof(HasOutletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Inlet);
             HeaterProperty = Data.HeaterProperty.SpecificationProperty().Group(Properties.Resources.Inlet);
             CoolerProperty = Data.CoolerProperty.SpecificationProperty().Group(Properties.Resources.Inlet);
             // The bypass flag is shown to the user but cannot be edited for this unit; the variant
             // generator sets it directly on the recuperator.
             Metadata.IsReadOnly.SetValue(HasBypassProperty.Metadata, true, typeof(Specification), null);
-            UsePrefilterProperty = Property<Specification>(nameof(UsePreFilter)).SpecificationProperty().Name(Properties.Resources.UsePreFilterG4).Group(Properties.Resources.Inlet);
+            UsePrefilterProperty = PropertyOf<Specification>(nameof(UsePreFilter)).SpecificationProperty().Name(Properties.Resources.UsePreFilterG4).Group(Properties.Resources.Inlet);
 
             // Both tables must exist before any instance runs SetToOwner, because it reads them
             // without checking for null.
@@ -998,6 +999,23 @@ namespace AlvoNor.Products.G3.DuoventModularDV
                     this.UpdateRegulatorPlacement(spec);
                 }
             }
+        }
+
+        /// <summary>
+        /// A DIGIREG without a roof may sit at A, C or D; with a roof it is limited to a single
+        /// entry and set to A (as on the other Duovent units).
+        /// </summary>
+        private void UpdateRegulatorPlacement(LorsaRa.Products.Regulators.ISpecification spec)
+        {
+            var digireg = (G9.DIGIREG.Specification)spec;
+            if (Roof == null)
+            {
+                digireg.AllowedRegulatorPlacements = new[] { RegulatorPlacement.A, RegulatorPlacement.C, RegulatorPlacement.D };
+                return;
+            }
+
+            digireg.AllowedRegulatorPlacements = new RegulatorPlacement[1];
+            digireg.SetValue(Helper.RegulatorPlacementProperty, RegulatorPlacement.A);
         }
 
         #endregion

@@ -67,11 +67,11 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
 
             Helper.AddPortsDimensionsData(dimensionsData, waterExhaustPorts, Helper.ValueDelegate, Helper.EllipseValueDelegate, Helper.ValueDelegate, Helper.WaterExhaustPortsGroup);
 
-            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionsData, generateWidthNode: true, generateHeightNode: true, generateDepthNode: true);
+            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensionsData, true, true, true);
             foreach (var childNode in sceneNode.Children.Where(n => string.Equals(Helper.BoundingBoxGroup, Helper.BoundingBoxDimesionsGroup(n)))) {
                 var boundingBox = childNode.BoundingBox;
                 if (boundingBox != null) {
-                    Helper.AddCuboidDimensionData(dimensionsData, boundingBox, Helper.BoundingBoxGroup, generateWidthDimesion: true, generateHeightDimesion: true, generateDepthDimension: true);
+                    Helper.AddCuboidDimensionData(dimensionsData, boundingBox, Helper.BoundingBoxGroup, true, true, true);
                 }
             }
 
@@ -150,7 +150,7 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
 
             GenerateFlangeOrientations(specification.FlangeConfiguration, shape, width, height, depth, flangeDepth, flangePositions, flangeDirections, flangeWidth);
             IGeometryNode[] flange = new IGeometryNode[4];
-            var unitGeometry = Helper.CreateOpenBoxNode(new Size3(flangeWidth / 2, flangeHeight / 2, flangeDepth / 2), depth: 2e-2);
+            var unitGeometry = Helper.CreateOpenBoxNode(new Size3(flangeWidth / 2, flangeHeight / 2, flangeDepth / 2), 2e-2);
             for (int i = 0; i < flange.Length; i++) {
                 flange[i] = unitGeometry.Node3D();
             }
@@ -418,8 +418,8 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
             cylinder4.Transform(MatrixD3.Translation(-connectionHeigth / 2 + 0.4e-1, 0, 0));
 
 
-            SurfaceMaterial<Vector3> material = Helper.CreateModelAirOutletMaterial(alpha: 1.5);
-            SurfaceMaterial<Vector3> material2 = Helper.CreateModelAirInletMaterial(alpha: 1.5);
+            SurfaceMaterial<Vector3> material = Helper.CreateModelAirOutletMaterial(1.5);
+            SurfaceMaterial<Vector3> material2 = Helper.CreateModelAirInletMaterial(1.5);
             if (waterHeaterPositions != null) {
 
                 IGeometryNode node3D = cylinder.Node3D(material);
@@ -628,7 +628,7 @@ namespace AlvoNor.Products.G3.DuoventModularRV {
         // textove popisky
         private static void GenerateDecals(double width, double height, double depth, GroupNode node) {
             var alpha = 65e-2;
-            Helper.GenerateRedTextLabelVertical("DUOVENT", "Modular RV", width, height / 2, depth, node, alpha, scale: 10e-2, resolution: 150, rescaledWidth: 25e-2, rescaledHeigth: height / 4);
+            Helper.GenerateRedTextLabelVertical("DUOVENT", "Modular RV", width, height / 2, depth, node, alpha, 10e-2, 150, 25e-2, height / 4);
         }
 
         public static Polygon CreateWaterConnectionBorder() {

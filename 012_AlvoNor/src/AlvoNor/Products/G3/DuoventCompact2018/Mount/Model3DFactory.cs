@@ -52,7 +52,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018.Mount
 
             // Only the third axis flag is true, so the bounding box is dimensioned along one axis
             // only.
-            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensions, new bool[] { false, false, true });
+            Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimensions, false, false, true);
 
 
             sceneNode.SetDimensionData(dimensions);

@@ -17,6 +17,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.Filter
     using LorsaRa.Products.Regulators;
     using LorsaRa.Products.HVAC.Components.Filter;
     using ISpecification = AlvoNor.Products.ISpecification;
+    using Helper = AlvoNor.Products.Helper;
 
     /// <summary>
     /// The filter for this range. Its price-list key is built from the owner's unit type and the

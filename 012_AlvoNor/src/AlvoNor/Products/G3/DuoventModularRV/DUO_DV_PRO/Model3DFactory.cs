@@ -78,19 +78,19 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 
 		// The flange sits at the +Z end, moved in by half its thickness.
 		var flangeNode = Helper.CreateFlangeNode(width, height, flangeDepth, 
-			flangeThickness).Node3D()
-			.Transform(MatrixD3.Translation(0, 0, (depth - flangeThickness) / 2.0));
+			flangeThickness).Node3D();
+		flangeNode.Transform(MatrixD3.Translation(0, 0, (depth - flangeThickness) / 2.0));
 
 		// The 0.1 long round cuff sits at the −Z end.
 		var cuffNode = new ExtrudedGeometryVector.ExtrudedSurface(
 			new Ellipse(diameter, GeometryWithBorderModes.IncludeBounds), new Vector3(0, 0, 0.1))
-				.Node3D()
-				.Transform(MatrixD3.Translation(0, 0, -(depth - flangeThickness) / 2.0));
+				.Node3D();
+		cuffNode.Transform(MatrixD3.Translation(0, 0, -(depth - flangeThickness) / 2.0));
 
 		// The casing is 0.1 shorter than the whole part and is shifted +0.05, so it fills the gap
 		// between cuff and flange.
-		var casingNode = GenerateCasing(width, height, depth - 0.1, diameter).Node3D()
-			.Transform(MatrixD3.Translation(0, 0, 0.05));
+		var casingNode = GenerateCasing(width, height, depth - 0.1, diameter).Node3D();
+		casingNode.Transform(MatrixD3.Translation(0, 0, 0.05));
 
 		//define bounding box group included was already created for the flange node so use it for all
 		casingNode.SetBoundingBoxDimesionsGroup(Helper.BoundingBoxGroup);
