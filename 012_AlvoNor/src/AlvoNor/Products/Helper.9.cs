@@ -1,34 +1,24 @@
 #nullable enable
 
-using LorsaRa.Common.CustomIconCatalogs;
-using LorsaRa.Common.TextMetadata;
 using LorsaRa.Math;
 using LorsaRa.Physics;
 using System;
 using System.Linq;
-using LorsaRa.Common.Metadata;
+using static LorsaRa.Common.Metadata;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Common.Colors;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Common;
 using LorsaRa.Modelling.Materials;
-using LorsaRa.Common.Localization;
-using LorsaRa.Common.Resources;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products.HVAC.Units.Recuperator;
+using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.Collections;
-using LorsaRa.Physics.Thermodynamics;
-using LorsaRa.Physics.Units;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Visuals;
-using LorsaRa.Common.Attributes;
-using Texts = LorsaRa.Products.Resources.Texts;
-using CommonTexts = LorsaRa.Common.Resources.Texts;
-using LorsaRa.Physics.Units.Times;
 using LorsaRa.Common.Conditions;
 using static LorsaRa.Products.Helper;
 using static LorsaRa.Modelling.Scene.Nodes.Helper;
@@ -273,6 +263,14 @@ namespace AlvoNor.Products
             CAV = 1,
             COP = 2,
             MultiStateMotor = 3,
+            NotSpecified = 4,
+            PowerCharacteristicsOfMotor = 5,
+            Error = 6,
+            Rev100 = 7,
+            Rev160 = 8,
+            Rev230 = 9,
+            ConstantVolumeFlow = CAV,
+            ConstantPressure = COP,
         }
     }
 }

@@ -1,10 +1,10 @@
 using LorsaRa.Common;
+using LorsaRa.Common.Containments;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Recuperation;
 using LorsaRa.Physics.Flows.Connections;
-using LorsaRa.Physics.Flows.Containments;
 using AlvoNor.Service.Common;
 using ERICEC;
 using ERICEC.Entities;

@@ -12,16 +12,14 @@ using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Products.HVAC.Components.Heater.Thermoelectric;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.HVAC.Components.Recuperator.Rotary;
 using LorsaRa.Products.HVAC.Components.Roof;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Regulators.FanRegulatorControl;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G3.DOMEO210FL.Actuator;
 using System.Collections.Generic;
+using LorsaRa.Common.XML;
 
 namespace AlvoNor.Products.G3.DOMEO210FL
 {

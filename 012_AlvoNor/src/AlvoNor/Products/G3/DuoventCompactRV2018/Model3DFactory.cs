@@ -151,7 +151,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             var compactRoofSpec = spec.Roof?.Specification as AlvoNor.Products.G3.DuoventCompactRV2018.Roof.Specification;
             // Feet are drawn only when there is no roof or when the roof is closed. Other roof
             // types get none.
-            if (compactRoofSpec == null || compactRoofSpec.RoofType == AlvoNor.Products.G3.DuoventCompactRV2018.Roof.TypeOfRoof.ClosedRoof)
+            if (compactRoofSpec == null || compactRoofSpec.RoofType == AlvoNor.Products.G3.DuoventCompactRV2018.Roof.RoofType.A)
                 AddFeetNodes(spec, shape, depth, width, height, g);
 
             var cylinder = new Cylinder(0.0256, _waterExhaustHeight, true);
@@ -395,9 +395,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             GenerateWaterConnectionsPositions(specification, width, height, depth, out Vector3[] waterHeaterPositions, out Vector3[] waterCoolerPositions);
             Vector3[] dirs = null;
             Vector3 directionTest;
-            // Basic construction labels get six leader directions and are offset along +X. Other
+            // Vertical (basic) construction labels get six leader directions and are offset along +X. Other
             // constructions get four directions and are offset upward.
-            if (specification.Construction == TypeOfConstruction.Basic)
+            if (specification.Construction == Construction.Vertical)
             {
                 dirs = new Vector3[] { new Vector3(0, 1, 1),
                 new Vector3(0, 1, -1),

@@ -6,17 +6,12 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.MetaData;
 using LorsaRa.Common.Conditions;
 using Properties = LorsaRa.Common.Properties;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.Collections;
-using LorsaRa.Physics.Descriptions;
 
-using UnitSystem = LorsaRa.Common.UnitManaging.UnitSystem;
-using Unit = LorsaRa.Common.UnitManaging.Unit;
 
-using ERI.Counterflow.Core;
 
 namespace AlvoNor.Products.G3.EHR140
 {
@@ -45,7 +40,7 @@ namespace AlvoNor.Products.G3.EHR140
     /// <summary>
     /// The <see cref="IProperty"/> used to access the <see cref="Data.InletFilter"/> property.
     /// </summary>
-    public readonly static IProperty InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Products.Specifications.Specification.DataProperty, Data.InletFilterProperty);
+    public readonly static IProperty InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.InletFilterProperty));
 
     /// <summary>
     /// Registers display and editability metadata once per type, before any instance exposes these
@@ -143,6 +138,26 @@ namespace AlvoNor.Products.G3.EHR140
       } 
     }
     private Construction _construction = default(Construction);
+
+    /// <summary>
+    /// The construction under the name its changes are raised with (see <see cref="Construction"/>).
+    /// </summary>
+    public Construction Orientation
+    {
+      get { return Construction; }
+      set { Construction = value; }
+    }
+
+    /// <summary>
+    /// The flange configuration that <see cref="FlangeConfigurationProperty"/> names, of the same
+    /// type as the EHR280's.
+    /// </summary>
+    public EHR280.TypeOfFlangeConfiguration FlangeConfiguration
+    {
+      get { return _flangeConfiguration; }
+      set { SetValue(nameof(FlangeConfiguration), _flangeConfiguration != value, value, ref _flangeConfiguration); }
+    }
+    private EHR280.TypeOfFlangeConfiguration _flangeConfiguration;
 
     /// <summary>
     /// An enumeration of all construction which can be applied on this unit.

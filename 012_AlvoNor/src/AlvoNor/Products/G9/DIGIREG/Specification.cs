@@ -5,7 +5,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
@@ -22,7 +21,7 @@ using LorsaRa.Products.Specifications;
 using AlvoNor.Products.G9.FanRegulator;
 using static LorsaRa.Common.Collections.Helper;
 using static LorsaRa.Common.PropertyDefinitions.Helper;
-using static AlvoNor.Products.G9.DIGIREG.Helper;
+using static AlvoNor.Products.Helper;
 
 namespace AlvoNor.Products.G9.DIGIREG
 {
@@ -34,7 +33,7 @@ namespace AlvoNor.Products.G9.DIGIREG
         {
             // Exposed as a sub-property of the owning product's specification so the settings grid
             // can bind to it through the product.
-            IProperty property = SubProperty(LorsaRa.Products.Product.SpecificationProperty, PropertyOf<Specification>("RevolutionControlType"));
+            IProperty property = SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>("RevolutionControlType"));
             RevolutionControlTypeProperty = property;
             Metadata.Group[property.Metadata] = Properties.Resources.MARSystem;
             Metadata.Name.SetValue(property.Metadata, new ResourceValue<string>("RevolutionControlType"));
@@ -267,7 +266,7 @@ namespace AlvoNor.Products.G9.DIGIREG
             {
                 // An empty or missing control unit type leaves the owner's type unchanged, but the
                 // price list key is still refreshed from it.
-                var controlUnitPriceListKey = CurrentOrDefault(Data.ControlUnit.Type);
+                var controlUnitPriceListKey = Data.ControlUnit.Type.CurrentOrDefault();
                 if (!string.IsNullOrEmpty(controlUnitPriceListKey))
                     Owner.Type = Invariant(controlUnitPriceListKey);
             }

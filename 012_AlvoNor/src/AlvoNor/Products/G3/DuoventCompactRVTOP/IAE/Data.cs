@@ -4,15 +4,14 @@ using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common;
-using LorsaRa.Product.HVAC.Components;
 using AlvoNor.Products.RV;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Products.HVAC.Components.AntivibrationCoupling;
-using LorsaRa.Products.HVAC.Components.Window;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
 
 namespace AlvoNor.Products.G3.DuoventCompactRVTOP.IAE
 {

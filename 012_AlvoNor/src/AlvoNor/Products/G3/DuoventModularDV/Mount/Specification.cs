@@ -5,10 +5,8 @@ using LorsaRa.Products.Specifications;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Physics.Flows.Characteristics.VolumeFlowRate;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Data.Units.Base;
 using LorsaRa.Common.Collections;
 using AlvoNor.Products.Properties;
 
@@ -18,7 +16,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Mount
     /// Specification for the weather louvre mount. It cannot be rotated, and reversing it swaps the
     /// input and output and renames the type to IN/OUT.
     /// </summary>
-    public class Specification : LorsaRa.Products.HVAC.Components.Specification, LorsaRa.Products.HVAC.Components.ISpecification, ISpecificationWithRotationRestriction, IReversibleSpecification
+    public class Specification : LorsaRa.Products.HVAC.Components.Specification, ISpecification, ISpecificationWithRotationRestriction, IReversibleSpecification
     {
         public new Data Data
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using LorsaRa.Common;
+using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Specifications;
@@ -11,7 +12,6 @@ using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
-using LorsaRa.Products.MaterialsLibrary;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 using AlvoNor.Products.Properties;
