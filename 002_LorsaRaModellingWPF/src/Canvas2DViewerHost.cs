@@ -13,7 +13,6 @@ using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Viewers;
 using LorsaRa.Modelling.WPF.Scene;
 using LorsaRa.UI.WPF;
-using SWColor = LorsaRa.Common.Colors.Color;
 using PropertyChangedEventArgs = LorsaRa.Common.Events.PropertyChangedEventArgs;
 
 namespace LorsaRa.Modelling.WPF

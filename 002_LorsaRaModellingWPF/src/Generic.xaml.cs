@@ -18,7 +18,7 @@ namespace LorsaRa.Modelling.WPF
     /// <summary>
     /// Code-behind for the generic theme dictionary.
     /// </summary>
-    public class GenericResourceDictionary : ResourceDictionary
+    public partial class GenericResourceDictionary : ResourceDictionary
     {
         /// <summary>
         /// The button's DataContext must be a SceneNodeFactory&lt;Vector3&gt;. Otherwise the cast

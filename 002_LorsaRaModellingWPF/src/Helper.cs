@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
-using System.Windows.AutomationPeers;
+using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
@@ -18,9 +18,9 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.WPF.Scene;
-using Color = LorsaRa.Common.Colors.Color;
 using Geometry  = System.Windows.Media.Geometry;
 using Rectangle = System.Windows.Shapes.Rectangle;
+using Point = System.Windows.Point;
 using SWPoint3D = LorsaRa.Math.LinearAlgebra.Vector2;
 using FontWeights = LorsaRa.Modelling.Materials.FontWeights;
 using FontStyles = LorsaRa.Modelling.Materials.FontStyles;
@@ -335,7 +335,7 @@ namespace LorsaRa.Modelling.WPF
         /// <summary>
         /// For example, size 9 gives an em size of 16.
         /// </summary>
-        internal static double ComputeEmSize(double size) { return 1.7777777777777777 * size; }
+        internal static double ComputeEmSize(this double size) { return 1.7777777777777777 * size; }
 
         private static void ConvertSegment(PathSegment segment, List<SWPoint3D> points)
         {

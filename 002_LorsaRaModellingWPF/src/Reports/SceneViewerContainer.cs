@@ -18,12 +18,11 @@ using LorsaRa.Modelling.Scene.D2;
 using LorsaRa.Modelling.Scene.D3;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes.D3;
-using LorsaRa.Modelling.WPF.Scene.D2;
-using LorsaRa.Modelling.WPF.Scene.D3;
-using Helper = LorsaRa.Common.Helper;
 
 namespace LorsaRa.Modelling.WPF.Reports
 {
+    using Helper = LorsaRa.Common.Helper;
+
     /// <summary>
     /// Abstract base for a report table that shows a scene at a fixed scale, one table row per
     /// viewer. Subclasses supply the scene dimension specifics: size, center, camera and view

@@ -3,7 +3,6 @@ using LorsaRa.Modelling.Scene.D2;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.WPF.Scene;
-using LorsaRa.Modelling.WPF.Scene.D2;
 using System.Windows.Controls;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;

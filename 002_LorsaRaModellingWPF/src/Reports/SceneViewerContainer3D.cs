@@ -1,7 +1,6 @@
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Modelling.WPF.Scene;
-using LorsaRa.Modelling.WPF.Scene.D3;
 using System.Windows.Controls;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;

@@ -2,7 +2,6 @@ using System.Windows;
 using LorsaRa.Common.Events;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.D2;
-using LorsaRa.Modelling.WPF.Scene.D2;
 using LorsaRa.UI.WPF.Reports;
 using LorsaRa.Math.LinearAlgebra;
 

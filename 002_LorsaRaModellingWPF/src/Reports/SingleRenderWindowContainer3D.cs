@@ -1,6 +1,5 @@
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.D3;
-using LorsaRa.Modelling.WPF.Scene.D3;
 using LorsaRa.UI.WPF.Reports;
 using LorsaRa.Common.Events;
 using LorsaRa.Math.LinearAlgebra;

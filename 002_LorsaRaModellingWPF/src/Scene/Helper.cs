@@ -192,6 +192,21 @@ public static class Helper
         };
     }
 
+    #region Text
+
+    // The scene viewers and the text measurement call these under this Helper's name; the
+    // conversions and the font lookup are LorsaRa.Modelling.WPF.Helper's.
+
+    public static FontFamily GetFontFamily(string fontName) => LorsaRa.Modelling.WPF.Helper.GetFontFamily(fontName);
+
+    public static FontWeight Convert(LorsaRa.Modelling.Materials.FontWeights weight) => LorsaRa.Modelling.WPF.Helper.Convert(weight);
+
+    public static FontStyle Convert(LorsaRa.Modelling.Materials.FontStyles style) => LorsaRa.Modelling.WPF.Helper.Convert(style);
+
+    public static TextAlignment Convert(LorsaRa.Modelling.Materials.Alignment alignment) => LorsaRa.Modelling.WPF.Helper.Convert(alignment);
+
+    #endregion
+
     #region RenderWindow attached property
 
     /// <summary>
@@ -204,9 +219,9 @@ public static class Helper
         typeof(Helper),
         new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.Inherits));
 
-    public static bool GetRenderWindowIndex(DependencyObject obj)
+    public static int GetRenderWindowIndex(DependencyObject obj)
     {
-        return ((bool)obj.GetValue(RenderWindowIndexProperty));
+        return ((int)obj.GetValue(RenderWindowIndexProperty));
     }
 
     public static void SetRenderWindowIndex(DependencyObject obj, int value)

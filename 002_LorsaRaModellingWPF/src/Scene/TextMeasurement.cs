@@ -8,6 +8,8 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.WPF;
+using FontWeights = LorsaRa.Modelling.Materials.FontWeights;
+using FontStyles = LorsaRa.Modelling.Materials.FontStyles;
 
 namespace LorsaRa.Modelling.WPF.Scene
 {

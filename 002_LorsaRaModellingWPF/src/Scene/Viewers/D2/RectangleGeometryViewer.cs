@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
+using Point = System.Windows.Point;
 
 namespace LorsaRa.Modelling.WPF.Scene.Viewers.D2
 {
