@@ -97,7 +97,7 @@ namespace LorsaRa.Physics.WPF
                     nameof(Title), typeof(object),
                     typeof(NoiseViewer),
                     new PropertyMetadata(null,
-            (d, e) => (((NoiseViewer)d)._chart.Title = e.NewValue)));
+            (d, e) => ((NoiseViewer)d)._chart.Title = e.NewValue));
 
         public object Title
         {
@@ -105,7 +105,7 @@ namespace LorsaRa.Physics.WPF
             set { SetValue(TitleProperty, value); }
         }
 
-        public static readonly DependencyProperty TitleStyleProperty = DependencyProperty.Register(nameof(TitleStyle), typeof(Style), typeof(NoiseViewer), new PropertyMetadata(null, (d, e) => (((NoiseViewer)d)._chart.TitleStyle = (Style)e.NewValue)));
+        public static readonly DependencyProperty TitleStyleProperty = DependencyProperty.Register(nameof(TitleStyle), typeof(Style), typeof(NoiseViewer), new PropertyMetadata(null, (d, e) => ((NoiseViewer)d)._chart.TitleStyle = (Style)e.NewValue));
 
         public Style TitleStyle
         {

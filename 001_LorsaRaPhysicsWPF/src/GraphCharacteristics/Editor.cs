@@ -33,7 +33,7 @@ namespace LorsaRa.Physics.WPF.GraphCharacteristics
             base.OnApplyTemplate();
             // Set only after the template is applied; it is null if the template has no page
             // editor.
-            _pageEditor = Helper.FindChild<GraphsSplineSetsWithAxesPageEditor>(this);
+            _pageEditor = UI.WPF.Helper.FindChild<GraphsSplineSetsWithAxesPageEditor>(this);
         }
 
     }
