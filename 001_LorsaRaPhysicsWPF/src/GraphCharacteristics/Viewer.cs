@@ -234,7 +234,7 @@ public class Viewer : Control
         {
             xStep = GetLinearStep(_axes.XAxis.Range, ActualWidth, 150);
         }
-        else if (_axes.XAxis.Function is SplineInterpolation && (_axes.XAxis.Function as SplineInterpolation).Segment.Count == 1)
+        else if (_axes.XAxis.Function is SplineInterpolation && (_axes.XAxis.Function as SplineInterpolation).Points.Count == 2)
         {
             xStep = GetLinearStep(_axes.XAxis.Range, ActualWidth, 150);
         }
@@ -242,7 +242,7 @@ public class Viewer : Control
         {
             yStep = GetLinearStep(_axes.YAxis.Range, ActualHeight, 70);
         }
-        else if (_axes.YAxis.Function is SplineInterpolation && (_axes.YAxis.Function as SplineInterpolation).Segment.Count == 1)
+        else if (_axes.YAxis.Function is SplineInterpolation && (_axes.YAxis.Function as SplineInterpolation).Points.Count == 2)
         {
             yStep = GetLinearStep(_axes.YAxis.Range, ActualHeight, 70);
         }

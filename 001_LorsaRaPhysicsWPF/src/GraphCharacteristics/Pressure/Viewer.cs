@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using LorsaRa.Common.Qualities;
 
 namespace LorsaRa.Physics.WPF.GraphCharacteristics.Pressure;
 
