@@ -10,7 +10,8 @@ namespace LorsaRa.Math.WPF
     /// <summary>
     /// A canvas with a grid over the ranges of its axes and straight <see cref="Lines"/>. The
     /// grid divides a range into <see cref="XCount"/>/<see cref="YCount"/> parts, or, with the
-    /// count 0, has a line at each multiple of <see cref="XStep"/>/<see cref="YStep"/>.
+    /// count 0, has a line at each multiple of <see cref="XStep"/>/<see cref="YStep"/> (none for
+    /// a step that would give more than 1000 lines).
     /// </summary>
     public class GraphCanvasLines : GraphCanvas
     {
@@ -80,7 +81,7 @@ namespace LorsaRa.Math.WPF
                     yield return range.FromValue + (range.ToValue - range.FromValue) * i / count;
                 }
             }
-            else if (step > 0)
+            else if (step > 0 && (range.ToValue - range.FromValue) / step <= 1000)
             {
                 for (var value = System.Math.Ceiling(range.FromValue / step) * step; value <= range.ToValue; value += step)
                 {
