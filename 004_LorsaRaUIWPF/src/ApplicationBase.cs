@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Threading;
 using LorsaRa.Common;
 using LorsaRa.Common.Text;
-using LorsaRa.Common.Reflection;
-using LorsaRa.Common.IO;
 using LorsaRa.Common.WPF;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.Properties;

@@ -355,7 +355,7 @@ namespace LorsaRa.UI.WPF
                 }
                 else
                 {
-                    inputBindings.Remove(b => b is ICommandSource source && source.Equals(commandSource));
+                    LorsaRa.Common.Collections.Helper.Remove(inputBindings, b => b is ICommandSource source && source.Equals(commandSource));
                 }
             }
         }

@@ -270,7 +270,7 @@ namespace LorsaRa.UI.WPF
 				{
 					// A null context always maps to the shared Default instance. An unknown
 					// context gets a new selector, and its constructor adds it to this collection.
-					var item = context != null ? this.Item(context) : ContextualDataTemplateSelector.Default;
+					var item = context != null ? (TryGetValue(context, out var found) ? found : null) : ContextualDataTemplateSelector.Default;
 					if (item == null)
 					{
 						item = new ContextualDataTemplateSelector(context);

@@ -410,7 +410,7 @@ namespace LorsaRa.UI.WPF {
 
                     if (this.Editor.IsValueFlags) {
 
-                        this.Editor.Value = TypeHelper.Set(this.Editor.Value, this.Value, value);
+                        this.Editor.Value = (Enum)TypeHelper.Set(this.Editor.Value, this.Value, value);
 
                     }
 

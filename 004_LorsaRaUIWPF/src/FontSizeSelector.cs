@@ -5,8 +5,6 @@ namespace LorsaRa.UI.WPF
     using LorsaRa.Common.WPF;
     using LorsaRa.Common.WPF.Collections;
     using LorsaRa.Common.WPF.Converters;
-    using LorsaRa.Common.WPF.Controls.Panelling;
-    using LorsaRa.Common.WPF.Qualities;
     using System;
     using System.Collections.Generic;
     using System.Linq;

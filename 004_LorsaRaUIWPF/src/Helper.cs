@@ -14,6 +14,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using LorsaRa.Common;
+using LorsaRa.Common.Collections;
 using LorsaRa.Common.Documents;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.Reports;
@@ -171,6 +172,12 @@ namespace LorsaRa.UI.WPF
                 CreateTemplate<PageSizeSelector>(PageSizeSelector.SelectedSizeProperty, ValueControl.CreateAssigningEditorBinding());
         }
 
+        /// <summary>Compares the texts of the current culture.</summary>
+        public static int CompareCurrent(IMultiCulture<string> a, IMultiCulture<string> b)
+        {
+            return string.Compare(a?.Current, b?.Current, StringComparison.CurrentCulture);
+        }
+
         #endregion
 
         #region Visual tree
@@ -251,6 +258,12 @@ namespace LorsaRa.UI.WPF
         public static T FindParent<T>(this DependencyObject obj) where T : class
         {
             return Parents(obj).OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The nearest parent that <paramref name="predicate"/> accepts, or null.</summary>
+        public static DependencyObject FindParent(this DependencyObject obj, Func<DependencyObject, bool> predicate)
+        {
+            return Parents(obj).FirstOrDefault(predicate);
         }
 
         /// <summary>

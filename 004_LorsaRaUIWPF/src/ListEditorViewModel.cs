@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Data;
 using LorsaRa.Common;
-using LorsaRa.Common.WPF.Collections;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.Factories;
@@ -84,8 +83,8 @@ namespace LorsaRa.UI.WPF
 
         protected override void InitCommands()
         {
-            LorsaRa.Common.MVVM.Helper.AddAddCommand(Commands, OnAdd, OnCanAdd);
-            LorsaRa.Common.MVVM.Helper.AddRemoveCommand(Commands, OnRemove, OnCanRemove);
+            Commands.Add<object>(OnAdd, OnCanAdd, "Add", LorsaRa.Common.Properties.Resources.Add);
+            Commands.Add<object>(OnRemove, OnCanRemove, "Remove", LorsaRa.Common.Properties.Resources.Remove);
             Commands.Add(OnRemoveAll, OnCanRemoveAll, "RemoveAll", ResourceValue<string>.GetValue("RemoveAll"));
             Commands.Add(OnUp, OnCanUp, "Up", ResourceValue<string>.GetValue("Up"));
             Commands.Add(OnDown, OnCanDown, "Down", ResourceValue<string>.GetValue("Down"));

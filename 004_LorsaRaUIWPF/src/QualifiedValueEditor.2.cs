@@ -100,7 +100,7 @@ namespace LorsaRa.UI.WPF
                             {
                                 // The plain value is cloned when possible so edits to Value do not
                                 // change the bound plain object.
-                                qualifiedValue = CreateQualifiedValue(Helper.CloneOrThis(plainValue), plainValueQuality);
+                                qualifiedValue = CreateQualifiedValue(LorsaRa.Common.Helper.CloneOrDefault(plainValue, plainValue), plainValueQuality);
                             }
                         }
                         catch (Exception)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.MVVM;
-using LorsaRa.Common.Services;
 
 namespace LorsaRa.UI.WPF
 {

@@ -193,9 +193,9 @@ namespace LorsaRa.UI.WPF
             if (quality.Id != displayQuality.Id && quality is Quality<double> qual && displayQuality is Quality<double> displayQual)
             {
                 // Convert
-                step = Helper.Convert(step,
-                    Helper.Difference(qual, null, null, 0),
-                    Helper.Difference(displayQual, null, null, 0));
+                step = step.Convert(
+                    qual.Difference(null, null, 0),
+                    displayQual.Difference(null, null, 0));
             }
 
             return step;

@@ -4,7 +4,6 @@ using LorsaRa.Common.Factories;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.MVVM;
-using LorsaRa.Common.Services;
 using LorsaRa.Common.WPF.Converters;
 using LorsaRa.UI.WPF.Containments;
 using LorsaRa.UI.WPF.MVVM;

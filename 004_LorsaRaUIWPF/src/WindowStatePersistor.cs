@@ -76,9 +76,9 @@ namespace LorsaRa.UI.WPF
    }
    // NaN defaults mark values that were never stored, so the matching window properties are left
    // untouched.
-   Point origin = Helper.GetSettingsValue(userSettings, "Origin", new Point(double.NaN, double.NaN));
-   Size size = Helper.GetSettingsValue(userSettings, "Size", new Size(double.NaN, double.NaN));
-   WindowState state = Helper.GetSettingsValue(userSettings, "State", WindowState.Normal);
+   Point origin = LorsaRa.Common.UserSettings.Helper.GetSettingsValue(userSettings, "Origin", new Point(double.NaN, double.NaN));
+   Size size = LorsaRa.Common.UserSettings.Helper.GetSettingsValue(userSettings, "Size", new Size(double.NaN, double.NaN));
+   WindowState state = LorsaRa.Common.UserSettings.Helper.GetSettingsValue(userSettings, "State", WindowState.Normal);
 
    if (!double.IsNaN(origin.X))
    {

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using LorsaRa.Common;
 using LorsaRa.Common.Colors;
 
-using LorsaRa.UI.WPF.Converters;
 
 namespace LorsaRa.UI.WPF.Colors {
     /// <summary>
@@ -340,7 +339,7 @@ namespace LorsaRa.UI.WPF.Colors {
         /// Initializes ColorComponentModel with properties from colorComponent.
         /// </summary>
         /// <param name="colorComponent"></param>
-        public ColorComponent(IColorComponent colorComponent, CultureInfo textValueCulture)
+        public ColorComponent(IColorComponent colorComponent, CultureInfo textValueCulture = null)
             : this(colorComponent.Name, CreateHeader(colorComponent),
                   Convert.ToDouble(colorComponent.RecommendedMinValue), Convert.ToDouble(colorComponent.MinValue), Convert.ToDouble(colorComponent.MaxValue),
                   Convert.ToDouble(colorComponent.RecommendedMinValue), Convert.ToDouble(colorComponent.RecommendedMaxValue),

@@ -88,7 +88,7 @@ namespace LorsaRa.UI.WPF.Colors {
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ColorComponentizer), new FrameworkPropertyMetadata(typeof(ColorComponentizer)));
         }
 
-        internal void UpdateColor(ColorComponent component) {
+        internal void UpdateColor(ColorComponent component = null) {
             // Does nothing while UpdateComponents is writing values back, or when there is no
             // converter.
             if (!(_componentsSynchronizationEnabled && ColorComponentsConverter != null)) {

@@ -84,7 +84,7 @@ namespace LorsaRa.UI.WPF.Colors{
                 FillColors(_allColors);
             }
             var colorsCopy = new ObservableCollection<Color>();
-            Helper.Add(colorsCopy, _allColors);
+            LorsaRa.Common.Collections.Helper.Add(colorsCopy, _allColors);
             Colors = colorsCopy;
         }
         private static void FillColors(List<Color> colors) {

@@ -10,11 +10,7 @@ using System.Windows.Data;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Extensions;
-using LorsaRa.Common.Queries;
 using LorsaRa.Data;
-using LorsaRa.UI.WPF.Extensions;
-using LorsaRa.UI.WPF.Providers;
 
 #endregion Using Directives
 
@@ -36,7 +32,7 @@ public class ProductGroupConditionEditor : Control {
     static ProductGroupConditionEditor() {
         DefaultStyleKeyProperty.OverrideMetadata(typeof(ProductGroupConditionEditor), new FrameworkPropertyMetadata(typeof(ProductGroupConditionEditor)));
 
-        ConditionProperty = DependencyProperty.Register(nameof(Condition), typeof(ICondition), typeof(ProductGroupConditionEditor));
+        ConditionProperty = DependencyProperty.Register(nameof(Condition), typeof(ICondition<object>), typeof(ProductGroupConditionEditor));
         GroupsProperty = DependencyProperty.Register(nameof(Groups), typeof(IEnumerable<Group>), typeof(ProductGroupConditionEditor));
         GroupTemplateProperty = DependencyProperty.Register(nameof(GroupTemplate), typeof(DataTemplate), typeof(ProductGroupConditionEditor), new PropertyMetadata(OnGroupTemplateChanged));
         GroupFilterProperty = DependencyProperty.Register(nameof(GroupFilter), typeof(Predicate<Group>), typeof(ProductGroupConditionEditor), new PropertyMetadata(OnGroupFilterChanged));
@@ -49,8 +45,8 @@ public class ProductGroupConditionEditor : Control {
     /// <summary>
     /// Gets/sets the condition which is modified by the ProductGroupConditionEditor.
     /// </summary>
-    public ICondition Condition {
-        get => (ICondition) GetValue(ConditionProperty);
+    public ICondition<object> Condition {
+        get => (ICondition<object>) GetValue(ConditionProperty);
         set => SetValue(ConditionProperty, value);
     }
 
@@ -131,7 +127,7 @@ public class ProductGroupConditionEditor : Control {
             }
         }
 
-        _treeView.SelectedItem = Helper.FirstOrDefault<object>(_treeView.Items, null);
+        _treeView.SelectedItem = LorsaRa.Common.Collections.Helper.FirstOrDefault<object>(_treeView.Items, null);
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Common.Queries;
 
 #endregion Using Directives
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using LorsaRa.Common.Elements.Containments;
 using LorsaRa.UI.WPF.MVVM;
 
 namespace LorsaRa.UI.WPF.Containments

@@ -841,20 +841,20 @@ namespace LorsaRa.UI.WPF.MVVM
             // Only these four container types are recognised. A DragDropTarget set on any other
             // element still gets its commands, but never auto-scrolls.
             if (element is TreeViewItem)
-                parentElement = Helper.FindParent<TreeView>(element);
+                parentElement = LorsaRa.UI.WPF.Helper.FindParent<TreeView>(element);
             else if (element is DataGridRow)
-                parentElement = Helper.FindParent<DataGrid>(element);
+                parentElement = LorsaRa.UI.WPF.Helper.FindParent<DataGrid>(element);
             else if (element is ListBoxItem)
-                parentElement = Helper.FindParent<ListBox>(element);
+                parentElement = LorsaRa.UI.WPF.Helper.FindParent<ListBox>(element);
             else if (element is ListViewItem)
-                parentElement = Helper.FindParent<ListView>(element);
+                parentElement = LorsaRa.UI.WPF.Helper.FindParent<ListView>(element);
 
             if (parentElement == null)
             {
                 return;
             }
 
-            var scrollViewer = Helper.FindChild<ScrollViewer>(parentElement);
+            var scrollViewer = LorsaRa.UI.WPF.Helper.FindChild<ScrollViewer>(parentElement);
             if (scrollViewer == null)
             {
                 return;
@@ -863,8 +863,8 @@ namespace LorsaRa.UI.WPF.MVVM
             // The presenter is looked up as a direct child of the ScrollViewer's root Grid. This
             // matches the default ScrollViewer template. With a template that lacks that Grid or
             // presenter, the method returns and no auto-scroll happens.
-            var rootGrid = Helper.FindDirectVisualChild<Grid>(scrollViewer);
-            var sp = rootGrid == null ? null : Helper.FindDirectVisualChild<ScrollContentPresenter>(rootGrid);
+            var rootGrid = LorsaRa.UI.WPF.Helper.FindDirectVisualChild<Grid>(scrollViewer);
+            var sp = rootGrid == null ? null : LorsaRa.UI.WPF.Helper.FindDirectVisualChild<ScrollContentPresenter>(rootGrid);
             if (sp == null)
             {
                 return;
@@ -876,7 +876,7 @@ namespace LorsaRa.UI.WPF.MVVM
             var elementHeight = element.ActualHeight;
             if (element is ItemsControl)
             {
-                var header = Helper.FindChild<ItemsPresenter>(element);
+                var header = LorsaRa.UI.WPF.Helper.FindChild<ItemsPresenter>(element);
                 if (header != null)
                 {
                     elementHeight -= header.ActualHeight;

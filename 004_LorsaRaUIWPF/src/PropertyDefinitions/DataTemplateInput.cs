@@ -1,9 +1,7 @@
 using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.PropertyDefinitions.Editors;
 using System.Windows;
 using System.Windows.Controls;
-using LorsaRa.UI.WPF.Selectors;
 
 namespace LorsaRa.UI.WPF.PropertyDefinitions
 {

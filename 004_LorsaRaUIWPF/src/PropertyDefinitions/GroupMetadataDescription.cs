@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using LorsaRa.Common;
-using LorsaRa.Common.DataModel;
 using LorsaRa.Common.PropertyDefinitions;
 
 namespace LorsaRa.UI.WPF.PropertyDefinitions
@@ -70,11 +69,11 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // the group can depend on that value and the context.
             if (owner != null)
             {
-                metadata = ((IMetadataKey<string, object>)Metadata.Group).GetValue(property.Metadata, Helper.GetSubPropertyParentValue(owner, property), context);
+                metadata = ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).GetValue(property.Metadata, LorsaRa.Common.PropertyDefinitions.Helper.GetSubPropertyParentValue(owner, property), context);
             }
             else
             {
-                metadata = ((IMetadataKey<string, object>)Metadata.Group).GetValue(property.Metadata, null, context);
+                metadata = ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).GetValue(property.Metadata, null, context);
             }
 
             // An IValue<string> is unwrapped to its string so equal names fall into one group; any

@@ -731,7 +731,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                 return C.Metadata<object>.Condition.GetValue((p as IProperty).Metadata, null, null);
             });
 
-        private class PropertyToDataGridColumnCollection : A.Collections.TranslatingObservableCollection<IProperty, DataGridColumn>
+        private class PropertyToDataGridColumnCollection : C.Collections.TranslatingObservableCollection<IProperty, DataGridColumn>
         {
             private bool _isReadOnly;
             private bool _showConditionEditor;

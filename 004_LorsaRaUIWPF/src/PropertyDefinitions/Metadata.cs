@@ -22,6 +22,10 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions {
     public static readonly IMetadataKey<string, IValueConverter>              ToTextConverter                      = new StringMetadataKey<IValueConverter>( "ToTextConverter" );
     public static readonly IMetadataKey<string, DataGridLength>               PropertyTableColumnWidth             = new StringMetadataKey<DataGridLength>( "PropertyTableColumnWidth" );
     /// <summary>
+    /// Properties with the same row group are shown side by side in one row.
+    /// </summary>
+    public static readonly IMetadataKey<string, object>                       RowGroup                             = new StringMetadataKey<object>( "RowGroup" );
+    /// <summary>
     /// Defaults to one star, so a row group column takes a proportional share of the remaining
     /// width unless a property sets its own.
     /// </summary>

@@ -10,13 +10,9 @@ using System.Windows.Data;
 using System.Windows.Input;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Enumerations.Comparing;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.ComponentModel;
 using LorsaRa.Common.WPF;
-using LorsaRa.UI.WPF.BaseControls.PropertyDefinitions;
 using LorsaRa.UI.WPF.Colors;
-using LorsaRa.UI.WPF.Converters.Helper;
 using LorsaRa.UI.WPF.WeakEvent;
 using LorsaRa.UI.WPF.UserSettings;
 

@@ -73,7 +73,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
     /// </summary>
     private static readonly DependencyPropertyKey PropertyConditionPropertyKey = DependencyProperty
       .RegisterReadOnly("PropertyCondition",
-      typeof(ICondition),
+      typeof(ICondition<object>),
       typeof(PropertyColumnHeader),
       new PropertyMetadata(OnPropertyConditionChanged));
 
@@ -111,11 +111,11 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
       }
     }
 
-    public ICondition PropertyCondition
+    public ICondition<object> PropertyCondition
     {
       get
       {
-        return (ICondition)GetValue(PropertyConditionPropertyKey.DependencyProperty);
+        return (ICondition<object>)GetValue(PropertyConditionPropertyKey.DependencyProperty);
       }
       private set
       {
@@ -221,7 +221,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         return;
 
       IProperty property = Property;
-      ICondition? condition = null;
+      ICondition<object>? condition = null;
       string? name = null;
       IQuality? quality = null;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows;
-using LorsaRa.Common.Data;
 using LorsaRa.Common;
 using System.Windows.Threading;
 using LorsaRa.Common.Reports;

@@ -4,7 +4,6 @@ using LorsaRa.Common.Events;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.Reports;
 using LorsaRa.Common.UserSettings;
-using LorsaRa.Common.Xml;
 using LorsaRa.UI.WPF.Properties;
 using CommunityToolkit.Mvvm.Messaging;
 using System;

@@ -7,11 +7,12 @@ using System.Windows.Controls;
 using LorsaRa.UI.WPF.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using System;
-using Conditions = LorsaRa.Common.Conditions;
 using Collections = LorsaRa.Common.Collections;
 
 namespace LorsaRa.UI.WPF.UserSettings
 {
+	using Conditions = LorsaRa.Common.Conditions;
+
 	/// <summary>
 	/// Holds one data grid's layout: sort order, column widths, hidden columns, column order and
 	/// per-column filter conditions.
@@ -40,7 +41,7 @@ namespace LorsaRa.UI.WPF.UserSettings
 			}
 
 			var invisiblePropertyNames = propertyTable.VisibleProperties;
-			var columnConditions = new Dictionary<string, Conditions.ICondition>( propertyTable.Columns.Count );
+			var columnConditions = new Dictionary<string, Conditions.ICondition<object>>( propertyTable.Columns.Count );
 			if ( Collections.Helper.IsNullOrEmpty( invisiblePropertyNames ) == false )
 			{
 				foreach ( var property in invisiblePropertyNames )
@@ -178,7 +179,7 @@ namespace LorsaRa.UI.WPF.UserSettings
 				( item as PropertyTableSettings )._sortDescriptions = data.GetPropertyValue<System.ComponentModel.SortDescription[]>( nameof( _sortDescriptions ) );
 				( item as PropertyTableSettings )._invisibleColumnNames = data.GetPropertyValue<string[]>( nameof( _invisibleColumnNames ) );
 				( item as PropertyTableSettings )._propertiesNamesOrder = data.GetPropertyValue<string[]>( nameof( _propertiesNamesOrder ) );
-				( item as PropertyTableSettings )._columnConditions = data.GetPropertyValue<Dictionary<string, Conditions.ICondition>>( nameof( _columnConditions ) );
+				( item as PropertyTableSettings )._columnConditions = data.GetPropertyValue<Dictionary<string, Conditions.ICondition<object>>>( nameof( _columnConditions ) );
 			}
 		}
 
@@ -186,6 +187,6 @@ namespace LorsaRa.UI.WPF.UserSettings
 		private string[] _invisibleColumnNames;
 		private string[] _propertiesNamesOrder;
 		private Dictionary<string, DataGridLength> _columnsSize;
-		private Dictionary<string, Conditions.ICondition> _columnConditions;
+		private Dictionary<string, Conditions.ICondition<object>> _columnConditions;
 	}
 }

@@ -9,7 +9,7 @@ namespace LorsaRa.UI.WPF.Wizard
  /// </summary>
  public abstract class WizardSubDataBase<T> : ViewModelBase<object>, IHaveAvailableProperties where T : WizardDataBase
  {
-  public static readonly IProperty ParentDataProperty = Helper.PropertyOf<WizardSubDataBase<T>>("ParentData");
+  public static readonly IProperty ParentDataProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WizardSubDataBase<T>>("ParentData");
 
   public WizardSubDataBase(T parentData)
   {
