@@ -172,6 +172,16 @@ namespace LorsaRa.UI.WPF
                 CreateTemplate<PageSizeSelector>(PageSizeSelector.SelectedSizeProperty, ValueControl.CreateAssigningEditorBinding());
         }
 
+        /// <summary>Makes the collection hold the items, in their order.</summary>
+        public static void SetFrom<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            collection.Clear();
+            foreach (var item in items ?? Enumerable.Empty<T>())
+            {
+                collection.Add(item);
+            }
+        }
+
         /// <summary>Compares the texts of the current culture.</summary>
         public static int CompareCurrent(IMultiCulture<string> a, IMultiCulture<string> b)
         {
@@ -182,41 +192,54 @@ namespace LorsaRa.UI.WPF
 
         #region Visual tree
 
-        /// <summary>The direct children: visual ones, else logical ones.</summary>
-        public static IEnumerable<DependencyObject> Children(this DependencyObject obj)
+        /// <summary>
+        /// The direct children: in the logical tree (<paramref name="logicalTree"/> true), in the
+        /// visual tree (false), or by default the visual ones of a visual and, with
+        /// <paramref name="logicalOfContentElements"/>, the logical ones of other elements (e.g.
+        /// the blocks of a flow document).
+        /// </summary>
+        public static IEnumerable<DependencyObject> Children(this DependencyObject obj, bool logicalOfContentElements = true, bool? logicalTree = null)
         {
-            if (obj is Visual || obj is Visual3D)
+            if (obj == null)
             {
-                int count = VisualTreeHelper.GetChildrenCount(obj);
-                for (int i = 0; i < count; i++)
+                yield break;
+            }
+            bool isVisual = obj is Visual || obj is Visual3D;
+            if (logicalTree == false || (logicalTree == null && isVisual))
+            {
+                if (isVisual)
                 {
-                    yield return VisualTreeHelper.GetChild(obj, i);
+                    int count = VisualTreeHelper.GetChildrenCount(obj);
+                    for (int i = 0; i < count; i++)
+                    {
+                        yield return VisualTreeHelper.GetChild(obj, i);
+                    }
                 }
             }
-            else if (obj != null)
+            else if (logicalTree == true || logicalOfContentElements)
             {
-                foreach (var child in LogicalTreeHelper.GetChildren(obj).OfType<DependencyObject>())
+                foreach (var child in LogicalTreeHelper.GetChildren(obj).OfType<DependencyObject>().ToList())
                 {
                     yield return child;
                 }
             }
         }
 
-        /// <summary>All descendants, parents before their children.</summary>
-        public static IEnumerable<DependencyObject> AllChildren(this DependencyObject obj)
+        /// <summary>All descendants, parents before their children (see <see cref="Children"/> for <paramref name="logicalTree"/>).</summary>
+        public static IEnumerable<DependencyObject> AllChildren(this DependencyObject obj, bool? logicalTree = null)
         {
-            return AllChildrenWithLeafFilter(obj, null);
+            return AllChildrenWithLeafFilter(obj, null, logicalTree);
         }
 
         /// <summary>All descendants; the children of those <paramref name="isLeaf"/> accepts are skipped.</summary>
-        public static IEnumerable<DependencyObject> AllChildrenWithLeafFilter(this DependencyObject obj, Func<DependencyObject, bool> isLeaf)
+        public static IEnumerable<DependencyObject> AllChildrenWithLeafFilter(this DependencyObject obj, Func<DependencyObject, bool> isLeaf, bool? logicalTree = null)
         {
-            foreach (var child in Children(obj))
+            foreach (var child in Children(obj, true, logicalTree))
             {
                 yield return child;
                 if (isLeaf == null || !isLeaf(child))
                 {
-                    foreach (var descendant in AllChildrenWithLeafFilter(child, isLeaf))
+                    foreach (var descendant in AllChildrenWithLeafFilter(child, isLeaf, logicalTree))
                     {
                         yield return descendant;
                     }
@@ -224,19 +247,13 @@ namespace LorsaRa.UI.WPF
             }
         }
 
-        /// <summary>The object and all its descendants, in the logical tree when <paramref name="logical"/>.</summary>
-        public static IEnumerable<DependencyObject> ThisAndAllChildren(this DependencyObject obj, bool logical = false)
+        /// <summary>The object and all its descendants (see <see cref="Children"/> for <paramref name="logicalTree"/>).</summary>
+        public static IEnumerable<DependencyObject> ThisAndAllChildren(this DependencyObject obj, bool? logicalTree = null)
         {
             yield return obj;
-            var children = logical
-                ? LogicalTreeHelper.GetChildren(obj).OfType<DependencyObject>()
-                : Children(obj);
-            foreach (var child in children.ToList())
+            foreach (var descendant in AllChildren(obj, logicalTree))
             {
-                foreach (var descendant in ThisAndAllChildren(child, logical))
-                {
-                    yield return descendant;
-                }
+                yield return descendant;
             }
         }
 

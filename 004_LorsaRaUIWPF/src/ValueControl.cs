@@ -709,7 +709,7 @@ namespace LorsaRa.UI.WPF
 			return template;
 		}
 
-		protected void Setup(DependencyProperty property)
+		protected void Setup(DependencyProperty property = null)
 		{
 			if (SkipSetup) return;
 

@@ -51,7 +51,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // isReadOnly = true keeps it whatever the metadata says.
             if (!isReadOnly)
             {
-                var propIsReadOnly = C.Metadata.IsReadOnly.GetValueForType(pm, ownerType, context);
+                bool? propIsReadOnly = C.Metadata.IsReadOnly.GetValueForType(pm, ownerType, context);
                 if (propIsReadOnly.HasValue)
                 {
                     isReadOnly |= propIsReadOnly.Value;
@@ -387,6 +387,16 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             return FormatValue(value, metadata, item, context, CultureInfo.CurrentCulture);
         }
 
+        /// <summary>
+        /// The value of the property on the item as it is held, for a report cell to show; null
+        /// when the item has no such value. The framework's properties compute no formula values,
+        /// so <paramref name="skipCalculateFormulaValue"/> changes nothing.
+        /// </summary>
+        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context, bool skipCalculateFormulaValue)
+        {
+            return property.IsValidOwner(item) ? property[item, context] : null;
+        }
+
         public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context, bool appendQualityShortcut, CultureInfo culture = null)
         {
             // The indexer is called with a null second argument, and the value it returns goes
@@ -648,7 +658,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         {
             foreach (var p in properties)
             {
-                var type = p.ValueTypeSafe();
+                var type = p.ValueTypeSafe(null);
                 Func<DataTemplateInput, DataTemplate> factory;
                 if (PropertyControl.PropertyEditorTemplateFactories.TryGetValue(type, out factory))
                 {

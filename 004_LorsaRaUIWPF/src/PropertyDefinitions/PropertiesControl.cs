@@ -424,7 +424,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             {
                 if (ValuePropertiesView != null)
                 {
-                    _focusedProperty = ValuePropertiesView.FirstOrDefault<IProperty>(null);
+                    _focusedProperty = LorsaRa.Common.Collections.Helper.FirstOrDefault<IProperty>(ValuePropertiesView, null);
                 }
                 else
                 {
@@ -518,10 +518,10 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             IProperty property = _tmpFirstProperty;
             if (ValuePropertiesView != null)
             {
-                property = ValuePropertiesView.FirstOrDefault<IProperty>(null);
+                property = LorsaRa.Common.Collections.Helper.FirstOrDefault<IProperty>(ValuePropertiesView, null);
                 if (!FocusOnPropertyName.IsNullOrEmpty())
                 {
-                    property = ValuePropertiesView.FirstOrDefault(property, p => p.Name == FocusOnPropertyName);
+                    property = ValuePropertiesView.OfType<IProperty>().FirstOrDefault(p => p.Name == FocusOnPropertyName, property);
                 }
             }
             FocusOnPropertyPresenterWithDelay(property);

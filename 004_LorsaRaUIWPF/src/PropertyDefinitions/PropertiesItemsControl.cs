@@ -35,7 +35,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
 
     private void ConfigureGridColumnDefinitions()
     {
-      Grid? grid = Helper.FindChild<Grid>(this);
+      Grid? grid = LorsaRa.UI.WPF.Helper.FindChild<Grid>(this);
       if (grid == null)
         return;
 

@@ -234,7 +234,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         // All metadata lookups are resolved for the owner type and context, so one property can
         // show differently per owner.
         condition = LorsaRa.Common.Metadata<object>.Condition.GetValueForType(metadata, ownerType, context);
-        name = LorsaRa.Common.Metadata.Name.GetValueForType(metadata, ownerType, context);
+        name = LorsaRa.Common.Metadata.Name.GetValueForType(metadata, ownerType, context)?.ToString();
         quality = LorsaRa.Common.Metadata.Quality.GetValueForType(metadata, ownerType, context);
 
         // Only double qualities get a unit suffix in the name.

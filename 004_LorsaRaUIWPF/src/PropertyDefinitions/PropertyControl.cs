@@ -338,7 +338,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
           ValidationRule = validator;
 
           IsReadOnlyValueAccess = isValueReadOnly;
-          IsReadOnlyValue = LorsaRa.Common.Metadata.IsReadOnlyValue.GetValue(metadata, owner, context) ?? false;
+          IsReadOnlyValue = LorsaRa.Common.Metadata.IsReadOnlyValue.GetValue(metadata, owner, context);
 
           bool? isReadOnly = LorsaRa.Common.Metadata.IsReadOnly.GetValue(metadata, owner, context);
           // Metadata can only turn IsReadOnly on or set it while it is false; a control already

@@ -41,7 +41,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // of order.
             bool isHeaderSelectionRequired = values[4] is bool ? (bool)values[4] : false;
 
-            if ((columnComparer != null) && !Helper.IsNullOrEmpty(properties))
+            if ((columnComparer != null) && !LorsaRa.Common.Collections.Helper.IsNullOrEmpty(properties))
             {
                 // Sorting a copy leaves the bound source collection in its original order; the
                 // comparer only decides the order of the columns it produces.

@@ -1035,6 +1035,13 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                 return clone;
             }
 
+            /// <summary>Removes all conditions.</summary>
+            public void Clear()
+            {
+                _filtersFromProperties.Clear();
+                _additionalFilters.Clear();
+            }
+
             protected override LogicalMultaryOperators GetOperation()
             {
                 return LogicalMultaryOperators.And;

@@ -217,8 +217,8 @@ namespace LorsaRa.UI.WPF.Reports
 		/// A template takes precedence. Otherwise the allocator may supply the paragraph, and a
 		/// null result falls back to CreateParagraph.
 		/// </summary>
-		protected static TableCell SetupCellWithContent(TableCell cell, DataTemplate contentTemplate, Object contentDataContext, Type contentType,
-			Func<Object, Paragraph> paragraphAllocator)
+		protected static TableCell SetupCellWithContent(TableCell cell, DataTemplate contentTemplate, Object contentDataContext, Type contentType = null,
+			Func<Object, Paragraph> paragraphAllocator = null)
 		{
 			if (contentTemplate != null)
 			{

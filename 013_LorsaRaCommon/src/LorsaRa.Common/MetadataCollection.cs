@@ -34,6 +34,22 @@ namespace LorsaRa.Common
             set => Set(key, null, null, value);
         }
 
+        /// <summary>
+        /// The value, for all owners and contexts, of the key named <paramref name="keyName"/>;
+        /// null when none is set.
+        /// </summary>
+        public object GetValue(string keyName)
+        {
+            foreach (var pair in _values)
+            {
+                if (pair.Key.Item2 == null && pair.Key.Item3 == null && (pair.Key.Item1 as IMetadataKey)?.Name == keyName)
+                {
+                    return pair.Value;
+                }
+            }
+            return Parent?.GetValue(keyName);
+        }
+
         /// <summary>Raised when a value is set or removed.</summary>
         public event EventHandler Changed;
 
