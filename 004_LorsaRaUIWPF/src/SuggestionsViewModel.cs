@@ -44,7 +44,7 @@ namespace LorsaRa.UI.WPF
         protected override void InitCommands()
         {
             Commands.Add(ClearSuggestions, CanClearSuggestions, nameof(ClearSuggestions), ResourceValue<string>.GetValue("Clear"));
-            Commands.Add<object>(RemoveSuggestion, CanRemoveSuggestion, nameof(RemoveSuggestion), ResourceValue<string>.GetValue("Remove"));
+            Commands.Add<object>(s => RemoveSuggestion(s), CanRemoveSuggestion, nameof(RemoveSuggestion), ResourceValue<string>.GetValue("Remove"));
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace LorsaRa.UI.WPF
                 Suggestions.Clear();
             }
 
-            if (suggestions?.Count > 0)
+            if (suggestions?.Count() > 0)
             {
                 foreach (var suggestion in suggestions)
                 {

@@ -142,7 +142,7 @@ public class ProductGroupConditionEditor : Control {
         if (_treeView.Source.View is not ListCollectionView view) return;
 
         if (SortGroupsByName) {
-            view.CustomSort = ComparisonHelper.ToComparer<Group>((a, b) => Helper.CompareCurrent(a.Name, b.Name));
+            view.CustomSort = (System.Collections.IComparer)ComparisonHelper.ToComparer<Group>((a, b) => Helper.CompareCurrent(a.Name, b.Name));
         }
         else {
             view.CustomSort = null;

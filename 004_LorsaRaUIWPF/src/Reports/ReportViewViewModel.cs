@@ -867,11 +867,11 @@ namespace LorsaRa.UI.WPF.Reports
 				}
 				
 				printTicket.PageMediaSize = GetSelectedPageMediaSize(reportSettings);
-				printTicket.PageOrientation = reportSettings.PageOrientation;
+				printTicket.PageOrientation = (System.Printing.PageOrientation)reportSettings.PageOrientation;
 				printTicket.CopyCount = reportSettings.CopyCount;
-				printTicket.OutputColor = reportSettings.OutputColor;
-				printTicket.Duplexing = reportSettings.Duplexing;
-				printTicket.Stapling = reportSettings.Stapling;
+				printTicket.OutputColor = (System.Printing.OutputColor)reportSettings.OutputColor;
+				printTicket.Duplexing = (System.Printing.Duplexing)reportSettings.Duplexing;
+				printTicket.Stapling = (System.Printing.Stapling)reportSettings.Stapling;
 
 				printer.UserPrintTicket = printTicket;
 

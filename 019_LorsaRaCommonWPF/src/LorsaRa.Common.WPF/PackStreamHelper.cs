@@ -31,6 +31,12 @@ namespace LorsaRa.Common.WPF
                 : new Uri("pack://application:,,," + (component.StartsWith("/") ? component : "/" + component), UriKind.Absolute);
         }
 
+        /// <summary>The pack URI of <paramref name="path"/> among the resources of the assembly <paramref name="assemblyName"/>.</summary>
+        public static Uri CreateApplicationUri(string path, System.Reflection.AssemblyName assemblyName, bool siteOfOrigin, bool relative)
+        {
+            return CreateApplicationUri(path, assemblyName?.Name, siteOfOrigin, relative);
+        }
+
         /// <summary>The pack URI of <paramref name="path"/> among the resources of the assembly of <paramref name="type"/>.</summary>
         public static Uri CreateApplicationUri(string path, Type type)
         {
