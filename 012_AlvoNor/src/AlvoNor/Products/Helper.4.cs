@@ -13,28 +13,16 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Electrical.ExtensionMethods;
 using LorsaRa.Common.Connections;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Physics.Flows.Connections;
 
-using ERI.Counterflow.Common;
-using ERI.Counterflow.Products;
-using ERI.Counterflow.Products.Electrical;
 using Vector3 = LorsaRa.Math.LinearAlgebra.Vector3;
-using ERI.Counterflow.Products.Plumbing;
+using MatrixD3 = LorsaRa.Math.LinearAlgebra.MatrixD3;
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Products.Plumbing;
 using Convert = System.Convert;
-using LorsaRa.Product.Gas.ExtensionMethods;
-using ERI.Counterflow.Products.Construction;
 using Assembly = System.Reflection.Assembly;
-using Color = ERI.Counterflow.Common.Color;
-using ExternalAccess = ERI.Counterflow.Products.ExternalAccess;
 using LorsaRa.Physics;
-using ConvectorSurface = ERI.Counterflow.Products.ConvectorSurface;
-using Water = LorsaRa.Physics.Material.Fluids.Definitions.Water;
-using Thickness = ERI.Counterflow.Products.Construction.Thickness;
 namespace AlvoNor.Products
 {
     public static partial class Helper
@@ -266,7 +254,7 @@ namespace AlvoNor.Products
             }
         }
 
-        public static void SetPriceListKeyFromType(ISpecification specification)
+        public static void SetPriceListKeyFromType(this LorsaRa.Products.Specifications.ISpecification specification)
         {
             var product = specification.Owner;
             if (product == null) return;

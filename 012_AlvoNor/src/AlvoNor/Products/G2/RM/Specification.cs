@@ -12,15 +12,10 @@ using LorsaRa.Common.XML;
 using LorsaRa.Math;
 using LorsaRa.Physics;
 using LorsaRa.Products;
-using LorsaRa.Products.Appearance;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Electrical;
-using LorsaRa.Products.Electrical.ElectricalPorts;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Units;
-using LorsaRa.Products.Metadata;
-using LorsaRa.Products.Optimization;
-using LorsaRa.Products.Properties.Model;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Service.Common;
@@ -30,6 +25,7 @@ using FlowHelper = LorsaRa.Physics.Flows.Helper;
 using FlowIntervalHelper = LorsaRa.Physics.Flows.Intervals.Helper;
 using FilterSpecification = AlvoNor.Products.G2.RM.Filter.Specification;
 using WaterHeaterSpecification = AlvoNor.Products.G2.RM.Heater.Water.Specification;
+using UnitWithHeater = LorsaRa.Products.HVAC.Units.UnitWithHeater;
 
 namespace AlvoNor.Products.G2.RM
 {
@@ -220,7 +216,7 @@ namespace AlvoNor.Products.G2.RM
                     if (!(p.Specification is WaterHeaterSpecification))
                         return false;
 
-                    var unitType = G2.Helper.UnitType(p);
+                    var unitType = Helper.UnitType(p);
                     if (string.IsNullOrEmpty(unitType))
                         return false;
 
@@ -288,7 +284,7 @@ namespace AlvoNor.Products.G2.RM
                 if (product.Type == null)
                     return false;
 
-                var digiregUnitType = G9.Helper.DigiregUnitType(specification.Owner);
+                var digiregUnitType = AlvoNor.Products.Helper.DigiregUnitType(specification.Owner);
                 if (string.IsNullOrEmpty(digiregUnitType))
                     return false;
 
@@ -312,7 +308,7 @@ namespace AlvoNor.Products.G2.RM
             // to CreateTypeOrPriceListKey changes both at once.
             string typeOrPriceListKey = CreateTypeOrPriceListKey();
             product.Type = typeOrPriceListKey.Invariant();
-            G2.Helper.SetPriceListKey(product, typeOrPriceListKey);
+            Helper.SetPriceListKey(product, typeOrPriceListKey);
         }
 
         public IVariantGenerator CreateGenerator(IDataSource dataSource)
@@ -901,7 +897,7 @@ namespace AlvoNor.Products.G2.RM
                 builder.Append(filterSpecification.FiltrationClass);
             }
 
-            var regulationString = G2.Helper.GetRegulationString(Regulator);
+            var regulationString = Helper.GetRegulationString(Regulator);
             if (regulationString != null)
                 builder.Append(regulationString);
 
@@ -913,7 +909,7 @@ namespace AlvoNor.Products.G2.RM
             if (size >= 2400)
             {
                 // Every orientation other than Left is written as "P".
-                if (Orientation == UnitWithHeater.Orientation.Left)
+                if (Orientation == Orientation.Left)
                     builder.Append(" L");
                 else
                     builder.Append(" P");

@@ -9,39 +9,24 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.Containments;
-using LorsaRa.Common.Dimensioning;
-using LorsaRa.Common.Model3DS;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Toolkit.DataClassification;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
 using LorsaRa.Products.Conditions;
-using LorsaRa.Products.Data;
-using LorsaRa.Products.Dimensioning;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.Electrical.Components.Relay;
-using LorsaRa.Products.Electrical.Components.Transformer;
-using LorsaRa.Products.Electrical.Components.Vent.DC;
-using LorsaRa.Products.Electrical.Containers;
-using LorsaRa.Products.Electrical.Containers.BUELO;
 using LorsaRa.Products.HVAC.Components.Filter;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Components.Recuperator;
-using LorsaRa.Products.Mounting;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Variants;
 using AlvoNor.Products.ERI;
 using AlvoNor.Service.Common;
-using AlvoNor.Service.Common.Localization;
-using AlvoNor.Service.Common.Patterns;
-using AlvoNor.Service.Common.Products.Associations;
-using CapitalRecovery = AlvoNor.Products.ERI.CapitalRecovery;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
 using ISpecification = LorsaRa.Products.Specifications.ISpecification;
-using AlvoNor.Products.ERI.FanApplication;
+using LorsaRa.Products.Specifications;
+using static LorsaRa.Common.PropertyDefinitions.Helper;
 
 #endregion
 
@@ -86,7 +71,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             IProperty property;
 
             FlangeConfigurationProperty = property =
-                Property<Specification>(nameof(FlangeConfiguration)).Group(AlvoNor.Products.Properties.Resources.Group_Construction).SpecificationProperty();
+                PropertyOf<Specification>(nameof(FlangeConfiguration)).Group(AlvoNor.Products.Properties.Resources.Group_Construction).SpecificationProperty();
             // These three flags leave the property editable as a whole while the value itself is
             // marked read-only; the same pattern is repeated for both filter properties below.
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -106,14 +91,14 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // HasOutletDamperProperty is bound to the HasInletDamper member and
             // HasInletDamperProperty to HasOutletDamper; both members share one backing field, so
             // either binding reads the same flag.
-            HasOutletDamperProperty = property = Property<Specification>(nameof(HasInletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Outlet);
-            HasInletDamperProperty = property = Property<Specification>(nameof(HasOutletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Inlet);
+            HasOutletDamperProperty = property = PropertyOf<Specification>(nameof(HasInletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Outlet);
+            HasInletDamperProperty = property = PropertyOf<Specification>(nameof(HasOutletDamper)).SpecificationProperty().Name(Properties.Resources.Damper).Group(AlvoNor.Products.Properties.Resources.Inlet);
             HeaterProperty = Data.HeaterProperty.SpecificationProperty().Group(Properties.Resources.Inlet);
             CoolerProperty = Data.CoolerProperty.SpecificationProperty().Group(Properties.Resources.Inlet);
             // The bypass flag is shown to the user but cannot be edited for this unit; the variant
             // generator sets it directly on the recuperator.
             Metadata.IsReadOnly.SetValue(HasBypassProperty.Metadata, true, typeof(Specification), null);
-            UsePrefilterProperty = Property<Specification>(nameof(UsePreFilter)).SpecificationProperty().Name(Properties.Resources.UsePreFilterG4).Group(Properties.Resources.Inlet);
+            UsePrefilterProperty = PropertyOf<Specification>(nameof(UsePreFilter)).SpecificationProperty().Name(Properties.Resources.UsePreFilterG4).Group(Properties.Resources.Inlet);
 
             // Both tables must exist before any instance runs SetToOwner, because it reads them
             // without checking for null.
@@ -865,11 +850,11 @@ namespace AlvoNor.Products.G3.DuoventModularDV
         {
             return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign)
                    || propertyName == nameof(UnitDesign) || propertyName == nameof(FlangeConfiguration)
-                   || propertyName == nameof(FilterAccess)|| propertyName == nameof(IsDismountable)
+                   || propertyName == nameof(FilterAccess)|| propertyName == "IsDismountable"
                    || propertyName == (nameof(Regulator) + '.' + "AirQualitySensor")
                    || propertyName == (nameof(Regulator) + '.' + "AirHumiditySensor")
                    || propertyName == (nameof(Regulator) + '.' + "HygieneMinimum")
-                   || propertyName == nameof(ExteriorDesign)
+                   || propertyName == "ExteriorDesign"
                 || base.IsSetRequired(args, propertyName);
         }
 
@@ -1014,6 +999,23 @@ namespace AlvoNor.Products.G3.DuoventModularDV
                     this.UpdateRegulatorPlacement(spec);
                 }
             }
+        }
+
+        /// <summary>
+        /// A DIGIREG without a roof may sit at A, C or D; with a roof it is limited to a single
+        /// entry and set to A (as on the other Duovent units).
+        /// </summary>
+        private void UpdateRegulatorPlacement(LorsaRa.Products.Regulators.ISpecification spec)
+        {
+            var digireg = (G9.DIGIREG.Specification)spec;
+            if (Roof == null)
+            {
+                digireg.AllowedRegulatorPlacements = new[] { RegulatorPlacement.A, RegulatorPlacement.C, RegulatorPlacement.D };
+                return;
+            }
+
+            digireg.AllowedRegulatorPlacements = new RegulatorPlacement[1];
+            digireg.SetValue(Helper.RegulatorPlacementProperty, RegulatorPlacement.A);
         }
 
         #endregion

@@ -1,27 +1,19 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Collections.DataSource;
 using LorsaRa.Common.Conditions;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Containers.Conpack;
 using LorsaRa.Products.Specifications;
 using System.Collections.Generic;
 using AlvoNor.Products.G3.EHR325.Actuator;
 using AlvoNor.Products.G3.EHR325.Recuperator;
-using AlvoNor.Products.G3.EHR325.RoofSealSet;
-using AlvoNor.Products.Conpacks.MidiConpack;
-using AlvoNor.Products.Conpacks.Midi2Conpack;
 using AlvoNor.Products.G3.EHR325.Filter;
-using MBE_BFP = AlvoNor.Products.G7.G1.MBE_BFP;
-using MBE_MFP = AlvoNor.Products.G7.G1.MBE_MFP;
 using MBE_AFP = AlvoNor.Products.G7.G1.MBE_AFP;
 using AlvoNor.Products.G3.EHR325.Regulator;
 using AlvoNor.Products.G9.DIGIREG;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.HVAC.Units.Recuperator;
-using LorsaRa.Products.HVAC.Units.Sealer;
 using AlvoNor.Products.G9.MINIREG;
 
 namespace AlvoNor.Products.G3.EHR325
@@ -30,7 +22,7 @@ namespace AlvoNor.Products.G3.EHR325
     /// Configurable specification of the unit; offers horizontal and vertical builds and decides
     /// which regulator, bypass actuator and roof parts fit.
     /// </summary>
-    public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specification, ISpecificationWithConstruction
+    public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specification, ISpecificationWithConstruction, IVariantGeneratorSource
     {
         /// <summary>
         /// Reaches the inlet filter through the owning product's specification data, so it always

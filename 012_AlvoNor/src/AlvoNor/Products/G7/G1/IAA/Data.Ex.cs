@@ -6,7 +6,6 @@ using static LorsaRa.Products.Helper;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.XML;
-using LorsaRa.Data.Localization;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry;
@@ -15,7 +14,7 @@ using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Products.HVAC.Components.Silencer;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
-using Point = LorsaRa.Common.Drawing.SerializablePoint;
+using LorsaRa.Common.PropertyDefinitions;
 
 namespace AlvoNor.Products.G7.G1.IAA
 {

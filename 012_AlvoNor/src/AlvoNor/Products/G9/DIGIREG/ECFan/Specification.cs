@@ -10,29 +10,15 @@ using LorsaRa.Data;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Geometry.D3.Shapes;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Heating;
-using LorsaRa.Products.Concept;
-using LorsaRa.Products.Concept.Roles;
-using LorsaRa.Products.Concept.Rules;
-using LorsaRa.Products.Concept.Sides;
-using LorsaRa.Products.Modelling;
-using LorsaRa.Products.Modelling.Physics;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Supply.Characteristics;
-using LorsaRa.Products.Supply.Helpers;
-using LorsaRa.Products.Utilities;
-using LorsaRa.Products.Utilities.PropertyTransfers.Directional;
-using LorsaRa.Products.Utilities.Visibility;
-using LorsaRa.Products.Visualization.SchematicBlocks;
 using AlvoNor.Products;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.Events;
 using Electrical = LorsaRa.Products.Electrical;
 using FanRegulator = AlvoNor.Products.G9.FanRegulator;
-using AWF = LorsaRa.Products.HVAC.Components.Britec.Air.Functions;
 
 namespace AlvoNor.Products.G9.DIGIREG.ECFan
 {

@@ -3,9 +3,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Events;
-using LorsaRa.Common.Modelling;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Serialization;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Physics.Flows;
@@ -192,7 +190,7 @@ namespace LorsaRa.Products.HVAC.Components.Fan
 
             if (property.DefaultContextProperty == FlowsHelper.StateProperty)
             {
-                Ports[0].InputConnections.First().SetPressureState(property.Context, newValue);
+                Ports[0].InputConnections.First().SetPressureState(property.Context, (double)newValue);
             }
         }
 
