@@ -54,6 +54,7 @@ namespace AlvoNor.Core.Tests
             var factory = CreateFactory();
             var project = (Project.Project)factory.Create().Data;
             Assert.Equal(6, project.Contexts.Count);
+            Assert.Equal("Winter / Summer", project.Contexts[0].Name.Current);
             Assert.Equal(project.Contexts.Select(c => c.Id).OrderBy(id => id), project.DefaultBranchesData.Keys.OrderBy(id => id));
 
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".edv");
