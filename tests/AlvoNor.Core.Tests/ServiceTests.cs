@@ -1,58 +1,21 @@
-using System.Diagnostics;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Physics.Flows;
-using AlvoNor.Core.WPF;
+using AlvoNor.Service.Tests;
 using PropertyValue = LorsaRa.Physics.Flows.Connections.PropertyValue;
 
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The running AlvoNor.Service (its build copied beside the tests), started as ProcessService
-    /// starts it in the program and reached through the program's ServiceConnector.
+    /// The coil and recuperator characteristics of 006 computing through the running
+    /// AlvoNor.Service, reached through the program's ServiceConnector.
     /// </summary>
-    public sealed class RunningService : IProcessService, IDisposable
+    [Collection(ServiceCollection.Name)]
+    public class ServiceTests
     {
-        private Process _process;
-
-        public RunningService()
+        public ServiceTests(ServiceProcess service)
         {
-            StartProcess();
-            AlvoNor.Service.Common.Helper.Connector = new ServiceConnector(this);
-        }
-
-        public void StartProcess()
-        {
-            StopProcess();
-            string host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet";
-            _process = Process.Start(new ProcessStartInfo(host) { ArgumentList = { Path.Combine(AppContext.BaseDirectory, "AlvoNor.Service.dll") }, UseShellExecute = false, CreateNoWindow = true });
-        }
-
-        public void StopProcess()
-        {
-            if (_process == null)
-            {
-                return;
-            }
-            if (!_process.HasExited)
-            {
-                _process.Kill();
-                _process.WaitForExit();
-            }
-            _process.Dispose();
-            _process = null;
-        }
-
-        public void Dispose() => StopProcess();
-    }
-
-    /// <summary>
-    /// The coil and recuperator characteristics of 006 computing through the service.
-    /// </summary>
-    public class ServiceTests : IClassFixture<RunningService>
-    {
-        public ServiceTests(RunningService service)
-        {
+            AlvoNor.Service.Common.Helper.Connector = service.Connector;
         }
 
         private static Flow Air(double celsius, double relativeHumidity, double volumeFlow)
