@@ -138,12 +138,15 @@ namespace LorsaRa.Products.Tests
             {
                 LorsaRa.Common.Helper.AddXMLBasicTypeDeserializators(r.Version, r.Activators, r.XmlParsers);
                 LorsaRa.Common.Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
+                LorsaRa.Math.Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
                 Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
                 r.Activators[typeof(DuctSpecification).ToString()] = new DuctSpecification.Activator();
                 r.Activators[typeof(DuctData).ToString()] = new DuctData.Activator();
             });
 
-            string xml = LorsaRa.Common.XML.Helper.SerializeToString(unit, new Writer());
+            var writer = new Writer();
+            LorsaRa.Math.Helper.AddXMLSerializators(writer);
+            string xml = LorsaRa.Common.XML.Helper.SerializeToString(unit, writer);
             var read = (Product)LorsaRa.Common.XML.Helper.DeserializeFromString(xml, reader);
 
             Assert.Equal("Unit", read.Type.Current);

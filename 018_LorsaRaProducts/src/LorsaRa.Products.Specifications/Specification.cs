@@ -191,7 +191,14 @@ namespace LorsaRa.Products.Specifications
                 bool result = SetToOwner(updateAppearances);
                 if (updateAppearances)
                 {
+                    _setPending = false;
                     UpdateOwnerAppearances();
+                    // The factories write into the data where the ports sit on the new
+                    // appearances; the ports take it now rather than at the next set.
+                    if (_setPending)
+                    {
+                        result |= SetToOwner(false);
+                    }
                 }
                 _setPending = false;
                 OnSpecificationSetCompleted(owner);
@@ -349,6 +356,10 @@ namespace LorsaRa.Products.Specifications
                 else if (_settingCount == 0)
                 {
                     Set(_owner);
+                }
+                else
+                {
+                    _setPending = true;
                 }
             }
         }

@@ -35,10 +35,10 @@ namespace LorsaRa.Products
         public static readonly DynamicProperty PortsProperty = Register<IList<IConnectionPort>>("Ports", null, false, "Product_Ports");
 
         /// <summary>Where a port sits on the 3D model (a <see cref="PortOrientation{T}"/> of <see cref="Vector3"/>).</summary>
-        public static readonly DynamicProperty Appearance3DModelPortDataProperty = DynamicProperty.Register<PortOrientation<Vector3>>("Appearance3DModelPortData", typeof(IConnectionPort), null);
+        public static readonly DynamicProperty Appearance3DModelPortDataProperty = DynamicProperty.Register<PortOrientation<Vector3>>("Appearance3DModelPortData", typeof(IConnectionPort), null, true);
 
         /// <summary>Where a port sits on the schema symbol (a <see cref="PortOrientation{T}"/> of <see cref="Vector2"/>).</summary>
-        public static readonly DynamicProperty AppearanceSchemaSymbolPortDataProperty = DynamicProperty.Register<PortOrientation<Vector2>>("AppearanceSchemaSymbolPortData", typeof(IConnectionPort), null);
+        public static readonly DynamicProperty AppearanceSchemaSymbolPortDataProperty = DynamicProperty.Register<PortOrientation<Vector2>>("AppearanceSchemaSymbolPortData", typeof(IConnectionPort), null, true);
 
         public static readonly DynamicProperty WidthProperty = Register("Width", 0.0, true, "Product_Width");
         public static readonly DynamicProperty HeightProperty = Register("Height", 0.0, true, "Product_Height");
@@ -402,6 +402,8 @@ namespace LorsaRa.Products
         {
             activators[typeof(Product).ToString()] = new Product.Activator();
             activators[typeof(PortData).ToString()] = new PortData.Activator();
+            activators[typeof(PortOrientation<Vector3>).ToString()] = new PortOrientation<Vector3>.Activator();
+            activators[typeof(PortOrientation<Vector2>).ToString()] = new PortOrientation<Vector2>.Activator();
             activators[typeof(Specifications.Flows.PortData).ToString()] = new Specifications.Flows.PortData.Activator();
             activators[typeof(Specifications.ConnectionData).ToString()] = new Specifications.ConnectionData.Activator();
             activators[typeof(Specifications.Flows.PressureData).ToString()] = new Specifications.Flows.PressureData.Activator();

@@ -1,3 +1,4 @@
+using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
 
 namespace LorsaRa.Products
@@ -7,7 +8,7 @@ namespace LorsaRa.Products
     /// outward normal and an axis that gives its rotation about the normal.
     /// </summary>
     /// <typeparam name="T">The vector type of the space (2D symbol or 3D model).</typeparam>
-    public class PortOrientation<T>
+    public class PortOrientation<T> : ISerializable
         where T : struct, IVector<T, double>
     {
         #region Constructors
@@ -57,6 +58,28 @@ namespace LorsaRa.Products
         }
 
         public override string ToString() => $"{Position} → {Direction}";
+
+        public void Serialize(ISerializationData data)
+        {
+            data.AddValueType(Position, nameof(Position));
+            data.AddValueType(Direction, nameof(Direction));
+            data.AddValueType(VertAxis, nameof(VertAxis));
+            data.AddValueType(CheckDirection, nameof(CheckDirection));
+        }
+
+        /// <summary>Builds a port orientation back.</summary>
+        public class Activator : IObjectActivator
+        {
+            public bool CanFillProperties => false;
+
+            public object CreateObject(IDeserializationData data) =>
+                new PortOrientation<T>(data.GetPropertyValue(nameof(Position), default(T)), data.GetPropertyValue(nameof(Direction), default(T)),
+                                       data.GetPropertyValue(nameof(VertAxis), default(T)), data.GetPropertyValue(nameof(CheckDirection), false));
+
+            public void FillProperties(IDeserializationData data, object item)
+            {
+            }
+        }
 
         #endregion
     }
