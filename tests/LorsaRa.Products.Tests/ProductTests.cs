@@ -2,6 +2,7 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
+using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Specifications;
@@ -48,6 +49,17 @@ namespace LorsaRa.Products.Tests
             Assert.Same(unit, first.Container);
             Assert.Equal(0.6, second.Width());
             AssertOnePathThroughBothDucts(unit, first, second);
+        }
+
+        [Fact]
+        public void ComponentsOfAUnitArePlacedPortOnPort()
+        {
+            var (_, first, second) = CreateUnit();
+
+            // The second duct's inlet (0.3 behind its centre) sits on the first duct's outlet (0.2 before its centre).
+            Assert.Equal(new Vector3(0, 0, 0.5), second.Model3DNode().Transformation.TransformPoint(Vector3.Zero));
+            Assert.Equal(new Vector2(1, 0), second.SchemaSymbolNode().Transformation.TransformPoint(Vector2.Zero));
+            Assert.Null(first.Model3DNode().Transformation);
         }
 
         [Fact]

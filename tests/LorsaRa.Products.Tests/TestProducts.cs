@@ -2,6 +2,8 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.XML;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 
@@ -53,9 +55,44 @@ namespace LorsaRa.Products.Tests
             return changed;
         }
 
+        protected override IEnumerable<IProductAppearanceFactory> AppearanceFactories => new IProductAppearanceFactory[] { new DuctModel3DFactory(this), new DuctSchemaSymbolFactory(this) };
+
         public new class Activator : ContextualSpecification.Activator
         {
             public override object CreateObject(IDeserializationData data) => new DuctSpecification();
+        }
+    }
+
+    /// <summary>
+    /// The model of a duct: empty, its ports at the ends of its width along the third axis, written
+    /// into the data as the HVAC factories do.
+    /// </summary>
+    public class DuctModel3DFactory : Model3DFactory
+    {
+        public DuctModel3DFactory(DuctSpecification specification) : base(specification) { }
+
+        protected override ISceneNode<Vector3> CreateNode()
+        {
+            var data = ((DuctSpecification)Specification).Data;
+            data.Air.InputPortData.AditionalPortProperties[Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>(new Vector3(0, 0, -data.Width / 2), Vector3.E3);
+            data.Air.OutputPortData.AditionalPortProperties[Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>(new Vector3(0, 0, data.Width / 2), Vector3.E3);
+            return new SceneNode<Vector3>();
+        }
+    }
+
+    /// <summary>
+    /// The symbol of a duct: empty, its ports one unit apart along the first axis.
+    /// </summary>
+    public class DuctSchemaSymbolFactory : SchemaSymbolFactory
+    {
+        public DuctSchemaSymbolFactory(DuctSpecification specification) : base(specification) { }
+
+        protected override ISceneNode<Vector2> CreateNode()
+        {
+            var data = ((DuctSpecification)Specification).Data;
+            data.Air.InputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(new Vector2(-0.5, 0), Vector2.E1);
+            data.Air.OutputPortData.AditionalPortProperties[Helper.AppearanceSchemaSymbolPortDataProperty] = new PortOrientation<Vector2>(new Vector2(0.5, 0), Vector2.E1);
+            return new SceneNode<Vector2>();
         }
     }
 

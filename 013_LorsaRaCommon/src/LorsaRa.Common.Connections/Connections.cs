@@ -250,14 +250,3 @@ namespace LorsaRa.Common.Connections
         public override string ToString() => $"{Input} → {Output} ({Connections.Length})";
     }
 }
-
-namespace LorsaRa.Common.Connections
-{
-    /// <summary>
-    /// Marks a connection that the schema (2D symbol) drawing shows as a line between the symbols
-    /// of the connected owners.
-    /// </summary>
-    public class SchemaSymbolConnectionReactor : IConnectionReactor
-    {
-    }
-}
