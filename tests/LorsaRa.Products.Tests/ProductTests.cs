@@ -63,6 +63,18 @@ namespace LorsaRa.Products.Tests
         }
 
         [Fact]
+        public void UnitPortsTakeThePlacesOfTheirComponentPorts()
+        {
+            var (unit, _, _) = CreateUnit();
+            var ports = unit.Ports();
+
+            Assert.Equal(new Vector3(0, 0, -0.2), ports[0].Appearance3DModelPortData().Position);
+            Assert.Equal(new Vector3(0, 0, 0.8), ports[1].Appearance3DModelPortData().Position);
+            Assert.Equal(new Vector2(1.5, 0), ports[1].AppearanceSchemaSymbolPortData().Position);
+            Assert.Equal(Vector2.E1, ports[1].AppearanceSchemaSymbolPortData().Direction);
+        }
+
+        [Fact]
         public void ProductsBetweenPortsGivesTheComponentsAlongTheBranchInFlowOrder()
         {
             var (unit, first, second) = CreateUnit();

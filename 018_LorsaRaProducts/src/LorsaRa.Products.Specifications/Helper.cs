@@ -35,7 +35,7 @@ namespace LorsaRa.Products.Specifications
             }
         }
 
-        /// <summary>Gives <paramref name="target"/> the region and the valid flows of <paramref name="source"/> where it has them.</summary>
+        /// <summary>Gives <paramref name="target"/> the region, the valid flows and the model and symbol positions of <paramref name="source"/> where it has them.</summary>
         public static void CopyPortValues(IConnectionPort source, IConnectionPort target)
         {
             if (source == null || target == null)
@@ -50,6 +50,18 @@ namespace LorsaRa.Products.Specifications
             if (validFlow != null)
             {
                 target.SetValidFlow(validFlow);
+            }
+            // Where the port sits on the model and the symbol of the component, moved with them.
+            var component = source.Owner as Product;
+            var model = source.Appearance3DModelPortData()?.Transform(component?.Model3DNode()?.Transformation);
+            var symbol = source.AppearanceSchemaSymbolPortData()?.Transform(component?.SchemaSymbolNode()?.Transformation);
+            if (model != null)
+            {
+                target.DP.SetValue(LorsaRa.Products.Helper.Appearance3DModelPortDataProperty, model);
+            }
+            if (symbol != null)
+            {
+                target.DP.SetValue(LorsaRa.Products.Helper.AppearanceSchemaSymbolPortDataProperty, symbol);
             }
         }
     }
