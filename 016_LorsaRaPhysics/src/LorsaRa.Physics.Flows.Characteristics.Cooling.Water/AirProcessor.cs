@@ -54,9 +54,9 @@ namespace LorsaRa.Physics.Flows.Characteristics.Cooling.Water
 
         public override bool Process(IConnection connection, string context, Flow inputFlow, Flow outputFlow, IList<PropertyValue> propertyValues)
         {
-            return Heating.Water.AirProcessor.ProcessCoil(connection, context, inputFlow, outputFlow, WaterCoolingState(connection, context),
+            return Heating.Water.AirProcessor.ProcessCoil(connection, context, inputFlow, outputFlow, propertyValues, WaterCoolingState(connection, context),
                 (state, air, water, gradient) => _characteristic?.VolumeFlowToTemperatureGradient(state, air, water, gradient) is ICharacteristicData d
-                    ? new Heating.Water.AirProcessor.CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient)
+                    ? new Heating.Water.AirProcessor.CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient, d.ImmediatePower)
                     : null);
         }
 

@@ -74,6 +74,7 @@ namespace LorsaRa.Physics.Flows.Characteristics.DirectEvaporation
             double gradient = System.Math.Abs(state) * data.TemperatureGradient;
             this.SetTemperatureGradient(context, gradient);
             ChangeTemperature(outputFlow, inputFlow.Temperature() + gradient);
+            propertyValues?.Add(new PropertyValue("ImmediateInputPower", System.Math.Abs(state) * data.ImmediatePower));
             return true;
         }
 

@@ -55,22 +55,23 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
 
         public override bool Process(IConnection connection, string context, Flow inputFlow, Flow outputFlow, IList<PropertyValue> propertyValues)
         {
-            return ProcessCoil(connection, context, inputFlow, outputFlow, WaterHeatingState(connection, context),
+            return ProcessCoil(connection, context, inputFlow, outputFlow, propertyValues, WaterHeatingState(connection, context),
                                (state, air, water, gradient) => _characteristic?.VolumeFlowToTemperatureGradient(state, air, water, gradient) is ICharacteristicData d
-                                   ? new CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient)
+                                   ? new CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient, d.ImmediatePower)
                                    : null);
         }
 
         /// <summary>
         /// The result of a coil computation.
         /// </summary>
-        internal record CoilResult(double TemperatureGradient, double WaterVolumeFlow, double WaterPressureGradient);
+        internal record CoilResult(double TemperatureGradient, double WaterVolumeFlow, double WaterPressureGradient, double Power);
 
         /// <summary>
         /// Runs a coil's air side: finds the water side, computes and changes the air, and hands
-        /// the water-side results on. Without a water flow or a result the air passes unchanged.
+        /// the water-side results on; the coil's power goes to the owner's values. Without a water
+        /// flow or a result the air passes unchanged.
         /// </summary>
-        internal static bool ProcessCoil(IConnection connection, string context, Flow inputFlow, Flow outputFlow, double state,
+        internal static bool ProcessCoil(IConnection connection, string context, Flow inputFlow, Flow outputFlow, IList<PropertyValue> propertyValues, double state,
                                          Func<double, Flow, Flow, double, CoilResult> compute)
         {
             IConnection waterConnection = FlowConnectionReactor.FindCoupledConnection(connection, c => c.Processor<WaterProcessor>() != null);
@@ -87,6 +88,7 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
             }
             ChangeTemperature(outputFlow, inputFlow.Temperature() + result.TemperatureGradient);
             water.SetResults(context, result.WaterVolumeFlow, result.WaterPressureGradient);
+            propertyValues?.Add(new PropertyValue("ImmediateInputPower", result.Power));
             return true;
         }
 

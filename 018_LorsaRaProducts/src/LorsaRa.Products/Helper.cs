@@ -45,12 +45,12 @@ namespace LorsaRa.Products
         public static readonly DynamicProperty DepthProperty = Register("Depth", 0.0, true, "Product_Depth");
         public static readonly DynamicProperty WeightProperty = Register("Weight", 0.0, true, "Product_Weight");
         public static readonly DynamicProperty InputPowerProperty = Register("InputPower", 0.0, true, "Product_InputPower");
-        public static readonly DynamicProperty ImmediateInputPowerProperty = Register("ImmediateInputPower", 0.0, false, "Product_ImmediateInputPower");
+        public static readonly DynamicProperty ImmediateInputPowerProperty = Register("ImmediateInputPower", 0.0, false, "Product_ImmediateInputPower", typeof(DynamicProperties));
         public static readonly DynamicProperty RatedVoltageProperty = Register("RatedVoltage", 0.0, true, "Product_RatedVoltage");
         public static readonly DynamicProperty RatedCurrentProperty = Register("RatedCurrent", 0.0, true, "Product_RatedCurrent");
         public static readonly DynamicProperty VoltageFrequencyProperty = Register("VoltageFrequency", 50.0, true, "Product_VoltageFrequency");
         public static readonly DynamicProperty RevolutionsProperty = Register("Revolutions", 0.0, true, "Product_Revolutions");
-        public static readonly DynamicProperty ImmediateRevolutionsProperty = Register("ImmediateRevolutions", 0.0, false, "Product_ImmediateRevolutions");
+        public static readonly DynamicProperty ImmediateRevolutionsProperty = Register("ImmediateRevolutions", 0.0, false, "Product_ImmediateRevolutions", typeof(DynamicProperties));
         public static readonly DynamicProperty TorqueProperty = Register("Torque", 0.0, true, "Product_Torque");
         public static readonly DynamicProperty PoleCountProperty = Register("PoleCount", 0, true, "Product_PoleCount");
         public static readonly DynamicProperty IPCodeProperty = Register<string>("IPCode", null, true, "Product_IPCode");
@@ -59,9 +59,11 @@ namespace LorsaRa.Products
         public static readonly DynamicProperty GroupsProperty = Register<Group[]>("Groups", null, true, "Product_Groups");
         public static readonly DynamicProperty DataSheetsUrisProperty = Register<IMultiCulture<INamedUri>[]>("DataSheetsUris", null, true, "Product_DataSheetsUris");
 
-        private static DynamicProperty Register<T>(string name, T defaultValue, bool isSerializable, string resourceKey)
+        /// <summary>Registers a property of products; the per-context values the flow computation
+        /// gives the owners (e.g. the immediate input power) are found under <see cref="DynamicProperties"/>.</summary>
+        private static DynamicProperty Register<T>(string name, T defaultValue, bool isSerializable, string resourceKey, Type ownerType = null)
         {
-            var property = DynamicProperty.Register<T>(name, typeof(Product), defaultValue, isSerializable);
+            var property = DynamicProperty.Register<T>(name, ownerType ?? typeof(Product), defaultValue, isSerializable);
             Metadata.Name[property.Metadata] = new ResourceValue<string>(resourceKey);
             return property;
         }
