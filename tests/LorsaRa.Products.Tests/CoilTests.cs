@@ -1,6 +1,7 @@
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.Flows.Characteristics;
 using LorsaRa.Physics.Flows.Connections;
 using HeatingWater = LorsaRa.Physics.Flows.Characteristics.Heating.Water;
 
@@ -66,6 +67,31 @@ namespace LorsaRa.Products.Tests
                 heater[DynamicProperty.FromName(value.PropertyName, typeof(DynamicProperties), false, true).ForContext(Context)] = value.Value;
             }
             Assert.Equal(2000.0, heater.ImmediateInputPower(Context));
+        }
+
+        /// <summary>Water-side data whose flow carries a water processor, as a water heater's does.</summary>
+        private class WaterSideData : LorsaRa.Products.Specifications.Flows.PressureData
+        {
+            public override IEnumerable<IFlowProcessor> Processors => base.Processors.Append(new HeatingWater.WaterProcessor());
+        }
+
+        [Fact]
+        public void WaterHeaterWorksWithItsOwnWaterDropUntilTheUnitSetsOne()
+        {
+            var coil = new TestCoil();
+            var (air, water) = Heater(new object(), coil);
+
+            Assert.True(FlowConnectionReactor.Solve(new[] { water, air }, null, Context));
+            Assert.True(double.IsNaN(coil.AskedWaterGradients[0]));
+            Assert.Equal(LorsaRa.Physics.Flows.Helper.ZeroCelsius + 50.0, water.Output.GetFlow(Context).Temperature(), 9);
+
+            // The drop the unit sets stays when the component's specification sets itself again.
+            var data = new DuctData { Width = 0.4, Air = new WaterSideData { InputPortData = new Specifications.PortData(), OutputPortData = new Specifications.PortData() } };
+            var duct = new Product { Specification = new DuctSpecification { Data = data } };
+            HeatingWater.WaterProcessor Processor() => ((SpecificationWithPorts)duct.Specification).OwnConnections.Select(c => c.Processor<HeatingWater.WaterProcessor>()).First(p => p != null);
+            Processor().SetTemperatureGradient(Context, -30.0);
+            data.Width = 0.5;
+            Assert.Equal(-30.0, Processor().TemperatureGradient(Context));
         }
     }
 }

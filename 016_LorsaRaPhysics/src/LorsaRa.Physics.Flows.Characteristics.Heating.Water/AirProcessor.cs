@@ -57,14 +57,14 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
         {
             return ProcessCoil(connection, context, inputFlow, outputFlow, propertyValues, WaterHeatingState(connection, context),
                                (state, air, water, gradient) => _characteristic?.VolumeFlowToTemperatureGradient(state, air, water, gradient) is ICharacteristicData d
-                                   ? new CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient, d.ImmediatePower)
+                                   ? new CoilResult(d.TemperatureGradient, d.WaterVolumeFlow, d.WaterPressureGradient, d.ImmediatePower, d.WaterTempeartureGradient)
                                    : null);
         }
 
         /// <summary>
         /// The result of a coil computation.
         /// </summary>
-        internal record CoilResult(double TemperatureGradient, double WaterVolumeFlow, double WaterPressureGradient, double Power);
+        internal record CoilResult(double TemperatureGradient, double WaterVolumeFlow, double WaterPressureGradient, double Power, double WaterTemperatureGradient = double.NaN);
 
         /// <summary>
         /// Runs a coil's air side: finds the water side, computes and changes the air, and hands
@@ -87,7 +87,7 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
                 return true;
             }
             ChangeTemperature(outputFlow, inputFlow.Temperature() + result.TemperatureGradient);
-            water.SetResults(context, result.WaterVolumeFlow, result.WaterPressureGradient);
+            water.SetResults(context, result.WaterVolumeFlow, result.WaterPressureGradient, result.WaterTemperatureGradient);
             propertyValues?.Add(new PropertyValue("ImmediateInputPower", result.Power));
             return true;
         }

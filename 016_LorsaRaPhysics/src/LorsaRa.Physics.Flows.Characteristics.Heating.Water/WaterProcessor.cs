@@ -34,17 +34,26 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
         #region Methods
 
         /// <summary>
-        /// Takes the results of the air side in the context.
+        /// Takes the results of the air side in the context; a NaN temperature gradient keeps the
+        /// one set.
         /// </summary>
-        public void SetResults(string context, double waterVolumeFlow, double pressureDrop)
+        public void SetResults(string context, double waterVolumeFlow, double pressureDrop, double temperatureGradient = double.NaN)
         {
             SetValueFast(WaterVolumeFlowProperty.ForContext(context), waterVolumeFlow);
             this.SetPressureGradient(context, pressureDrop);
+            if (!double.IsNaN(temperatureGradient))
+            {
+                this.SetTemperatureGradient(context, temperatureGradient);
+            }
         }
 
         public override bool Process(IConnection connection, string context, Flow inputFlow, Flow outputFlow, IList<PropertyValue> propertyValues)
         {
-            outputFlow.SetTemperatureFast(inputFlow.Temperature() + this.TemperatureGradient(context));
+            double temperatureGradient = this.TemperatureGradient(context);
+            if (!double.IsNaN(temperatureGradient))
+            {
+                outputFlow.SetTemperatureFast(inputFlow.Temperature() + temperatureGradient);
+            }
             double volumeFlow = Value<double>(WaterVolumeFlowProperty.ForContext(context));
             if (!double.IsNaN(volumeFlow))
             {

@@ -36,9 +36,10 @@ namespace LorsaRa.Physics.Flows.Characteristics
         public static readonly DynamicProperty PressureGradientProperty = DynamicProperty.Register<double>("PressureGradient", 0.0);
 
         /// <summary>
-        /// Temperature gradient [K] (output minus input) of a processor, per context.
+        /// Temperature gradient [K] (output minus input) of a processor, per context; NaN while none
+        /// is set (a coil then works with its own water-side gradient).
         /// </summary>
-        public static readonly DynamicProperty TemperatureGradientProperty = DynamicProperty.Register<double>("TemperatureGradient", 0.0);
+        public static readonly DynamicProperty TemperatureGradientProperty = DynamicProperty.Register<double>("TemperatureGradient", double.NaN);
 
         #endregion
 

@@ -40,11 +40,21 @@ namespace LorsaRa.Products.Specifications
             var contexts = PortContexts?.ToArray() ?? Array.Empty<MultiCultureContext<Guid>>();
             var ownerPorts = GetPorts(Owner, OwnerPorts, contexts, ref changed);
             var ports = GetPorts(this, Ports, contexts, ref changed);
+            var kept = OwnConnections.Select(c => c.Processors().OfType<DynamicProperties>().ToArray()).ToList();
             ClearOwnConnections();
             SetPorts(ownerPorts, ports);
             SetupPorts(ownerPorts, true);
             SetupPorts(ports, false);
             ConnectPortsToOwner(true);
+            // The values the processors keep per context (e.g. the water-side temperature drop
+            // the unit set) stay with the new connections.
+            for (int i = 0; i < kept.Count && i < OwnConnections.Count; i++)
+            {
+                foreach (var (old, processor) in kept[i].Zip(OwnConnections[i].Processors().OfType<DynamicProperties>()).Where(p => p.First.GetType() == p.Second.GetType()))
+                {
+                    old.CopyTo(processor, true);
+                }
+            }
             foreach (var connection in OwnConnections)
             {
                 SetContextsToConnection(connection, Contexts);
