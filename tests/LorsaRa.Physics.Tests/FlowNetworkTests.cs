@@ -76,6 +76,8 @@ namespace LorsaRa.Physics.Tests
             Flow extract = Air(22.0, 50.0, 0.5);
             var inlet = Branch(owner, Flows.Helper.AirInletFlowConditionTag, supply, new Recuperation.Processor(recuperator));
             var outlet = Branch(owner, Flows.Helper.AirOutletFlowConditionTag, extract, new Recuperation.Processor(recuperator));
+            ((Connection)inlet.Connection).AddDependent(outlet.Connection);
+            ((Connection)outlet.Connection).AddDependent(inlet.Connection);
             var values = new Dictionary<IConnection, PropertyValue[]>();
 
             Assert.True(FlowConnectionReactor.Solve(new[] { inlet.Path, outlet.Path }, values, Context));

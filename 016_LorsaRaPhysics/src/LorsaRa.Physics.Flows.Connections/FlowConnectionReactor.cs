@@ -75,16 +75,14 @@ namespace LorsaRa.Physics.Flows.Connections
         }
 
         /// <summary>
-        /// Among the connections being solved, the first other connection of the same owner that
-        /// satisfies <paramref name="predicate"/>, or null: e.g. the water side of a heater's air
-        /// side, or the other air side of a recuperator.
+        /// Among the connections being solved, the first one linked to <paramref name="connection"/>
+        /// (<see cref="Connection.AddDependent"/>) that satisfies <paramref name="predicate"/>, or
+        /// null: e.g. the water side of a heater's air side, or the other air side of a recuperator.
         /// </summary>
         internal static IConnection FindCoupledConnection(IConnection connection, Func<IConnection, bool> predicate)
         {
-            return _solvedConnections?.FirstOrDefault(c => !ReferenceEquals(c, connection)
-                                                           && c.Owner != null
-                                                           && ReferenceEquals(c.Owner, connection.Owner)
-                                                           && predicate(c));
+            var linked = (connection as Connection)?.Dependents ?? Enumerable.Empty<object>();
+            return _solvedConnections?.FirstOrDefault(c => !ReferenceEquals(c, connection) && linked.Contains(c) && predicate(c));
         }
 
         private static bool SolvePaths(List<ConnectionPath> pathList, IDictionary<IConnection, PropertyValue[]> connectionValues, string contextId)
