@@ -3,7 +3,11 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Connections;
+using LorsaRa.Physics.Noises;
+using NoiseCharacteristic = LorsaRa.Physics.Noises.Characteristics.Characteristic;
+using NoiseProcessor = LorsaRa.Physics.Noises.Characteristics.Processor;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Specifications;
 using ConnectionsHelper = LorsaRa.Common.Connections.Helper;
@@ -16,10 +20,10 @@ namespace LorsaRa.Products.Tests
             new Product { Type = "Duct".Invariant(), Specification = new DuctSpecification { Data = new DuctData { Width = width } } };
 
         /// <summary>A unit of two ducts, the first joined to the second.</summary>
-        private static (Product Unit, Product First, Product Second) CreateUnit()
+        private static (Product Unit, Product First, Product Second) CreateUnit(Product first = null, Product second = null)
         {
-            var first = CreateDuct(0.4);
-            var second = CreateDuct(0.6);
+            first ??= CreateDuct(0.4);
+            second ??= CreateDuct(0.6);
             var specification = new UniversalCompoundSpecification { Data = new UniversalCompoundSpecificationData() };
             specification.Data.ProductConnectionsData.Add(specification.CreateConnectionData(first, first.Ports()[1], second, second.Ports()[0]));
             var unit = new Product { Type = "Unit".Invariant(), Specification = specification };
@@ -72,6 +76,24 @@ namespace LorsaRa.Products.Tests
             Assert.Equal(new Vector3(0, 0, 0.8), ports[1].Appearance3DModelPortData().Position);
             Assert.Equal(new Vector2(1.5, 0), ports[1].AppearanceSchemaSymbolPortData().Position);
             Assert.Equal(Vector2.E1, ports[1].AppearanceSchemaSymbolPortData().Direction);
+        }
+
+        [Fact]
+        public void NoiseOfAFanReachesTheFlowAndASilencerTakesSomeOfIt()
+        {
+            static Noise Level(double decibels) => new Noise(new AcousticData(WeightFilter.None) { [1000.0] = decibels });
+            Product fan = CreateDuct(0.4), silencer = CreateDuct(0.6);
+            ((DuctSpecification)fan.Specification).Data.Air.NoiseCharacteristic = new NoiseCharacteristic { Noises = { [0.5] = Level(60.0), [1.0] = Level(70.0) } };
+            ((DuctSpecification)silencer.Specification).Data.Air.NoiseCharacteristic = new NoiseCharacteristic { Attenuates = true, Noises = { [1.0] = Level(10.0) } };
+            var (unit, _, _) = CreateUnit(fan, silencer);
+            var path = Assert.Single(ConnectionsHelper.FindConnectionPaths(unit.Ports()));
+            // The fan's specification sets the noise state on its flow connection.
+            NoiseProcessor.SetNoiseState(((DuctSpecification)fan.Specification).Ports[0].InputConnections.First(), "Winter", 0.5);
+            path.Input.SetFlow(new Flow(), "Winter");
+
+            Assert.True(FlowConnectionReactor.Solve(new[] { path }, null, "Winter"));
+
+            Assert.Equal(50.0, path.Output.GetFlow("Winter").Noise().AcousticData[1000.0], 9);
         }
 
         [Fact]

@@ -20,6 +20,8 @@ namespace LorsaRa.Physics.Noises.Characteristics
 
         private string _noiseDirectionTag;
 
+        private bool _attenuates;
+
         #endregion
 
         #region Properties
@@ -40,6 +42,16 @@ namespace LorsaRa.Physics.Noises.Characteristics
         {
             get => _noiseDirectionTag;
             set => SetValue(nameof(NoiseDirectionTag), _noiseDirectionTag != value, value, ref _noiseDirectionTag);
+        }
+
+        /// <summary>
+        /// True when the levels are what the flow's noise loses per band (a silencer's insertion
+        /// loss) rather than what the component emits.
+        /// </summary>
+        public bool Attenuates
+        {
+            get => _attenuates;
+            set => SetValue(nameof(Attenuates), _attenuates != value, value, ref _attenuates);
         }
 
         #endregion
@@ -90,6 +102,7 @@ namespace LorsaRa.Physics.Noises.Characteristics
         {
             data.Add(_noises, nameof(Noises));
             data.Add(_noiseDirectionTag, nameof(NoiseDirectionTag));
+            data.AddValueType(_attenuates, nameof(Attenuates));
         }
 
         #endregion
@@ -107,6 +120,7 @@ namespace LorsaRa.Physics.Noises.Characteristics
                 var characteristic = (Characteristic)item;
                 characteristic._noises = data.GetPropertyValue<Dictionary<double, Noise>>(nameof(Noises), null) ?? new Dictionary<double, Noise>();
                 characteristic._noiseDirectionTag = data.GetPropertyValue<string>(nameof(NoiseDirectionTag), null);
+                characteristic._attenuates = data.GetPropertyValue(nameof(Attenuates), false);
             }
         }
 

@@ -11,7 +11,8 @@ namespace LorsaRa.Physics.Noises.Characteristics
 {
     /// <summary>
     /// Adds the noise a component emits in its state to the noise the flow carries (energetic sum
-    /// per band, unweighted). The state is kept on the connection, per context.
+    /// per band, unweighted), or, for an attenuating characteristic (a silencer), lowers each band
+    /// of the carried noise by its level. The state is kept on the connection, per context.
     /// </summary>
     public class Processor : FlowProcessor
     {
@@ -61,6 +62,16 @@ namespace LorsaRa.Physics.Noises.Characteristics
             }
             AcousticData own = emitted.AcousticData.ToFiltered(WeightFilter.None);
             INoise carried = inputFlow.Noise();
+            if ((_characteristic as Characteristic)?.Attenuates == true)
+            {
+                AcousticData attenuated = carried?.AcousticData.ToFiltered(WeightFilter.None);
+                foreach (double octave in own.Octaves.Where(o => attenuated != null && attenuated.Octaves.Contains(o)).ToList())
+                {
+                    attenuated[octave] -= own[octave];
+                }
+                outputFlow.SetNoise(attenuated == null ? null : new Noise(attenuated));
+                return true;
+            }
             outputFlow.SetNoise(new Noise(carried == null ? own : carried.AcousticData.ToFiltered(WeightFilter.None).Add(own)));
             return true;
         }

@@ -116,6 +116,15 @@ namespace LorsaRa.Products.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Noise characteristic.
+        /// </summary>
+        public static string PressureData_NoiseCharacteristic {
+            get {
+                return ResourceManager.GetString("PressureData_NoiseCharacteristic", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Pressure characteristic.
         /// </summary>
         public static string PressureData_PressureCharacteristic {

@@ -18,11 +18,14 @@ namespace LorsaRa.Products.Specifications.Flows
 
         public static readonly IProperty PressureCharacteristicProperty = PropertyHelper.PropertyOf<PressureData>(nameof(PressureCharacteristic), true, false, new ResourceValue<string>("PressureData_PressureCharacteristic"));
 
+        public static readonly IProperty NoiseCharacteristicProperty = PropertyHelper.PropertyOf<PressureData>(nameof(NoiseCharacteristic), true, false, new ResourceValue<string>("PressureData_NoiseCharacteristic"));
+
         #endregion
 
         #region Fields
 
         private ICharacteristic _pressureCharacteristic;
+        private LorsaRa.Physics.Noises.Characteristics.ICharacteristic _noiseCharacteristic;
 
         #endregion
 
@@ -35,7 +38,14 @@ namespace LorsaRa.Products.Specifications.Flows
             set => SetValue(nameof(PressureCharacteristic), !ReferenceEquals(_pressureCharacteristic, value), value, ref _pressureCharacteristic, true);
         }
 
-        /// <summary>The processors of the flow: the pressure processor when there is a characteristic.</summary>
+        /// <summary>The noise the component emits into the flow (or takes from it); null for none.</summary>
+        public LorsaRa.Physics.Noises.Characteristics.ICharacteristic NoiseCharacteristic
+        {
+            get => _noiseCharacteristic;
+            set => SetValue(nameof(NoiseCharacteristic), !ReferenceEquals(_noiseCharacteristic, value), value, ref _noiseCharacteristic, true);
+        }
+
+        /// <summary>The processors of the flow: the pressure and the noise processor for the characteristics there are.</summary>
         public override IEnumerable<IFlowProcessor> Processors
         {
             get
@@ -44,11 +54,15 @@ namespace LorsaRa.Products.Specifications.Flows
                 {
                     yield return new Processor(_pressureCharacteristic);
                 }
+                if (_noiseCharacteristic != null)
+                {
+                    yield return new LorsaRa.Physics.Noises.Characteristics.Processor(_noiseCharacteristic);
+                }
             }
         }
 
         public override IEnumerable<IProperty> AvailableProperties =>
-            base.AvailableProperties.Concat(new[] { PressureCharacteristicProperty });
+            base.AvailableProperties.Concat(new[] { PressureCharacteristicProperty, NoiseCharacteristicProperty });
 
         #endregion
 
@@ -58,6 +72,7 @@ namespace LorsaRa.Products.Specifications.Flows
         {
             base.Serialize(data);
             data.Add(_pressureCharacteristic, nameof(PressureCharacteristic), SerializationType.Definition);
+            data.Add(_noiseCharacteristic, nameof(NoiseCharacteristic), SerializationType.Definition);
         }
 
         protected override object DoClone(object context)
@@ -65,6 +80,8 @@ namespace LorsaRa.Products.Specifications.Flows
             var clone = (PressureData)base.DoClone(context);
             clone._pressureCharacteristic = LorsaRa.Common.Helper.CloneWithContext(_pressureCharacteristic, context);
             clone.RegisterSubChange(true, clone._pressureCharacteristic, nameof(PressureCharacteristic));
+            clone._noiseCharacteristic = LorsaRa.Common.Helper.CloneWithContext(_noiseCharacteristic, context);
+            clone.RegisterSubChange(true, clone._noiseCharacteristic, nameof(NoiseCharacteristic));
             return clone;
         }
 
@@ -82,6 +99,8 @@ namespace LorsaRa.Products.Specifications.Flows
                 var target = (PressureData)item;
                 target._pressureCharacteristic = data.GetPropertyValue(nameof(PressureCharacteristic), null) as ICharacteristic;
                 target.RegisterSubChange(true, target._pressureCharacteristic, nameof(PressureCharacteristic));
+                target._noiseCharacteristic = data.GetPropertyValue(nameof(NoiseCharacteristic), null) as LorsaRa.Physics.Noises.Characteristics.ICharacteristic;
+                target.RegisterSubChange(true, target._noiseCharacteristic, nameof(NoiseCharacteristic));
             }
         }
 
