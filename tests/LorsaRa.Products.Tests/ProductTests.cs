@@ -3,10 +3,14 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.Functions.Interpolations;
 using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
+using LorsaRa.Physics.Flows.Conditions;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Physics.Noises;
 using NoiseCharacteristic = LorsaRa.Physics.Noises.Characteristics.Characteristic;
+using PressureCondition = LorsaRa.Physics.Flows.Conditions.Pressure.Condition;
 using NoiseProcessor = LorsaRa.Physics.Noises.Characteristics.Processor;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Specifications;
@@ -94,6 +98,31 @@ namespace LorsaRa.Products.Tests
             Assert.True(FlowConnectionReactor.Solve(new[] { path }, null, "Winter"));
 
             Assert.Equal(50.0, path.Output.GetFlow("Winter").Noise().AcousticData[1000.0], 9);
+        }
+
+        [Fact]
+        public void WizardPressureConditionTakesOnlyUnitsThatGiveTheAskedPressure()
+        {
+            // A unit whose first duct raises (a fan) or lowers (a filter) the pressure by 250 Pa at 0.5 m³/s.
+            static Product Unit(double gradientAtNoFlow)
+            {
+                var characteristic = new VolumeFlowDependantGraphCharacteristic();
+                characteristic.Page = characteristic.CreatePage(3600.0, 500.0, 0.0, 0.0);
+                characteristic.SplineSetInterpolation.Items.Add(new SplineSetItem(new LinearSplineInterpolation(new Vector2(0.0, gradientAtNoFlow), new Vector2(1.0, 0.0)), 1.0));
+                var duct = CreateDuct(0.4);
+                ((DuctSpecification)duct.Specification).Data.Air.PressureCharacteristic = characteristic;
+                return CreateUnit(duct).Unit;
+            }
+            string tag = LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag;
+            var asked = new Flow();
+            asked.SetVolumeFlow(0.5);
+            var flowData = new MultiFlowData { MultiData = { [tag] = new OneFlowConditionData(asked, (Flow)asked.Clone(), null) } };
+            var condition = new PortProviderCondition(new FlowConditionGroup("Winter", flowData, new PressureCondition("Winter", flowData, tag, PressureCondition.Modes.HigherThanOrEqual)));
+            Product filterUnit = Unit(-1.0);
+
+            Assert.True(condition.IsSatisfied(Unit(1.0)));
+            Assert.False(condition.IsSatisfied(filterUnit));
+            Assert.Null(filterUnit.Ports()[1].GetFlow("Winter"));
         }
 
         [Fact]

@@ -38,12 +38,12 @@ namespace LorsaRa.Physics.Flows.Conditions
         #region Methods
 
         /// <summary>
-        /// True when every condition is met by a port that carries its flow tag; a condition whose
-        /// tag no port carries fails.
+        /// True when every condition is met by an input port (no connection ends at it) that
+        /// carries its flow tag; a condition whose tag no such port carries fails.
         /// </summary>
         public bool IsSatisfied(IEnumerable<IConnectionPort> ports)
         {
-            var list = ports?.ToList() ?? new List<IConnectionPort>();
+            var list = ports?.Where(p => !p.OutputConnections.Any()).ToList() ?? new List<IConnectionPort>();
             return Conditions.All(c => list.Any(p => p.FlowConnectionTag() == c.FlowConnectionTag && c.IsSatisfied(p)));
         }
 

@@ -1,4 +1,5 @@
 using LorsaRa.Common.Conditions;
+using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 
 namespace LorsaRa.Products.Conditions
@@ -97,5 +98,22 @@ namespace LorsaRa.Products.Conditions
         {
             public override object CreateObject(IDeserializationData data) => new ProductContainerCondition();
         }
+    }
+
+    /// <summary>
+    /// Accepts the products whose ports meet a condition on them together (e.g. the flow
+    /// conditions the new-unit wizard asks of a unit's ports).
+    /// </summary>
+    public class PortProviderCondition : Condition<Product>
+    {
+        public PortProviderCondition(ICondition<IEnumerable<IConnectionPort>> portsCondition)
+        {
+            PortsCondition = portsCondition;
+        }
+
+        /// <summary>The condition the product's ports must meet.</summary>
+        public ICondition<IEnumerable<IConnectionPort>> PortsCondition { get; }
+
+        public override bool IsSatisfied(Product item) => item != null && (PortsCondition == null || PortsCondition.IsSatisfied(item.Ports()));
     }
 }
