@@ -48,5 +48,20 @@ namespace LorsaRa.Physics.Tests
             Assert.Equal(200.0 * System.Math.Pow(volumeFlow / 0.5, 2.0), fan.VolumeFlowToPressureGradient(1.0, volumeFlow), 4);
             Assert.Null(FlowConnectionReactor.CreateSystemFunction(0.0, y0, 0.0));
         }
+
+        [Fact]
+        public void FanInAStateFollowsTheFanLaws_AndTheSystemCurveMeetsItOnlyAtPositiveFlow()
+        {
+            VolumeFlowDependantGraphCharacteristic fan = Fan();
+
+            // At half speed: half the flow and a quarter of the pressure of the full-speed curve.
+            Assert.Equal(0.25 * 450.0, fan.VolumeFlowToPressureGradient(0.5, 0.125), 9);
+            Assert.Equal(0.0, fan.VolumeFlowToPressureGradient(0.5, 0.5), 9);
+
+            // Zero flow at 0.3 of the X axis: left of it there is no system pressure to meet.
+            var flatFan = new LinearSplineInterpolation(new Vector2(0.0, 0.5), new Vector2(1.0, 0.0));
+            var system = FlowConnectionReactor.CreateSystemFunction(0.5, 0.3, 0.3);
+            Assert.True(Assert.Single(flatFan.Intersect(system, 0.0, 1.0)) > 0.3);
+        }
     }
 }

@@ -73,9 +73,28 @@ namespace LorsaRa.Physics.Flows.Characteristics.Pressure
             return characteristic;
         }
 
+        /// <summary>
+        /// The pressure gradient in the state at the volume flow. A fan follows the fan laws: in a
+        /// state no curve is given for, each of the nearest given curves is scaled to the state
+        /// (flow by the ratio of the states, pressure by its square) and the two are blended.
+        /// </summary>
         public double VolumeFlowToPressureGradient(double state, double volumeFlow)
         {
-            return Evaluate(state, volumeFlow, SI.Derived.CubicMeterPerSecond, SI.Derived.PascalDifference);
+            var states = SplineSetInterpolation?.Items.Select(i => i.Value).Where(v => v > 0.0).OrderBy(v => v).ToList();
+            if (states == null || states.Count == 0 || !(state > 0.0) || states.Contains(state) || !IsActive)
+            {
+                return Evaluate(state, volumeFlow, SI.Derived.CubicMeterPerSecond, SI.Derived.PascalDifference);
+            }
+            double lower = states.LastOrDefault(v => v < state, states[0]), upper = states.FirstOrDefault(v => v > state, states[^1]);
+            double t = upper == lower ? 0.0 : (state - lower) / (upper - lower);
+            return (1.0 - t) * ScaledToState(lower, state, volumeFlow) + t * ScaledToState(upper, state, volumeFlow);
+        }
+
+        /// <summary>The curve given for <paramref name="given"/> scaled to <paramref name="state"/> by the fan laws.</summary>
+        private double ScaledToState(double given, double state, double volumeFlow)
+        {
+            double ratio = state / given;
+            return ratio * ratio * Evaluate(given, volumeFlow / ratio, SI.Derived.CubicMeterPerSecond, SI.Derived.PascalDifference);
         }
 
         public double FlowToPressureGradient(double state, Flow flow)

@@ -132,8 +132,10 @@ namespace LorsaRa.Physics.Flows.Connections
         /// <summary>
         /// The system curve through the operating point (<paramref name="x0"/>, <paramref name="y0"/>)
         /// of a network whose pressure loss grows with the square of the flow: the parabola
-        /// y = y0 ((x - x1) / (x0 - x1))², zero at the zero-flow abscissa <paramref name="x1"/>.
-        /// Null when x0 is not beyond x1.
+        /// y = y0 ((x - x1) / (x0 - x1))², zero at the zero-flow abscissa <paramref name="x1"/>,
+        /// given up to twice the operating flow and at least to 1 (the end of a unit axis). It does
+        /// not continue left of zero flow (it stays zero there), so it meets a fan curve only at
+        /// positive flows. Null when x0 is not beyond x1.
         /// </summary>
         public static QuadraticSplineInterpolation CreateSystemFunction(double x0, double y0, double x1)
         {
@@ -142,13 +144,14 @@ namespace LorsaRa.Physics.Flows.Connections
                 return null;
             }
             double a = y0 / ((x0 - x1) * (x0 - x1));
+            double step = System.Math.Max(2.0 * (x0 - x1), 1.0 - x1) / 8.0;
             var points = new List<Vector2>();
             for (int i = 0; i <= 8; i++)
             {
-                double x = x1 + i * 0.25 * (x0 - x1);
+                double x = x1 + i * step;
                 points.Add(new Vector2(x, a * (x - x1) * (x - x1)));
             }
-            return new QuadraticSplineInterpolation(points);
+            return new QuadraticSplineInterpolation(points) { AllowExtrapolation = false };
         }
 
         /// <summary>
