@@ -259,6 +259,16 @@ namespace LorsaRa.Math.LinearAlgebra.Geometry.D3
             }
         }
 
+        /// <summary>
+        /// A plane polygon as convex pieces: itself when it is convex (or degenerate), else its
+        /// triangles.
+        /// </summary>
+        public static IEnumerable<List<Vector3>> ConvexPieces(IList<Vector3> polygon)
+        {
+            var plane = polygon.Count > 3 ? Csg.Plane.FromPoints(polygon) : null;
+            return plane == null ? new[] { polygon.ToList() } : Csg.ConvexPieces(polygon.ToList(), plane).Select(p => p.Vertices);
+        }
+
         #endregion
     }
 }

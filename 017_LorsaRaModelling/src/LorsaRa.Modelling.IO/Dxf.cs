@@ -197,10 +197,14 @@ namespace LorsaRa.Modelling.IO
                 }
                 else
                 {
-                    for (int i = 1; i + 1 < points.Count; i += 2)
+                    // A concave face is cut into convex pieces, each fanned from its first corner.
+                    foreach (var piece in LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper.ConvexPieces(points))
                     {
-                        var last = i + 2 < points.Count ? points[i + 2] : points[i + 1];
-                        w.Face(layer, color, points[0], points[i], points[i + 1], last);
+                        for (int i = 1; i + 1 < piece.Count; i += 2)
+                        {
+                            var last = i + 2 < piece.Count ? piece[i + 2] : piece[i + 1];
+                            w.Face(layer, color, piece[0], piece[i], piece[i + 1], last);
+                        }
                     }
                 }
             }
