@@ -16,9 +16,10 @@ namespace LorsaRa.Products.Connections
 
         /// <summary>
         /// Moves the node of the output port's product so that its port sits on the input port:
-        /// beside the input product's node for two components of a unit, inside it for a product
-        /// the input product holds and joined itself (<see cref="Helper.ConnectModel3DNodes"/>).
-        /// Nothing while a node or a port position is missing.
+        /// beside the input product's node for two components of a unit, inside it when the input
+        /// product joined the product to itself (<see cref="Helper.ConnectModel3DNodes"/>, e.g. a
+        /// damper's actuator). Nothing between a unit and its components, or while a node or a
+        /// port position is missing.
         /// </summary>
         internal static void Place<T>(IConnection connection, Func<Product, ISceneNode<T>> nodeOf, Func<IConnectionPort, PortOrientation<T>> portOf,
                                       Func<T, T, ITransformation<T, double>> translation)
@@ -28,7 +29,7 @@ namespace LorsaRa.Products.Connections
             {
                 return;
             }
-            bool inside = ReferenceEquals(connection.Owner, fixedProduct) && ReferenceEquals(moved.Container, fixedProduct);
+            bool inside = ReferenceEquals(connection.Owner, fixedProduct);
             if (!inside && (ReferenceEquals(moved.Container, fixedProduct) || ReferenceEquals(fixedProduct.Container, moved)))
             {
                 return;
