@@ -75,9 +75,10 @@ namespace LorsaRa.Products
             }
         }
 
-        /// <summary>New contexts set the specification to its owner again, so its connections get their per-context values.</summary>
+        /// <summary>Other contexts set the specification to its owner again, so its connections get their per-context values.</summary>
         protected override bool IsSetRequired(EventArgs args, string propertyName) =>
-            propertyName == nameof(Contexts) || base.IsSetRequired(args, propertyName);
+            (propertyName == nameof(Contexts) && args is LorsaRa.Common.Events.PropertyChangedEventArgs e && !ReferenceEquals(e.NewValue, e.OldValue))
+            || base.IsSetRequired(args, propertyName);
 
         /// <summary>Sets the per-context values of one of the specification's connections; nothing by default.</summary>
         protected virtual void SetContextsToConnection(IConnection connection, IContext<string>[] contexts)
