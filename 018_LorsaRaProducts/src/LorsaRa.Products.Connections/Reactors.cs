@@ -12,17 +12,19 @@ namespace LorsaRa.Products.Connections
     public class Model3DConnectionReactor : IConnectionReactor
     {
         public void OnConnected(IConnection connection) =>
-            Place(connection, p => p.Model3DNode(), p => p.Appearance3DModelPortData(), (to, from) => MatrixD3.Translation(to - from));
+            Place(connection, p => p.Model3DNode(), p => p.Appearance3DModelPortData(), (to, from) => MatrixD3.Translation(to - from), typeof(Model3DConnectionReactor));
 
         /// <summary>
         /// Moves the node of the output port's product so that its port sits on the input port:
         /// beside the input product's node for two components of a unit, inside it when the input
         /// product joined the product to itself (<see cref="Helper.ConnectModel3DNodes"/>, e.g. a
-        /// damper's actuator). Nothing between a unit and its components, or while a node or a
-        /// port position is missing.
+        /// damper's actuator). The products joined to the moved one so far move with it; when it
+        /// is joined to others already (a recuperator reached by its second air path), the input
+        /// product's side moves to it instead. Nothing between a unit and its components, or while
+        /// a node or a port position is missing.
         /// </summary>
         internal static void Place<T>(IConnection connection, Func<Product, ISceneNode<T>> nodeOf, Func<IConnectionPort, PortOrientation<T>> portOf,
-                                      Func<T, T, ITransformation<T, double>> translation)
+                                      Func<T, T, ITransformation<T, double>> translation, Type reactorType)
             where T : struct, IVector<T, double>
         {
             if (!(connection.Input.Owner is Product fixedProduct) || !(connection.Output.Owner is Product moved))
@@ -30,7 +32,7 @@ namespace LorsaRa.Products.Connections
                 return;
             }
             bool inside = ReferenceEquals(connection.Owner, fixedProduct);
-            if (!inside && (ReferenceEquals(moved.Container, fixedProduct) || ReferenceEquals(fixedProduct.Container, moved)))
+            if (!inside && !AreSiblings(fixedProduct, moved))
             {
                 return;
             }
@@ -43,9 +45,50 @@ namespace LorsaRa.Products.Connections
             if (inside)
             {
                 fixedNode.Children.AddNotContained(movedNode);
+                movedNode.Transform(translation(fixedPort.Position, movedPort.Transform(movedNode.Transformation).Position));
+                return;
             }
-            T target = inside ? fixedPort.Position : fixedPort.Transform(fixedNode.Transformation).Position;
-            movedNode.Transform(translation(target, movedPort.Transform(movedNode.Transformation).Position));
+            T target = fixedPort.Transform(fixedNode.Transformation).Position, current = movedPort.Transform(movedNode.Transformation).Position;
+            var group = Joined(moved, connection, reactorType);
+            var shift = translation(target, current);
+            if (group.Count > 1)
+            {
+                group = Joined(fixedProduct, connection, reactorType);
+                shift = translation(current, target);
+            }
+            if (group.Contains(fixedProduct) && group.Contains(moved))
+            {
+                return;
+            }
+            foreach (var product in group)
+            {
+                nodeOf(product)?.Transform(shift);
+            }
+        }
+
+        private static bool AreSiblings(Product a, Product b) => !ReferenceEquals(a.Container, b) && !ReferenceEquals(b.Container, a);
+
+        /// <summary>The products joined to <paramref name="start"/>, itself included, by the other connections that carry <paramref name="reactorType"/>.</summary>
+        private static HashSet<Product> Joined(Product start, IConnection except, Type reactorType)
+        {
+            var found = new HashSet<Product> { start };
+            var queue = new Queue<Product>(found);
+            while (queue.Count > 0)
+            {
+                var product = queue.Dequeue();
+                foreach (var c in product.Ports().SelectMany(p => p.Connections).Where(c => !ReferenceEquals(c, except) && !(c.Owner is Product)
+                             && c.Reactors.Any(r => reactorType.IsInstanceOfType(r) || (r is ConnectionReactorGroup g && g.Reactors.Any(reactorType.IsInstanceOfType)))))
+                {
+                    foreach (var other in new[] { c.Input.Owner, c.Output.Owner }.OfType<Product>())
+                    {
+                        if (AreSiblings(product, other) && found.Add(other))
+                        {
+                            queue.Enqueue(other);
+                        }
+                    }
+                }
+            }
+            return found;
         }
     }
 
@@ -57,6 +100,6 @@ namespace LorsaRa.Products.Connections
     public class SchemaSymbolConnectionReactor : IConnectionReactor
     {
         public void OnConnected(IConnection connection) =>
-            Model3DConnectionReactor.Place(connection, p => p.SchemaSymbolNode(), p => p.AppearanceSchemaSymbolPortData(), (to, from) => MatrixD2.Translation(to - from));
+            Model3DConnectionReactor.Place(connection, p => p.SchemaSymbolNode(), p => p.AppearanceSchemaSymbolPortData(), (to, from) => MatrixD2.Translation(to - from), typeof(SchemaSymbolConnectionReactor));
     }
 }
