@@ -2,7 +2,16 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
+using LorsaRa.Math.LinearAlgebra;
+using LorsaRa.Math.Functions.Interpolations;
+using LorsaRa.Physics.Flows;
+using LorsaRa.Physics.Flows.Characteristics.Pressure;
+using LorsaRa.Physics.Flows.Conditions;
 using LorsaRa.Physics.Flows.Connections;
+using LorsaRa.Physics.Noises;
+using NoiseCharacteristic = LorsaRa.Physics.Noises.Characteristics.Characteristic;
+using PressureCondition = LorsaRa.Physics.Flows.Conditions.Pressure.Condition;
+using NoiseProcessor = LorsaRa.Physics.Noises.Characteristics.Processor;
 using LorsaRa.Products.Conditions;
 using LorsaRa.Products.Specifications;
 using ConnectionsHelper = LorsaRa.Common.Connections.Helper;
@@ -15,10 +24,10 @@ namespace LorsaRa.Products.Tests
             new Product { Type = "Duct".Invariant(), Specification = new DuctSpecification { Data = new DuctData { Width = width } } };
 
         /// <summary>A unit of two ducts, the first joined to the second.</summary>
-        private static (Product Unit, Product First, Product Second) CreateUnit()
+        private static (Product Unit, Product First, Product Second) CreateUnit(Product first = null, Product second = null)
         {
-            var first = CreateDuct(0.4);
-            var second = CreateDuct(0.6);
+            first ??= CreateDuct(0.4);
+            second ??= CreateDuct(0.6);
             var specification = new UniversalCompoundSpecification { Data = new UniversalCompoundSpecificationData() };
             specification.Data.ProductConnectionsData.Add(specification.CreateConnectionData(first, first.Ports()[1], second, second.Ports()[0]));
             var unit = new Product { Type = "Unit".Invariant(), Specification = specification };
@@ -48,6 +57,72 @@ namespace LorsaRa.Products.Tests
             Assert.Same(unit, first.Container);
             Assert.Equal(0.6, second.Width());
             AssertOnePathThroughBothDucts(unit, first, second);
+        }
+
+        [Fact]
+        public void ComponentsOfAUnitArePlacedPortOnPort()
+        {
+            var (_, first, second) = CreateUnit();
+
+            // The second duct's inlet (0.3 behind its centre) sits on the first duct's outlet (0.2 before its centre).
+            Assert.Equal(new Vector3(0, 0, 0.5), second.Model3DNode().Transformation.TransformPoint(Vector3.Zero));
+            Assert.Equal(new Vector2(1, 0), second.SchemaSymbolNode().Transformation.TransformPoint(Vector2.Zero));
+            Assert.Null(first.Model3DNode().Transformation);
+        }
+
+        [Fact]
+        public void UnitPortsTakeThePlacesOfTheirComponentPorts()
+        {
+            var (unit, _, _) = CreateUnit();
+            var ports = unit.Ports();
+
+            Assert.Equal(new Vector3(0, 0, -0.2), ports[0].Appearance3DModelPortData().Position);
+            Assert.Equal(new Vector3(0, 0, 0.8), ports[1].Appearance3DModelPortData().Position);
+            Assert.Equal(new Vector2(1.5, 0), ports[1].AppearanceSchemaSymbolPortData().Position);
+            Assert.Equal(Vector2.E1, ports[1].AppearanceSchemaSymbolPortData().Direction);
+        }
+
+        [Fact]
+        public void NoiseOfAFanReachesTheFlowAndASilencerTakesSomeOfIt()
+        {
+            static Noise Level(double decibels) => new Noise(new AcousticData(WeightFilter.None) { [1000.0] = decibels });
+            Product fan = CreateDuct(0.4), silencer = CreateDuct(0.6);
+            ((DuctSpecification)fan.Specification).Data.Air.NoiseCharacteristic = new NoiseCharacteristic { Noises = { [0.5] = Level(60.0), [1.0] = Level(70.0) } };
+            ((DuctSpecification)silencer.Specification).Data.Air.NoiseCharacteristic = new NoiseCharacteristic { Attenuates = true, Noises = { [1.0] = Level(10.0) } };
+            var (unit, _, _) = CreateUnit(fan, silencer);
+            var path = Assert.Single(ConnectionsHelper.FindConnectionPaths(unit.Ports()));
+            // The fan's specification sets the noise state on its flow connection.
+            NoiseProcessor.SetNoiseState(((DuctSpecification)fan.Specification).Ports[0].InputConnections.First(), "Winter", 0.5);
+            path.Input.SetFlow(new Flow(), "Winter");
+
+            Assert.True(FlowConnectionReactor.Solve(new[] { path }, null, "Winter"));
+
+            Assert.Equal(50.0, path.Output.GetFlow("Winter").Noise().AcousticData[1000.0], 9);
+        }
+
+        [Fact]
+        public void WizardPressureConditionTakesOnlyUnitsThatGiveTheAskedPressure()
+        {
+            // A unit whose first duct raises (a fan) or lowers (a filter) the pressure by 250 Pa at 0.5 m³/s.
+            static Product Unit(double gradientAtNoFlow)
+            {
+                var characteristic = new VolumeFlowDependantGraphCharacteristic();
+                characteristic.Page = characteristic.CreatePage(3600.0, 500.0, 0.0, 0.0);
+                characteristic.SplineSetInterpolation.Items.Add(new SplineSetItem(new LinearSplineInterpolation(new Vector2(0.0, gradientAtNoFlow), new Vector2(1.0, 0.0)), 1.0));
+                var duct = CreateDuct(0.4);
+                ((DuctSpecification)duct.Specification).Data.Air.PressureCharacteristic = characteristic;
+                return CreateUnit(duct).Unit;
+            }
+            string tag = LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag;
+            var asked = new Flow();
+            asked.SetVolumeFlow(0.5);
+            var flowData = new MultiFlowData { MultiData = { [tag] = new OneFlowConditionData(asked, (Flow)asked.Clone(), null) } };
+            var condition = new PortProviderCondition(new FlowConditionGroup("Winter", flowData, new PressureCondition("Winter", flowData, tag, PressureCondition.Modes.HigherThanOrEqual)));
+            Product filterUnit = Unit(-1.0);
+
+            Assert.True(condition.IsSatisfied(Unit(1.0)));
+            Assert.False(condition.IsSatisfied(filterUnit));
+            Assert.Null(filterUnit.Ports()[1].GetFlow("Winter"));
         }
 
         [Fact]
@@ -138,12 +213,15 @@ namespace LorsaRa.Products.Tests
             {
                 LorsaRa.Common.Helper.AddXMLBasicTypeDeserializators(r.Version, r.Activators, r.XmlParsers);
                 LorsaRa.Common.Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
+                LorsaRa.Math.Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
                 Helper.AddXMLActivators(r.Version, r.Activators, r.XmlParsers);
                 r.Activators[typeof(DuctSpecification).ToString()] = new DuctSpecification.Activator();
                 r.Activators[typeof(DuctData).ToString()] = new DuctData.Activator();
             });
 
-            string xml = LorsaRa.Common.XML.Helper.SerializeToString(unit, new Writer());
+            var writer = new Writer();
+            LorsaRa.Math.Helper.AddXMLSerializators(writer);
+            string xml = LorsaRa.Common.XML.Helper.SerializeToString(unit, writer);
             var read = (Product)LorsaRa.Common.XML.Helper.DeserializeFromString(xml, reader);
 
             Assert.Equal("Unit", read.Type.Current);
