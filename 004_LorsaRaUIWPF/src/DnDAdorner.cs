@@ -21,7 +21,9 @@ namespace LorsaRa.UI.WPF
 			Under,
 			Left,
 			Right,
-			Inside
+			Inside,
+			Top = Above,
+			Bottom = Under
 		}
 
 		private Placement _placement;

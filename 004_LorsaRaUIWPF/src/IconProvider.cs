@@ -228,7 +228,7 @@ namespace LorsaRa.UI.WPF
         /// Looks up the exact size first, then size -1. On a miss it records the name and may
         /// throw, and only then tries the default name at the same size.
         /// </summary>
-        public ImageSource GetIcon(string name, int size, string defaultIconName = null)
+        public ImageSource GetIcon(string name, int size = -1, string defaultIconName = null)
         {
             if (name == null)
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -15,13 +16,13 @@ namespace LorsaRa.UI.WPF
         /// <summary>
         /// A closed popup with <paramref name="content"/>, placed at <paramref name="placementTarget"/>.
         /// </summary>
-        /// <param name="staysOpen">False closes the popup on a click outside it.</param>
+        /// <param name="resizeEnabled">A grip in the lower right corner resizes the content.</param>
         /// <param name="background">Background of the popup (the window background when null).</param>
-        /// <param name="closeOnClick">A click in the popup closes it.</param>
+        /// <param name="staysOpen">False closes the popup on a click outside it.</param>
         /// <param name="closeOnEscape">The Escape key closes the popup.</param>
         /// <param name="withBorder">The content is framed by a border with the background.</param>
-        public static Popup ToPopup(this UIElement content, UIElement placementTarget, bool staysOpen, Brush background,
-            bool closeOnClick, bool closeOnEscape, bool withBorder)
+        public static Popup ToPopup(this UIElement content, UIElement placementTarget = null, bool resizeEnabled = false, Brush background = null,
+            bool staysOpen = false, bool closeOnEscape = true, bool withBorder = true)
         {
             var popup = new Popup
             {
@@ -30,6 +31,27 @@ namespace LorsaRa.UI.WPF
                 AllowsTransparency = true,
                 Focusable = false,
             };
+            UIElement child = content;
+            if (resizeEnabled && content is FrameworkElement element)
+            {
+                var grip = new Thumb
+                {
+                    Width = 12,
+                    Height = 12,
+                    Cursor = Cursors.SizeNWSE,
+                    HorizontalAlignment = HorizontalAlignment.Right,
+                    VerticalAlignment = VerticalAlignment.Bottom,
+                };
+                grip.DragDelta += (s, e) =>
+                {
+                    element.Width = Math.Max(element.MinWidth, (double.IsNaN(element.Width) ? element.ActualWidth : element.Width) + e.HorizontalChange);
+                    element.Height = Math.Max(element.MinHeight, (double.IsNaN(element.Height) ? element.ActualHeight : element.Height) + e.VerticalChange);
+                };
+                var grid = new Grid();
+                grid.Children.Add(content);
+                grid.Children.Add(grip);
+                child = grid;
+            }
             if (withBorder)
             {
                 popup.Child = new Border
@@ -37,7 +59,7 @@ namespace LorsaRa.UI.WPF
                     Background = background ?? SystemColors.WindowBrush,
                     BorderBrush = SystemColors.ActiveBorderBrush,
                     BorderThickness = new Thickness(1),
-                    Child = content,
+                    Child = child,
                 };
             }
             else
@@ -46,11 +68,7 @@ namespace LorsaRa.UI.WPF
                 {
                     control.Background = background;
                 }
-                popup.Child = content;
-            }
-            if (closeOnClick)
-            {
-                popup.PreviewMouseLeftButtonUp += (s, e) => popup.IsOpen = false;
+                popup.Child = child;
             }
             if (closeOnEscape)
             {
@@ -67,7 +85,7 @@ namespace LorsaRa.UI.WPF
         }
 
         /// <summary>Opens the popup and moves the focus to the first focusable element of its content.</summary>
-        public static void OpenAndFocus(Popup popup)
+        public static void OpenAndFocus(this Popup popup)
         {
             LorsaRa.Common.ValidationHelper.ValidateNonNullArgument(popup, nameof(popup));
             popup.IsOpen = true;

@@ -362,7 +362,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             return view;
         }
 
-        public static object FormatValue(object value, C.MetadataCollection metadata, object item, string context, CultureInfo culture = null)
+        public static object FormatValue(object value, C.MetadataCollection metadata, object item, string context = null, CultureInfo culture = null)
         {
             if (value is IFormattable formattable)
             {
@@ -387,17 +387,8 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             return FormatValue(value, metadata, item, context, CultureInfo.CurrentCulture);
         }
 
-        /// <summary>
-        /// The value of the property on the item as it is held, for a report cell to show; null
-        /// when the item has no such value. The framework's properties compute no formula values,
-        /// so <paramref name="skipCalculateFormulaValue"/> changes nothing.
-        /// </summary>
-        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context, bool skipCalculateFormulaValue)
-        {
-            return property.IsValidOwner(item) ? property[item, context] : null;
-        }
-
-        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context, bool appendQualityShortcut, CultureInfo culture = null)
+        /// <remarks>The framework's properties compute no formula values, so <paramref name="skipCalculateFormulaValue"/> changes nothing.</remarks>
+        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context = null, bool appendQualityShortcut = true, CultureInfo culture = null, bool skipCalculateFormulaValue = false)
         {
             // The indexer is called with a null second argument, and the value it returns goes
             // through the same formatting pipeline as FormatPropertyValue.

@@ -213,9 +213,9 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
     /// <summary>
     /// Binds to a sibling path on the Item of the nearest enclosing PropertyControl, read-only.
     /// </summary>
-    public static Binding CreateOtherItemPropertyBinding(string path, IValueConverter? converter = null)
+    public static Binding CreateOtherItemPropertyBinding(string? path = null, IValueConverter? converter = null)
     {
-      return new Binding("Item." + path)
+      return new Binding(string.IsNullOrEmpty(path) ? "Item" : "Item." + path)
       {
         Mode = BindingMode.OneWay,
         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(PropertyControl), 1),

@@ -34,7 +34,7 @@ using LorsaRa.Products.Helpers.Columns;
 using LorsaRa.Products.Helpers.Sort;
 using LorsaRa.UI.WPF;
 using LorsaRa.UI.WPF.Charts.Series;
-using LorsaRa.UI.WPF.DnDAdorner;
+using static LorsaRa.UI.WPF.DnDAdorner;
 using LorsaRa.UI.WPF.Pagers;
 using LorsaRa.UI.WPF.Reports;
 using LorsaRa.UI.WPF.Reports.Tables;

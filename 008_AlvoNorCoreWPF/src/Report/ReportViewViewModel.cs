@@ -7,7 +7,7 @@ using LorsaRa.Physics.WPF.GraphCharacteristics;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Helpers.Columns;
 using LorsaRa.UI.WPF;
-using LorsaRa.UI.WPF.DnDAdorner;
+using static LorsaRa.UI.WPF.DnDAdorner;
 using LorsaRa.UI.WPF.MVVM;
 using LorsaRa.UI.WPF.Reports;
 using AlvoNor.Core.Error;
