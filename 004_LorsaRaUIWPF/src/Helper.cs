@@ -103,6 +103,12 @@ namespace LorsaRa.UI.WPF
             }
         }
 
+        /// <summary>Adds the template of <typeparamref name="TData"/> values, shown by a <typeparamref name="TControl"/> whose <paramref name="property"/> binds <paramref name="path"/>.</summary>
+        public static void AddTemplate<TData, TControl>(this ResourceDictionary resources, DependencyProperty property, string path = "") where TControl : FrameworkElement
+        {
+            Add(resources, CreateTemplate<TData, TControl>(property, path));
+        }
+
         /// <summary>The data template of the application's resources under <c>ComponentResourceKey(type, key)</c>, or null.</summary>
         public static DataTemplate FindDataTemplate(Type type, object key)
         {
