@@ -95,7 +95,7 @@ namespace LorsaRa.UI.WPF
         }
 
         /// <summary>Adds the template for values of each of <paramref name="types"/> in <paramref name="context"/>.</summary>
-        public static void Add(this ResourceDictionary resources, DataTemplate template, object context, IEnumerable<Type> types)
+        public static void Add(this ResourceDictionary resources, DataTemplate template, object context, params Type[] types)
         {
             foreach (var type in types)
             {

@@ -197,7 +197,7 @@ namespace LorsaRa.UI.WPF
         /// Only string-keyed ComponentResourceKey entries holding an ImageSource are taken; others
         /// are skipped.
         /// </summary>
-        public void InitResourceIcons(ResourceDictionary resourceDictionary, int iconSize)
+        public void InitResourceIcons(ResourceDictionary resourceDictionary, int iconSize = -1)
         {
             foreach (var componentResourceKey in resourceDictionary.Keys.OfType<ComponentResourceKey>())
             {

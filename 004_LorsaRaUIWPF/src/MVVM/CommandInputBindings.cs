@@ -40,7 +40,7 @@ namespace LorsaRa.UI.WPF.MVVM
             collection.Add(gesture);
         }
 
-        public void AddInputGesture(string commandName, InputGesture[] gestures)
+        public void AddInputGesture(string commandName, params InputGesture[] gestures)
         {
             if (!_commandGestures.TryGetValue(commandName, out var gestureCollection))
             {
