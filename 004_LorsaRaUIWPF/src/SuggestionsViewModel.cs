@@ -44,7 +44,7 @@ namespace LorsaRa.UI.WPF
         protected override void InitCommands()
         {
             Commands.Add(ClearSuggestions, CanClearSuggestions, nameof(ClearSuggestions), ResourceValue<string>.GetValue("Clear"));
-            Commands.Add<object>(s => RemoveSuggestion(s), CanRemoveSuggestion, nameof(RemoveSuggestion), ResourceValue<string>.GetValue("Remove"));
+            Commands.Add<object>(s => _ = RemoveSuggestion(s), CanRemoveSuggestion, nameof(RemoveSuggestion), ResourceValue<string>.GetValue("Remove"));
         }
 
         /// <summary>
