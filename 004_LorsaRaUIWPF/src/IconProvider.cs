@@ -197,7 +197,7 @@ namespace LorsaRa.UI.WPF
         /// Only string-keyed ComponentResourceKey entries holding an ImageSource are taken; others
         /// are skipped.
         /// </summary>
-        public void InitResourceIcons(ResourceDictionary resourceDictionary, int iconSize)
+        public void InitResourceIcons(ResourceDictionary resourceDictionary, int iconSize = -1)
         {
             foreach (var componentResourceKey in resourceDictionary.Keys.OfType<ComponentResourceKey>())
             {
@@ -228,7 +228,7 @@ namespace LorsaRa.UI.WPF
         /// Looks up the exact size first, then size -1. On a miss it records the name and may
         /// throw, and only then tries the default name at the same size.
         /// </summary>
-        public ImageSource GetIcon(string name, int size, string defaultIconName = null)
+        public ImageSource GetIcon(string name, int size = -1, string defaultIconName = null)
         {
             if (name == null)
             {
