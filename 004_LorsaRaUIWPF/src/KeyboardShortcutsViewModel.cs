@@ -220,7 +220,7 @@ namespace LorsaRa.UI.WPF
                 {
                     // Example: if items 2 and 5 share the shortcut, the warning is the resource
                     // text followed by their two command texts joined with a comma.
-                    string commandTexts = string.Join(",", indexesWithSameShortCut.Select(i => Model[i].CommandText));
+                    string commandTexts = indexesWithSameShortCut.Select(i => Model[i].CommandText).ToText(null, ",");
                     Warning = ResourceValue<string>.GetValue("KeyboardShortcutIsUsed") + " " + commandTexts;
                 }
                 else
