@@ -35,7 +35,6 @@ using AlvoNor.Products;
 using AlvoNor.Products.G9.CORRIGO;
 using AlvoNor.Products.G9.DIGIREG;
 using AlvoNor.Products.G9.MINIREG;
-using Helper = LorsaRa.Physics.Flows.Connections.Helper;
 using LorsaRa.Common.Specifications;
 using System.Collections;
 using System.Runtime.CompilerServices;
