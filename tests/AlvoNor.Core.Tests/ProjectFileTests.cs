@@ -1,6 +1,8 @@
+using LorsaRa.Common.Collections;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Documents;
 using LorsaRa.Common.XML;
+using LorsaRa.Products;
 using AlvoNor.Core.Project;
 
 namespace AlvoNor.Core.Tests
@@ -53,6 +55,10 @@ namespace AlvoNor.Core.Tests
         {
             var factory = CreateFactory();
             var project = (Project.Project)factory.Create().Data;
+            var newUnit = new UnitData(new Product { Type = "DUO 1500".Invariant(), Specification = new LorsaRa.Products.HVAC.Units.Universal.Specification() }, project.Contexts.ToArray(), Contexts.SummerContextId);
+            // As the new-unit wizard gives a unit its conditions: 1000 m³/h in and out.
+            project.SetupUnitBranchData(newUnit, 1000 / 3600.0, 100, 295.15, 293.15, 1000 / 3600.0, 100);
+            project.Products.Add(newUnit);
             Assert.Equal(6, project.Contexts.Count);
             Assert.Equal("Winter / Summer", project.Contexts[0].Name.Current);
             Assert.Equal(project.Contexts.Select(c => c.Id).OrderBy(id => id), project.DefaultBranchesData.Keys.OrderBy(id => id));
@@ -65,6 +71,10 @@ namespace AlvoNor.Core.Tests
 
                 Assert.Equal(project.Contexts.Select(c => c.Id), opened.Contexts.Select(c => c.Id));
                 Assert.Equal(project.Contexts.Current.Id, opened.Contexts.Current.Id);
+                var unit = Assert.Single(opened.Products);
+                Assert.Equal("DUO 1500", unit.Unit.Type.Current);
+                Assert.Equal(Contexts.SummerContextId, unit.CurrentContext);
+                Assert.Equal(1000 / 3600.0, unit.BranchesData[Contexts.WinterContextId].First().RequestedVolumeFlow, 9);
                 foreach (string context in project.DefaultBranchesData.Keys)
                 {
                     Assert.Equal(

@@ -55,7 +55,7 @@ namespace AlvoNor.Core.Project
 
 			public object CreateObject(IDeserializationData data)
 			{
-				var project = data.GetPropertyValue("Project") as Project;
+				var project = data.GetPropertyValue("Project", null) as Project;
 				// Contexts and the current context id fall back to the project's own when absent,
 				// so the project property must be present in that case.
 				var contexts = data.GetPropertyValue<IContext<string>[]>("Contexts", null) ?? project.Contexts.ToArray();
