@@ -19,7 +19,7 @@ namespace AlvoNor.Products.Tests
         }
 
         internal static double Value(IEnumerable<PropertyValue> values, string name) =>
-            Convert.ToDouble(values.Single(v => v.Name == name).Value);
+            Convert.ToDouble(values.Single(v => v.PropertyName == name).Value);
 
         [Fact]
         public void KVDropGrowsWithTheSquareOfTheFlowWhateverItsDirection()
@@ -86,7 +86,7 @@ namespace AlvoNor.Products.Tests
 
             Assert.True(CharacteristicTests.Value(values, "ImmediateInputPower") > 0);
             Assert.True(CharacteristicTests.Value(values, "ImmediateRevolutions") > 0);
-            Assert.Contains(values, v => v.Name == "SFP");
+            Assert.Contains(values, v => v.PropertyName == "SFP");
         }
 
         [Fact]
