@@ -313,7 +313,7 @@ namespace LorsaRa.Common.Containments
     /// <summary>
     /// Contains the owners whose value of a dynamic property lies in the containment.
     /// </summary>
-    public class PropertyValueContainment<TOwner, T> : ContainmentWithContainment<TOwner, T>
+    public class PropertyValueContainment<TOwner, T> : ContainmentWithContainment<TOwner, T>, ISerializable
     {
         public PropertyValueContainment(DynamicProperty property, IContainment<T> containment)
             : base(containment)
@@ -338,5 +338,28 @@ namespace LorsaRa.Common.Containments
         }
 
         public override string ToString() => Property.Name + " ∈ " + Containment;
+
+        /// <summary>Stores the property by its name and owner type, and the containment.</summary>
+        public void Serialize(ISerializationData data)
+        {
+            data.AddValueType(Property.Name, nameof(Property));
+            data.AddValueType(Property.OwnerType.AssemblyQualifiedName, nameof(Property.OwnerType));
+            data.Add(Containment, nameof(Containment));
+        }
+
+        /// <summary>Builds a <see cref="PropertyValueContainment{TOwner, T}"/> back.</summary>
+        public class Activator : IObjectActivator
+        {
+            public bool CanFillProperties => false;
+
+            public object CreateObject(IDeserializationData data)
+            {
+                var ownerType = Type.GetType(data.GetPropertyValue<string>(nameof(Property.OwnerType)), true);
+                return new PropertyValueContainment<TOwner, T>(DynamicProperty.FromName(data.GetPropertyValue<string>(nameof(Property)), ownerType),
+                                                               data.GetPropertyValue<IContainment<T>>(nameof(Containment)));
+            }
+
+            public void FillProperties(IDeserializationData data, object item) => throw new NotSupportedException();
+        }
     }
 }
