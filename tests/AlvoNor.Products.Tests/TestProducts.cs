@@ -76,14 +76,14 @@ namespace AlvoNor.Products.Tests
         }
 
         /// <summary>A catalogue of the given items, queried as the data source of 006 is.</summary>
-        public sealed class Catalogue : IDataSource
+        public sealed class Catalogue : LorsaRa.Data.DataSource
         {
             private readonly List<object> _items;
             public Catalogue(params object[] items) { _items = items.ToList(); }
-            public string Name => "test catalogue";
-            public Version Version => new Version(1, 0);
-            public IQueryable<T> Query<T>() => _items.OfType<T>().AsQueryable();
-            public System.Collections.IEnumerable Query(Type type) => _items.Where(type.IsInstanceOfType);
+            public override string Name => "test catalogue";
+            public override Version Version => new Version(1, 0);
+            public override IQueryable<T> Query<T>() => _items.OfType<T>().AsQueryable();
+            protected override bool GetIsAvailable() => true;
         }
 
         /// <summary>Writes <paramref name="item"/> and reads it back with the registrations of the program (008 DocumentFactory, 006 DataSource).</summary>
