@@ -1,5 +1,8 @@
+using LorsaRa.Common.Collections;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
+using LorsaRa.Products.Specifications.Flows;
+using Mount = AlvoNor.Products.G3.DuoventCompact2018.Mount;
 
 namespace AlvoNor.Products.Tests
 {
@@ -32,6 +35,24 @@ namespace AlvoNor.Products.Tests
             var input = (PortOrientation<Vector2>)air.InputPortData.AditionalPortProperties[LorsaRa.Products.Helper.AppearanceSchemaSymbolPortDataProperty];
             var output = (PortOrientation<Vector2>)air.OutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.AppearanceSchemaSymbolPortDataProperty];
             Assert.True(input.Position.X1 < output.Position.X1);
+        }
+    
+        [Fact]
+        public void ReversedLouvreOpensOnItsInputSide()
+        {
+            var data = new Mount.Data
+            {
+                ShapeDescription = new UniversalShapeDescription(new[] { "D", "E", "H" }, "300 500 150"),
+                Air = new PressureData { InputPortData = new PortData(), OutputPortData = new PortData() },
+            };
+            var louvre = new Product { Type = "DUO-Z 500".Invariant(), Specification = new Mount.Specification { Data = data } };
+            Assert.Null(data.Air.InputPortData.Region);
+            Assert.NotNull(data.Air.OutputPortData.Region);
+
+            ((IReversibleSpecification)louvre.Specification).Reverse();
+
+            Assert.NotNull(data.Air.InputPortData.Region);
+            Assert.Null(data.Air.OutputPortData.Region);
         }
     }
 }
