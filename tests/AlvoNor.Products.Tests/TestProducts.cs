@@ -75,6 +75,35 @@ namespace AlvoNor.Products.Tests
             return unit;
         }
 
+        /// <summary>An EHR 140 residential unit: its counterflow recuperator and four air ports.</summary>
+        public static Product CreateEhr140()
+        {
+            double volumeFlow = 140 / 3600.0;
+            var recuperator = new Product
+            {
+                Type = "EHR 140 PCF".Invariant(),
+                Specification = new G3.EHR140.Recuperator.Specification
+                {
+                    Data = new G3.EHR140.Recuperator.Data
+                    {
+                        AirInlet = new HVAC.Recuperator.AirData { InputPortData = Port(volumeFlow), OutputPortData = Port(volumeFlow), RecuperationCharacteristic = new ERI.RecuperationCharacteristic("PCF-3-45-208-BR-110-A") },
+                        AirExhaust = new HVAC.Recuperator.AirData { InputPortData = Port(volumeFlow), OutputPortData = Port(volumeFlow) },
+                    },
+                },
+            };
+            var data = new G3.EHR140.Data
+            {
+                Recuperator = recuperator,
+                AirInletInputPortData = Port(volumeFlow),
+                AirInletOutputPortData = Port(volumeFlow),
+                AirExhaustInputPortData = Port(volumeFlow),
+                AirExhaustOutputPortData = Port(volumeFlow),
+            };
+            var unit = new Product { Type = "EHR 140".Invariant(), Specification = new G3.EHR140.Specification { Data = data } };
+            data.ShapeDescription = new UniversalShapeDescription(new[] { "A" }, "280");
+            return unit;
+        }
+
         /// <summary>A catalogue of the given items, queried as the data source of 006 is.</summary>
         public sealed class Catalogue : LorsaRa.Data.DataSource
         {

@@ -31,6 +31,23 @@ namespace AlvoNor.Products.Tests
         }
 
         [Fact]
+        public void ResidentialUnitGeneratesItsConstructionVariantsEachWithItsOwnParts()
+        {
+            var original = TestProducts.CreateEhr140();
+            var generator = ((IVariantGeneratorSource)original.Specification).CreateGenerator(new TestProducts.Catalogue());
+            var variants = new List<Product>();
+
+            Assert.Equal(UnitType.ResidencyRecuperationUnit, generator.UnitType);
+            generator.GenerateVariants(new HashSet<Options> { new Options(Construction.Horizontal, ConstructionDesign.Normal, Options.HeaterType.None, Options.CoolerType.None, true) }, variants);
+            generator.GenerateRemainingVariants(variants);
+
+            Assert.Equal(new[] { (Construction.Horizontal, true), (Construction.Vertical, true), (Construction.Horizontal, false) },
+                variants.Select(v => ((G3.EHR140.Specification)v.Specification).Data).Select(d => (d.Specification.Construction, d.UseRemoteControler)).OrderBy(c => !c.UseRemoteControler).ThenBy(c => c.Construction != Construction.Horizontal));
+            Assert.Equal(3, variants.Select(v => ((G3.EHR140.Specification)v.Specification).Data.Recuperator).Distinct().Count());
+            Assert.All(variants, v => Assert.Equal(original.Ports().Count, v.Ports().Count));
+        }
+
+        [Fact]
         public void VariantWithoutAMatchingCatalogueHeaterIsLeftOut()
         {
             var original = TestProducts.CreateRm();

@@ -25,7 +25,7 @@ namespace AlvoNor.Products
         public abstract UnitType UnitType { get; }
         protected abstract LorsaRa.Products.Product CreateVariant(VariantGeneratorBase.Options options);
         protected abstract void FillAllOptions(HashSet<VariantGeneratorBase.Options> possibleVariants);
-        protected CloningContext CloningContext { get; } = new CloningContext(false);
+        protected CloningContext CloningContext { get; private set; } = new CloningContext(false);
         public LorsaRa.Products.Product Original
         {
             get
@@ -82,6 +82,8 @@ namespace AlvoNor.Products
                     LorsaRa.Products.Product variant = null;
                     try
                     {
+                        // Each variant is cloned in a context of its own, so no two variants share a part.
+                        CloningContext = new CloningContext(false);
                         variant = CreateVariant(option);
                     }
                     catch
