@@ -12,11 +12,19 @@ namespace AlvoNor.Service.Tests
     public sealed class ServiceProcess : IProcessService, IDisposable
     {
         private Process _process;
+        private readonly FileStream _pipesLock;
 
         public ServiceConnector Connector { get; }
 
         public ServiceProcess()
         {
+            // The pipe names are fixed: test assemblies that start the service one beside the
+            // other take turns, each holding this lock while its service runs.
+            while (_pipesLock == null)
+            {
+                try { _pipesLock = new FileStream(Path.Combine(Path.GetTempPath(), "AlvoNor.Service.Tests.pipes.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
+                catch (IOException) { Thread.Sleep(200); }
+            }
             Connector = new ServiceConnector(this);
             StartProcess();
         }
@@ -45,6 +53,7 @@ namespace AlvoNor.Service.Tests
         public void Dispose()
         {
             StopProcess();
+            _pipesLock.Dispose();
         }
     }
 
