@@ -25,6 +25,18 @@ namespace AlvoNor.Products.Tests
         }
 
         [Fact]
+        public void UnitPortWithoutARegionGetsNoDimensionButTheModelIsMade()
+        {
+            var input = TestProducts.Port(TestProducts.RmVolumeFlow);
+            input.Region = null;
+            var data = new G2.RM.Data { Input = input, Output = TestProducts.Port(TestProducts.RmVolumeFlow), Filter = TestProducts.CreateRmFilter(), ShapeDescription = new G2.RM.Data.Shape { A = 0.9, B = 0.6, C = 0.5, D = 0.25, E = 0.45, F = 0.1, G = 0.1 } };
+
+            var unit = new Product { Type = "RME 500".Invariant(), Specification = new G2.RM.Specification { Data = data } };
+
+            Assert.NotNull(unit.Model3DNode());
+        }
+
+        [Fact]
         public void ComponentSchemaSymbolPlacesItsPortsLeftAndRight()
         {
             var filter = TestProducts.CreateRmFilter();

@@ -163,8 +163,8 @@ namespace AlvoNor.Products
 
             foreach (PortDimensionData pdd in portsDimensionData)
             {
-                IRegion portRegion = pdd.Region;
-                PortOrientation<Vector3> portOrientation = pdd.Orientation;
+                IRegion portRegion = pdd?.Region;
+                PortOrientation<Vector3> portOrientation = pdd?.Orientation;
      
                 if (portRegion == null || portOrientation == null)
                     continue;
