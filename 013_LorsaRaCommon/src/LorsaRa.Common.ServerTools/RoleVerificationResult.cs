@@ -1,7 +1,7 @@
 namespace LorsaRa.Common.ServerTools
 {
     /// <summary>
-    /// The role server's answer for one role.
+    /// The role server's answer for one role. 008 names a confirmed role Valid, 006 RoleConfirmed.
     /// </summary>
     public enum RoleVerificationResult
     {
@@ -10,7 +10,7 @@ namespace LorsaRa.Common.ServerTools
         RoleExpiresSoon,
         RoleExpired,
         OfflineDataAvailable,
-        Valid,
-        NotLicenced
+        NotLicenced = 6,
+        Valid = RoleConfirmed
     }
 }
