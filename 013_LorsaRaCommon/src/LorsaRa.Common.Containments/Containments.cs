@@ -313,7 +313,7 @@ namespace LorsaRa.Common.Containments
     /// <summary>
     /// Contains the owners whose value of a dynamic property lies in the containment.
     /// </summary>
-    public class PropertyValueContainment<TOwner, T> : ContainmentWithContainment<TOwner, T>
+    public class PropertyValueContainment<TOwner, T> : ContainmentWithContainment<TOwner, T>, ISerializable
     {
         public PropertyValueContainment(DynamicProperty property, IContainment<T> containment)
             : base(containment)
@@ -338,5 +338,27 @@ namespace LorsaRa.Common.Containments
         }
 
         public override string ToString() => Property.Name + " ∈ " + Containment;
+
+        /// <summary>Stores the property by its name and owner type, as <see cref="DynamicProperties"/> does.</summary>
+        public void Serialize(ISerializationData data)
+        {
+            data.Add(Property.Name, "Property");
+            data.Add(Property.OwnerType.ToString(), "OwnerType");
+            data.AddReferenceType(Containment, nameof(Containment));
+        }
+
+        public class Activator : IObjectActivator
+        {
+            public bool CanFillProperties => false;
+
+            public object CreateObject(IDeserializationData data)
+            {
+                Type ownerType = XML.Helper.ResolveType(data.GetPropertyValue<string>("OwnerType", null)) ?? typeof(DynamicProperties);
+                var property = DynamicProperty.FromName(data.GetPropertyValue<string>("Property"), ownerType, false);
+                return new PropertyValueContainment<TOwner, T>(property, data.GetPropertyValue<IContainment<T>>(nameof(Containment)));
+            }
+
+            public void FillProperties(IDeserializationData data, object item) => throw new NotSupportedException();
+        }
     }
 }
