@@ -77,7 +77,7 @@ namespace AlvoNor.Products.G7.G1.IAA
         /// <summary>
         /// Define the Data Activator object.
         /// </summary>
-        public new class Activator : LorsaRa.Products.HVAC.Components.Heater.Electric.Data.Activator
+        public new class Activator : LorsaRa.Products.HVAC.Components.Silencer.Data.Activator
         {
             #region IActivator members
 

@@ -38,7 +38,7 @@ namespace AlvoNor.Products.G7.G1.IAA
         /// <summary>
         /// Define specification activator
         /// </summary>
-        public new class Activator : LorsaRa.Products.HVAC.Components.Heater.Electric.Specification.Activator
+        public new class Activator : LorsaRa.Products.Specifications.ContextualSpecification.Activator
         {
             /// <summary>
             /// Creates this silencer specification, although the activator derives from the heater
