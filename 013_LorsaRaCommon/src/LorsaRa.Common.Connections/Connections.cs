@@ -99,7 +99,7 @@ namespace LorsaRa.Common.Connections
     /// <summary>
     /// A port with a limited number of incoming and outgoing connections.
     /// </summary>
-    public class ConnectionPort : NotifyPropertyChange, IConnectionPort
+    public class ConnectionPort : NotifyPropertyChange, IConnectionPort, IIdWritable<Guid>
     {
         private DynamicProperties _dp = new();
         private List<IConnection> _connections = new();
