@@ -1,9 +1,7 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Connections;
-using LorsaRa.Common.Entities;
 using LorsaRa.Common.MVVM;
-using LorsaRa.Logging;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
@@ -14,22 +12,12 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
-using LorsaRa.Products.HVAC.Components.AirFilters;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using LorsaRa.Products.HVAC.Components.Humidifier.Steam;
-using LorsaRa.Products.HVAC.Components.MultiLeafDamper;
-using LorsaRa.Products.HVAC.Components.PipeData;
-using LorsaRa.Products.HVAC.Components.RoundFan.Single;
-using LorsaRa.Products.HVAC.Components.RoundFan.Single.Axial;
-using LorsaRa.Products.HVAC.Components.RoundFan.Single.Radial;
-using LorsaRa.Products.HVAC.Components.RoundFan.Single.Radial.Backward;
 using LorsaRa.Products.HVAC.Units;
-using LorsaRa.Products.HVAC.Units.Air;
 using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.UniversalCompoundSpecificationData;
-using LorsaRa.Services.AlvoNor;
+using ConnectionData = LorsaRa.Products.Specifications.UniversalCompoundSpecificationData.ConnectionData;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
 using System;
@@ -37,6 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Spec = LorsaRa.Products.HVAC.Units.Universal.Specification;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core
 {

@@ -51,7 +51,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // isReadOnly = true keeps it whatever the metadata says.
             if (!isReadOnly)
             {
-                var propIsReadOnly = C.Metadata.IsReadOnly.GetValueForType(pm, ownerType, context);
+                bool? propIsReadOnly = C.Metadata.IsReadOnly.GetValueForType(pm, ownerType, context);
                 if (propIsReadOnly.HasValue)
                 {
                     isReadOnly |= propIsReadOnly.Value;
@@ -362,7 +362,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             return view;
         }
 
-        public static object FormatValue(object value, C.MetadataCollection metadata, object item, string context, CultureInfo culture = null)
+        public static object FormatValue(object value, C.MetadataCollection metadata, object item, string context = null, CultureInfo culture = null)
         {
             if (value is IFormattable formattable)
             {
@@ -387,7 +387,8 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             return FormatValue(value, metadata, item, context, CultureInfo.CurrentCulture);
         }
 
-        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context, bool appendQualityShortcut, CultureInfo culture = null)
+        /// <remarks>The framework's properties compute no formula values, so <paramref name="skipCalculateFormulaValue"/> changes nothing.</remarks>
+        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context = null, bool appendQualityShortcut = true, CultureInfo culture = null, bool skipCalculateFormulaValue = false)
         {
             // The indexer is called with a null second argument, and the value it returns goes
             // through the same formatting pipeline as FormatPropertyValue.
@@ -648,7 +649,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         {
             foreach (var p in properties)
             {
-                var type = p.ValueTypeSafe();
+                var type = p.ValueTypeSafe(null);
                 Func<DataTemplateInput, DataTemplate> factory;
                 if (PropertyControl.PropertyEditorTemplateFactories.TryGetValue(type, out factory))
                 {
@@ -731,7 +732,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                 return C.Metadata<object>.Condition.GetValue((p as IProperty).Metadata, null, null);
             });
 
-        private class PropertyToDataGridColumnCollection : A.Collections.TranslatingObservableCollection<IProperty, DataGridColumn>
+        private class PropertyToDataGridColumnCollection : C.Collections.TranslatingObservableCollection<IProperty, DataGridColumn>
         {
             private bool _isReadOnly;
             private bool _showConditionEditor;

@@ -213,9 +213,9 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
     /// <summary>
     /// Binds to a sibling path on the Item of the nearest enclosing PropertyControl, read-only.
     /// </summary>
-    public static Binding CreateOtherItemPropertyBinding(string path, IValueConverter? converter = null)
+    public static Binding CreateOtherItemPropertyBinding(string? path = null, IValueConverter? converter = null)
     {
-      return new Binding("Item." + path)
+      return new Binding(string.IsNullOrEmpty(path) ? "Item" : "Item." + path)
       {
         Mode = BindingMode.OneWay,
         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(PropertyControl), 1),
@@ -338,7 +338,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
           ValidationRule = validator;
 
           IsReadOnlyValueAccess = isValueReadOnly;
-          IsReadOnlyValue = LorsaRa.Common.Metadata.IsReadOnlyValue.GetValue(metadata, owner, context) ?? false;
+          IsReadOnlyValue = LorsaRa.Common.Metadata.IsReadOnlyValue.GetValue(metadata, owner, context);
 
           bool? isReadOnly = LorsaRa.Common.Metadata.IsReadOnly.GetValue(metadata, owner, context);
           // Metadata can only turn IsReadOnly on or set it while it is false; a control already

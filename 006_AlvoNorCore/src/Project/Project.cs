@@ -13,10 +13,12 @@ using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Core.Report;
+using ProductData = AlvoNor.Core.Report.ProductData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Project
 {
@@ -66,7 +68,7 @@ namespace AlvoNor.Core.Project
                 project.ReportSettings = (ReportSettingsData)data.GetPropertyValue("ReportSettings");
                 // A file without a Products entry yields null here, and the project then keeps its
                 // empty unit list.
-                IEnumerable<UnitData> units = data.GetPropertyValue("Products") as IEnumerable<UnitData>;
+                IEnumerable<UnitData> units = data.GetPropertyValue("Products", null) as IEnumerable<UnitData>;
                 if (units != null)
                 {
                     project.Products.Add(units);
@@ -490,7 +492,7 @@ namespace AlvoNor.Core.Project
 
             // A unit with a heater always starts in the winter context, whatever context is
             // current.
-            if (product.Specification is UnitWithHeater.Specification)
+            if (product.Specification is LorsaRa.Products.HVAC.Units.UnitWithHeater.Specification)
             {
                 defaultContext = AlvoNor.Core.Contexts.WinterContextId;
             }

@@ -10,7 +10,6 @@ using LorsaRa.Common.Connections;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.Properties;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Serialization;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
 using LorsaRa.Math;
@@ -19,14 +18,11 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.Serialization;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Physics.Noises;
-using LorsaRa.Physics.RangedValues;
-using LorsaRa.Physics.Thermodynamic;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical.Components.Actuator;
 using LorsaRa.Products.HVAC;
@@ -40,19 +36,15 @@ using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.UniversalCompoundSpecificationData;
+using static LorsaRa.Products.Specifications.UniversalCompoundSpecificationData;
 using AlvoNor.Core.Notifications;
-using AlvoNor.Core.PropertyDefinitions;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.Serialization;
 using AlvoNor.Products;
 using AlvoNor.Products.G3.EHR280;
 using AlvoNor.Products.G3.EHR280.RemoteControler;
 using AlvoNor.Products.G9.DIGIREG;
-using AlvoNor.Products.G9.DIGIREG.Export;
 using AlvoNor.Products.G9.Sensor.EDF;
 using AlvoNor.Products.G9.Sensor.General;
-using UnitDescription = AlvoNor.Core.Report.ProductData.UnitDescription;
 using RegulatorG9Specification = AlvoNor.Products.G9.DIGIREG.Specification;
 using RegulatorMiniSpecification = AlvoNor.Products.G9.MINIREG.Specification;
 using RegulatorCorrigoSpecification = AlvoNor.Products.G9.CORRIGO.Specification;
@@ -68,6 +60,7 @@ using WaterCoolerSpecification = LorsaRa.Products.HVAC.Components.Cooler.Water.S
 using FlangeConnectorSpecification = LorsaRa.Products.HVAC.Components.FlangeConnector.Specification;
 using DamperSpecification = LorsaRa.Products.HVAC.Components.Damper.Specification;
 using static AlvoNor.Products.Helper;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
 namespace AlvoNor.Core.Project
 {
@@ -203,7 +196,7 @@ namespace AlvoNor.Core.Project
                 {
                     // A missing info entry leaves info null, and the text then ends in an empty
                     // suffix after the dash.
-                    Helper.InfoDictionary.TryGetValue(placement.ToString(), out var info);
+                    Helper.InfoDictionary.TryGetValue(placement.ToString(), out object info);
                     return new[] { $"{AlvoNor.Products.Properties.Resources.RegulatorPlacement}: {placement} - {info}" };
                 }
 
@@ -563,9 +556,9 @@ namespace AlvoNor.Core.Project
             }
         }
 
-        public INoise WinterAmbienceNoise => GetAmbienceNoise(Contexts.WinterContextId);
+        public INoise WinterAmbienceNoise => GetAmbienceNoise(Core.Contexts.WinterContextId);
 
-        public INoise SummerAmbienceNoise => GetAmbienceNoise(Contexts.SummerContextId);
+        public INoise SummerAmbienceNoise => GetAmbienceNoise(Core.Contexts.SummerContextId);
 
         public INoise CasingNoise => AmbienceNoisePressure;
 

@@ -12,68 +12,35 @@ using LorsaRa.Common.Connections;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.Contexts;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Units;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.XML;
 using LorsaRa.Modelling;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.RotatingMachines.QFans;
-using LorsaRa.Products.Electrical.Connectors;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using LorsaRa.Products.HVAC.Components.Cabinet;
 using LorsaRa.Products.HVAC.Components.Damper;
-using LorsaRa.Products.HVAC.UserComponents;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
-using LorsaRa.Products.HVAC.Components.ElektricAirHeater;
-using LorsaRa.Products.HVAC.Components.Fans;
 using LorsaRa.Products.HVAC.Components.Filter;
-using LorsaRa.Products.HVAC.Components.HeatRecovery;
-using LorsaRa.Products.HVAC.Components.HeatRecovery.PlateExchanger1;
-using LorsaRa.Products.HVAC.Components.HeatRecovery.RotaryExchanger;
-using LorsaRa.Products.HVAC.Components.UnitController.Universal;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
-using LorsaRa.Products.HVAC.Components.HotGasHeater;
-using LorsaRa.Products.HVAC.Components.Humidifier.Steam;
-using LorsaRa.Products.HVAC.Components.Humidifier.Ultrasonic;
 using LorsaRa.Products.HVAC.Components.Cooler.Water;
-using LorsaRa.Products.HVAC.Components.InletOutlet;
 using LorsaRa.Products.HVAC.Components.Silencer;
-using LorsaRa.Products.HVAC.Components.SprinkledAirWasher;
 using LorsaRa.Products.HVAC.Components.WaterMixingValve;
-using LorsaRa.Products.HVAC.Components.Barometer.Specification;
-using LorsaRa.Products.HVAC.Components.BurnerBoiler;
-using LorsaRa.Products.HVAC.Components.RoofExtract;
 using LorsaRa.Products.HVAC.Units.Universal;
-using LorsaRa.Products.HVAC.Units.Universal.Data;
-using LorsaRa.Products.Towers;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Flows.Characteristics;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Connections;
-using LorsaRa.Physics.Mediums;
-using LorsaRa.Common.ObjectVersion.Update;
-using LorsaRa.Common.ObjectVersion.Update.XML;
-using LorsaRa.Products.Electrical.Connectors.CableSupport;
-using LorsaRa.Products.Electrical.Connectors.MultiGolan;
-using LorsaRa.Products.Electrical.Components.SoftStarter.TelemecaniqueATS01;
-using LorsaRa.Physics.Flows.Connections.SiphonWater;
-using LorsaRa.Physics.Mathematics.Amigo;
-using LorsaRa.Products.Electrical.Components.Cable;
 using Bugsnag;
 using AlvoNor.Products;
-using AlvoNor.Products.Description;
 using AlvoNor.Products.FANselect;
 using AlvoNor.Products.UU;
 using AlvoNor.Service.Common;
 using AlvoNor.Core;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.Report.Items;
-using AlvoNor.Core.Languages;
-using AlvoNor.Core.Languages.Services;
 using AlvoNor.Core.Notifications;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor.Core.Project
 {
@@ -329,7 +296,7 @@ namespace AlvoNor.Core.Project
 			}
 
 			// regenerate warnings first before we regenerate texts
-			this.WarningsService.RegenerateWarnings(this);
+			WarningsService.RegenerateWarnings(this);
 
 			// regenerate description
 			this.RegenerateDescription();

@@ -2,7 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.Components.GenericControlUnit;
 using LorsaRa.Products.HVAC.Components;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
@@ -13,6 +12,7 @@ using System.Linq;
 using LorsaRa.Common.Connections;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Events;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Report.ProductData
 {
