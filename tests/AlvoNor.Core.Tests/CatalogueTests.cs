@@ -69,16 +69,18 @@ namespace AlvoNor.Core.Tests
                 typeof(LorsaRa.Products.HVAC.Components.Heater.Electric.Specification), typeof(LorsaRa.Products.HVAC.Components.Heater.Water.Specification),
                 typeof(LorsaRa.Products.HVAC.Components.Silencer.Specification), typeof(LorsaRa.Products.HVAC.Components.FlangeConnector.Specification),
                 typeof(LorsaRa.Products.HVAC.Components.WaterMixingValve.Specification), typeof(LorsaRa.Products.Electrical.Components.Actuator.Specification),
-                typeof(LorsaRa.Products.HVAC.Components.Sensor.Thermal.Specification),
+                typeof(LorsaRa.Products.HVAC.Components.Sensor.Thermal.Specification), typeof(LorsaRa.Products.HVAC.Components.Recuperator.Specification),
             })
             {
                 Assert.True(free.Count(p => kind.IsInstanceOfType(p.Specification)) > 1, kind.FullName);
             }
             Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Damper.Specification),
                 p => Assert.Contains(p.Ports(), port => port.IsAirFlowPort()));
-            // the water coils are 006's DBCoils characteristics, stored under the name DataSource registers
+            // the water coils and plate exchangers are 006's DBCoils and Heatex characteristics, stored under the names DataSource registers
             Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Heater.Water.Specification),
                 p => Assert.IsType<DmbCoils.WaterHeatingCharacteristic>(((LorsaRa.Products.HVAC.Components.Heater.Water.Data)p.Specification.Data).Air.HeatingCharacteristic));
+            Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Recuperator.Specification),
+                p => Assert.IsType<Heatex.RecuperationCharacteristic>(((LorsaRa.Products.HVAC.Components.Recuperator.Data)p.Specification.Data).AirInlet.RecuperationCharacteristic));
         }
 
         [Fact]
