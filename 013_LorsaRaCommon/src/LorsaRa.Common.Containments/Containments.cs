@@ -339,24 +339,23 @@ namespace LorsaRa.Common.Containments
 
         public override string ToString() => Property.Name + " ∈ " + Containment;
 
-        /// <summary>Stores the property by its name and owner type, and the containment.</summary>
+        /// <summary>Stores the property by its name and owner type, as <see cref="DynamicProperties"/> does.</summary>
         public void Serialize(ISerializationData data)
         {
-            data.AddValueType(Property.Name, nameof(Property));
-            data.AddValueType(Property.OwnerType.AssemblyQualifiedName, nameof(Property.OwnerType));
-            data.Add(Containment, nameof(Containment));
+            data.Add(Property.Name, "Property");
+            data.Add(Property.OwnerType.ToString(), "OwnerType");
+            data.AddReferenceType(Containment, nameof(Containment));
         }
 
-        /// <summary>Builds a <see cref="PropertyValueContainment{TOwner, T}"/> back.</summary>
         public class Activator : IObjectActivator
         {
             public bool CanFillProperties => false;
 
             public object CreateObject(IDeserializationData data)
             {
-                var ownerType = Type.GetType(data.GetPropertyValue<string>(nameof(Property.OwnerType)), true);
-                return new PropertyValueContainment<TOwner, T>(DynamicProperty.FromName(data.GetPropertyValue<string>(nameof(Property)), ownerType),
-                                                               data.GetPropertyValue<IContainment<T>>(nameof(Containment)));
+                Type ownerType = XML.Helper.ResolveType(data.GetPropertyValue<string>("OwnerType", null)) ?? typeof(DynamicProperties);
+                var property = DynamicProperty.FromName(data.GetPropertyValue<string>("Property"), ownerType, false);
+                return new PropertyValueContainment<TOwner, T>(property, data.GetPropertyValue<IContainment<T>>(nameof(Containment)));
             }
 
             public void FillProperties(IDeserializationData data, object item) => throw new NotSupportedException();
