@@ -10,13 +10,9 @@ using System.Windows.Data;
 using System.Windows.Input;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Enumerations.Comparing;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.ComponentModel;
 using LorsaRa.Common.WPF;
-using LorsaRa.UI.WPF.BaseControls.PropertyDefinitions;
 using LorsaRa.UI.WPF.Colors;
-using LorsaRa.UI.WPF.Converters.Helper;
 using LorsaRa.UI.WPF.WeakEvent;
 using LorsaRa.UI.WPF.UserSettings;
 
@@ -428,7 +424,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             {
                 if (ValuePropertiesView != null)
                 {
-                    _focusedProperty = ValuePropertiesView.FirstOrDefault<IProperty>(null);
+                    _focusedProperty = LorsaRa.Common.Collections.Helper.FirstOrDefault<IProperty>(ValuePropertiesView, null);
                 }
                 else
                 {
@@ -522,10 +518,10 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             IProperty property = _tmpFirstProperty;
             if (ValuePropertiesView != null)
             {
-                property = ValuePropertiesView.FirstOrDefault<IProperty>(null);
+                property = LorsaRa.Common.Collections.Helper.FirstOrDefault<IProperty>(ValuePropertiesView, null);
                 if (!FocusOnPropertyName.IsNullOrEmpty())
                 {
-                    property = ValuePropertiesView.FirstOrDefault(property, p => p.Name == FocusOnPropertyName);
+                    property = ValuePropertiesView.OfType<IProperty>().FirstOrDefault(p => p.Name == FocusOnPropertyName, property);
                 }
             }
             FocusOnPropertyPresenterWithDelay(property);
