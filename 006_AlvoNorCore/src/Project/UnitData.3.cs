@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.Serializers;
-using AlvoNor.Core.Utils;
 using LorsaRa;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
@@ -18,18 +16,12 @@ using LorsaRa.Modelling;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Noises;
 using LorsaRa.Products;
-using LorsaRa.Products.Constructions.U.I;
-using LorsaRa.Products.Constructions.U.II;
-using LorsaRa.Products.Constructions.U.III;
-using LorsaRa.Products.HVAC.Blocks;
 using LorsaRa.Products.HVAC.Components.Cooler.Water;
 using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Components.Roof;
 using LorsaRa.Products.HVAC.Components.WaterMixingValve;
-using LorsaRa.Products.HVAC.System;
 using LorsaRa.Products.HVAC.Units.Universal;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Units;
 using AlvoNor.Products;
 using AlvoNor.Products.G3;
 using AlvoNor.Products.G3.DOMEO210FL;
@@ -41,7 +33,6 @@ using AlvoNor.Products.G9.CORRIGO;
 using AlvoNor.Products.G9.DIGIREG;
 using AlvoNor.Products.G9.MINIREG;
 using AlvoNor.Products.G9.Sensor.General;
-using Schematic = AlvoNor.Core.Report.ProductData.Schematic;
 
 namespace AlvoNor.Core.Project;
 
@@ -308,17 +299,17 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
             if (regulator != null)
             {
                 IEnumerable<IMultiCulture<INamedUri>> dataSheets = null;
-                if (regulator.Specification is DIGIREG.Specification)
+                if (regulator.Specification is AlvoNor.Products.G9.DIGIREG.Specification)
                 {
-                    dataSheets = (regulator.Specification as DIGIREG.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.DIGIREG.Specification).Data.ControlUnit.DataSheetUris();
                 }
-                else if (regulator.Specification is MINIREG.Specification)
+                else if (regulator.Specification is AlvoNor.Products.G9.MINIREG.Specification)
                 {
-                    dataSheets = (regulator.Specification as MINIREG.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.MINIREG.Specification).Data.ControlUnit.DataSheetUris();
                 }
-                else if (regulator.Specification is CORRIGO.Specification)
+                else if (regulator.Specification is AlvoNor.Products.G9.CORRIGO.Specification)
                 {
-                    dataSheets = (regulator.Specification as CORRIGO.Specification).Data.ControlUnit.DataSheetUris();
+                    dataSheets = (regulator.Specification as AlvoNor.Products.G9.CORRIGO.Specification).Data.ControlUnit.DataSheetUris();
                 }
 
                 if (dataSheets != null)
@@ -340,7 +331,7 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 
         // These units also contribute every .png data sheet of the unit itself, on top of any
         // regulator diagrams found above.
-        if (unitWithRegulator is DOMEO210FL.Specification or IDEO450.Specification or EHR325.Specification)
+        if (unitWithRegulator is AlvoNor.Products.G3.DOMEO210FL.Specification or AlvoNor.Products.G3.IDEO450.Specification or AlvoNor.Products.G3.EHR325.Specification)
         {
             var dataSheets = hvacUnit.DataSheetUris();
             if (dataSheets != null)
@@ -362,12 +353,12 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
                 }
             }
         }
-        else if (unitWithRegulator is EHR140.Specification)
+        else if (unitWithRegulator is AlvoNor.Products.G3.EHR140.Specification)
         {
             var dataSheets = hvacUnit.DataSheetUris();
             // The EHR140 scheme depends on the remote-controller setting: a remote unit takes
             // sheets ending "Scheme.png", otherwise "SchemeWired.png".
-            string fileEnd = (unitWithRegulator as EHR140.Specification).Data.UseRemoteControler
+            string fileEnd = (unitWithRegulator as AlvoNor.Products.G3.EHR140.Specification).Data.UseRemoteControler
                 ? "Scheme.png"
                 : "SchemeWired.png";
             if (dataSheets != null)
@@ -417,9 +408,9 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
         }
 
         IEnumerable<IMultiCulture<INamedUri>> dataSheets = null;
-        if (regulator.Specification is DIGIREG.Specification)
+        if (regulator.Specification is AlvoNor.Products.G9.DIGIREG.Specification)
         {
-            dataSheets = (regulator.Specification as DIGIREG.Specification)?.Data?.ControlUnit?.
+            dataSheets = (regulator.Specification as AlvoNor.Products.G9.DIGIREG.Specification)?.Data?.ControlUnit?.
                 DataSheetUris();
         }
 

@@ -263,6 +263,20 @@ namespace LorsaRa.Products
 
         public override string ToString() => Type?.Current ?? base.ToString();
 
+        /// <summary>
+        /// Orders products by their type (the catalogue model), then by number; 0 for the same
+        /// model, as 006 compares a candidate regulator with the one it replaces.
+        /// </summary>
+        public int CompareTo(Product other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+            int c = string.CompareOrdinal(Type?.Value, other.Type?.Value);
+            return c != 0 ? c : string.CompareOrdinal(Number, other.Number);
+        }
+
         #endregion
 
         #region Class ContentList
@@ -270,6 +284,8 @@ namespace LorsaRa.Products
         /// <summary>The components of a product with their quantities.</summary>
         public class ContentList : NotifyChangeList<IItemQuantity<Product, double>>
         {
+            /// <summary>Adds one piece of <paramref name="product"/>; nothing reads <paramref name="flag"/>, it is taken as callers pass it.</summary>
+            public void Add(Product product, bool flag) => Add(new ItemQuantity<Product, double>(product, 1));
         }
 
         #endregion

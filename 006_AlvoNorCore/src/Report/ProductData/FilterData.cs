@@ -1,6 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.DataTypes;
 using LorsaRa.Common.Events;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Physics.Flows.Connections;
@@ -13,6 +12,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using DesignProductHelper = AlvoNor.Products.Helper;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.Report.ProductData
 {

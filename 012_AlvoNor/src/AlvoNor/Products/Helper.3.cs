@@ -7,29 +7,14 @@ using LorsaRa.Modelling.Materials;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Viewing;
-using LorsaRa.Products.Attributes;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Data;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Math.LinearAlgebra.FloatingPoint;
 using LorsaRa.Math.LinearAlgebra.Geometry;
-using LorsaRa.Math.LinearAlgebra.Plane;
 using LorsaRa.Physics;
 using LorsaRa.Physics.Noises;
-using LorsaRa.Physics.Serializing;
 using LorsaRa.Products;
-using LorsaRa.Products.Common;
-using LorsaRa.Products.Grouping;
-using LorsaRa.Products.Termination;
-using LorsaRa.Products.Serializing;
-using LorsaRa.Products.Rules;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Specifications.Common;
-using Counterflow.Core;
-using Counterflow.Core.Definition;
-using Counterflow.Core.Definition.CF;
-using AlvoNor.Products.Enables;
 
 namespace AlvoNor.Products
 {
@@ -102,7 +87,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(InletBranchLinePointsProperty);
 		}
 
-		public static void SetInletBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> inletBranchLinePoints)
+		public static void SetInletBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] inletBranchLinePoints)
 		{
 			sceneNode.SetValue(InletBranchLinePointsProperty, inletBranchLinePoints);
 		}
@@ -112,7 +97,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(OutletBranchLinePointsProperty);
 		}
 
-		public static void SetOutletBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> outletBranchLinePoints)
+		public static void SetOutletBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] outletBranchLinePoints)
 		{
 			sceneNode.SetValue(OutletBranchLinePointsProperty, outletBranchLinePoints);
 		}
@@ -122,7 +107,7 @@ namespace AlvoNor.Products
 			return sceneNode.Value<IList<Vector3>>(CirculationBranchLinePointsProperty);
 		}
 
-		public static void SetCirculationBranchLinePoints(this ISceneNode<Vector3> sceneNode, IList<Vector3> branchLinePoints)
+		public static void SetCirculationBranchLinePoints(this ISceneNode<Vector3> sceneNode, params Vector3[] branchLinePoints)
 		{
 			sceneNode.SetValue(CirculationBranchLinePointsProperty, branchLinePoints);
 		}

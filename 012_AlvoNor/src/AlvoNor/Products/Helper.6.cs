@@ -31,13 +31,8 @@ using LorsaRa.Products.HVAC.Components.Heater.Water;
 using LorsaRa.Products.HVAC.Units;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Require;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
-using AlvoNor.Products.G111;
-using AlvoNor.Products.G5.Compact2;
-using AlvoNor.Products.G5.Drainage;
-using AlvoNor.Products.G5.Swing2;
 using AlvoNor.Products.G9.Universal;
 using System;
 using System.Collections.Generic;
@@ -55,6 +50,9 @@ using Recuperator = LorsaRa.Products.HVAC.Units.Recuperator;
 using Units = LorsaRa.Products.HVAC.Units;
 using Universal = AlvoNor.Products.G9.Universal;
 using DimensionData3ModelingHelper = LorsaRa.Modelling.Dimensions.D3.Helper;
+using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+using BoundingBox = LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox;
 
 namespace AlvoNor.Products
 {
@@ -509,7 +507,7 @@ namespace AlvoNor.Products
                 (parent.Specification as UniversalCompoundSpecification).RemoveComponent(waterMixingValve);
         }
 
-        public static IBoundingBox<Vector3> MainBoxBoundingBox(ISceneNode<Vector3> node, bool includeFeets)
+        public static IBoundingBox<Vector3> MainBoxBoundingBox(ISceneNode<Vector3> node, bool includeFeets = false)
         {
             if (node == null)
                 return null;

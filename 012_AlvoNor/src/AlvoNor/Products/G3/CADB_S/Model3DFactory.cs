@@ -2,18 +2,13 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Modelling.Scene.Color;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Units;
-using AlvoNor.Products.Common;
-using AlvoNor.Products.G3.Common;
 using AlvoNor.Service.Common;
-using ERI.CounterFlow.Core;
 using System;
 using System.Collections.Generic;
 
@@ -89,7 +84,6 @@ namespace AlvoNor.Products.G3.CADB_S
 
             var baseNode = new GroupNode { };
             
-            string baseClassSceneNodeKey = Helper.BaseClassSceneNodeKey;
             var shapeDes = data.ShapeDescription;
             IdSceneNode<Vector3> inletOutputNode = null;
             IdSceneNode<Vector3> inletInputNode = null;
@@ -242,9 +236,9 @@ namespace AlvoNor.Products.G3.CADB_S
         private IEnumerable<ISceneNode<Vector3>> CreateHorizontalFeetNodes(Specification specification, double depth, double width, double height)
         {
             var feetGeometry = Products.Helper.CreateFeetGeometry2(
-                laenge: 0.14,
-                thickness: 0.005,
-                height: 0.050);
+                feetWidth: 0.14,
+                plateWidth: 0.005,
+                feetHeight: 0.050);
 
             var inletOutputfeetNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(feetGeometry, null);
             inletOutputfeetNode.Transform(MatrixD3.Translation(new Vector3(width / -2.0, height / -2.0, depth / -2.0)));

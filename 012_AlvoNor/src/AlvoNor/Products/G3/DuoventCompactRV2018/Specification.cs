@@ -28,12 +28,10 @@ using AlvoNor.Products.G3.DuoventCompactRV2018.Roof;
 using AlvoNor.Products.G9.Universal;
 using AlvoNor.Products.Properties;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Data.Specifications;
 using Spec = LorsaRa.Products.HVAC.Components.Recuperator.Specification;
 using LorsaRa.Common.Specifications;
 using System;
 using ISpecificationOld = LorsaRa.Products.Specifications.ISpecification;
-using IProductGenerator = LorsaRa.Products.Specifications.IProductGenerator;
 
 namespace AlvoNor.Products.G3.DuoventCompactRV2018
 {
@@ -573,6 +571,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             get { return _AvailableUnitDesigns; }
         }
 
+        /// <summary>The unit design, as Helper.UnitDesignProperty holds it.</summary>
+        public UnitDesign UnitDesign => this.Value<UnitDesign>(Helper.UnitDesignProperty);
+
         public CameraView DelineationView => CameraView.FrontView;
         public CameraView ElevationView => CameraView.LeftView;
         public CameraView FloorPlanView => CameraView.TopView;
@@ -885,8 +886,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             {
                 // Registers the recuperator characteristic with both flag values, so changes to it
                 // are tracked in both modes.
-                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
-                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, nameof(RecuperatorCharacteristic));
+                RegisterSubChange(false, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
+                RegisterSubChange(true, recuperatorData.RecuperationCharacteristic, "RecuperatorCharacteristic");
             }
 
             return true;
@@ -1212,7 +1213,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
                 // The roof key only distinguishes "heater and cooler" from the rest. A single
                 // heater or a single cooler counts the same as none.
                 var key = new RoofWeightKey(UnitSize, heaterConfig == HeaterConfig.HeaterAndCooler, hasAirMixOrCirc);
-                if (roof.RoofType == RoofType.RoofpackA)
+                if (roof.RoofType == RoofType.A)
                 {
                     // The indexer throws if the size is missing from the roof tables. All six
                     // sizes are filled in InitRoofWeights.

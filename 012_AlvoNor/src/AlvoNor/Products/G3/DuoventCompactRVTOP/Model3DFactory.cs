@@ -7,7 +7,6 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
     using LorsaRa.Math.LinearAlgebra.Geometry.D2;
     using LorsaRa.Math.LinearAlgebra.Geometry.D3;
     using LorsaRa.Modelling.Dimensions;
-    using LorsaRa.Modelling.Interactives;
     using LorsaRa.Modelling.Scene.Materials;
     using LorsaRa.Modelling.Scene.Nodes;
     using LorsaRa.Modelling.Scene.Nodes.D3;
@@ -21,6 +20,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
     using AlvoNor.Products.G3.DuoventCompactDVTop2018.Heater.Water;
 
     using Helper = AlvoNor.Products.Helper;
+    using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
+    using Rectangle = LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle;
 
     /// <summary>
     /// Creates Model3D for DuoventR type of air handling unit.
@@ -597,9 +598,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 
             Vector3[] directions = null;
             Vector3 offsetDirection;
-            // Combined construction offers six leader directions, some of them along X, and shifts
+            // Vertical (combined) construction offers six leader directions, some of them along X, and shifts
             // the anchor along E1. Other constructions use four directions and shift along E2.
-            if (specification.Construction == TypeOfConstruction.Combined)
+            if (specification.Construction == Construction.Vertical)
             {
                 directions = new[]
                 {

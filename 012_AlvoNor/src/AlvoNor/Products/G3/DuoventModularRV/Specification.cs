@@ -32,10 +32,11 @@ using AlvoNor.Products.G3.DuoventModularRV.Recuperator;
 using AlvoNor.Products.G3.DuoventModularRV.Roof;
 using AlvoNor.Products.G9.DIGIREG;
 using LorsaRa.Products.HVAC.Components.Heater;
-using LorsaRa.Common.Compare;
 using System.Linq.Expressions;
 using LorsaRa.Products.HVAC.Components.DirectEvaporator;
 using AlvoNor.Products.G9.Universal;
+using static LorsaRa.Common.PropertyDefinitions.Helper;
+using static AlvoNor.Products.Helper;
 
 
 namespace AlvoNor.Products.G3.DuoventModularRV

@@ -5,7 +5,6 @@ using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Styles;
 
 namespace AlvoNor.Products.G3.EHR280;
 
@@ -39,9 +38,9 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
         Helper.AddPortsDimensionsData(
             list,
             ports,
-            valueDelegate: Helper.ValueDelegate,
+            rectangleValueDelegate: Helper.ValueDelegate,
             ellipseValueDelegate: Helper.EllipseValueDelegate,
-            distanceValueDelegate: Helper.ValueDelegate);
+            anchorValueDelegate: Helper.ValueDelegate);
 
         if (((Specification)Specification).Orientation==Orientation.Left)
         {

@@ -2,8 +2,6 @@ using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI.Derived;
-using LorsaRa.Common.Qualities.Units;
 using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Products;
@@ -18,6 +16,8 @@ using LorsaRa.Physics.Flows.Characteristics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static LorsaRa.Common.Qualities.SI.Derived;
+using static LorsaRa.Common.Qualities.Units;
 
 
 namespace AlvoNor.Products.G7.G1.ESU

@@ -2,55 +2,31 @@ using System;
 using System.Linq;
 
 using LorsaRa.Data;
-using LorsaRa.Common.Modelling;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Modelling.DisplaySwitching;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products.Specifications;
-using LorsaRa.Products.Duct;
 using LorsaRa.Common;
 using LorsaRa.Common.XML;
-using LorsaRa.Common.Configuration;
 using LorsaRa.Common.Contexts;
-using LorsaRa.Common.Drawing;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
-using LorsaRa.Common.Comparer.Partial;
 using LorsaRa.Physics;
 using LorsaRa.Common.Connections;
-using LorsaRa.Data.Localization;
-using LorsaRa.Data.Offers;
-using LorsaRa.Modelling.BoundingBoxes;
-using LorsaRa.Modelling.BoundingBoxes.Providers;
 using LorsaRa.Modelling.Dimensions;
-using LorsaRa.Modelling.Scene.Dimensions;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
 using LorsaRa.Products.HVAC.Components;
 using LorsaRa.Products.HVAC.Components.Silencer;
-using static LorsaRa.Products.HVAC.Components.Duct.Specification;
-using Points = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Points;
-using Lines = LorsaRa.Modelling.Scene.Dimensions.ILinearHorizontalDimensionData.Lines;
 using static LorsaRa.Products.Helper;
-using LorsaRa.Common.Comparer.Types;
-using LorsaRa.Products.Specifications.Strategies;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.Comparer;
-using LorsaRa.Common.Filters;
-using LorsaRa.Common.Comparer.Partial.Compositions;
 using LorsaRa.Products.Regulators;
 using LorsaRa.Products.Connections;
-using LorsaRa.Common.IO;
 using LorsaRa.Products.HVAC;
-using LorsaRa.Products.Duct.Components.Silencer;
-using LorsaRa.Products.HVAC.Components.Duct;
-using ERI.Counterflow.Core;
 using LorsaRa.Products.HVAC.Components.Heater.Electric;
-using LorsaRa.Products.Modelling;
 
 namespace AlvoNor.Products.G7.G1.IBE
 {
@@ -151,7 +127,7 @@ namespace AlvoNor.Products.G7.G1.IBE
             // than 7 characters, or a non-numeric code, throws.
             int type = int.Parse(hier.Substring(4, 3));
             // Power is converted from W to kW, so 22500 W becomes 22.5.
-            double pb = InputPower(product) / 1000.0;
+            double pb = product.InputPower() / 1000.0;
             // The power checks use exact double equality, so the power must match the listed kW
             // exactly. Any other power falls through to the last value of its size.
             switch (type)

@@ -1,9 +1,7 @@
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
-using LorsaRa.Data.Helpers;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra.Geometry.D3;
-using LorsaRa.Math.LinearAlgebra.Operators;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 
 namespace LorsaRa.Products.HVAC.Components.Filter
@@ -21,6 +19,13 @@ namespace LorsaRa.Products.HVAC.Components.Filter
     M6,    
     F7,
     F8,
-    F9
+    F9,
+    G1G2,
+    G3G4,
+    Gm,
+    Gs,
+    Fm,
+    Fs,
+    F5 = M5
   }
 }

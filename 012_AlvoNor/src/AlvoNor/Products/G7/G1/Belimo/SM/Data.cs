@@ -1,8 +1,4 @@
 using LorsaRa.Common;
-using LorsaRa.Common.Drawing;
-using LorsaRa.Common.IO;
-using LorsaRa.Common.Localization;
-using LorsaRa.Common.Modeling.D3;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.XML;
 using LorsaRa.Data;
@@ -16,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Ellipse = LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse;
 
 namespace AlvoNor.Products.G7.G1.Belimo.SM
 {
