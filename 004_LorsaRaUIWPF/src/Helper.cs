@@ -95,12 +95,18 @@ namespace LorsaRa.UI.WPF
         }
 
         /// <summary>Adds the template for values of each of <paramref name="types"/> in <paramref name="context"/>.</summary>
-        public static void Add(this ResourceDictionary resources, DataTemplate template, object context, IEnumerable<Type> types)
+        public static void Add(this ResourceDictionary resources, DataTemplate template, object context, params Type[] types)
         {
             foreach (var type in types)
             {
                 Add(resources, template, context, type);
             }
+        }
+
+        /// <summary>Adds the template of <typeparamref name="TData"/> values, shown by a <typeparamref name="TControl"/> whose <paramref name="property"/> binds <paramref name="path"/>.</summary>
+        public static void AddTemplate<TData, TControl>(this ResourceDictionary resources, DependencyProperty property, string path = "") where TControl : FrameworkElement
+        {
+            Add(resources, CreateTemplate<TData, TControl>(property, path));
         }
 
         /// <summary>The data template of the application's resources under <c>ComponentResourceKey(type, key)</c>, or null.</summary>
