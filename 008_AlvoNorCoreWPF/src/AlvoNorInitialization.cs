@@ -7,7 +7,7 @@ using LorsaRa.Common.Factories;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI;
+using static LorsaRa.Common.Qualities.SI;
 using LorsaRa.Common.ServerTools;
 using LorsaRa.Common.UserSettings;
 using LorsaRa.Common.WPF;

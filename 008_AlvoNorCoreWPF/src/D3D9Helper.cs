@@ -16,9 +16,7 @@ using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlvoNor.Core.WPF.UI.UserControls.D3;
 using System.Windows;
-using ProductSchemaControl;
 using AlvoNor.Core;
 
 namespace AlvoNor.Core.WPF

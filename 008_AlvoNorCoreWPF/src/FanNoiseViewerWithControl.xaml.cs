@@ -1,5 +1,4 @@
 using LorsaRa.Physics.Noises;
-using LorsaRa.UI.WPF.Controls;
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;

@@ -12,23 +12,16 @@ using LorsaRa.UI.WPF.MVVM;
 using LorsaRa.UI.WPF;
 using AlvoNor.Core.Properties;
 using LorsaRa.Modelling.WPF;
-using LorsaRa.UI.WPF.Dialogs;
 using LorsaRa.Common.UserSettings;
 using System.Windows.Threading;
-using AlvoNor.Core.WPF.UserInputViewModels;
 using LorsaRa.Modelling;
 using LorsaRa.Physics.Noises;
-using LorsaRa.Common.Collections.Algorithms;
-using LorsaRa.Modelling.Helpers;
 using System.Windows.Markup;
 using LorsaRa.Math;
 using AlvoNor.Core.Project;
 using LorsaRa.UI.WPF.PropertyDefinitions;
 using System.Linq.Expressions;
-using LorsaRa.Modelling.Electrical.Visualization;
 using AlvoNor.Service.Common;
-using LorsaRa.Common.Helpers;
-using AlvoNor.Core.CalculationsVerification;
 using AlvoNor.Core.PostUpdateViewModels;
 
 namespace AlvoNor.Core.WPF

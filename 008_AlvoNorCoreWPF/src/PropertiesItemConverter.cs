@@ -1,7 +1,6 @@
 using LorsaRa.Products;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.WPF.UnitsEditatorSchematic;
 using System;
 using System.Windows.Data;
 using System.Globalization;

@@ -6,7 +6,6 @@ using LorsaRa.Modelling.WPF.Scene;
 using System.Windows;
 using System.Windows.Data;
 using LorsaRa.UI.WPF.PropertyDefinitions;
-using ProductSchemaControl;
 using LorsaRa.Common;
 using LorsaRa.Physics.Flows;
 using AlvoNor.Core.Project;

@@ -1,7 +1,6 @@
 using LorsaRa.Math;
 using LorsaRa.UI.WPF;
 using LorsaRa.UI.WPF.PropertyDefinitions;
-using AlvoNor.Core.WPF.MBE;
 using AlvoNor.Core.WPF.Project;
 using AlvoNor.Service.Common;
 using System.Windows;

@@ -1,7 +1,6 @@
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Units;
-using AlvoNor.Core.Helpers;
 using AlvoNor.Products;
 using System;
 using System.Windows.Data;

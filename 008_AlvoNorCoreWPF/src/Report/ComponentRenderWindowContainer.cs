@@ -9,23 +9,9 @@ using LorsaRa.Modelling.Sharpdx;
 using LorsaRa.Modelling.WPF.Reports;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.WPF.SceneProviders;
 using AlvoNor.Products;
-using AlvoNor.Products.G6.MARPOL;
 using AlvoNor.Products.G9.DIGIREG;
-using AlvoNor.Products.G9.EWPVKG;
 using AlvoNor.Products.G9.MINIREG;
-using AlvoNor.Products.G9.MIRPS;
-using AlvoNor.Products.G9.MITOSA;
-using AlvoNor.Products.G9.MITOSD;
-using AlvoNor.Products.G9.MMOX;
-using AlvoNor.Products.G9.PUAH;
-using AlvoNor.Products.G9.RSD.NormaValves;
-using AlvoNor.Products.G9.RSD.RegulationValves;
-using AlvoNor.Products.G9.RSD1G0.NormaValves;
-using AlvoNor.Products.G9.RSDG9.CompletedValves;
-using AlvoNor.Products.G9.RSDG9.NormaValves;
-using AlvoNor.Products.G9.RSDG9.RegulationValves;
 
 
 namespace AlvoNor.Core.WPF.Report;

@@ -1,7 +1,6 @@
 using System.Windows;
 
 using LorsaRa.Common;
-using LorsaRa.Common.Access;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Modelling.Sharpdx;

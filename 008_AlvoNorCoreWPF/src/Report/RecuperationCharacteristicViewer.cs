@@ -1,6 +1,5 @@
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Qualities.SI.Derived;
-using LorsaRa.Math.Interpolations;
+using static LorsaRa.Common.Qualities.SI.Derived;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.WPF;
 using LorsaRa.Physics.Flows;

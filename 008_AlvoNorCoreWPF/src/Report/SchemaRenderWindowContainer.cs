@@ -1,6 +1,4 @@
 using AlvoNor.Core.Project;
-using AlvoNor.Products.Schema;
-using AlvoNor.Products.UnitParts;
 using System.Windows;
 
 namespace AlvoNor.Core.WPF.Report

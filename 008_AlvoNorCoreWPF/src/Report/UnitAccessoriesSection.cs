@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Documents;
 using LorsaRa.Common.Collections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.General;
 using LorsaRa.Products.HVAC;
 using LorsaRa.UI.WPF.Reports;
 using AlvoNor.Core.Project;

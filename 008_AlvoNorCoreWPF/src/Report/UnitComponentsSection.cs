@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.General;
 using LorsaRa.Products.HVAC;
 using LorsaRa.UI.WPF.Reports;
 using AlvoNor.Core.Project;

@@ -1,4 +1,3 @@
-using AlvoNor.Core.WPF.View;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
 using System.Windows.Documents;

@@ -1,11 +1,9 @@
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.WPF.Reports;
 using AlvoNor.Core.Project;
-using AlvoNor.Core.WPF.View;
 using AlvoNor.Products;
 using System.Linq;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Appearances;
 using System.Windows.Threading;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.Geometry;
