@@ -84,9 +84,8 @@ namespace AlvoNor.Core.WPF
             propertyTable.SelectedItem = selectedItem;
 
             if (
-                pageTwoData.PageOneData.UnitCategory == Core.Project.Wizards.Category.RecuperatorUnit ||
-                pageTwoData.PageOneData.UnitCategory == Core.Project.Wizards.Category.InletUnit ||
-                pageTwoData.PageOneData.UnitCategory == Core.Project.Wizards.Category.OutletUnit
+                pageTwoData.PageOneData.UnitCategory == Core.Project.Wizards.Category.RecuperationUnit ||
+                pageTwoData.PageOneData.UnitCategory == Core.Project.Wizards.Category.InletUnit
             )
             {
                 // Row colouring applies only to these three unit categories; other categories keep

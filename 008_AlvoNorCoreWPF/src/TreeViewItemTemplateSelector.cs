@@ -28,6 +28,7 @@ using AlvoNor.Products.G9.CORRIGO;
 using AlvoNor.Products.G9.DIGIREG;
 using AlvoNor.Products.G9.MINIREG;
 using AlvoNor.Products.G9.Sensor;
+using Type = System.Type;
 
 namespace AlvoNor.Core.WPF
 {

@@ -213,7 +213,7 @@ namespace AlvoNor.Core.WPF
 
 			// The LastChildFill default of DockPanel does not stretch the InfoControl, because its
 			// HorizontalAlignment is set to Right.
-			var dataTemplate = Helper.CreateTemplate<DockPanel>(FrameworkElement.DataContextProperty);
+			var dataTemplate = LorsaRa.UI.WPF.Helper.CreateTemplate<DockPanel>(FrameworkElement.DataContextProperty);
 			dataTemplate.VisualTree.SetValue(FrameworkElement.HorizontalAlignmentProperty, System.Windows.HorizontalAlignment.Stretch);
 			dataTemplate.VisualTree.AppendChild(textElement);
 			dataTemplate.VisualTree.AppendChild(infoControlElement);
@@ -223,7 +223,7 @@ namespace AlvoNor.Core.WPF
 
 		public static DataTemplate CreateFanRegulationTemplate(LorsaRa.Products.HVAC.Components.Fan.Specification specification)
 		{
-			var template = Helper.CreateTemplate<ComboBox>(ComboBox.SelectedItemProperty,
+			var template = LorsaRa.UI.WPF.Helper.CreateTemplate<ComboBox>(ComboBox.SelectedItemProperty,
 				ValueControl.CreateAssigningEditorBinding());
 			// ItemsSource is bound with the specification as an explicit Source, not the
 			// DataContext. The combo lists that specification's regulator ValidStates, whatever
@@ -239,7 +239,7 @@ namespace AlvoNor.Core.WPF
 		/// </summary>
 		public static double GetWizardWidth(UIElement control, double maxWidth = 1300)
 		{
-			var bounds = Helper.GetScreenBounds(Helper.FindParent<Window>(control));
+			var bounds = LorsaRa.UI.WPF.Helper.GetScreenBounds(LorsaRa.UI.WPF.Helper.FindParent<Window>(control));
 			var screenWidth = bounds.Width;
 			var width = 0.95 * screenWidth;
 			return width > maxWidth ? maxWidth : width;
@@ -283,7 +283,7 @@ namespace AlvoNor.Core.WPF
 			// This restores the close handlers that OnReportViewerLoaded turned off, and hands
 			// focus back to the current project. The next line removes the closing interceptor, so
 			// the main window can close normally again.
-			Helper.RegisterCloseHandlers(true, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
+			LorsaRa.UI.WPF.Helper.RegisterCloseHandlers(true, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
 			(AppInitialization.Instance.ProjectsViewModel.CurrentProjectViewModel as ProjectViewModel)?.Focus();
 			System.Windows.Application.Current.MainWindow.Closing -= OnWindowClosing;
 		}
@@ -297,7 +297,7 @@ namespace AlvoNor.Core.WPF
 			viewHost.Focus();
 			// While the report viewer is loaded, the normal close handlers are unregistered, and
 			// main-window Closing is routed to OnWindowClosing instead.
-			Helper.RegisterCloseHandlers(false, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
+			LorsaRa.UI.WPF.Helper.RegisterCloseHandlers(false, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
 			System.Windows.Application.Current.MainWindow.Closing += OnWindowClosing;
 		}
 

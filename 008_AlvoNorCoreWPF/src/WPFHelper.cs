@@ -28,7 +28,7 @@ namespace AlvoNor.Core.WPF
             {
                 if (_hxDiagramButtonTemplate == null && Application.Current != null)
                 {
-                    _hxDiagramButtonTemplate = Helper.CreateTemplate<HxDiagramViewerPopupButton>(
+                    _hxDiagramButtonTemplate = LorsaRa.UI.WPF.Helper.CreateTemplate<HxDiagramViewerPopupButton>(
                         FrameworkElement.DataContextProperty,
                         "");
                 }
@@ -45,7 +45,7 @@ namespace AlvoNor.Core.WPF
                 // Unlike HxDiagramTemplate, this build does not wait for an Application.
                 if (_unitHxDiagramButtonTemplate == null)
                 {
-                    _unitHxDiagramButtonTemplate = Helper.CreateTemplate<UnitHxDiagramViewerPopupButton>(
+                    _unitHxDiagramButtonTemplate = LorsaRa.UI.WPF.Helper.CreateTemplate<UnitHxDiagramViewerPopupButton>(
                         FrameworkElement.DataContextProperty,
                         "");
                     // Tag is bound as well as DataContext, so the unit button receives the other

@@ -25,6 +25,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
+using ReportViewViewModel = AlvoNor.Core.WPF.Report.ReportViewViewModel;
 
 namespace AlvoNor.Core.WPF.Project
 {

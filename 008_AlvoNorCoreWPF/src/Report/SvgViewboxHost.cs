@@ -9,7 +9,6 @@ using LorsaRa.UI.WPF.Reports;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Flow-document block that holds one scaled drawing; the viewer is only built once the document

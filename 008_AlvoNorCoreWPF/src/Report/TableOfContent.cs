@@ -8,7 +8,6 @@ using LorsaRa.UI.WPF.Reports;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Table of contents whose rows are rebuilt whenever its placeholder row is attached to a page,
@@ -131,12 +130,12 @@ namespace AlvoNor.Core.WPF.Report
     private void Regenerate()
     {
       // Falls back to the current report when none is bound.
-      Report report = Report ?? Report.Current;
+      Report report = Report ?? Report.Current as Report;
 
       if (report?.Template == null)
         return;
 
-      Project.Project project = (report.DataContext as LorsaRa.Common.Documents.Document<Project.Project>)?.Data;
+      Core.Project.Project project = (report.DataContext as LorsaRa.Common.Documents.Document<Core.Project.Project>)?.Data;
 
       if (project == null)
         return;
@@ -147,7 +146,7 @@ namespace AlvoNor.Core.WPF.Report
 
       int unitCount = project.NonEmptyUnits.Count();
 
-      Project.UnitData lastUnitData = null;
+      Core.Project.UnitData lastUnitData = null;
 
       // Entries belonging to a unit are indented by 20 only when the project has more than one
       // non-empty unit, because only then are unit heading rows added.

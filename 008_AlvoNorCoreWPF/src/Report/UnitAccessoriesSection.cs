@@ -11,7 +11,6 @@ using AlvoNor.Core.Project;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Lists the components and flange connectors of one unit with counts, followed by its sensor

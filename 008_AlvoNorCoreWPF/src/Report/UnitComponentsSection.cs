@@ -13,7 +13,6 @@ using AlvoNor.Core.Project;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Lists the unit, its parts and optional condensation units and mixing valves, with starred

@@ -16,7 +16,7 @@ namespace AlvoNor.Core.WPF.Report
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Project.Project project = value as Project.Project;
+            Core.Project.Project project = value as Core.Project.Project;
 
             // A non-project value gives null rather than an empty list.
             if (project == null)
