@@ -675,10 +675,10 @@ namespace AlvoNor.Core.WPF
             infoDictionary[AlvoNor.Products.RegulationMainSystem.ModbusRtuWithControler.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_ModbusRTUWithControler_Description;
             infoDictionary[AlvoNor.Products.RegulationMainSystem.ETHERNET.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_Ethernet_Description;
             infoDictionary[AlvoNor.Products.RegulationMainSystem.BACnet.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_BACnet_Description;
-            infoDictionary[AlvoNor.Products.AirQualitySensor.CO2.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirQualitySensor.VOC.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirHumiditySensor.RH.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirHumiditySensor.RHGS.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirQualitySensor.Analog.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirQualitySensor.Digital.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirHumiditySensor.Analog.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirHumiditySensor.Digital.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
             infoDictionary["Versions"] = DeploymentManager.Instance.AvailableVersions;
         }
 

@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using AlvoNor.Core;
+using static AlvoNor.Core.WPF.ProductSchemaControl;
 
 namespace AlvoNor.Core.WPF
 {

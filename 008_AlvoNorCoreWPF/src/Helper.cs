@@ -26,6 +26,7 @@ namespace AlvoNor.Core.WPF
     using Core.Report;
     using Core.WPF.Report;
     using AlvoNor.Products;
+    using static Core.Project.UnitData;
     using Colors = LorsaRa.Common.Colors.Colors;
     using Point = System.Windows.Point;
     using Product = LorsaRa.Products.Product;

@@ -6,6 +6,7 @@ using LorsaRa.Modelling.WPF.Scene;
 using System.Windows;
 using System.Windows.Data;
 using LorsaRa.UI.WPF.PropertyDefinitions;
+using static AlvoNor.Core.WPF.ProductSchemaControl;
 using LorsaRa.Common;
 using LorsaRa.Physics.Flows;
 using AlvoNor.Core.Project;

@@ -18,6 +18,7 @@ using System.ComponentModel;
 using System.Linq;
 using SharpDX;
 using MAS = LorsaRa.Math.LinearAlgebra;
+using ISpecification = LorsaRa.Products.Specifications.ISpecification;
 
 namespace AlvoNor {
     /// <summary>

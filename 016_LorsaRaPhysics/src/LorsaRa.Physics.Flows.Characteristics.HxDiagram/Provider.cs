@@ -21,7 +21,7 @@ namespace LorsaRa.Physics.Flows.Characteristics.HxDiagram
 
         #region Properties
 
-        public static Provider Instance => _instance;
+        public static Provider Instance { get; set; } = _instance;
 
         public IEnumerable<IHxDiagram> Diagrams { get; set; }
 

@@ -454,7 +454,7 @@ namespace AlvoNor.Products
 			return new CurveMaterial<Vector3>(1.0, new ColorBrush(color), null, SurfaceMeshParametes);
 		}
 
-		public static CameraView DelineationView(ISpecification specification)
+		public static CameraView DelineationView(LorsaRa.Products.Specifications.ISpecification specification)
 		{
 			// Specifications that carry their own camera views override the defaults; any other
 			// specification, including one without that interface, gets a fixed view.
@@ -467,7 +467,7 @@ namespace AlvoNor.Products
 			return CameraView.FrontView;
 		}
 
-		public static CameraView ElevationView(ISpecification specification)
+		public static CameraView ElevationView(LorsaRa.Products.Specifications.ISpecification specification)
 		{
 			if (specification is ISpecificationWithCameraViews)
 			{
@@ -478,7 +478,7 @@ namespace AlvoNor.Products
 			return CameraView.LeftView;
 		}
 
-		public static CameraView FloorPlanView(ISpecification specification)
+		public static CameraView FloorPlanView(LorsaRa.Products.Specifications.ISpecification specification)
 		{
 			if (specification is ISpecificationWithCameraViews)
 			{
@@ -489,7 +489,7 @@ namespace AlvoNor.Products
 			return CameraView.TopView;
 		}
 
-		public static CameraView ManipulationSpaceView(ISpecification specification)
+		public static CameraView ManipulationSpaceView(LorsaRa.Products.Specifications.ISpecification specification)
 		{
 			if (specification is ISpecificationWithCameraViews)
 			{
