@@ -552,7 +552,7 @@ namespace AlvoNor.Core.WPF
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
       // Only these three recuperator configurations are offered for this model, even though the
       // converter covers the whole enum.
-      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventCompactRV2018.Recuperator.Configuration[] { Products.G3.DuoventCompactRV2018.Recuperator.Configuration.A6Horizontal, Products.G3.DuoventCompactRV2018.Recuperator.Configuration.A6Vertical, Products.G3.DuoventCompactRV2018.Recuperator.Configuration.B6Vertical });
+      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventCompactRV2018.Recuperator.Configuration[] { Products.G3.DuoventCompactRV2018.Recuperator.Configuration.Thermal, Products.G3.DuoventCompactRV2018.Recuperator.Configuration.Enthalpic, Products.G3.DuoventCompactRV2018.Recuperator.Configuration.Sorption });
       var configurationConverter = EnumToTextConverter.Create(typeof(Products.G3.DuoventCompactRV2018.Recuperator.Configuration));
       var configurationViewTemplate = CreateInfoItemTemplate(null, configurationConverter);
       t.VisualTree.SetValue(ItemsControl.ItemTemplateProperty, configurationViewTemplate);
@@ -593,7 +593,7 @@ namespace AlvoNor.Core.WPF
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
       // Only these three recuperator configurations are offered for this model.
-      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventCompactRVTOP.Recuperator.Configuration[] { Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.A6Horizontal, Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.A6Vertical, Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.B6Vertical });
+      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventCompactRVTOP.Recuperator.Configuration[] { Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.Thermal, Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.Enthalpic, Products.G3.DuoventCompactRVTOP.Recuperator.Configuration.Sorption });
       configurationConverter = EnumToTextConverter.Create(typeof(Products.G3.DuoventCompactRVTOP.Recuperator.Configuration));
       configurationViewTemplate = CreateInfoItemTemplate(null, configurationConverter);
       t.VisualTree.SetValue(ItemsControl.ItemTemplateProperty, configurationViewTemplate);
@@ -656,7 +656,7 @@ namespace AlvoNor.Core.WPF
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
       // Only these three recuperator configurations are offered for this model.
-      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventModularRV.Recuperator.Configuration[] { Products.G3.DuoventModularRV.Recuperator.Configuration.A6Horizontal, Products.G3.DuoventModularRV.Recuperator.Configuration.A6Vertical, Products.G3.DuoventModularRV.Recuperator.Configuration.B6Vertical });
+      t.VisualTree.SetValue(ItemsControl.ItemsSourceProperty, new Products.G3.DuoventModularRV.Recuperator.Configuration[] { Products.G3.DuoventModularRV.Recuperator.Configuration.Thermal, Products.G3.DuoventModularRV.Recuperator.Configuration.Enthalpic, Products.G3.DuoventModularRV.Recuperator.Configuration.Sorption });
       configurationConverter = EnumToTextConverter.Create(typeof(Products.G3.DuoventModularRV.Recuperator.Configuration));
       configurationViewTemplate = CreateInfoItemTemplate(null, configurationConverter);
       t.VisualTree.SetValue(ItemsControl.ItemTemplateProperty, configurationViewTemplate);
@@ -734,8 +734,8 @@ namespace AlvoNor.Core.WPF
       WPF.Metadata.ViewerTemplate[Products.G3.IDEO450.Specification.InletFilterProperty.Metadata] =
       WPF.Metadata.ViewerTemplate[Products.G3.IDEO450.Data.ExhaustFilterProperty.Metadata] = productToFilterTextTemplate;
 
-      WPF.Metadata.AssigningEditorTemplate[Products.G3.RHE.Data.HeaterProperty.Metadata] = heaterEditorTemplate;
-      WPF.Metadata.ViewerTemplate[Products.G3.RHE.Specification.HeaterProperty.Metadata] = productHeaterViewTemplate;
+      WPF.Metadata.AssigningEditorTemplate[Products.G3.LORVILIA.Data.HeaterProperty.Metadata] = heaterEditorTemplate;
+      WPF.Metadata.ViewerTemplate[Products.G3.LORVILIA.Specification.HeaterProperty.Metadata] = productHeaterViewTemplate;
 
 
       // The stored value is divided by 1000 and labelled kW, so 2500.0 shows as "2.5 kW". The
@@ -1140,9 +1140,9 @@ namespace AlvoNor.Core.WPF
       // ProjectsViewModel, then the current project, then its commands, then CustomComputation.
       // While no project is open the path yields no command.
       t.VisualTree.SetBinding(ButtonBase.CommandProperty, new Binding(nameof(AlvoNorInitialization.ProjectsViewModel) + "." +
-        nameof(Core.ProjectsViewModel.CurrentProjectViewModel) + "." +
-        nameof(Core.ProjectViewModel.Commands) + "." +
-        nameof(Core.ProjectCommands.CustomComputation))
+        nameof(Project.ProjectsViewModel.CurrentProjectViewModel) + "." +
+        nameof(Project.ProjectViewModel.Commands) + "." +
+        nameof(Commands.ProjectCommands.CustomComputation))
       {
         Source = LorsaRa.Common.AppInitialization<AlvoNorInitialization>.Instance,
       });

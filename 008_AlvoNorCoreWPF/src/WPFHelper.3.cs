@@ -308,7 +308,7 @@ namespace AlvoNor.Core.WPF
 				LorsaRa.UI.WPF.MVVM.Helper.SetupWindow(vm, dlg);
 				return dlg.ShowDialog();
 			});
-			ns.SetNavigation<NewUnitWizard.Data>(data =>
+			ns.SetNavigation<Core.Project.Wizards.NewUnitWizard.Data>(data =>
 			{
 				var w = new Wizard
 				{

@@ -17,7 +17,6 @@ using AlvoNor.Core.Report.ProductData;
 using AlvoNor.Products.G9.MINIREG;
 using AlvoNor.Products.G9.DIGIREG;
 using AlvoNor.Core.Report;
-using All = LorsaRa.Products.Modelling.All;
 using LorsaRa.Common.PropertyDefinitions;
 using Product = LorsaRa.Products.Product;
 using LorsaRa.Products.Electrical;
