@@ -91,7 +91,7 @@ namespace AlvoNor.Core.WPF
             }
             // The background path is resolved against the "Data" folder under the application
             // folder.
-            string imageFileName = this.HxDiagram.Page.BackgroundUri.Value.OriginalString;
+            string imageFileName = this.HxDiagram.Page.BackgroundUri.OriginalString;
             imageFileName = System.IO.Path.Combine(ApplicationInfo.Instance.Folder, "Data", imageFileName);
             var img = new Image
             {

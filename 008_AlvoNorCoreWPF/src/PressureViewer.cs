@@ -282,7 +282,7 @@ namespace AlvoNor.Core.WPF {
       var regulator = branch.FanSpecification == null ? null : branch.FanSpecification.Regulator;
       if(regulator != null && branch.OutputIsValid) {
         var control = Products.Helper.RevolutionControl.Error;
-        if(Products.Helper.TryGetFanRevolutionControl(regulator, out control)) {
+        if(Products.Helper.TryGetFanRevolutionControl(regulator, ref control)) {
           switch(control) {
             case Products.Helper.RevolutionControl.ConstantVolumeFlow: {
                 var volumeFlow = LorsaRa.Common.Qualities.Helper.Convert(branch.VolumeFlow, CubicMeterPerSecond.Instance, this.Characteristic.XAxisQuality);

@@ -5,7 +5,6 @@ using LorsaRa.Common.Events;
 using LorsaRa.Math.LinearAlgebra.Geometry;
 using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Math.LinearAlgebra.Geometry.D2;
-using LorsaRa.Math.LinearAlgebra.Geometry.D3;
 using LorsaRa.Modelling.Dimensions;
 using LorsaRa.Modelling.Scene.D2;
 using LorsaRa.Modelling.Scene.Materials;

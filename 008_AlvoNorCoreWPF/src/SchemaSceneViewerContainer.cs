@@ -263,7 +263,7 @@ namespace AlvoNor.Core.WPF
             return null!;
         }
 
-        private System.Windows.Controls.Border CreateBranchInputEditor(Project.Branch branch, bool input)
+        private System.Windows.Controls.Border CreateBranchInputEditor(Core.Project.Branch branch, bool input)
         {
             PropertiesControl propertiesControl = new()
             {

@@ -1218,7 +1218,7 @@ namespace AlvoNor.Core.WPF.Project
 
                 // The winter schema is always exported; First throws if the project has no winter
                 // context, and the catch block then reports a failed export.
-                Model.Contexts.Current = Model.Contexts.First(c => c.Id == Project.Contexts.WinterContextId);
+                Model.Contexts.Current = Model.Contexts.First(c => c.Id == Core.Contexts.WinterContextId);
 
                 var nodes = new List<LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>>();
                 var bounds = ProductSchemaControl.SceneViewer.SceneManager.Scene.BoundingBox;
@@ -1240,7 +1240,7 @@ namespace AlvoNor.Core.WPF.Project
                 // Only recuperator units get a second, summer copy beside the winter one.
                 if (SelectedUnit?.HVACUnit?.Specification is LorsaRa.Products.HVAC.Units.Recuperator.Specification)
                 {
-                    Model.Contexts.Current = Model.Contexts.First(c => c.Id == Project.Contexts.SummerContextId);
+                    Model.Contexts.Current = Model.Contexts.First(c => c.Id == Core.Contexts.SummerContextId);
                     AddNodes(ProductSchemaControl.SceneViewer, sizeX, sizeY, Core.Properties.Resources.Summer, nodes);
                 }
 
