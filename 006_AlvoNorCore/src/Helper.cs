@@ -818,7 +818,7 @@ namespace AlvoNor.Core
 		/// </summary>
 		/// <param name="port">The port.</param>
 		/// <returns><c>true</c> if this instance is arrow for port; otherwise, <c>false</c>.</returns>
-		public static bool AddArrowForPort(IConnectionPort port)
+		public static bool AddArrowForPort(this IConnectionPort port)
 		{
 			if (!port.IsAirFlowPort())
 			{
@@ -965,7 +965,7 @@ namespace AlvoNor.Core
 		/// <param name="context">The context.</param>
 		/// <param name="cutPortName">Name of the cut port.</param>
 		/// <returns>System.String.</returns>
-		public static string GetPortDescription(IConnectionPort port, string context, bool cutPortName)
+		public static string GetPortDescription(this IConnectionPort port, string context, bool cutPortName)
 		{
 			string desc = null;
 			desc = port.Name;

@@ -66,7 +66,7 @@ namespace AlvoNor.Core.WPF
         public class SceneViewerControl : SceneViewer3D
         {
             public SceneViewerControl(bool hideDimensionLayerInPerspectiveView)
-                : base(enableConvexLimits: true)
+                : base(initManipulators: true)
             {
                 HideDimensionLayerInPerspectiveView = hideDimensionLayerInPerspectiveView;
                 ContentViewMode = ContentViewMode.ZoomBorders;
@@ -84,7 +84,7 @@ namespace AlvoNor.Core.WPF
 
             public UnitData UnitData { get; set; }
 
-            public static void CreatePortDescriptionsData(IList<IConnectionPort> ports, List<Dimension1Data<Vector3>> dimensionData, ProjectionCameraNode camera, bool addOffset, bool cutPortName)
+            public static void CreatePortDescriptionsData(IList<IConnectionPort> ports, List<Dimension1Data<Vector3>> dimensionData, ProjectionCameraNode camera, bool addOffset = false, bool cutPortName = false)
             {
                 // Without a camera no labels are produced and dimensionData is left untouched.
                 if(camera == null)

@@ -388,7 +388,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         }
 
         /// <remarks>The framework's properties compute no formula values, so <paramref name="skipCalculateFormulaValue"/> changes nothing.</remarks>
-        public static object GetPropertyValue(C.PropertyDefinitions.IProperty property, object item, string context = null, bool appendQualityShortcut = true, CultureInfo culture = null, bool skipCalculateFormulaValue = false)
+        public static object GetPropertyValue(this C.PropertyDefinitions.IProperty property, object item, string context = null, bool appendQualityShortcut = true, CultureInfo culture = null, bool skipCalculateFormulaValue = false)
         {
             // The indexer is called with a null second argument, and the value it returns goes
             // through the same formatting pipeline as FormatPropertyValue.

@@ -60,6 +60,9 @@ namespace LorsaRa.Math.LinearAlgebra
             return new MatrixD2(c, s, -s, c, 0, 0);
         }
 
+        /// <summary>Rotation about <paramref name="center"/> that turns direction <paramref name="from"/> to direction <paramref name="to"/>.</summary>
+        public static MatrixD2 Rotation(Vector2 from, Vector2 to, Vector2 center) => Rotation(System.Math.Atan2(to.X2, to.X1) - System.Math.Atan2(from.X2, from.X1), center);
+
         /// <summary>Rotation by <paramref name="angle"/> about <paramref name="center"/>.</summary>
         public static MatrixD2 Rotation(double angle, Vector2 center)
         {

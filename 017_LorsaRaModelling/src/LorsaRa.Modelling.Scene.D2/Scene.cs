@@ -56,4 +56,16 @@ namespace LorsaRa.Modelling.Scene.D2
         {
         }
     }
+
+    /// <summary>
+    /// The selector of D2 hosts.
+    /// </summary>
+    public class Selector : Selector<Vector2>
+    {
+        /// <summary>Creates a selector drawing a selection box with <paramref name="boxFill"/> and <paramref name="boxWire"/>.</summary>
+        public Selector(Materials.IMaterial<Vector2> boxFill, Materials.IMaterial<Vector2> boxWire)
+            : base(boxFill, boxWire)
+        {
+        }
+    }
 }

@@ -63,4 +63,16 @@ namespace LorsaRa.Modelling.Scene.D3
         {
         }
     }
+
+    /// <summary>
+    /// The selector of D3 hosts.
+    /// </summary>
+    public class Selector : Selector<Vector3>
+    {
+        /// <summary>Creates a selector drawing a selection box with <paramref name="boxFill"/> and <paramref name="boxWire"/>.</summary>
+        public Selector(Materials.IMaterial<Vector2> boxFill, Materials.IMaterial<Vector2> boxWire)
+            : base(boxFill, boxWire)
+        {
+        }
+    }
 }

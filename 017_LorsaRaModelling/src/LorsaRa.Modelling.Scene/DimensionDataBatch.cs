@@ -76,13 +76,16 @@ namespace LorsaRa.Modelling.Scene
         /// <summary>Whether a dimension that still does not fit after <see cref="MaxSteps"/> is drawn anyway.</summary>
         public bool AddDimensionIfMaxStepIsReached { get; set; } = true;
 
+        /// <summary>Whether the first distance tried counts from the edge of the scene (else from the points).</summary>
+        public bool ComputeInitialDimensionDistance { get; set; } = true;
+
         /// <summary>
         /// The first distance tried for a dimension whose points are <paramref name="distanceToScene"/>
         /// away from the edge of the scene (along the outgoing direction).
         /// </summary>
-        public virtual double ComputeInitialDimensionDistance(double distanceToScene)
+        public virtual double InitialDimensionDistance(double distanceToScene)
         {
-            return System.Math.Max(MinimalDistance, distanceToScene + MinimalDistance);
+            return ComputeInitialDimensionDistance ? System.Math.Max(MinimalDistance, distanceToScene + MinimalDistance) : MinimalDistance;
         }
     }
 }

@@ -133,7 +133,7 @@ namespace LorsaRa.Modelling.Scene
             {
                 for (int step = 0; step <= batch.MaxSteps; step++)
                 {
-                    var distance = direction.IsZero ? 0 : batch.ComputeInitialDimensionDistance(0) + step * batch.Step;
+                    var distance = direction.IsZero ? 0 : batch.InitialDimensionDistance(0) + step * batch.Step;
                     var dimension = batch.Dimension1Factory(batch.TextMaterial, batch.Material);
                     dimension.Value = data.Value;
                     dimension.TargetPoint = target;
@@ -188,7 +188,7 @@ namespace LorsaRa.Modelling.Scene
                 var toEdge = DistanceToSceneEdge(start, end, direction);
                 for (int step = 0; step <= batch.MaxSteps; step++)
                 {
-                    var distance = batch.ComputeInitialDimensionDistance(toEdge) + step * batch.Step;
+                    var distance = batch.InitialDimensionDistance(toEdge) + step * batch.Step;
                     var dimension = new Dimension2(batch.TextMaterial, batch.Material)
                     {
                         Value = data.GetValue(position),

@@ -17,6 +17,18 @@ namespace LorsaRa.Modelling.Scene
     }
 
     /// <summary>
+    /// How near the cursor of a snapper must be to a point to snap, and to a node to pick it.
+    /// </summary>
+    public class SnapParameters
+    {
+        /// <summary>Distance to a snap point, in viewport points.</summary>
+        public double Distance { get; set; } = 8;
+
+        /// <summary>Distance to the box of a node, in world units.</summary>
+        public double HitTestTolerance { get; set; }
+    }
+
+    /// <summary>
     /// Follows the cursor of a host: highlights the node under it and, when snapping is on, moves
     /// the cursor to the nearest of the points of the node's box that <see cref="EnabledSnapTypes"/> names, within
     /// <see cref="SnapParameters"/> points.
@@ -38,8 +50,8 @@ namespace LorsaRa.Modelling.Scene
         /// <summary>Which points of the box of the node under the cursor the cursor snaps to.</summary>
         public SnapPointType EnabledSnapTypes { get; set; }
 
-        /// <summary>How near (in viewport points) the cursor must be to snap.</summary>
-        public double SnapParameters { get; set; } = 8;
+        /// <summary>How near the cursor must be to snap, and to a node to pick it.</summary>
+        public SnapParameters SnapParameters { get; } = new SnapParameters();
 
         /// <summary>Highlights the node under the cursor and snaps the cursor.</summary>
         protected override void DoOnMouseMove(Vector2 wpfPosition2D)
@@ -50,7 +62,8 @@ namespace LorsaRa.Modelling.Scene
             {
                 return;
             }
-            var hit = host.SceneManager.HitTest(host.CursorPositionInWorld, Settings.HitTestPredicate).FirstOrDefault();
+            var hit = host.SceneManager.HitTest(host.CursorPositionInWorld, Settings.HitTestPredicate).FirstOrDefault()
+                ?? host.SceneManager.PickableNodes(Settings.HitTestPredicate).FirstOrDefault(n => Selector<V>.Holds(n.GlobalBoundingBox, host.CursorPositionInWorld, SnapParameters.HitTestTolerance));
             var highlighted = host.SceneManager.HighlightedNodes;
             if (hit == null ? highlighted.Count > 0 : !(highlighted.Count == 1 && highlighted[0] == hit))
             {
@@ -97,7 +110,7 @@ namespace LorsaRa.Modelling.Scene
                 }
             }
             Vector2 best = wpfPosition2D;
-            var bestDistance = SnapParameters;
+            var bestDistance = SnapParameters.Distance;
             foreach (var point in points)
             {
                 var p = viewer.WorldToViewport.TransformPoint(point);
