@@ -56,7 +56,7 @@ namespace AlvoNor.Core.WPF
             selector.EnableBoxSelection = false;
             selector.HitTestTolerance = 0.001;
 
-            selector.Subscribe(SceneViewer);
+            selector.Subscribe(TypedSceneViewer);
             selector.IsEnabled = true;
         }
 
