@@ -1272,7 +1272,7 @@ namespace AlvoNor.Core.WPF.Project
                 var result = data.Result;
                 if (result != null)
                 {
-                    Core.Helper.ConnectFlangeConnector(specification, firstPort, result.Product);
+                    Core.Helper.ConnectFlangeConnector(specification, firstPort, result.Product, false);
                     specificationUpdated = true;
                 }
             }
@@ -1393,7 +1393,7 @@ namespace AlvoNor.Core.WPF.Project
                     continue;
                 }
 
-                var antivibrationCoupling = DataSource.Instance.Query<Product>().FirstOrDefault(p =>
+                var antivibrationCoupling = DataSource.Instance.Query<Product>().AsEnumerable().FirstOrDefault(p =>
                 {
                     if (!(p.Specification is LorsaRa.Products.HVAC.Components.AntivibrationCoupling.Specification))
                     {
@@ -1535,7 +1535,7 @@ namespace AlvoNor.Core.WPF.Project
                     return null;
                 }
 
-                flow = branchData.InputFlow;
+                flow = branchData.InputFlow as LorsaRa.Physics.Flows.Flow;
             }
 
             return flow;

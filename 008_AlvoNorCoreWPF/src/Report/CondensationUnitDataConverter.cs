@@ -32,7 +32,7 @@ public class CondensationUnitDataConverter : IValueConverter
 		}
 
 		var list = new List<Tuple<Product, LorsaRa.Common.PropertyDefinitions.IProperty[], string>>();
-		list.Add(Tuple.Create(cond, Helper.CondensationUnitReportProperties, AlvoNor.Core.Properties.Resources.CondensationUnit));
+		list.Add(Tuple.Create(cond, Core.Helper.CondensationUnitReportProperties, AlvoNor.Core.Properties.Resources.CondensationUnit));
 
 		var cus = cond.Specification as Products.UU.Specification;
 		// The communication module is the first accessory whose type matches the one the
@@ -40,7 +40,7 @@ public class CondensationUnitDataConverter : IValueConverter
 		var communicationModule = unitData.Accessories.FirstOrDefault(p => p.Type?.Current == cus.CommunicationModuleType);
 		if (communicationModule != null)
 		{
-			list.Add(Tuple.Create(communicationModule, Helper.CommunicationModuleTypeReportProperties, AlvoNor.Products.Properties.Resources.CommunicationModule));
+			list.Add(Tuple.Create(communicationModule, Core.Helper.CommunicationModuleTypeReportProperties, AlvoNor.Products.Properties.Resources.CommunicationModule));
 		}
 
 		return list;

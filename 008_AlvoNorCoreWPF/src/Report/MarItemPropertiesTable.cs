@@ -8,6 +8,7 @@ using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Products;
 using LorsaRa.UI.WPF.Reports;
+using Metadata = LorsaRa.UI.WPF.Reports.Metadata;
 
 namespace AlvoNor.Core.WPF.Report
 {

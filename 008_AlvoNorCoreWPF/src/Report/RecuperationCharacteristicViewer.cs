@@ -70,7 +70,7 @@ namespace AlvoNor.Core.WPF.Report
                 double vf = WinterVolumeFlow;
                 // Supply and exhaust use the same flow object, so both sides carry the same volume
                 // flow.
-                Helper.SetVolumeFlow(flow, vf);
+                LorsaRa.Physics.Flows.Helper.SetVolumeFlow(flow, vf);
                 // The efficiency is evaluated at the same flow that was set on the flow object.
                 double eff = gc.VolumeFlowToEffectivity(1, flow, flow).Evaluate(vf);
                 // The flow is held in cubic metres per second and converted to the axis quantity
@@ -85,7 +85,7 @@ namespace AlvoNor.Core.WPF.Report
                 vf = SummerVolumeFlow;
                 // The same flow object is reused; setting the summer flow overwrites the winter
                 // value.
-                Helper.SetVolumeFlow(flow, vf);
+                LorsaRa.Physics.Flows.Helper.SetVolumeFlow(flow, vf);
                 eff = gc.VolumeFlowToEffectivity(1, flow, flow).Evaluate(vf);
                 v = new Vector2(LorsaRa.Common.Qualities.Helper.Convert(vf, CubicMeterPerSecond, Characteristic.XAxisQuality), eff);
                 cvf = gc.XAxis.GetValue(vf);

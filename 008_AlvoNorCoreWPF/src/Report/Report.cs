@@ -132,7 +132,7 @@ namespace AlvoNor.Core.WPF.Report
         {
             // Cloned properties get their own metadata, so the widths and header set below don't
             // change the shared property definitions.
-            IProperty[] props = new IProperty[] { Helper.PositionProperty.Property.CloneWithForcedMetadata(), LorsaRa.Data.ItemWithNameDescription.NameProperty.CloneWithForcedMetadata(), Product.TypeProperty.CloneWithForcedMetadata() };
+            IProperty[] props = new IProperty[] { Products.Helper.PositionProperty.Property.CloneWithForcedMetadata(), LorsaRa.Data.ItemWithNameDescription.NameProperty.CloneWithForcedMetadata(), Product.TypeProperty.CloneWithForcedMetadata() };
             LorsaRa.UI.WPF.Reports.Metadata.PropertiesTableColumnWidth[props[0].Metadata] = new GridLength(0.2, GridUnitType.Star);
             LorsaRa.UI.WPF.Reports.Metadata.PropertiesTableColumnWidth[props[1].Metadata] = new GridLength(0.4, GridUnitType.Star);
             LorsaRa.UI.WPF.Reports.Metadata.PropertiesTableColumnWidth[props[2].Metadata] = new GridLength(0.4, GridUnitType.Star);

@@ -1,3 +1,4 @@
+using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.PropertyDefinitions;

@@ -315,6 +315,22 @@ namespace LorsaRa.Common.Collections
             return true;
         }
 
+        /// <summary>Removes the items from <paramref name="index"/> to the end of the list.</summary>
+        public static void RemoveToEnd<T>(this IList<T> list, int index)
+        {
+            for (int i = list.Count - 1; i >= index; i--)
+            {
+                list.RemoveAt(i);
+            }
+        }
+
+        /// <summary>All the children of the item and theirs, depth first, without the item.</summary>
+        public static IEnumerable<T> AllChildren<T>(this IChildren<T> item)
+            where T : IChildren<T>
+        {
+            return item?.Children == null ? Enumerable.Empty<T>() : item.Children.SelectMany(child => ThisAndAllChildren(child));
+        }
+
         /// <summary>The item and all its children, depth first.</summary>
         public static IEnumerable<T> ThisAndAllChildren<T>(this T item)
             where T : IChildren<T>

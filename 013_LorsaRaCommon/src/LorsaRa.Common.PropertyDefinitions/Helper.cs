@@ -69,6 +69,23 @@ namespace LorsaRa.Common.PropertyDefinitions
             return PropertyOf<T>(name, false, false, displayName, metadata);
         }
 
+        /// <summary>
+        /// The property a sub property reads: its child, and with <paramref name="recursive"/> the
+        /// innermost child; any other property itself.
+        /// </summary>
+        public static IProperty Unwrap(this IProperty property, bool recursive)
+        {
+            while (property is SubProperty subProperty)
+            {
+                property = subProperty.Child;
+                if (!recursive)
+                {
+                    break;
+                }
+            }
+            return property;
+        }
+
         /// <summary>The property <paramref name="child"/> of the value of <paramref name="parent"/>.</summary>
         public static SubProperty SubProperty(this IProperty parent, IProperty child)
         {

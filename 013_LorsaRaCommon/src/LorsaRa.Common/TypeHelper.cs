@@ -14,6 +14,9 @@ namespace LorsaRa.Common
         /// <summary>True when the value is null.</summary>
         public static bool IsNull<T>(this T value) => value is null;
 
+        /// <summary>True when the value is not null.</summary>
+        public static bool IsNotNull<T>(this T value) => value is not null;
+
         /// <summary>True when <paramref name="value"/> is an enum value of a [Flags] type.</summary>
         public static bool IsFlags(Enum value)
         {

@@ -26,6 +26,7 @@ namespace AlvoNor.Core.Project.Wizards
         {
         private ObservableCollection<IProperty> _productProperties;
         private int _maxItemsCount;
+        private int _initialSelectionIndex;
         private DataSourceFilter<Product> _dataSourceFilter;
         private Product _selectedProduct;
         private IEnumerable<Product> _items;
@@ -80,7 +81,7 @@ namespace AlvoNor.Core.Project.Wizards
 
         #endregion
 
-        public NewComponentViewModel(string header, IConditionGroupWritable<Product> condition, IDataSource dataSource, IComparer<Product> comparer, int maxItemsCount)
+        public NewComponentViewModel(string header, IConditionGroupWritable<Product> condition, IDataSource dataSource, IComparer<Product> comparer = null, int maxItemsCount = 0, int initialSelectionIndex = 0)
             : this(comparer)
             {
             ValidationHelper.ValidateNonNullArgument(dataSource, "dataSource");
@@ -98,6 +99,7 @@ namespace AlvoNor.Core.Project.Wizards
             // Set after AutoLoadItems is turned on. A load that reports Items before this line
             // runs would not be capped.
             _maxItemsCount = maxItemsCount;
+            _initialSelectionIndex = initialSelectionIndex;
             }
 
         #region Bindings
@@ -202,7 +204,7 @@ namespace AlvoNor.Core.Project.Wizards
                         // automaticky vyber prvniho produktu
                         if (!this.Items.IsNullOrEmpty())
                             {
-                            this.SelectedProduct = this.Items.First();
+                            this.SelectedProduct = this.Items.ElementAtOrDefault(_initialSelectionIndex) ?? this.Items.First();
                             }
                         else
                             {
