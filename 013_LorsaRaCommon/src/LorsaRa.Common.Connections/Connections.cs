@@ -99,7 +99,7 @@ namespace LorsaRa.Common.Connections
     /// <summary>
     /// A port with a limited number of incoming and outgoing connections.
     /// </summary>
-    public class ConnectionPort : NotifyPropertyChange, IConnectionPort
+    public class ConnectionPort : NotifyPropertyChange, IConnectionPort, IIdWritable<Guid>
     {
         private DynamicProperties _dp = new();
         private List<IConnection> _connections = new();
@@ -248,16 +248,5 @@ namespace LorsaRa.Common.Connections
         public IConnection[] Connections { get; }
 
         public override string ToString() => $"{Input} → {Output} ({Connections.Length})";
-    }
-}
-
-namespace LorsaRa.Common.Connections
-{
-    /// <summary>
-    /// Marks a connection that the schema (2D symbol) drawing shows as a line between the symbols
-    /// of the connected owners.
-    /// </summary>
-    public class SchemaSymbolConnectionReactor : IConnectionReactor
-    {
     }
 }

@@ -1,5 +1,5 @@
-using LorsaRa.Common.Connections;
 using LorsaRa.Common.Conditions;
+using LorsaRa.Common.Connections;
 using LorsaRa.Common.XML;
 
 namespace LorsaRa.Products.Conditions
@@ -101,18 +101,19 @@ namespace LorsaRa.Products.Conditions
     }
 
     /// <summary>
-    /// Accepts the products whose ports satisfy a condition on ports (as 006 wraps the flow
-    /// conditions of its wizards, a FlowConditionGroup).
+    /// Accepts the products whose ports meet a condition on them together (e.g. the flow
+    /// conditions the new-unit wizard asks of a unit's ports).
     /// </summary>
     public class PortProviderCondition : Condition<Product>
     {
-        public PortProviderCondition(ICondition<IEnumerable<IConnectionPort>> portCondition)
+        public PortProviderCondition(ICondition<IEnumerable<IConnectionPort>> portsCondition)
         {
-            PortCondition = portCondition;
+            PortsCondition = portsCondition;
         }
 
-        public ICondition<IEnumerable<IConnectionPort>> PortCondition { get; }
+        /// <summary>The condition the product's ports must meet.</summary>
+        public ICondition<IEnumerable<IConnectionPort>> PortsCondition { get; }
 
-        public override bool IsSatisfied(Product item) => item != null && (PortCondition == null || PortCondition.IsSatisfied(item.Ports()));
+        public override bool IsSatisfied(Product item) => item != null && (PortsCondition == null || PortsCondition.IsSatisfied(item.Ports()));
     }
 }
