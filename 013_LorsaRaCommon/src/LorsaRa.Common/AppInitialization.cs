@@ -112,7 +112,10 @@ namespace LorsaRa.Common
         /// </summary>
         public string SmtpHost { get; set; } = Environment.GetEnvironmentVariable("LORSARA_SMTP_HOST") ?? "localhost";
 
-        public int SmtpPort { get; set; } = 25;
+        /// <summary>
+        /// The port of <see cref="SmtpHost"/>: the environment variable LORSARA_SMTP_PORT, else 25.
+        /// </summary>
+        public int SmtpPort { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("LORSARA_SMTP_PORT"), out var port) ? port : 25;
 
         /// <summary>
         /// Reads the user settings; made by <see cref="InitializeUserSettingsReader"/>.
