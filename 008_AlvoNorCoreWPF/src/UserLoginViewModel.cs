@@ -24,39 +24,28 @@ namespace AlvoNor.Core.WPF
     }
 
     /// <summary>
-    /// The login dialog. The user name is checked by the role server
-    /// (<see cref="LorsaRa.Common.ServerTools.Helper.CheckUserRole"/>); only a Valid answer signs in.
+    /// A dialog that asks the role server about the user it names
+    /// (<see cref="LorsaRa.Common.ServerTools.Helper.CheckUserRole"/>): only a Valid answer accepts
+    /// the user and closes it; otherwise it shows why.
     /// </summary>
-    public class UserLoginViewModel : WindowViewModelBase<object>
+    public abstract class UserRequestViewModel : WindowViewModelBase<object>
     {
+        private readonly string _commandName;
+        private readonly string _commandText;
         private string _userName;
-        private string _email;
         private string _error;
 
-        /// <param name="canRegister">Whether the dialog offers the registration and password reset dialogs.</param>
-        public UserLoginViewModel(bool canRegister)
+        protected UserRequestViewModel(string commandName, string commandText)
         {
-            CanRegister = canRegister;
+            _commandName = commandName;
+            _commandText = commandText;
             WindowTitle = ApplicationInfo.Instance?.Name;
         }
-
-        /// <summary>
-        /// Raised when the server accepted the user.
-        /// </summary>
-        public event EventHandler<ValueEventArgs<UserLoginResult>> UserLoginProccessed;
-
-        public bool CanRegister { get; }
 
         public string UserName
         {
             get => _userName;
             set => SetValue(nameof(UserName), _userName != value, value, ref _userName, true);
-        }
-
-        public string Email
-        {
-            get => _email;
-            set => SetValue(nameof(Email), _email != value, value, ref _email, true);
         }
 
         /// <summary>Why the last attempt failed; null when none did.</summary>
@@ -68,18 +57,21 @@ namespace AlvoNor.Core.WPF
 
         protected override void InitCommands()
         {
-            Commands.Add(OnLogin, () => !string.IsNullOrWhiteSpace(UserName), "Login", "Login");
+            Commands.Add(OnSend, () => !string.IsNullOrWhiteSpace(UserName), _commandName, _commandText);
             Commands.Add(() => NavigateBack(false), null, "Cancel", "Cancel");
-            Commands.Add(() => NavigationService.Current.NavigateTo(new UserRegistrationViewModel(), true), () => CanRegister, "Register", "Register");
-            Commands.Add(() => NavigationService.Current.NavigateTo(new UserPasswordResetViewModel { UserName = UserName }, true), () => CanRegister, "ResetPassword", "Reset password");
         }
 
-        private async Task OnLogin()
+        /// <summary>Called when the server accepted the user, before the dialog closes.</summary>
+        protected virtual void OnAccepted()
+        {
+        }
+
+        private async Task OnSend()
         {
             Error = await CheckRole(UserName);
             if (Error == null)
             {
-                UserLoginProccessed?.Invoke(this, new ValueEventArgs<UserLoginResult>(new UserLoginResult(UserName, Email ?? UserName)));
+                OnAccepted();
                 NavigateBack(true);
             }
         }
@@ -88,7 +80,7 @@ namespace AlvoNor.Core.WPF
         /// Asks the role server whether <paramref name="userName"/> holds the program's role; null
         /// when it does, else the reason.
         /// </summary>
-        internal static async Task<string> CheckRole(string userName)
+        private static async Task<string> CheckRole(string userName)
         {
             var deployment = DeploymentManager.Instance;
             var request = new UserRoleData(userName, new[] { "VentiCAD" }, new[] { deployment?.SerialId },
@@ -103,74 +95,61 @@ namespace AlvoNor.Core.WPF
     }
 
     /// <summary>
-    /// The registration dialog: the role server is asked for the new user.
+    /// The login dialog; it offers the registration and password reset dialogs when asked to.
     /// </summary>
-    public class UserRegistrationViewModel : WindowViewModelBase<object>
+    public class UserLoginViewModel : UserRequestViewModel
     {
-        private string _userName;
-        private string _error;
+        private string _email;
 
-        public string UserName
+        /// <param name="canRegister">Whether the dialog offers the registration and password reset dialogs.</param>
+        public UserLoginViewModel(bool canRegister) : base("Login", "Login")
         {
-            get => _userName;
-            set => SetValue(nameof(UserName), _userName != value, value, ref _userName, true);
+            CanRegister = canRegister;
         }
 
-        public string Error
+        /// <summary>
+        /// Raised when the server accepted the user.
+        /// </summary>
+        public event EventHandler<ValueEventArgs<UserLoginResult>> UserLoginProccessed;
+
+        public bool CanRegister { get; }
+
+        public string Email
         {
-            get => _error;
-            set => SetValue(nameof(Error), _error != value, value, ref _error, true);
+            get => _email;
+            set => SetValue(nameof(Email), _email != value, value, ref _email, true);
         }
 
         protected override void InitCommands()
         {
-            Commands.Add(OnRegister, () => !string.IsNullOrWhiteSpace(UserName), "Register", "Register");
-            Commands.Add(() => NavigateBack(false), null, "Cancel", "Cancel");
+            base.InitCommands();
+            Commands.Add(() => NavigationService.Current.NavigateTo(new UserRegistrationViewModel(), true), () => CanRegister, "Register", "Register");
+            Commands.Add(() => NavigationService.Current.NavigateTo(new UserPasswordResetViewModel { UserName = UserName }, true), () => CanRegister, "ResetPassword", "Reset password");
         }
 
-        private async Task OnRegister()
+        protected override void OnAccepted()
         {
-            Error = await UserLoginViewModel.CheckRole(UserName);
-            if (Error == null)
-            {
-                NavigateBack(true);
-            }
+            UserLoginProccessed?.Invoke(this, new ValueEventArgs<UserLoginResult>(new UserLoginResult(UserName, Email ?? UserName)));
+        }
+    }
+
+    /// <summary>
+    /// The registration dialog: the role server is asked for the new user.
+    /// </summary>
+    public class UserRegistrationViewModel : UserRequestViewModel
+    {
+        public UserRegistrationViewModel() : base("Register", "Register")
+        {
         }
     }
 
     /// <summary>
     /// The password reset dialog: the role server is asked for the user.
     /// </summary>
-    public class UserPasswordResetViewModel : WindowViewModelBase<object>
+    public class UserPasswordResetViewModel : UserRequestViewModel
     {
-        private string _userName;
-        private string _error;
-
-        public string UserName
+        public UserPasswordResetViewModel() : base("Reset", "Reset password")
         {
-            get => _userName;
-            set => SetValue(nameof(UserName), _userName != value, value, ref _userName, true);
-        }
-
-        public string Error
-        {
-            get => _error;
-            set => SetValue(nameof(Error), _error != value, value, ref _error, true);
-        }
-
-        protected override void InitCommands()
-        {
-            Commands.Add(OnReset, () => !string.IsNullOrWhiteSpace(UserName), "Reset", "Reset password");
-            Commands.Add(() => NavigateBack(false), null, "Cancel", "Cancel");
-        }
-
-        private async Task OnReset()
-        {
-            Error = await UserLoginViewModel.CheckRole(UserName);
-            if (Error == null)
-            {
-                NavigateBack(true);
-            }
         }
     }
 }

@@ -23,7 +23,7 @@ namespace AlvoNor.Core.WPF.Tests
         }
 
         /// <summary>Runs the command of a dialog; the error it shows and whether it closed and signed in.</summary>
-        private static async Task<(string Error, bool? Closed, bool SignedIn)> Run(LorsaRa.Common.MVVM.SimpleViewModelBase<object> dialog, string command, bool serverRuns)
+        private static async Task<(string Error, bool? Closed, bool SignedIn)> Run(UserRequestViewModel dialog, string command, bool serverRuns)
         {
             CultureSelector.Initialize();
             var prefix = FreePrefix();
@@ -40,7 +40,7 @@ namespace AlvoNor.Core.WPF.Tests
                     login.UserLoginProccessed += (s, e) => signedIn = true;
                 }
                 await dialog.ExecuteCommandTask(command);
-                return ((string)dialog.GetType().GetProperty("Error").GetValue(dialog), closed, signedIn);
+                return (dialog.Error, closed, signedIn);
             }
             finally
             {
