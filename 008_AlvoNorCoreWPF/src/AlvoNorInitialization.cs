@@ -7,7 +7,7 @@ using LorsaRa.Common.Factories;
 using LorsaRa.Common.MVVM;
 using LorsaRa.Common.PropertyDefinitions;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI;
+using static LorsaRa.Common.Qualities.SI;
 using LorsaRa.Common.ServerTools;
 using LorsaRa.Common.UserSettings;
 using LorsaRa.Common.WPF;
@@ -39,6 +39,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 
 namespace AlvoNor.Core.WPF
 {
@@ -674,10 +675,10 @@ namespace AlvoNor.Core.WPF
             infoDictionary[AlvoNor.Products.RegulationMainSystem.ModbusRtuWithControler.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_ModbusRTUWithControler_Description;
             infoDictionary[AlvoNor.Products.RegulationMainSystem.ETHERNET.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_Ethernet_Description;
             infoDictionary[AlvoNor.Products.RegulationMainSystem.BACnet.ToString()] = AlvoNor.Products.Properties.Resources.RegulationMainSystem_BACnet_Description;
-            infoDictionary[AlvoNor.Products.AirQualitySensor.CO2.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirQualitySensor.VOC.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirHumiditySensor.RH.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
-            infoDictionary[AlvoNor.Products.AirHumiditySensor.RHGS.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirQualitySensor.Analog.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirQualitySensor.Digital.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirHumiditySensor.Analog.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
+            infoDictionary[AlvoNor.Products.AirHumiditySensor.Digital.ToString()] = AlvoNor.Products.Properties.Resources.SensorIsNotIncluded;
             infoDictionary["Versions"] = DeploymentManager.Instance.AvailableVersions;
         }
 

@@ -16,10 +16,9 @@ using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AlvoNor.Core.WPF.UI.UserControls.D3;
 using System.Windows;
-using ProductSchemaControl;
 using AlvoNor.Core;
+using static AlvoNor.Core.WPF.ProductSchemaControl;
 
 namespace AlvoNor.Core.WPF
 {

@@ -11,10 +11,9 @@ using System.Windows.Shapes;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.Containments;
 using LorsaRa.Common.Qualities;
-using LorsaRa.Common.Qualities.SI.Base;
-using LorsaRa.Common.Qualities.SI.Derived;
+using static LorsaRa.Common.Qualities.SI.Base;
+using static LorsaRa.Common.Qualities.SI.Derived;
 using LorsaRa.Math.Functions;
-using LorsaRa.Math.Functions.Polynomials;
 using LorsaRa.Math.WPF;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Physics.Flows.Characteristics.Pressure;
@@ -283,7 +282,7 @@ namespace AlvoNor.Core.WPF {
       var regulator = branch.FanSpecification == null ? null : branch.FanSpecification.Regulator;
       if(regulator != null && branch.OutputIsValid) {
         var control = Products.Helper.RevolutionControl.Error;
-        if(Products.Helper.TryGetFanRevolutionControl(regulator, out control)) {
+        if(Products.Helper.TryGetFanRevolutionControl(regulator, ref control)) {
           switch(control) {
             case Products.Helper.RevolutionControl.ConstantVolumeFlow: {
                 var volumeFlow = LorsaRa.Common.Qualities.Helper.Convert(branch.VolumeFlow, CubicMeterPerSecond.Instance, this.Characteristic.XAxisQuality);

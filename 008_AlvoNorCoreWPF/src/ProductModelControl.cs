@@ -18,7 +18,6 @@ using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.D3;
 using LorsaRa.Modelling.Scene.Materials;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Nodes.D2;
 using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products;
@@ -57,7 +56,7 @@ namespace AlvoNor.Core.WPF
             selector.EnableBoxSelection = false;
             selector.HitTestTolerance = 0.001;
 
-            selector.Subscribe(SceneViewer);
+            selector.Subscribe(TypedSceneViewer);
             selector.IsEnabled = true;
         }
 
@@ -67,7 +66,7 @@ namespace AlvoNor.Core.WPF
         public class SceneViewerControl : SceneViewer3D
         {
             public SceneViewerControl(bool hideDimensionLayerInPerspectiveView)
-                : base(enableConvexLimits: true)
+                : base(initManipulators: true)
             {
                 HideDimensionLayerInPerspectiveView = hideDimensionLayerInPerspectiveView;
                 ContentViewMode = ContentViewMode.ZoomBorders;
@@ -85,7 +84,7 @@ namespace AlvoNor.Core.WPF
 
             public UnitData UnitData { get; set; }
 
-            public static void CreatePortDescriptionsData(IList<IConnectionPort> ports, List<Dimension1Data<Vector3>> dimensionData, ProjectionCameraNode camera, bool addOffset, bool cutPortName)
+            public static void CreatePortDescriptionsData(IList<IConnectionPort> ports, List<Dimension1Data<Vector3>> dimensionData, ProjectionCameraNode camera, bool addOffset = false, bool cutPortName = false)
             {
                 // Without a camera no labels are produced and dimensionData is left untouched.
                 if(camera == null)

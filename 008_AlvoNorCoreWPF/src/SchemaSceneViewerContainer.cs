@@ -6,7 +6,7 @@ using LorsaRa.Modelling.WPF.Scene;
 using System.Windows;
 using System.Windows.Data;
 using LorsaRa.UI.WPF.PropertyDefinitions;
-using ProductSchemaControl;
+using static AlvoNor.Core.WPF.ProductSchemaControl;
 using LorsaRa.Common;
 using LorsaRa.Physics.Flows;
 using AlvoNor.Core.Project;
@@ -263,7 +263,7 @@ namespace AlvoNor.Core.WPF
             return null!;
         }
 
-        private System.Windows.Controls.Border CreateBranchInputEditor(Project.Branch branch, bool input)
+        private System.Windows.Controls.Border CreateBranchInputEditor(Core.Project.Branch branch, bool input)
         {
             PropertiesControl propertiesControl = new()
             {

@@ -1,113 +1,41 @@
 using LorsaRa.Common;
 using LorsaRa.Common.WPF;
 using LorsaRa.Common.MVVM;
-using LorsaRa.Common.WPF.InputOutput;
-using LorsaRa.Common.Controls;
 using LorsaRa.Common.Collections;
-using LorsaRa.Common.Serialization;
 using LorsaRa.Common.Specifications;
-using LorsaRa.Common.IO;
 using LorsaRa.Modelling;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Nodes.Controllers.Navigation;
-using LorsaRa.Modelling.Scene.Nodes.Visuals;
-using LorsaRa.Modelling.Controls.Measurements;
 using LorsaRa.Modelling.WPF;
-using LorsaRa.Modelling.WPF.Controls;
-using LorsaRa.Modelling.WPF.Controls.SceneControls;
-using LorsaRa.Modelling.WPF.Controls.Utilities;
-using LorsaRa.Modelling.Layers;
-using LorsaRa.Modelling.Layers.Clipping;
 using LorsaRa.Math;
 using LorsaRa.Math.LinearAlgebra;
-using LorsaRa.Math.Geometry2d;
-using LorsaRa.Math.Interpolators;
 using LorsaRa.UI.WPF;
-using LorsaRa.UI.WPF.ReportViewerControl;
-using LorsaRa.UI.WPF.ReportViewerControl.DataModel;
-using LorsaRa.UI.WPF.ReportViewerControl.Export;
-using LorsaRa.UI.WPF.ReportViewerControl.ViewModel;
-using LorsaRa.UI.WPF.Converters;
 using LorsaRa.UI.WPF.MVVM;
 using LorsaRa.Data;
-using LorsaRa.Diagnostics.Logging.EflowLogging;
-using LorsaRa.Physics.Units;
-using LorsaRa.Physics.Units.SI;
 using LorsaRa.Physics.WPF;
-using LorsaRa.Physics.WPF.Units;
-using LorsaRa.Log;
-using LorsaRa.Products.Controls;
-using LorsaRa.Products.Controls.PerformanceSeriesViewer;
-using LorsaRa.Products.WPF.Products;
 using LorsaRa.Products;
-using LorsaRa.Products.Controls.SelectViewer;
-using LorsaRa.Products.Data;
 using LorsaRa.Products.Electrical;
 using LorsaRa.Products.Electrical.Components;
-using LorsaRa.Products.Electrical.Components.Actuator.Specification;
-using LorsaRa.Products.Electrical.WPF;
-using LorsaRa.Products.Electrical.WPF.Components;
+using static LorsaRa.Products.Electrical.Components.Actuator.Specification;
 using LorsaRa.Products.HVAC;
 using LorsaRa.Products.HVAC.Components;
-using LorsaRa.Products.HVAC.Components.Dampers;
-using LorsaRa.Products.HVAC.Components.Dampers.WPF;
 using LorsaRa.Products.HVAC.Components.Fan;
-using LorsaRa.Products.HVAC.Specification;
-using LorsaRa.Products.HVAC.WPF;
-using LorsaRa.Products.HVAC.WPF.Components;
-using LorsaRa.Products.Identification;
 using LorsaRa.Products.Regulators;
-using LorsaRa.Products.Regulators.Brushless3Speed.Specification;
-using LorsaRa.Products.Regulators.BrushlessECowerPack.Specification;
-using LorsaRa.Products.Regulators.Controlers.Specification;
-using LorsaRa.Products.Regulators.ThreeSpeedExternal.Specification;
 using AlvoNor.Core;
-using AlvoNor.Core.Archive;
-using AlvoNor.Core.Documents;
-using AlvoNor.Core.Documents.CPX;
-using AlvoNor.Core.Documents.Data;
-using AlvoNor.Core.Documents.Identification;
-using AlvoNor.Core.Documents.IDF;
-using AlvoNor.Core.Documents.Scene;
-using AlvoNor.Core.Documents.Scene.Nodes;
-using AlvoNor.Core.Documents.Scene.Nodes.Controllers.Specification;
-using AlvoNor.Core.Documents.Standard;
-using AlvoNor.Core.Documents.VCA;
-using AlvoNor.Core.Documents.WR;
-using AlvoNor.Core.LifeCycle;
-using AlvoNor.Core.MessageBoxEventArgs;
 using AlvoNor.Core.Project;
-using AlvoNor.Core.Project.Reports;
-using AlvoNor.Core.Project.Reports.ReportSelectionControls;
 using AlvoNor.Core.Project.Wizards;
 using AlvoNor.Core.Project.Wizards.NewUnitWizard;
 using AlvoNor.Core.Properties;
 using AlvoNor.Core.Report;
-using AlvoNor.Core.Report.Image;
 using AlvoNor.Core.Report.ProductData;
-using AlvoNor.Core.Report.Settings;
-using AlvoNor.Core.Report.Utilities;
-using AlvoNor.Core.Report.Items.DigiReg;
-using AlvoNor.Core.Report.Items.MiniReg;
-using AlvoNor.Core.Scene.Nodes;
-using AlvoNor.Core.Scene.Nodes.Controllers.Navigation;
 using AlvoNor.Core.PostUpdateViewModels;
 using AlvoNor.Products;
 using AlvoNor.Products.G9.DIGIREG;
-using AlvoNor.Products.G9.DigiReg.Specification;
 using AlvoNor.Products.G9.MINIREG;
-using AlvoNor.Products.G9.MiniReg.VisualElements;
-using AlvoNor.Products.G9.MiniReg.WaterControl;
-using AlvoNor.Products.G9.MiniReg.Specification;
 using AlvoNor.Service.Common;
-using AlvoNor.Service.Common.DataModel;
-using AlvoNor.Service.Common.ExchangeData;
-using AlvoNor.Localization;
 using AppInitialization = LorsaRa.Common.AppInitialization<AlvoNor.Core.WPF.AlvoNorInitialization>;
 using Helper = LorsaRa.UI.WPF.Helper;
 using SImage = System.Windows.Controls.Image;
-using LorsaRa.Common.WPFExtensions;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -118,11 +46,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Security.Cryptography;
-using LorsaRa.Modelling.Memvella;
-using LorsaRa.Products.WPF;
 using AlvoNor.Core.WPF.Project;
-using AlvoNor.Core.WPF.Project.Reports;
-using AlvoNor.Core.WPF.Project.Reports.ReportViewer;
 
 namespace AlvoNor.Core.WPF
 {
@@ -289,7 +213,7 @@ namespace AlvoNor.Core.WPF
 
 			// The LastChildFill default of DockPanel does not stretch the InfoControl, because its
 			// HorizontalAlignment is set to Right.
-			var dataTemplate = Helper.CreateTemplate<DockPanel>(FrameworkElement.DataContextProperty);
+			var dataTemplate = LorsaRa.UI.WPF.Helper.CreateTemplate<DockPanel>(FrameworkElement.DataContextProperty);
 			dataTemplate.VisualTree.SetValue(FrameworkElement.HorizontalAlignmentProperty, System.Windows.HorizontalAlignment.Stretch);
 			dataTemplate.VisualTree.AppendChild(textElement);
 			dataTemplate.VisualTree.AppendChild(infoControlElement);
@@ -299,7 +223,7 @@ namespace AlvoNor.Core.WPF
 
 		public static DataTemplate CreateFanRegulationTemplate(LorsaRa.Products.HVAC.Components.Fan.Specification specification)
 		{
-			var template = Helper.CreateTemplate<ComboBox>(ComboBox.SelectedItemProperty,
+			var template = LorsaRa.UI.WPF.Helper.CreateTemplate<ComboBox>(ComboBox.SelectedItemProperty,
 				ValueControl.CreateAssigningEditorBinding());
 			// ItemsSource is bound with the specification as an explicit Source, not the
 			// DataContext. The combo lists that specification's regulator ValidStates, whatever
@@ -315,7 +239,7 @@ namespace AlvoNor.Core.WPF
 		/// </summary>
 		public static double GetWizardWidth(UIElement control, double maxWidth = 1300)
 		{
-			var bounds = Helper.GetScreenBounds(Helper.FindParent<Window>(control));
+			var bounds = LorsaRa.UI.WPF.Helper.GetScreenBounds(LorsaRa.UI.WPF.Helper.FindParent<Window>(control));
 			var screenWidth = bounds.Width;
 			var width = 0.95 * screenWidth;
 			return width > maxWidth ? maxWidth : width;
@@ -359,7 +283,7 @@ namespace AlvoNor.Core.WPF
 			// This restores the close handlers that OnReportViewerLoaded turned off, and hands
 			// focus back to the current project. The next line removes the closing interceptor, so
 			// the main window can close normally again.
-			Helper.RegisterCloseHandlers(true, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
+			LorsaRa.UI.WPF.Helper.RegisterCloseHandlers(true, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
 			(AppInitialization.Instance.ProjectsViewModel.CurrentProjectViewModel as ProjectViewModel)?.Focus();
 			System.Windows.Application.Current.MainWindow.Closing -= OnWindowClosing;
 		}
@@ -373,7 +297,7 @@ namespace AlvoNor.Core.WPF
 			viewHost.Focus();
 			// While the report viewer is loaded, the normal close handlers are unregistered, and
 			// main-window Closing is routed to OnWindowClosing instead.
-			Helper.RegisterCloseHandlers(false, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
+			LorsaRa.UI.WPF.Helper.RegisterCloseHandlers(false, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
 			System.Windows.Application.Current.MainWindow.Closing += OnWindowClosing;
 		}
 

@@ -6,9 +6,7 @@ using LorsaRa.Common.MVVM;
 using LorsaRa.Common.Reports;
 using LorsaRa.Common.ServerTools;
 using LorsaRa.Common.WPF;
-using LorsaRa.Common.WPF.Threading;
 using LorsaRa.Data;
-using LorsaRa.Math.WPF._3D;
 using LorsaRa.Products;
 using LorsaRa.Products.Electrical;
 using LorsaRa.UI.WPF;
@@ -27,6 +25,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
+using ReportViewViewModel = AlvoNor.Core.WPF.Report.ReportViewViewModel;
 
 namespace AlvoNor.Core.WPF.Project
 {

@@ -5,14 +5,12 @@ using System.Windows;
 using System.Windows.Documents;
 using LorsaRa.Common.Collections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.General;
 using LorsaRa.Products.HVAC;
 using LorsaRa.UI.WPF.Reports;
 using AlvoNor.Core.Project;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Lists the components and flange connectors of one unit with counts, followed by its sensor

@@ -7,14 +7,12 @@ using System.Windows.Documents;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Products;
-using LorsaRa.Products.Electrical.General;
 using LorsaRa.Products.HVAC;
 using LorsaRa.UI.WPF.Reports;
 using AlvoNor.Core.Project;
 
 namespace AlvoNor.Core.WPF.Report
 {
-  using Report = LorsaRa.UI.WPF.Reports.Report;
 
   /// <summary>
   /// Lists the unit, its parts and optional condensation units and mixing valves, with starred
