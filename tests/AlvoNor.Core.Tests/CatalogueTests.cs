@@ -57,6 +57,25 @@ namespace AlvoNor.Core.Tests
         }
 
         [Fact]
+        public void Catalogue_OffersRecuperationUnitsWithAPlateExchangerInTheirHeaterVariants()
+        {
+            var source = Open();
+            source.CurrentOptions.UnitType = UnitType.Recuperation;
+            source.CurrentOptions.WaterHeater = true;
+            source.CurrentOptions.HorizontalConstruction = true;
+
+            var units = source.Query<Product>().Where(p => p.Specification is AlvoNor.Products.G3.Duovent.Specification).ToList();
+
+            // the water variant takes the water heater of the power its size names
+            var water = units.Single(p => p.Type.Current == "Duovent-DC 80 1H BP");
+            Assert.Contains("Duovent-D 80 1H BP", Types(units));
+            var data = (AlvoNor.Products.G3.Duovent.Data)water.Specification.Data;
+            Assert.IsType<AlvoNor.Products.G3.Duovent.Heater.Water.Specification>(data.Heater.Specification);
+            Assert.Equal(LorsaRa.Products.HVAC.Components.Recuperator.Type.CrossPlate, ((LorsaRa.Products.HVAC.Components.Recuperator.Data)data.Recuperator.Specification.Data).Type);
+            Assert.Equal(4, water.Ports().Count(port => port.IsAirFlowPort()));
+        }
+
+        [Fact]
         public void Catalogue_OffersSeveralFreeProductsOfEachAccessoryKind()
         {
             var source = Open();

@@ -89,6 +89,13 @@ namespace AlvoNor.Products.G3.Duovent
       AirExhaustInputComponents.Add(exhaustFilterProduct);
 
 
+      // The ports and the default shapes are made here, as the flows and regions below need them.
+      AirExhaustInputPortData = new LorsaRa.Products.Specifications.Flows.PortData();
+      AirExhaustOutputPortData = new LorsaRa.Products.Specifications.Flows.PortData();
+      AirInletInputPortData = new LorsaRa.Products.Specifications.Flows.PortData();
+      AirInletOutputPortData = new LorsaRa.Products.Specifications.Flows.PortData();
+      base.ShapeDescription = CreateDefaultShapeDescription();
+
       // All four ports get the same flow interval, built once from the exhaust input port.
       AirExhaustInputPortData.ValidFlow = Helper.CreateDefaultAirFlowInterval(1.25, 313.15);
       AirExhaustOutputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
@@ -333,6 +340,14 @@ namespace AlvoNor.Products.G3.Duovent
       }      
     }
 
+    /// <summary>
+    /// Creates the data without a specification; the stored values are filled in after.
+    /// </summary>
+    public new class Activator : LorsaRa.Products.HVAC.Units.Recuperator.Data.Activator
+    {
+      public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Data(null);
+    }
+
 
     /// <summary>
     /// Holds the horizontal and vertical body shapes and the matching service-space shapes.
@@ -464,6 +479,14 @@ namespace AlvoNor.Products.G3.Duovent
         };
 
         return new Shapes(horizontalShape, verticalShape, horizontalManipulationShape, verticalManipulationShape);
+      }
+
+      /// <summary>
+      /// Only the appearances are stored, so a loaded shape has the default dimensions.
+      /// </summary>
+      public class Activator : LorsaRa.Products.ShapeDescription.Activator
+      {
+        public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => CreateShapeDescription();
       }
 
 

@@ -544,6 +544,11 @@ namespace AlvoNor.Products.G3.Duovent
             return type;
         }
 
+        public new class Activator : LorsaRa.Products.HVAC.Units.Recuperator.Specification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
+
         public class Generator : VariantGeneratorBase
         {
             public Generator(Product original, IDataSource dataSource) : base(original, dataSource)

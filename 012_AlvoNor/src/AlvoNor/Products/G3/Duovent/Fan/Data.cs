@@ -35,5 +35,10 @@ namespace AlvoNor.Products.G3.Duovent.Fan
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Fan.Data.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Data();
+        }
     }
 }

@@ -32,5 +32,10 @@ namespace AlvoNor.Products.G3.Duovent.Fan
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Fan.Specification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
     }
 }

@@ -13,5 +13,10 @@ namespace AlvoNor.Products.G3.Duovent.Filter
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Filter.Specification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
     }
 }

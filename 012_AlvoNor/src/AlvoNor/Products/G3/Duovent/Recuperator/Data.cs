@@ -39,5 +39,10 @@ namespace AlvoNor.Products.G3.Duovent.Recuperator
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Recuperator.Data.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Data();
+        }
     }
 }

@@ -30,5 +30,10 @@ namespace AlvoNor.Products.G3.Duovent.Heater.Electric
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Electric.Data.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Data();
+        }
     }
 }

@@ -27,5 +27,10 @@ namespace AlvoNor.Products.G3.Duovent.Heater.Electric
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Electric.Specification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
     }
 }

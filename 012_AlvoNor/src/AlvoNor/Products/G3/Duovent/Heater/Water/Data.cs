@@ -30,5 +30,10 @@ namespace AlvoNor.Products.G3.Duovent.Heater.Water
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Water.Data.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Data();
+        }
     }
 }

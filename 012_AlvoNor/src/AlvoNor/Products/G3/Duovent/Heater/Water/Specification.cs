@@ -14,5 +14,10 @@ namespace AlvoNor.Products.G3.Duovent.Heater.Water
         {
             return null;
         }
+
+        public class Activator : LorsaRa.Products.HVAC.Components.Heater.Water.Specification.Activator
+        {
+            public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+        }
     }
 }
