@@ -63,14 +63,19 @@ namespace AlvoNor.Core.Tests
             source.CurrentOptions.UnitType = UnitType.Recuperation;
             source.CurrentOptions.WaterHeater = true;
             source.CurrentOptions.HorizontalConstruction = true;
+            source.CurrentOptions.ElectricHeater = true;
+            source.CurrentOptions.VerticalConstruction = true;
 
             var units = source.Query<Product>().Where(p => p.Specification is AlvoNor.Products.G3.Duovent.Specification).ToList();
 
-            // the water variant takes the water heater of the power its size names
+            Assert.Equal(new[] { "Duovent-D 80 1H BP", "Duovent-D 80 1V BP", "Duovent-DC 80 1H BP", "Duovent-DC 80 1V BP", "Duovent-DI 80 1H BP", "Duovent-DI 80 1V BP" },
+                Types(units).Where(t => t.EndsWith(" BP")).OrderBy(t => t, StringComparer.Ordinal));
+
+            // the water variant takes the water heater of the power its size names, the bypass the actuator of its type
             var water = units.Single(p => p.Type.Current == "Duovent-DC 80 1H BP");
-            Assert.Contains("Duovent-D 80 1H BP", Types(units));
             var data = (AlvoNor.Products.G3.Duovent.Data)water.Specification.Data;
             Assert.IsType<AlvoNor.Products.G3.Duovent.Heater.Water.Specification>(data.Heater.Specification);
+            Assert.Equal("LM24A", data.BypassActuator.Type.Current);
             Assert.Equal(LorsaRa.Products.HVAC.Components.Recuperator.Type.CrossPlate, ((LorsaRa.Products.HVAC.Components.Recuperator.Data)data.Recuperator.Specification.Data).Type);
             Assert.Equal(4, water.Ports().Count(port => port.IsAirFlowPort()));
         }

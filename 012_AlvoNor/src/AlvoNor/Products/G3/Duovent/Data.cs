@@ -482,7 +482,7 @@ namespace AlvoNor.Products.G3.Duovent
       }
 
       /// <summary>
-      /// Only the appearances are stored, so a loaded shape has the default dimensions.
+      /// The four shapes are not written, so a loaded one has the default shapes.
       /// </summary>
       public class Activator : LorsaRa.Products.ShapeDescription.Activator
       {
