@@ -11,7 +11,7 @@ namespace LorsaRa.Modelling.Scene.Nodes
     /// <summary>
     /// A scene node: a transformation, a layer, a tag and child nodes. The base of every node.
     /// </summary>
-    public class SceneNode<V> : ISceneNode<V>, System.ICloneable
+    public class SceneNode<V> : ISceneNode<V>, IHaveBoundingRegion<V>, System.ICloneable
         where V : struct, IVector<V, double>
     {
         /// <summary>The dimensions drawn for a node, in its coordinates (see <see cref="Helper.DimensionData{V}"/>).</summary>
