@@ -141,9 +141,9 @@ namespace AlvoNor.Products.G9.Universal
             var waterHeaterSpec = heater.Specification as LorsaRa.Products.HVAC.Components.Heater.Water.Specification;
             if (waterHeaterSpec != null)
             {
-                // A water heater gets the regulator only when some container above the owner has a
-                // universal compound specification; the walk stops at the top of the tree.
-                var parent = Owner.Container;
+                // A water heater gets the regulator only when the regulated unit or a container above
+                // it has a universal compound specification; the walk stops at the top of the tree.
+                var parent = unit;
                 while (!(parent.Specification is LorsaRa.Products.Specifications.UniversalCompoundSpecification))
                 {
                     parent = parent.Container;
