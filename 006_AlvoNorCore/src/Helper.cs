@@ -1128,7 +1128,9 @@ namespace AlvoNor.Core
 			}
 			var res = new ConditionGroup<Product>(LogicalMultaryOperators.And);
 			res.Children.Add(ProductContainerCondition.Instance);
-			res.Children.Add(new ProductSpecificationCondition(specifications: specifications.ToArray()));
+			// The listed types (units, and the fan, recuperator and heaters the branch cannot take
+			// again) are kept out, subtypes included.
+			res.Children.Add(new LorsaRa.Common.Conditions.PredicateCondition<Product>(p => !specifications.Any(t => t.IsInstanceOfType(p.Specification))));
 			res.Children.Add(new LorsaRa.Common.Conditions.PredicateCondition<Product>(p =>
 			{
 
