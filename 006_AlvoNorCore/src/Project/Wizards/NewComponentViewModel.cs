@@ -80,7 +80,7 @@ namespace AlvoNor.Core.Project.Wizards
 
         #endregion
 
-        public NewComponentViewModel(string header, IConditionGroupWritable<Product> condition, IDataSource dataSource, IComparer<Product> comparer, int maxItemsCount)
+        public NewComponentViewModel(string header, IConditionGroupWritable<Product> condition, IDataSource dataSource, IComparer<Product> comparer = null, int maxItemsCount = 0)
             : this(comparer)
             {
             ValidationHelper.ValidateNonNullArgument(dataSource, "dataSource");

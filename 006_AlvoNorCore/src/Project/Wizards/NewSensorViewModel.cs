@@ -84,7 +84,7 @@ namespace AlvoNor.Core.Project.Wizards
 
         #region Constructors
 
-        public NewSensorViewModel(string header, ICondition<Product> condition, IDataSource dataSource, IComparer<Product> comparer, int maxItemsCount)
+        public NewSensorViewModel(string header, ICondition<Product> condition, IDataSource dataSource, IComparer<Product> comparer = null, int maxItemsCount = 0)
             : this(comparer)
             {
             ValidationHelper.ValidateNonNullArgument(dataSource, "dataSource");
