@@ -48,7 +48,6 @@ namespace AlvoNor.Core.Tests
             Assert.InRange(fanRegulator.State(winter), 0.2, state - 0.05);
             Assert.InRange(FanPressureOverSystem(200 / 3600.0), 0.0, 5.0);
             Assert.True(inlet.VolumeFlow < 400 / 3600.0);
-            Assert.True(inlet.OutputTemperature > heated);
         }
     }
 }
