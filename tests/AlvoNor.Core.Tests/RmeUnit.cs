@@ -23,10 +23,10 @@ namespace AlvoNor.Core.Tests
             return unit;
         }
 
-        /// <summary>Waits for the queued flow distribution to finish.</summary>
+        /// <summary>Waits for the branch regeneration and the queued flow distribution to finish.</summary>
         public static void WaitForFlow(UnitData unit)
         {
-            Assert.True(SpinWait.SpinUntil(() => !unit.WillDistributeFlow, 10000));
+            Assert.True(SpinWait.SpinUntil(() => !unit.RegeneratingBranches && !unit.WillDistributeFlow, 20000));
         }
     }
 }
