@@ -10,10 +10,10 @@ namespace AlvoNor.Core
         Updating,
         Valid,
         UpdatesAvailable,
-        DownloadComplete,
         InvalidData = Invalid,
         Verifying = Updating,
         UpToDate = Valid,
-        UpdateAvailable = UpdatesAvailable
+        UpdateAvailable = UpdatesAvailable,
+        DownloadComplete = Valid
     }
 }
