@@ -1,12 +1,135 @@
 using LorsaRa.Common;
 using LorsaRa.Products;
+using AlvoNor.Core.Project.Wizards;
+using AlvoNor.Core.Project.Wizards.NewUnitWizard;
 using Product = LorsaRa.Products.Product;
+using Wizard = AlvoNor.Core.Project.Wizards.NewUnitWizard.Data;
 
 namespace AlvoNor.Core.Tests
 {
     [Collection(StartupCollection.Name)]
     public class NewUnitWizardTests
     {
+        /// <summary>
+        /// The new-unit wizard on a new project with the shipped catalogue, as 008's Add unit opens it.
+        /// </summary>
+        private static Wizard Open()
+        {
+            Startup.Open();
+            return new Wizard(Project.Project.CreateInitialized(), false);
+        }
+
+        /// <summary>
+        /// Makes a change in the wizard, then waits for page two to reload its list and gives the
+        /// types it offers.
+        /// </summary>
+        private static string[] Offered(Wizard wizard, Action change)
+        {
+            var page = wizard.PageTwoData;
+            var before = page.Items;
+            change();
+            Assert.True(SpinWait.SpinUntil(() => !ReferenceEquals(page.Items, before) && !page.IsLoadingItems, 20000));
+            return page.Items.Select(p => p.Type.Current).ToArray();
+        }
+
+        /// <summary>Chooses <paramref name="category"/> on page one and goes on to page two.</summary>
+        private static Action Choose(Wizard wizard, Category category) => () =>
+        {
+            if (wizard.CurrentPage is PageTwoData)
+            {
+                wizard.GoBack();
+            }
+            wizard.PageOneData.UnitCategory = category;
+            wizard.GoNext();
+        };
+
+        [Fact]
+        public void PageOneCategory_ChoosesTheUnitFamiliesPageTwoOffers()
+        {
+            var wizard = Open();
+
+            var inlet = Offered(wizard, Choose(wizard, Category.InletUnit));
+            Assert.NotEmpty(inlet);
+            Assert.All(wizard.PageTwoData.Items, p => Assert.IsType<AlvoNor.Products.G2.RM.Specification>(p.Specification));
+            Assert.Same(wizard.PageTwoData.Items[0], wizard.PageTwoData.SelectedProduct);
+
+            var recuperation = Offered(wizard, Choose(wizard, Category.RecuperationUnit));
+            Assert.NotEmpty(recuperation);
+            Assert.All(wizard.PageTwoData.Items, p => Assert.IsType<AlvoNor.Products.G3.Duovent.Specification>(p.Specification));
+        }
+
+        [Fact]
+        public void PageOneCategory_ChosenAgainAfterAnotherWithTheSameDefaultFlow_RefiltersPageTwo()
+        {
+            var wizard = Open();
+            Offered(wizard, Choose(wizard, Category.InletUnit));
+
+            // inlet and catalogue units both start at 100 m³/h and 50 Pa
+            var catalogue = Offered(wizard, Choose(wizard, Category.Catalog));
+
+            Assert.Contains("EHR 480 Ekonovent H", catalogue);
+            Assert.Contains("IRW 800", catalogue);
+        }
+
+        [Fact]
+        public void PageTwoHeatingTypeAndFlow_NarrowTheInletUnits()
+        {
+            var wizard = Open();
+            Assert.Equal(new[] { "RME 250/200 F7 H1" }, Offered(wizard, Choose(wizard, Category.InletUnit)));
+            var page = wizard.PageTwoData;
+
+            Assert.Equal(new[] { "RMW 250/200 F7 H1" }, Offered(wizard, () =>
+            {
+                page.HeatCondition.WaterHeater = true;
+                page.HeatCondition.ElectricHeater = false;
+            }));
+            Assert.Equal(new[] { "RMW 500/250 F7 H1", "RMW 800/315 F7 H1" }, Offered(wizard, () => page.InletVolumeFlow = 500 / 3600.0));
+        }
+
+        [Fact]
+        public void PageTwoRecuperatorType_LeavesOutUnitsWithAnotherExchanger()
+        {
+            var wizard = Open();
+            Assert.NotEmpty(Offered(wizard, Choose(wizard, Category.RecuperationUnit)));
+
+            // the shipped recuperation units have cross-plate exchangers, the residential EHR 480 a counterflow one
+            Assert.Empty(Offered(wizard, () => wizard.PageTwoData.RecuperatorCondition.CrossPlate = false));
+            Assert.Null(wizard.PageTwoData.SelectedProduct);
+        }
+
+        [Fact]
+        public void Result_IsTheChosenUnitWithTheRequestedFlowAndPressureLossOfEachContext()
+        {
+            var wizard = Open();
+            Offered(wizard, Choose(wizard, Category.InletUnit));
+            var page = wizard.PageTwoData;
+            Assert.Equal("RME 500/250 F7 H1", Offered(wizard, () =>
+            {
+                page.InletVolumeFlow = 500 / 3600.0;
+                page.InletExternalPressureLoss = 200;
+                page.RequestedTemperature = 293.15;
+            }).First());
+            Assert.True(wizard.CanFinish());
+
+            // as 008's Add unit takes the result
+            var unit = wizard.Result;
+            unit.InvalidateBranches().Wait();
+            wizard.Project.Products.Add(unit);
+
+            Assert.Same(unit, Assert.Single(wizard.Project.Products));
+            Assert.Equal(wizard.PageOneData.UnitName, unit.Unit.Name.Current);
+            var rm = Assert.Single(unit.Unit.Content).Item;
+            Assert.NotSame(page.SelectedProduct, rm);
+            Assert.Equal("RME 500/250 F7 H1", rm.Type.Current);
+            foreach (var context in unit.Contexts)
+            {
+                var inlet = unit.GetBranchData(context.Id, LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag);
+                Assert.Equal(500 / 3600.0, inlet.RequestedVolumeFlow);
+                Assert.Equal(200, inlet.ExternPressureLoss);
+            }
+            Assert.Equal(293.15, Assert.Single(unit.Branches).RequestedOutputTemperature);
+        }
+
         [Fact]
         public void NewUnit_FromACatalogueUnitWithAWaterHeater_GetsARegulatorThatAlsoDrivesTheHeater()
         {

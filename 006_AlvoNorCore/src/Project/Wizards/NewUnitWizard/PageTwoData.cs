@@ -326,18 +326,21 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			private set
 			{
 				// Moves the PropertyChanged subscription from the old PageOneData to the new one,
-				// so at most one instance is observed.
+				// so at most one instance is observed; its changes are passed on as
+				// "PageOneData.Property", which rebuilds the filter.
 				if (value != _pageOneData)
 				{
 					if (_pageOneData != null)
 					{
 						_pageOneData.PropertyChanged -= OnPageOnePropertyChanged;
 					}
+					RegisterSubChange(false, _pageOneData, "PageOneData");
 					_pageOneData = value;
 					if (_pageOneData != null)
 					{
 						_pageOneData.PropertyChanged += OnPageOnePropertyChanged;
 					}
+					RegisterSubChange(true, _pageOneData, "PageOneData");
 				}
 			}
 		}
