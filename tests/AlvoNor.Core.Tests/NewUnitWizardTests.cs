@@ -121,13 +121,52 @@ namespace AlvoNor.Core.Tests
             var rm = Assert.Single(unit.Unit.Content).Item;
             Assert.NotSame(page.SelectedProduct, rm);
             Assert.Equal("RME 500/250 F7 H1", rm.Type.Current);
+            // the outlet follows the inlet while "outlet same as inlet" is ticked
             foreach (var context in unit.Contexts)
             {
-                var inlet = unit.GetBranchData(context.Id, LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag);
-                Assert.Equal(500 / 3600.0, inlet.RequestedVolumeFlow);
-                Assert.Equal(200, inlet.ExternPressureLoss);
+                foreach (var tag in new[] { LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag, LorsaRa.Physics.Flows.Helper.AirOutletFlowConditionTag })
+                {
+                    var branch = unit.GetBranchData(context.Id, tag);
+                    Assert.Equal(500 / 3600.0, branch.RequestedVolumeFlow);
+                    Assert.Equal(200, branch.ExternPressureLoss);
+                }
             }
             Assert.Equal(293.15, Assert.Single(unit.Branches).RequestedOutputTemperature);
+        }
+
+        [Fact]
+        public void Result_OfACatalogueUnitChosenByType_MovesARequestedFlowOutsideTheUnitsRangeIntoIt()
+        {
+            var wizard = Open();
+            Offered(wizard, Choose(wizard, Category.Catalog));
+            var page = wizard.PageTwoData;
+            Assert.Equal(new[] { "RME 500/250 F7 H1" }, Offered(wizard, () => ((LorsaRa.Products.Conditions.MultiCultureValueCondition)page.TypeCondition).Value = "rme 500"));
+
+            // the wizard's 100 m³/h lies below the unit's range
+            var inlet = Assert.Single(wizard.Result.Branches);
+
+            Assert.True(inlet.Domain.FromValue > 100 / 3600.0);
+            Assert.Equal((inlet.Domain.FromValue + inlet.Domain.ToValue) / 2, inlet.RequestedVolumeFlow, 9);
+        }
+
+        [Fact]
+        public void Finish_IsRefusedOnPageOne_WhileTheViewHoldsARefusedInput_AndWithNoUnitChosen()
+        {
+            var wizard = Open();
+            Assert.False(wizard.CanFinish());
+            Offered(wizard, Choose(wizard, Category.InletUnit));
+            Assert.True(wizard.CanFinish());
+
+            // as 004's Wizard asks its view for validation errors
+            wizard.GetHasValidationErrors = () => true;
+            Assert.False(wizard.CanFinish());
+            wizard.GetHasValidationErrors = null;
+
+            // going back drops the choice
+            wizard.GoBack();
+            wizard.GoNext();
+            Assert.False(wizard.CanFinish());
+            Assert.Null(wizard.Result);
         }
 
         [Fact]
