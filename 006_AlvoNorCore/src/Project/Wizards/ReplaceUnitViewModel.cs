@@ -255,7 +255,7 @@ namespace AlvoNor.Core.Project.Wizards {
         /// does not start another load. Call this when the dialog closes to detach it from the
         /// shared data source.
         /// </summary>
-        public void Clean() {
+        public override void Clear() {
             _dataSourceFilter.AutoLoadItems = false;
             _dataSourceFilter.Condition = null;
             _dataSourceFilter.DataSource = null;
