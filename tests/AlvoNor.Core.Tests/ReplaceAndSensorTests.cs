@@ -1,7 +1,5 @@
 using LorsaRa.Common;
 using LorsaRa.Common.Conditions;
-using LorsaRa.Physics.Flows;
-using LorsaRa.Products;
 using LorsaRa.Products.Specifications;
 using AlvoNor.Core.Project.Wizards;
 using Product = LorsaRa.Products.Product;
