@@ -169,8 +169,10 @@ namespace LorsaRa.Common.Connections
         }
 
         /// <summary>
-        /// The paths that start at each of <paramref name="ports"/> no connection ends at, and
-        /// follow the connections to the ports no connection starts at (one path per branch).
+        /// The paths that start at each of <paramref name="ports"/> no other of them leads to, and
+        /// follow the connections to the ports no connection starts at (one path per branch), or
+        /// to the first of <paramref name="ports"/> that leads to none of them: a product inside
+        /// another is joined to its owner's ports, so its paths end at its own ports.
         /// </summary>
         public static List<ConnectionPath> FindConnectionPaths(this IEnumerable<IConnectionPort> ports)
         {
@@ -179,17 +181,20 @@ namespace LorsaRa.Common.Connections
             {
                 return paths;
             }
-            foreach (var port in ports.Where(p => p != null && !p.OutputConnections.Any() && p.InputConnections.Any()))
+            var all = ports.Where(p => p != null).ToArray();
+            bool Leads(IConnectionPort from, IConnectionPort to) => !ReferenceEquals(from, to) && from.ConnectionsBetweenPorts(to) != null;
+            var ends = new HashSet<IConnectionPort>(all.Where(p => !all.Any(o => Leads(p, o))), ReferenceEqualityComparer.Instance);
+            foreach (var port in all.Where(p => p.InputConnections.Any() && !all.Any(o => Leads(o, p))))
             {
-                Follow(port, port, new List<IConnection>(), new HashSet<IConnectionPort>(ReferenceEqualityComparer.Instance), paths);
+                Follow(port, port, new List<IConnection>(), new HashSet<IConnectionPort>(ReferenceEqualityComparer.Instance), paths, ends);
             }
             return paths;
         }
 
-        private static void Follow(IConnectionPort start, IConnectionPort port, List<IConnection> chain, HashSet<IConnectionPort> visited, List<ConnectionPath> paths)
+        private static void Follow(IConnectionPort start, IConnectionPort port, List<IConnection> chain, HashSet<IConnectionPort> visited, List<ConnectionPath> paths, HashSet<IConnectionPort> ends)
         {
             visited.Add(port);
-            var outputs = port.InputConnections.Where(c => c.Output != null && !visited.Contains(c.Output)).ToArray();
+            var outputs = chain.Count > 0 && ends.Contains(port) ? Array.Empty<IConnection>() : port.InputConnections.Where(c => c.Output != null && !visited.Contains(c.Output)).ToArray();
             if (outputs.Length == 0)
             {
                 if (chain.Count > 0)
@@ -200,7 +205,7 @@ namespace LorsaRa.Common.Connections
             foreach (var connection in outputs)
             {
                 chain.Add(connection);
-                Follow(start, connection.Output, chain, visited, paths);
+                Follow(start, connection.Output, chain, visited, paths, ends);
                 chain.RemoveAt(chain.Count - 1);
             }
             visited.Remove(port);
