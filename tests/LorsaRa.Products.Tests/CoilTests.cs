@@ -82,7 +82,7 @@ namespace LorsaRa.Products.Tests
             var (air, water) = Heater(new object(), coil);
 
             Assert.True(FlowConnectionReactor.Solve(new[] { water, air }, null, Context));
-            Assert.True(double.IsNaN(coil.AskedWaterGradients[0]));
+            Assert.Equal(0.0, coil.AskedWaterGradients[0]);
             Assert.Equal(LorsaRa.Physics.Flows.Helper.ZeroCelsius + 50.0, water.Output.GetFlow(Context).Temperature(), 9);
 
             // The drop the unit sets stays when the component's specification sets itself again.

@@ -36,10 +36,11 @@ namespace LorsaRa.Physics.Flows.Characteristics
         public static readonly DynamicProperty PressureGradientProperty = DynamicProperty.Register<double>("PressureGradient", 0.0);
 
         /// <summary>
-        /// Temperature gradient [K] (output minus input) of a processor, per context; NaN while none
-        /// is set (a coil then works with its own water-side gradient).
+        /// Temperature gradient [K] (output minus input) of a processor, per context; 0 while none
+        /// is set: a unit reads a new coil's water temperatures as equal (no drop) and then gives
+        /// it the first pair its product offers (006 WaterHeaterData, WaterCoolerData).
         /// </summary>
-        public static readonly DynamicProperty TemperatureGradientProperty = DynamicProperty.Register<double>("TemperatureGradient", double.NaN);
+        public static readonly DynamicProperty TemperatureGradientProperty = DynamicProperty.Register<double>("TemperatureGradient", 0.0);
 
         #endregion
 
