@@ -81,7 +81,9 @@ namespace LorsaRa.Physics.Flows.Characteristics.Heating.Water
                 return true;
             }
             WaterProcessor water = waterConnection.Processor<WaterProcessor>();
-            CoilResult result = compute(state, inputFlow, waterInput, water.TemperatureGradient(context));
+            // Until a drop is set, the coil is asked with NaN and works with its own.
+            bool dropSet = water.Contains(Characteristics.Helper.TemperatureGradientProperty.ForContext(context));
+            CoilResult result = compute(state, inputFlow, waterInput, dropSet ? water.TemperatureGradient(context) : double.NaN);
             if (result == null || double.IsNaN(result.TemperatureGradient))
             {
                 return true;
