@@ -21,7 +21,7 @@ namespace AlvoNor.Core.Tests
             var port = damper.Ports().First(p => p.IsAirFlowPort());
 
             var dialog = new NewComponentViewModel("Add flange connector", Helper.CreateFlangeConenctorCondition(port, null), DataSource.Instance);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             Assert.NotEmpty(dialog.Items);
             Assert.All(dialog.Items, p => Assert.IsAssignableFrom<LorsaRa.Products.HVAC.Components.FlangeConnector.Specification>(p.Specification));
@@ -35,15 +35,14 @@ namespace AlvoNor.Core.Tests
         public void AddWaterMixingValve_ToAWaterHeater_OffersTheEsuValvesByNumberAndConnectsTheChosenOneToItsWaterPorts()
         {
             // a unit of the catalogue's duct water heater, as the wizard's catalogue category makes it
-            // (as 008 places the first component of an empty unit); its branches are not built here:
-            // a water heater's throw ArgumentNullException 'waterPath' in UnitData.SetWaterTemperatureData
+            // (as 008 places the first component of an empty unit); its branches are not built here
             var project = AlvoNor.Core.Project.Project.CreateInitialized();
             var heater = Startup.Open().Query<Product>().AsEnumerable().First(p => p.Type?.Current == "IBW 250-2").CloneWithContext(new CloningContext(false));
             var spec = project.CreateUnitData(heater, "Unit 1").Specification;
 
             // as 008 asks for a valve for an added water heater
             var dialog = new NewComponentViewModel("Add water mixing valve", Helper.CreateWaterMixingValveCondition((LorsaRa.Products.HVAC.Components.Specification)heater.Specification), DataSource.Instance, AlvoNor.Products.Helper.EsuComparer, initialSelectionIndex: 3);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             // the ESU valves, ESUCH left out, in catalogue-number order; the fourth is preselected
             Assert.Equal(new[] { "ESU 15-3V1.0 230", "ESU 15-3V1.6 230", "ESU 20-3V2.5 230", "ESU 25-3V4.0 230" }, dialog.Items.Select(p => p.Type.Current));

@@ -16,7 +16,7 @@ namespace AlvoNor.Core.Tests
             RmeUnit.WaitForFlow(unit);
             // the condition 008's Add sensor passes
             var dialog = new NewSensorViewModel("Add sensor", new PredicateCondition<Product>(p => p.Specification is AlvoNor.Products.G9.Sensor.General.Specification), DataSource.Instance);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             Assert.NotEmpty(dialog.Items);
             Assert.Same(dialog.Items.First(), dialog.SelectedProduct);
