@@ -47,7 +47,10 @@ namespace AlvoNor.Core.Tests
 
             Assert.InRange(fanRegulator.State(winter), 0.2, state - 0.05);
             Assert.InRange(FanPressureOverSystem(200 / 3600.0), 0.0, 5.0);
-            Assert.True(inlet.VolumeFlow < 400 / 3600.0);
+            // the branch's regulated curve follows the turned-down fan, so the branch settles at the
+            // requested flow
+            Assert.InRange(inlet.GetRegulatedPressureCharacteristic(winter).VolumeFlowToPressureGradient(1.0, 200 / 3600.0) - inlet.ExternPressureLoss, 0.0, 5.0);
+            Assert.Equal(200.0, inlet.VolumeFlow * 3600, 5.0);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace LorsaRa.Common.Events
 {
@@ -256,17 +257,19 @@ namespace LorsaRa.Common.Events
         }
 
         [ThreadStatic]
-        private static HashSet<NotifyPropertyChange> _passingOn;
+        private static HashSet<(object, object)> _passingOn;
 
         /// <summary>
-        /// Passes a change of a sub-object on, unless this object is already passing one on
-        /// further up the same chain: objects that register each other (an owner and its part)
-        /// would otherwise pass a change around forever.
+        /// Passes a change of a sub-object on, unless this object is already passing one of the
+        /// same sub-object on further up the same chain: objects that register each other (an
+        /// owner and its part) would otherwise pass a change around forever. A change another
+        /// sub-object makes meanwhile (e.g. the object's own dynamic properties, set while it
+        /// handles a change of its regulator) is passed on.
         /// </summary>
         private void PassOnSubChange(object sender, EventArgs e, object data)
         {
-            _passingOn ??= new HashSet<NotifyPropertyChange>(ReferenceEqualityComparer.Instance);
-            if (!_passingOn.Add(this))
+            _passingOn ??= new HashSet<(object, object)>(EqualityComparer<(object, object)>.Create((a, b) => ReferenceEquals(a.Item1, b.Item1) && ReferenceEquals(a.Item2, b.Item2), p => HashCode.Combine(RuntimeHelpers.GetHashCode(p.Item1), RuntimeHelpers.GetHashCode(p.Item2))));
+            if (!_passingOn.Add((this, sender)))
             {
                 return;
             }
@@ -276,7 +279,7 @@ namespace LorsaRa.Common.Events
             }
             finally
             {
-                _passingOn.Remove(this);
+                _passingOn.Remove((this, sender));
             }
         }
 

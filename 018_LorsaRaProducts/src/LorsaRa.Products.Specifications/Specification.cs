@@ -310,11 +310,14 @@ namespace LorsaRa.Products.Specifications
 
         /// <summary>
         /// True when the change of <paramref name="propertyName"/> requires the specification to
-        /// be set to its owner again: by default a change of the data or within it.
+        /// be set to its owner again: by default a change of the data or within it, but not of a
+        /// value a product in it holds per context (an operating value: a regulator turned down, a
+        /// heater's immediate power), which that product carries to its connections itself.
         /// </summary>
         protected virtual bool IsSetRequired(EventArgs args, string propertyName)
         {
-            return propertyName == nameof(Data) || propertyName.StartsWith(nameof(Data) + ".", StringComparison.Ordinal);
+            return propertyName == nameof(Data) || (propertyName.StartsWith(nameof(Data) + ".", StringComparison.Ordinal)
+                && (args.LastSubArguments() as DynamicProperties.PropertyChangedEventArgs)?.Property.Context == null);
         }
 
         /// <summary>Checks data before it is set; throws for data this specification cannot use. Any data by default.</summary>
