@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using LorsaRa.Common;
 using LorsaRa.Products;
 using AlvoNor.Core.Project;
@@ -7,12 +8,14 @@ namespace AlvoNor.Core.Tests
 {
     /// <summary>
     /// The electric "RME 500/250 F7 H1" unit of the shipped catalogue in a new project, set up as
-    /// UnitComputationTests does (the wizard's steps): 400 m³/h in, 22 °C requested in winter.
+    /// the wizard does: 400 m³/h in, 22 °C requested in winter.
     /// </summary>
     internal static class RmeUnit
     {
         public static UnitData AddTo(AlvoNor.Core.Project.Project project)
         {
+            // what the unit queues continues on this thread, as it does on the program's UI thread
+            SynchronizationContext.SetSynchronizationContext(new Dispatcher());
             var catalogue = Startup.Open();
             catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
             catalogue.CurrentOptions.HorizontalConstruction = true;
@@ -20,13 +23,34 @@ namespace AlvoNor.Core.Tests
             var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
             project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
             project.Products.Add(unit);
+            WaitForFlow(unit);
             return unit;
         }
 
-        /// <summary>Waits for the branch regeneration and the queued flow distribution to finish.</summary>
+        /// <summary>
+        /// Runs the branch regeneration and the queued flow distribution (debounced; the flag
+        /// WillDistributeFlow only says one is queued and drops as it starts) to their end.
+        /// </summary>
         public static void WaitForFlow(UnitData unit)
         {
-            Assert.True(SpinWait.SpinUntil(() => !unit.RegeneratingBranches && !unit.WillDistributeFlow, 20000));
+            var dispatcher = (Dispatcher)SynchronizationContext.Current;
+            var end = DateTime.UtcNow.AddSeconds(20);
+            while (unit.RegeneratingBranches || unit.WillDistributeFlow || dispatcher.Queue.Count > 0)
+            {
+                Assert.True(DateTime.UtcNow < end);
+                if (dispatcher.Queue.TryTake(out var work, 50))
+                {
+                    work.Callback(work.State);
+                }
+            }
+        }
+
+        /// <summary>Stands in for the WPF dispatcher: queues what is posted until WaitForFlow runs it.</summary>
+        private sealed class Dispatcher : SynchronizationContext
+        {
+            public readonly BlockingCollection<(SendOrPostCallback Callback, object State)> Queue = new();
+
+            public override void Post(SendOrPostCallback d, object state) => Queue.Add((d, state));
         }
     }
 }

@@ -1,7 +1,5 @@
-using LorsaRa.Common;
 using LorsaRa.Physics.Flows;
 using LorsaRa.Products;
-using Product = LorsaRa.Products.Product;
 
 namespace AlvoNor.Core.Tests
 {
@@ -11,14 +9,7 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void CatalogueRmUnit_ComputesItsInletBranch_AndRecomputesItWhenTheRequestedFlowChanges()
         {
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "RME 500/250 F7 H1");
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
-
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized());
             var inlet = Assert.Single(unit.Branches);
             var fanRegulator = (LorsaRa.Products.Specifications.Specification)inlet.FanSpecification.Regulator.Specification;
             var heater = inlet.AllComponents.Single(c => c.Specification is LorsaRa.Products.HVAC.Components.Heater.Electric.Specification);
@@ -34,16 +25,13 @@ namespace AlvoNor.Core.Tests
             Assert.InRange(fanRegulator.State(winter), 0.2, 0.99);
             Assert.InRange(FanPressureOverSystem(400 / 3600.0), 0.0, 5.0);
             // 3 kW cannot heat 400 m³/h from -12 °C to 22 °C: the heater runs at full power
-            Assert.Equal(1.0, heaterRegulator.State(winter));
+            Assert.Equal(1.0, heaterRegulator.Specification.State(winter));
             double heated = inlet.OutputTemperature;
             Assert.InRange(heated, inlet.InputTemperature + 15, inlet.RequestedOutputTemperature);
 
             double state = fanRegulator.State(winter);
             inlet.RequestedVolumeFlow = 200 / 3600.0;
-            for (int i = 0; i < 100 && unit.WillDistributeFlow; i++)
-            {
-                Thread.Sleep(100);
-            }
+            RmeUnit.WaitForFlow(unit);
 
             Assert.InRange(fanRegulator.State(winter), 0.2, state - 0.05);
             Assert.InRange(FanPressureOverSystem(200 / 3600.0), 0.0, 5.0);
@@ -51,6 +39,16 @@ namespace AlvoNor.Core.Tests
             // requested flow
             Assert.InRange(inlet.GetRegulatedPressureCharacteristic(winter).VolumeFlowToPressureGradient(1.0, 200 / 3600.0) - inlet.ExternPressureLoss, 0.0, 5.0);
             Assert.Equal(200.0, inlet.VolumeFlow * 3600, 5.0);
+            // 3 kW heat 200 m³/h beyond 22 °C: the heater is turned down to just reach it
+            Assert.InRange(heaterRegulator.Specification.State(winter), 0.5, 0.95);
+            Assert.True(inlet.OutputTemperature > heated);
+            Assert.Equal(inlet.RequestedOutputTemperature, inlet.OutputTemperature, 0.1);
+
+            // back at 400 m³/h the heater runs at full power again and the air leaves as warm as at first
+            inlet.RequestedVolumeFlow = 400 / 3600.0;
+            RmeUnit.WaitForFlow(unit);
+            Assert.Equal(1.0, heaterRegulator.Specification.State(winter));
+            Assert.Equal(heated, inlet.OutputTemperature, 0.01);
         }
     }
 }
