@@ -16,10 +16,10 @@ namespace AlvoNor.Core.Tests
             Assert.True(HeatingWarning());
             Assert.DoesNotContain(unit.Warnings.OfType<ResourceValue<string>>(), w => w.Name == "AddDamperWarning" || w.Name == "OutputTemperatureOffLimits");
 
-            // a target under the -12 °C inlet asks for cooling, and the unit has no cooler to warn about
+            // a target under the -12 °C inlet asks for cooling, and the unit has no cooler to warn
+            // about: the queued recalculation rebuilds the warnings
             inlet.RequestedOutputTemperature = 255.15;
             RmeUnit.WaitForFlow(unit);
-            WarningsService.RegenerateWarnings(unit);
 
             Assert.False(HeatingWarning());
         }

@@ -1160,7 +1160,7 @@ namespace AlvoNor.Core.Project
           NotifyInputPortValuesChange();
         }
       }
-      else if (sender == OutputPort && paramName == unitData.CurrentContextFlow)
+      else if (sender == OutputPort && paramName == "DP." + unitData.CurrentContextFlow)
       {
         NotifyOutpuPortValuesChange();
       }
