@@ -71,11 +71,24 @@ namespace LorsaRa.Physics.Noises
         }
 
         /// <summary>
-        /// A fan radiates about the same sound power against the flow as with it: the flow at
-        /// the input port gets the noise of the flow at the output port, unweighted.
+        /// Carries the noise from the input port to the output port again, through each
+        /// connection's noise processor in its present noise state (a fan's follows its speed,
+        /// which is known only after the flows are solved). A fan radiates about the same sound
+        /// power against the flow as with it: the flow at the input port then gets the noise of
+        /// the flow at the output port, unweighted.
         /// </summary>
         public static void DistributeNoiseBetweenPorts(IConnectionPort input, IConnectionPort output, string context)
         {
+            foreach (IConnection connection in input.ConnectionsBetweenPorts(output) ?? Array.Empty<IConnection>())
+            {
+                Flow from = connection.Input.GetFlow(context), to = connection.Output.GetFlow(context);
+                if (from == null || to == null)
+                {
+                    break;
+                }
+                to.SetNoise(from.Noise());
+                connection.Processor<Characteristics.Processor>()?.Process(connection, context, from, to, new List<PropertyValue>());
+            }
             Flow inputFlow = input.GetFlow(context);
             INoise outputNoise = output.GetFlow(context)?.Noise();
             if (inputFlow == null || outputNoise == null)
