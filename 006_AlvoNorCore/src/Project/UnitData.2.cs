@@ -395,7 +395,7 @@ namespace AlvoNor.Core.Project
                 if (!string.IsNullOrEmpty(Unit.Description.CurrentOrDefault()))
                     yield return UnitPropertyProperty.SubProperty(ItemWithNameDescription.DescriptionProperty);
 
-                if (!string.IsNullOrEmpty(Unit.Value(LorsaRa.Products.Helper.MemoProperty).CurrentOrDefault()))
+                if (!string.IsNullOrEmpty(Unit.Value<IMultiCulture<string>>(LorsaRa.Products.Helper.MemoProperty).CurrentOrDefault()))
                     yield return UnitPropertyProperty.SubProperty(LorsaRa.Products.Helper.MemoProperty.Property);
 
                 // ReportDigiregSize is non-empty only for a G9 regulator, so spec is not null

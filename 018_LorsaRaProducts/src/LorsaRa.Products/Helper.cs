@@ -55,7 +55,7 @@ namespace LorsaRa.Products
         public static readonly DynamicProperty PoleCountProperty = Register("PoleCount", 0, true, "Product_PoleCount");
         public static readonly DynamicProperty IPCodeProperty = Register<string>("IPCode", null, true, "Product_IPCode");
         public static readonly DynamicProperty ProducerProperty = Register<string>("Producer", null, true, "Product_Producer");
-        public static readonly DynamicProperty MemoProperty = Register<string>("Memo", null, true, "Product_Memo");
+        public static readonly DynamicProperty MemoProperty = Register<IMultiCulture<string>>("Memo", null, true, "Product_Memo");
         public static readonly DynamicProperty GroupsProperty = Register<Group[]>("Groups", null, true, "Product_Groups");
         public static readonly DynamicProperty DataSheetsUrisProperty = Register<IMultiCulture<INamedUri>[]>("DataSheetsUris", null, true, "Product_DataSheetsUris");
 
