@@ -22,6 +22,14 @@ public class CharacteristicStateData<T>
 
   public T Characteristic { get; set; }
   public double State { get; set; }
+
+  /// <summary>
+  /// The same characteristic in the same state, so a list filled with AddNotContained (the
+  /// product detail) holds each once.
+  /// </summary>
+  public override bool Equals(object obj) => obj is CharacteristicStateData<T> other && Equals(Characteristic, other.Characteristic) && State == other.State;
+
+  public override int GetHashCode() => System.HashCode.Combine(Characteristic, State);
 }
 
 }

@@ -1,4 +1,5 @@
 using PressureCharacteristic = LorsaRa.Physics.Flows.Characteristics.Pressure.ICharacteristic;
+using NoiseCharacteristic = LorsaRa.Physics.Noises.Characteristics.ICharacteristic;
 using Product = LorsaRa.Products.Product;
 
 namespace AlvoNor.Core.Tests
@@ -7,7 +8,7 @@ namespace AlvoNor.Core.Tests
     public class ProductDetailTests
     {
         [Fact]
-        public void ProductDetail_ShowsTheFanCurveOfACatalogueUnitButNotItsKvFilterAndFormulaCurves()
+        public void ProductDetail_ShowsTheFanCurveOfACatalogueUnitButNotItsKvFilterAndFormulaCurves_AndItsFanNoisesOnce()
         {
             var catalogue = Startup.Open();
             catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
@@ -16,9 +17,12 @@ namespace AlvoNor.Core.Tests
 
             var detail = new ProductDetailViewModel { ContextId = Contexts.WinterContextId, Model = unit };
 
-            var fan = Assert.IsType<CharacteristicStateData<PressureCharacteristic>>(Assert.Single(detail.Characteristics));
+            var fan = Assert.Single(detail.Characteristics.OfType<CharacteristicStateData<PressureCharacteristic>>());
             Assert.IsType<AlvoNor.Products.FANselect.PressureCharacteristic>(fan.Characteristic);
             Assert.Equal(1.0, fan.State);
+            // the fan's in-duct and casing noise, each once though found twice
+            Assert.Equal(2, detail.Characteristics.OfType<CharacteristicStateData<NoiseCharacteristic>>().Count());
+            Assert.Equal(3, detail.Characteristics.Count());
         }
     }
 }

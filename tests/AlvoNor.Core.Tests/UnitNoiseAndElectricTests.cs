@@ -12,11 +12,24 @@ namespace AlvoNor.Core.Tests
     /// AlvoNor.Service (FANselect gives the fan's speed, which its noise follows).
     /// </summary>
     [Collection(StartupCollection.Name)]
-    public class UnitNoiseAndElectricTests : IClassFixture<ServiceProcess>
+    public class UnitNoiseAndElectricTests : IClassFixture<ServiceProcess>, IDisposable
     {
+        private readonly ServiceProcess _service;
+
         public UnitNoiseAndElectricTests(ServiceProcess service)
         {
+            _service = service;
             AlvoNor.Service.Common.Helper.Connector = service.Connector;
+        }
+
+        /// <summary>
+        /// The connector goes with the service: a later test's unit asking a stopped one would
+        /// wait for it and restart it.
+        /// </summary>
+        public void Dispose()
+        {
+            if (AlvoNor.Service.Common.Helper.Connector == _service.Connector)
+                AlvoNor.Service.Common.Helper.Connector = null;
         }
 
         [Fact]
