@@ -12,24 +12,11 @@ namespace AlvoNor.Core.Tests
     /// AlvoNor.Service (FANselect gives the fan's speed, which its noise follows).
     /// </summary>
     [Collection(StartupCollection.Name)]
-    public class UnitNoiseAndElectricTests : IClassFixture<ServiceProcess>, IDisposable
+    public class UnitNoiseAndElectricTests : IClassFixture<ServiceProcess>
     {
-        private readonly ServiceProcess _service;
-
         public UnitNoiseAndElectricTests(ServiceProcess service)
         {
-            _service = service;
             AlvoNor.Service.Common.Helper.Connector = service.Connector;
-        }
-
-        /// <summary>
-        /// The connector goes with the service: a later test's unit asking a stopped one would
-        /// wait for it and restart it.
-        /// </summary>
-        public void Dispose()
-        {
-            if (AlvoNor.Service.Common.Helper.Connector == _service.Connector)
-                AlvoNor.Service.Common.Helper.Connector = null;
         }
 
         [Fact]
@@ -41,32 +28,32 @@ namespace AlvoNor.Core.Tests
             var inlet = Assert.Single(unit.Branches);
             var fanData = (LorsaRa.Products.HVAC.Components.Fan.Data)((LorsaRa.Products.Specifications.Specification)inlet.FanSpecification).Data;
             double Speed() => inlet.Fan.ImmediateRevolutions(unit.CurrentContext) / inlet.Fan.Revolutions();
+            bool Near(double expected, INoise noise) => noise != null && Math.Abs(expected - noise.TotalNoisePower) < 1e-6;
             // the in-duct noise at both ports is the fan's at its present speed, A-weighted as the
-            // unit properties and the report show it (the flows are distributed in the background,
-            // the speed coming with them)
-            bool DuctNoiseAtFanSpeed()
+            // unit properties and the report show it; the ambience noise its casing noise there,
+            // unweighted, and the casing noise that at 1 m
+            bool NoiseAtFanSpeed() =>
+                Near(fanData.Air.NoiseCharacteristic.AcousticData(Speed()).ToFilteredNoise(WeightFilter.A).TotalNoisePower, inlet.OutputNoise)
+                && Near(inlet.OutputNoise.TotalNoisePower, inlet.InputNoise)
+                && Near(fanData.AmbienceNoise.AcousticData(Speed()).TotalNoisePower, unit.AmbienceNoise)
+                && Math.Abs(unit.AmbienceNoise.TotalNoisePower - 11.0 - unit.CasingNoise.TotalNoisePower) < 0.1;
+            // the flows, and the fan speed with them, are distributed in the background; the
+            // unit then stays settled
+            void AssertSettlesAtFanSpeed(double oldSpeed)
             {
-                double duct = fanData.Air.NoiseCharacteristic.AcousticData(Speed()).ToFilteredNoise(WeightFilter.A).TotalNoisePower;
-                return Math.Abs(duct - (inlet.OutputNoise?.TotalNoisePower ?? 0)) < 1e-6 && Math.Abs(duct - (inlet.InputNoise?.TotalNoisePower ?? 0)) < 1e-6;
-            }
-            // the ambience noise is the fan's casing noise at that speed, unweighted, and the
-            // casing noise that at 1 m
-            void AssertAmbienceNoiseAtFanSpeed()
-            {
-                Assert.Equal(fanData.AmbienceNoise.AcousticData(Speed()).TotalNoisePower, unit.AmbienceNoise.TotalNoisePower, 6);
-                Assert.Equal(unit.AmbienceNoise.TotalNoisePower - 11.0, unit.CasingNoise.TotalNoisePower, 1);
+                Assert.True(SpinWait.SpinUntil(() => Speed() != oldSpeed && NoiseAtFanSpeed(), 20000));
+                Thread.Sleep(1000);
+                Assert.True(NoiseAtFanSpeed());
             }
 
-            Assert.True(SpinWait.SpinUntil(() => Speed() > 0 && DuctNoiseAtFanSpeed(), 20000));
+            AssertSettlesAtFanSpeed(0.0);
             double speed = Speed();
             double noise = inlet.OutputNoise.TotalNoisePower;
             Assert.InRange(speed, 0.2, 0.9);
-            AssertAmbienceNoiseAtFanSpeed();
 
             inlet.RequestedVolumeFlow = 200 / 3600.0;
 
-            Assert.True(SpinWait.SpinUntil(() => Speed() != speed && DuctNoiseAtFanSpeed(), 20000));
-            AssertAmbienceNoiseAtFanSpeed();
+            AssertSettlesAtFanSpeed(speed);
             Assert.Equal(Math.Sign(Speed() - speed), Math.Sign(inlet.OutputNoise.TotalNoisePower - noise));
         }
 

@@ -52,6 +52,9 @@ namespace AlvoNor.Service.Tests
 
         public void Dispose()
         {
+            // a later test's unit asking the stopped service would wait for it and start it again
+            if (AlvoNor.Service.Common.Helper.Connector == Connector)
+                AlvoNor.Service.Common.Helper.Connector = null;
             StopProcess();
             _pipesLock.Dispose();
         }
