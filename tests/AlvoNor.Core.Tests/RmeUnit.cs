@@ -33,12 +33,17 @@ namespace AlvoNor.Core.Tests
         /// </summary>
         public static void WaitForFlow(UnitData unit)
         {
-            var dispatcher = (Dispatcher)SynchronizationContext.Current;
+            // a unit not added by AddTo runs its queued work on the thread pool
+            var dispatcher = SynchronizationContext.Current as Dispatcher;
             var end = DateTime.UtcNow.AddSeconds(20);
-            while (unit.RegeneratingBranches || unit.WillDistributeFlow || dispatcher.Queue.Count > 0)
+            while (unit.RegeneratingBranches || unit.WillDistributeFlow || dispatcher?.Queue.Count > 0)
             {
                 Assert.True(DateTime.UtcNow < end);
-                if (dispatcher.Queue.TryTake(out var work, 50))
+                if (dispatcher == null)
+                {
+                    Thread.Sleep(50);
+                }
+                else if (dispatcher.Queue.TryTake(out var work, 50))
                 {
                     work.Callback(work.State);
                 }

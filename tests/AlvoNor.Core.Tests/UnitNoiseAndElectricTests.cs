@@ -52,6 +52,7 @@ namespace AlvoNor.Core.Tests
             Assert.InRange(speed, 0.2, 0.9);
 
             inlet.RequestedVolumeFlow = 200 / 3600.0;
+            RmeUnit.WaitForFlow(unit);
 
             AssertSettlesAtFanSpeed(speed);
             Assert.Equal(Math.Sign(Speed() - speed), Math.Sign(inlet.OutputNoise.TotalNoisePower - noise));
