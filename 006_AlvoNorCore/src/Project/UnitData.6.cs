@@ -221,26 +221,26 @@ namespace AlvoNor.Core.Project
                     }
                 }
             }
-            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.NumberOfCircuits")
+            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.DP.NumberOfCircuits")
             {
                 EnsureCondensationUnit();
             }
-            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.CoolingMedium"
-               || propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.CondensationTemperature"
-               || propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.EvaporationTemperature")
+            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.DP.CoolingMedium"
+               || propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.DP.CondensationTemperature"
+               || propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.DP.EvaporationTemperature")
             {
                 // A change to the cooling medium or temperatures invalidates custom computation
                 // data, and the flow is then redistributed.
                 ClearCustomComputationUnitData();
                 EnqueDistributeFlow();
             }
-            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.WaterTemperatureData")
+            else if (propertyName == "Unit.Content.Item[Int32].Item.Content.Item[Int32].Item.DP.WaterTemperatureData")
             {
                 ClearCustomComputationUnitData();
                 EnqueDistributeFlow();
             }
 
-            else if (propertyName == "Unit.Content.Item[Int32].Item.UseCondensationUnitProperty")
+            else if (propertyName == "Unit.Content.Item[Int32].Item.DP.UseCondensationUnitProperty")
             {
                 InvalidateBranches(true, true);
             }
