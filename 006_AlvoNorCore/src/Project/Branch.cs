@@ -2089,8 +2089,8 @@ namespace AlvoNor.Core.Project
           {
             // Once one regulator asked to force the rest off, every later heater regulator is
             // switched off. The result records whether it was on before.
-            state |= regulator.Specification.State(contextId) != 0;
-            regulator.Specification.SetState(contextId, 0.0);
+            state |= regulator.State(contextId) != 0;
+            regulator.SetState(contextId, 0.0);
             continue;
           }
           IElectricHeaterRegulator heaterRegulator = heaterData.Regulator.Specification as IElectricHeaterRegulator;
@@ -2099,7 +2099,7 @@ namespace AlvoNor.Core.Project
             LorsaRa.Physics.Flows.Flow flow = heaterData.InputPort.GetFlow(contextId);
             if (flow != null)
             {
-              Double oldValue = regulator.Specification.State(contextId);
+              Double oldValue = regulator.State(contextId);
               double state2 = 0.0;
               forceRegulatorOff = heaterRegulator.ComputeState(flow, RequestedOutputTemperature, heaterData.Characteristic as LorsaRa.Physics.Flows.Characteristics.Heating.Electric.ICharacteristic, contextId, out state2);
               // The result is true when any regulator state moved by more than 1e-6. Callers can
@@ -2135,14 +2135,14 @@ namespace AlvoNor.Core.Project
           if (!(directData.DirectEvaporator.Specification as LorsaRa.Products.HVAC.Components.DirectEvaporator.Specification).IsReversible &&
             !isSummerContext)
           {
-            state |= regulator.Specification.State(context) != 0.0;
-            regulator.Specification.SetState(context, 0.0);
+            state |= regulator.State(context) != 0.0;
+            regulator.SetState(context, 0.0);
             continue;
           }
           if (forceRegulatorOff)
           {
-            state |= regulator.Specification.State(context) != 0.0;
-            regulator.Specification.SetState(context, 0.0);
+            state |= regulator.State(context) != 0.0;
+            regulator.SetState(context, 0.0);
             continue;
           }
           IDirectEvaporatorRegulator directEvaporatorRegulator = directData.Regulator.Specification as IDirectEvaporatorRegulator;
@@ -2151,7 +2151,7 @@ namespace AlvoNor.Core.Project
             // always full power
             if (isSummerContext)
             {
-              state |= regulator.Specification.State(context) != -1;
+              state |= regulator.State(context) != -1;
               (directEvaporatorRegulator as LorsaRa.Products.Regulators.Specification).SetState(context, -1);
               continue;
             }

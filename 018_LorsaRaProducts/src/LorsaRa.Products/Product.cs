@@ -163,6 +163,12 @@ namespace LorsaRa.Products
         /// <summary>The value of <paramref name="property"/>, typed as the stored value.</summary>
         public dynamic Value(DynamicProperty property) => DP.GetValue(property);
 
+        /// <summary>The operating state of the product in the context: its specification's, where regulators keep it.</summary>
+        public double State(string context = null) => LorsaRa.Physics.Flows.Helper.State(Specification, context);
+
+        /// <summary>Sets the operating state of the product's specification in the context.</summary>
+        public void SetState(string context, double state) => LorsaRa.Physics.Flows.Helper.SetState(Specification, context, state);
+
         /// <summary>
         /// A copy of the product made within <paramref name="context"/> (a
         /// <see cref="CloningContext"/>): a product reached twice in one context is copied once.
