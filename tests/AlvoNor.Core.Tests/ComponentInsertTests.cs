@@ -12,7 +12,7 @@ namespace AlvoNor.Core.Tests
             var branch = Assert.Single(unit.Branches);
             var port = branch.OutputPort;
             var dialog = new NewComponentViewModel("Add component", Helper.CreateBranchAccessoriesCondition(branch, port), DataSource.Instance);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
             string winter = unit.CurrentContext;
             double Loss() => Assert.Single(unit.Branches).GetPressureCharacteristicOfPassiveComponents(winter).VolumeFlowToPressureGradient(1.0, 400 / 3600.0);
             double before = Loss();

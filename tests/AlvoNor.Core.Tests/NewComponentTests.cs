@@ -74,7 +74,7 @@ namespace AlvoNor.Core.Tests
             });
 
             var dialog = new NewComponentViewModel("Add regulation", condition, DataSource.Instance);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             Assert.Equal(new[] { "CTR07", "CTR08" }, dialog.Items.Select(p => p.Type.Current));
             dialog.SelectedProduct = dialog.Items.Last();

@@ -40,7 +40,7 @@ namespace AlvoNor.Core.Tests
             var old = unit.HVACUnit;
 
             var dialog = new ReplaceUnitViewModel(project, old);
-            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.DataSourceFilter.Items != null, 30000));
+            Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.DataSourceFilter.Items != null && dialog.SelectedProduct != null, 30000));
 
             // of the catalogue's electric units: neither the replaced one nor the RME 250/200, too small for 400 m³/h
             Assert.Equal(new[] { "RME 800/315 F7 H1" }, dialog.DataSourceFilter.Items.Select(p => p.Type.Current));
