@@ -129,7 +129,7 @@ namespace AlvoNor.Core.WPF
 
         protected override void OnAccepted()
         {
-            UserLoginProccessed?.Invoke(this, new ValueEventArgs<UserLoginResult>(new UserLoginResult(UserName, Email ?? UserName)));
+            UserLoginProccessed?.Invoke(this, new ValueEventArgs<UserLoginResult>(new UserLoginResult(UserName, Email)));
         }
     }
 
