@@ -40,6 +40,7 @@ namespace LorsaRa.UI.WPF
 
       AppInitialization.Instance = this.CreateInitializationClass();
       AppInitialization.Instance.IssueReporter.SendingReport += OnIssueReporterSendingReport;
+      DispatcherUnhandledException += OnDispatcherUnhandledException;
       Exit += OnApplicationExit;
     }
 
@@ -134,6 +135,16 @@ namespace LorsaRa.UI.WPF
         new SystemInfo(
           Helper.GetFramewordsFromRegistry()
           );
+    }
+
+    /// <summary>
+    /// An error on the UI thread is reported and shown, and the program goes on.
+    /// </summary>
+    private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+    {
+      e.Handled = true;
+      AppInitialization.Instance.IssueReporter.AddToLogAndSendReportAsync(e.Exception);
+      AppInitialization.Instance.ShowUnhandledException(e.Exception);
     }
 
     private void OnCultureSelectorPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

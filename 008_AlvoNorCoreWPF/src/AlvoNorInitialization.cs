@@ -131,6 +131,11 @@ namespace AlvoNor.Core.WPF
             ProjectsViewModel.EmailPrepared += OnProjectsViewModelEmailPrepared;
         }
 
+        public override void ShowUnhandledException(Exception exception)
+        {
+            NavigationService.Current?.NavigateTo(new ApplicationErrorViewModel(exception));
+        }
+
         protected override void OnInit()
         {
             // Order matters here. Resources must be registered before any ResourceValue lookups.

@@ -38,6 +38,9 @@ namespace AlvoNor.Core.Bugs
         {
             var configuration = new Bugsnag.Configuration("YOUR_BUGSNAG_API_KEY");
             configuration.Proxy = AlvoNor.Core.DeploymentManager.Instance.Proxy;
+            // Unhandled errors reach this reporter from AppInitialization; Bugsnag's own handlers
+            // would send them twice.
+            configuration.AutoNotify = false;
             // Both stages are listed so that beta builds, which report as development, are still
             // sent.
             configuration.NotifyReleaseStages = new string[] { "development", "production" };

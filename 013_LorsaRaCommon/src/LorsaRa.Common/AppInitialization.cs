@@ -141,6 +141,12 @@ namespace LorsaRa.Common
                 MainThreadTaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
             }
 
+            // Unhandled errors go to the bug report of the current instance; subscribed once.
+            AppDomain.CurrentDomain.UnhandledException -= OnUnhandledException;
+            AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+            TaskScheduler.UnobservedTaskException -= OnUnobservedTaskException;
+            TaskScheduler.UnobservedTaskException += OnUnobservedTaskException;
+
             InitializeUserSettingsReader();
             InitializeUserSettingsWriter();
 
@@ -161,6 +167,14 @@ namespace LorsaRa.Common
         /// Called by the main page once it is created, on the UI thread.
         /// </summary>
         public virtual void OnInitUI()
+        {
+        }
+
+        /// <summary>
+        /// Shows an error that reached the UI thread unhandled, once it is reported; the program
+        /// shows its own dialog.
+        /// </summary>
+        public virtual void ShowUnhandledException(Exception exception)
         {
         }
 
@@ -312,6 +326,17 @@ namespace LorsaRa.Common
         private static void AddValueUserSettingsActivator<T>(IReader reader)
         {
             reader.Activators[typeof(ValueUserSettings<T>).ToString()] = new ValueUserSettings<T>.Activator();
+        }
+
+        /// <summary>The process ends after this: the report is sent first.</summary>
+        private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            _instance?.IssueReporter.AddToLogAndSendReportAsync((Exception)e.ExceptionObject).Wait();
+        }
+
+        private static void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
+        {
+            _instance?.IssueReporter.AddToLogAndSendReportAsync(e.Exception);
         }
 
         private void SetUserSettingsLoaded()
