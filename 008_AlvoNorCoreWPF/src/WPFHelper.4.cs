@@ -299,6 +299,9 @@ namespace AlvoNor.Core.WPF
 			// main-window Closing is routed to OnWindowClosing instead.
 			LorsaRa.UI.WPF.Helper.RegisterCloseHandlers(false, System.Windows.Application.Current, AppInitialization.Instance.ProjectsViewModel);
 			System.Windows.Application.Current.MainWindow.Closing += OnWindowClosing;
+			// The shown report is built (its template made and its pages laid out) once the page
+			// is loaded; later changes of its settings rebuild it by themselves.
+			viewHost.ViewModel?.ExecuteCommand("Refresh", null);
 		}
 
 		private static void OnWindowClosing(object sender, CancelEventArgs e)

@@ -110,11 +110,14 @@ namespace LorsaRa.UI.WPF.Reports
 			}
 		}
 
-		/// <summary>Tells the report controls that the template's flow document is laid out.</summary>
+		/// <summary>
+		/// Tells the report controls that the template's flow document is laid out, those the
+		/// content generated meanwhile registers (<see cref="Flow.ItemsSourceProperty"/>) included.
+		/// </summary>
 		public virtual void OnFlowDocumentReady()
 		{
-			foreach (var reportControl in _reportControls.ToArray())
-				reportControl.OnFlowDocumentReady();
+			for (int i = 0; i < _reportControls.Count; i++)
+				_reportControls[i].OnFlowDocumentReady();
 		}
 
 		/// <summary>

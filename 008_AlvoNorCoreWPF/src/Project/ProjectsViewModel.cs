@@ -316,6 +316,7 @@ namespace AlvoNor.Core.WPF.Project
             view.ReportSettings = (ReportSettingsData)project.ReportSettings;
             view.Model = project;
             view.Report = report;
+            view.Exports.Add(new LorsaRa.UI.WPF.Reports.XpsReportExport());
 
             NavigationService.Current.NavigateTo(view, false);
         }

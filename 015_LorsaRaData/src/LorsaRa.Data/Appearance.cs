@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using LorsaRa.Common;
 using LorsaRa.Common.Collections;
 using LorsaRa.Common.PropertyDefinitions;
@@ -107,9 +106,9 @@ namespace LorsaRa.Data
     }
 
     /// <summary>
-    /// The appearances of an item.
+    /// The appearances of an item (e.g. a product's), whose changes are told.
     /// </summary>
-    public class AppearanceList<T> : Collection<T>
+    public class AppearanceList<T> : NotifyChangeList<T>
         where T : IAppearance
     {
     }

@@ -55,7 +55,7 @@ namespace LorsaRa.Products
         private string _number;
         private Product _container;
         private ContentList _content;
-        private NotifyChangeList<IAppearance> _appearances;
+        private AppearanceList<IAppearance> _appearances;
 
         #endregion
 
@@ -64,7 +64,7 @@ namespace LorsaRa.Products
         public Product()
         {
             _content = new ContentList();
-            _appearances = new NotifyChangeList<IAppearance>();
+            _appearances = new AppearanceList<IAppearance>();
             RegisterSubChange(true, _content, nameof(Content));
         }
 
@@ -120,7 +120,7 @@ namespace LorsaRa.Products
         public ContentList Content => _content;
 
         /// <summary>The appearances (3D model, schema symbol, images) of the product.</summary>
-        public NotifyChangeList<IAppearance> Appearances => _appearances;
+        public AppearanceList<IAppearance> Appearances => _appearances;
 
         public override IEnumerable<IProperty> AvailableProperties =>
             base.AvailableProperties.Concat(new[] { TypeProperty, NumberProperty, SpecificationProperty });
@@ -203,7 +203,7 @@ namespace LorsaRa.Products
         {
             _specification = null;
             _container = null;
-            _appearances = new NotifyChangeList<IAppearance>();
+            _appearances = new AppearanceList<IAppearance>();
             _content = new ContentList();
             RegisterSubChange(true, _content, nameof(Content));
             // The ports and appearances belong to the source; the clone's specification makes its own.
