@@ -199,5 +199,15 @@ namespace AlvoNor.Core.WPF
                 (sender as SingleRenderWindowContainer<LorsaRa.Math.LinearAlgebra.Vector3>)!.EnableMouseEvents();
             }
         }
+
+        /// <summary>
+        /// A notification is shown: its timer starts, so it leaves the list ten seconds later. The
+        /// list's Tag carries the unit's notifications manager.
+        /// </summary>
+        private void OnNotificationLoaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement container && ItemsControl.ItemsControlFromItemContainer(container)?.Tag is Core.Notifications.Manager manager)
+                manager.StartTimer(container.DataContext);
+        }
     }
 }

@@ -147,6 +147,8 @@ namespace AlvoNor.Core.WPF
 		{
 			var info = new ProcessStartInfo(DeploymentManager.Instance.GetLocalVentiCADUpdateFilePath(),
 				"/Silent /NoCancel /overrideIfAlreadyInstalled y");
+			// The verb below is used only through the shell, which .NET no longer uses by default.
+			info.UseShellExecute = true;
 
 			// Needed to start process as administrator
 			// This is only needed for Windows Vista and newer
