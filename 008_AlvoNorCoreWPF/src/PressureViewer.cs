@@ -330,6 +330,8 @@ namespace AlvoNor.Core.WPF {
     }
 
     private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {
+      // A bound Branch cleared on unload is read from its source again.
+      BindingOperations.GetBindingExpression(this, BranchProperty)?.UpdateTarget();
       if(this.DeferSetupOnLoaded) {
         this.Setup();
       }
@@ -337,9 +339,10 @@ namespace AlvoNor.Core.WPF {
 
     private void OnUnloaded(object sender, RoutedEventArgs e) {
       // Clearing Branch on unload unsubscribes from the branch's change events; the flag stops the
-      // value resets from running setups on a control that is no longer shown.
+      // value resets from running setups on a control that is no longer shown. SetCurrentValue
+      // keeps a binding of Branch, which OnLoaded reads again.
       _skipSetup = true;
-      this.Branch = null;
+      this.SetCurrentValue(BranchProperty, null);
       _skipSetup = false;
     }
 
