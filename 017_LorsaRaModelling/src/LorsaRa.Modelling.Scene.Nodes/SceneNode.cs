@@ -82,9 +82,13 @@ namespace LorsaRa.Modelling.Scene.Nodes
             get { return _layer; }
             set
             {
+                // Another instance replaces the layer even when it has the same id (layers equal
+                // by id): each instance is shown or hidden on its own.
                 var old = _layer;
-                if (SetField(ref _layer, value, nameof(Layer)))
+                if (!ReferenceEquals(old, value))
                 {
+                    _layer = value;
+                    OnPropertyChanged(nameof(Layer));
                     if (old != null)
                     {
                         old.PropertyChanged -= OnLayerPropertyChanged;

@@ -66,6 +66,25 @@ namespace LorsaRa.Products.Connections
             }
         }
 
+        /// <summary>
+        /// Places the nodes of <paramref name="product"/>, made anew after its connections were
+        /// (e.g. when a unit sets a component's regulator), as the placing reactors of those
+        /// connections did.
+        /// </summary>
+        internal static void PlaceAgain(Product product)
+        {
+            foreach (var connection in product.Ports().SelectMany(p => p.Connections).Distinct().ToList())
+            {
+                foreach (var reactor in connection.Reactors.SelectMany(r => r is ConnectionReactorGroup g ? g.Reactors : new[] { r }))
+                {
+                    if (reactor is Model3DConnectionReactor || reactor is SchemaSymbolConnectionReactor)
+                    {
+                        reactor.OnConnected(connection);
+                    }
+                }
+            }
+        }
+
         private static bool AreSiblings(Product a, Product b) => !ReferenceEquals(a.Container, b) && !ReferenceEquals(b.Container, a);
 
         /// <summary>The products joined to <paramref name="start"/>, itself included, by the other connections that carry <paramref name="reactorType"/>.</summary>

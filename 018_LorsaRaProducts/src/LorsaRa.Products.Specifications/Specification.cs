@@ -262,7 +262,11 @@ namespace LorsaRa.Products.Specifications
         /// </summary>
         protected virtual bool SetToOwner(bool updateAppearances) => false;
 
-        /// <summary>Replaces the owner's appearances made by factories with new ones from <see cref="AppearanceFactories"/>.</summary>
+        /// <summary>
+        /// Replaces the owner's appearances made by factories with new ones from
+        /// <see cref="AppearanceFactories"/>: their scenes carry the owner as their tag, and are
+        /// placed by the owner's connections as when these were made.
+        /// </summary>
         protected void UpdateOwnerAppearances()
         {
             var owner = _owner;
@@ -276,6 +280,12 @@ namespace LorsaRa.Products.Specifications
                 var appearance = factory?.CreateAppearance();
                 if (appearance != null)
                 {
+                    var node = (LorsaRa.Modelling.Scene.ISceneItem)(appearance as LorsaRa.Modelling.SceneNodeAppearance<LorsaRa.Math.LinearAlgebra.Vector3>)?.SceneNode
+                               ?? (appearance as LorsaRa.Modelling.SceneNodeAppearance<LorsaRa.Math.LinearAlgebra.Vector2>)?.SceneNode;
+                    if (node != null)
+                    {
+                        node.Tag = owner;
+                    }
                     appearances.Add(appearance);
                 }
             }
@@ -290,6 +300,7 @@ namespace LorsaRa.Products.Specifications
             {
                 owner.Appearances.Add(appearance);
             }
+            LorsaRa.Products.Connections.Model3DConnectionReactor.PlaceAgain(owner);
         }
 
         /// <summary>

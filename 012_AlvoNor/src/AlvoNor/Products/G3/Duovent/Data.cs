@@ -416,8 +416,10 @@ namespace AlvoNor.Products.G3.Duovent
 
       /// <summary>
       /// Builds the default shapes. The vertical construction swaps A and C of the horizontal one
-      /// (0.86 and 1.2). The other values are shared, including B = 1.8 and O = 0.45. Image paths
-      /// are relative URIs resolved against the container's base.
+      /// (0.86 and 1.2). The other values are shared, including B = 1.8 and O = 0.45, but E, the
+      /// height of the port centres over the feet: the ports sit mid-height on the casing (the
+      /// vertical one's pair, F apart, around it). Image paths are relative URIs resolved against
+      /// the container's base.
       /// </summary>
       public new static ShapeDescription CreateShapeDescription()
       {
@@ -429,6 +431,7 @@ namespace AlvoNor.Products.G3.Duovent
           A = 0.86,
           B = 1.8,
           C = 1.2,
+          E = 0.53,
           F = 0.1, 
           G = 0.289,
           H = 0.2095,
@@ -446,6 +449,7 @@ namespace AlvoNor.Products.G3.Duovent
           A = 1.2,
           B = 1.8,
           C = 0.86,
+          E = 0.65,
           F = 0.1,
           G = 0.289,
           H = 0.2095,
