@@ -3,7 +3,6 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Modelling.Scene;
 using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Modelling.Scene.Nodes;
-using LorsaRa.Modelling.Scene.Nodes.D3;
 using LorsaRa.Products;
 using AlvoNor.Core.Project;
 using AlvoNor.Products;
