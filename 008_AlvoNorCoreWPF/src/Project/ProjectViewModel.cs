@@ -630,6 +630,13 @@ namespace AlvoNor.Core.WPF.Project
             }
             Core.Helper.RemoveComponent(unitData, oldUnit);
 
+            // The new unit gets its regulator as a unit added through the wizard does
+            // (Project.CreateUnitData).
+            if (newUnit.Specification is LorsaRa.Products.Regulators.ISpecificationWithRegulator regulatorSpec)
+            {
+                regulatorSpec.Regulator = Core.Helper.SelectRegulator(regulatorSpec);
+            }
+
             // The replacement starts a fresh connection list, so components of the old unit are
             // not carried over.
             unitData.Specification.Data.ProductConnectionsData.Add(new UniversalCompoundSpecificationData.ConnectionData(newUnit)

@@ -10,7 +10,8 @@ namespace LorsaRa.Physics.Noises.Characteristics
 {
     /// <summary>
     /// Noise given per state (e.g. per fan speed step); between two given states each band's level
-    /// is interpolated linearly, outside them the nearest state's noise holds.
+    /// is interpolated linearly, outside them the nearest state's noise holds. A state that is no
+    /// number (a fan whose speed is not computed yet) has no noise: null, as with no data.
     /// </summary>
     public class Characteristic : NotifyPropertyChange, ICharacteristic, ISerializable
     {
@@ -60,7 +61,7 @@ namespace LorsaRa.Physics.Noises.Characteristics
 
         public INoise AcousticData(double state)
         {
-            if (_noises == null || _noises.Count == 0)
+            if (_noises == null || _noises.Count == 0 || double.IsNaN(state))
             {
                 return null;
             }
