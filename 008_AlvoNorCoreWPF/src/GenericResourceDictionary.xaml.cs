@@ -48,6 +48,13 @@ namespace AlvoNor.Core.WPF
             LorsaRa.UI.WPF.MVVM.Helper.FireCommandOnParentViewHost<object>(sender as DependencyObject, "Finish");
         }
 
+        private void OnAddPropertyTableDoubleClicked(object sender, RoutedEventArgs e)
+        {
+            // Double-clicking a row in the add component table runs the "Add" command of its view
+            // model (NewComponentViewModel), which has no "Finish".
+            LorsaRa.UI.WPF.MVVM.Helper.FireCommandOnParentViewHost<object>(sender as DependencyObject, "Add");
+        }
+
         private void OnButtonDoubleClicked(object sender, MouseButtonEventArgs e)
         {
             LorsaRa.UI.WPF.MVVM.Helper.FireCommandOnParentViewHost<object>(sender as DependencyObject, "GoNext");
