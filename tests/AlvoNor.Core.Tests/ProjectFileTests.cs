@@ -12,7 +12,7 @@ namespace AlvoNor.Core.Tests
         /// <summary>
         /// The project file factory as 008's DocumentFactory sets it up, without its WPF parts.
         /// </summary>
-        private static XMLOpcDocumentFactory CreateFactory()
+        internal static XMLOpcDocumentFactory CreateFactory()
         {
             var factory = new XMLOpcDocumentFactory(() => new Document<Project.Project>(Project.Project.CreateInitialized()), new DocumentType("Project", ".edv"));
             var writer = factory.Writer;

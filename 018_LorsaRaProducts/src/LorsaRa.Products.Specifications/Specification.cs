@@ -423,7 +423,8 @@ namespace LorsaRa.Products.Specifications
 
         /// <summary>
         /// Builds a specification back; a subclass creates it, the base reads the data and the
-        /// dynamic properties.
+        /// dynamic properties, the latter without change notices (the specification has no ports
+        /// yet, which the handlers of its subclasses reach for).
         /// </summary>
         public abstract class Activator : IObjectActivator
         {
@@ -435,7 +436,7 @@ namespace LorsaRa.Products.Specifications
             {
                 var specification = (Specification)item;
                 specification.SetDataFast(data.GetPropertyValue(nameof(Data), null));
-                data.GetPropertyValue<DynamicProperties>(nameof(DP), null)?.CopyTo(specification.DP);
+                data.GetPropertyValue<DynamicProperties>(nameof(DP), null)?.CopyTo(specification.DP, true);
             }
         }
 

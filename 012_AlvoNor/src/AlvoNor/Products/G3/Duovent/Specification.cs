@@ -544,9 +544,27 @@ namespace AlvoNor.Products.G3.Duovent
             return type;
         }
 
+        public override void Serialize(LorsaRa.Common.XML.ISerializationData data)
+        {
+            base.Serialize(data);
+
+            // Stored under the names the Activator reads back.
+            data.AddValueType(Construction, nameof(Construction));
+            data.AddValueType(FlangeConfiguration, nameof(FlangeConfiguration));
+        }
+
         public new class Activator : LorsaRa.Products.HVAC.Units.Recuperator.Specification.Activator
         {
             public override object CreateObject(LorsaRa.Common.XML.IDeserializationData data) => new Specification();
+
+            public override void FillProperties(LorsaRa.Common.XML.IDeserializationData data, object item)
+            {
+                base.FillProperties(data, item);
+
+                var specification = (Specification)item;
+                specification._construction = data.GetPropertyValue<Construction>(nameof(Construction), Construction.Horizontal);
+                specification._flangeConfiguration = data.GetPropertyValue<TypeOfFlangeConfiguration>(nameof(FlangeConfiguration), TypeOfFlangeConfiguration._1);
+            }
         }
 
         public class Generator : VariantGeneratorBase
