@@ -56,7 +56,7 @@ namespace LorsaRa.Common.Tests
         }
 
         [Fact]
-        public void Open_AsNew_RestoresAChangedCopyThatKeepsItsFile()
+        public void Open_AsNew_RestoresAChangedCopyThatKeepsItsNameButHasNoFile()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".note");
             try
@@ -67,7 +67,8 @@ namespace LorsaRa.Common.Tests
 
                 var copy = documents.Open(true, new Uri(file)).Single();
 
-                Assert.Equal(new Uri(file), copy.Uri);
+                Assert.Null(copy.Uri);
+                Assert.Equal(Path.GetFileName(file), copy.Name);
                 Assert.True(copy.IsChanged);
                 Assert.Equal(2, documents.Count);
                 Assert.Single(documents.Recent);

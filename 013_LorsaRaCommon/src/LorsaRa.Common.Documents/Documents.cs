@@ -80,32 +80,48 @@ namespace LorsaRa.Common.Documents
         /// <summary>
         /// Opens the files with the factory of their extension; a file already open is only made
         /// current. With <paramref name="asNew"/> (restoring backups) each file is opened again as
-        /// a changed copy that keeps its file and stays out of the recent files. Returns the
-        /// documents; the last one is current.
+        /// a changed copy that keeps its name but has no file and stays out of the recent files.
+        /// A file that fails is skipped; the failures are thrown together once the others are
+        /// open. Returns the documents; the last one is current.
         /// </summary>
         public IDocument[] Open(bool asNew, params Uri[] uris)
         {
             ValidationHelper.ValidateNonNullArgument(uris, nameof(uris));
             var opened = new List<IDocument>();
+            var failures = new List<Exception>();
             foreach (var uri in uris)
             {
-                IDocument document = asNew ? null : this.FirstOrDefault(d => d.Uri == uri);
-                if (document == null)
+                try
                 {
-                    IDocumentFactory factory = FindFactory(uri) ?? throw new NotSupportedException($"No document factory opens {uri}.");
-                    document = factory.Open(uri);
-                    if (asNew)
+                    IDocument document = asNew ? null : this.FirstOrDefault(d => d.Uri == uri);
+                    if (document == null)
                     {
-                        document.IsChanged = true;
+                        IDocumentFactory factory = FindFactory(uri) ?? throw new NotSupportedException($"No document factory opens {uri}.");
+                        document = factory.Open(uri);
+                        if (asNew)
+                        {
+                            // the name the backup file gave it stays; Save asks for a file
+                            document.Name = document.Name;
+                            document.Uri = null;
+                            document.IsChanged = true;
+                        }
+                        else
+                        {
+                            AddRecent(uri);
+                        }
+                        Add(document);
                     }
-                    else
-                    {
-                        AddRecent(uri);
-                    }
-                    Add(document);
+                    opened.Add(document);
+                    Current = document;
                 }
-                opened.Add(document);
-                Current = document;
+                catch (Exception ex)
+                {
+                    failures.Add(new InvalidOperationException($"{uri.LocalPath} could not be opened.", ex));
+                }
+            }
+            if (failures.Count > 0)
+            {
+                throw new AggregateException(failures);
             }
             return opened.ToArray();
         }

@@ -140,7 +140,7 @@ namespace LorsaRa.Data.Project
 
         /// <summary>
         /// Opens those of <paramref name="arguments"/> that are existing files of a registered
-        /// document type.
+        /// document type; a failure is logged and shown, as the Open command does.
         /// </summary>
         private void OpenFiles(IEnumerable<string> arguments)
         {
@@ -152,7 +152,15 @@ namespace LorsaRa.Data.Project
 
             if (uris.Length > 0)
             {
-                Model.Open(false, uris);
+                try
+                {
+                    Model.Open(false, uris);
+                }
+                catch (Exception ex)
+                {
+                    ApplicationLog.Instance.AddException(ex);
+                    NavigationService.Current?.ShowErrorMessageBox(LorsaRa.Common.Properties.Resources.Documents_OpenFailed);
+                }
             }
         }
 
