@@ -526,6 +526,8 @@ namespace AlvoNor.Core.WPF
                 InitProjectsViewModel();
                 WelcomePage.RecentProjects = ProjectsViewModel.Model.Recent;
                 LoadRecentFiles();
+                // restores the backups of a crashed run and opens the files of the command line
+                ProjectsViewModel.ExecuteCommand("OnWelcomePageLoaded");
             }
             catch
             {
