@@ -24,8 +24,8 @@ namespace Heatex
         /// <summary>
         /// Computes both outlet states. The warm stream dries down to saturation at its outlet
         /// temperature; the heat of the water condensed there goes, by the same effectiveness, to
-        /// the cold stream and the rest back to the warm stream; the "without condensation"
-        /// efficiencies leave it out.
+        /// the cold stream and the rest back to the warm stream, the cold stream leaving no warmer
+        /// than the warm inlet; the "without condensation" efficiencies leave it out.
         /// </summary>
         public static void Compute(double totalWidth, double numberOfPlates, double atmosphericPressure,
             double warmMassFlow, double warmTemperature, double warmMoisture,
@@ -53,8 +53,11 @@ namespace Heatex
             // Condensation on the warm side below its dew point.
             warmOutMoisture = Math.Min(warmMoisture, SaturationMoisture(warmOutDry, atmosphericPressure));
             double condensateHeat = warmMassFlow * (warmMoisture - warmOutMoisture) * LatentHeat;
-            coldOutTemperature = coldOutDry + effectiveness * condensateHeat / cCold;
-            warmOutTemperature = warmOutDry + (1.0 - effectiveness) * condensateHeat / cWarm;
+            // The cold stream takes the dry heat and its share of the condensate's, at most what
+            // warms it to the warm inlet; the warm stream gives that heat less its condensate's.
+            double heat = Math.Min(dryHeat + effectiveness * condensateHeat, cCold * (warmTemperature - coldTemperature));
+            coldOutTemperature = coldTemperature + heat / cCold;
+            warmOutTemperature = warmTemperature - (heat - condensateHeat) / cWarm;
 
             double span = warmTemperature - coldTemperature;
             warmEfficiency = span == 0 ? 0 : (warmTemperature - warmOutTemperature) / span * 100.0;

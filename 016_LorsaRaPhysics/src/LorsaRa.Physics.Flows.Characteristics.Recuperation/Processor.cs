@@ -9,8 +9,9 @@ using LorsaRa.Physics.Flows.Connections;
 namespace LorsaRa.Physics.Flows.Characteristics.Recuperation
 {
     /// <summary>
-    /// Runs a recuperation characteristic on one of the two air connections of a recuperator. The
-    /// other connection is the one of the same owner that carries a recuperation processor too;
+    /// Runs a recuperation characteristic on the two air connections of a recuperator: the
+    /// connection that carries it and the one coupled to it, which need not carry one (a catalogue
+    /// recuperator gives its characteristic to the inlet only; <see cref="OfCoupledConnection"/>);
     /// the supply side is the one tagged <see cref="Flows.Helper.AirInletFlowConditionTag"/>. The
     /// state is kept on the connection, per context.
     /// </summary>
@@ -53,13 +54,27 @@ namespace LorsaRa.Physics.Flows.Characteristics.Recuperation
             SetState(connection, RecuperationStateProperty, context, state);
         }
 
+        /// <summary>
+        /// The recuperation processor of the connection coupled to <paramref name="connection"/>
+        /// when <paramref name="connection"/> carries none itself: it computes this side too.
+        /// </summary>
+        internal static IEnumerable<IFlowProcessor> OfCoupledConnection(IConnection connection)
+        {
+            if (connection.Processor<Processor>() != null)
+            {
+                return Enumerable.Empty<IFlowProcessor>();
+            }
+            IConnection other = FlowConnectionReactor.FindCoupledConnection(connection, c => c.Processor<Processor>() != null);
+            return other == null ? Enumerable.Empty<IFlowProcessor>() : other.Processors<Processor>().Take(1);
+        }
+
         public override bool Process(IConnection connection, string context, Flow inputFlow, Flow outputFlow, IList<PropertyValue> propertyValues)
         {
             if (_characteristic == null)
             {
                 return true;
             }
-            IConnection other = FlowConnectionReactor.FindCoupledConnection(connection, c => c.Processor<Processor>() != null);
+            IConnection other = FlowConnectionReactor.FindCoupledConnection(connection, c => true);
             Flow otherInput = other?.Input.GetFlow(context);
             if (otherInput == null)
             {

@@ -50,7 +50,8 @@ namespace LorsaRa.Physics.Flows.Connections
         /// <summary>
         /// Computes the flows along the paths in the context. Each path starts with the flow at its
         /// input port; every connection's processors make the flow at its output port from the
-        /// flow at its input. The values the processors produce for the owners go to
+        /// flow at its input (a recuperator side that carries no recuperation processor runs the
+        /// coupled side's). The values the processors produce for the owners go to
         /// <paramref name="connectionValues"/>. Paths coupled through a processor that reads two
         /// flows (a recuperator) are repeated until the flows settle. Returns false when a
         /// processor fails; paths with no input flow are skipped.
@@ -104,7 +105,7 @@ namespace LorsaRa.Physics.Flows.Connections
                     {
                         Flow output = (Flow)flow.Clone();
                         var values = new List<PropertyValue>();
-                        foreach (IFlowProcessor processor in connection.Processors())
+                        foreach (IFlowProcessor processor in connection.Processors().Concat(Characteristics.Recuperation.Processor.OfCoupledConnection(connection)))
                         {
                             if (!processor.Process(connection, contextId, flow, output, values))
                             {
