@@ -63,7 +63,11 @@ namespace AlvoNor.Core
 			}
 			set
 			{
-				SetValue("ContextId", _contextId != value, value, ref _contextId, true);
+				// The states listed are the context's, so a context set after the model lists them again.
+				if (SetValue("ContextId", _contextId != value, value, ref _contextId, true) && Model != null)
+				{
+					SetCharacteristics(Model);
+				}
 			}
 		}
 
