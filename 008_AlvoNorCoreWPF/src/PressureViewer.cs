@@ -266,7 +266,7 @@ namespace AlvoNor.Core.WPF {
         return;
       }
 
-      if(e.PropertyName == "RegulatedPressureCharacteristic") {
+      if(e.PropertyName is "WinterRegulatedPressureCharacteristic" or "SummerRegulatedPressureCharacteristic") {
         this.Setup();
         return;
       }
