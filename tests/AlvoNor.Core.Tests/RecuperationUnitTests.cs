@@ -23,6 +23,7 @@ namespace AlvoNor.Core.Tests
         [InlineData("EHR 480 Ekonovent H", 250)] // ERI counterflow
         public void CatalogueRecuperatorUnit_WarmsItsSupplyAndCoolsItsExhaustInWinter(string type, double flow)
         {
+            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
             var catalogue = Startup.Open();
             catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
             catalogue.CurrentOptions.HorizontalConstruction = true;

@@ -51,7 +51,7 @@ namespace AlvoNor.Core.Tests
         }
 
         /// <summary>Stands in for the WPF dispatcher: queues what is posted until WaitForFlow runs it.</summary>
-        private sealed class Dispatcher : SynchronizationContext
+        internal sealed class Dispatcher : SynchronizationContext
         {
             public readonly BlockingCollection<(SendOrPostCallback Callback, object State)> Queue = new();
 

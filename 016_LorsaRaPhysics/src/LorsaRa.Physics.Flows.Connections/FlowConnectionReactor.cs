@@ -54,7 +54,8 @@ namespace LorsaRa.Physics.Flows.Connections
         /// coupled side's). The values the processors produce for the owners go to
         /// <paramref name="connectionValues"/>. Paths coupled through a processor that reads two
         /// flows (a recuperator) are repeated until the flows settle. Returns false when a
-        /// processor fails; paths with no input flow are skipped.
+        /// processor fails or a port does not accept its flow (the flow then ends there); paths
+        /// with no input flow are skipped.
         /// </summary>
         public static bool Solve(IEnumerable<ConnectionPath> paths, IDictionary<IConnection, PropertyValue[]> connectionValues, string contextId)
         {
@@ -103,6 +104,16 @@ namespace LorsaRa.Physics.Flows.Connections
                     SetArea(flow, path.Input);
                     foreach (IConnection connection in path.Connections)
                     {
+                        // A flow its input port does not accept (Helper.GetValidFlow) passes no
+                        // further: this connection and the rest of the path have no flow.
+                        if (flow == null || connection.Input.GetValidFlow()?.Contains(flow) == false)
+                        {
+                            changed |= connection.Output.GetFlow(contextId) != null;
+                            connection.Output.SetFlow(null, contextId);
+                            result = false;
+                            flow = null;
+                            continue;
+                        }
                         Flow output = (Flow)flow.Clone();
                         var values = new List<PropertyValue>();
                         foreach (IFlowProcessor processor in connection.Processors().Concat(Characteristics.Recuperation.Processor.OfCoupledConnection(connection)))
