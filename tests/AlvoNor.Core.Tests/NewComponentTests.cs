@@ -45,7 +45,7 @@ namespace AlvoNor.Core.Tests
             Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             // the ESU valves, ESUCH left out, in catalogue-number order; the fourth is preselected
-            Assert.Equal(new[] { "ESU 15-3V1.0 230", "ESU 15-3V1.6 230", "ESU 20-3V2.5 230", "ESU 25-3V4.0 230" }, dialog.Items.Select(p => p.Type.Current));
+            Assert.Equal(new[] { "ESU C40-V1.0 B", "ESU C40-V1.6 B", "ESU C40-V2.5 B", "ESU C40-V4.0 B" }, dialog.Items.Select(p => p.Type.Current));
             Assert.Same(dialog.Items.ElementAt(3), dialog.SelectedProduct);
             var valve = dialog.Result.Product;
             AlvoNor.Products.Helper.ConnectWaterMixingValve(spec, heater, valve, false);
