@@ -154,11 +154,11 @@ namespace AlvoNor.Core.Project.Wizards {
             _filtrationCondition = new FiltrationClassCondition();
             _recuperatorCondition = new RecuperatorTypeCondition();
 
-            // InletUnitConfiguration and RecuperationUnit together cover inlet and non-residential
-            // recuperation units. Residential recuperation units instead use the residency
-            // parameters condition, so only one of the two construction conditions is ever
-            // created.
-            if(InletUnitConfiguration || RecuperationUnit) {
+            // InletUnitConfiguration and RecuperationUnitConfiguration together cover inlet and
+            // non-residential recuperation units. Residential recuperation units instead use the
+            // residency parameters condition, so only one of the two construction conditions is
+            // ever created.
+            if(InletUnitConfiguration || RecuperationUnitConfiguration) {
                 _parametersCondition = new ConstructionParametersCondition();
                 // The original unit's construction is carried over, so candidates must have the
                 // same orientation. If the specification exposes no construction, both
