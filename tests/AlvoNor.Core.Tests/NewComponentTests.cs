@@ -44,8 +44,9 @@ namespace AlvoNor.Core.Tests
             var dialog = new NewComponentViewModel("Add water mixing valve", Helper.CreateWaterMixingValveCondition((LorsaRa.Products.HVAC.Components.Specification)heater.Specification), DataSource.Instance, AlvoNor.Products.Helper.EsuComparer, initialSelectionIndex: 3);
             Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
-            // the ESU valves, ESUCH left out, in catalogue-number order; the fourth is preselected
-            Assert.Equal(new[] { "ESU C40-V1.0 B", "ESU C40-V1.6 B", "ESU C40-V2.5 B", "ESU C40-V4.0 B" }, dialog.Items.Select(p => p.Type.Current));
+            // the ESU valves, ESUCH left out, by Kvs (A before B, as EsuComparer sorts them); the fourth is preselected
+            Assert.Equal(new[] { "ESU C40-V0.6 A", "ESU C40-V0.6 B", "ESU C40-V1.0 A", "ESU C40-V1.0 B", "ESU C40-V1.6 A", "ESU C40-V1.6 B",
+                "ESU C40-V2.5 A", "ESU C40-V2.5 B", "ESU C40-V4.0 B", "ESU C40-V6.3 A", "ESU C40-V6.3 B" }, dialog.Items.Select(p => p.Type.Current));
             Assert.Same(dialog.Items.ElementAt(3), dialog.SelectedProduct);
             var valve = dialog.Result.Product;
             AlvoNor.Products.Helper.ConnectWaterMixingValve(spec, heater, valve, false);
