@@ -37,6 +37,15 @@ namespace AlvoNor.Products.Tests
         }
 
         [Fact]
+        public void SmallDuoventCompactFeetAreCutWithTheirPlankHoles()
+        {
+            // the feet DuoventCompactDVTop2018's AddFeetNodes gives a 1100 mm wide Duovent Compact
+            var feet = Helper.CreateFeetGeometry4(1.082, 0.15, 0.08, 0.05);
+
+            Assert.NotEmpty(feet.ChildrenIndexes);
+        }
+
+        [Fact]
         public void ComponentSchemaSymbolPlacesItsPortsLeftAndRight()
         {
             var filter = TestProducts.CreateRmFilter();

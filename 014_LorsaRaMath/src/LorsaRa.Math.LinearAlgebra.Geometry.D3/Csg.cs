@@ -203,7 +203,15 @@ namespace LorsaRa.Math.LinearAlgebra.Geometry.D3
                 {
                     return;
                 }
-                _plane ??= new Plane(polygons[0].Plane.Normal, polygons[0].Plane.W);
+                if (_plane == null)
+                {
+                    // The polygon the plane is taken from stays here even when a corner of it lies
+                    // off its plane by more than epsilon; split, its pieces would be passed down
+                    // to new nodes with the same plane for ever.
+                    _plane = new Plane(polygons[0].Plane.Normal, polygons[0].Plane.W);
+                    _polygons.Add(polygons[0]);
+                    polygons = polygons.Skip(1).ToList();
+                }
                 var front = new List<CsgPolygon>();
                 var back = new List<CsgPolygon>();
                 foreach (var p in polygons)
