@@ -17,11 +17,13 @@ namespace AlvoNor.Core.Tests
     [Collection(StartupCollection.Name)]
     public class CatalogueJobsTests
     {
-        /// <summary>A catalogue unit in a new project as the wizard adds it, 300 m³/h each way.</summary>
-        private static UnitData AddUnit(AlvoNor.Core.Project.Project project, Func<Product, bool> which)
+        /// <summary>A catalogue unit in a new project as the wizard adds it, 300 m³/h each way; <paramref name="ask"/> sets the wizard's options.</summary>
+        private static UnitData AddUnit(AlvoNor.Core.Project.Project project, Func<Product, bool> which, Action<DataSource.GeneratorOptions> ask = null)
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            var selected = Startup.Open().Query<Product>().AsEnumerable().First(which);
+            var catalogue = Startup.Open();
+            ask?.Invoke(catalogue.CurrentOptions);
+            var selected = catalogue.Query<Product>().AsEnumerable().First(which);
             var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
             project.SetupUnitBranchData(unit, 300 / 3600.0, 100, 295.15, 293.15, 300 / 3600.0, 100);
             project.Products.Add(unit);
@@ -80,6 +82,23 @@ namespace AlvoNor.Core.Tests
             Assert.All(dialog.DataSourceFilter.Items, p => Assert.Equal("IDEO 325 ECOWATT", p.Type.Current));
             Assert.Same(dialog.DataSourceFilter.Items.First(), dialog.SelectedProduct);
             dialog.Clear();
+        }
+
+        [Fact]
+        public void NumberOfCircuits_ADuoventCompactsDirectEvaporatorOffersTheUnitsValidCounts()
+        {
+            // a horizontal recuperation unit with a direct evaporator, as asked for in the wizard
+            var unit = AddUnit(AlvoNor.Core.Project.Project.CreateInitialized(), p => p.Specification is AlvoNor.Products.G3.DuoventCompact2018.Specification s && s.Data.Cooler != null,
+                o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.DirectEvaporator = o.HorizontalConstruction = true; });
+            var evaporator = Assert.Single(unit.ReportItems.OfType<Report.ProductData.DirectEvaporatorData>());
+
+            // as 008's editor for NumberOfCircuits (WPFHelper.2.cs) makes its view model
+            var counts = ((AlvoNor.Products.ISpecificationWithValidDirectEvaporatorCircuitCounts)evaporator.Value.Container.Specification).ValidDirectEvaporatorCircuitCounts;
+            var circuits = new NumberOfCircuitsViewModel { Model = AlvoNor.Products.Helper.Value<int>(evaporator.Value, AlvoNor.Products.Helper.NumberOfCircuitsProperty), OneEnabled = counts.Contains(1), TwoEnabled = counts.Contains(2) };
+
+            Assert.Equal(new[] { 1 }, counts);
+            Assert.True(circuits.One);
+            Assert.False(circuits.TwoEnabled);
         }
 
         [Fact]
