@@ -1,9 +1,6 @@
-using LorsaRa.Common;
 using LorsaRa.Common.Collections;
-using LorsaRa.Products;
 using AlvoNor.Core.Report.ProductData;
 using AlvoNor.Service.Tests;
-using Product = LorsaRa.Products.Product;
 
 namespace AlvoNor.Core.Tests
 {
@@ -18,17 +15,7 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void FanAskedBeyondItsReach_LeavesTheBranchInvalidWithAWarning_UntilAskedWithinIt()
         {
-            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.WaterHeater = true;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "RMW 500/250 F7 H1");
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), "RMW 500/250 F7 H1", 400, true);
             var inlet = unit.AirInletBranch;
             var heater = Assert.Single(unit.ReportItems.OfType<WaterHeaterData>());
             bool FlowWarning() => unit.Warnings.OfType<IMultiCulture<string>>().Any(w => w.Current?.Contains(heater.Text) == true);

@@ -5,7 +5,6 @@ using LorsaRa.Products.Specifications;
 using AlvoNor.Core.Project;
 using AlvoNor.Core.Project.Wizards;
 using AlvoNor.Service.Tests;
-using Product = LorsaRa.Products.Product;
 
 namespace AlvoNor.Core.Tests
 {
@@ -24,17 +23,8 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void ReplacedUnit_GetsARegulator_ReachesTheRequestedFlowAndTemperature_AndReplacingBackDoesNotThrow()
         {
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.WaterHeater = true;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
             var project = Project.Project.CreateInitialized();
-            // as the wizard adds it (RmeUnit.AddTo with the water-heated unit, at 450 m³/h)
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "RMW 500/250 F7 H1");
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 450 / 3600.0, 100, 295.15, 293.15, 450 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(project, "RMW 500/250 F7 H1", 450, true);
 
             Replace(project, unit, "RMW 800/315 F7 H1");
             var inlet = unit.AirInletBranch;

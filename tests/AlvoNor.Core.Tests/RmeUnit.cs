@@ -12,16 +12,17 @@ namespace AlvoNor.Core.Tests
     /// </summary>
     internal static class RmeUnit
     {
-        public static UnitData AddTo(AlvoNor.Core.Project.Project project)
+        public static UnitData AddTo(AlvoNor.Core.Project.Project project, string type = "RME 500/250 F7 H1", double flow = 400, bool waterHeater = false)
         {
             // what the unit queues continues on this thread, as it does on the program's UI thread
             SynchronizationContext.SetSynchronizationContext(new Dispatcher());
             var catalogue = Startup.Open();
             catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
             catalogue.CurrentOptions.HorizontalConstruction = true;
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "RME 500/250 F7 H1");
+            catalogue.CurrentOptions.WaterHeater = waterHeater;
+            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
             var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
+            project.SetupUnitBranchData(unit, flow / 3600.0, 100, 295.15, 293.15, flow / 3600.0, 100);
             project.Products.Add(unit);
             WaitForFlow(unit);
             return unit;
