@@ -1,5 +1,8 @@
+using System.ComponentModel;
 using LorsaRa.Common;
+using LorsaRa.Common.Factories;
 using LorsaRa.Products;
+using LorsaRa.Products.Regulators;
 using AlvoNor.Core.Report.ProductData;
 using AlvoNor.Products;
 using AlvoNor.Service.Tests;
@@ -43,6 +46,37 @@ namespace AlvoNor.Core.Tests
             Assert.Equal(inlet.RequestedOutputTemperature, inlet.OutputTemperature, 1);
             Assert.InRange(heater.Value.ImmediateInputPower(winter), 4000.0, 5500.0);
             Assert.True(heater.WaterVolumeFlow > 0);
+        }
+
+        [Fact]
+        public void RmwRegulatedByItsM1Vx_TakesNewWaterTemperaturesForItsHeater_AndComputesItsWaterFlowAnew()
+        {
+            // the program registers its dispatcher for the notification timers (a mixing valve replaced to fit the new flow)
+            if (!FactoryProvider.Instance.FactoriesFor(typeof(ISynchronizeInvoke), false).Any())
+            {
+                FactoryProvider.Instance.Register(typeof(ISynchronizeInvoke), new DelegateFactory<ISynchronizeInvoke>("None", () => null));
+            }
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), "RMW 500/250 F7 H1", 380, true);
+            // Add regulation offers the free catalogue regulators the unit accepts and gives it a clone of the chosen M1-Vx
+            var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
+            var m1 = Startup.Catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "M1-Vx" && p.Specification is ISpecificationBase r && r.RegulatedProduct == null && specification.IsValidRegulator(r));
+            specification.Regulator = m1.CloneWithContext(new CloningContext(false));
+            RmeUnit.WaitForFlow(unit);
+            Assert.Equal("RMW 500/250 F7 DVAV H1", unit.HVACUnit.Type.Current);
+            var heater = Assert.Single(unit.ReportItems.OfType<WaterHeaterData>());
+            double flow = heater.WaterVolumeFlow;
+
+            // 60 °C with a 15 K drop, as 008's editor of the heater's water temperatures assigns them
+            var editor = new WaterTemperatureDataViewModel { Model = heater.WaterTemperatureData, SubtractDifference = true };
+            editor.InputTemperature = 333.15;
+            editor.TemperatureDifference = 15;
+            heater.WaterTemperatureData = editor.Model;
+            RmeUnit.WaitForFlow(unit);
+
+            Assert.Equal(new WaterTemperatureData(333.15, 318.15), heater.WaterTemperatureData);
+            Assert.Equal(unit.AirInletBranch.RequestedOutputTemperature, unit.AirInletBranch.OutputTemperature, 1);
+            // the same heat carried by a smaller drop: more water
+            Assert.True(heater.WaterVolumeFlow > flow);
         }
     }
 }

@@ -33,6 +33,8 @@ namespace LorsaRa.Products.Specifications
         /// <summary>
         /// Gives the owner its ports (those it has are kept, so their outer connections stay),
         /// makes the specification's connections anew and joins the owner's ports to its own.
+        /// The owner is handed its ports only then: a unit sets itself at once and looks for the
+        /// way between them through the specification's connections.
         /// </summary>
         protected override bool SetToOwner(bool updateAppearances)
         {
@@ -42,7 +44,7 @@ namespace LorsaRa.Products.Specifications
             var ports = GetPorts(this, Ports, contexts, ref changed);
             var kept = OwnConnections.Select(c => c.Processors().OfType<DynamicProperties>().ToArray()).ToList();
             ClearOwnConnections();
-            SetPorts(ownerPorts, ports);
+            SetPorts(ownerPorts, ports, false);
             SetupPorts(ownerPorts, true);
             SetupPorts(ports, false);
             ConnectPortsToOwner(true);
@@ -59,6 +61,7 @@ namespace LorsaRa.Products.Specifications
             {
                 SetContextsToConnection(connection, Contexts);
             }
+            SetPorts(ownerPorts, ports);
             return changed;
         }
 

@@ -37,13 +37,17 @@ namespace LorsaRa.Products
 
         /// <summary>
         /// Makes <paramref name="ownerPorts"/> the ports of the owner and <paramref name="ports"/>
-        /// (the owner's ports when null) those the specification works with.
+        /// (the owner's ports when null) those the specification works with; with
+        /// <paramref name="toOwner"/> false the owner is not handed them yet.
         /// </summary>
-        protected void SetPorts(IList<IConnectionPort> ownerPorts, IList<IConnectionPort> ports = null)
+        protected void SetPorts(IList<IConnectionPort> ownerPorts, IList<IConnectionPort> ports = null, bool toOwner = true)
         {
             _ownerPorts = ownerPorts ?? Array.Empty<IConnectionPort>();
             _ports = ports ?? _ownerPorts;
-            Owner?.DP.SetValue(Helper.PortsProperty, _ownerPorts);
+            if (toOwner)
+            {
+                Owner?.DP.SetValue(Helper.PortsProperty, _ownerPorts);
+            }
         }
 
         /// <summary>Records a connection made by the specification; it is removed by <see cref="ClearOwnConnections"/>.</summary>
