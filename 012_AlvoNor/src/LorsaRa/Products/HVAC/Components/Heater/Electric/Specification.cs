@@ -51,8 +51,8 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Electric
         #region ISpecificationWithRegulator
 
         /// <summary>
-        /// Backing field for Regulator; DoClone sets it directly so the clone does not run the
-        /// validation and change notifications of the setter.
+        /// Backing field for Regulator; DoClone clears it so the clone's copy goes through the
+        /// setter.
         /// </summary>
         private Product _regulator;
 
@@ -278,12 +278,13 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Electric
         {
             var result = base.DoClone(context) as Specification;
 
-            // The clone never shares the regulator instance; it gets its own copy or none.
+            // The clone never shares the regulator instance; it gets its own copy or none, set
+            // through the property so the clone hears its copy's state changes.
             result._regulator = null;
 
             if (this._regulator != null)
             {
-                result._regulator = this._regulator.Clone();
+                result.Regulator = this._regulator.Clone();
             }
 
             return result;

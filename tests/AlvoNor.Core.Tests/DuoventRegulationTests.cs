@@ -1,0 +1,57 @@
+using LorsaRa.Common;
+using LorsaRa.Physics.Flows.Connections;
+using AlvoNor.Service.Tests;
+using Product = LorsaRa.Products.Product;
+using Recuperator = LorsaRa.Products.HVAC.Components.Recuperator.Specification;
+
+namespace AlvoNor.Core.Tests
+{
+    /// <summary>
+    /// The Duovent 80, whose fans and electric heater take only the DIGIREG regulators the
+    /// catalogue gives them, its exchanger computed by the running AlvoNor.Service.
+    /// </summary>
+    [Collection(StartupCollection.Name)]
+    public class DuoventRegulationTests : IClassFixture<ServiceProcess>
+    {
+        public DuoventRegulationTests(ServiceProcess service)
+        {
+            AlvoNor.Service.Common.Helper.Connector = service.Connector;
+        }
+
+        [Theory]
+        [InlineData("Duovent-DI 80 1H")] // the catalogue unit
+        [InlineData("Duovent-DI 80 1V BP")] // its generated variant
+        public void Duovent80_RunsAtItsRequestedFlows_AndItsHeaterMakesUpWhatItsRecuperatorLeavesShort(string type)
+        {
+            // as the wizard adds a recuperation unit: 2200 m³/h at 180 Pa in, 2050 m³/h at 120 Pa out, 20 °C in winter
+            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
+            var catalogue = Startup.Open();
+            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.Recuperation;
+            catalogue.CurrentOptions.HorizontalConstruction = catalogue.CurrentOptions.VerticalConstruction = catalogue.CurrentOptions.ElectricHeater = true;
+            var project = Project.Project.CreateInitialized();
+            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
+            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
+            project.SetupUnitBranchData(unit, 2200 / 3600.0, 180, 293.15, 293.15, 2050 / 3600.0, 120);
+            project.Products.Add(unit);
+            RmeUnit.WaitForFlow(unit);
+            unit.CurrentContext = Contexts.WinterContextId;
+            var inlet = unit.AirInletBranch;
+            var recuperated = inlet.Connections.Select(c => c.Owner).OfType<Recuperator>().First().Ports[1];
+            var heater = unit.AllComponents.First(p => p.Specification is LorsaRa.Products.HVAC.Components.Heater.Electric.Specification);
+            double HeaterPower() => heater.Value<double>(LorsaRa.Products.Helper.ImmediateInputPowerProperty.ForContext(Contexts.WinterContextId));
+
+            // unregulated: 4831 and 5358 m³/h, 36.9 °C
+            Assert.InRange(inlet.VolumeFlow * 3600, 2200 * 0.97, 2200 * 1.03);
+            Assert.InRange(unit.AirOutletBranch.VolumeFlow * 3600, 2050 * 0.97, 2050 * 1.03);
+            // the recuperator alone reaches 20 °C
+            Assert.True(recuperated.GetTemperature(Contexts.WinterContextId) >= 293.15);
+            Assert.Equal(0, HeaterPower());
+
+            inlet.RequestedOutputTemperature = 301.15;
+            RmeUnit.WaitForFlow(unit);
+            Assert.True(recuperated.GetTemperature(Contexts.WinterContextId) < 300);
+            Assert.Equal(301.15, inlet.OutputTemperature, 1);
+            Assert.InRange(HeaterPower(), 1000, 23000);
+        }
+    }
+}
