@@ -1,5 +1,6 @@
 using LorsaRa.Common;
 using LorsaRa.Physics.Flows.Connections;
+using LorsaRa.Products.Regulators;
 using AlvoNor.Service.Tests;
 using Product = LorsaRa.Products.Product;
 using Recuperator = LorsaRa.Products.HVAC.Components.Recuperator.Specification;
@@ -52,6 +53,35 @@ namespace AlvoNor.Core.Tests
             Assert.True(recuperated.GetTemperature(Contexts.WinterContextId) < 300);
             Assert.Equal(301.15, inlet.OutputTemperature, 1);
             Assert.InRange(HeaterPower(), 1000, 23000);
+        }
+
+        [Fact]
+        public void DuoventCompactDv500_AddRegulationOffersItsDigiregSet_WhichTakesItsFans()
+        {
+            // the catalogue's Duovent Compact DV 500 as the wizard adds it (it gets the universal controller)
+            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
+            var catalogue = Startup.Open();
+            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.Recuperation;
+            catalogue.CurrentOptions.HorizontalConstruction = true;
+            var project = Project.Project.CreateInitialized();
+            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Specification is AlvoNor.Products.G3.DuoventCompact2018.Specification s && s.Data.Cooler == null);
+            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
+            project.SetupUnitBranchData(unit, 300 / 3600.0, 100, 293.15, 293.15, 300 / 3600.0, 100);
+            project.Products.Add(unit);
+            RmeUnit.WaitForFlow(unit);
+
+            // what 008's Add regulation offers: the free regulators the unit accepts, the universal controller left out
+            var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
+            var set = Assert.Single(catalogue.Query<Product>().AsEnumerable(), p => p.Specification is ISpecificationBase r && r.RegulatedProduct == null
+                && specification.IsValidRegulator(r) && !(r is AlvoNor.Products.G9.Universal.Specification));
+            Assert.Equal("M1-Vx", set.Type.Current);
+            specification.Regulator = set.CloneWithContext(new CloningContext(false));
+            RmeUnit.WaitForFlow(unit);
+
+            var digireg = (AlvoNor.Products.G9.DIGIREG.Specification)specification.Regulator.Specification;
+            Assert.Equal("Duovent Compact DV 500 G4/G4 DVAV AP", unit.HVACUnit.Type.Current);
+            Assert.Same(digireg.Data.InletFanRegulator, unit.AirInletBranch.FanSpecification.Regulator);
+            Assert.Same(digireg.Data.ExhaustFanRegulator, unit.AirOutletBranch.FanSpecification.Regulator);
         }
     }
 }
