@@ -56,7 +56,7 @@ namespace AlvoNor.Core.Tests
         }
 
         [Fact]
-        public void DuoventCompactDv500_AddRegulationOffersItsDigiregSet_WhichTakesItsFans()
+        public void DuoventCompactDv500_AddRegulationOffersItsDigiregSet_WhoseFanRegulatorsRunItAtItsRequestedFlows()
         {
             // the catalogue's Duovent Compact DV 500 as the wizard adds it (it gets the universal controller)
             SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
@@ -82,6 +82,16 @@ namespace AlvoNor.Core.Tests
             Assert.Equal("Duovent Compact DV 500 G4/G4 DVAV AP", unit.HVACUnit.Type.Current);
             Assert.Same(digireg.Data.InletFanRegulator, unit.AirInletBranch.FanSpecification.Regulator);
             Assert.Same(digireg.Data.ExhaustFanRegulator, unit.AirOutletBranch.FanSpecification.Regulator);
+
+            // flows the released universal controller's states (set for 300 m³/h) do not give: each fan turned by its own regulator
+            unit.SynchronizeBranchFlows = false;
+            unit.AirInletBranch.RequestedVolumeFlow = 400 / 3600.0;
+            unit.AirOutletBranch.RequestedVolumeFlow = 250 / 3600.0;
+            RmeUnit.WaitForFlow(unit);
+            Assert.InRange(unit.AirInletBranch.VolumeFlow * 3600, 400 * 0.97, 400 * 1.03);
+            Assert.InRange(unit.AirOutletBranch.VolumeFlow * 3600, 250 * 0.97, 250 * 1.03);
+            double State(Product regulator) => ((LorsaRa.Products.Specifications.Specification)regulator.Specification).State(unit.CurrentContext);
+            Assert.InRange(State(digireg.Data.ExhaustFanRegulator), 0.1, State(digireg.Data.InletFanRegulator) - 0.05);
         }
     }
 }

@@ -1640,8 +1640,8 @@ namespace AlvoNor.Core.Project
     {
       get
       {
-        // The flag is computed once and cached. A later change of fan or regulator is not picked
-        // up.
+        // The flag is computed once and cached. A later change of fan or regulator sets the unit
+        // anew, which builds new branches.
         if (!_hasFanRegulator.HasValue)
         {
           _hasFanRegulator = false;

@@ -1,4 +1,5 @@
 using LorsaRa.Common.Connections;
+using LorsaRa.Common.Specifications;
 using LorsaRa.Common.XML;
 using LorsaRa.Math.Connections;
 using LorsaRa.Physics.Flows.Connections;
@@ -89,6 +90,9 @@ namespace LorsaRa.Products.Specifications
             }
             foreach (var product in Data.ProductContent)
             {
+                // a component set anew (a unit given a new regulator) may have new ports: the unit is set anew too
+                product.Specification.SpecificationSetCompleted -= OnComponentSpecificationSetCompleted;
+                product.Specification.SpecificationSetCompleted += OnComponentSpecificationSetCompleted;
                 foreach (var port in product.Ports())
                 {
                     if (!used.Contains(port))
@@ -96,6 +100,14 @@ namespace LorsaRa.Products.Specifications
                         ports.Add(port);
                     }
                 }
+            }
+        }
+
+        private void OnComponentSpecificationSetCompleted(object sender, SpecificationSetEventArgs e)
+        {
+            if (Owner != null && Data.ProductContent.Contains(e.Owner as Product))
+            {
+                Set(Owner);
             }
         }
 

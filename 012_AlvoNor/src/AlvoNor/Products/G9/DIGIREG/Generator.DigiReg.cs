@@ -176,8 +176,8 @@ namespace AlvoNor.Products.G9.DIGIREG
 				return null;
 			}
 
-			// One cloning context is used for every clone made for this product, so all its parts
-			// are copied within the same context.
+			// One cloning context is used for the clones made for this product (the exhaust fan
+			// regulator excepted), so its parts are copied within the same context.
 			CloningContext ctx = new CloningContext(false);
 			// The base product is the catalog item whose specification is a DigiReg Specification.
 			// It is cloned so that changes below do not touch the catalog entry.
@@ -232,7 +232,8 @@ namespace AlvoNor.Products.G9.DIGIREG
 
 			if (!string.IsNullOrEmpty(outletFanRegulatorType))
 			{
-				var outletFanRegulator = GetProductFromDataSource(p => FanRegulatorFilter(p, outletFanRegulatorType), outletFanRegulatorType).CloneWithContext(ctx);
+				// a context of its own: the same catalogue regulator as the inlet's, yet the exhaust fan's own state
+				var outletFanRegulator = GetProductFromDataSource(p => FanRegulatorFilter(p, outletFanRegulatorType), outletFanRegulatorType).CloneWithContext(new CloningContext(false));
 				if (outletFanRegulator != null && outletFanRegulator.Specification is Fan.Specification)
 				{
 					(outletFanRegulator.Specification as Fan.Specification).RevolutionControlType = revolutionControlType;
