@@ -25,16 +25,8 @@ namespace AlvoNor.Core.Tests
         public void Duovent80_RunsAtItsRequestedFlows_AndItsHeaterMakesUpWhatItsRecuperatorLeavesShort(string type)
         {
             // as the wizard adds a recuperation unit: 2200 m³/h at 180 Pa in, 2050 m³/h at 120 Pa out, 20 °C in winter
-            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.Recuperation;
-            catalogue.CurrentOptions.HorizontalConstruction = catalogue.CurrentOptions.VerticalConstruction = catalogue.CurrentOptions.ElectricHeater = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 2200 / 3600.0, 180, 293.15, 293.15, 2050 / 3600.0, 120);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), p => p.Type?.Current == type,
+                o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.HorizontalConstruction = o.VerticalConstruction = o.ElectricHeater = true; }, 2200, 180, 2050, 120, 293.15);
             unit.CurrentContext = Contexts.WinterContextId;
             var inlet = unit.AirInletBranch;
             var recuperated = inlet.Connections.Select(c => c.Owner).OfType<Recuperator>().First().Ports[1];
@@ -59,20 +51,12 @@ namespace AlvoNor.Core.Tests
         public void DuoventCompactDv500_AddRegulationOffersItsDigiregSet_WhoseFanRegulatorsRunItAtItsRequestedFlows()
         {
             // the catalogue's Duovent Compact DV 500 as the wizard adds it (it gets the universal controller)
-            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.Recuperation;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Specification is AlvoNor.Products.G3.DuoventCompact2018.Specification s && s.Data.Cooler == null);
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 300 / 3600.0, 100, 293.15, 293.15, 300 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), p => p.Specification is AlvoNor.Products.G3.DuoventCompact2018.Specification s && s.Data.Cooler == null,
+                o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.HorizontalConstruction = true; }, 300, 100, 300, 100, 293.15);
 
             // what 008's Add regulation offers: the free regulators the unit accepts, the universal controller left out
             var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
-            var set = Assert.Single(catalogue.Query<Product>().AsEnumerable(), p => p.Specification is ISpecificationBase r && r.RegulatedProduct == null
+            var set = Assert.Single(Startup.Catalogue.Query<Product>().AsEnumerable(), p => p.Specification is ISpecificationBase r && r.RegulatedProduct == null
                 && specification.IsValidRegulator(r) && !(r is AlvoNor.Products.G9.Universal.Specification));
             Assert.Equal("M1-Vx", set.Type.Current);
             specification.Regulator = set.CloneWithContext(new CloningContext(false));

@@ -60,12 +60,7 @@ namespace AlvoNor.Core.Tests
         public void AddRegulation_OffersTheFreeCatalogueRegulatorsTheUnitAccepts_AndTheChosenOneRegulatesIt()
         {
             // the catalogue's EHR 480 in a project as the wizard adds it, 300 m³/h each way
-            var project = AlvoNor.Core.Project.Project.CreateInitialized();
-            var ehr = Startup.Open().Query<Product>().AsEnumerable().First(p => p.Specification is AlvoNor.Products.G3.EHR480.Specification);
-            var unit = project.CreateUnitData(ehr.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 300 / 3600.0, 100, 295.15, 293.15, 300 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(AlvoNor.Core.Project.Project.CreateInitialized(), p => p.Specification is AlvoNor.Products.G3.EHR480.Specification, o => { }, 300, 100, 300, 100, 295.15);
             var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
             // the condition 008's Add regulation builds (008's converter, a WPF class, reads the same)
             var condition = new ConditionGroup<Product>(new ICondition<Product>[]

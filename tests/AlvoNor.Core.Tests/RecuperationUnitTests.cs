@@ -23,16 +23,7 @@ namespace AlvoNor.Core.Tests
         [InlineData("EHR 480 Ekonovent H", 250)] // ERI counterflow
         public void CatalogueRecuperatorUnit_WarmsItsSupplyAndCoolsItsExhaustInWinter(string type, double flow)
         {
-            SynchronizationContext.SetSynchronizationContext(new RmeUnit.Dispatcher());
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, flow / 3600.0, 100, 295.15, 293.15, flow / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), type, flow);
 
             string winter = Contexts.WinterContextId;
             var recuperator = unit.AirInletBranch.Connections.Select(c => c.Owner).OfType<Recuperator>().First();

@@ -12,17 +12,24 @@ namespace AlvoNor.Core.Tests
     /// </summary>
     internal static class RmeUnit
     {
-        public static UnitData AddTo(AlvoNor.Core.Project.Project project, string type = "RME 500/250 F7 H1", double flow = 400, bool waterHeater = false)
+        public static UnitData AddTo(AlvoNor.Core.Project.Project project, string type = "RME 500/250 F7 H1", double flow = 400, bool waterHeater = false) =>
+            AddTo(project, p => p.Type?.Current == type, o => { o.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit; o.HorizontalConstruction = true; o.WaterHeater = waterHeater; }, flow, 100, flow, 100, 295.15);
+
+        /// <summary>
+        /// The first catalogue unit <paramref name="select"/> takes among those the wizard offers
+        /// under <paramref name="options"/>, with the inlet and outlet flows (m³/h) and losses (Pa)
+        /// and the winter supply temperature (K) requested (<see cref="Startup.Catalogue"/> is its catalogue).
+        /// </summary>
+        public static UnitData AddTo(AlvoNor.Core.Project.Project project, Func<Product, bool> select, Action<DataSource.GeneratorOptions> options,
+            double inletFlow, double inletLoss, double outletFlow, double outletLoss, double winterTemperature)
         {
             // what the unit queues continues on this thread, as it does on the program's UI thread
             SynchronizationContext.SetSynchronizationContext(new Dispatcher());
             var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            catalogue.CurrentOptions.WaterHeater = waterHeater;
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
+            options(catalogue.CurrentOptions);
+            var selected = catalogue.Query<Product>().AsEnumerable().First(select);
             var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, flow / 3600.0, 100, 295.15, 293.15, flow / 3600.0, 100);
+            project.SetupUnitBranchData(unit, inletFlow / 3600.0, inletLoss, winterTemperature, 293.15, outletFlow / 3600.0, outletLoss);
             project.Products.Add(unit);
             WaitForFlow(unit);
             return unit;

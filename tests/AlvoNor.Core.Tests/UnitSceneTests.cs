@@ -54,19 +54,8 @@ namespace AlvoNor.Core.Tests
             Assert.All(space, n => Assert.True(n.IsVisibleInStructure()));
         }
 
-        private static UnitData Add(string type, UnitType unitType)
-        {
-            var project = Project.Project.CreateInitialized();
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = unitType;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == type);
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
-            return unit;
-        }
+        private static UnitData Add(string type, UnitType unitType) =>
+            RmeUnit.AddTo(Project.Project.CreateInitialized(), p => p.Type?.Current == type, o => { o.UnitType = unitType; o.HorizontalConstruction = true; }, 400, 100, 400, 100, 295.15);
 
         private static ISceneNode<V> Copy<V>(ISceneNode<V> node) where V : struct, IVector<V, double> =>
             (ISceneNode<V>)node.Clone(new SceneNodeCloningContext());

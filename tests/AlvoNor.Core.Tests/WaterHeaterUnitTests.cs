@@ -25,16 +25,7 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void CatalogueRmwUnit_HeatsItsInletBranchWithTheFirstWaterTemperaturesItsHeaterOffers()
         {
-            var catalogue = Startup.Open();
-            catalogue.CurrentOptions.UnitType = AlvoNor.Products.UnitType.SummerWinterUnit;
-            catalogue.CurrentOptions.WaterHeater = true;
-            catalogue.CurrentOptions.HorizontalConstruction = true;
-            var project = Project.Project.CreateInitialized();
-            var selected = catalogue.Query<Product>().AsEnumerable().First(p => p.Type?.Current == "RMW 500/250 F7 H1");
-            var unit = project.CreateUnitData(selected.CloneWithContext(new CloningContext(false)), "Unit 1");
-            project.SetupUnitBranchData(unit, 400 / 3600.0, 100, 295.15, 293.15, 400 / 3600.0, 100);
-            project.Products.Add(unit);
-            RmeUnit.WaitForFlow(unit);
+            var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), "RMW 500/250 F7 H1", 400, true);
 
             var inlet = Assert.Single(unit.Branches);
             var heater = Assert.Single(unit.ReportItems.OfType<WaterHeaterData>());
