@@ -248,9 +248,8 @@ public class Viewer : GraphCharacteristics.Viewer
         if (ShowSystemFunction == true)
         {
             // The requested point's coordinates, already in axis units, define the system curve; a
-            // characteristic that is not a GraphCharacteristic reaches CreateSystemFunction as
-            // null.
-            var systemFunctionShape = CreateSystemFunction(characteristic as Physics.Flows.Characteristics.GraphCharacteristic, requestedPoint.X1, requestedPoint.X2);
+            // characteristic that is not a GraphCharacteristic gets no system curve.
+            var systemFunctionShape = characteristic is Physics.Flows.Characteristics.GraphCharacteristic graphCharacteristic ? CreateSystemFunction(graphCharacteristic, requestedPoint.X1, requestedPoint.X2) : null;
             if (systemFunctionShape != null)
             {
                 _addedItems.Add(systemFunctionShape);
@@ -280,13 +279,12 @@ public class Viewer : GraphCharacteristics.Viewer
     }
 
     /// <summary>
-    /// Only these properties trigger a rebuild; ShowSystemFunction and the style properties use the
-    /// same callback but are not listed, so changing them shows up only on the next rebuild caused
-    /// by another property.
+    /// Only these properties trigger a rebuild; the style properties are not listed, so changing
+    /// them shows up only on the next rebuild caused by another property.
     /// </summary>
     protected virtual void OnDependecyPropertyChanged(DependencyPropertyChangedEventArgs e)
     {
-        if (e.Property == CharacteristicProperty || e.Property == RequestedVolumeFlowProperty || e.Property == RequestedPressureGradientProperty || e.Property == VolumeFlowProperty || e.Property == StaticPressureProperty || e.Property == StateProperty || e.Property == IntersectWithCharacteristicProperty)
+        if (e.Property == CharacteristicProperty || e.Property == RequestedVolumeFlowProperty || e.Property == RequestedPressureGradientProperty || e.Property == VolumeFlowProperty || e.Property == StaticPressureProperty || e.Property == StateProperty || e.Property == IntersectWithCharacteristicProperty || e.Property == ShowSystemFunctionProperty)
         {
             Setup();
         }
