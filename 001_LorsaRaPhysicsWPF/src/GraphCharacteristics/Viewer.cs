@@ -274,7 +274,9 @@ public class Viewer : Control
     /// </summary>
     private static double GetLinearStep(IInterval<double> range, double size, double minStep)
     {
-        var min = LorsaRa.Common.Helper.CeilingToMultiple(range.Length() / (size / minStep), 50);
+        var min = range.Length() / (size / minStep);
+        if (min > 50)
+            min = LorsaRa.Common.Helper.CeilingToMultiple(min, 50);
         foreach (var i in _steps)
         {
             if (min >= i)
