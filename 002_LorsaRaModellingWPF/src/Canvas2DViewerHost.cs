@@ -229,6 +229,7 @@ namespace LorsaRa.Modelling.WPF
             BeforeRendering?.Invoke(this, EventArgs.Empty);
             Rendering?.Invoke(this, EventArgs.Empty);
             AfterRendering?.Invoke(this, EventArgs.Empty);
+            OnRenderingDone();
         }
 
 
