@@ -193,11 +193,11 @@ namespace LorsaRa.Modelling.WPF
             // text unbounded.
             if (maxWidth > 0.0)
             {
-                ft.MaxTextWidth = maxWidth * LorsaRa.Common.Helper.MeterToWPFPoint;
+                ft.MaxTextWidth = maxWidth / ratio * LorsaRa.Common.Helper.MeterToWPFPoint;
             }
             if (maxHeight > 0.0)
             {
-                ft.MaxTextHeight  = maxHeight * LorsaRa.Common.Helper.MeterToWPFPoint;
+                ft.MaxTextHeight  = maxHeight / ratio * LorsaRa.Common.Helper.MeterToWPFPoint;
             }
             // The origin is the top-left corner in WPF points, with Y pointing down.
             // ConvertGeometry flips Y and scales to meters.
