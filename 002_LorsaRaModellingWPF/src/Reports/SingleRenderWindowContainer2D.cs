@@ -63,8 +63,13 @@ namespace LorsaRa.Modelling.WPF.Reports
         {
             if (DisposeOnPageDisconnected)
             {
-                // Disposing the host also detaches the handlers SceneViewerContainer attached.
-                SceneViewerHost?.Dispose();
+                // Frees only the render window; the host stays usable so the page can reconnect.
+                RenderWindow<Vector2> renderWindow = SceneViewerHost?.CurrentRenderWindow;
+                if (renderWindow != null)
+                {
+                    SceneViewerHost.RemoveRenderWindow(renderWindow);
+                    renderWindow.Dispose();
+                }
             }
         }
 
