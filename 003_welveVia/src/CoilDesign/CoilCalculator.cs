@@ -113,6 +113,12 @@ namespace CoilDesign
                             wetBulb = variables.TH_EAT_WB;
                         }
                     }
+                    else
+                    {
+                        humidityRatio = variables.TH_EAU_ABS;
+                        double airEnthalpy = ((0.24 + 0.46 * humidityRatio) * variables.TH_EAT_DB + humidityRatio * 595) * 4186.8;
+                        wetBulb = psychro.WetBulbFromEnthalpy(airEnthalpy, variables.TH_REF_AP);
+                    }
                     airMassFlow = variables.TH_MAS_MA_FL;
                     if (airMassFlow == -999999)
                     {
@@ -246,10 +252,11 @@ namespace CoilDesign
                     {
                         // Too high a drop removes up to 8 passes, scaled by how far the drop
                         // exceeds the request, but never below minPasses. If that clamp would
-                        // leave the pass count unchanged, two passes are removed anyway.
+                        // leave the pass count unchanged, two passes are removed, again not below
+                        // minPasses.
                         if (variables.NumberP == Math.Max(variables.NumberP - 2 * Math.Min(4, Math.Truncate(welveVia.ResultsLANBENOR.TH_CDPD_TOT / variables.TH_FPD_RQ)), (double)minPasses))
                         {
-                            variables.NumberP = variables.NumberP - 2;
+                            variables.NumberP = Math.Max(variables.NumberP - 2, (double)minPasses);
                         }
                         else
                         {
@@ -261,7 +268,7 @@ namespace CoilDesign
                     {
                         if (variables.NumberP == Math.Min(variables.NumberP + 2 * Math.Min(2, Math.Truncate(minPressureDrop / welveVia.ResultsLANBENOR.TH_CDPD_TOT)), maxPasses))
                         {
-                            variables.NumberP = variables.NumberP + 2;
+                            variables.NumberP = Math.Min(variables.NumberP + 2, maxPasses);
                         }
                         else
                         {
@@ -283,7 +290,7 @@ namespace CoilDesign
                                 // A fixed row count from the caller, or a search that is already
                                 // increasing, means the first design meeting the target is
                                 // accepted.
-                                if (increasing || savedNr != -999999)
+                                if (increasing || savedNr != -999999 || variables.NumberR - 1 <= minRows)
                                 {
                                     break;
                                 }
@@ -328,7 +335,7 @@ namespace CoilDesign
                             if (welveVia.ResultsLANBENOR.TH_LAT_DB > variables.TH_LAT_DB_RQ)
                             {
                                 bestNr = variables.NumberR;
-                                if (increasing || savedNr != -999999)
+                                if (increasing || savedNr != -999999 || variables.NumberR - 1 <= minRows)
                                 {
                                     break;
                                 }
@@ -352,6 +359,10 @@ namespace CoilDesign
                                 increasing = true;
                                 variables.NumberR = variables.NumberR + 1;
                             }
+                        }
+                        else
+                        {
+                            break;
                         }
                         // After any row change, the tube count, pass limit, circuits and the tubes
                         // left over from NV·NumberP are rebuilt together. For example, with 4 rows
