@@ -19,7 +19,7 @@ namespace CoilDesign
         internal static List<double> RowCandidates { get => rowCandidates; set => rowCandidates = value; }
         internal static int CurrentIndex { get => currentIndex; set => currentIndex = value; }
 
-        internal static bool InitializeInputs(ref welveVia.Variables variables)
+        internal static bool InitializeInputs(ref welveVia.Variables variables, ref string errorMessage)
         {
             bool result;
             try
@@ -211,8 +211,9 @@ namespace CoilDesign
                 variables.OP_43 = 1;
                 result = true;
             }
-            catch
+            catch (Exception ex)
             {
+                errorMessage = ex.Message;
                 result = false;
             }
             return result;
@@ -222,7 +223,10 @@ namespace CoilDesign
         {
             try
             {
-                InitializeInputs(ref variables);
+                if (!InitializeInputs(ref variables, ref errorMessage))
+                {
+                    return false;
+                }
                 welveVia.Geometries geometries = welveVia.Geometries.GetInstance();
                 string geom = variables.GEOM;
                 string surf = variables.SURF;
@@ -398,7 +402,7 @@ namespace CoilDesign
                         // The circuit count is derived from the pass count, and the leftover tubes
                         // become NU_TU_SALT. Example: 24 turns * 4 rows / 10 passes gives 9
                         // circuits, with 96 - 90 = 6 left over.
-                        variables.NV = Convert.ToInt32(variables.TurnsNt * variables.NumberR / variables.NumberP);
+                        variables.NV = (int)Math.Truncate(variables.TurnsNt * variables.NumberR / variables.NumberP);
                         variables.NU_TU_SALT = variables.TurnsNt * variables.NumberR - variables.NV * variables.NumberP;
                     }
                 }
@@ -643,6 +647,7 @@ namespace CoilDesign
                 ArrayList tubeWorks = welveVia.XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, tubeLength);
                 if (tubeWorks.Count > 0)
                 {
+                    variables.LAV_TUBO_MA_TUBI_Y = null;
                     foreach (welveVia.XML_T_LAV_TUBO tubeWork in tubeWorks)
                     {
                         if (tubeWork.MA_TUBI == StringTable.GetString(1705))
@@ -787,7 +792,7 @@ namespace CoilDesign
                                     // air temperature.
                                     if (suctionTemperature - glide >= dewPoint)
                                     {
-                                        power = variables.TH_MAS_DA_FL * (variables.TH_EAT_DB - variables.TH_LAT_DB_RQ * (0.24 + 0.46 * variables.TH_EAU_ABS / 1000.0)) * 4186.8;
+                                        power = variables.TH_MAS_DA_FL * (variables.TH_EAT_DB - variables.TH_LAT_DB_RQ) * (0.24 + 0.46 * variables.TH_EAU_ABS / 1000.0) * 4186.8;
                                     }
                                     else if (suctionTemperature - glide < dewPoint)
                                     {
