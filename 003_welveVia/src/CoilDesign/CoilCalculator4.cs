@@ -625,8 +625,8 @@ namespace CoilDesign
 					if (variables.NV == -999999)
 					{
 						// In verification with no circuit count, NV = tubes in the face / passes,
-						// rounded. The tubes left over are stored in NU_TU_SALT.
-						variables.NV = Convert.ToInt32(variables.TurnsNt * variables.NumberR / variables.NumberP);
+						// truncated. The tubes left over are stored in NU_TU_SALT.
+						variables.NV = (int)Math.Truncate(variables.TurnsNt * variables.NumberR / variables.NumberP);
 						variables.NU_TU_SALT = variables.TurnsNt * variables.NumberR - variables.NV * variables.NumberP;
 					}
 					return true;
@@ -641,7 +641,8 @@ namespace CoilDesign
 					{
 						if (variables.OperationOption08 != -999999)
 						{
-							XML_T_TUBO_COLLETT headerTube = XML_T_TUBI_COLLETT.GetInstance().FindTubeByIdAndOp32(Convert.ToInt32(variables.DN_COLL1), variables.OperationOption08, variables.OP_32);
+							string headerId = (IsHeaderIdSet(variables.DN_COLL1) || !IsHeaderIdSet(variables.DN_COLL3)) ? variables.DN_COLL1 : variables.DN_COLL3;
+							XML_T_TUBO_COLLETT headerTube = XML_T_TUBI_COLLETT.GetInstance().FindTubeByIdAndOp32(Convert.ToInt32(headerId), variables.OperationOption08, variables.OP_32);
 							if (headerTube != null)
 							{
 								variables.DM_DIA_C1 = headerTube.CoilDiameter;
@@ -767,6 +768,7 @@ namespace CoilDesign
 				ArrayList arrayList = XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, finLength);
 				if (arrayList.Count > 0)
 				{
+					variables.LAV_TUBO_MA_TUBI_Y = null;
 					foreach (XML_T_LAV_TUBO item in arrayList)
 					{
 						if (item.MA_TUBI == StringTable.Get(1705))
@@ -1404,8 +1406,8 @@ namespace CoilDesign
 				welveVia.ResultsLANBENOR.VOL_CO1 = num8 + num19;
 				welveVia.ResultsLANBENOR.VOL_CIRC1 = num15 + num16 + num17 + num18 + num19 + num20 + num21 + num22 + num23 + num24;
 				welveVia.ResultsLANBENOR.VOL_TOT = welveVia.ResultsLANBENOR.VOL_CIRC1 * (double)welveVia.ResultsLANBENOR.NC;
-				welveVia.ResultsLANBENOR.CHARGE_CIRC = welveVia.ResultsLANBENOR.CHARGE_COIL / (double)welveVia.ResultsLANBENOR.NC;
 				welveVia.ResultsLANBENOR.CHARGE_COIL = welveVia.ResultsLANBENOR.VOL_TOT * welveVia.ResultsLANBENOR.TH_DL;
+				welveVia.ResultsLANBENOR.CHARGE_CIRC = welveVia.ResultsLANBENOR.CHARGE_COIL / (double)welveVia.ResultsLANBENOR.NC;
 				bool flag = ComputeCatalogCategory(ref errorMessage);
 				return true;
 			}
@@ -1614,6 +1616,11 @@ namespace CoilDesign
 		internal static string DescribeBattery(welveVia.Variables variables)
 		{
 			return "";
+		}
+
+		private static bool IsHeaderIdSet(string value)
+		{
+			return value != null && value != "" && value != StringTable.Get(2334) && value != StringTable.Get(2339) && value != StringTable.Get(2315);
 		}
 
 		/// <summary>
