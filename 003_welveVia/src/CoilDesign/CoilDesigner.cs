@@ -11,6 +11,7 @@ namespace CoilDesign
 		private static List<double> pressureCandidates = new List<double>();
 		private static List<double> rowCounts = new List<double>();
 		private static int rowIndex = 0;
+		private static string applyDefaultsError = "";
 		internal static List<double> PressureCandidates
 		{
 			get
@@ -196,7 +197,11 @@ namespace CoilDesign
 				variables.OP_43 = 1;
 				return true;
 			}
-			catch { return false; }
+			catch (Exception ex)
+			{
+				applyDefaultsError = ex.Message;
+				return false;
+			}
 		}
 		/// <summary>
 		/// This is the sizing entry point. It applies defaults, resolves the geometry, builds the
@@ -208,6 +213,11 @@ namespace CoilDesign
 			try
 			{
 				bool T = ApplyDefaults(ref variables);
+				if (!T)
+				{
+					error = applyDefaultsError;
+					return false;
+				}
 				Geometry Geom = Geometries.GetInstance().FindGeometryBySurfaceState(variables.GEOM, variables.SURF, variables.SURF == StringTable.Get(2354), variables.COIL_USE);
 				if (Geom == null)
 				{
@@ -507,6 +517,7 @@ namespace CoilDesign
 				ArrayList lavvv = welveVia.XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, fl);
 				if (lavvv.Count > 0)
 				{
+					variables.LAV_TUBO_MA_TUBI_Y = null;
 					foreach (XML_T_LAV_TUBO lavvvv in lavvv)
 					{
 						if (lavvvv.MA_TUBI == StringTable.Get(1705))
@@ -1064,7 +1075,7 @@ namespace CoilDesign
 					{
 						if (variables.CALCOLO_VERIFICA == true)
 							variables.LengthL2 = variables.MANDRINATURA.DM_PG_TB_ST;
-						else if (variables.DM_LG_TOT == 0)
+						else if (variables.DM_LG_TOT == -999999)
 							variables.LengthL2 = variables.MANDRINATURA.DM_PG_TB_ST;
 						else
 							variables.LengthL2 = variables.MANDRINATURA.DM_PG_TB_ST + pglus;
@@ -1374,7 +1385,10 @@ namespace CoilDesign
 										paDaristampede = Math.Max(tempVARIABLE.NumberP - 2, numTubiMassMatProm2);
 									}
 									else if (lOUTcheck.Contains(tempVARIABLE.PA.ToString() + tempVARIABLE.NumberR.ToString() + (tempVARIABLE.NumberP + 2).ToString()))
+									{
+										error = "";
 										continue;
+									}
 									else
 										paDaristampede = Math.Min(tempVARIABLE.NumberP + 2, numTubiMassMatProm);
 									error = "";
@@ -2151,9 +2165,8 @@ namespace CoilDesign
 			variables.TH_ES_SG = welveVia.ResultsLANBENOR.TH_ES_SG;
 			variables.ThermalCtSc = welveVia.ResultsLANBENOR.TH_CT_SC;
 			variables.TH_OVERSURF = welveVia.ResultsLANBENOR.TH_OVERSURF;
-			// This is the ratio of total to sensible power. ThermalSensitivityPw of 0 yields
-			// infinity.
-			variables.SHR = variables.TH_TOT_PW / variables.ThermalSensitivityPw;
+			// This is the ratio of sensible to total power. TH_TOT_PW of 0 yields infinity.
+			variables.SHR = variables.ThermalSensitivityPw / variables.TH_TOT_PW;
 			variables.TH_RT_MP = welveVia.ResultsLANBENOR.TH_RT_MP;
 			variables.RmfTotal = welveVia.ResultsLANBENOR.RMF_TOT;
 			if (variables.NumberP.Equals(-999999))
