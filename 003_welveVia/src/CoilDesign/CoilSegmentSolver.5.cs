@@ -37,6 +37,8 @@ namespace CoilDesign
 			while (true)
 			{
 				iteration++;
+				refrigerantInletEnthalpy = inletEnthalpy;
+				refrigerantInletTemperature = inletTemperature;
 				int propertyMode = 1;
 				double saturationTemperature = 0.0;
 				double propertyPressure = refrigerantInletPressure;
@@ -210,8 +212,8 @@ namespace CoilDesign
 						}
 						latentLoad = airMassFlow * (inletHumidityRatio - outletHumidityRatio) * 335000.0;
 						// Stops once the latent load changes by less than 5 percent between
-						// passes; a latent load of zero gives a division by zero here.
-						if (Math.Abs((latentLoad - previousLatentLoad) / latentLoad) < 0.05)
+						// passes, or not at all, as with a zero latent load on the first pass.
+						if (latentLoad == previousLatentLoad || Math.Abs((latentLoad - previousLatentLoad) / latentLoad) < 0.05)
 						{
 							break;
 						}
