@@ -202,6 +202,7 @@ namespace CoilDesign
                 {
                     finEfficiency = 1.0;
                     meanSurfaceTemperature = surfaceTemperature;
+                    meanSurfaceEnthalpy = enthalpy;
                 }
                 else
                 {
@@ -213,7 +214,7 @@ namespace CoilDesign
                     meanSurfaceTemperature = psychrometrics.WetBulbFromEnthalpy(meanSurfaceEnthalpy, fluidDensity);
                 }
                 // The unfinned area (RA1 − RA2) is added with its own driving force. On the GEOM
-                // 5/6 path, meanSurfaceEnthalpy stays 0 here.
+                // 5/6 path, meanSurfaceEnthalpy is the saturation enthalpy at the surface.
                 double airHeat = finHeat + (welveVia.ResultsLANBENOR.RA1 - welveVia.ResultsLANBENOR.RA2) * massFlux / specificHeat * (processBulkTemperature - meanSurfaceEnthalpy);
 
                 double insideCoefficient;
@@ -266,7 +267,7 @@ namespace CoilDesign
                     overallCoefficient =
                         1.0 / ((meanSurfaceEnthalpy - wallEnthalpy) / (meanSurfaceTemperature - wallTemperatureGuess) * (1.0 / insideCoefficient + welveVia.ResultsLANBENOR.TH_TUB_FF
                         + welveVia.ResultsLANBENOR.TDI * Math.Log(welveVia.ResultsLANBENOR.TDE / welveVia.ResultsLANBENOR.TDI) / (
-                        2.0 * welveVia.ResultsLANBENOR.TH_TCON) + welveVia.ResultsLANBENOR.TDI * Math.Log((welveVia.ResultsLANBENOR.TDE + welveVia.ResultsLANBENOR.DM_SPV) / welveVia.ResultsLANBENOR.TDE))
+                        2.0 * welveVia.ResultsLANBENOR.TH_TCON) + welveVia.ResultsLANBENOR.TDI * Math.Log((welveVia.ResultsLANBENOR.TDE + welveVia.ResultsLANBENOR.DM_SPV) / welveVia.ResultsLANBENOR.TDE) / (2.0 * welveVia.ResultsLANBENOR.TH_VCON))
                         + specificHeat * (1.0 / (massFlux * (welveVia.ResultsLANBENOR.RA2 * finEfficiency +
                         welveVia.ResultsLANBENOR.RA1 - welveVia.ResultsLANBENOR.RA2)) + welveVia.ResultsLANBENOR.TH_FIN_FF));
                     // The film enthalpy is the bulk enthalpy lowered by half the mean heat per
@@ -291,8 +292,8 @@ namespace CoilDesign
                         }
                         else
                         {
-                            lowBound = olderTemperature;
-                            highBound = lastTemperature;
+                            lowBound = lastTemperature;
+                            highBound = olderTemperature;
                         }
                         surfaceTemperature = (highBound + lowBound) / 2.0;
                         continue;
