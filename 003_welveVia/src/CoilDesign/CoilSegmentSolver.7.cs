@@ -317,7 +317,7 @@ namespace CoilDesign {
                 }
                 else {
                     stateMode = 1;
-                    temperature = welveVia.ResultsLANBENOR.TH_ET_SG - welveVia.ResultsLANBENOR.absoluteZero;
+                    temperature = superheatAux + superheat / 2 - welveVia.ResultsLANBENOR.absoluteZero;
                     pressure = welveVia.ResultsLANBENOR.TH_EP_SG;
                     welveVia.ResultsLANBENOR.Helpers.InterpolateRefrigerantState(stateMode, ref temperature, ref pressure, ref density, ref enthalpy, out errorCode, out errorMessage);
                     welveVia.ResultsLANBENOR.TH_ED_SM = density;
@@ -424,13 +424,13 @@ namespace CoilDesign {
                         // air-side coefficient is still needed for the two-phase segments. The
                         // method is chosen by ALFAAR_ZENLETIX.
                         if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 1) {
-                            psychro.CalculateDryCoilHeatTransfer(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP, out welveVia.ResultsLANBENOR.ALFAA);
+                            psychro.CalculateDryCoilHeatTransfer(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
                         }
                         else if (welveVia.ResultsLANBENOR.ALFAAR_ZENLETIX == 2) {
-                            psychro.CalculateWetCoilHeatTransfer(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP, out welveVia.ResultsLANBENOR.ALFAA);
+                            psychro.CalculateWetCoilHeatTransfer(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
                         }
                         else {
-                            psychro.CalculateCoilFilmCoefficient(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP, out welveVia.ResultsLANBENOR.ALFAA);
+                            psychro.CalculateCoilFilmCoefficient(inletDryBulb, inletWetBulb, welveVia.ResultsLANBENOR.TH_A_PB, welveVia.ResultsLANBENOR.TH_AIR_SPD, welveVia.ResultsLANBENOR.PA / 1000, welveVia.ResultsLANBENOR.DM_FL / 1000, welveVia.ResultsLANBENOR.NT, welveVia.ResultsLANBENOR.GEOM, welveVia.ResultsLANBENOR.DM_TETA, welveVia.ResultsLANBENOR.DM_LH / 1000, welveVia.ResultsLANBENOR.DM_LP / 1000, out welveVia.ResultsLANBENOR.ALFAA);
                         }
                     }
 
@@ -618,7 +618,7 @@ namespace CoilDesign {
 
                     if (retryCount > 100) {
                         errorMessage = StringTable.GetString(1324);
-                        break;
+                        return;
                     }
 
                     outletDryBulb = airDryBulb;
@@ -892,7 +892,7 @@ namespace CoilDesign {
                         if (Math.Abs(cumulativePowers[index]) >= Math.Abs(welveVia.ResultsLANBENOR.TH_TOT_PW_RQ)) {
                             // If the first block alone already reaches the requirement, a direct
                             // area ratio is used instead of interpolation.
-                            welveVia.ResultsLANBENOR.TH_OVERSURF = 100 * (totalArea / cumulativeAreas[index]);
+                            welveVia.ResultsLANBENOR.TH_OVERSURF = 100 * (totalArea / cumulativeAreas[index] - 1);
                         }
                     }
                     else if (Math.Abs(cumulativePowers[index]) >= Math.Abs(welveVia.ResultsLANBENOR.TH_TOT_PW_RQ)) {
