@@ -127,6 +127,12 @@ namespace CoilDesign
 							wetBulb = variables.TH_EAT_WB;
 						}
 					}
+					else
+					{
+						humidityRatio = variables.TH_EAU_ABS;
+						double enthalpy = ((0.24 + 0.46 * humidityRatio) * variables.TH_EAT_DB + humidityRatio * 595) * 4186.8;
+						wetBulb = psychrometrics.WetBulbFromEnthalpy(enthalpy, airPressure);
+					}
 					airMassFlow = variables.TH_MAS_MA_FL;
 					if (airMassFlow == -999999)
 					{
@@ -232,12 +238,20 @@ namespace CoilDesign
 					bool dischargeOk = CoilCalculator3.ComputeDischargeLine(ref variables, ref error);
 					if (error != "")
 					{
+						variables.NV = originalNV;
+						variables.NumberR = originalNR;
+						variables.NumberP = originalNP;
+						variables.PA = originalPA;
 						return;
 					}
 					welveVia.ResultsLANBENOR.ReservedHook(true, true);
 					ComputeCoilDesign(out status, out error);
 					if (error != "")
 					{
+						variables.NV = originalNV;
+						variables.NumberR = originalNR;
+						variables.NumberP = originalNP;
+						variables.PA = originalPA;
 						return;
 					}
 					welveVia.ResultsLANBENOR.ReservedHook(true, false);
@@ -250,7 +264,7 @@ namespace CoilDesign
 						// leave the count unchanged, it falls back to a step of 2 instead.
 						if (variables.NumberP == Math.Max(variables.NumberP - 2 * Math.Min(4, Math.Truncate(welveVia.ResultsLANBENOR.TH_EVPD_TOT / variables.TH_FPD_RQ)), (double)circuitStep))
 						{
-							variables.NumberP -= 2;
+							variables.NumberP = Math.Max(variables.NumberP - 2, (double)circuitStep);
 						}
 						else
 						{
@@ -267,7 +281,7 @@ namespace CoilDesign
 						{
 							if (variables.NumberP == Math.Min(variables.NumberP + 2 * Math.Min(2, Math.Truncate(minPressureDrop / welveVia.ResultsLANBENOR.TH_EVPD_TOT)), maxPasses))
 							{
-								variables.NumberP += 2;
+								variables.NumberP = Math.Min(variables.NumberP + 2, maxPasses);
 							}
 							else
 							{
@@ -291,7 +305,7 @@ namespace CoilDesign
 								// Once rows have been added, or the caller fixed the row count,
 								// the first row count that meets capacity is kept instead of
 								// stepping down again.
-								if (adjusted || originalNR != -999999)
+								if (adjusted || originalNR != -999999 || variables.NumberR == minRows + 1)
 								{
 									break;
 								}
@@ -336,7 +350,7 @@ namespace CoilDesign
 							if (welveVia.ResultsLANBENOR.TH_LAT_DB <= variables.TH_LAT_DB_RQ)
 							{
 								bestNR = variables.NumberR;
-								if (adjusted || originalNR != -999999)
+								if (adjusted || originalNR != -999999 || variables.NumberR == minRows + 1)
 								{
 									break;
 								}
@@ -360,6 +374,10 @@ namespace CoilDesign
 								adjusted = true;
 								variables.NumberR += 1;
 							}
+						}
+						else
+						{
+							break;
 						}
 						// Tube totals, maximum passes and circuits are recomputed after any row
 						// change so that passes never exceed what the new row count allows.
