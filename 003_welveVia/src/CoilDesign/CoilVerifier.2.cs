@@ -266,8 +266,8 @@ namespace CoilDesign
                     {
                         // NV is the tubes per row times rows divided by passes, with the remainder
                         // kept in NU_TU_SALT. Example: TurnsNt 20, NumberR 3, NumberP 7 gives 60 /
-                        // 7 = 8.57, rounded by Convert to 9, and 60 - 63 = -3 left over.
-                        variables.NV = Convert.ToInt32(variables.TurnsNt * variables.NumberR / variables.NumberP);
+                        // 7 = 8.57, truncated to 8, and 60 - 56 = 4 left over.
+                        variables.NV = Convert.ToInt32(Math.Truncate(variables.TurnsNt * variables.NumberR / variables.NumberP));
                         variables.NU_TU_SALT = variables.TurnsNt * variables.NumberR - variables.NV * variables.NumberP;
                     }
                 }
@@ -437,6 +437,7 @@ namespace CoilDesign
                 if (xf.Count > 0)
                 {
                     // Each flag keeps the last matching tube in the list, not the first.
+                    variables.LAV_TUBO_MA_TUBI_Y = null;
                     foreach (XML_T_LAV_TUBO tube in xf)
                     {
                         if (tube.MA_TUBI == StringTable.GetString(1705))
@@ -453,8 +454,8 @@ namespace CoilDesign
                         }
                     }
 
-                    // This reads the tube set in the loop; if no tube matched, it stays as it was
-                    // before this call and may be null.
+                    // This reads the tube set in the loop; if no tube matched, it is the empty tube
+                    // the setter makes of the null above, not one from an earlier call.
                     if (variables.LAV_TUBO_MA_TUBI_Y.MA_TUBI == StringTable.GetString(906))
                     {
                         //L'utente potrebbe aver aggiornato la .mdb inserendo la classificazione.
