@@ -24,9 +24,10 @@ namespace CoilDesign
                         {
                             // Below the threshold only three quarters of the margin is taken off,
                             // e.g. total length 1000 and margin 40 give a fin length of 970
-                            // instead of 960. Only the full-margin branch flags the value for
+                            // instead of 960. Both branches flag the value for
                             // restoring later.
                             variables.DM_FL = variables.DM_LG_TOT - lengthMargin * 0.75;
+                            restoreFinLength = true;
                         }
                         else
                         {
