@@ -156,10 +156,10 @@ namespace CoilDesign
 			{
 				variables.TH_OVERSURF = ResultsLANBENOR.TH_OVERSURF;
 			}
-			// Ratio of TH_TOT_PW to ThermalSensitivityPw; with 12.0 and 9.0 this gives about 1.33.
-			// A zero ThermalSensitivityPw gives infinity or NaN, since double division does not
+			// Ratio of ThermalSensitivityPw to TH_TOT_PW; with 9.0 and 12.0 this gives 0.75.
+			// A zero TH_TOT_PW gives infinity or NaN, since double division does not
 			// throw.
-			variables.SHR = variables.TH_TOT_PW / variables.ThermalSensitivityPw;
+			variables.SHR = variables.ThermalSensitivityPw / variables.TH_TOT_PW;
 			variables.TH_RT_MP = ResultsLANBENOR.TH_RT_MP;
 			variables.RmfTotal = ResultsLANBENOR.RMF_TOT;
 			// The pass count is derived only when unset: turns times rows, less NU_TU_SALT,
