@@ -1191,6 +1191,11 @@ namespace CoilDesign {
 				wetExpB = -0.0233 + 0.0274 * ResultsLANBENOR.NR - 0.0807 * relativeHumidity;
 				double wetExpC;
 				wetExpC = -0.2621 - (0.0193 * Math.Log(finPitch / collarDiameter) - 0.0426) / Math.Pow(finPitch / collarDiameter, 2.0);
+				// A zero fin pitch replaces wetExpC with 1. Math.Log(0) would otherwise make the
+				// exponent non-finite.
+				if (finPitch == 0.0) {
+					wetExpC = 1.0;
+				}
 				double wetExpD;
 				wetExpD = 0.31 + 0.084 * ResultsLANBENOR.NR + 3.7676 * Math.Log(ResultsLANBENOR.NR) / Math.Pow(ResultsLANBENOR.NR, 2.0);
 				double wetFactor;
