@@ -435,9 +435,12 @@ namespace CoilDesign
             errorCode = 0;
             errorMessage = "";
             // Every result field is cleared first, so a return on error leaves zeros rather than
-            // values from the previous call. This includes ScaledPressure, which mode 5 reads
-            // later in this same call.
-            ScaledPressure = 0;
+            // values from the previous call. ScaledPressure is kept in mode 5, which reads it as
+            // its input later in this same call.
+            if (mode != 5)
+            {
+                ScaledPressure = 0;
+            }
             ScaledDensity = 0;
             ScaledViscosity = 0;
             ScaledConductivity = 0;
@@ -904,9 +907,8 @@ namespace CoilDesign
                     found = false;
                     do
                     {
-                        // End-of-data test uses lowerStep from the previous loop, so it does not
-                        // follow upperStep.
-                        if (singlePhaseTemperatureDelta[pressureIndex, lowerStep + 1] <= 0.00001 && singlePhaseTemperatureDelta[pressureIndex, lowerStep] >= 0.1)
+                        // End-of-data test follows upperStep in the upper pressure row's block.
+                        if (singlePhaseTemperatureDelta[pressureIndex + 1, upperStep + 1] <= 0.00001 && singlePhaseTemperatureDelta[pressureIndex + 1, upperStep] >= 0.1)
                         {
                             errorCode = 1;
                             errorMessage = StringTable.Get(2134);
@@ -928,8 +930,7 @@ namespace CoilDesign
                 }
                 else if (mode == 5)
                 {
-                    // ScaledPressure was cleared to 0 at the start of this call, so this
-                    // comparison runs against 0.
+                    // ScaledPressure holds the caller's input, kept at the start of this call.
                     if (ScaledPressure > UpperPressure)
                     {
                         PressureSpan = ScaledPressure - UpperPressure;
@@ -974,9 +975,9 @@ namespace CoilDesign
                     found = false;
                     do
                     {
-                        if (singlePhaseTemperatureDelta[pressureIndex, lowerStep + 1] < 0.00001)
+                        if (singlePhaseTemperatureDelta[pressureIndex + 1, upperStep + 1] < 0.00001)
                         {
-                            if (singlePhaseTemperatureDelta[pressureIndex, lowerStep] > 0.1)
+                            if (singlePhaseTemperatureDelta[pressureIndex + 1, upperStep] > 0.1)
                             {
                                 errorCode = 1;
                                 errorMessage = StringTable.Get(2145);
@@ -1055,9 +1056,8 @@ namespace CoilDesign
             }
             else if (region == 4)
             {
-                // The pressure search starts at block 1, so block 0 is never used as the lower
-                // bracket.
-                int position = 1;
+                // The pressure search starts at block 0.
+                int position = 0;
                 bool found = false;
                 int pressureIndex = 0;
                 int lowerIndex = 0;
@@ -1738,7 +1738,7 @@ namespace CoilDesign
         {
             double tubeLength = ((heatTransferArea / (Math.PI * (welveVia.ResultsLANBENOR.TDI))) * lengthFactor);
             double flowArea = (Math.PI * Math.Pow(welveVia.ResultsLANBENOR.TDI, 2) / 4);
-            double reynolds = (massFlow) / (flowArea * welveVia.ResultsLANBENOR.TH_EM_SM);
+            double reynolds = (massFlow * welveVia.ResultsLANBENOR.TDI) / (flowArea * welveVia.ResultsLANBENOR.TH_EM_SM);
             // Darcy factor: Blasius 0.3164·Re^−0.25 by default, replaced by 64/Re below 2000 and
             // by 0.184·Re^−0.2 above 100000. The checks run in this order and their ranges do not
             // overlap.
