@@ -108,6 +108,7 @@ namespace CoilDesign
                         result = converter.ParseFractionalInchesToMillimeters(text, out parseError);
                         return true;
                     }
+                if (!isDecimal) return false;
                 value = 
                     ValidationHelper.ParseDecimal(text);
                 return ValidationHelper.CompareValues(unitFrom, value, unitTo, ref result);
@@ -523,11 +524,11 @@ namespace CoilDesign
             }
             // Rejects a fin height that is not a whole multiple of the tube pitch, returning only
             // this message and dropping any errors gathered so far. With a pitch of 25 and DM_FH
-            // 100, 100/25 = 4 and round and floor agree. With DM_FH 110, 4.4 rounds to 4.4 but
-            // floors to 4, so it fails. Rounding to three places lets float noise such as
+            // 100, 100/25 = 4 and both roundings agree. With DM_FH 110, 4.4 rounds to 4.4 but
+            // to the nearest whole number 4, so it fails. Rounding to three places lets float noise such as
             // 3.9999999 pass only when it rounds up to a whole number.
             if (input.DM_FH != -999999)
-                if (Math.Round(input.DM_FH / input.GEOMETRIA.DM_PAS_TU, 3) != Math.Floor(input.DM_FH / input.GEOMETRIA.DM_PAS_TU))
+                if (Math.Round(input.DM_FH / input.GEOMETRIA.DM_PAS_TU, 3) != Math.Round(input.DM_FH / input.GEOMETRIA.DM_PAS_TU))
                     return StringTable.GetString(20653) ;
             // TH_REF_AP and TH_REF_SLM are mutually exclusive ways to give the reference
             // condition. A positive SLM alongside AP is an error.
