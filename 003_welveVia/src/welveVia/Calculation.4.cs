@@ -145,7 +145,7 @@ namespace welveVia
                 {
                     // W37 is raised if any one of three conditions holds: ALFAEV below 1000,
                     // ThDpfEv below the refrigerant's DPR_MIN, or TH_ES_SG below 2.
-                    if (ResultsLANBENOR.ALFAEV < 1000 || ris.ThDpfEv < freon.DPR_MIN || ris.TH_ES_SG < 2)
+                    if (ResultsLANBENOR.ALFAEV < 1000 || (freon != null && ris.ThDpfEv < freon.DPR_MIN) || ris.TH_ES_SG < 2)
                     {
                         ResultsLANBENOR.dicWarning["W37"] = "W37";
                     }
