@@ -77,6 +77,7 @@ namespace welveVia
                         item.NU_RA_NAS,
                         item.TY_NR_CONT,
                         item.MTL_ST_FIN,
+                        null,
                         item.TH_ACON);
                 }
             }
