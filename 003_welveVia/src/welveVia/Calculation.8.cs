@@ -71,6 +71,7 @@ namespace welveVia
                     // The mean sits halfway, e.g. t = 10 with span 4 gives TBB 8 and TDW 12.
                     VARS.TDW = t + cREFPROP.LatentHeat / 2;
                     VARS.TBB = t - cREFPROP.LatentHeat / 2;
+                    VARS.TMP = VARS.TMP - ResultsLANBENOR.absoluteZero;
                     VARS.P = p;
                     VARS.H = h;
                     VARS.ValueD = ddd;
@@ -224,13 +225,17 @@ namespace welveVia
                 }
                 else
                 {
-                    // A given mean was used shifted but never stored shifted, so only the offset
+                    // A given mean was stored shifted on entry, so only the offset
                     // is applied here.
                     VARS.TMP = VARS.TMP + ResultsLANBENOR.absoluteZero;
                 }
 
                 // VARS is added only on success; an exception skips this and leaves only the
                 // message in errore.
+                if (errore != "")
+                {
+                    return;
+                }
                 coilStore.Items.Add(VARS);
                 return;
 
