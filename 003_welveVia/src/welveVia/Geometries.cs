@@ -89,9 +89,9 @@ namespace welveVia
             try
             {
                 // Unlike the other lookups, this reads the geometry table alone, so geometries
-                // with no plant row still count. GEOM.Contains is a substring test: "A1" also
-                // matches "A10". Plant is the argument, not ParameterCache.
-                foreach (XML_GEOMETRY g in myGeometriesList.GeometriesList.Where(w => w.IDPLANT == plantId && w.GEOM.Contains(geom)))
+                // with no plant row still count. GEOM must equal geom exactly.
+                // Plant is the argument, not ParameterCache.
+                foreach (XML_GEOMETRY g in myGeometriesList.GeometriesList.Where(w => w.IDPLANT == plantId && w.GEOM == geom))
                 {
                     ret = Math.Max(g.MA_PR_NTMX, ret);
                 }
