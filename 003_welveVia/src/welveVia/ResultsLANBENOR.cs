@@ -1190,9 +1190,9 @@ TSATMAX = 0;
                 // gives 2 m/s.
                 TH_AIR_SPD = TH_VOL_A_FL / 3600 / AF;
                 TH_MAS_MA_FL = (_T_DATA.TH_VOL_A_FL / 3600) * TH_REF_AD_DEN;
-                // Dry-air mass = moist mass / (1 + W). The right side reads the input field, not
-                // the TH_MAS_MA_FL just computed.
-                _T_DATA.TH_MAS_DA_FL = (_T_DATA.TH_MAS_MA_FL) / (1 + TH_EAU_ABS);
+                // Dry-air mass = moist mass / (1 + W). The right side reads the TH_MAS_MA_FL just
+                // computed.
+                _T_DATA.TH_MAS_DA_FL = (TH_MAS_MA_FL) / (1 + TH_EAU_ABS);
             }
             else if (_T_DATA.TH_MAS_MA_FL != -999999)
             {
