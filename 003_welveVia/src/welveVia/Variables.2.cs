@@ -634,8 +634,8 @@ namespace welveVia
             tSmLvDp24 = v.TSmLvDp24;
             tSmLvDp26 = v.TSmLvDp26;
             tSmLvDp27 = v.TSmLvDp27;
-            // The TmSm and TuSm fields are assigned more than once in this block. For each field,
-            // only the last assignment in the constructor decides the value the new record keeps.
+            // Each TmSm and TuSm value is copied once from the v member of the same name. The
+            // level values have no field here, so they are set through their properties.
             tmSmPm1 = v.TmSmPm1;
             tmSmPm2 = v.TmSmPm2;
             tmSmPm3 = v.TmSmPm3;
@@ -644,14 +644,14 @@ namespace welveVia
             tuSmPm2 = v.TuSmPm2;
             tuSmPm3 = v.TuSmPm3;
             tuSmPm4 = v.TuSmPm4;
-            tmSmPm1 = v.TmSmLv1;
-            tmSmPm2 = v.TmSmLv2;
-            tmSmPm3 = v.TmSmLv3;
-            tmSmPm4 = v.TmSmLv4;
-            tuSmPm1 = v.TuSmLv1;
-            tuSmPm2 = v.TuSmLv2;
-            tuSmPm3 = v.TuSmLv3;
-            tuSmPm4 = v.TuSmLv4;
+            TmSmLv1 = v.TmSmLv1;
+            TmSmLv2 = v.TmSmLv2;
+            TmSmLv3 = v.TmSmLv3;
+            TmSmLv4 = v.TmSmLv4;
+            TuSmLv1 = v.TuSmLv1;
+            TuSmLv2 = v.TuSmLv2;
+            TuSmLv3 = v.TuSmLv3;
+            TuSmLv4 = v.TuSmLv4;
             thTotPw = v.TH_TOT_PW;
             tmSmPm = v.TmSmPm;
             tuSmPm = v.TuSmPm;
