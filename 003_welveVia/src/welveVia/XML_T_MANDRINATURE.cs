@@ -178,7 +178,7 @@ namespace welveVia
 
                 
 
-                if (xMandrino.MA_EX_PTY != -999999)
+                if (xMandrino.MA_EX_PTY != 999999)
                 {
                     FoundIDs.Add(xMandrino);
                 }
