@@ -122,7 +122,7 @@ namespace welveVia
                 // The count covers every entry of this plant with this coil diameter and coil use,
                 // with no check on pressure or tube use. Only when more than one exists does the
                 // search below apply MinPressure and TubeName. With exactly one, that entry is
-                // returned even if it fails those filters.
+                // returned only if it passes those filters.
                 if (matches.Count() > 1)
                 {
                     // 999999 acts as the ceiling for SP_COLL. An entry whose SP_COLL is 999999 or
@@ -145,7 +145,10 @@ namespace welveVia
                 {
                     foreach (var item in matches)
                     {
-                        return item[0];
+                        if (item[0].OP_PRESS >= MinPressure && item[0].TB_USE.Contains(TubeName))
+                        {
+                            return item[0];
+                        }
                     }
                 }
             }
