@@ -95,7 +95,7 @@ namespace welveVia
                 );
         }
         /// <summary>
-        /// Copies p field by field through init, so only what init assigns carries over.
+        /// Copies p field by field through init, then copies DM_SPV and TH_VCON, which init does not assign.
         /// </summary>
         internal XML_T_ALETTA(XML_T_ALETTA p)
         {
@@ -122,6 +122,8 @@ namespace welveVia
                     p.TH_ACON
                 //--------
                 );
+            DM_SPV = p.DM_SPV;
+            TH_VCON = p.TH_VCON;
         }
 
         /// <summary>
