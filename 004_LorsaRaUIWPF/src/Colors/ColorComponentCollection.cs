@@ -39,6 +39,15 @@ namespace LorsaRa.UI.WPF.Colors {
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        protected override void ClearItems() {
+            List<ColorComponent> oldItems = new List<ColorComponent>(Items);
+            base.ClearItems();
+            if (_parent == null) return;
+            foreach (ColorComponent colorComponentModel in oldItems) {
+                colorComponentModel.Parent = null;
+            }
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e) {
             // Before Init no change event is raised at all, base included.
             if (_parent == null) return;
