@@ -195,12 +195,12 @@ public class QualifiedIntervalEditor<T> : MVVM.ViewHost {
             private IValueConverter _converterB;
 
             /// <summary>
-            /// The fields are stored crosswise, so _converterA is the second argument and runs
-            /// first in Convert, while _converterB runs first in ConvertBack.
+            /// _converterA is the first argument and runs first in Convert, while _converterB runs
+            /// first in ConvertBack.
             /// </summary>
             public SequentialConverter(IValueConverter converterA, IValueConverter converterB) {
-                _converterB = converterA;
-                _converterA = converterB;
+                _converterA = converterA;
+                _converterB = converterB;
             }
 
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
