@@ -86,9 +86,15 @@ namespace LorsaRa.UI.WPF
 			public void Invoke()
 			{
 				// The return value is kept in AsyncState, which EndInvoke hands back.
-				AsyncState = Method.DynamicInvoke(_args);
-				IsCompleted = true;
-				_asyncWaitHandle.Set();
+				try
+				{
+					AsyncState = Method.DynamicInvoke(_args);
+				}
+				finally
+				{
+					IsCompleted = true;
+					_asyncWaitHandle.Set();
+				}
 			}
 		}
 
@@ -177,7 +183,16 @@ namespace LorsaRa.UI.WPF
 					item = _toExecute.Dequeue();
 				}
 				// Runs outside the lock, so a queued call can queue more work without deadlocking.
-				item.Invoke();
+				try
+				{
+					item.Invoke();
+				}
+				catch
+				{
+					// The flag is still set; post another pass so the remaining items run and it is reset.
+					_dispatcher.BeginInvoke(new Action(ProcessQueue));
+					throw;
+				}
 			}
 		}
 	}
