@@ -95,9 +95,10 @@ namespace LorsaRa.UI.WPF
 			// change. After the first run the main toolbar is empty, so later runs add only
 			// another separator.
 			findToolBar.Items.Add(new Separator() { Margin = new Thickness(10, 0, 5, 0) });
+			int insertIndex = findToolBar.Items.Count;
 			// Iterates backwards so RemoveAt does not shift the items not yet visited. Each item
-			// is detached before being added, since an element can have only one parent. The order
-			// of the moved items ends up reversed.
+			// is detached before being added, since an element can have only one parent. Each item
+			// is inserted at the same index, so the moved items keep their order.
 			for (int i = mainToolBar.Items.Count-1; i >= 0; i--)
 			{
 				var item = mainToolBar.Items[i];
@@ -109,7 +110,7 @@ namespace LorsaRa.UI.WPF
 					button.Command = null;
 					continue;
 				}
-				findToolBar.Items.Add(item);
+				findToolBar.Items.Insert(insertIndex, item);
 			}
 			mainToolBar.Visibility = Visibility.Collapsed;
 			// Moves the merged toolbar into the row the main toolbar used.
