@@ -78,12 +78,10 @@ namespace LorsaRa.UI.WPF
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            // The flag must be set before the base handler and OnClick run, because they raise
-            // RequestNavigate synchronously.
+            // The flag must be set before the base handler runs, because it raises the click and
+            // with it RequestNavigate synchronously.
             _canNavigate = true;
             base.OnMouseLeftButtonUp(e);
-            // Raises the click, and with it the navigation, on button release.
-            this.OnClick();
         }
 
         /// <summary>
