@@ -484,13 +484,16 @@ namespace LorsaRa.UI.WPF
                     return null;
                 }
 
-                // A size of -1 becomes 0, giving an Image of zero width and height.
-                int size = Math.Max(0, StringToImageSourceConverter.ParameterToSize(parameter));
+                // A negative size leaves Width and Height unset, so the Image takes the source's size.
+                int size = StringToImageSourceConverter.ParameterToSize(parameter);
 
                 var image = new System.Windows.Controls.Image();
                 image.Source = source;
-                image.Width = size;
-                image.Height = size;
+                if (size >= 0)
+                {
+                    image.Width = size;
+                    image.Height = size;
+                }
 
                 return image;
             }
