@@ -239,7 +239,7 @@ namespace LorsaRa.UI.WPF
 
         private void OnKeyUp(KeyEventArgs e)
         {
-            if (_ignoredKeys.Contains(e.Key))
+            if (_ignoredKeys.Contains(e.Key) || _ignoredKeys.Contains(e.SystemKey))
             {
                 return;
             }
