@@ -535,6 +535,7 @@ namespace LorsaRa.UI.WPF
                         // triggered here reuses this wrapper and does not recreate it.
                         _viewModel._editedItemIndex = index;
                         _viewModel.Model[index] = newValue;
+                        _viewModel._editedItemIndex = -1;
                         if (!_viewModel.ItemsNotifyChange)
                         {
                             _viewModel._itemsView.Refresh();
