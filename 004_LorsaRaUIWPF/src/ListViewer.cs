@@ -20,7 +20,7 @@ namespace LorsaRa.UI.WPF
         /// <summary>
         /// Свойство <see cref="ItemsOrientation"/>.
         /// </summary>
-        public static readonly DependencyProperty ItemsOrientationProperty = DependencyProperty.Register("ItemsOrientationProperty", typeof(Orientation), typeof(ListViewer), new PropertyMetadata(Orientation.Horizontal));
+        public static readonly DependencyProperty ItemsOrientationProperty = DependencyProperty.Register(nameof(ItemsOrientation), typeof(Orientation), typeof(ListViewer), new PropertyMetadata(Orientation.Horizontal));
 
 
         /// <summary>
