@@ -82,8 +82,8 @@ namespace LorsaRa.UI.WPF.MVVM
         }
         /// <summary>
         /// Every command property follows the same pattern. A non-null command subscribes the
-        /// static handler, and null unsubscribes it. Replacing one command with another subscribes
-        /// again, so the handler runs once more per extra assignment. The handler always reads the
+        /// static handler, and null unsubscribes it. The handler is removed before it is added,
+        /// so replacing one command with another keeps a single subscription. The handler always reads the
         /// current property value, so it uses the latest command.
         /// </summary>
         private static void MouseEnterCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -94,6 +94,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.MouseEnter -= OnMouseEnter;
                 element.MouseEnter += OnMouseEnter;
             }
             else
@@ -129,6 +130,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.MouseLeave -= OnMouseLeave;
                 element.MouseLeave += OnMouseLeave;
             }
             else
@@ -166,6 +168,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
                 if (e.NewValue is ICommand)
                 {
+                    element.MouseDoubleClick -= OnControlMouseDoubleClicked;
                     element.MouseDoubleClick += OnControlMouseDoubleClicked;
                 }
                 else
@@ -183,6 +186,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
                 if (e.NewValue is ICommand)
                 {
+                    element.MouseDown -= OnUIElementMouseDoubleClicked;
                     element.MouseDown += OnUIElementMouseDoubleClicked;
                 }
                 else
@@ -234,6 +238,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.MouseUp -= OnMouseUp;
                 element.MouseUp += OnMouseUp;
             }
             else
@@ -265,6 +270,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.MouseDown -= OnMouseDown;
                 element.MouseDown += OnMouseDown;
             }
             else
@@ -296,6 +302,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.KeyUp -= OnKeyUp;
                 element.KeyUp += OnKeyUp;
             }
             else
@@ -327,6 +334,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.KeyDown -= OnKeyDown;
                 element.KeyDown += OnKeyDown;
             }
             else
@@ -358,6 +366,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.PreviewKeyDown -= OnPreviewKeyDown;
                 element.PreviewKeyDown += OnPreviewKeyDown;
             }
             else
@@ -402,6 +411,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.RemoveHandler(PropertyDefinitions.PropertyTable.RowDoubleClickedEvent, new RoutedEventHandler(OnRowDoubleClicked));
                 element.AddHandler(PropertyDefinitions.PropertyTable.RowDoubleClickedEvent, new RoutedEventHandler(OnRowDoubleClicked));
             }
             else
@@ -443,6 +453,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.DropDownOpened -= OnComboBoxDropDownOpened;
                 element.DropDownOpened += OnComboBoxDropDownOpened;
             }
             else
@@ -481,6 +492,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.GotFocus -= OnElementGotFocus;
                 element.GotFocus += OnElementGotFocus;
             }
             else
@@ -529,6 +541,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.Loaded -= OnElementLoaded;
                 element.Loaded += OnElementLoaded;
             }
             else
@@ -564,6 +577,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.Unloaded -= OnElementUnloaded;
                 element.Unloaded += OnElementUnloaded;
             }
             else
@@ -612,6 +626,7 @@ namespace LorsaRa.UI.WPF.MVVM
                 }
                 else
                 {
+                    element.Initialized -= OnElementInitialized;
                     element.Initialized += OnElementInitialized;
                 }
             }
@@ -648,6 +663,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.LostFocus -= OnElementLostFocus;
                 element.LostFocus += OnElementLostFocus;
             }
             else
@@ -684,7 +700,9 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.PreviewMouseLeftButtonDown -= OnDragStartMouseLeftButtonDown;
                 element.PreviewMouseLeftButtonDown += OnDragStartMouseLeftButtonDown;
+                element.PreviewMouseLeftButtonUp -= OnDragStartMouseLeftButtonUp;
                 element.PreviewMouseLeftButtonUp += OnDragStartMouseLeftButtonUp;
             }
             else
@@ -745,9 +763,13 @@ namespace LorsaRa.UI.WPF.MVVM
             if (e.NewValue is IDragDropTarget)
             {
                 element.AllowDrop = true;
+                element.DragOver -= OnDragOver;
                 element.DragOver += OnDragOver;
+                element.DragEnter -= OnDragEnter;
                 element.DragEnter += OnDragEnter;
+                element.DragLeave -= OnDragLeave;
                 element.DragLeave += OnDragLeave;
+                element.Drop -= OnDragDrop;
                 element.Drop += OnDragDrop;
             }
             else
@@ -800,7 +822,7 @@ namespace LorsaRa.UI.WPF.MVVM
                     // The drop argument comes from the target itself. A null result means the drop
                     // is ignored without consulting the command.
                     var arg = target.CreateDragDropData(e);
-                    if (arg != null && command.CanExecute(e))
+                    if (arg != null && command.CanExecute(arg))
                     {
                         command.Execute(arg);
                     }
@@ -922,6 +944,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.SelectionChanged -= OnElementSelectionChanged;
                 element.SelectionChanged += OnElementSelectionChanged;
             }
             else
@@ -959,6 +982,7 @@ namespace LorsaRa.UI.WPF.MVVM
 
             if (e.NewValue is ICommand)
             {
+                element.SelectedCellsChanged -= OnDataGridSelectedCellsChanged;
                 element.SelectedCellsChanged += OnDataGridSelectedCellsChanged;
             }
             else
@@ -1011,6 +1035,7 @@ namespace LorsaRa.UI.WPF.MVVM
                     // several requests arrive while the control is hidden.
                     element.IsVisibleChanged -= OnScrollToItemControlIsVisibleChanged;
                     element.IsVisibleChanged += OnScrollToItemControlIsVisibleChanged;
+                    return;
                 }
             }
             else if (d is DataGrid)
@@ -1024,6 +1049,7 @@ namespace LorsaRa.UI.WPF.MVVM
                 {
                     element.IsVisibleChanged -= OnScrollToItemControlIsVisibleChanged;
                     element.IsVisibleChanged += OnScrollToItemControlIsVisibleChanged;
+                    return;
                 }
             }
 
@@ -1045,6 +1071,7 @@ namespace LorsaRa.UI.WPF.MVVM
                 {
                     element.ScrollIntoView(item);
                 }
+                element.ClearValue(ScrollToItemProperty);
             }
             else if (sender is DataGrid)
             {
@@ -1056,6 +1083,7 @@ namespace LorsaRa.UI.WPF.MVVM
                 {
                     element.ScrollIntoView(item);
                 }
+                element.ClearValue(ScrollToItemProperty);
             }
         }
     }
