@@ -124,7 +124,7 @@ namespace LorsaRa.UI.WPF.MVVM
                         // copied.
                         var data = dataObject.GetData(format);
                         
-                        // Unwraps the WeakReference that the other Convert stores. A dead
+                        // Unwraps a WeakReference, should a sender store one. A dead
                         // reference becomes null data under the same format, so the format is
                         // kept.
                         if (data is WeakReference)
@@ -162,9 +162,11 @@ namespace LorsaRa.UI.WPF.MVVM
             {
                 foreach (string format in formats)
                 {
-                    // Each value is wrapped in a WeakReference, so this object does not keep the
-                    // data alive. The other Convert unwraps it.
-                    obj.SetData(format, new WeakReference(dataObject.GetData(format)));
+                    // Each value is stored as it is, so receivers can read standard formats. Null
+                    // values are skipped, because DataObject does not accept them.
+                    var value = dataObject.GetData(format);
+                    if (value != null)
+                        obj.SetData(format, value);
                 }
             }
             return obj;
