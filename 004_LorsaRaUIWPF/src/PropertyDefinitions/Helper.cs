@@ -151,7 +151,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                         ConverterParameter = parameter,
                         TargetNullValue = string.Empty,
                         StringFormat = numberFormat,
-                        Mode = isReadOnly ? BindingMode.OneTime : BindingMode.OneWay,
+                        Mode = isReadOnly ? BindingMode.OneTime : (string.IsNullOrEmpty(path) ? BindingMode.OneWay : BindingMode.TwoWay),
                     };
                 }
 
