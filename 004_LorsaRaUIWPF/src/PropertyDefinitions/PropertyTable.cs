@@ -508,7 +508,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
         {
             var itemCollection = Items;
             var canFilter = Items.CanFilter;
-            if (!UseItemsFiltering)
+            if (!UseItemsFiltering && !canFilter)
             {
                 return;
             }
