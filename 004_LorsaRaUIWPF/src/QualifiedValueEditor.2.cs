@@ -250,8 +250,15 @@ namespace LorsaRa.UI.WPF
             public override ValidationResult Validate(object value, CultureInfo cultureInfo)
             {
                 // Constructing the value is the whole check: a value that is not a T, or that is
-                // rejected by the constructor, throws here instead of returning an invalid result.
-                var qualifiedValue = new QualifiedValue<T>((T)value, _quality);
+                // rejected by the constructor, yields an invalid result.
+                try
+                {
+                    var qualifiedValue = new QualifiedValue<T>((T)value, _quality);
+                }
+                catch (Exception ex)
+                {
+                    return new ValidationResult(false, ex.Message);
+                }
 
                 return ValidationResult.ValidResult;
             }
