@@ -183,6 +183,11 @@ public class ItemsPropertiesTable : PropertiesTable
             var groups = items.OfType<object>().GroupBy(i => GroupDescription.GroupNameFromItem(i, 1, CultureInfo.CurrentCulture));
             foreach (var g in groups)
             {
+                if (row != null)
+                {
+                    propertiesRowGroup.Rows.Add(row);
+                }
+
                 row = new();
 
                 TableCell groupCell = SetupCellWithContent(new TableCell{Style = GroupDescriptionStyle}, GroupCellTemplate, g.Key);
@@ -203,8 +208,8 @@ public class ItemsPropertiesTable : PropertiesTable
         }
 
         // Flushes the last partial row, for example the third item when there are two items per
-        // row. With groups, a group's partial row is carried into the next group, so its items
-        // continue on the same row after that group's caption row.
+        // row. With groups, a group's partial row is added before the next group's caption row,
+        // so only the last group's partial row remains here.
         if (row != null)
         {
             propertiesRowGroup.Rows.Add(row);
