@@ -87,10 +87,10 @@ public class ItemsStackedPropertiesTable : ItemsPropertiesTable
         if (stackProps != null)
         {
             stackProps = stackProps.Where(p => Common.Metadata.IsEnabled.GetValue(p.Metadata, null, context)).ToArray();
-            // Integer division: 5 stacked properties with StackHeight 2 give 2 columns per stacked
-            // row, so the fifth property is not shown. A StackHeight of 0 throws
+            // Rounded-up division: 5 stacked properties with StackHeight 2 give 3 columns per stacked
+            // row, so the last stacked row holds fewer properties. A StackHeight of 0 throws
             // DivideByZeroException.
-            maxStackRowsCountHeader = stackProps.Count / stackHeight;
+            maxStackRowsCountHeader = (stackProps.Count + stackHeight - 1) / stackHeight;
             for (int i = 0; i < maxStackRowsCountHeader; i++)
             {
                 // Column widths come from the first properties of the stacked list only.
@@ -155,7 +155,7 @@ public class ItemsStackedPropertiesTable : ItemsPropertiesTable
                         }
                     }
 
-                    for (int j = 0; j < maxStackRowsCountHeader; j++)
+                    for (int j = 0; j < maxStackRowsCountHeader && (maxStackRowsCountHeader * i) + j < stackProps.Count; j++)
                     {
                         // Row-major layout: with 2 columns per stacked row, row 1 holds indexes 2
                         // and 3.
@@ -239,7 +239,7 @@ public class ItemsStackedPropertiesTable : ItemsPropertiesTable
                         }
                     }
 
-                    for (int j = 0; j < maxStackRowsCountHeader; j++)
+                    for (int j = 0; j < maxStackRowsCountHeader && (maxStackRowsCountHeader * i) + j < stackProps.Count; j++)
                     {
                         var property = stackProps[(maxStackRowsCountHeader * i) + j];
                         MetadataCollection metadata = property.Metadata;
