@@ -28,8 +28,8 @@ public class KeepTogetherSection : Section, IReportControl
         };
 
         IList originalContentBlocks = Blocks;
-        // Adding a block to the new section removes it from Blocks, which shrinks the list. The
-        // loop ends for that reason, so index 0 is always the next block.
+        // Each block is removed from Blocks before it is added to the new section, which shrinks
+        // the list. The loop ends for that reason, so index 0 is always the next block.
         while (originalContentBlocks.Count > 0)
         {
             var item = originalContentBlocks[0];
@@ -39,6 +39,7 @@ public class KeepTogetherSection : Section, IReportControl
                 // block that follows it.
                 para.KeepWithNext = true;
             }
+            Blocks.Remove(item as Block);
             section.Blocks.Add(item as Block);
         }
 
