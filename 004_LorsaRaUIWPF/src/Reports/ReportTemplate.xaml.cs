@@ -535,12 +535,12 @@ namespace LorsaRa.UI.WPF.Reports
 					// With two or more borders, the last one in the list docks to the bottom as
 					// footer unless its Dock was set; all others default to the top as headers.
 					UIElement firstBorderItem = PageBorderList[borderCount - 1];
-					if (firstBorderItem.GetValue(DockPanel.DockProperty) == DependencyProperty.UnsetValue)
+					if (firstBorderItem.ReadLocalValue(DockPanel.DockProperty) == DependencyProperty.UnsetValue)
 						DockPanel.SetDock(firstBorderItem, Dock.Bottom);
 				}
 				foreach (UIElement borderItem in PageBorderList)
 				{
-					if (borderItem.GetValue(DockPanel.DockProperty) == DependencyProperty.UnsetValue)
+					if (borderItem.ReadLocalValue(DockPanel.DockProperty) == DependencyProperty.UnsetValue)
 						DockPanel.SetDock(borderItem, Dock.Top);
 					_pagePanel.Children.Add(borderItem);
 					RegisterPageBorderElementChange(borderItem as FrameworkElement, true);
@@ -882,10 +882,10 @@ namespace LorsaRa.UI.WPF.Reports
 
 			public async Task RefreshAllPages(CancellationToken cancellationToken)
 			{
-				// ComputeCount can complete without the flow count becoming valid (for example
-				// when FlowContent is null and ComputePageCountAsync returns early without raising
-				// completion), so validity is rechecked in a loop.
-				while (!IsFlowPageCountValid)
+				// ComputeCount can complete without the flow count becoming valid, so validity is
+				// rechecked in a loop; with no FlowContent the page count already counts as valid
+				// and no count is started, since completion would never be raised.
+				while (!IsPageCountValid)
 				{
 					await ComputeCount(cancellationToken);
 				}
