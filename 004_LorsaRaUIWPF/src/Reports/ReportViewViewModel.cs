@@ -617,8 +617,10 @@ namespace LorsaRa.UI.WPF.Reports
 					export.Export(Report);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				ApplicationLog.Instance.AddException(ex);
+				NavigationService.Current.ShowErrorMessageBox(ex.Message);
 			}
 		}
 
