@@ -115,6 +115,8 @@ namespace LorsaRa.UI.WPF
                         }
                         
                         string message = sr.ReadLine();
+                        if (message == null)
+                            continue;
                         string[] args = message.Split(';');
 
                         // Work is sent to the UI thread because the await may continue on another
