@@ -28,6 +28,8 @@ namespace LorsaRa.UI.WPF
             TabItemsSourceProperty = DependencyProperty.Register("TabItemsSource", typeof(IEnumerable), typeof(TabControlEx),
                 new PropertyMetadata(OnTabItemsSourceChanged));
 
+            ItemsSourceProperty.OverrideMetadata(typeof(TabControlEx), new FrameworkPropertyMetadata(null, null, CoerceItemsSource));
+
             TabContentTemplateProperty = DependencyProperty.Register("TabContentTemplate", typeof(DataTemplate), typeof(TabControlEx));
             TabContentTemplateSelectorProperty = DependencyProperty.Register("TabContentTemplateSelector", typeof(DataTemplateSelector), typeof(TabControlEx));
         }
@@ -70,6 +72,17 @@ namespace LorsaRa.UI.WPF
                     )
                 );
             }
+        }
+
+        private static object CoerceItemsSource(DependencyObject d, object value)
+        {
+            var control = (TabControlEx)d;
+            // Tabs built from TabItemsSource must leave Items before the base class takes the new source.
+            if (value != null && !control._skipItemsSourceChanged)
+            {
+                control.TabItemsSource = null;
+            }
+            return value;
         }
 
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
@@ -198,10 +211,15 @@ namespace LorsaRa.UI.WPF
         {
             if (prepare)
             {
-                tabItem.DataContext = item;
+                if (item != tabItem)
+                    tabItem.DataContext = item;
 
                 var itemContainerStyle = ItemContainerStyle ?? ItemContainerStyleSelector?.SelectStyle(item, tabItem);
                 tabItem.Style = itemContainerStyle;
+
+                // A TabItem from the source keeps its own header and content.
+                if (item == tabItem)
+                    return;
 
                 bool headerTemplateApplied = false;
 
