@@ -173,7 +173,8 @@ namespace LorsaRa.UI.WPF
         private void SetTextValue()
         {
             Text = TextValue;
-            Foreground = _cachedForegroundBrush;
+            if (Foreground == DefaultForeground)
+                Foreground = _cachedForegroundBrush;
         }
 
         private void SetDefaultText()
