@@ -752,6 +752,9 @@ namespace LorsaRa.UI.WPF
 					{
 						SetIsMultiSelected(item, false);
 					}
+					tree._skipSelectedItemChanged = true;
+					tree.SelectedItem = tree.SelectedItems[0];
+					tree._skipSelectedItemChanged = false;
 				}
 				tree._skipSelectedItemsChanged = false;
 			}
@@ -1160,7 +1163,7 @@ namespace LorsaRa.UI.WPF
 		}
 
 		/// <summary>
-		/// Next sibling of the given container within its parent's ItemsSource, or null when it is
+		/// Next sibling of the given container within its parent's Items, or null when it is
 		/// last.
 		/// </summary>
 		private TreeViewItem TrySelectNext(ItemsControl treeViewItem)
@@ -1170,7 +1173,7 @@ namespace LorsaRa.UI.WPF
 			{
 				return null;
 			}
-			var sourceItemsSource = parent.ItemsSource as IList;
+			IList sourceItemsSource = parent.Items;
 			int index = sourceItemsSource.IndexOf(treeViewItem.DataContext);
 			if (sourceItemsSource.Count > index + 1)
 			{
@@ -1505,7 +1508,7 @@ namespace LorsaRa.UI.WPF
 							selectedItem = null;
 							break;
 						}
-						selectedItemContainer = selectedItemContainer.Parent as TreeViewItem;
+						selectedItemContainer = FindParentItem(selectedItemContainer) as TreeViewItem;
 						if (selectedItemContainer == null)
 						{
 							selectedItem = null;
