@@ -874,7 +874,7 @@ namespace LorsaRa.UI.WPF
 			// A full rebind happens on a null property, on changes that alter binding mode or
 			// validation, or when the presenter has no binding yet. Other properties only
 			// re-select the template.
-			bool isAll = property == null || property == IsReadOnlyProperty || property == IsReadOnlyValueAccessProperty || property == ValidationRuleProperty || valuePresenter.GetBindingExpression(ContentPresenter.ContentProperty) == null;
+			bool isAll = property == null || property == IsReadOnlyProperty || property == IsReadOnlyValueAccessProperty || property == ValidationRuleProperty || property == ValueConverterProperty || valuePresenter.GetBindingExpression(ContentPresenter.ContentProperty) == null;
 			bool invokeTemplateSetup = isAll || property == ValueProperty || property == ValueTypeProperty || property == ContextProperty
 				|| property == ViewerTemplateProperty || property == EditorTemplateProperty || property == AssigningEditorTemplateProperty;
 
@@ -895,6 +895,11 @@ namespace LorsaRa.UI.WPF
 					binding.Converter = converter;
 					binding.ConverterParameter = this;
 				}
+
+				ValidationRule validationRule = ValidationRule;
+
+				if (validationRule != null)
+					binding.ValidationRules.Add(validationRule);
 
 				valuePresenter.SetBinding(ContentPresenter.ContentProperty, binding);
 			}
