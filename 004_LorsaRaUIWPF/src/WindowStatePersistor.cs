@@ -42,7 +42,7 @@ namespace LorsaRa.UI.WPF
    // right away.
    if (window.IsInitialized)
    {
-    ConfigureWindow(window);
+    OnWindowInitialized(window, EventArgs.Empty);
    }
    else
    {
@@ -169,6 +169,7 @@ namespace LorsaRa.UI.WPF
    // Removing the entry lets the same window instance be registered again, and unhooking the
    // handlers drops the static references to it.
    _windowToId.Remove(window);
+   _initializedWindows.Remove(window);
    window.Initialized -= OnWindowInitialized;
    window.Closed -= OnWindowClosed;
   }
