@@ -72,7 +72,7 @@ namespace AlvoNor.Core
     /// Set by CancelVariantGeneration and checked between generators, so a cancel only takes effect
     /// once the current generator has finished.
     /// </summary>
-    private bool _variantGenerationCanceled;
+    private volatile bool _variantGenerationCanceled;
 
     #endregion
 
@@ -205,10 +205,8 @@ namespace AlvoNor.Core
     /// </summary>
     public void CancelVariantGeneration()
     {
-      lock (_products)
-      {
-        _variantGenerationCanceled = true;
-      }
+      // Not locked on _products, because Query holds that lock for the whole generation.
+      _variantGenerationCanceled = true;
     }
 
     /// <summary>
