@@ -235,6 +235,10 @@ namespace AlvoNor.Core
 					Tuple<string, List<Action<string, bool>>> actions;
 					if (_fileDownloadItems.TryGetValue(item.Item1, out actions))
 					{
+						// Removed before the callbacks, so a request for this URL made from a callback
+						// starts a fresh download.
+						_fileDownloadItems.Remove(item.Item1);
+
 						// Fire Event...
 						if (actions != null)
 						{
@@ -243,7 +247,6 @@ namespace AlvoNor.Core
 								action(actions.Item1, item.Item2);
 							}
 						}
-						_fileDownloadItems.Remove(item.Item1);
 					}
 				}
 				_completedDownloads.Clear();
@@ -350,7 +353,14 @@ namespace AlvoNor.Core
 
 			Tuple<string, List<Action<string, bool>>> item = null;
 
-			lock (_sha)
+			// Dispose clears the hash object, so the lock target is read once here.
+			var syncRoot = _sha;
+			if (syncRoot == null)
+			{
+				return;
+			}
+
+			lock (syncRoot)
 			{
 				// No entry means it was already handled or cleared by Dispose.
 				if (!_fileDownloadItems.TryGetValue(url, out item))
@@ -387,6 +397,7 @@ namespace AlvoNor.Core
 				catch (Exception ex)
 				{
 					ApplicationLog.Instance.AddException(ex);
+					success = false;
 				}
 			}
 			else
@@ -407,7 +418,7 @@ namespace AlvoNor.Core
 			{
 				// Under tests the callbacks wait for IsDownloadingFiles. The entry stays
 				// registered until then, so it keeps reporting a pending download.
-				lock (_sha)
+				lock (syncRoot)
 				{
 					_completedDownloads.Add((url, success));
 				}
@@ -415,17 +426,17 @@ namespace AlvoNor.Core
 			else
 			{
 				// execute complete handlers in the ui thread
-				lock (_sha)
+				lock (syncRoot)
 				{
+					// Removed before the callbacks, so a request for this URL made from a callback
+					// starts a fresh download.
+					_fileDownloadItems.Remove(url);
+
 					// Fire Event...
 					foreach (var action in item.Item2)
 					{
 						action(item.Item1, success);
 					}
-
-					// Removed after the callbacks, so a later request for this URL starts a fresh
-					// download.
-					_fileDownloadItems.Remove(url);
 				}
 			}
 		}
