@@ -96,7 +96,7 @@ namespace AlvoNor.Core.Heatex
                 inletOutputFlow.SetRelativeHumidity(ComputeRelativeHumidity(result.WarmAirAbsoluteMoisture, result.WarmAirTemperature, input.AtmosphericPressure));
 
                 if (outletOutputFlow == null)
-                    outletOutputFlow = outletInputFlow.CloneOrDefault();
+                    outletOutputFlow = inletInputFlow.CloneOrDefault();
                 outletOutputFlow.SetTemperature(result.ColdAirTemperature);
                 outletOutputFlow.SetRelativeHumidity(ComputeRelativeHumidity(result.ColdAirAbsoluteMoisture, result.ColdAirTemperature, input.AtmosphericPressure));
             }
