@@ -835,7 +835,7 @@ namespace AlvoNor.Core
 			{
 				// We need to draw arrow for every port of every component. 
 				// If the specification is not universal unit specification, then we draw arrow only for ports belonging to the main product.
-				if (!(product.Specification is LorsaRa.Products.HVAC.Units.Universal.Specification))
+				if (!(product.Container.Specification is LorsaRa.Products.HVAC.Units.Universal.Specification))
 				{
 					return false;
 				}
