@@ -115,14 +115,13 @@ namespace AlvoNor.Core
                 _skipChange = false;
             }
 
-            // Selecting one flag clears the other three and writes the matching count into Model.
+            // Selecting one flag clears the other three and writes the matching count into Model;
+            // a flag cleared on its own (a radio button losing its check) changes nothing.
             if (propertyName == nameof(One))
             {
                 _skipChange = true;
 
-                Two = false; Three = false; Four = false;
-
-                Model = 1;
+                if (One) { Two = false; Three = false; Four = false; Model = 1; }
 
                 _skipChange = false;
             }
@@ -130,9 +129,7 @@ namespace AlvoNor.Core
             {
                 _skipChange = true;
 
-                One = false; Three = false; Four = false;
-
-                Model = 2;
+                if (Two) { One = false; Three = false; Four = false; Model = 2; }
 
                 _skipChange = false;
             }
@@ -140,9 +137,7 @@ namespace AlvoNor.Core
             {
                 _skipChange = true;
 
-                One = false; Two = false; Four = false;
-
-                Model = 3;
+                if (Three) { One = false; Two = false; Four = false; Model = 3; }
 
                 _skipChange = false;
             }
@@ -150,9 +145,7 @@ namespace AlvoNor.Core
             {
                 _skipChange = true;
 
-                One = false; Two = false; Three = false;
-
-                Model = 4;
+                if (Four) { One = false; Two = false; Three = false; Model = 4; }
 
                 _skipChange = false;
             }
