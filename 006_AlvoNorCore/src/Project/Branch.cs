@@ -1141,12 +1141,14 @@ namespace AlvoNor.Core.Project
 
       if (sender is IConnection)
       {
-        // A change of pressure state in any connection invalidates the cached regulated curves for
-        // every context. The unregulated and passive caches are not cleared here.
+        // A change of pressure state in any connection invalidates the cached regulated,
+        // unregulated and passive curves for every context.
         if (paramName.Contains("PressureState"))
         {
 
           _regulatedPressureCharacteristics.Clear();
+          _pressureCharacteristics.Clear();
+          _pressureCharacteristicsOfPassiveComponents.Clear();
           OnPropertyChanged("WinterRegulatedPressureCharacteristic");
           OnPropertyChanged("SummerRegulatedPressureCharacteristic");
         }
@@ -1274,7 +1276,7 @@ namespace AlvoNor.Core.Project
       IGraphCharacteristic pressureCharacteristic = OriginalFanPressureCharacteristic as IGraphCharacteristic;
       // The fan graph X axis works in m³/h, so the m³/s value is multiplied by 3600 before being
       // mapped to the normalised page coordinate.
-      Double volumeFlow = this.VolumeFlow * 3600.0;
+      Double volumeFlow = Helper.GetVolumeFlow(InputPort, contextId) * 3600.0;
       Double flowInPages = pressureCharacteristic.XAxis.Function.Evaluate(volumeFlow);
       Double inputPowerInPA = interpolation.Evaluate(flowInPages);
       Axis axis;
@@ -1292,7 +1294,7 @@ namespace AlvoNor.Core.Project
             // of the speed ratio, following the fan affinity law. For example, nominal 3000 rpm
             // against immediate 1500 rpm divides the power by 8. Immediate revolutions of zero
             // would make the ratio infinite and the stored power zero.
-            nwValue = value / Math.Pow((this.Fan.Revolutions() / this.Fan.ImmediateRevolutions(UnitData.CurrentContext)), 3.0);
+            nwValue = value / Math.Pow((this.Fan.Revolutions() / this.Fan.ImmediateRevolutions(contextId)), 3.0);
           }
           Fan.SetImmediateInputPower(contextId, nwValue);
         }
