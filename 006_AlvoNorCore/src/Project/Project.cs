@@ -345,7 +345,7 @@ namespace AlvoNor.Core.Project
                 // When the condensation unit page is disabled, the cooling medium is removed from
                 // the reported properties of the direct evaporators.
                 Report.Item cond = ReportSettings.Items.FirstOrDefault(i => i.Id == "CondensationUnit");
-                if (cond != null && !cond.IsEnabled)
+                if (cond != null && !cond.IsEnabled && items != null)
                 {
                     foreach (ProductData.DirectEvaporatorData dir in unit.UnitReportItems.OfType<ProductData.DirectEvaporatorData>())
                     {
@@ -571,19 +571,19 @@ namespace AlvoNor.Core.Project
 
             // Moves winter-summer to position 0, winter to 1 and summer to 2, because
             // VisibleContexts offers the first three.
-            int index = contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.WinterSummerContextId);
+            int index = project.Contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.WinterSummerContextId);
             if (index != 0)
             {
                 project.Contexts.Move(index, 0);
             }
 
-            index = contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.WinterContextId);
+            index = project.Contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.WinterContextId);
             if (index != 1)
             {
                 project.Contexts.Move(index, 1);
             }
 
-            index = contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.SummerContextId);
+            index = project.Contexts.IndexOf(c => c.Id == AlvoNor.Core.Contexts.SummerContextId);
             if (index != 2)
             {
                 project.Contexts.Move(index, 2);
