@@ -38,15 +38,12 @@ namespace AlvoNor.Core.Project.Tree
 		//======================================================
 		private void OnProductPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			// Product change names are matched against this node's own property names, so only
-			// Name and Description are passed on.
+			// This node shows the product's Type as Name and its Name as Description; UnitItem shows
+			// the product's Name and Description. So a change of any of the three raises both.
 			string propertyName = e.SinglePropertyName();
-			if (propertyName == nameof(Name))
+			if (propertyName == nameof(Product.Type) || propertyName == nameof(Product.Name) || propertyName == nameof(Product.Description))
 			{
 				OnPropertyChanged(nameof(Name));
-			}
-			else if (propertyName == nameof(Description))
-			{
 				OnPropertyChanged(nameof(Description));
 				// HasDescription is raised too, because views may bind to it together with the
 				// description text.
