@@ -301,7 +301,7 @@ namespace AlvoNor.Core.Project
 
         public IEnumerable<FlangeConnectorProperty> ProductFlangeProperties(Product owner)
         {
-            return FlangeProperties.Where(p => p.Owner == owner);
+            return FlangeProperties?.Where(p => p.Owner == owner) ?? Enumerable.Empty<FlangeConnectorProperty>();
         }
 
         public WaterMixingValveProperty[] WaterMixingValveProperties
