@@ -314,9 +314,9 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 
                 if (dataSheets != null)
                 {
-                    // The filtered sheets are added as one entry, so this element may hold zero,
-                    // one or several URIs from the regulator's sheets.
-                    result.Add(dataSheets
+                    // Each filtered sheet is added as its own entry, so the regulator may
+                    // contribute zero, one or several URIs.
+                    result.AddRange(dataSheets
                         .Where(namedUri =>
                         {
                             var source = namedUri.Current.Uri.Value.OriginalString;
