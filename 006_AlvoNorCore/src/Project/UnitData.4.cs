@@ -225,9 +225,11 @@ namespace AlvoNor.Core.Project
                     _lock.EnterWriteLock();
 
                     // A null source here means another path has already taken over this rebuild.
-                    // The write lock is still held when this returns.
+                    // The write lock is released before this returns.
                     if (_branchInvalidationCancellationTokenSource == null)
                     {
+                        _lock.ExitWriteLock();
+
                         return;
                     }
 
