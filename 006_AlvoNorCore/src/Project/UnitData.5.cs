@@ -615,6 +615,10 @@ namespace AlvoNor.Core.Project
 
 			var paths = LorsaRa.Common.Connections.Helper.FindConnectionPaths(ports);
 			var waterPath = paths.FirstOrDefault(p => p.Connections.FirstFlowConnectionTag() == flowConnectionTag);
+			if (waterPath == null)
+			{
+				return new WaterTemperatureData();
+			}
 			BranchData bd = GetBranchData(context, flowConnectionTag);
 			DynamicProperties waterProcessor = null;
 			if (flowConnectionTag == LorsaRa.Physics.Flows.Helper.WaterFlowConditionTag)
