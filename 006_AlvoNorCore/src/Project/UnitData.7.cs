@@ -137,15 +137,15 @@ namespace AlvoNor.Core.Project
                                 // description key.
                                 var characteristic = recuperationCharacteristic?.RecuperationCharacteristic as AlvoNor.Products.RV.RecuperationCharacteristic;
                                 // Any sealing type other than Labyrinth falls into the contact
-                                // branch.
-                                if (characteristic.Sealing == AlvoNor.Products.RV.SealingTypes.Labyrinth)
+                                // branch; no characteristic adds no sealing section, as in the helper.
+                                if (characteristic?.Sealing == AlvoNor.Products.RV.SealingTypes.Labyrinth)
                                 {
                                     unitDescription = new UnitDescription();
                                     unitDescription.Header = new ResourceValue<string>("RotorSealing_Labyrinth_Header");
                                     unitDescription.Items.Add(new ResourceValue<string>("RotorSealing_Labyrinth_Description"));
                                     Description.Add(unitDescription);
                                 }
-                                else
+                                else if (characteristic != null)
                                 {
                                     unitDescription = new UnitDescription();
                                     unitDescription.Header = new ResourceValue<string>("RotorSealing_Contact_Header");
@@ -363,13 +363,15 @@ namespace AlvoNor.Core.Project
                     // The default noise state of 1 is used when no input connection carries a
                     // noise processor.
                     double noiseState = 1;
-                    foreach (var path in inputPaths)
+                    bool processorFound = false;
+                    foreach (var path in inputPaths.TakeWhile(p => !processorFound))
                         foreach (var connection in path.Connections)
                         {
                             var processor = connection.Processor<LorsaRa.Physics.Noises.Characteristics.Processor>();
                             if (processor != null)
                             {
                                 noiseState = LorsaRa.Physics.Noises.Characteristics.Processor.NoiseState(connection, contextId);
+                                processorFound = true;
                                 // The first processor found decides the state; other input
                                 // connections are not consulted.
                                 break;
