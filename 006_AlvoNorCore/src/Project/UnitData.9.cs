@@ -356,14 +356,14 @@ namespace AlvoNor.Core.Project
 					var comp = (IItemQuantityWritable<Product, double>)sumList.FirstOrDefault(i => ((Product)i.Item).Id == component.Id);
 
 					// Components are matched by Id. The first occurrence takes its quantity from
-					// the content entry; each later occurrence adds one.
+					// the content entry; each later occurrence adds its entry's quantity.
 					if (comp == null)
 					{
 						sumList.Add(new ItemQuantityWritable<Product, double>(component, itemQuantity.Quantity));
 					}
 					else
 					{
-						comp.Quantity++;
+						comp.Quantity += itemQuantity.Quantity;
 					}
 
 					// Recursion - get content of the content items
@@ -393,7 +393,7 @@ namespace AlvoNor.Core.Project
 
 				if (positionA == null)
 				{
-					return 1;
+					return positionB == null ? 0 : 1;
 				}
 
 				if (positionB == null)
