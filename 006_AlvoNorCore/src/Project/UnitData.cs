@@ -560,9 +560,9 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 	{
 		get
 		{
-			// HVACUnit is read without a null check. When there is no module data, null is
+			// When there is no HVAC unit or no module data, null is
 			// returned rather than an empty array.
-			TransportModuleData[] transportModulesData = HVACUnit.Value(AlvoNor.Products.Helper.TransportModulesProperty);
+			TransportModuleData[] transportModulesData = HVACUnit?.Value(AlvoNor.Products.Helper.TransportModulesProperty);
 			if (transportModulesData.IsNullOrEmpty())
 			{
 				return null;
