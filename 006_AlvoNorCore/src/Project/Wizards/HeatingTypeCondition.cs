@@ -96,6 +96,17 @@ namespace AlvoNor.Core.Project.Wizards
                 return false;
                 }
 
+            // The direct evaporator and the water cooler are each required on their own when requested.
+            if (DirectEvaporator && ConditionBase.GetComponents(item, new[] { typeof(CProductComponents.DirectEvaporator.Specification) }).IsNullOrEmpty())
+                {
+                return false;
+                }
+
+            if (WaterCooler && ConditionBase.GetComponents(item, new[] { typeof(CProductComponents.Cooler.Water.Specification) }).IsNullOrEmpty())
+                {
+                return false;
+                }
+
             // Each part that is not requested must be absent. Together with the check above, the
             // unit's parts must match the flags exactly, with no extras.
             var forbidenComponents = ForbidenComponents();
