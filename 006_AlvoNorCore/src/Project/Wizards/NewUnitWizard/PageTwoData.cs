@@ -246,9 +246,9 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 				Condition = conditionGroup;
 				using (((NotifyPropertyChange)Condition).SuppressChangeNotifications())
 				{
-					// PageOneData is already subscribed at line 205. The setter sees the same
-					// instance there and adds no second handler, because the field is still null
-					// at that point.
+					// PageOneData was already subscribed at line 205. That handler is removed here,
+					// because the setter sees a null field and adds its own.
+					pageOneData.PropertyChanged -= OnPageOnePropertyChanged;
 					PageOneData = pageOneData;
 				}
 			}
