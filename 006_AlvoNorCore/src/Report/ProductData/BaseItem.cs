@@ -412,7 +412,7 @@ namespace AlvoNor.Core.Report.ProductData
 
 		protected virtual string GetProductText()
 		{
-			var text = Value.Specification.Name;
+			var text = Value.Specification?.Name ?? string.Empty;
 			var typeCurrent = Value.Type?.Current;
 			if (!string.IsNullOrEmpty(typeCurrent))
 			{
