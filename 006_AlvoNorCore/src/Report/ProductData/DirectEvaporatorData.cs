@@ -79,11 +79,26 @@ namespace AlvoNor.Core.Report.ProductData
 			outputs = ports.Where(p => !LorsaRa.Products.Helper.IsInput(Value, p) && !p.IsAirFlowPort());
 			_outputWaterPort = outputs.IsNullOrEmpty() || outputs.Count() > 1 ? null : outputs.FirstOrDefault();
 
-			InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
-			_inputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
-			_outputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+			if (InletOutputPort != null)
+			{
+				InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
+			}
 
-			InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
+			if (_inputWaterPort != null)
+			{
+				_inputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+			}
+
+			if (_outputWaterPort != null)
+			{
+				_outputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+			}
+
+			if (InletOutputPort != null)
+			{
+				InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
+			}
+
 			System.Collections.Generic.List<string> reportMemos = new System.Collections.Generic.List<string>();
 			// The reversible memo comes first, so a reversible unit lists two memos and a
 			// non-reversible unit lists only the second one.
