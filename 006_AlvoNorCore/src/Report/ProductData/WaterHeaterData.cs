@@ -142,9 +142,18 @@ namespace AlvoNor.Core.Report.ProductData
 			_inputWaterPort = ((!enumerable.IsNullOrEmpty() && enumerable.Count() <= 1) ? enumerable.FirstOrDefault() : null);
 			enumerable = list.Where((IConnectionPort p) => !base.Value.IsInput(p) && !p.IsAirFlowPort());
 			_outputWaterPort = ((!enumerable.IsNullOrEmpty() && enumerable.Count() <= 1) ? enumerable.FirstOrDefault() : null);
-			((INotifyPropertyChanged)InletOutputPort).PropertyChanged += OnPortPortPropertyChanged;
-			((INotifyPropertyChanged)_inputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
-			((INotifyPropertyChanged)_outputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
+			if (InletOutputPort != null)
+			{
+				((INotifyPropertyChanged)InletOutputPort).PropertyChanged += OnPortPortPropertyChanged;
+			}
+			if (_inputWaterPort != null)
+			{
+				((INotifyPropertyChanged)_inputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
+			}
+			if (_outputWaterPort != null)
+			{
+				((INotifyPropertyChanged)_outputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
+			}
 			((INotifyPropertyChanged)base.Value).PropertyChanged += OnProductPropertyChanged;
 			// Runs after the ports are set, because reading the temperature and setting the fluid
 			// defaults use the product's current state.
