@@ -24,10 +24,10 @@ public class SpecificationTypeComparer : IComparer<Product>
         var ys = y.Specification;
 
         // A product with a null specification sorts after one with a specification; if both are
-        // null, x counts as later.
+        // null, they count as equal.
         var c = CompareReferences(xs, ys);
 
-        if(c != 0)
+        if(c != 0 || xs == null)
         {
             return c;
         }
@@ -66,7 +66,7 @@ public class SpecificationTypeComparer : IComparer<Product>
     {
         if(x == null)
         {
-            return 1;
+            return y == null ? 0 : 1;
         }
 
         if(y == null)
