@@ -227,7 +227,7 @@ namespace AlvoNor.Core
             public IColor Foreground => _baseItem.IsAirFlowValid ? Colors.Black : Colors.Red;
             public override string ToString()
             {
-                return _name.ToString();
+                return _name ?? string.Empty;
             }
         }
 
