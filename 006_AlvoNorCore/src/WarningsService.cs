@@ -348,9 +348,8 @@ namespace AlvoNor.Core
 
                 if (requestedTemp > inputTemp)
                 {
-                    // The heating case compares against the branch's RequestedOutputTemperature
-                    // property, not the per-context requestedTemp.
-                    if (containsHeater && outputTemp < inletBranch.RequestedOutputTemperature - 0.1)
+                    // The heating case compares against the per-context requestedTemp.
+                    if (containsHeater && outputTemp < requestedTemp - 0.1)
                     {
                         unitData.Warnings.Add(new ResourceValue<string>("Heating_RequestedTemperatureWasNotReached"));
                     }
