@@ -94,9 +94,13 @@ namespace AlvoNor.Core
         protected override void FillValueProperties(WaterTemperatureData value)
         {
             InputTemperature = value.InputTemperature;
-            // The sign is dropped here, so SubtractDifference must be set to match the direction
-            // of the model.
+            // The sign is dropped here, so SubtractDifference follows the direction of the model;
+            // a zero difference has none and keeps the editor's setting.
             TemperatureDifference = System.Math.Abs(value.OutputTemperature - value.InputTemperature);
+            if (value.OutputTemperature != value.InputTemperature)
+            {
+                SubtractDifference = value.OutputTemperature < value.InputTemperature;
+            }
         }
     }
 }
