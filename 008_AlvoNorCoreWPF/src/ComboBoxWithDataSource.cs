@@ -145,8 +145,8 @@ namespace AlvoNor.Core.WPF
 		}
 
 		/// <summary>
-		/// Runs on each IsLoadingItems change; only the first report that loading has ended fills
-		/// the list, then the listener is removed so later loads do not rebuild it.
+		/// Runs on each IsLoadingItems change; the first report that loading has ended fills the
+		/// list, then the listener is removed until a new condition adds it again.
 		/// </summary>
 		public bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
 		{
@@ -246,6 +246,8 @@ namespace AlvoNor.Core.WPF
 					if (ItemComparer != null)
 					{
 						items.Sort(ItemComparer);
+
+						indexOfSelectedItem = items.IndexOf(product);
 					}
 				}
 				else
@@ -313,6 +315,8 @@ namespace AlvoNor.Core.WPF
 			}
 			if (e.NewValue != null && test._productsFilter != null)
 			{
+				System.ComponentModel.PropertyChangedEventManager.RemoveListener(test._productsFilter, test, nameof(test._productsFilter.IsLoadingItems));
+				System.ComponentModel.PropertyChangedEventManager.AddListener(test._productsFilter, test, nameof(test._productsFilter.IsLoadingItems));
 				test._productsFilter.Condition = e.NewValue as ICondition<Product>;
 				test._productsFilter.DataSource = DataSource.Instance;
 			}
