@@ -432,11 +432,11 @@ namespace AlvoNor.Core.WPF
             if (setData)
             {
                 tmpViewPort = device.Viewport;
-                // Both ends move by the same bias, so the range keeps its width and only its
-                // position changes. Example: a MinDepth of 0 and a MaxDepth of 1 with a bias of
-                // 0.005 become -0.005 and 0.995.
-                float minZ = tmpViewPort.MinDepth - bias;
-                float maxZ = tmpViewPort.MaxDepth - bias;
+                // Both ends move by the same bias and are held at zero or above, so the range
+                // stays inside 0..1. Example: a MinDepth of 0 and a MaxDepth of 1 with a bias of
+                // 0.005 become 0 and 0.995.
+                float minZ = System.Math.Max(0f, tmpViewPort.MinDepth - bias);
+                float maxZ = System.Math.Max(0f, tmpViewPort.MaxDepth - bias);
                 device.Viewport = new RawViewport { X = tmpViewPort.X, Y = tmpViewPort.Y, Width = tmpViewPort.Width, Height = tmpViewPort.Height, MinDepth = minZ, MaxDepth = maxZ };
 
             }
