@@ -481,8 +481,8 @@ namespace AlvoNor.Core.WPF
 
             var polylines = newMesh.ChildrenIndexes;
 
-            // Same degenerate check as for surface meshes, iterated backwards so removals keep the
-            // indices valid. Polylines with fewer than three distinct points are dropped.
+            // Similar degenerate check as for surface meshes, iterated backwards so removals keep the
+            // indices valid. Polylines with fewer than two distinct points are dropped.
             for (int i = polylines.Count - 1; i >= 0; i--)
             {
                 indices.Clear();
@@ -498,7 +498,7 @@ namespace AlvoNor.Core.WPF
                     }
                 }
 
-                if (indices.Count < 3)
+                if (indices.Count < 2)
                 {
                     polylines.RemoveAt(i);
                 }
