@@ -765,9 +765,9 @@ namespace AlvoNor.Core.WPF.Project
                     var selectedItem = TreeViewModel.SelectedItem;
                     unitItem.RegenerateChildren();
 
-                    // The selection is mapped to an item from the array captured before
-                    // RegenerateChildren, not to one of the regenerated children.
-                    TreeViewModel.SelectedItem = oldChildren.FirstOrDefault(i => { return TreeViewModel.AreEqual(i, selectedItem); });
+                    // The selection is mapped to the regenerated child that matches the item
+                    // selected before RegenerateChildren.
+                    TreeViewModel.SelectedItem = unitItem.AllChildren().FirstOrDefault(i => { return TreeViewModel.AreEqual(i, selectedItem); });
                     foreach (var item in unitItem.AllChildren())
                     {
                         var old = oldChildren.FirstOrDefault(i => TreeViewModel.AreEqual(i, item));
@@ -1503,10 +1503,6 @@ namespace AlvoNor.Core.WPF.Project
                 c.Transform(translate);
                 nodes.Add(c);
             }
-
-            // The untranslated schema children are added a second time here, on top of the shifted
-            // copies added by the loop above.
-            nodes.Add(scene.Children.Select(ch => ch.ConvertTo3D()));
 
             if (renderScene != null)
             {
