@@ -261,7 +261,7 @@ namespace AlvoNor.Core.WPF.Project
 
         private bool OnCanPrint(object parameter)
         {
-            return true;
+            return Model != null && Model.Current?.Data is Core.Project.Project;
         }
 
         private async void OnPrint(object parameter)
@@ -280,8 +280,7 @@ namespace AlvoNor.Core.WPF.Project
                             if (tokenSource.Token.IsCancellationRequested)
                             {
                                 // Throwing here makes the awaited task end as cancelled, so the
-                                // await rethrows inside an async void handler and the print does
-                                // not proceed.
+                                // print does not proceed.
                                 tokenSource.Token.ThrowIfCancellationRequested();
                             }
                         }
@@ -289,7 +288,14 @@ namespace AlvoNor.Core.WPF.Project
 
                 var taskmodel = BackgroundTaskViewModel.Create(ref task, ApplicationInfo.Instance.Name, Core.Properties.Resources.DownloadingDataFiles, tokenSource, ((AppInitialization)AppInitialization<AlvoNorInitialization>.Instance).BackgroundTaskScheduler, ((AppInitialization)AppInitialization<AlvoNorInitialization>.Instance).MainThreadTaskScheduler);
                 NavigationService.Current.NavigateTo(taskmodel, false);
-                await task;
+                try
+                {
+                    await task;
+                }
+                catch (OperationCanceledException)
+                {
+                    return;
+                }
             }
 
             var factory = AppInitialization<AlvoNorInitialization>.Instance.ProjectsViewModel.Model.Factories.OfType<DocumentFactory>().FirstOrDefault();
@@ -298,9 +304,13 @@ namespace AlvoNor.Core.WPF.Project
                 return;
             }
 
-            // Model.Current is assumed to be set because OnCanPrint always returns true. The
-            // project cast is used without a null check.
+            // Model.Current may have changed while waiting, so the document and its project are
+            // checked again here.
             IDocument document = Model.Current;
+            if (!(document?.Data is Core.Project.Project))
+            {
+                return;
+            }
             LorsaRa.UI.WPF.Reports.Report report = factory.CreateReport(document);
             if (report == null)
             {
