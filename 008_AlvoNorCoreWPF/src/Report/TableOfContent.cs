@@ -158,8 +158,8 @@ namespace AlvoNor.Core.WPF.Report
         return;
 
       // Title page entries are counted so the two-column layout can keep that many leading rows
-      // full width; this assumes each title page produces exactly one entry.
-      int titlePageCount = content.Count(i => i.DataTemplateId == "TitlePage");
+      // full width; only entries actually added to the list are counted.
+      int titlePageCount = 0;
       for (int contentIndex = 0; contentIndex < content.Length; contentIndex++)
       {
         Core.Report.DataItem dataItem = content[contentIndex];
@@ -202,6 +202,9 @@ namespace AlvoNor.Core.WPF.Report
           {
             pages.Add(Tuple.Create(pageIndex + 1, dataItem.Name, 0.0));
           }
+
+          if (dataItem.DataTemplateId == "TitlePage")
+            titlePageCount++;
         }
       }
 
