@@ -42,12 +42,16 @@ namespace AlvoNor.Core.WPF
                 {
                     try
                     {
-                        // Runs on a task so the blocking WaitForConnection can be bounded by
-                        // ServiceTimeout. After a timeout the task is not cancelled and keeps
-                        // waiting.
+                        // Runs on a task so the whole exchange can be bounded by ServiceTimeout.
+                        // The connection wait inside the task is bounded as well; after a timeout
+                        // the task is waited for, so it releases the pipe before the next attempt
+                        // creates it again.
                         Task<ResultType> task = new(i_ => DoProcessWithService<InputType, ResultType>((InputType)i_), inputData);
                         task.Start();
-                        task.Wait(ServiceTimeout);
+                        if (!task.Wait(ServiceTimeout))
+                        {
+                            task.ContinueWith(t_ => { }).Wait(ServiceTimeout);
+                        }
 
                         // A timeout or fault falls through to the restart below; only successful
                         // results are cached.
@@ -118,17 +122,18 @@ namespace AlvoNor.Core.WPF
         private ResultType DoProcessWithService<InputType, ResultType>(InputType data) where InputType : IServiceInputData
         {
 
-            using (NamedPipeServerStream ventiCADToServicePipe = new NamedPipeServerStream("VentiCADToService", PipeDirection.Out))
+            using (NamedPipeServerStream ventiCADToServicePipe = new NamedPipeServerStream("VentiCADToService", PipeDirection.Out, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            using (CancellationTokenSource connectTimeout = new CancellationTokenSource(ServiceTimeout))
             {
-                ventiCADToServicePipe.WaitForConnection();
+                ventiCADToServicePipe.WaitForConnectionAsync(connectTimeout.Token).GetAwaiter().GetResult();
                 Serializer.Serialize(ventiCADToServicePipe, new ComputationType(data.ComputationType));
                 Serializer.Serialize(ventiCADToServicePipe, data);
             }
 
             using (NamedPipeClientStream servicetoVentiCAD = new NamedPipeClientStream(".", "ServiceToVentiCAD", PipeDirection.In))
             {
-                // Waits at most ServiceTimeout for the reply pipe. WaitForConnection above has no
-                // timeout of its own.
+                // Waits at most ServiceTimeout for the reply pipe. The connection wait above is
+                // bounded by its own ServiceTimeout.
                 servicetoVentiCAD.Connect(ServiceTimeout);
                 return Serializer.Deserialize<ResultType>(servicetoVentiCAD);
             }
