@@ -55,6 +55,7 @@ namespace AlvoNor.Core.WPF
 			base.OnApplyTemplate();
 
 			_contentPresenter = this.FindChild<ContentPresenter>();
+			UpdateContent();
 		}
 
 		private void UpdateContent()
