@@ -102,7 +102,6 @@ namespace AlvoNor.Core.WPF
 			input.AddInputGesture("DxfExport3D", new KeyGesture(Key.D, ModifierKeys.Control));
 
 			// specific commands
-			input.AddInputGesture("RemoveUnit", new KeyGesture(Key.Up, ModifierKeys.Control));
 			input.AddInputGesture("ClipboardCopy", ApplicationCommands.Copy.InputGestures);
 			input.AddInputGesture("ClipboardPaste", ApplicationCommands.Paste.InputGestures);
 		}
@@ -254,10 +253,9 @@ namespace AlvoNor.Core.WPF
 		{
 			var specificationA = a.Specification;
 			var specificationB = b.Specification;
-			// When both specifications are null this returns -1 in both directions. Such products
-			// are never reported as equal.
+			// When both specifications are null the products are reported as equal.
 			if (specificationA == null)
-				return -1;
+				return specificationB == null ? 0 : -1;
 			if (specificationB == null)
 				return 1;
 
