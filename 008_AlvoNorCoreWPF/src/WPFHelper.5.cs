@@ -239,14 +239,19 @@ public static partial class WPFHelper
 	{
 		var viewModel = ((sender as Page)?.Content as ViewHost)?.ViewModel as ReportViewViewModel;
 		var page = sender as Page;
-		var report = viewModel.Report;
-		viewModel.Report = null;
-		page.Content = null;
-		report.Template = null;
+		var report = viewModel?.Report;
+		if (viewModel != null)
+		{
+			viewModel.Report = null;
+			page.Content = null;
+		}
+		if (report != null)
+		{
+			report.Template = null;
+		}
 		var projectViewModel = AppInitialization<AlvoNorInitialization>.Instance.ProjectsViewModel.CurrentProjectViewModel as Project.ProjectViewModel;
 		projectViewModel?.Focus();
-		// This check comes after viewModel.Report has already been read, so it only guards the
-		// final Clear.
+		// This check guards the final Clear.
 		if (viewModel == null)
 		{
 			return;
