@@ -100,17 +100,20 @@ namespace AlvoNor.Products
             if (string.IsNullOrEmpty(unitType))
                 return false;
 
-            // Only the first occurrence is checked. For " A B ", unit "A" is at index 1 and is
+            // Each occurrence is checked in turn. For " A B ", unit "A" is at index 1 and is
             // followed by a space, so it matches.
             int i = _unitType.IndexOf(unitType);
+            while (i >= 0)
+            {
+                // An occurrence at index 0 has no leading space and fails.
+                // An occurrence that ends the text has no trailing space and fails.
+                if (i >= 1 && (i + unitType.Length) < _unitType.Length
+                    && _unitType[i - 1] == ' ' && _unitType[i + unitType.Length] == ' ')
+                    return true;
+                i = _unitType.IndexOf(unitType, i + 1);
+            }
 
-            // An occurrence at index 0 has no leading space and fails, as does no occurrence.
-            if (i < 1) return false;
-
-            // An occurrence that ends the text has no trailing space and fails.
-            if ((i + unitType.Length) >= _unitType.Length) return false;
-
-            return _unitType[i - 1] == ' ' && _unitType[i + unitType.Length] == ' ';
+            return false;
         }
     }
 }
