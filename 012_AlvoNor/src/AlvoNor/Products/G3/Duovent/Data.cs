@@ -102,7 +102,7 @@ namespace AlvoNor.Products.G3.Duovent
       AirInletInputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
       AirInletOutputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
 
-      // The port regions are set from the default horizontal O value.
+      // The port regions are set from the O value of the active mounting.
       UpdatePortRegions();
     }
 
@@ -283,18 +283,20 @@ namespace AlvoNor.Products.G3.Duovent
     protected override bool NeedToUpdatePortRegions(string propertyName)
     {
       return propertyName == "HorizontalShapeDesription.O" || 
-          propertyName == "VerticalShapeDesription.O";
+          propertyName == "VerticalShapeDescription.O";
     }
 
 
     /// <summary>
-    /// Every port gets a region sized by the horizontal construction's O, whatever the mounting
-    /// type. Both default constructions use O = 0.45, so the two agree by default. If any port data
-    /// or the horizontal construction is null, nothing is changed.
+    /// Every port gets a region sized by the O of the construction for the active mounting type,
+    /// chosen by the same rule as Width. Both default constructions use O = 0.45. If any port data
+    /// or that construction is null, nothing is changed.
     /// </summary>
     public override void UpdatePortRegions()
     {
-      var construction = ShapeDescription.HorizontalShapeDesription;
+      var construction = (Specification != null && Specification.Construction != AlvoNor.Products.Construction.Horizontal)
+        ? ShapeDescription.VerticalShapeDescription
+        : ShapeDescription.HorizontalShapeDesription;
       if (construction == null || AirExhaustInputPortData == null || AirExhaustOutputPortData == null ||
                   AirInletInputPortData == null || AirInletOutputPortData == null)
       {
@@ -583,7 +585,7 @@ namespace AlvoNor.Products.G3.Duovent
           {
             // The comparison is an exact double equality. Any difference, however small, counts as
             // a change.
-            SetValue<double>("a", value != _a, value, ref _a, true);
+            SetValue<double>("A", value != _a, value, ref _a, true);
           }
         }
 
@@ -717,7 +719,7 @@ namespace AlvoNor.Products.G3.Duovent
           get { return _a; }
           set
           {
-            SetValue<double>("a", value != _a, value, ref _a, true);
+            SetValue<double>("A", value != _a, value, ref _a, true);
           }
         }
 
@@ -802,7 +804,7 @@ namespace AlvoNor.Products.G3.Duovent
           get { return _a; }
           set
           {
-            SetValue<double>("a", value != _a, value, ref _a, true);
+            SetValue<double>("A", value != _a, value, ref _a, true);
           }
         }
 

@@ -310,6 +310,9 @@ namespace AlvoNor.Products.G3.Duovent
                 {
                     FlangeConfiguration = ValidFlangeConfigurations.First();
                 }
+
+                // The port regions follow the O of the new mounting.
+                Data?.UpdatePortRegions();
             }
 
             if (propertyName == nameof(FlangeConfiguration) || propertyName == nameof(Construction))
