@@ -82,9 +82,9 @@ namespace AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO
         /// </summary>
         public void Reverse()
         {
-            // A reversal only ever sets the flag to true, so calling it a second time does not
-            // restore the original direction.
-            this.Data.InputOutputSwapped = true;
+            // A reversal toggles the flag, so calling it a second time restores the original
+            // direction.
+            this.Data.InputOutputSwapped = !this.Data.InputOutputSwapped;
             // Pushing to the owner also refreshes the type and price-list key, through the
             // SetToOwner override.
             SetToOwner();
