@@ -74,9 +74,8 @@ namespace AlvoNor.Products.G3.DuoventCompact2018.Mount
 
 		public void Reverse()
 		{
-			// Sets the swap flag rather than toggling it, so a second call does not return to
-			// inflow.
-			this.Data.InputOutputSwapped = true;
+			// Toggles the swap flag, so a second call returns to inflow.
+			this.Data.InputOutputSwapped = !this.Data.InputOutputSwapped;
 			SetToOwner(true);
 		}
 
