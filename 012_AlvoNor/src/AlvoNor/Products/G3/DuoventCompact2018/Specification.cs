@@ -1020,6 +1020,10 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                         var condition = orgSpec.WaterCoolerCondition;
                         specification.Data.Cooler = DataSource.Query<Product>().First(p => condition.IsSatisfied(p)).CloneWithContext(CloningContext);
                     }
+                    else if (options.Cooler == Options.CoolerType.NoCooler)
+                    {
+                        specification.Data.Cooler = null;
+                    }
                 }
 
                 product.Specification = specification;
