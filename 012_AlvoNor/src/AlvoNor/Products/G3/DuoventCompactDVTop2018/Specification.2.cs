@@ -137,7 +137,10 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                             spec.Data.Cooler = FindFirstAndClone(q, originalSpec.WaterCoolerCondition);
                             break;
 
-                        // For NoCooler, the cooler cloned from the original is kept.
+                        case Options.CoolerType.NoCooler:
+                            spec.Data.Cooler = null;
+                            break;
+
                         default:
                             break;
                     }
