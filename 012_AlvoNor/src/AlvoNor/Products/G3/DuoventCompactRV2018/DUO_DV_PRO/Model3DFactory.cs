@@ -44,9 +44,9 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 		Data data = Specification.Data as Data;
         UniversalShapeDescription sd = data.ShapeDescription;
 
-		// Length of the node along Z, e.g. D = 0.25 gives l = 0.35. The ports sit at -l/2 and
+		// Length of the node along Z, e.g. L = 0.25 gives l = 0.35. The ports sit at -l/2 and
 		// +l/2.
-		double l = sd["D"] + 0.1;
+		double l = sd["L"] + 0.1;
 		double diameter = sd["D1"];
 		double width = sd["E"];
 		double height = sd["D"];
