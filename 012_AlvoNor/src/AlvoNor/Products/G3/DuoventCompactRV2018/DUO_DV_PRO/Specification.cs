@@ -69,11 +69,11 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.DUO_DV_PRO {
 		public override string Name => Properties.Resources.TransformationPiece;
 
 		/// <summary>
-		/// Only sets the swapped flag and never clears it, so calling this twice does not restore
+		/// Toggles the swapped flag, so calling this twice restores
 		/// the original direction.
 		/// </summary>
 		public void Reverse() {
-			Data.InputOutputSwapped = true;
+			Data.InputOutputSwapped = !Data.InputOutputSwapped;
 			// Writing back to the owner also refreshes the type and price list key through the
 			// SetToOwner override.
 			SetToOwner(true);
