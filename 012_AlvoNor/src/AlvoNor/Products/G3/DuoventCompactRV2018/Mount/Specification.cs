@@ -123,8 +123,8 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.Mount
 
         public void Reverse()
         {
-            // Reverse only sets the flag to true; calling it again leaves it swapped.
-            Data.InputOutputSwapped = true;
+            // Reverse toggles the flag; calling it again restores the original orientation.
+            Data.InputOutputSwapped = !Data.InputOutputSwapped;
             // SetToOwner runs UpdateTypeAndPriceListKey first, so the type suffix changes together
             // with the swap.
             SetToOwner(true);
