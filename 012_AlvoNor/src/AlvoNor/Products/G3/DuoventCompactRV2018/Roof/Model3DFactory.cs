@@ -27,7 +27,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.Roof
             var owner = specification.Owner;
             owner.PropertyChanged += this.OnOwnerPropertyChanged;
             if (owner.Container != null)
-                (owner.Container.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetStarted += this.OnOwnerContainerSpecificationSetCompleted;
+                (owner.Container.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetCompleted += this.OnOwnerContainerSpecificationSetCompleted;
         }
 
         protected override ISceneNode<Vector3> CreateNode()
@@ -52,11 +52,11 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.Roof
                 LorsaRa.Common.Events.PropertyChangedEventArgs e2 = e as LorsaRa.Common.Events.PropertyChangedEventArgs;
                 LorsaRa.Products.Product oldvalue = e2.OldValue as LorsaRa.Products.Product;
                 if (oldvalue != null)
-                    (oldvalue.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetStarted -= this.OnOwnerContainerSpecificationSetCompleted;
+                    (oldvalue.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetCompleted -= this.OnOwnerContainerSpecificationSetCompleted;
 
                 oldvalue = e2.NewValue as LorsaRa.Products.Product;
                 if (oldvalue != null)
-                    (oldvalue.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetStarted += this.OnOwnerContainerSpecificationSetCompleted;
+                    (oldvalue.Specification as G3.DuoventCompactRV2018.Specification).SpecificationSetCompleted += this.OnOwnerContainerSpecificationSetCompleted;
             }
         }
 
