@@ -82,12 +82,12 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO
         }
 
         /// <summary>
-        /// Sets the swapped flag, never clears it, then pushes the change to the owner, which also
+        /// Toggles the swapped flag, then pushes the change to the owner, which also
         /// refreshes the price-list key.
         /// </summary>
         public void Reverse()
         {
-            Data.InputOutputSwapped = true;
+            Data.InputOutputSwapped = !Data.InputOutputSwapped;
             SetToOwner();
         }
 
