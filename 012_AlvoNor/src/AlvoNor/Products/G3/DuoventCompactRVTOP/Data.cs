@@ -395,10 +395,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
 
 			if (newValue != null)
 			{
-				// The second filter goes right after the first filter found. Since this lookup
-				// throws when there is none, the damper fallback below is reached only if the
-				// lookup returns a negative index.
-				int pos = components.IndexOf((Product p) => p.Specification is Filter.Specification, throwOnNotFound: true);
+				// The second filter goes right after the first filter found. When there is none,
+				// the lookup returns a negative index and the damper fallback below is used.
+				int pos = components.IndexOf((Product p) => p.Specification is Filter.Specification, throwOnNotFound: false);
 
 				if (pos < 0)
 				{
