@@ -41,7 +41,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.DUO_DV_PRO
 		{
 			var specification = Specification.Data as Data;
 			var description = specification.ShapeDescription;
-			double length = description["D"] + 0.1;
+			double length = description["L"] + 0.1;
 			double diameter = description["D1"];
 			double width = description["E"];
 			double height = description["D"];
