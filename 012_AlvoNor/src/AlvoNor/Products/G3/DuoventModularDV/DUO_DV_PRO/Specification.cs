@@ -87,12 +87,12 @@ namespace AlvoNor.Products.G3.DuoventModularDV.DUO_DV_PRO
 		}
 
 		/// <summary>
-		/// Reversing only marks the ports as swapped and then pushes to the owner, which also
+		/// Reversing only toggles whether the ports are swapped and then pushes to the owner, which also
 		/// refreshes the type and price list key.
 		/// </summary>
 		public void Reverse()
 		{
-			Data.InputOutputSwapped = true;
+			Data.InputOutputSwapped = !Data.InputOutputSwapped;
 			SetToOwner(updateAppearances: true);
 		}
 
