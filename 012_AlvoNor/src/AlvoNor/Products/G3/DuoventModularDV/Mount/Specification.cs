@@ -71,9 +71,8 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Mount
 
         public void Reverse()
         {
-            // Sets the flag to true rather than toggling it, so calling Reverse twice leaves the
-            // part reversed.
-            this.Data.InputOutputSwapped = true;
+            // Toggles the flag, so calling Reverse twice restores the original direction.
+            this.Data.InputOutputSwapped = !this.Data.InputOutputSwapped;
             SetToOwner(true);
         }
         #endregion IReversibleSpecification
