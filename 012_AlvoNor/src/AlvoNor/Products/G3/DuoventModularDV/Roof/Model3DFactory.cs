@@ -30,7 +30,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Roof
 
             if (owner.Container != null)
             {
-                (owner.Container.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetStarted += OnOwnerContainerSpecificationSetCompleted;
+                (owner.Container.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetCompleted += OnOwnerContainerSpecificationSetCompleted;
             }
 
         }
@@ -72,7 +72,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Roof
 
                 if (productToUnsubscribe != null)
                 {
-                    (productToUnsubscribe.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetStarted -= OnOwnerContainerSpecificationSetCompleted;
+                    (productToUnsubscribe.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetCompleted -= OnOwnerContainerSpecificationSetCompleted;
                 }
 
                 Product productToSubscribe = productEventArgs.NewValue as Product;
@@ -80,7 +80,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Roof
 
                 if (productToSubscribe != null)
                 {
-                    (productToSubscribe.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetStarted += OnOwnerContainerSpecificationSetCompleted;
+                    (productToSubscribe.Specification as global::AlvoNor.Products.G3.DuoventModularDV.Specification).SpecificationSetCompleted += OnOwnerContainerSpecificationSetCompleted;
                 }
 
               
@@ -88,7 +88,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Roof
         }
 
         /// <summary>
-        /// Runs when the container starts setting its specification and re-applies this
+        /// Runs when the container finishes setting its specification and re-applies this
         /// specification to its owner so the roof rebuilds against the container's new values.
         /// </summary>
         private void OnOwnerContainerSpecificationSetCompleted(object sender, LorsaRa.Common.Specifications.SpecificationSetEventArgs e)
