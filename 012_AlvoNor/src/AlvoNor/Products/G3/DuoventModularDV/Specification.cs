@@ -872,12 +872,12 @@ namespace AlvoNor.Products.G3.DuoventModularDV
 
                 var filterAccess = Owner.Value<FilterAccess[]>(Helper.AvailableFilterAccessProperty);
                 // With a roof, only hinged doors are offered and selected. The one-element array
-                // holds the enum's default value, not DoorsWithHinges. Without a roof, a
+                // holds DoorsWithHinges. Without a roof, a
                 // single-entry or missing list is widened back to both access types.
                 if (Roof is not null)
                 {
                     if (filterAccess == null || filterAccess.Length > 1)
-                        filterAccess = new FilterAccess[1];
+                        filterAccess = new FilterAccess[] { FilterAccess.DoorsWithHinges };
                     SetValue(Helper.FilterAccessProperty, FilterAccess.DoorsWithHinges);
                 }
                 else if (filterAccess == null || filterAccess.Length == 1)
