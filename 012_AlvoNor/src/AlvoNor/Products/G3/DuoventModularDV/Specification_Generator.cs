@@ -127,6 +127,10 @@ namespace AlvoNor.Products.G3.DuoventModularDV
 
                   specification.Data.Cooler = DataSource.Query<Product>().First(p => condition.IsSatisfied(p)).CloneWithContext(CloningContext);
                }
+               else if (options.Cooler == Options.CoolerType.NoCooler)
+               {
+                  specification.Data.Cooler = null;
+               }
             }
 
             original.Specification = specification;
