@@ -48,9 +48,9 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 		var data = Specification.Data as Data;
 		var shape = data.ShapeDescription;
 
-		// The depth is derived from D, not from L, although Data.Depth uses L. Example: D = 0.4
+		// The depth is derived from L, as Data.Depth is. Example: L = 0.4
 		// gives 0.5.
-		var depth = shape["D"] + 0.1;   // 10cm must be added
+		var depth = shape["L"] + 0.1;   // 10cm must be added
 		var diameter = shape["D1"];
 		var width = shape["E"];
 		var height = shape["D"];
