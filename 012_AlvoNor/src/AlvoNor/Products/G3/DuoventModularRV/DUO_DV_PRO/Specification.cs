@@ -81,11 +81,11 @@ public class Specification : SpecCommon, ISpecification, IReversibleSpecificatio
 	#region IReversibleSpecification
 
 	/// <summary>
-	/// Reverse only ever sets the flag to true, so calling it twice does not undo the swap.
+	/// Reverse toggles the flag, so calling it twice undoes the swap.
 	/// </summary>
 	public void Reverse()
 	{
-		Data.InputOutputSwapped = true;
+		Data.InputOutputSwapped = !Data.InputOutputSwapped;
 
 		SetToOwner();
 	}
