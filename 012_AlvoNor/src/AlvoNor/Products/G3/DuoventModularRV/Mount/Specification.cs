@@ -75,12 +75,12 @@ namespace AlvoNor.Products.G3.DuoventModularRV.Mount
         #region Methods
 
         /// <summary>
-        /// Reversal only ever sets the swapped flag; calling it again leaves the mount swapped
-        /// rather than restoring it.
+        /// Reversal toggles the swapped flag; calling it again restores the original flow
+        /// direction.
         /// </summary>
         public void Reverse()
         {
-            Data.InputOutputSwapped = true;
+            Data.InputOutputSwapped = !Data.InputOutputSwapped;
 
             SetToOwner(true);
         }
