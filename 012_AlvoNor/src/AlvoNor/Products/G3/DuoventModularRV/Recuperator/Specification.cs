@@ -54,7 +54,7 @@ public class Specification : LorsaRa.Products.HVAC.Components.Recuperator.Specif
 			if( Data is not Data data )
 				return Configuration.Unknown;
 
-			return GetConfiguration( data.AirInlet.RecuperationCharacteristic as Products.RV.RecuperationCharacteristic );
+			return GetConfiguration( data.AirInlet?.RecuperationCharacteristic as Products.RV.RecuperationCharacteristic );
 		}
 		set	
 		{
