@@ -21,7 +21,7 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 		var owner = specification.Owner;
 		owner.PropertyChanged += OnOwnerPropertyChanged;
 		if( owner.Container != null )
-			( owner.Container.Specification as G3.DuoventModularRV.Specification ).SpecificationSetStarted += OnOwnerContainerSpecificationSetCompleted;
+			( owner.Container.Specification as G3.DuoventModularRV.Specification ).SpecificationSetCompleted += OnOwnerContainerSpecificationSetCompleted;
 	}
 
 	protected override ISceneNode<Vector3> CreateNode()
@@ -47,11 +47,11 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 
 			var specification = ( args.OldValue as Product )?.Specification;
 			if( specification != null )
-				( specification as G3.DuoventModularRV.Specification ).SpecificationSetStarted -= OnOwnerContainerSpecificationSetCompleted;
+				( specification as G3.DuoventModularRV.Specification ).SpecificationSetCompleted -= OnOwnerContainerSpecificationSetCompleted;
 
 			specification = ( args.NewValue as Product )?.Specification;
 			if( specification != null )
-				( specification as G3.DuoventModularRV.Specification ).SpecificationSetStarted += OnOwnerContainerSpecificationSetCompleted;
+				( specification as G3.DuoventModularRV.Specification ).SpecificationSetCompleted += OnOwnerContainerSpecificationSetCompleted;
 		}
 	}
 	private void OnOwnerContainerSpecificationSetCompleted( object sender, SpecificationSetEventArgs e )
