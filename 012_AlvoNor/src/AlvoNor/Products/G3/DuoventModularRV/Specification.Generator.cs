@@ -103,6 +103,10 @@ namespace AlvoNor.Products.G3.DuoventModularRV
             ICondition<Product> condition = origSpecification.WaterCoolerCondition;
             spec.Data.Cooler = DataSource.Query<Product>().Where(p => condition.IsSatisfied(p)).First().CloneWithContext(CloningContext);
           }
+          else if (options.Cooler == Options.CoolerType.NoCooler)
+          {
+            spec.Data.Cooler = null;
+          }
         }
         product.Specification = spec;
 
