@@ -203,9 +203,9 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
             port1.Transform(MatrixD3.Translation(new Vector3(supportOffset, portOffset, -legOffset)));
             port2.Transform(MatrixD3.Translation(new Vector3(-supportOffset, -portOffset, -legOffset)));
             port4.Transform(MatrixD3.Translation(new Vector3(supportOffset, -portOffset, -legOffset)));
-            // The flat ports sit at -legOffset. Subtracting half a port length moves the recorded
+            // The flat ports sit at -legOffset. Adding half a port length to legOffset moves the recorded
             // point to the outer end at -(0.393 + 0.013) = -0.406 m.
-            legOffset -= portLength / 2.0;
+            legOffset += portLength / 2.0;
 
             // Each flat port's recorded direction alternates between +Z and -Z and must stay
             // paired with the matching port node's X and Y offset.
