@@ -139,7 +139,7 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
         }
         else
         {
-            Node3DHRV.Transform(MatrixD3.Translation(length, 0.0, 0.0));
+            Node3DHRV.Transform(MatrixD3.Translation(-length, 0.0, 0.0));
         }
 
         Node3DHRV.Material = Helper.CreateManipulationSpaceMaterial();
