@@ -196,12 +196,13 @@ namespace AlvoNor.Products.G3.LORVILIA
             if (pointIndex < 0 || pointIndex + 1 >= propertyName.Length)
                 return false;
             propertyName = propertyName.Substring(pointIndex + 1);
-            // Only one shape measure drives the ports for each build: F of the horizontal shape
-            // when the build is horizontal, G of the vertical shape otherwise. A change to any
+            // The port measures drive the ports for each build: D, I and J of the horizontal shape
+            // when the build is horizontal, D of the vertical shape otherwise. A change to any
             // other measure leaves the port regions as they are.
             if (Specification.Construction == Construction.Horizontal)
-                return propertyName == nameof(HorizontalShape.F);
-            return propertyName == nameof(VerticalShape.G);
+                return propertyName == nameof(HorizontalShape.D) || propertyName == nameof(HorizontalShape.I) ||
+                  propertyName == nameof(HorizontalShape.J);
+            return propertyName == nameof(VerticalShape.D);
         }
 
         public override void UpdatePortRegions()
