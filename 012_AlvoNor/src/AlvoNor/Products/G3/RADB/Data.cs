@@ -78,6 +78,7 @@ namespace AlvoNor.Products.G3.RADB
 
                 yield return HeaterProperty;
                 yield return InletFilterProperty;
+                yield return ExhaustFilterProperty;
                 yield return AlternativeInletFanProperty;
                 yield return AlternativeExhaustFanProperty;
             }
