@@ -53,9 +53,9 @@ namespace AlvoNor.Products.G3.RADB.Roof
         var roofNodeNew = rectangleUp.Node3D();
         var roofNodeConnetion = rectangleDown.Node3D();
 
-        // Tan of H over the half width is used as the slope angle. For small slopes it is close to
-        // the true angle, for example about 0.162 rad for the default roof.
-        var magi = Math.Tan((shape.H / pomocna_stvorec));
+        // The arc tangent of H over the half width is used as the slope angle. It is the true
+        // angle of each slope, so the panels meet at the ridge.
+        var magi = Math.Atan((shape.H / pomocna_stvorec));
         roofNode.Transform(MatrixD3.Rotation(Vector3.E3, magi));
         // Each panel is centred halfway along its own half of the width and at half the height.
         roofNode.Transform(MatrixD3.Translation(-(pomocna_stvorec / 2), shape.H / 2, 0));
