@@ -27,10 +27,12 @@ namespace AlvoNor.Products.G7.G1.Belimo.SM
             data.ShaftPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>(Vector3.Zero, Vector3.E2);
 
             var body = new Cuboid(shape.E, shape.B, data.Depth);
+            // The box is lifted so that its base is at Y=0, as in the other Belimo actuators.
+            body.Transform(MatrixD3.Translation(0, body.HalfSize.Height, 0));
             var bottom = new Cylinder(shape.D, 0.03, true);
 
-            // The cylinder's base sits one full box height above the origin, which puts its centre
-            // at that height plus 0.015.
+            // The cylinder's base sits one full box height above the origin, on the box's top face,
+            // which puts its centre at that height plus 0.015.
             bottom.Transform(MatrixD3.Translation(0, body.HalfSize.Height * 2 + bottom.Height / 2, 0));
 
             var group = new GroupNode();
