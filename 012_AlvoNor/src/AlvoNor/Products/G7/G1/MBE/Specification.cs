@@ -157,9 +157,9 @@ namespace AlvoNor.Products.G7.G1.MBE
                 return 0;
             }
 
-            // The cast truncates, so a stored A whose A * 1000 falls just below the whole number
-            // lands on a different key.
-            int shapeACoded = (int)(data.ShapeDescription.A * 1000);
+            // Convert rounds, so a stored A whose A * 1000 falls just below the whole number
+            // still lands on the catalogue key.
+            int shapeACoded = System.Convert.ToInt32(data.ShapeDescription.A * 1000);
             double pressure = 0;
             double inputPower = LorsaRa.Products.Helper.InputPower(product);
             double ratedCurrent = 0;
