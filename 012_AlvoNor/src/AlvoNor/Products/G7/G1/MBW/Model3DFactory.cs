@@ -37,10 +37,10 @@ namespace AlvoNor.Products.G7.G1.MBW
             data.Air.OutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>( new Vector3( 0, 0, shape.L / 2 ), Vector3.E3 );
 
             // Water ports are offset sideways by ±F/2 and raised by D/2 + d, matching the water
-            // pipe stubs, and sit G beyond the air outlet end. The inlet faces -Z and the outlet
+            // pipe stubs, and sit at the air outlet end, where the stubs end. The inlet faces -Z and the outlet
             // +Z.
-            data.Water.InputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>( new Vector3( shape.F / 2, shape.D / 2 + shape.d, shape.L / 2 + shape.G ), new Vector3( 0, 0, -1 ) );
-            data.Water.OutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>( new Vector3( -shape.F / 2, shape.D / 2 + shape.d, shape.L / 2 + shape.G ), Vector3.E3 );
+            data.Water.InputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>( new Vector3( shape.F / 2, shape.D / 2 + shape.d, shape.L / 2 ), new Vector3( 0, 0, -1 ) );
+            data.Water.OutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new PortOrientation<Vector3>( new Vector3( -shape.F / 2, shape.D / 2 + shape.d, shape.L / 2 ), Vector3.E3 );
 
             // 3D geometrie
             var mainBody = new Cuboid( shape.B, height, shape.L - shape.G * 2 );
