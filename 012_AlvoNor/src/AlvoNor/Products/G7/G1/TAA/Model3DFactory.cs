@@ -112,17 +112,11 @@ namespace AlvoNor.Products.G7.G1.TAA
 			// Only nodes tagged in CreateNode take part; the flanges are skipped.
 			foreach (SceneNode<Vector3> node in toProcess.Where(n => string.Equals(Helper.BoundingBoxGroup, Helper.BoundingBoxDimesionsGroup(n))))
 			{
+				// BoundingBox already carries the node's transform, so all boxes share the group's frame.
 				var nodeBoundingBox = node.BoundingBox;
 				if (nodeBoundingBox == null)
 				{
 					continue;
-				}
-
-				if (node.Transformation != null)
-				{
-					// Each box is moved back by the node's inverse transform, so all boxes are
-					// merged in the same frame.
-					nodeBoundingBox = nodeBoundingBox.TransformClone(node.InverseTransformation);
 				}
 
 				if (boundingBox == null)
