@@ -37,7 +37,7 @@ namespace AlvoNor.Products.G7.G1.VBM
             // fully.
             var cyl2 = new Cylinder(shape.D, data.Depth * 2.0, true);
 
-            var csgF = new CSGeometry(cyl1, cyl2, CSGOperation.InclusiveDisjunction);
+            var csgF = new CSGeometry(cyl1, cyl2, CSGOperation.Difference);
             // Turns the ring a quarter turn about E1.
             csgF.Transform(MatrixD3.Rotation(Vector3.E1, System.Math.PI / 2.0));
 
