@@ -359,6 +359,8 @@ namespace AlvoNor.Products.G9.CORRIGO
 			data.AddReferenceType(_externalInletInputThermalSensor, nameof(ExternalInletInputThermalSensor));
 			data.AddReferenceType(_externalInletOutputThermalSensor, nameof(ExternalInletOutputThermalSensor));
 			data.AddReferenceType(_inletInputThermalSensor, nameof(InletInputThermalSensor));
+			data.AddReferenceType(_inletOutputThermalSensor, nameof(InletOutputThermalSensor));
+			data.AddReferenceType(_exhaustInputThermalSensor, nameof(ExhaustInputThermalSensor));
 			data.AddReferenceType(_exhaustOutputThermalSensor, nameof(ExhaustOutputThermalSensor));
 			data.AddReferenceType(_waterHeaterIcingSensor, nameof(WaterHeaterIcingSensor));
 			data.AddReferenceType(_recuperatorIcingSensor, nameof(RecuperatorIcingSensor));
@@ -405,6 +407,8 @@ namespace AlvoNor.Products.G9.CORRIGO
 				(item as Data).ExternalInletInputThermalSensor = data.GetPropertyValue(nameof(ExternalInletInputThermalSensor)) as Product;
 				(item as Data).ExternalInletOutputThermalSensor = data.GetPropertyValue(nameof(ExternalInletOutputThermalSensor)) as Product;
 				(item as Data).InletInputThermalSensor = data.GetPropertyValue(nameof(InletInputThermalSensor)) as Product;
+				(item as Data).InletOutputThermalSensor = data.GetPropertyValue<Product>(nameof(InletOutputThermalSensor), null);
+				(item as Data).ExhaustInputThermalSensor = data.GetPropertyValue<Product>(nameof(ExhaustInputThermalSensor), null);
 				(item as Data).ExhaustOutputThermalSensor = data.GetPropertyValue(nameof(ExhaustOutputThermalSensor)) as Product;
 				(item as Data).WaterHeaterIcingSensor = data.GetPropertyValue(nameof(WaterHeaterIcingSensor)) as Product;
 				(item as Data).RecuperatorIcingSensor = data.GetPropertyValue(nameof(RecuperatorIcingSensor)) as Product;
