@@ -292,10 +292,11 @@ namespace AlvoNor.Products.G9.CORRIGO
 
             if (!String.IsNullOrEmpty(externalInletInputThermalSensorType_S13))
             {
-                // S13 gets no cable, even though Data carries S13CableType.
+                // S13 gets its cable from S13CableType.
                 Product inlet_therm_ex = GetProductFromDataSource(p => String.Equals(p.Type.CurrentOrDefault(), externalInletInputThermalSensorType_S13), externalInletInputThermalSensorType_S13).Clone();
                 Helper.SetPosition(inlet_therm_ex, "S13".Invariant());                
                 inlet_therm_ex.Name = new ResourceValue<string>("ExternalInletInputThermalSensor");
+                inlet_therm_ex.Content.Add(Helper.CreateCable(s13CableType));
                 specification.Data.ExternalInletInputThermalSensor = inlet_therm_ex;
             }
 
