@@ -241,7 +241,7 @@ namespace AlvoNor.Products.G9.CORRIGO
 				// Climbs the containers until it finds a universal compound unit. A water heater
 				// gets the water regulator only when it sits inside such a unit.
 				var ahu = Owner.Container;
-				while (!(ahu.Specification is UniversalCompoundSpecification))
+				while (ahu != null && !(ahu.Specification is UniversalCompoundSpecification))
 				{
 					ahu = ahu.Container;
 					if (ahu == null) break;
