@@ -205,12 +205,11 @@ namespace AlvoNor.Products.G9.DIGIREG
         {
             get
             {
-                // Unlike the size below, this assumes the owner has a container and does not check
-                // it for null.
-                var ownerSpecification = Owner.Container.Specification;
+                // As for the size below, a missing container skips the design check.
+                var ownerSpecification = Owner.Container?.Specification;
                 // Exterior and pool designs use the larger housing whatever the type; this check
                 // runs before the type checks so it takes precedence.
-                if ((Value<bool>(ownerSpecification, Helper.ExteriorDesignProperty) || Value<UnitDesign>(ownerSpecification, Helper.UnitDesignProperty) == UnitDesign.PoolDesign))
+                if (ownerSpecification != null && (Value<bool>(ownerSpecification, Helper.ExteriorDesignProperty) || Value<UnitDesign>(ownerSpecification, Helper.UnitDesignProperty) == UnitDesign.PoolDesign))
                     return "640x600x210 mm";
 
                 if (Owner.Type?.Current == "M1-Vx" || Owner.Type?.Current == "M3-Vx")
@@ -253,8 +252,8 @@ namespace AlvoNor.Products.G9.DIGIREG
             {
                 // Picks the report property name using the same design rule as the size, so the
                 // exterior label appears exactly when the large housing is used.
-                var ownerSpecification = Owner.Container.Specification;
-                if (Value<bool>(ownerSpecification, Helper.ExteriorDesignProperty) || Value<UnitDesign>(ownerSpecification, Helper.UnitDesignProperty) == UnitDesign.PoolDesign)
+                var ownerSpecification = Owner.Container?.Specification;
+                if (ownerSpecification != null && (Value<bool>(ownerSpecification, Helper.ExteriorDesignProperty) || Value<UnitDesign>(ownerSpecification, Helper.UnitDesignProperty) == UnitDesign.PoolDesign))
                     return "ReportDigiregSizeExterior";
                 return nameof(ReportDigiregSize);
             }
