@@ -212,6 +212,8 @@ namespace AlvoNor.Products.G9.MINIREG
             data.AddReferenceType(_exhaustFilterPressureSensor, nameof(ExhaustFilterPressureSensor));
             data.AddReferenceType(_externalInletOutputThermalSensor, nameof(ExternalInletOutputThermalSensor));
             data.AddReferenceType(_inletInputThermalSensor, nameof(InletInputThermalSensor));
+            data.AddReferenceType(_inletOutputThermalSensor, nameof(InletOutputThermalSensor));
+            data.AddReferenceType(_exhaustInputThermalSensor, nameof(ExhaustInputThermalSensor));
             data.AddReferenceType(_exhaustOutputThermalSensor, nameof(ExhaustOutputThermalSensor));
             data.AddReferenceType(_waterHeaterIcingSensor, nameof(WaterHeaterIcingSensor));
             data.AddReferenceType(_recuperatorIcingSensor, nameof(RecuperatorIcingSensor));
@@ -300,6 +302,7 @@ namespace AlvoNor.Products.G9.MINIREG
             i.RegisterSubChange(true, i.ElectricHeaterRegulator, nameof(ElectricHeaterRegulator));
             i.RegisterSubChange(true, i.WaterHeaterRegulator, nameof(WaterHeaterRegulator));
             i.RegisterSubChange(true, i.WaterCoolerRegulator, nameof(WaterCoolerRegulator));
+            i.RegisterSubChange(true, i.DirectEvaporatorRegulator, nameof(DirectEvaporatorRegulator));
             i.RegisterSubChange(true, i.InletActuator, nameof(InletActuator));
             i.RegisterSubChange(true, i.ExhaustActuator, nameof(ExhaustActuator));
             i.RegisterSubChange(true, i.InletFanPressureSensor, nameof(InletFanPressureSensor));
@@ -351,6 +354,8 @@ namespace AlvoNor.Products.G9.MINIREG
                 (item as AlvoNor.Products.G9.MINIREG.Data).ExhaustFilterPressureSensor = data.GetPropertyValue(nameof(ExhaustFilterPressureSensor)) as Product;
                 (item as AlvoNor.Products.G9.MINIREG.Data).ExternalInletOutputThermalSensor = data.GetPropertyValue(nameof(ExternalInletOutputThermalSensor)) as Product;
                 (item as AlvoNor.Products.G9.MINIREG.Data).InletInputThermalSensor = data.GetPropertyValue(nameof(InletInputThermalSensor)) as Product;
+                (item as AlvoNor.Products.G9.MINIREG.Data).InletOutputThermalSensor = data.GetPropertyValue<Product>(nameof(InletOutputThermalSensor), null);
+                (item as AlvoNor.Products.G9.MINIREG.Data).ExhaustInputThermalSensor = data.GetPropertyValue<Product>(nameof(ExhaustInputThermalSensor), null);
                 (item as AlvoNor.Products.G9.MINIREG.Data).ExhaustOutputThermalSensor = data.GetPropertyValue(nameof(ExhaustOutputThermalSensor)) as Product;
                 (item as AlvoNor.Products.G9.MINIREG.Data).WaterHeaterIcingSensor = data.GetPropertyValue(nameof(WaterHeaterIcingSensor)) as Product;
                 (item as AlvoNor.Products.G9.MINIREG.Data).RecuperatorIcingSensor = data.GetPropertyValue(nameof(RecuperatorIcingSensor)) as Product;
