@@ -342,6 +342,8 @@ namespace AlvoNor.Products.G9.Universal
 			data.AddReferenceType<Product>(_externalInletInputThermalSensor, "ExternalInletInputThermalSensor");
 			data.AddReferenceType<Product>(_externalInletOutputThermalSensor, "ExternalInletOutputThermalSensor");
 			data.AddReferenceType<Product>(_inletInputThermalSensor, "InletInputThermalSensor");
+			data.AddReferenceType<Product>(_inletOutputThermalSensor, "InletOutputThermalSensor");
+			data.AddReferenceType<Product>(_exhaustInputThermalSensor, "ExhaustInputThermalSensor");
 			data.AddReferenceType<Product>(_exhaustOutputThermalSensor, "ExhaustOutputThermalSensor");
 			data.AddReferenceType<Product>(_waterHeaterIcingSensor, "WaterHeaterIcingSensor");
 			data.AddReferenceType<Product>(_recuperatorIcingSensor, "RecuperatorIcingSensor");
@@ -395,6 +397,8 @@ namespace AlvoNor.Products.G9.Universal
 				(item as Data).ExternalInletInputThermalSensor = data.GetPropertyValue(NameOf.ExternalInletInputThermalSensor) as Product;
 				(item as Data).ExternalInletOutputThermalSensor = data.GetPropertyValue(NameOf.ExternalInletOutputThermalSensor) as Product;
 				(item as Data).InletInputThermalSensor = data.GetPropertyValue(NameOf.InletInputThermalSensor) as Product;
+				(item as Data).InletOutputThermalSensor = data.GetPropertyValue<Product>(NameOf.InletOutputThermalSensor, null);
+				(item as Data).ExhaustInputThermalSensor = data.GetPropertyValue<Product>(NameOf.ExhaustInputThermalSensor, null);
 				(item as Data).ExhaustOutputThermalSensor = data.GetPropertyValue(NameOf.ExhaustOutputThermalSensor) as Product;
 				(item as Data).WaterHeaterIcingSensor = data.GetPropertyValue(NameOf.WaterHeaterIcingSensor) as Product;
 				(item as Data).RecuperatorIcingSensor = data.GetPropertyValue(NameOf.RecuperatorIcingSensor) as Product;
