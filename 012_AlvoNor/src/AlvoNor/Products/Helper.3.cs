@@ -135,10 +135,12 @@ namespace AlvoNor.Products
 		public static void SetClearPriceListKey(this Product product, bool clearPriceListKey)
 		{
 			product[ClearPriceListKeyProperty] = clearPriceListKey;
-			// Setting the clear flag always also nulls the stored price list key, even when the
-			// flag is false, so any key previously set through SetPriceListKey is lost after this
-			// call.
-			product[PriceListKeyProperty] = null;
+			// Setting the clear flag to true also nulls the stored price list key, so any key
+			// previously set through SetPriceListKey is lost after such a call.
+			if (clearPriceListKey)
+			{
+				product[PriceListKeyProperty] = null;
+			}
 		}
 
 		public static string UnitRoofSize(this Product product)
