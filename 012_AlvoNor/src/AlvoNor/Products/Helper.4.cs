@@ -109,7 +109,8 @@ namespace AlvoNor.Products
             var connectionsData = specification.Data.ProductConnectionData(removedProduct);
             // The connections are copied to an array before the loop below, because each removal
             // changes the list that ProductConnectionData reads from.
-            if (connectionsData != null) connectionsData = connectionsData.ToArray();
+            if (connectionsData == null) return false;
+            connectionsData = connectionsData.ToArray();
             // Exactly two connections means the removed product sits between two others. The
             // bypass joins the product feeding it to the product it feeds, and it is added before
             // the old connections are removed.
