@@ -71,7 +71,7 @@ namespace AlvoNor.Products
             // when choosing the name.
             if(recuperatorUnitSpecification.HasAirMixing() || recuperatorUnitSpecification.HasCirculation()) {
                 var spec = data.AirMixingActuator?.Specification as LorsaRa.Products.Electrical.Components.Actuator.Specification;
-                if (data.AirMixingActuator == null || !recuperatorUnitSpecification.IsValidBypassActuator(spec))
+                if (data.AirMixingActuator == null || !recuperatorUnitSpecification.IsValidAirMixingActuator(spec))
                 {
                     var actuator = DataSource?.Query<Product>().FirstOrDefault(p => p.Specification is LorsaRa.Products.Electrical.Components.Actuator.Specification
                                                                                     && recuperatorUnitSpecification.IsValidAirMixingActuator(p.Specification as LorsaRa.Products.Electrical.Components.Actuator.Specification));
