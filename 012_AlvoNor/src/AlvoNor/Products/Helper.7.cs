@@ -143,7 +143,12 @@ namespace AlvoNor.Products
                     port3dCorners = port3dCorners.Select(v => matrix.TransformPoint(v));
                 }
 
-                // Corners is used here without a null check, unlike the ellipse branch.
+                // With no corners, as in the ellipse branch, the data is returned with no dimension
+                // lines.
+                if (corners == null)
+                {
+                    return new PortDimensionData(r, orientation, isInput, Array.Empty<Tuple<Vector3, Vector3>>());
+                }
                 var (closestPortCorner, closestCorner) = FindClosesPair(port3dCorners.ToArray(), corners);
                 closestCorner = EliminateCoordinate(closestCorner, orientation.Direction);
                 var splittedAnchor = SplitAnchor(closestCorner, closestPortCorner).ToArray();
