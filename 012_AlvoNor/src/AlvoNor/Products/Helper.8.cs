@@ -52,10 +52,13 @@ public static partial class Helper
 
             while (currentVolumeFlow <= maximalVolumeFlow)
             {
-                // Flows at or above 500 restart sampling at a fixed small flow, so the loop never
-                // walks past that limit.
+                // Flows at or above 500 end sampling at the last sample below that limit, so the
+                // loop never walks past it.
                 if (currentVolumeFlow >= 500)
-                    currentVolumeFlow = 0.027777777777777776;
+                {
+                    maximalVolumeFlow = currentVolumeFlow - step;
+                    break;
+                }
 
                 double pressureGradient = pressureCharacteristic.VolumeFlowToPressureGradient(1.0, currentVolumeFlow);
 
