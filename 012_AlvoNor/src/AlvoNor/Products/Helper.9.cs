@@ -192,8 +192,7 @@ namespace AlvoNor.Products
 
             descriptionNode.Transform(MatrixD3.Rotation(Vector3.E1, -Math.PI / 2));
             descriptionNode.Transform(MatrixD3.Rotation(Vector3.E2, Math.PI));
-            // The first label sits 0.001 above the top face and the second sits exactly on it, so
-            // their heights differ slightly in the output.
+            // Both labels sit 0.001 above the top face, at the same height as the container.
             descriptionNode.Transform(MatrixD3.Translation(width / 2 - padding, height / 2 + 0.001, depthRatio * (depth / 2 - offset)));
 
             node.Children.Add(descriptionNode);
@@ -204,7 +203,7 @@ namespace AlvoNor.Products
 
             descriptionNode.Transform(MatrixD3.Rotation(Vector3.E1, -Math.PI / 2));
             descriptionNode.Transform(MatrixD3.Rotation(Vector3.E2, Math.PI));
-            descriptionNode.Transform(MatrixD3.Translation(width / 2 - padding, height / 2, depthRatio * (depth / 2 - offset)));
+            descriptionNode.Transform(MatrixD3.Translation(width / 2 - padding, height / 2 + 0.001, depthRatio * (depth / 2 - offset)));
 
             node.Children.Add(descriptionNode);
 
