@@ -74,13 +74,15 @@ namespace LorsaRa.Products.HVAC.Components.Filter
             #region IXmlRoot Members
 
             /// <summary>
-            /// Only Air is restored here; the filtration classes are not read back on load.
+            /// Restores Air and the optional list of filtration classes.
             /// </summary>
             public override void FillProperties(IDeserializationData data, object item)
             {
                 base.FillProperties(data, item);
 
                 (item as Data)._air = data.GetPropertyValue(nameof(Air)) as PressureData;
+                (item as Data)._availableFiltrationClasses =
+                    data.GetPropertyValue("AvailableFilrationClasses") as IEnumerable<FiltrationClasses>;
             }
             #endregion
         }
