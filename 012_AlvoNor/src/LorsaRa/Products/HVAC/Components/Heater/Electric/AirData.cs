@@ -49,7 +49,7 @@ public class AirData : PressureData
     protected override object DoClone(object context)
     {
         AirData clone = base.DoClone(context) as AirData;
-        // Throws when HeatingCharacteristic is null, although Processors allows null.
+        // A null HeatingCharacteristic stays null in the clone (CloneWithContext keeps null), as Processors allows.
         clone.HeatingCharacteristic = HeatingCharacteristic.CloneWithContext(context) as ICharacteristic;
 
         return clone;
