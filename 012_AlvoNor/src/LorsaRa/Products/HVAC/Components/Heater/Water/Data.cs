@@ -66,8 +66,7 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Water
         {
             AirData n = base.DoClone(context) as AirData;
 
-            // Cloning assumes a heating characteristic is set, even though Processors allows it to
-            // be null.
+            // CloneWithContext keeps a null heating characteristic null, as Processors allows it to be null.
             n.HeatingCharacteristic =
                 HeatingCharacteristic.CloneWithContext(context);
 
