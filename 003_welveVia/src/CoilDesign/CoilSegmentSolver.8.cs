@@ -372,15 +372,15 @@ namespace CoilDesign
 
                         if (ResultsLANBENOR.ALFAAR_ZENLETIX == 1)
                         {
-                            saturate.CalculateDryCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP, out ResultsLANBENOR.ALFAA);
+                            saturate.CalculateDryCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, out ResultsLANBENOR.ALFAA);
                         }
                         else if (ResultsLANBENOR.ALFAAR_ZENLETIX == 2)
                         {
-                            saturate.CalculateWetCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP, out ResultsLANBENOR.ALFAA);
+                            saturate.CalculateWetCoilHeatTransfer(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, out ResultsLANBENOR.ALFAA);
                         }
                         else
                         {
-                            saturate.CalculateCoilFilmCoefficient(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP, out ResultsLANBENOR.ALFAA);
+                            saturate.CalculateCoilFilmCoefficient(TA, PA_OLD, ResultsLANBENOR.TH_A_PB, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.NT, ResultsLANBENOR.GEOM, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, out ResultsLANBENOR.ALFAA);
                         }
 
                         SUP_SH = 0;
