@@ -1353,6 +1353,10 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
                         spec.Data.Cooler = DataSource.Query<Product>()
                                 .First(p => condition.IsSatisfied(p as Product)).CloneWithContext(CloningContext);
                     }
+                    else if (options.Cooler == Options.CoolerType.NoCooler)
+                    {
+                        spec.Data.Cooler = null;
+                    }
                     }
                  result.Specification = spec;
 
