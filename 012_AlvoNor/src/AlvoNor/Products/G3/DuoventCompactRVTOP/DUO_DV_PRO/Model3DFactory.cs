@@ -40,9 +40,9 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO
         {
             Data data = Specification.Data as Data;
             UniversalShapeDescription sd = data.ShapeDescription;
-            // overall is the shape height plus 0.1, the depth of the extruded round piece; ports
-            // sit at ±overall/2 along Z.
-            double overall = sd["D"] + 0.1;
+            // overall is the shape length plus 0.1, the depth of the extruded round piece, as in
+            // Data.Depth; ports sit at ±overall/2 along Z.
+            double overall = sd["L"] + 0.1;
             double outerDiameter = sd["D1"];
             double innerDiameter = sd["E"];
             double height = sd["D"];
