@@ -74,6 +74,12 @@ namespace AlvoNor.Products.Tests
 
             Assert.NotNull(data.Air.InputPortData.Region);
             Assert.Null(data.Air.OutputPortData.Region);
+
+            // reversed again, it opens on its output side as before
+            ((IReversibleSpecification)louvre.Specification).Reverse();
+
+            Assert.Null(data.Air.InputPortData.Region);
+            Assert.NotNull(data.Air.OutputPortData.Region);
         }
     }
 }
