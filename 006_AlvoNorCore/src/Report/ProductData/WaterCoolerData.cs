@@ -56,11 +56,18 @@ public class WaterCoolerData : BaseItem
             _inputWaterPort = ap.IsNullOrEmpty() || ap.Count() > 1 ? null : ap.FirstOrDefault();
             ap = ports.Where(p => !Value.IsInput(p) && !p.IsAirFlowPort());
             _outputWaterPort = ap.IsNullOrEmpty() || ap.Count() > 1 ? null : ap.FirstOrDefault();
-            // These subscriptions assume both water ports were found; a product without exactly
-            // one water inlet and one outlet throws here.
-            InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
-            _inputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
-            _outputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+            if (InletOutputPort != null)
+            {
+                InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
+            }
+            if (_inputWaterPort != null)
+            {
+                _inputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+            }
+            if (_outputWaterPort != null)
+            {
+                _outputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
+            }
 
             var waterTemperatureData = WaterTemperatureData;
             var validWaterTemperatureData = AlvoNor.Products.Helper.ValidWaterTemperatureData(Value);
