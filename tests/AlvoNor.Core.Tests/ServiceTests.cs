@@ -44,6 +44,21 @@ namespace AlvoNor.Core.Tests
         }
 
         [Fact]
+        public void HeatexRecuperator_InSummerTheExhaustKeepsItsOwnFlow()
+        {
+            var characteristic = new Heatex.RecuperationCharacteristic { ExchangerKey = "plates", TotalWidth = 0.6, NumberOfSteps = 200 };
+            var supply = Air(30, 40, 1000 / 3600.0);
+            var supplyOut = supply.CloneOrDefault();
+            Flow exhaustOut = null;
+
+            // the exhaust is the colder stream, so the inputs are swapped for the service
+            Assert.True(characteristic.Compute(supply, Air(22, 50, 800 / 3600.0), supplyOut, ref exhaustOut, 1, null));
+
+            Assert.Equal(800 / 3600.0, exhaustOut.VolumeFlow(), 9);
+            Assert.InRange(supplyOut.Temperature(), 295.15, 303.15 - 1);
+        }
+
+        [Fact]
         public void DBCoilsWaterHeater_DeliversPowerAndAWarmerAir()
         {
             var characteristic = new DmbCoils.WaterHeatingCharacteristic { CoilType = 1, NumberOfRows = 2, NumberOfTubes = 16, FinPitch = 2.1, NumberOfCircuits = 8, CoilWidth = 0.8 };
