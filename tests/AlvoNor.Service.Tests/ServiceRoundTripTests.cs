@@ -189,6 +189,16 @@ namespace AlvoNor.Service.Tests
             Assert.True(result.ImmediateRevolutions > 0 && result.ImmediateCurrent > 0);
         }
 
+        [Fact]
+        public void StoppedServiceIsStartedAgainAndTheCallIsAnswered()
+        {
+            // The first attempt waits out ServiceTimeout; the retry after the restart must get the pipe.
+            _service.StopProcess();
+            var result = Process<FANSelectInputData, FANSelectResultData>(new FANSelectInputData { ArticleNumber = "116000", VolumeFlow = 1.2, StaticPressure = 350 });
+
+            Assert.True(result.IsValid);
+        }
+
         private static T Coil<T>(T coil) where T : LeelcoilInputDataBase
         {
             coil.Pattern = "P25";
