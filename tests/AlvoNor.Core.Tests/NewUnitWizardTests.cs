@@ -87,6 +87,19 @@ namespace AlvoNor.Core.Tests
         }
 
         [Fact]
+        public void PageTwoDirectEvaporator_OffersNoUnitWithoutOne()
+        {
+            var wizard = Open();
+            Assert.NotEmpty(Offered(wizard, Choose(wizard, Category.RecuperationUnit)));
+            var page = wizard.PageTwoData;
+
+            // the electric heater stays asked for too, as the page starts with it
+            Offered(wizard, () => page.HeatCondition.DirectEvaporator = true);
+
+            Assert.All(page.Items, p => Assert.NotEmpty(ConditionBase.GetComponents(p, typeof(LorsaRa.Products.HVAC.Components.DirectEvaporator.Specification))));
+        }
+
+        [Fact]
         public void PageTwoRecuperatorType_LeavesOutUnitsWithAnotherExchanger()
         {
             var wizard = Open();
