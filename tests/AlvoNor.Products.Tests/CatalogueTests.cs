@@ -1,3 +1,4 @@
+using LorsaRa.Common.Collections;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications.Flows;
 using Filter = LorsaRa.Products.HVAC.Components.Filter;
@@ -35,6 +36,21 @@ namespace AlvoNor.Products.Tests
             Assert.Equal(2000, Assert.IsType<KVPressureCharacteristic>(air.PressureCharacteristic).K);
             Assert.Equal(TestProducts.RmVolumeFlow, LorsaRa.Physics.Flows.Intervals.Helper.Interval(air.InputPortData.ValidFlow, LorsaRa.Physics.Flows.Helper.VolumeFlowProperty).ToValue);
             Assert.Equal(2, read.Ports().Count);
+        }
+
+        [Fact]
+        public void RegulatorReadBackKeepsItsInletOutputAndExhaustInputThermalSensors()
+        {
+            var products = new List<Product>();
+            new G9.Universal.Generator(new TestProducts.Catalogue()).GenerateProducts(products);
+            var data = ((G9.Universal.Specification)products.Single().Specification).Data;
+            data.InletOutputThermalSensor = new Product { Type = "S2".Invariant() };
+            data.ExhaustInputThermalSensor = new Product { Type = "S4".Invariant() };
+
+            var read = ((G9.Universal.Specification)TestProducts.RoundTrip(products.Single()).Specification).Data;
+
+            Assert.Equal("S2", read.InletOutputThermalSensor?.Type.Current);
+            Assert.Equal("S4", read.ExhaustInputThermalSensor?.Type.Current);
         }
     }
 }
