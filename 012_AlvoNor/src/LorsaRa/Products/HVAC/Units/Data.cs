@@ -217,7 +217,7 @@ public abstract class Data :
     Data changed = base.DoClone(context) as Data;
 
     // The field is set directly to avoid the setter's change notification and its port-region
-    // update on a half-built clone; a null shape description throws here.
+    // update on a half-built clone; a null shape description stays null (CloneWithContext keeps null).
     changed._shapeDescription = _shapeDescription.CloneWithContext(context);
     // The cloned shape description is registered as a sub-change source so the clone gets
     // OnSubChanged from its own copy, not the original's.
