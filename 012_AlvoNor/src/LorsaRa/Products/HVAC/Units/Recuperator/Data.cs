@@ -310,14 +310,14 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator {
         public int IndexOfComponent<T>(bool inlet) where T : ComponentSpecification {
             int result = -1;
             if(inlet) {
-                result = AirInletInputComponents.IndexOf(p => { return p.Specification is T; }, true);
+                result = AirInletInputComponents?.IndexOf(p => { return p.Specification is T; }, true) ?? -1;
                 if(result < 0) {
-                    result = AirInletOutputComponents.IndexOf(p => { return p.Specification is T; }, true);
+                    result = AirInletOutputComponents?.IndexOf(p => { return p.Specification is T; }, true) ?? -1;
                 }
             } else {
-                result = AirExhaustInputComponents.IndexOf(p => { return p.Specification is T; }, true);
+                result = AirExhaustInputComponents?.IndexOf(p => { return p.Specification is T; }, true) ?? -1;
                 if(result < 0) {
-                    result = AirExhaustOutputComponents.IndexOf(p => { return p.Specification is T; }, true);
+                    result = AirExhaustOutputComponents?.IndexOf(p => { return p.Specification is T; }, true) ?? -1;
                 }
             }
             return result;
