@@ -201,7 +201,7 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator
                 if (value == _roof)
                     return;
 
-                if (_roof != null)
+                if (_roof != null && Owner != null)
                     Owner.Content.Remove(i => i.Item == _roof);
 
                 Components.Roof.Specification specification = null;
