@@ -1,5 +1,5 @@
 // Stand-in for the outside WPF Toolkit charting library (System.Windows.Controls.DataVisualization):
-// a plain column chart with the members 001 and 008 use, drawn with plain WPF elements (a title
+// a plain column chart with the members LorsaRa.Physics.WPF and AlvoNor.Core.WPF use, drawn with plain WPF elements (a title
 // and a canvas of borders, lines and text). Not the toolkit's code.
 using System.Collections.ObjectModel;
 using System.Linq;

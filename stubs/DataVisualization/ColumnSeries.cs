@@ -1,5 +1,5 @@
 // Stand-in for the outside WPF Toolkit charting library (System.Windows.Controls.DataVisualization):
-// the column series, with the members 001 and 008 use. Not the toolkit's code.
+// the column series, with the members LorsaRa.Physics.WPF and AlvoNor.Core.WPF use. Not the toolkit's code.
 using System.Collections;
 using System.Windows.Data;
 

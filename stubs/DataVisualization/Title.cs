@@ -1,5 +1,5 @@
 // Stand-in for the outside WPF Toolkit charting library (System.Windows.Controls.DataVisualization):
-// the chart title control, with the members 001 and 008 use. Not the toolkit's code.
+// the chart title control, with the members LorsaRa.Physics.WPF and AlvoNor.Core.WPF use. Not the toolkit's code.
 namespace System.Windows.Controls.DataVisualization
 {
     /// <summary>The title of a chart; a plain content control.</summary>

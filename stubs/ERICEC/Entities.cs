@@ -1,5 +1,5 @@
 // Stand-in for the outside ERICEC counterflow plate-exchanger calculator: the data it takes and
-// gives back, with the members 012's ERI recuperation characteristic uses. Not the vendor's code.
+// gives back, with the members AlvoNor.Products's ERI recuperation characteristic uses. Not the vendor's code.
 using ERICEC.Enums;
 
 namespace ERICEC.Entities

@@ -1,5 +1,5 @@
 // Stand-in for the outside ERICEC counterflow plate-exchanger calculator: its option enums, with
-// the members 012's ERI and RV recuperation characteristics use. Not the vendor's code.
+// the members AlvoNor.Products's ERI and RV recuperation characteristics use. Not the vendor's code.
 namespace ERICEC.Enums
 {
     /// <summary>Plate material.</summary>

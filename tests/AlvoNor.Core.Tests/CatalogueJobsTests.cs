@@ -11,7 +11,7 @@ using Product = LorsaRa.Products.Product;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The jobs 008 opens on the shipped catalogue reach parts of it: add component, flange
+    /// The jobs AlvoNor.Core.WPF opens on the shipped catalogue reach parts of it: add component, flange
     /// connector, replace unit and the water heater's mixing valve.
     /// </summary>
     [Collection(StartupCollection.Name)]
@@ -44,7 +44,7 @@ namespace AlvoNor.Core.Tests
         [InlineData("Duovent-DI 80 1H", new[] { "MBE 450/15,0", "MAA 450/900" })]
         public void AddComponent_OffersTheRoundPartsThatFitTheUnitsPorts(string unitType, string[] offered)
         {
-            // as 008 adds at the inlet branch's output port
+            // as AlvoNor.Core.WPF adds at the inlet branch's output port
             var branch = AddUnit(AlvoNor.Core.Project.Project.CreateInitialized(), p => p.Type?.Current == unitType).AirInletBranch;
             var dialog = new NewComponentViewModel("Add component", Helper.CreateBranchAccessoriesCondition(branch, branch.OutputPort), DataSource.Instance);
 
@@ -58,7 +58,7 @@ namespace AlvoNor.Core.Tests
             var connection = Helper.InsertComponent(unit.Specification, unit.AirInletBranch.OutputPort, Catalogue("MSK 250"));
             RmeUnit.WaitForFlow(unit);
 
-            // as 008's TryAddFlangeConnectors picks the unit's flange in the new connection and asks for its connector
+            // as AlvoNor.Core.WPF's TryAddFlangeConnectors picks the unit's flange in the new connection and asks for its connector
             var flange = Assert.Single(connection.Products.SelectMany(p => unit.ProductFlangeProperties(p)), p => connection.ConnectionPorts.Contains(p.OwnerPort));
             Assert.Same(unit.HVACUnit, flange.Owner);
             var damperPort = FlangeConnectorProperty.ConnectedComponentPort(unit, flange.OwnerPort);
@@ -92,7 +92,7 @@ namespace AlvoNor.Core.Tests
                 o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.DirectEvaporator = o.HorizontalConstruction = true; });
             var evaporator = Assert.Single(unit.ReportItems.OfType<Report.ProductData.DirectEvaporatorData>());
 
-            // as 008's editor for NumberOfCircuits (WPFHelper.2.cs) makes its view model
+            // as AlvoNor.Core.WPF's editor for NumberOfCircuits (WPFHelper.2.cs) makes its view model
             var counts = ((AlvoNor.Products.ISpecificationWithValidDirectEvaporatorCircuitCounts)evaporator.Value.Container.Specification).ValidDirectEvaporatorCircuitCounts;
             var circuits = new NumberOfCircuitsViewModel { Model = AlvoNor.Products.Helper.Value<int>(evaporator.Value, AlvoNor.Products.Helper.NumberOfCircuitsProperty), OneEnabled = counts.Contains(1), TwoEnabled = counts.Contains(2) };
 
@@ -116,7 +116,7 @@ namespace AlvoNor.Core.Tests
             Helper.InsertComponent(unit.Specification, unit.AirInletBranch.OutputPort, heater);
             RmeUnit.WaitForFlow(unit);
 
-            // the smallest valve, as 008 connects the chosen one; the unit's computation replaces it
+            // the smallest valve, as AlvoNor.Core.WPF connects the chosen one; the unit's computation replaces it
             AlvoNor.Products.Helper.ConnectWaterMixingValve(unit.Specification, heater, Catalogue("ESU C40-V1.0 B"));
             RmeUnit.WaitForFlow(unit);
 

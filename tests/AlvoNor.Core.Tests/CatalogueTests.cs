@@ -13,7 +13,7 @@ namespace AlvoNor.Core.Tests
 {
     /// <summary>
     /// The data files the build puts beside the program: the catalogue Data/Products.db opened as
-    /// 008's OpenDataSource opens it, and the weather files read as 008 reads them.
+    /// AlvoNor.Core.WPF's OpenDataSource opens it, and the weather files read as AlvoNor.Core.WPF reads them.
     /// </summary>
     public class CatalogueTests
     {
@@ -100,7 +100,7 @@ namespace AlvoNor.Core.Tests
             }
             Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Damper.Specification),
                 p => Assert.Contains(p.Ports(), port => port.IsAirFlowPort()));
-            // the water coils and plate exchangers are 006's DBCoils and Heatex characteristics, stored under the names DataSource registers
+            // the water coils and plate exchangers are AlvoNor.Core's DBCoils and Heatex characteristics, stored under the names DataSource registers
             Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Heater.Water.Specification),
                 p => Assert.IsType<DmbCoils.WaterHeatingCharacteristic>(((LorsaRa.Products.HVAC.Components.Heater.Water.Data)p.Specification.Data).Air.HeatingCharacteristic));
             Assert.All(free.Where(p => p.Specification is LorsaRa.Products.HVAC.Components.Recuperator.Specification),

@@ -54,7 +54,7 @@ namespace AlvoNor.Core.Tests
             var unit = RmeUnit.AddTo(Project.Project.CreateInitialized(), p => p.Specification is AlvoNor.Products.G3.DuoventCompact2018.Specification s && s.Data.Cooler == null,
                 o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.HorizontalConstruction = true; }, 300, 100, 300, 100, 293.15);
 
-            // what 008's Add regulation offers: the free regulators the unit accepts, the universal controller left out
+            // what AlvoNor.Core.WPF's Add regulation offers: the free regulators the unit accepts, the universal controller left out
             var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
             var set = Assert.Single(Startup.Catalogue.Query<Product>().AsEnumerable(), p => p.Specification is ISpecificationBase r && r.RegulatedProduct == null
                 && specification.IsValidRegulator(r) && !(r is AlvoNor.Products.G9.Universal.Specification));

@@ -3,7 +3,7 @@ using AlvoNor.Products;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The small editors 008 opens for a direct evaporator's circuits and a coil's water
+    /// The small editors AlvoNor.Core.WPF opens for a direct evaporator's circuits and a coil's water
     /// temperatures.
     /// </summary>
     public class EditorTests

@@ -10,7 +10,7 @@ namespace AlvoNor.Core.Tests
         public void HxDiagramProvider_GivesTheViewersDiagram_WithItsAxesAndBackground()
         {
             var catalogue = Startup.Open();
-            // as 008 AlvoNorInitialization.OnInit fills the provider and HxDiagramViewer picks from it
+            // as AlvoNor.Core.WPF AlvoNorInitialization.OnInit fills the provider and HxDiagramViewer picks from it
             Provider.Instance.Diagrams = new IHxDiagram[] { new FormulaHxDiagram(100000), catalogue.Query<GraphHxDiagram>().First() };
             var diagram = Provider.Instance.Diagrams.OfType<GraphHxDiagram>().FirstOrDefault(d => d.AtmosphericPressure == 100000);
 

@@ -35,12 +35,12 @@ namespace AlvoNor.Core.Tests
         public void AddWaterMixingValve_ToAWaterHeater_OffersTheEsuValvesByNumberAndConnectsTheChosenOneToItsWaterPorts()
         {
             // a unit of the catalogue's duct water heater, as the wizard's catalogue category makes it
-            // (as 008 places the first component of an empty unit); its branches are not built here
+            // (as AlvoNor.Core.WPF places the first component of an empty unit); its branches are not built here
             var project = AlvoNor.Core.Project.Project.CreateInitialized();
             var heater = Startup.Open().Query<Product>().AsEnumerable().First(p => p.Type?.Current == "IBW 250-2").CloneWithContext(new CloningContext(false));
             var spec = project.CreateUnitData(heater, "Unit 1").Specification;
 
-            // as 008 asks for a valve for an added water heater
+            // as AlvoNor.Core.WPF asks for a valve for an added water heater
             var dialog = new NewComponentViewModel("Add water mixing valve", Helper.CreateWaterMixingValveCondition((LorsaRa.Products.HVAC.Components.Specification)heater.Specification), DataSource.Instance, AlvoNor.Products.Helper.EsuComparer, initialSelectionIndex: 3);
             Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
@@ -51,7 +51,7 @@ namespace AlvoNor.Core.Tests
             var valve = dialog.Result.Product;
             AlvoNor.Products.Helper.ConnectWaterMixingValve(spec, heater, valve, false);
 
-            // the valve regulates the heater and sits in both its water connections, where 006's WaterMixingValveProperty reads it
+            // the valve regulates the heater and sits in both its water connections, where AlvoNor.Core's WaterMixingValveProperty reads it
             Assert.Same(valve, ((ISpecificationWithRegulator)heater.Specification).Regulator);
             Assert.Equal(2, spec.Data.ProductConnectionData(heater).Count(c => c.Products.Contains(valve)));
         }
@@ -62,7 +62,7 @@ namespace AlvoNor.Core.Tests
             // the catalogue's EHR 480 in a project as the wizard adds it, 300 m³/h each way
             var unit = RmeUnit.AddTo(AlvoNor.Core.Project.Project.CreateInitialized(), p => p.Specification is AlvoNor.Products.G3.EHR480.Specification, o => { }, 300, 100, 300, 100, 295.15);
             var specification = (ISpecificationWithRegulator)unit.HVACUnit.Specification;
-            // the condition 008's Add regulation builds (008's converter, a WPF class, reads the same)
+            // the condition AlvoNor.Core.WPF's Add regulation builds (AlvoNor.Core.WPF's converter, a WPF class, reads the same)
             var condition = new ConditionGroup<Product>(new ICondition<Product>[]
             {
                 new PredicateCondition<Product>(p => p.Specification is ISpecificationBase r && r.RegulatedProduct == null && specification.IsValidRegulator(r)),

@@ -11,7 +11,7 @@ namespace AlvoNor.Core.Tests
     public class NewUnitWizardTests
     {
         /// <summary>
-        /// The new-unit wizard on a new project with the shipped catalogue, as 008's Add unit opens it.
+        /// The new-unit wizard on a new project with the shipped catalogue, as AlvoNor.Core.WPF's Add unit opens it.
         /// </summary>
         private static Wizard Open()
         {
@@ -124,7 +124,7 @@ namespace AlvoNor.Core.Tests
             }).First());
             Assert.True(wizard.CanFinish());
 
-            // as 008's Add unit takes the result
+            // as AlvoNor.Core.WPF's Add unit takes the result
             var unit = wizard.Result;
             unit.InvalidateBranches().Wait();
             wizard.Project.Products.Add(unit);
@@ -170,7 +170,7 @@ namespace AlvoNor.Core.Tests
             Offered(wizard, Choose(wizard, Category.InletUnit));
             Assert.True(wizard.CanFinish());
 
-            // as 004's Wizard asks its view for validation errors
+            // as LorsaRa.UI.WPF's Wizard asks its view for validation errors
             wizard.GetHasValidationErrors = () => true;
             Assert.False(wizard.CanFinish());
             wizard.GetHasValidationErrors = null;

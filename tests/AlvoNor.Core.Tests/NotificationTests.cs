@@ -8,7 +8,7 @@ namespace AlvoNor.Core.Tests
     {
         static NotificationTests()
         {
-            // The program registers the WPF dispatcher here (004 DispatcherSynchronizer); without a
+            // The program registers the WPF dispatcher here (LorsaRa.UI.WPF DispatcherSynchronizer); without a
             // synchronizing object the timers raise Elapsed on the thread pool.
             FactoryProvider.Instance.Register(typeof(ISynchronizeInvoke), new DelegateFactory<ISynchronizeInvoke>("None", () => null));
         }

@@ -19,7 +19,7 @@ namespace AlvoNor.Core.Tests
             var fan = Assert.Single(RmeUnit.AddTo(project).Branches).FanSpecification.Owner;
             string context = project.Contexts.Current.Id;
 
-            // as 008 ProjectViewModel.OnComponentProperties sets it up
+            // as AlvoNor.Core.WPF ProjectViewModel.OnComponentProperties sets it up
             var detail = new ProductDetailViewModel { Model = fan, ContextId = context };
 
             // the fan's in-duct noise at its speed (FANselect's, through the service) over its nominal one

@@ -10,7 +10,7 @@ namespace AlvoNor.Core.Tests
     public class ProjectFileTests
     {
         /// <summary>
-        /// The project file factory as 008's DocumentFactory sets it up, without its WPF parts.
+        /// The project file factory as AlvoNor.Core.WPF's DocumentFactory sets it up, without its WPF parts.
         /// </summary>
         internal static XMLOpcDocumentFactory CreateFactory()
         {

@@ -14,13 +14,13 @@ namespace AlvoNor.Core.Tests
         {
             var unit = RmeUnit.AddTo(AlvoNor.Core.Project.Project.CreateInitialized());
             RmeUnit.WaitForFlow(unit);
-            // the condition 008's Add sensor passes
+            // the condition AlvoNor.Core.WPF's Add sensor passes
             var dialog = new NewSensorViewModel("Add sensor", new PredicateCondition<Product>(p => p.Specification is AlvoNor.Products.G9.Sensor.General.Specification), DataSource.Instance);
             Assert.True(SpinWait.SpinUntil(() => !dialog.DataSourceFilter.IsLoadingItems && dialog.Items != null && dialog.SelectedProduct != null, 30000));
 
             Assert.NotEmpty(dialog.Items);
             Assert.Same(dialog.Items.First(), dialog.SelectedProduct);
-            // as 008 adds it: a bare connection holding a clone
+            // as AlvoNor.Core.WPF adds it: a bare connection holding a clone
             var spec = unit.Specification;
             spec.Data.ProductConnectionsData.Add(new UniversalCompoundSpecificationData.ConnectionData(dialog.SelectedProduct.Clone()));
             spec.Set(spec.Owner);
@@ -46,7 +46,7 @@ namespace AlvoNor.Core.Tests
             Assert.Equal(new[] { "RME 800/315 F7 H1" }, dialog.DataSourceFilter.Items.Select(p => p.Type.Current));
             Assert.Same(dialog.DataSourceFilter.Items.First(), dialog.SelectedProduct);
 
-            // as 008 replaces it: the other components and the old unit leave, the chosen one is the unit's only connection
+            // as AlvoNor.Core.WPF replaces it: the other components and the old unit leave, the chosen one is the unit's only connection
             var replacement = dialog.SelectedProduct.CloneOrDefault();
             foreach (var component in unit.Components.Except(new[] { old }).ToArray())
             {
@@ -63,7 +63,7 @@ namespace AlvoNor.Core.Tests
             Assert.Equal(400 / 3600.0, inlet.RequestedVolumeFlow, 9);
             Assert.Equal(100, inlet.ExternPressureLoss);
             Assert.Equal(295.15, inlet.RequestedOutputTemperature);
-            // as 008 closes the dialog, it lets go of the catalogue
+            // as AlvoNor.Core.WPF closes the dialog, it lets go of the catalogue
             dialog.Clear();
             Assert.Null(dialog.DataSourceFilter.DataSource);
         }

@@ -9,7 +9,7 @@ using AlvoNor.Service.Tests;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// Replacing a water-heated unit as 008's Replace command does, its coil computed by the
+    /// Replacing a water-heated unit as AlvoNor.Core.WPF's Replace command does, its coil computed by the
     /// running AlvoNor.Service.
     /// </summary>
     [Collection(StartupCollection.Name)]
@@ -43,7 +43,7 @@ namespace AlvoNor.Core.Tests
         }
 
         /// <summary>
-        /// The dialog offers the type; OnReplaceUnitWizardWizardCompleted (008 ProjectViewModel)
+        /// The dialog offers the type; OnReplaceUnitWizardWizardCompleted (AlvoNor.Core.WPF ProjectViewModel)
         /// puts a clone of it in the old unit's place.
         /// </summary>
         private static void Replace(Project.Project project, UnitData unit, string type)

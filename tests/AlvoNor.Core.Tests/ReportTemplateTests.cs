@@ -6,7 +6,7 @@ namespace AlvoNor.Core.Tests
     public class ReportTemplateTests
     {
         /// <summary>
-        /// What 008's Report/ProjectTemplate.xaml lays out (Data.ReportContent, one page template per
+        /// What AlvoNor.Core.WPF's Report/ProjectTemplate.xaml lays out (Data.ReportContent, one page template per
         /// DataTemplateId): for two units 29 pages; with the second unit turned off and the acoustic
         /// page moved up, the first unit's enabled pages in the settings' order between the project's
         /// title page and contents and its summary; and the template has a page for every item id.
@@ -36,7 +36,7 @@ namespace AlvoNor.Core.Tests
             while (!File.Exists(Path.Combine(directory.FullName, "AlvoNor.sln")))
                 directory = directory.Parent;
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            var keys = XDocument.Load(Path.Combine(directory.FullName, "008_AlvoNorCoreWPF", "src", "Report", "ProjectTemplate.xaml"))
+            var keys = XDocument.Load(Path.Combine(directory.FullName, "AlvoNor.Core.WPF", "src", "Report", "ProjectTemplate.xaml"))
                 .Descendants().Select(e => (string)e.Attribute(x + "Key")).ToHashSet();
             Assert.All(items.Select(i => i.Id).Append("CompactUnitTemplate"), id => Assert.Contains(id, keys));
         }

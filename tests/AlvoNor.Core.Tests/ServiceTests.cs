@@ -7,7 +7,7 @@ using PropertyValue = LorsaRa.Physics.Flows.Connections.PropertyValue;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The coil and recuperator characteristics of 006 computing through the running
+    /// The coil and recuperator characteristics of AlvoNor.Core computing through the running
     /// AlvoNor.Service, reached through the program's ServiceConnector.
     /// </summary>
     [Collection(ServiceCollection.Name)]

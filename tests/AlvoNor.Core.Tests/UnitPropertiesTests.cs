@@ -13,7 +13,7 @@ namespace AlvoNor.Core.Tests
         static UnitPropertiesTests()
         {
             // The notifications the ensures post start timers on the registered synchronizer
-            // (the program registers the WPF dispatcher, 004 DispatcherSynchronizer).
+            // (the program registers the WPF dispatcher, LorsaRa.UI.WPF DispatcherSynchronizer).
             FactoryProvider.Instance.Register(typeof(ISynchronizeInvoke), new DelegateFactory<ISynchronizeInvoke>("None", () => null));
         }
 
@@ -23,7 +23,7 @@ namespace AlvoNor.Core.Tests
             var project = Project.Project.CreateInitialized();
             var unit = RmeUnit.AddTo(project);
             RmeUnit.WaitForFlow(unit);
-            // opened as 008's OnUnitProperties does: regeneration after flow distribution is held
+            // opened as AlvoNor.Core.WPF's OnUnitProperties does: regeneration after flow distribution is held
             unit.SuppressRegenerationAfterFlowIsDistributed = true;
             var dialog = new UnitPropertiesViewModel { Model = unit };
             var condensationUnit = Startup.Catalogue.Query<Product>().AsEnumerable().First(p => p.Specification is AlvoNor.Products.UU.Specification).Clone();

@@ -11,7 +11,7 @@ using Product = LorsaRa.Products.Product;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The 3D model and the schema of a unit as 008's ProductModelControl and ProductSchemaControl
+    /// The 3D model and the schema of a unit as AlvoNor.Core.WPF's ProductModelControl and ProductSchemaControl
     /// fill their scenes: a copy of the unit's appearance node set to a viewer.
     /// </summary>
     [Collection(StartupCollection.Name)]
@@ -60,7 +60,7 @@ namespace AlvoNor.Core.Tests
         private static ISceneNode<V> Copy<V>(ISceneNode<V> node) where V : struct, IVector<V, double> =>
             (ISceneNode<V>)node.Clone(new SceneNodeCloningContext());
 
-        /// <summary>The viewer of 008's model control, without its render windows.</summary>
+        /// <summary>The viewer of AlvoNor.Core.WPF's model control, without its render windows.</summary>
         private sealed class Viewer : SceneViewer3D
         {
             public Viewer() : base(false)

@@ -57,7 +57,7 @@ namespace AlvoNor.Core.Tests
             var heater = Assert.Single(unit.ReportItems.OfType<WaterHeaterData>());
             double flow = heater.WaterVolumeFlow;
 
-            // 60 °C with a 15 K drop, as 008's editor of the heater's water temperatures assigns them
+            // 60 °C with a 15 K drop, as AlvoNor.Core.WPF's editor of the heater's water temperatures assigns them
             var editor = new WaterTemperatureDataViewModel { Model = heater.WaterTemperatureData, SubtractDifference = true };
             editor.InputTemperature = 333.15;
             editor.TemperatureDifference = 15;

@@ -6,8 +6,8 @@ using Filter = LorsaRa.Products.HVAC.Components.Filter;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// Catalogue and project items written with 012's serializers and read back with its
-    /// activators, as 006 DataSource and 008 DocumentFactory register them.
+    /// Catalogue and project items written with AlvoNor.Products's serializers and read back with its
+    /// activators, as AlvoNor.Core DataSource and AlvoNor.Core.WPF DocumentFactory register them.
     /// </summary>
     public class CatalogueTests
     {

@@ -5,7 +5,7 @@ using LorsaRa.Physics.Flows.Connections;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// Pressure and recuperation characteristics of 012 as the unit computation calls them.
+    /// Pressure and recuperation characteristics of AlvoNor.Products as the unit computation calls them.
     /// </summary>
     public class CharacteristicTests
     {
@@ -65,7 +65,7 @@ namespace AlvoNor.Products.Tests
     }
 
     /// <summary>
-    /// The characteristics that 012 computes through the calculation service, against the service
+    /// The characteristics that AlvoNor.Products computes through the calculation service, against the service
     /// process as the program starts it.
     /// </summary>
     [Collection(ServiceCollection.Name)]

@@ -4,7 +4,7 @@ using LorsaRa.Products;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// Regulator products that 012's product generators make for the catalogue (006 DataSource
+    /// Regulator products that AlvoNor.Products's product generators make for the catalogue (AlvoNor.Core DataSource
     /// runs G9.Universal.Generator on loading).
     /// </summary>
     public class GeneratorTests

@@ -7,7 +7,7 @@ using Mount = AlvoNor.Products.G3.DuoventCompact2018.Mount;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// The 3D models and schema symbols that 012's factories give products (shown by 008's model
+    /// The 3D models and schema symbols that AlvoNor.Products's factories give products (shown by AlvoNor.Core.WPF's model
     /// and schema controls).
     /// </summary>
     public class GeometryTests

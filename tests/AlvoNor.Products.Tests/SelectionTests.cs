@@ -4,7 +4,7 @@ using LorsaRa.Products;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// Choosing catalogue products for a unit, as 006 UnitData does for a condensing unit and a
+    /// Choosing catalogue products for a unit, as AlvoNor.Core UnitData does for a condensing unit and a
     /// mixing valve.
     /// </summary>
     public class SelectionTests

@@ -104,7 +104,7 @@ namespace AlvoNor.Products.Tests
             return unit;
         }
 
-        /// <summary>A catalogue of the given items, queried as the data source of 006 is.</summary>
+        /// <summary>A catalogue of the given items, queried as the data source of AlvoNor.Core is.</summary>
         public sealed class Catalogue : LorsaRa.Data.DataSource
         {
             private readonly List<object> _items;
@@ -115,7 +115,7 @@ namespace AlvoNor.Products.Tests
             protected override bool GetIsAvailable() => true;
         }
 
-        /// <summary>Writes <paramref name="item"/> and reads it back with the registrations of the program (008 DocumentFactory, 006 DataSource).</summary>
+        /// <summary>Writes <paramref name="item"/> and reads it back with the registrations of the program (AlvoNor.Core.WPF DocumentFactory, AlvoNor.Core DataSource).</summary>
         public static T RoundTrip<T>(T item)
         {
             var writer = new LorsaRa.Common.XML.Writer();

@@ -4,7 +4,7 @@ using Options = AlvoNor.Products.VariantGeneratorBase.Options;
 namespace AlvoNor.Products.Tests
 {
     /// <summary>
-    /// Variants of an "Original" catalogue unit, asked for as 006 DataSource does: the generator
+    /// Variants of an "Original" catalogue unit, asked for as AlvoNor.Core DataSource does: the generator
     /// of the unit's UnitType, given the flattened options of the wizard.
     /// </summary>
     public class VariantTests
@@ -17,7 +17,7 @@ namespace AlvoNor.Products.Tests
             var generator = ((IVariantGeneratorSource)original.Specification).CreateGenerator(catalogue);
             var variants = new List<Product>();
 
-            // 006 asks for the inlet units of the summer/winter category with its option names.
+            // AlvoNor.Core asks for the inlet units of the summer/winter category with its option names.
             Assert.Equal(UnitType.SummerWinterUnit, generator.UnitType);
             generator.GenerateVariants(new HashSet<Options> { new Options(Construction.Horizontal, ConstructionDesign.Normal, Options.HeaterType.Water, Options.CoolerType.None) }, variants);
 
