@@ -49,7 +49,7 @@ namespace LorsaRa.Math.LinearAlgebra
         public static MatrixD3 Identity => new MatrixD3();
 
         /// <summary>Maps the XY plane onto the XZ plane: a quarter turn about E1 (E2 goes to E3).</summary>
-        public static MatrixD3 XYToXZ => Rotation(Vector3.E1, System.Math.PI / 2);
+        public static MatrixD3 XYToXZ => Rotation(Vector3.E1, MathHelper.PIOver2);
 
         public static MatrixD3 Translation(Vector3 offset) => Translation(offset.X1, offset.X2, offset.X3);
 
