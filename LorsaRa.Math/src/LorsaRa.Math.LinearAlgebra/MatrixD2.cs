@@ -145,16 +145,14 @@ namespace LorsaRa.Math.LinearAlgebra
         /// <summary>This := this · <paramref name="matrix"/> (the matrix acts after this one).</summary>
         public MatrixD2 Append(MatrixD2 matrix)
         {
-            var r = Multiply(_m, matrix._m);
-            Array.Copy(r, _m, 9);
+            Array.Copy(Multiply(_m, matrix._m), _m, 9);
             return this;
         }
 
         /// <summary>This := <paramref name="matrix"/> · this (the matrix acts before this one).</summary>
         public MatrixD2 Prepend(MatrixD2 matrix)
         {
-            var r = Multiply(matrix._m, _m);
-            Array.Copy(r, _m, 9);
+            Array.Copy(Multiply(matrix._m, _m), _m, 9);
             return this;
         }
 

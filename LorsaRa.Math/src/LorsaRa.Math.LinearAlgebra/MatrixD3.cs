@@ -210,8 +210,7 @@ namespace LorsaRa.Math.LinearAlgebra
         {
             get
             {
-                var inv = new double[16];
-                return Cofactors(_m, inv);
+                return Cofactors(_m, new double[16]);
             }
         }
 
@@ -246,23 +245,20 @@ namespace LorsaRa.Math.LinearAlgebra
 
         public void Invert()
         {
-            var inverse = Inverse;
-            Array.Copy(inverse._m, _m, 16);
+            Array.Copy(Inverse._m, _m, 16);
         }
 
         /// <summary>This := this · <paramref name="matrix"/> (the matrix acts after this one).</summary>
         public MatrixD3 Append(MatrixD3 matrix)
         {
-            var r = Multiply(_m, matrix._m);
-            Array.Copy(r, _m, 16);
+            Array.Copy(Multiply(_m, matrix._m), _m, 16);
             return this;
         }
 
         /// <summary>This := <paramref name="matrix"/> · this (the matrix acts before this one).</summary>
         public MatrixD3 Prepend(MatrixD3 matrix)
         {
-            var r = Multiply(matrix._m, _m);
-            Array.Copy(r, _m, 16);
+            Array.Copy(Multiply(matrix._m, _m), _m, 16);
             return this;
         }
 
