@@ -43,7 +43,7 @@ namespace LorsaRa.Common.Collections
         protected override object DoClone(object context)
         {
             var clone = (ChildrenWritable<T>)base.DoClone(context);
-            clone._children = (NotifyChangeList<T>)_children.CloneWithContext(context);
+            clone._children = _children.CloneWithContext(context);
             clone.RegisterSubChange(true, clone._children, nameof(Children));
             return clone;
         }

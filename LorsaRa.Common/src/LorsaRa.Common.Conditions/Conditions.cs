@@ -168,7 +168,7 @@ namespace LorsaRa.Common.Conditions
         protected override object DoClone(object context)
         {
             var clone = (ConditionGroup<T>)base.DoClone(context);
-            clone._children = (NotifyChangeList<ICondition<T>>)_children.CloneWithContext(context);
+            clone._children = _children.CloneWithContext(context);
             clone.RegisterSubChange(true, clone._children, nameof(Children));
             return clone;
         }

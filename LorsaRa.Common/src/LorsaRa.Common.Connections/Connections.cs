@@ -172,7 +172,7 @@ namespace LorsaRa.Common.Connections
         protected override object DoClone(object context)
         {
             var clone = (ConnectionPort)base.DoClone(context);
-            clone._dp = (DynamicProperties)_dp.CloneWithContext(context);
+            clone._dp = _dp.CloneWithContext(context);
             clone._connections = new List<IConnection>();
             clone.RegisterSubChange(true, clone._dp, nameof(DP));
             return clone;

@@ -121,7 +121,7 @@ namespace LorsaRa.Data
         protected override object DoClone(object context)
         {
             Item clone = (Item)base.DoClone(context);
-            clone._dp = _dp == null ? null : (DynamicProperties)_dp.CloneWithContext(context);
+            clone._dp = _dp == null ? null : _dp.CloneWithContext(context);
             clone.RegisterSubChange(true, clone._dp, nameof(DP));
             return clone;
         }
