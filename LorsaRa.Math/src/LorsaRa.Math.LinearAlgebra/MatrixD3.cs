@@ -49,7 +49,7 @@ namespace LorsaRa.Math.LinearAlgebra
         public static MatrixD3 Identity => new MatrixD3();
 
         /// <summary>Maps the XY plane onto the XZ plane: a quarter turn about E1 (E2 goes to E3).</summary>
-        public static MatrixD3 XYToXZ => Rotation(Vector3.E1, System.Math.PI / 2);
+        public static MatrixD3 XYToXZ => Rotation(Vector3.E1, MathHelper.PIOver2);
 
         public static MatrixD3 Translation(Vector3 offset) => Translation(offset.X1, offset.X2, offset.X3);
 
@@ -210,8 +210,7 @@ namespace LorsaRa.Math.LinearAlgebra
         {
             get
             {
-                var inv = new double[16];
-                return Cofactors(_m, inv);
+                return Cofactors(_m, new double[16]);
             }
         }
 
@@ -246,23 +245,20 @@ namespace LorsaRa.Math.LinearAlgebra
 
         public void Invert()
         {
-            var inverse = Inverse;
-            Array.Copy(inverse._m, _m, 16);
+            Array.Copy(Inverse._m, _m, 16);
         }
 
         /// <summary>This := this · <paramref name="matrix"/> (the matrix acts after this one).</summary>
         public MatrixD3 Append(MatrixD3 matrix)
         {
-            var r = Multiply(_m, matrix._m);
-            Array.Copy(r, _m, 16);
+            Array.Copy(Multiply(_m, matrix._m), _m, 16);
             return this;
         }
 
         /// <summary>This := <paramref name="matrix"/> · this (the matrix acts before this one).</summary>
         public MatrixD3 Prepend(MatrixD3 matrix)
         {
-            var r = Multiply(matrix._m, _m);
-            Array.Copy(r, _m, 16);
+            Array.Copy(Multiply(matrix._m, _m), _m, 16);
             return this;
         }
 
