@@ -34,7 +34,7 @@ namespace LorsaRa.UI.WPF
       RemoveAdorner();
 
       _currentAdorner = adorner;
-      _adornerLayer = AdornerLayer.GetAdornerLayer(adorner.AdornedElement as Visual);
+      _adornerLayer = AdornerLayer.GetAdornerLayer(adorner.AdornedElement);
 
       // When the element has no adorner layer, for example before it is in a visual tree, the
       // adorner is remembered but never shown.

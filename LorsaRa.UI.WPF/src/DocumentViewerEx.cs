@@ -50,7 +50,7 @@ namespace LorsaRa.UI.WPF
 		{
 			// The template parts may not exist yet before the template is applied; each missing
 			// part simply stops the update.
-			var scrollViewer = GetTemplateChild("PART_ContentHost") as DependencyObject;
+			var scrollViewer = GetTemplateChild("PART_ContentHost");
 			if (scrollViewer == null)
 			{
 				return;

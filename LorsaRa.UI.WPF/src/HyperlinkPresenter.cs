@@ -29,9 +29,9 @@ namespace LorsaRa.UI.WPF
         {
             UriProperty = DependencyProperty.Register("Uri", typeof(Uri), typeof(HyperlinkPresenter), new PropertyMetadata(new PropertyChangedCallback(OnPropertyChanged)));
             ContentProperty = DependencyProperty.Register("Content", typeof(string), typeof(HyperlinkPresenter), new PropertyMetadata(new PropertyChangedCallback(OnPropertyChanged)));
-            ProcessUriProperty = DependencyProperty.Register("ProcessUri", typeof(bool), typeof(HyperlinkPresenter), new PropertyMetadata((object)true, new PropertyChangedCallback(OnPropertyChanged)));
+            ProcessUriProperty = DependencyProperty.Register("ProcessUri", typeof(bool), typeof(HyperlinkPresenter), new PropertyMetadata(true, new PropertyChangedCallback(OnPropertyChanged)));
             RunStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(Style), typeof(HyperlinkPresenter), new PropertyMetadata(new PropertyChangedCallback(OnPropertyChanged)));
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(HyperlinkPresenter), (PropertyMetadata)new FrameworkPropertyMetadata((object)typeof(HyperlinkPresenter)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(HyperlinkPresenter), new FrameworkPropertyMetadata(typeof(HyperlinkPresenter)));
         }
 
         public Uri Uri

@@ -212,7 +212,7 @@ namespace LorsaRa.UI.WPF
 							object parent = parents[0];
 							parents.RemoveAt(0);
 
-							TreeViewItem found = (TreeViewItem)FindTreeViewItem(lastFoundParentItemsControl, parent, parents, out _, generateItemsIfNeccessary);
+							TreeViewItem found = FindTreeViewItem(lastFoundParentItemsControl, parent, parents, out _, generateItemsIfNeccessary);
 							lastfoundItem = found;
 							if (found == null)
 							{

@@ -154,7 +154,7 @@ namespace LorsaRa.UI.WPF.Colors {
             // once while the flag is false.
             _componentsSynchronizationEnabled = false;
 
-            object[] converted = (object[])ColorComponentsConverter.ConvertBack(Color, ColorComponentsConverterTargetTypes, null, null);
+            object[] converted = ColorComponentsConverter.ConvertBack(Color, ColorComponentsConverterTargetTypes, null, null);
             // The converter's result must hold at least Count doubles, in collection order.
             for (int i = ColorComponents.Count - 1; i >= 0; i--) {
                 ColorComponents[i].Value = Convert.ToDouble(converted[i]);

@@ -199,7 +199,7 @@ namespace LorsaRa.UI.WPF.MVVM
     public bool CanExecuteCommand(string name, object parameter = null)
     {
       var relayCommand = Commands.FirstOrDefault(name);
-      return relayCommand != null ? (relayCommand as ICommand).CanExecute(parameter) : false;
+      return relayCommand != null ? relayCommand.CanExecute(parameter) : false;
     }
 
     /// <summary>

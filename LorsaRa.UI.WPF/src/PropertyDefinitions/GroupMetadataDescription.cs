@@ -69,11 +69,11 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // the group can depend on that value and the context.
             if (owner != null)
             {
-                metadata = ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).GetValue(property.Metadata, LorsaRa.Common.PropertyDefinitions.Helper.GetSubPropertyParentValue(owner, property), context);
+                metadata = LorsaRa.Common.Metadata.Group.GetValue(property.Metadata, LorsaRa.Common.PropertyDefinitions.Helper.GetSubPropertyParentValue(owner, property), context);
             }
             else
             {
-                metadata = ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).GetValue(property.Metadata, null, context);
+                metadata = LorsaRa.Common.Metadata.Group.GetValue(property.Metadata, null, context);
             }
 
             // An IValue<string> is unwrapped to its string so equal names fall into one group; any

@@ -340,17 +340,17 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                         // With grouping, the comparer is cloned with the owner and context, which
                         // it presumably needs for comparing groups. Without grouping, the comparer
                         // is used as it is.
-                        listCollectionView.CustomSort = (System.Collections.IComparer)comparer.ShallowClone(owner, context);
+                        listCollectionView.CustomSort = comparer.ShallowClone(owner, context);
                     }
                     else if (useDefaultComparer)
                     {
-                        listCollectionView.CustomSort = C.PropertyDefinitions.Helper.GroupNameComparer as System.Collections.IComparer;
+                        listCollectionView.CustomSort = C.PropertyDefinitions.Helper.GroupNameComparer;
                     }
                     listCollectionView.GroupDescriptions.Add(new GroupMetadataDescription(owner, context));
                 }
                 else if (C.TypeHelper.IsNull(comparer) == false)
                 {
-                    listCollectionView.CustomSort = (System.Collections.IComparer)comparer;
+                    listCollectionView.CustomSort = comparer;
                 }
 
                 if (useRowGroups)

@@ -526,7 +526,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
             // Notifications are suppressed while the property conditions are rebuilt, so the clear
             // and refill do not each trigger a filter pass or a timer. The filter is applied once,
             // explicitly, below.
-            using (((NotifyPropertyChange)itemsFilters).SuppressChangeNotifications())
+            using (itemsFilters.SuppressChangeNotifications())
             {
                 itemsFilters.FiltersFromProperties.Clear();
                 FillItemsConditionFromProperties(itemsFilters.FiltersFromProperties);

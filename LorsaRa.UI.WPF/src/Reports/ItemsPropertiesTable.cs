@@ -297,7 +297,7 @@ public class ItemsPropertiesTable : PropertiesTable
 
             foreach (var property in properties)
             {
-                object metadataGroup = ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[property.Metadata];
+                object metadataGroup = LorsaRa.Common.Metadata.Group[property.Metadata];
 
                 if (metadataGroup != lastMetadataGroup || groupRow.Cells.Count == 0)
                 {
