@@ -366,11 +366,10 @@ namespace LorsaRa.UI.WPF
 			var visual = new FrameworkElementFactory(typeof(TextBlock));
 			visual.SetBinding(TextBlock.TextProperty, ValueControl.SetupOneWayBinding(null, "Current"));
 			visual.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Left);
-			DataTemplate template = new DataTemplate()
+			return new DataTemplate()
 				{
 					VisualTree = visual
 				};
-			return template;
 		}
 
 		public static DataTemplate CreateDefaultMultiCultureStringViewerWithTrimmingTemplate()
@@ -381,11 +380,10 @@ namespace LorsaRa.UI.WPF
 			visual.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Left);
 			visual.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
 			visual.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.WordEllipsis);
-			DataTemplate template = new DataTemplate()
+			return new DataTemplate()
 				{
 					VisualTree = visual
 				};
-			return template;
 		}
 
 		public static DataTemplate CreateDefaultStringTemplate(bool acceptsReturn = false)
@@ -497,11 +495,10 @@ namespace LorsaRa.UI.WPF
 			var visual = new FrameworkElementFactory(typeof(CheckBox));
 			visual.SetBinding(ToggleButton.IsCheckedProperty, ValueControl.SetupTwoWayBinding(null, path));
 			visual.SetValue(HorizontalAlignmentProperty, System.Windows.HorizontalAlignment.Right);
-			DataTemplate template = new DataTemplate()
+			return new DataTemplate()
 				{
 					VisualTree = visual
 				};
-			return template;
 		}
 
 		public static void AddComboBoxBoolTemplate(ResourceDictionary resources)

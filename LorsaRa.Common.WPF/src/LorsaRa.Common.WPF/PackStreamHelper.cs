@@ -79,8 +79,7 @@ namespace LorsaRa.Common.WPF
                     ?? throw new FileNotFoundException(uri.ToString());
             }
             using var client = new HttpClient();
-            var content = new MemoryStream(client.GetByteArrayAsync(uri).GetAwaiter().GetResult());
-            return content;
+            return new MemoryStream(client.GetByteArrayAsync(uri).GetAwaiter().GetResult());
         }
     }
 }

@@ -689,8 +689,7 @@ namespace LorsaRa.UI.WPF.PropertyDefinitions
                 return null;
             }
 
-            var name = (p as IProperty).NameWithQualityFromMetadata(null, null);
-            return name;
+            return (p as IProperty).NameWithQualityFromMetadata(null, null);
         });
 
 
