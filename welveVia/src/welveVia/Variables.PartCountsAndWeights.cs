@@ -74,11 +74,9 @@ namespace welveVia
         [DataMember]
         internal double DM_X_SP_C1
         {
-            // This member has no storage of its own and reads and writes the massFlowRateAir
-            // field, so assigning either name changes both. Deserialization also writes that field
-            // through this setter.
-            get { return massFlowRateAir; }
-            set { massFlowRateAir = value; }
+            // Deserialization writes the dmXSpC1 field through this setter.
+            get { return dmXSpC1; }
+            set { dmXSpC1 = value; }
         }
         [DataMember]
         internal double DM_LG_TU_CO { get; set; }

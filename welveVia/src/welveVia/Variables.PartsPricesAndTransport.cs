@@ -375,7 +375,7 @@ namespace welveVia
         internal int DiNvNumber2 { get; set; }
 
         /// <summary>
-        /// The serialized element is DM_DMX_DIST while the value lives in the heatLossFactor field;
+        /// The serialized element is DM_DMX_DIST, the property name, not the dmDmxDist field;
         /// renaming either side independently changes nothing in the XML, but renaming the property
         /// without a Name would break reading existing files.
         /// </summary>
@@ -384,11 +384,11 @@ namespace welveVia
         {
             get
             {
-                return heatLossFactor;
+                return dmDmxDist;
             }
             set
             {
-                heatLossFactor = value;
+                dmDmxDist = value;
             }
         }
 

@@ -75,11 +75,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return oilCharge;
+			return thStartSuctionSg;
 		}
 		set
 		{
-			oilCharge = value;
+			thStartSuctionSg = value;
 		}
 	}
 
@@ -445,11 +445,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return wetBulbTemp;
+			return dmPgCik;
 		}
 		set
 		{
-			wetBulbTemp = value;
+			dmPgCik = value;
 		}
 	}
 
@@ -458,11 +458,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return dryBulbTemp;
+			return dmPgCsk;
 		}
 		set
 		{
-			dryBulbTemp = value;
+			dmPgCsk = value;
 		}
 	}
 
@@ -471,11 +471,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return tubeWallThickness;
+			return dmPgluSak;
 		}
 		set
 		{
-			tubeWallThickness = value;
+			dmPgluSak = value;
 		}
 	}
 
@@ -484,11 +484,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return tubeOuterDiameter;
+			return dmPgluSpk;
 		}
 		set
 		{
-			tubeOuterDiameter = value;
+			dmPgluSpk = value;
 		}
 	}
 
@@ -527,11 +527,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return tubeInnerDiameter;
+			return thpAirSpeed;
 		}
 		set
 		{
-			tubeInnerDiameter = value;
+			thpAirSpeed = value;
 		}
 	}
 
@@ -566,11 +566,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return fanPower;
+			return thpEvapAirTempWb;
 		}
 		set
 		{
-			fanPower = value;
+			thpEvapAirTempWb = value;
 		}
 	}
 
@@ -592,11 +592,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return fanSpeed;
+			return thpEauAbs;
 		}
 		set
 		{
-			fanSpeed = value;
+			thpEauAbs = value;
 		}
 	}
 
@@ -605,11 +605,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return coilWidth;
+			return thpMassAirFlow;
 		}
 		set
 		{
-			coilWidth = value;
+			thpMassAirFlow = value;
 		}
 	}
 
@@ -631,11 +631,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return coilHeight;
+			return thpVolumeAirFlow;
 		}
 		set
 		{
-			coilHeight = value;
+			thpVolumeAirFlow = value;
 		}
 	}
 
@@ -1222,11 +1222,11 @@ internal partial class Variables
 	{
 		get
 		{
-			return coilDepth;
+			return thpRefAp;
 		}
 		set
 		{
-			coilDepth = value;
+			thpRefAp = value;
 		}
 	}
 

@@ -13,7 +13,7 @@ namespace welveVia
         /// by the property name.
         /// </summary>
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal int OP_HDR_SZ_ID { get { return feedCount; } set { feedCount = value; } }
+        internal int OP_HDR_SZ_ID { get { return opHdrSzId; } set { opHdrSzId = value; } }
         /// <summary>
         /// This is stored as given with no range check. Any limit on the accepted share is applied
         /// where the value is read, not here.
@@ -40,17 +40,17 @@ namespace welveVia
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double K2 { get { return k2; } set { k2 = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_VOL_F_FL { get { return pressureOutlet; } set { pressureOutlet = value; } }
+        internal double TH_VOL_F_FL { get { return thVolFFl; } set { thVolFFl = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_VOL_A_FL { get { return pressureInlet; } set { pressureInlet = value; } }
+        internal double TH_VOL_A_FL { get { return thVolAFl; } set { thVolAFl = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_MAS_DA_FL { get { return densityVapor; } set { densityVapor = value; } }
+        internal double TH_MAS_DA_FL { get { return thMasDaFl; } set { thMasDaFl = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_MAS_MA_FL { get { return densityLiquid; } set { densityLiquid = value; } }
+        internal double TH_MAS_MA_FL { get { return thMasMaFl; } set { thMasMaFl = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_TOT_PW_RQ { get { return enthalpyRefrigerantOut; } set { enthalpyRefrigerantOut = value; } } //Potenza richiesta //PPT
+        internal double TH_TOT_PW_RQ { get { return thTotPwRq; } set { thTotPwRq = value; } } //Potenza richiesta //PPT
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_TOT_PW_NOM { get { return ambientTemp; } set { ambientTemp = value; } } // Potenza nominale
+        internal double TH_TOT_PW_NOM { get { return thTotPwNom; } set { thTotPwNom = value; } } // Potenza nominale
         //SELEZIONE MODALITÀ (RANGE) 1:COIL 2:RANGE 3:CBS 4:DIN
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal string SURF { get { return surf; } set { surf = value; } }
@@ -76,15 +76,15 @@ namespace welveVia
         /// one is not below the lower one.
         /// </summary>
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double QY_MA_SUP { get { return approachTemp; } set { approachTemp = value; } }
+        internal double QY_MA_SUP { get { return qyMaSup; } set { qyMaSup = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double QY_MA_INF { get { return coolingCapacityTotal; } set { coolingCapacityTotal = value; } }
+        internal double QY_MA_INF { get { return qyMaInf; } set { qyMaInf = value; } }
         /// <summary>
         /// Despite the field name, this is the QWB value. The Q values further down do not derive
         /// from it.
         /// </summary>
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double QWB { get { return airInletTemp; } set { airInletTemp = value; } } //Qwb
+        internal double QWB { get { return qwb; } set { qwb = value; } } //Qwb
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal string PLANT { get { return plant; } set { plant = value; } } //nome impianto/CATALOGO
         [System.Runtime.Serialization.DataMemberAttribute()]
@@ -97,13 +97,13 @@ namespace welveVia
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double TH_LOW_PW_OK { get { return thLowPwOk; } set { thLowPwOk = value; } } // Scostamento acettabile in difetto
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_LFT { get { return outletQuality; } set { outletQuality = value; } } //LFT
+        internal double TH_LFT { get { return thLft; } set { thLft = value; } } //LFT
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double TH_LAU_REL { get { return thLauRel; } set { thLauRel = value; } } //LOV
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double TH_LAU_ABS { get { return thLauAbs; } set { thLauAbs = value; } } //LLL
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_LAT_DB_RQ { get { return enthalpyInlet; } set { enthalpyInlet = value; } } //LDH
+        internal double TH_LAT_DB_RQ { get { return thLatDbRq; } set { thLatDbRq = value; } } //LDH
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double TH_LAT_DB { get { return thLatDb; } set { thLatDb = value; } } //LT
         /// <summary>
@@ -134,22 +134,22 @@ namespace welveVia
         /// TH_EXCH_TYP.
         /// </summary>
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal int TH_EXCH_TYP { get { return stageIndex; } set { stageIndex = value; } }
+        internal int TH_EXCH_TYP { get { return thExchTyp; } set { thExchTyp = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_EAT_DB { get { return finEfficiency; } set { finEfficiency = value; } }
+        internal double TH_EAT_DB { get { return thEatDb; } set { thEatDb = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_EAT_WB { get { return headerDiameter; } set { headerDiameter = value; } }
+        internal double TH_EAT_WB { get { return thEatWb; } set { thEatWb = value; } }
         //OTTIMIZZAZIONE + UTILIZZO COIL
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_EAU_ABS { get { return nozzleDiameter; } set { nozzleDiameter = value; } }
+        internal double TH_EAU_ABS { get { return thEauAbs; } set { thEauAbs = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_EAU_REL { get { return distributorLoss; } set { distributorLoss = value; } }
+        internal double TH_EAU_REL { get { return thEauRel; } set { thEauRel = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_EFT { get { return inletQuality; } set { inletQuality = value; } }
+        internal double TH_EFT { get { return thEft; } set { thEft = value; } }
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double TH_APD_WET { get { return thApdWet; } set { thApdWet = value; } } //ApW
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double TH_AIR_SPD { get { return finThickness; } set { finThickness = value; } }
+        internal double TH_AIR_SPD { get { return thAirSpd; } set { thAirSpd = value; } }
         //Q
         [System.Runtime.Serialization.DataMemberAttribute()]
         internal double QMB { get { return qmb; } set { qmb = value; } }
@@ -277,7 +277,7 @@ namespace welveVia
         /// NU_TU_SALT.
         /// </summary>
         [System.Runtime.Serialization.DataMemberAttribute()]
-        internal double NU_TU_SALT { get { return latentHeatRatio; } set { latentHeatRatio = value; } }
+        internal double NU_TU_SALT { get { return nuTuSalt; } set { nuTuSalt = value; } }
         #endregion
     }
 }

@@ -158,17 +158,13 @@ namespace welveVia
                 return _INPUT_NV;
             }
         }
-        /// <summary>
-        /// The value is stored in materialCodeA, not in a field named after the property. Any code
-        /// in this class that reads or writes materialCodeA shares this value.
-        /// </summary>
         [DataMember]
         internal string CODICE_BATTERIA
         {
-            set { materialCodeA = value; }
+            set { codiceBatteria = value; }
             get
             {
-                return materialCodeA;
+                return codiceBatteria;
             }
         }
         [DataMember]
@@ -190,30 +186,22 @@ namespace welveVia
             }
         }
 
-        /// <summary>
-        /// The backing field is materialCodeB. Reads and writes of that field elsewhere in the
-        /// class go through the same storage as this property.
-        /// </summary>
         [DataMember]
         internal string CODICE_BATTERIA_COIL
         {
-            set { materialCodeB = value; }
+            set { codiceBatteriaCoil = value; }
             get
             {
-                return materialCodeB;
+                return codiceBatteriaCoil;
             }
         }
-        /// <summary>
-        /// The value lives in materialCodeC. Renaming either the property or the field needs both
-        /// sides kept in step, or callers will read stale data.
-        /// </summary>
         [DataMember]
         internal string DN_COLL3
         {
-            set { materialCodeC = value; }
+            set { dnColl3 = value; }
             get
             {
-                return materialCodeC;
+                return dnColl3;
             }
         }
         [DataMember]
@@ -491,56 +479,40 @@ namespace welveVia
                 return _DM_Z_CO_DI;
             }
         }
-        /// <summary>
-        /// HEATING reads and writes the field isCalculated. Setting HEATING changes what
-        /// isCalculated holds for every other member of the class, and the reverse.
-        /// </summary>
         [DataMember]
         internal bool HEATING
         {
-            set { isCalculated = value; }
+            set { heating = value; }
             get
             {
-                return isCalculated;
+                return heating;
             }
         }
-        /// <summary>
-        /// TH_CAL_FRE is backed by resistanceLiquid. Code that uses that field directly sees
-        /// whatever was last set through this property.
-        /// </summary>
         [DataMember]
         internal double TH_CAL_FRE
         {
-            set { resistanceLiquid = value; }
+            set { thCalFre = value; }
             get
             {
-                return resistanceLiquid;
+                return thCalFre;
             }
         }
-        /// <summary>
-        /// THP_TOT_PW_NOM stores into resistanceVapor. The property name and the field name do not
-        /// match, so search for both when tracing where the value comes from.
-        /// </summary>
         [DataMember]
         internal double THP_TOT_PW_NOM
         {
-            set { resistanceVapor = value; }
+            set { thpTotPwNom = value; }
             get
             {
-                return resistanceVapor;
+                return thpTotPwNom;
             }
         }
-        /// <summary>
-        /// THP_LAT_DB_RQ shares its storage with resistanceWall. Writes through either name replace
-        /// the same value.
-        /// </summary>
         [DataMember]
         internal double THP_LAT_DB_RQ
         {
-            set { resistanceWall = value; }
+            set { thpLatDbRq = value; }
             get
             {
-                return resistanceWall;
+                return thpLatDbRq;
             }
         }
         [DataMember]
@@ -652,30 +624,22 @@ namespace welveVia
                 return _DM_Z_CG;
             }
         }
-        /// <summary>
-        /// PRELIMINARY is backed by isDesignValid. Flipping this flag also changes what
-        /// isDesignValid reports.
-        /// </summary>
         [DataMember]
         internal bool PRELIMINARY
         {
-            set { isDesignValid = value; }
+            set { preliminary = value; }
             get
             {
-                return isDesignValid;
+                return preliminary;
             }
         }
-        /// <summary>
-        /// TH_LAT_WB reads and writes oilFlowRate. The serialized member name is TH_LAT_WB, not the
-        /// field name.
-        /// </summary>
         [DataMember]
         internal double TH_LAT_WB
         {
-            set { oilFlowRate = value; }
+            set { thLatWb = value; }
             get
             {
-                return oilFlowRate;
+                return thLatWb;
             }
         }
         [DataMember]

@@ -12,27 +12,27 @@ namespace welveVia
     [ DataContractAttribute() ]
     internal partial class Variables
     {
-        private double pressureDropLiquid;
+        private double dmDiaC1;
 
-        private double pressureDropVapor;
+        private double dmDiaC3;
 
-        private double heatFluxEvaporator;
+        private double dmDiaCg;
 
-        private double heatFluxCondenser;
+        private double dmDiaCm;
 
-        private double superheatOutlet;
+        private double dmDiaCp;
 
-        private double subcoolInlet;
+        private double dmFh;
 
-        private double wallTempEvaporator;
+        private double dmFhMax;
 
-        private double wallTempCondenser;
+        private double dmFl;
 
-        private double airFlowRate;
+        private double dmHft;
 
-        private double airSpecificHeat;
+        private double dmLgTot;
 
-        private double tubeLength;
+        private double dmPgCi;
 
         private double tubeDiameter;
 
@@ -49,43 +49,43 @@ namespace welveVia
 
         private int nv;
 
-        private int feedCount;
+        private int opHdrSzId;
 
         private double finPitch;
 
-        private double finThickness;
+        private double thAirSpd;
 
-        private double finEfficiency;
+        private double thEatDb;
 
-        private double headerDiameter;
+        private double thEatWb;
 
-        private double nozzleDiameter;
+        private double thEauAbs;
 
-        private double distributorLoss;
+        private double thEauRel;
 
-        private double inletQuality;
+        private double thEft;
 
-        private double outletQuality;
+        private double thLft;
 
-        private double heatCapacityFluid;
+        private double thMasFFl;
 
-        private double densityVapor;
+        private double thMasDaFl;
 
-        private double densityLiquid;
+        private double thMasMaFl;
 
-        private double enthalpyInlet;
+        private double thLatDbRq;
 
-        private double enthalpyOutlet;
+        private double thRefAp;
 
-        private double enthalpyRefrigerantIn;
+        private double thRefSlm;
 
-        private double enthalpyRefrigerantOut;
+        private double thTotPwRq;
 
-        private double pressureInlet;
+        private double thVolAFl;
 
-        private double pressureOutlet;
+        private double thVolFFl;
 
-        private double saturationTempEvaporator;
+        private double thFpdRq;
 
         private double saturationTempCondenser;
 
@@ -101,33 +101,33 @@ namespace welveVia
 
         private double massFlowRate;
 
-        private double massFlowRateAir;
+        private double dmXSpC1;
 
         private double coilCapacity;
 
-        private int stageIndex;
+        private int thExchTyp;
 
-        private double dischargeTemp;
+        private double thRefAdDen;
 
-        private double suctionTemp;
+        private double thRefAdDenD;
 
-        private double oilFlowRate;
+        private double thLatWb;
 
         private double evaporatorTempDrop;
 
         private double condenserTempRise;
 
-        private double ambientTemp;
+        private double thTotPwNom;
 
-        private double approachTemp;
+        private double qyMaSup;
 
-        private double coolingCapacityTotal;
+        private double qyMaInf;
 
         private double sensibleHeatRatio;
 
-        private double latentHeatRatio;
+        private double nuTuSalt;
 
-        private double airInletTemp;
+        private double qwb;
 
         private double airOutletTemp;
 
@@ -137,45 +137,45 @@ namespace welveVia
 
         private double refrigerantCharge;
 
-        private double oilCharge;
+        private double thStartSuctionSg;
 
-        private double heatLossFactor;
+        private double dmDmxDist;
 
         private string tubeLabel;
 
-        private double wetBulbTemp;
+        private double dmPgCik;
 
-        private double dryBulbTemp;
+        private double dmPgCsk;
 
-        private double tubeWallThickness;
+        private double dmPgluSak;
 
-        private double tubeOuterDiameter;
+        private double dmPgluSpk;
 
-        private double tubeInnerDiameter;
+        private double thpAirSpeed;
 
-        private double fanPower;
+        private double thpEvapAirTempWb;
 
-        private double fanSpeed;
+        private double thpEauAbs;
 
-        private double coilWidth;
+        private double thpMassAirFlow;
 
-        private double coilHeight;
+        private double thpVolumeAirFlow;
 
-        private double coilDepth;
+        private double thpRefAp;
 
-        private string materialCodeA;
+        private string codiceBatteria;
 
-        private string materialCodeB;
+        private string codiceBatteriaCoil;
 
-        private string materialCodeC;
+        private string dnColl3;
 
-        private double resistanceLiquid;
+        private double thCalFre;
 
-        private double resistanceVapor;
+        private double thpTotPwNom;
 
-        private double resistanceWall;
+        private double thpLatDbRq;
 
-        private bool isDesignValid;
+        private bool preliminary;
 
         private Geometry geometry;
 
@@ -213,7 +213,7 @@ namespace welveVia
 
         private XML_T_SUDD_CIRCUITO circuitSplitterSecondary;
 
-        private bool isCalculated;
+        private bool heating;
 
         /// <summary>
         /// These texts start empty through their initializers, before the constructor body runs. An
@@ -288,7 +288,7 @@ namespace welveVia
             this.condenserTempRise = -999999;
             this.airOutletTemp = -999999;
             this.massFlowRate = -999999;
-            this.latentHeatRatio = -999999;
+            this.nuTuSalt = -999999;
             this.fluidViscosity = -999999;
             // Integer counts take the same -999999 marker, which fits in an int. A count can
             // therefore read as negative until it is assigned, so code must never use it as a loop
@@ -297,90 +297,90 @@ namespace welveVia
             // The solver mode starts at 1, not at the marker, so a fresh instance already has a
             // usable mode.
             this.solverMode = 1;
-            this.outletQuality = -999999;
-            this.wallTempCondenser = -999999;
-            this.airSpecificHeat = -999999;
-            this.subcoolInlet = -999999;
-            this.airFlowRate = -999999;
+            this.thLft = -999999;
+            this.dmFl = -999999;
+            this.dmLgTot = -999999;
+            this.dmFh = -999999;
+            this.dmHft = -999999;
             this.saturationTempCondenser = -999999;
-            this.wallTempEvaporator = -999999;
+            this.dmFhMax = -999999;
             this.fluidConductivity = -999999;
-            this.wetBulbTemp = -999999;
-            this.dryBulbTemp = -999999;
+            this.dmPgCik = -999999;
+            this.dmPgCsk = -999999;
             this.tubeDiameter = -999999;
-            this.tubeLength = -999999;
+            this.dmPgCi = -999999;
             // OperationOption08, OperationOption14 and OP_40 are integers carrying the -999999
             // marker. Code must not read them as options before they are assigned.
             this.OperationOption08 = -999999;
-            this.ambientTemp = -999999;
-            this.pressureDropLiquid = -999999;
-            this.pressureDropVapor = -999999;
+            this.thTotPwNom = -999999;
+            this.dmDiaC1 = -999999;
+            this.dmDiaC3 = -999999;
             // DM_DIA_C_TMP starts at the marker, while DM_PK4 starts empty.
             this.DM_DIA_C_TMP = -999999;
             this.fluidDensity = -999999;
-            this.tubeOuterDiameter = -999999;
-            this.tubeWallThickness = -999999;
-            this.finEfficiency = -999999;
-            this.distributorLoss = -999999;
-            this.headerDiameter = -999999;
-            this.nozzleDiameter = -999999;
-            this.pressureInlet = -999999;
-            this.finThickness = -999999;
-            this.enthalpyRefrigerantIn = -999999;
-            this.enthalpyOutlet = -999999;
-            this.inletQuality = -999999;
-            this.pressureOutlet = -999999;
-            this.heatCapacityFluid = -999999;
-            this.densityVapor = -999999;
-            this.densityLiquid = -999999;
-            this.saturationTempEvaporator = -999999;
+            this.dmPgluSpk = -999999;
+            this.dmPgluSak = -999999;
+            this.thEatDb = -999999;
+            this.thEauRel = -999999;
+            this.thEatWb = -999999;
+            this.thEauAbs = -999999;
+            this.thVolAFl = -999999;
+            this.thAirSpd = -999999;
+            this.thRefSlm = -999999;
+            this.thRefAp = -999999;
+            this.thEft = -999999;
+            this.thVolFFl = -999999;
+            this.thMasFFl = -999999;
+            this.thMasDaFl = -999999;
+            this.thMasMaFl = -999999;
+            this.thFpdRq = -999999;
             this.finPitch = -999999;
-            this.superheatOutlet = -999999;
-            this.heatFluxCondenser = -999999;
-            this.heatFluxEvaporator = -999999;
+            this.dmDiaCp = -999999;
+            this.dmDiaCm = -999999;
+            this.dmDiaCg = -999999;
             this.circuitCount = -999999;
             this.rowCount = -999999;
             this.tubeCountPerRow = -999999;
-            this.finThickness = -999999;
-            this.enthalpyRefrigerantOut = -999999;
-            this.enthalpyInlet = -999999;
-            this.finEfficiency = -999999;
-            this.oilFlowRate = -999999;
-            this.resistanceLiquid = -999999;
-            this.resistanceVapor = -999999;
-            this.resistanceWall = -999999;
+            this.thAirSpd = -999999;
+            this.thTotPwRq = -999999;
+            this.thLatDbRq = -999999;
+            this.thEatDb = -999999;
+            this.thLatWb = -999999;
+            this.thCalFre = -999999;
+            this.thpTotPwNom = -999999;
+            this.thpLatDbRq = -999999;
             // Both flags start false, so a new instance reads as neither calculated nor validated
             // until a later step sets them.
-            this.isCalculated = false;
-            this.oilCharge = -999999;
-            this.heatLossFactor = -999999;
-            this.fanSpeed = -999999;
-            this.coilHeight = -999999;
-            this.coilWidth = -999999;
-            this.tubeInnerDiameter = -999999;
-            this.coilDepth = -999999;
-            this.fanPower = -999999;
+            this.heating = false;
+            this.thStartSuctionSg = -999999;
+            this.dmDmxDist = -999999;
+            this.thpEauAbs = -999999;
+            this.thpVolumeAirFlow = -999999;
+            this.thpMassAirFlow = -999999;
+            this.thpAirSpeed = -999999;
+            this.thpRefAp = -999999;
+            this.thpEvapAirTempWb = -999999;
             this.OP_40 = -999999;
             this.subcoolDelta = -999999;
-            this.airInletTemp = -999999;
-            this.massFlowRateAir = -999999;
+            this.qwb = -999999;
+            this.dmXSpC1 = -999999;
             this.airDensity = -999999;
             this.refrigerantCharge = -999999;
-            this.feedCount = -999999;
-            this.coolingCapacityTotal = -999999;
-            this.approachTemp = -999999;
+            this.opHdrSzId = -999999;
+            this.qyMaInf = -999999;
+            this.qyMaSup = -999999;
             // Label and material-code texts start empty like the other texts, so string operations
             // on them do not need a null check.
-            this.materialCodeA = "";
-            this.materialCodeB = "";
+            this.codiceBatteria = "";
+            this.codiceBatteriaCoil = "";
             this.fluidLabel = "";
             this.saturationPressure = -999999;
             this.superheatDelta = -999999;
             this.sensibleHeatRatio = -999999;
             this.OperationOption14 = -999999;
-            this.dischargeTemp = -999999;
-            this.suctionTemp = -999999;
-            this.stageIndex = -999999;
+            this.thRefAdDen = -999999;
+            this.thRefAdDenD = -999999;
+            this.thExchTyp = -999999;
 
             this.ThStartSuctionHg = -999999;
             this.TH_CD_T_MID = -999999;
@@ -397,7 +397,7 @@ namespace welveVia
             this.ThRpdRequired = -999999;
             this.tubeLabel = "";
             this.circuitLabel = "";
-            this.isCalculated = false;
+            this.heating = false;
             // Every part object is created here, so none of these references is null after
             // construction. Code reading them skips null checks, and assigning null later breaks
             // that.
@@ -424,8 +424,8 @@ namespace welveVia
             this.distributionUnitSecondary = new XML_T_DISTRIBUZIONE();
             this.circuitSplitter = new XML_T_SUDD_CIRCUITO();
             this.circuitSplitterSecondary = new XML_T_SUDD_CIRCUITO();
-            this.materialCodeC = "";
-            this.isDesignValid = false;
+            this.dnColl3 = "";
+            this.preliminary = false;
             this.ThermalSensitivityPw = -999999;
             this.TH_LAT_PW = -999999;
             this.ThermalSensitivityHta = -999999;

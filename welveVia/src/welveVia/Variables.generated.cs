@@ -62,13 +62,8 @@ namespace welveVia {
         [DataMember]
         internal string COIL_USE { get => coilUse; set => coilUse = value; }
 
-        /// <summary>
-        /// The property names do not line up with their backing fields; DM_DIA_C1, for example,
-        /// stores pressureDropLiquid. Use the property name when serializing and the field name
-        /// when reading the calculation code.
-        /// </summary>
         [DataMember]
-        internal double DM_DIA_C1 { get => pressureDropLiquid; set => pressureDropLiquid = value; }
+        internal double DM_DIA_C1 { get => dmDiaC1; set => dmDiaC1 = value; }
 
         [DataMember]
         internal double DM_DIA_C_TMP { get => dmDiaCTmp; set => dmDiaCTmp = value; }
@@ -77,22 +72,22 @@ namespace welveVia {
         internal double DM_DIA_C2 { get => dmDiaC2; set => dmDiaC2 = value; }
 
         [DataMember]
-        internal double DM_DIA_C3 { get => pressureDropVapor; set => pressureDropVapor = value; }
+        internal double DM_DIA_C3 { get => dmDiaC3; set => dmDiaC3 = value; }
 
         [DataMember]
         internal double DM_DIA_C4 { get => dmDiaC4; set => dmDiaC4 = value; }
 
         [DataMember]
-        internal double DM_DIA_CG { get => heatFluxEvaporator; set => heatFluxEvaporator = value; }
+        internal double DM_DIA_CG { get => dmDiaCg; set => dmDiaCg = value; }
 
         [DataMember]
-        internal double DM_DIA_CM { get => heatFluxCondenser; set => heatFluxCondenser = value; }
+        internal double DM_DIA_CM { get => dmDiaCm; set => dmDiaCm = value; }
 
         [DataMember]
-        internal double DM_DIA_CP { get => superheatOutlet; set => superheatOutlet = value; }
+        internal double DM_DIA_CP { get => dmDiaCp; set => dmDiaCp = value; }
 
         [DataMember]
-        internal double DM_FH { get => subcoolInlet; set => subcoolInlet = value; }
+        internal double DM_FH { get => dmFh; set => dmFh = value; }
 
         [DataMember]
         internal double DM_Y { get => dmY; set => dmY = value; }
@@ -133,10 +128,10 @@ namespace welveVia {
         /// keys of the same name a linear unit.
         /// </summary>
         [DataMember]
-        internal double DM_FH_MAX { get => wallTempEvaporator; set => wallTempEvaporator = value; }
+        internal double DM_FH_MAX { get => dmFhMax; set => dmFhMax = value; }
 
         [DataMember]
-        internal double DM_FL { get => wallTempCondenser; set => wallTempCondenser = value; }
+        internal double DM_FL { get => dmFl; set => dmFl = value; }
 
         [DataMember]
         internal double DM_FL1 { get => dmFl1; set => dmFl1 = value; }
@@ -148,13 +143,13 @@ namespace welveVia {
         internal double DM_FL3 { get => dmFl3; set => dmFl3 = value; }
 
         [DataMember]
-        internal double DM_PG_CI { get => tubeLength; set => tubeLength = value; }
+        internal double DM_PG_CI { get => dmPgCi; set => dmPgCi = value; }
 
         [DataMember]
-        internal double DM_LG_TOT { get => airSpecificHeat; set => airSpecificHeat = value; }
+        internal double DM_LG_TOT { get => dmLgTot; set => dmLgTot = value; }
 
         [DataMember]
-        internal double DM_HFT { get => airFlowRate; set => airFlowRate = value;}
+        internal double DM_HFT { get => dmHft; set => dmHft = value;}
 
         [DataMember]
         internal double VOL_CO1 { get => volCo1; set => volCo1 = value;}
@@ -215,19 +210,19 @@ namespace welveVia {
         internal XML_T_TUBO_COLLETT TUBO_COLLETTORE_CAP { get => ventCollector; set => ventCollector = new XML_T_TUBO_COLLETT(value); }
 
         [DataMember]
-        internal double TH_REF_SLM { get => enthalpyRefrigerantIn; set => enthalpyRefrigerantIn = value; }
+        internal double TH_REF_SLM { get => thRefSlm; set => thRefSlm = value; }
 
         [DataMember]
-        internal double TH_REF_AP { get => enthalpyOutlet; set => enthalpyOutlet = value; }
+        internal double TH_REF_AP { get => thRefAp; set => thRefAp = value; }
 
         [DataMember]
         internal double TH_REF_AD { get => thRefAd; set => thRefAd = value; }
 
         [DataMember]
-        internal double TH_REF_AD_DEN { get => dischargeTemp; set => dischargeTemp = value; }
+        internal double TH_REF_AD_DEN { get => thRefAdDen; set => thRefAdDen = value; }
 
         [DataMember]
-        internal double TH_REF_AD_DEN_D { get => suctionTemp; set => suctionTemp = value; }
+        internal double TH_REF_AD_DEN_D { get => thRefAdDenD; set => thRefAdDenD = value; }
 
         [DataMember]
         internal double TH_DL { get => thDl; set => thDl = value; }
@@ -248,7 +243,7 @@ namespace welveVia {
         internal double TH_OVR_PW_RQ { get => thOvrPwRq; set => thOvrPwRq = value; }
 
         [DataMember]
-        internal double TH_MAS_F_FL { get => heatCapacityFluid; set => heatCapacityFluid = value; }
+        internal double TH_MAS_F_FL { get => thMasFFl; set => thMasFFl = value; }
 
         [DataMember]
         internal double TH_FPD_TOT { get => thFpdTot; set => thFpdTot = value; }
@@ -259,12 +254,8 @@ namespace welveVia {
         [DataMember]
         internal double TH_FPD_OK { get => thFpdOk; set => thFpdOk = value; }
 
-        /// <summary>
-        /// TH_FPD_RQ stores saturationTempEvaporator, which differs from the pressure-drop meaning
-        /// of the other TH_FPD_* members.
-        /// </summary>
         [DataMember]
-        internal double TH_FPD_RQ { get => saturationTempEvaporator; set => saturationTempEvaporator = value; }
+        internal double TH_FPD_RQ { get => thFpdRq; set => thFpdRq = value; }
 
         [DataMember]
         internal double TH_FPD_HDR { get => thFpdHdr; set => thFpdHdr = value; }
