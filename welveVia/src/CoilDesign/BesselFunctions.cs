@@ -197,7 +197,7 @@ namespace CoilDesign
                                         // The exponential scale is applied only after convergence,
                                         // so the stopping test compares unscaled terms against the
                                         // unscaled sum.
-                                        value *= (Math.Exp(x) / Math.Sqrt(2 * 3.1415926535897931 * x));
+                                        value *= (Math.Exp(x) / Math.Sqrt(2 * Math.PI * x));
                                         converged = true;
                                         return;
                                 }

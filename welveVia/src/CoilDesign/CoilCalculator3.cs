@@ -1389,7 +1389,7 @@ namespace CoilDesign
                 welveVia.ResultsLANBENOR.DN_COLL1 = welveVia.ResultsLANBENOR.CollectorTubeOne.Id.ToString();
                 ParameterCache parameters = ParameterCache.GetInstance();
                 welveVia.ResultsLANBENOR.DM_LG_TU_M1 = parameters.GetParameterValue(StringTable.GetString(2905));
-                welveVia.ResultsLANBENOR.VEL_SG = welveVia.ResultsLANBENOR.RMF1 / welveVia.ResultsLANBENOR.TH_ED_SG / (Math.Pow((welveVia.ResultsLANBENOR.DM_DIA_C1 - 2.0 * welveVia.ResultsLANBENOR.CollectorTubeOne.SP_COLL) / 1000.0, 2.0) * 3.141592653589793 / 4.0);
+                welveVia.ResultsLANBENOR.VEL_SG = welveVia.ResultsLANBENOR.RMF1 / welveVia.ResultsLANBENOR.TH_ED_SG / (Math.Pow((welveVia.ResultsLANBENOR.DM_DIA_C1 - 2.0 * welveVia.ResultsLANBENOR.CollectorTubeOne.SP_COLL) / 1000.0, 2.0) * Math.PI / 4.0);
                 welveVia.ResultsLANBENOR.NU_COLL1 = welveVia.ResultsLANBENOR.NC;
                 welveVia.ResultsLANBENOR.NU_MAN1 = (int)welveVia.ResultsLANBENOR.NC;
                 double targetPressureDrop = parameters.GetParameterValue(StringTable.GetString(3042));
@@ -1692,7 +1692,7 @@ namespace CoilDesign
                         // and vapour 30 give 1 / (0.8/1200 + 0.2/30) = 136.4.
                         double mixtureDensity = 1.0 / ((1.0 - quality) / liquidDensity + quality / vaporDensity);
                         double mixtureViscosity = 1.0 / ((1.0 - quality) / liquidViscosity + quality / vaporViscosity);
-                        double massFlux = welveVia.ResultsLANBENOR.RMF * lowerOutlets / mixtureDensity / (Math.Pow(nozzle.D_ORIFICE / 1000.0, 2.0) * 3.141592653589793 / 4.0);
+                        double massFlux = welveVia.ResultsLANBENOR.RMF * lowerOutlets / mixtureDensity / (Math.Pow(nozzle.D_ORIFICE / 1000.0, 2.0) * Math.PI / 4.0);
                         welveVia.ResultsLANBENOR.DPNZ_I = nozzleCoefficient * Math.Pow(massFlux, flowExponent) * Math.Pow(mixtureDensity, densityExponent) * Math.Pow(quality, qualityExponent) / Math.Pow(mixtureViscosity, viscosityExponent);
                         lastNozzle = nozzle.NOZZLE_TYPE + StringTable.GetString(2827) + nozzle.NOZZLE_SIZE;
                         // The first nozzle that reaches the refrigerant's nozzle drop times the
@@ -1742,7 +1742,7 @@ namespace CoilDesign
                         }
                         double mixtureDensity = 1.0 / ((1.0 - quality) / liquidDensity + quality / vaporDensity);
                         double mixtureViscosity = 1.0 / ((1.0 - quality) / liquidViscosity + quality / vaporViscosity);
-                        double massFlux = welveVia.ResultsLANBENOR.RMF * upperOutlets / mixtureDensity / (Math.Pow(nozzle.D_ORIFICE / 1000.0, 2.0) * 3.141592653589793 / 4.0);
+                        double massFlux = welveVia.ResultsLANBENOR.RMF * upperOutlets / mixtureDensity / (Math.Pow(nozzle.D_ORIFICE / 1000.0, 2.0) * Math.PI / 4.0);
                         welveVia.ResultsLANBENOR.DPNZ_S = nozzleCoefficient * Math.Pow(massFlux, flowExponent) * Math.Pow(mixtureDensity, densityExponent) * Math.Pow(quality, qualityExponent) / Math.Pow(mixtureViscosity, viscosityExponent);
                         lastNozzle = nozzle.NOZZLE_TYPE + StringTable.GetString(2827) + nozzle.NOZZLE_SIZE;
                         if (welveVia.ResultsLANBENOR.DPNZ_S >= freon.DPR_NOZZLE * nozzleMargin)
@@ -1779,12 +1779,12 @@ namespace CoilDesign
                 // Each tube length includes 3 extra per piece, and the bend length is one tube
                 // pitch plus 3. All these volumes use the same diameter and length scaling as the
                 // capillary volume.
-                double tubeVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * 3.141592653589793 / 4.0 * (welveVia.ResultsLANBENOR.DM_FL + 3.0) / 100.0;
-                double bendVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * 3.141592653589793 / 4.0 * (welveVia.ResultsLANBENOR.DM_PAS_TU + 3.0) / 100.0;
-                double nipVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * 3.141592653589793 / 4.0 * nipLength / 100.0;
-                double headerVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * 3.141592653589793 / 4.0 * headerLength;
-                double headerTubeVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * 3.141592653589793 / 4.0 * headerTubeLength;
-                double capillaryVolume = Math.Pow(welveVia.ResultsLANBENOR.DCAP * 10.0, 2.0) * 3.141592653589793 / 4.0 * (welveVia.ResultsLANBENOR.DM_LG_CAP / 100.0);
+                double tubeVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4.0 * (welveVia.ResultsLANBENOR.DM_FL + 3.0) / 100.0;
+                double bendVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4.0 * (welveVia.ResultsLANBENOR.DM_PAS_TU + 3.0) / 100.0;
+                double nipVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4.0 * nipLength / 100.0;
+                double headerVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4.0 * headerLength;
+                double headerTubeVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4.0 * headerTubeLength;
+                double capillaryVolume = Math.Pow(welveVia.ResultsLANBENOR.DCAP * 10.0, 2.0) * Math.PI / 4.0 * (welveVia.ResultsLANBENOR.DM_LG_CAP / 100.0);
                 // Counts per coil: tubes minus leftovers, bends are tubes minus circuit ends, and
                 // one nip and one capillary per circuit.
                 double tubesPerCircuit = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT) / welveVia.ResultsLANBENOR.NC;

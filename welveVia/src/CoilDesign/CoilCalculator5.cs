@@ -298,7 +298,7 @@ namespace CoilDesign
                 double innerDiameter = variables.TUBO_SCAMBIO.TDI / 1000d;
                 double circuitMassFlow = velocityFactor * (0.7853981633974483 * Math.Pow(innerDiameter, 2d)) * density;
                 double relativeError = 1d;
-                double reynolds = 4d * circuitMassFlow / (3.141592653589793 * innerDiameter * viscosity);
+                double reynolds = 4d * circuitMassFlow / (Math.PI * innerDiameter * viscosity);
                 double friction = 0d;
                 // The friction factor is Blasius above Re 2000 and laminar (64/Re) below. It is
                 // computed once from the starting circuit flow and is not updated while the count
@@ -348,7 +348,7 @@ namespace CoilDesign
                         double circuitLength = variables.DM_FL / 1000d * (ResultsLANBENOR.NT * variables.NumberR - variables.NU_TU_SALT) / variables.NV + bendsPerCircuit * ResultsLANBENOR.EQCUR * innerDiameter;
                         // Tube pressure drop per circuit: Darcy drop over the straight length plus
                         // the bends (bendsPerCircuit × EQCUR diameters), divided by 1000.
-                        double tubeDrop = friction * circuitLength / innerDiameter * 0.5 * Math.Pow(circuitMassFlow / (3.141592653589793 * (Math.Pow(innerDiameter, 2d) / 4d)), 2d) / density / 1000d;
+                        double tubeDrop = friction * circuitLength / innerDiameter * 0.5 * Math.Pow(circuitMassFlow / (Math.PI * (Math.Pow(innerDiameter, 2d) / 4d)), 2d) / density / 1000d;
                         relativeError = (tubeDrop - targetTubeDrop) / targetTubeDrop;
                         if (Math.Abs(relativeError) > tolerance)
                         {
@@ -646,7 +646,7 @@ namespace CoilDesign
             ResultsLANBENOR.PAL = ResultsLANBENOR.PA / 1000d;
             // The equivalent diameter of the tube-pitch cell: the diameter of a circle with the
             // area PL × PT.
-            ResultsLANBENOR.DEQ = Math.Pow(4d * ResultsLANBENOR.PL * ResultsLANBENOR.PT / 3.141592653589793, 0.5);
+            ResultsLANBENOR.DEQ = Math.Pow(4d * ResultsLANBENOR.PL * ResultsLANBENOR.PT / Math.PI, 0.5);
             double saturationEnthalpy = psychrometrics.SaturationEnthalpy(ResultsLANBENOR.TH_EAT_WB, ResultsLANBENOR.TH_A_PB);
             double inletHumidity = Math.Min(ResultsLANBENOR.TH_EAU_ABS, psychrometrics.HumidityRatio(ResultsLANBENOR.TH_EAT_DB, ResultsLANBENOR.TH_EAT_WB, ResultsLANBENOR.TH_A_PB));
             if (ResultsLANBENOR.GEOM == 5 || ResultsLANBENOR.GEOM == 6)
@@ -660,14 +660,14 @@ namespace CoilDesign
                 // unit inside area. RA2 is the fin part alone, so RA2/RA1 sets how much fin
                 // efficiency affects the surface efficiency. For GEOM 5 and 6 (finless) RA1 is
                 // just the outside-to-inside diameter ratio.
-                ResultsLANBENOR.RA1 = (2d * (ResultsLANBENOR.PL * ResultsLANBENOR.PT - 0.7853981633974483 * Math.Pow(ResultsLANBENOR.TDE, 2d)) + (ResultsLANBENOR.PAL - ResultsLANBENOR.SPA) * ResultsLANBENOR.TDE * 3.141592653589793) / (ResultsLANBENOR.PAL * ResultsLANBENOR.TDI * 3.141592653589793);
-                ResultsLANBENOR.RA2 = 2d * (ResultsLANBENOR.PL * ResultsLANBENOR.PT - 0.7853981633974483 * Math.Pow(ResultsLANBENOR.TDE, 2d)) / (ResultsLANBENOR.PAL * ResultsLANBENOR.TDI * 3.141592653589793);
+                ResultsLANBENOR.RA1 = (2d * (ResultsLANBENOR.PL * ResultsLANBENOR.PT - 0.7853981633974483 * Math.Pow(ResultsLANBENOR.TDE, 2d)) + (ResultsLANBENOR.PAL - ResultsLANBENOR.SPA) * ResultsLANBENOR.TDE * Math.PI) / (ResultsLANBENOR.PAL * ResultsLANBENOR.TDI * Math.PI);
+                ResultsLANBENOR.RA2 = 2d * (ResultsLANBENOR.PL * ResultsLANBENOR.PT - 0.7853981633974483 * Math.Pow(ResultsLANBENOR.TDE, 2d)) / (ResultsLANBENOR.PAL * ResultsLANBENOR.TDI * Math.PI);
                 ResultsLANBENOR.RA3 = (ResultsLANBENOR.PAL - ResultsLANBENOR.SPA) / ResultsLANBENOR.PAL * (ResultsLANBENOR.PT - ResultsLANBENOR.TDE) / ResultsLANBENOR.PT;
             }
             // The tube length is AF/PT tubes per row × NR rows minus the NU_TU_SALT tubes times
             // the finned length.
             double tubeLength = ResultsLANBENOR.AF / ResultsLANBENOR.PT * ResultsLANBENOR.NR - ResultsLANBENOR.NU_TU_SALT * ResultsLANBENOR.DM_FL / 1000d;
-            double innerArea = tubeLength * 3.141592653589793 * ResultsLANBENOR.TDI;
+            double innerArea = tubeLength * Math.PI * ResultsLANBENOR.TDI;
             ResultsLANBENOR.TH_TOT_HTA = innerArea * ResultsLANBENOR.RA1;
             // Each circuit gets an equal share of the inside area, reduced by TH_OVERSURF.
             double circuitArea = innerArea / ResultsLANBENOR.NV * (1d - ResultsLANBENOR.TH_OVERSURF);
@@ -699,7 +699,7 @@ namespace CoilDesign
                 {
                     // The product NV × … / NV cancels, leaving π/4 × d² × density, that is, the
                     // mass flow per circuit at 1 m/s as the first guess.
-                    double fluidFlowPerCircuit = 1d * ResultsLANBENOR.NV * (3.141592653589793 * Math.Pow(ResultsLANBENOR.DM_DIA_TB / 1000d, 2d) / 4d) * 3600d * ResultsLANBENOR.TH_DL / ResultsLANBENOR.NV / 3600d;
+                    double fluidFlowPerCircuit = 1d * ResultsLANBENOR.NV * (Math.PI * Math.Pow(ResultsLANBENOR.DM_DIA_TB / 1000d, 2d) / 4d) * 3600d * ResultsLANBENOR.TH_DL / ResultsLANBENOR.NV / 3600d;
                     this.SolveFluidMassFlow(ResultsLANBENOR.TH_FL_PERC, ref ResultsLANBENOR.TH_LFT, ResultsLANBENOR.TH_EFT, ResultsLANBENOR.TH_EAT_DB, ResultsLANBENOR.TH_EAT_WB, ResultsLANBENOR.N, fluidFlowPerCircuit, airFlowPerCircuit, ResultsLANBENOR.TH_A_PB, inletHumidity, saturationEnthalpy, ResultsLANBENOR.PA / 1000d, ResultsLANBENOR.DM_FL / 1000d, ResultsLANBENOR.DM_FH / 1000d, ResultsLANBENOR.NT, circuitArea, ResultsLANBENOR.TH_REF_SLM, ResultsLANBENOR.NU_TU_SALT, tubeLength, ResultsLANBENOR.TH_AIR_SPD, ResultsLANBENOR.DM_TETA, ResultsLANBENOR.DM_LH / 1000d, ResultsLANBENOR.DM_LP / 1000d, ResultsLANBENOR.TH_TOT_HTA, out ResultsLANBENOR.DPA, out ResultsLANBENOR.TH_LAT_HTA, out ResultsLANBENOR.TH_SEN_HTA, out ResultsLANBENOR.TH_LAT_DB, out ResultsLANBENOR.TH_LAT_WB, out ResultsLANBENOR.TH_LAT_PW, out ResultsLANBENOR.TH_TOT_PW, out ResultsLANBENOR.TH_SEN_PW, out ResultsLANBENOR.TH_LAU_REL, ref ResultsLANBENOR.TH_MAS_F_FL, ref ResultsLANBENOR.ALFAA, ref errorMessage);
                 }
                 else
@@ -1073,7 +1073,7 @@ namespace CoilDesign
             totalPower = heat * ResultsLANBENOR.NV;
             sensiblePower = sensibleHeat * ResultsLANBENOR.NV;
             latentPower = latentHeat * ResultsLANBENOR.NV;
-            double reynolds = 4d * fluidFlow / (3.141592653589793 * ResultsLANBENOR.TDI * ResultsLANBENOR.TH_RMUL);
+            double reynolds = 4d * fluidFlow / (Math.PI * ResultsLANBENOR.TDI * ResultsLANBENOR.TH_RMUL);
             double friction;
             if (reynolds > 2000d)
             {
@@ -1087,7 +1087,7 @@ namespace CoilDesign
             // Each bend adds EQCUR diameters of equivalent length.
             double bendsPerCircuit = (ResultsLANBENOR.NT * ResultsLANBENOR.NR - returnBends - ResultsLANBENOR.NV) / ResultsLANBENOR.NV;
             ResultsLANBENOR.RLTEQ = tubeLength / ResultsLANBENOR.NV + bendsPerCircuit * ResultsLANBENOR.EQCUR * ResultsLANBENOR.TDI;
-            ResultsLANBENOR.TH_FPD_TUB = friction * ResultsLANBENOR.RLTEQ / ResultsLANBENOR.TDI * 0.5 * Math.Pow(fluidFlow / (3.141592653589793 * (Math.Pow(ResultsLANBENOR.TDI, 2d) / 4d)), 2d) / ResultsLANBENOR.TH_DL / 1000d;
+            ResultsLANBENOR.TH_FPD_TUB = friction * ResultsLANBENOR.RLTEQ / ResultsLANBENOR.TDI * 0.5 * Math.Pow(fluidFlow / (Math.PI * (Math.Pow(ResultsLANBENOR.TDI, 2d) / 4d)), 2d) / ResultsLANBENOR.TH_DL / 1000d;
             ResultsLANBENOR.TH_LAU_ABS = psychrometrics.HumidityRatio(ResultsLANBENOR.TH_LAT_DB, ResultsLANBENOR.TH_LAT_WB, ResultsLANBENOR.TH_A_PB);
             sensibleArea = dryArea * ResultsLANBENOR.NV * ResultsLANBENOR.RA1;
             latentArea = totalArea - sensibleArea;
@@ -1103,7 +1103,7 @@ namespace CoilDesign
             {
                 psychrometrics.CalculateApdHeatTransfer(leavingRelativeHumidity, airDryBulb, airWetBulb, pressure, airSpeed, finPitch, finnedLength, tubesPerRow, ResultsLANBENOR.GEOM, tubeAngle, louverHeight, louverPitch, out airPressureDrop);
             }
-            ResultsLANBENOR.TH_F_VEL = fluidFlow / ResultsLANBENOR.TH_DL / (Math.Pow(ResultsLANBENOR.TDI, 2d) * 3.141592653589793 / 4d);
+            ResultsLANBENOR.TH_F_VEL = fluidFlow / ResultsLANBENOR.TH_DL / (Math.Pow(ResultsLANBENOR.TDI, 2d) * Math.PI / 4d);
             if (latentHeat <= 0d || ResultsLANBENOR.TH_EAT_DB <= ResultsLANBENOR.TH_EFT)
             {
                 ResultsLANBENOR.TH_LAU_ABS = ResultsLANBENOR.TH_EAU_ABS;
@@ -1457,7 +1457,7 @@ namespace CoilDesign
             // The first area guess is the inside surface of four tube diameters of length plus the
             // area already covered. The fluid-side correlation needs a running length, so the
             // guess is refined from the areas this section finds.
-            double areaGuess = 3.141592653589793 * ResultsLANBENOR.TDI * (4d * ResultsLANBENOR.TDI) + previousArea;
+            double areaGuess = Math.PI * ResultsLANBENOR.TDI * (4d * ResultsLANBENOR.TDI) + previousArea;
             double partialDryHeat = 0d;
             CoilCorrelations correlations = new CoilCorrelations();
             PsychrometricCoil psychrometrics = new PsychrometricCoil();

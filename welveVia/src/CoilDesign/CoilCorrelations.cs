@@ -282,7 +282,7 @@ namespace CoilDesign
             // kg/s, D in m and μ in Pa·s. Example: m = 0.1, D = 0.01, μ = 0.001 gives Re ≈ 12732.
             // A zero diameter or viscosity gives an infinite or NaN result, and nothing here
             // guards against it.
-            reynolds = 4 * massFlowRate / (3.1415926535897931d * welveVia.ResultsLANBENOR.TDI * welveVia.ResultsLANBENOR.TH_RMUL);
+            reynolds = 4 * massFlowRate / (Math.PI * welveVia.ResultsLANBENOR.TDI * welveVia.ResultsLANBENOR.TH_RMUL);
             var prandtl = welveVia.ResultsLANBENOR.TH_CPL * welveVia.ResultsLANBENOR.TH_RMUL / welveVia.ResultsLANBENOR.TH_CTL;
             var viscosityCentipoise = welveVia.ResultsLANBENOR.TH_RMUL * 1000d;
             var conductivityKcal = welveVia.ResultsLANBENOR.TH_CTL * 0.859845d;

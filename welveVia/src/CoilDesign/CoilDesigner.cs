@@ -1723,13 +1723,13 @@ namespace CoilDesign
 				}
 				// The volumes are bore area × length, converting from the stored units through the
 				// 10 and 100 factors.
-				double LlunghezzainFlange = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * 3.141592653589793 / 4 * (ResultsLANBENOR.DM_FL + 3) / 100;
-				double LlunghezzainPassotubi = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * 3.141592653589793 / 4 * (ResultsLANBENOR.DM_PAS_TU + 3) / 100;
-				double LlunghezzainSpessorecurva = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * 3.141592653589793 / 4 * (thicknesESfin) / 100;
-				double LlunghezzainPassotubiCircolari = Math.Pow((ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2 * ResultsLANBENOR.SP_COLL1 / 100), 2) * 3.141592653589793 / 4 * offsetrettilineo;
-				double LlunghezzainPassoC = Math.Pow((ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2 * ResultsLANBENOR.SP_COLL1 / 100), 2) * 3.141592653589793 / 4 * diametroTubo; //diametro tubo interno = diametro esterno - 2 spessore;
-				double LlunghezzainPassotubiCircolariC = Math.Pow((ResultsLANBENOR.DM_DIA_C3 / 100.0 - 2 * ResultsLANBENOR.SP_COLL3 / 100), 2) * 3.141592653589793 / 4 * offsetrettilineo;
-				double LlunghezzainPassoCC = Math.Pow((ResultsLANBENOR.DM_DIA_C3 / 100.0 - 2 * ResultsLANBENOR.SP_COLL3 / 100), 2) * 3.141592653589793 / 4 * diametroTubo; //diametro tubo interno = diametro esterno - 2 spessore;
+				double LlunghezzainFlange = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * Math.PI / 4 * (ResultsLANBENOR.DM_FL + 3) / 100;
+				double LlunghezzainPassotubi = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * Math.PI / 4 * (ResultsLANBENOR.DM_PAS_TU + 3) / 100;
+				double LlunghezzainSpessorecurva = Math.Pow((ResultsLANBENOR.TDI) * 10.0, 2) * Math.PI / 4 * (thicknesESfin) / 100;
+				double LlunghezzainPassotubiCircolari = Math.Pow((ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2 * ResultsLANBENOR.SP_COLL1 / 100), 2) * Math.PI / 4 * offsetrettilineo;
+				double LlunghezzainPassoC = Math.Pow((ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2 * ResultsLANBENOR.SP_COLL1 / 100), 2) * Math.PI / 4 * diametroTubo; //diametro tubo interno = diametro esterno - 2 spessore;
+				double LlunghezzainPassotubiCircolariC = Math.Pow((ResultsLANBENOR.DM_DIA_C3 / 100.0 - 2 * ResultsLANBENOR.SP_COLL3 / 100), 2) * Math.PI / 4 * offsetrettilineo;
+				double LlunghezzainPassoCC = Math.Pow((ResultsLANBENOR.DM_DIA_C3 / 100.0 - 2 * ResultsLANBENOR.SP_COLL3 / 100), 2) * Math.PI / 4 * diametroTubo; //diametro tubo interno = diametro esterno - 2 spessore;
 
 				double lunghezzainSPtotale = (ResultsLANBENOR.NT * ResultsLANBENOR.NR - ResultsLANBENOR.NU_TU_SALT) / ResultsLANBENOR.NC;
 				double lunghezzainSP = (ResultsLANBENOR.NT * ResultsLANBENOR.NR - ResultsLANBENOR.NU_TU_SALT - ResultsLANBENOR.NV) / ResultsLANBENOR.NC;

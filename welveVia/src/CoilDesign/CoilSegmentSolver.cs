@@ -190,7 +190,7 @@ namespace CoilDesign
 				if (variables.NV == -999999 && variables.NumberP == -999999)
 				{
 					welveVia.ResultsLANBENOR.TH_MAS_F_FL = requiredPower / enthalpyDifference;
-					double tubeArea = variables.TUBO_SCAMBIO.TDI * variables.TUBO_SCAMBIO.TDI / 1E+06 * 3.1415926535897931 / 4;
+					double tubeArea = variables.TUBO_SCAMBIO.TDI * variables.TUBO_SCAMBIO.TDI / 1E+06 * Math.PI / 4;
 					double circuitMassFlow = freon.G_EV * tubeArea;
 					variables.NV = Convert.ToInt32(welveVia.ResultsLANBENOR.TH_MAS_F_FL / circuitMassFlow);
 					variables.NumberP = Convert.ToInt32(totalTubes / variables.NV);
