@@ -230,11 +230,11 @@ namespace CoilDesign
 				error = ValidationHelper.ValidateInputs(variables, StringTable.Get(1714));
 				if (error != "")
 					return false;
-				double ee3f61567c3c47ace8de9536258f2b11f = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2384)));
-				double ec0e1ab527d651724025fee6f75c5c3b0 = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2427)));
+				double fpdTolerancePercent1 = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2384)));
+				double fpdTolerancePercent2 = ValidationHelper.ParseDecimal(ValidationHelper.ReadConfigValue(ParameterCache.GetInstance().ConfigFilePath, StringTable.Get(2427)));
 				// The acceptable drop is the required drop raised by the larger of two configured
 				// percentages. For example, 25 with a 10% margin gives 27.5.
-				variables.TH_FPD_OK = variables.TH_FPD_RQ + variables.TH_FPD_RQ * (Math.Max(ee3f61567c3c47ace8de9536258f2b11f, ec0e1ab527d651724025fee6f75c5c3b0) / 100);
+				variables.TH_FPD_OK = variables.TH_FPD_RQ + variables.TH_FPD_RQ * (Math.Max(fpdTolerancePercent1, fpdTolerancePercent2) / 100);
 				if (variables.TH_TOT_PW_NOM != (-999999))
 				{
 					// The required capacity is the nominal capacity plus the oversize. The
