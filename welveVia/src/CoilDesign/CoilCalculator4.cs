@@ -755,15 +755,15 @@ namespace CoilDesign
 			try
 			{
 				double finLength;
-				if ((double)variables.DM_FL > 0)
+				if (variables.DM_FL > 0)
 				{
-					finLength = (double)variables.DM_FL;
+					finLength = variables.DM_FL;
 				}
 				else
 				{
 					// With no fin length given, a parameter allowance is taken off the total
 					// length only to pick the tube tables. The exact fin length is set at the end.
-					finLength = (double)variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
+					finLength = variables.DM_LG_TOT - ParameterCache.GetInstance().GetParameterValue(StringTable.Get(1076));
 				}
 				ArrayList arrayList = XML_T_LAV_TUBI.GetInstance().FindTubes(variables.COIL_USE, variables.GEOM, variables.OperationOption01, variables.OperationOption09, finLength);
 				if (arrayList.Count > 0)
@@ -1381,16 +1381,16 @@ namespace CoilDesign
 				}
 				// Each term is inner area π/4·d² times a length. Tube lengths add 3 to fin length
 				// and to tube pitch.
-				double num5 = Math.Pow((double)welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_FL + 3) / 100.0);
-				double num6 = Math.Pow((double)welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_PAS_TU + 3) / 100.0);
-				double num7 = Math.Pow((double)welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * (num4 / 100.0);
-				double num8 = Math.Pow((double)welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * (double)welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * num;
-				double num9 = Math.Pow((double)welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * (double)welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * fA;
+				double num5 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_FL + 3) / 100.0);
+				double num6 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_PAS_TU + 3) / 100.0);
+				double num7 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * (num4 / 100.0);
+				double num8 = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * num;
+				double num9 = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * fA;
 				// Straight tubes per circuit exclude the leftover tubes. Bends are those tubes
 				// less NV, and nipples are 2 per circuit.
-				double num10 = (double)(welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT) / (double)welveVia.ResultsLANBENOR.NC;
-				double num11 = (double)(welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT - welveVia.ResultsLANBENOR.NV) / (double)welveVia.ResultsLANBENOR.NC;
-				double num12 = (double)(2 * welveVia.ResultsLANBENOR.NV) / (double)welveVia.ResultsLANBENOR.NC;
+				double num10 = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT) / welveVia.ResultsLANBENOR.NC;
+				double num11 = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT - welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
+				double num12 = (double)(2 * welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
 				double num13 = 2.0;
 				double num14 = 2.0;
 				double num15 = num10 * num5;
@@ -1405,9 +1405,9 @@ namespace CoilDesign
 				double num24 = 0.0;
 				welveVia.ResultsLANBENOR.VOL_CO1 = num8 + num19;
 				welveVia.ResultsLANBENOR.VOL_CIRC1 = num15 + num16 + num17 + num18 + num19 + num20 + num21 + num22 + num23 + num24;
-				welveVia.ResultsLANBENOR.VOL_TOT = welveVia.ResultsLANBENOR.VOL_CIRC1 * (double)welveVia.ResultsLANBENOR.NC;
+				welveVia.ResultsLANBENOR.VOL_TOT = welveVia.ResultsLANBENOR.VOL_CIRC1 * welveVia.ResultsLANBENOR.NC;
 				welveVia.ResultsLANBENOR.CHARGE_COIL = welveVia.ResultsLANBENOR.VOL_TOT * welveVia.ResultsLANBENOR.TH_DL;
-				welveVia.ResultsLANBENOR.CHARGE_CIRC = welveVia.ResultsLANBENOR.CHARGE_COIL / (double)welveVia.ResultsLANBENOR.NC;
+				welveVia.ResultsLANBENOR.CHARGE_CIRC = welveVia.ResultsLANBENOR.CHARGE_COIL / welveVia.ResultsLANBENOR.NC;
 				bool flag = ComputeCatalogCategory(ref errorMessage);
 				return true;
 			}
@@ -1860,15 +1860,15 @@ namespace CoilDesign
 				// Inner flow areas use π/4·(OD - 2·wall)² with millimetres turned into metres.
 				// Velocity is the volume flow per second divided by the header area times the coil
 				// count, and by the nipple area times the circuits.
-				double num = 0.7853981633974483 * Math.Pow((double)variables.DM_DIA_C1 / 1000.0 - 2.0 * (double)variables.TUBO_COLLETTORE.SP_COLL / 1000.0, 2.0);
+				double num = 0.7853981633974483 * Math.Pow(variables.DM_DIA_C1 / 1000.0 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL / 1000.0, 2.0);
 				XML_T_TUBO_COLLETT nipTube = XML_T_TUBI_COLLETT.GetInstance().FindTubeByCollName(variables.GEOMETRIA.PN_TU_NIP);
-				double num2 = 0.7853981633974483 * Math.Pow((double)nipTube.CoilDiameter / 1000.0 - 2.0 * (double)nipTube.SP_COLL / 1000.0, 2.0);
+				double num2 = 0.7853981633974483 * Math.Pow(nipTube.CoilDiameter / 1000.0 - 2.0 * nipTube.SP_COLL / 1000.0, 2.0);
 				double num3 = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (num * (double)variables.CoilCount);
 				double num4 = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (num2 * (double)variables.NV);
-				welveVia.ResultsLANBENOR.DPH1 = 1.036 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * welveVia.ResultsLANBENOR.DM_FH / 1000.0 / (double)welveVia.ResultsLANBENOR.NC * Math.Pow((double)variables.DM_DIA_C1 - 2.0 * (double)variables.TUBO_COLLETTORE.SP_COLL, -1.25);
+				welveVia.ResultsLANBENOR.DPH1 = 1.036 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * welveVia.ResultsLANBENOR.DM_FH / 1000.0 / welveVia.ResultsLANBENOR.NC * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25);
 				welveVia.ResultsLANBENOR.DPH2 = 0.11474999999999999 * vlo / 1000.0 * Math.Pow(num4, 2.0);
 				welveVia.ResultsLANBENOR.DPH3 = 0.05610000000000000 * vlo / 1000.0 * Math.Pow(num3, 2.0);
-				welveVia.ResultsLANBENOR.DPH4 = 2.864 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * Math.Pow((double)variables.DM_DIA_C1 - 2.0 * (double)variables.TUBO_COLLETTORE.SP_COLL, -1.25) * 0.2;
+				welveVia.ResultsLANBENOR.DPH4 = 2.864 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25) * 0.2;
 				return (welveVia.ResultsLANBENOR.DPH1 + welveVia.ResultsLANBENOR.DPH2 + welveVia.ResultsLANBENOR.DPH3 + welveVia.ResultsLANBENOR.DPH4) * 9806 / 1000.0 * 2;
 			}
 			catch (Exception)

@@ -268,10 +268,10 @@ namespace CoilDesign
         // CALCOLO DELLA VELOCITA
 
         //VELOCITA' NEL COLLETTORE HG
-        ResultsLANBENOR.VEL_HG = ResultsLANBENOR.RMF1 / ResultsLANBENOR.TH_CD_HG / ((Math.Pow(((ResultsLANBENOR.CollectorTubeOne.CoilDiameter - ((double)2.0 * ResultsLANBENOR.CollectorTubeOne.SP_COLL)) / 1000.0), 2.0)) * Math.PI / 4);
+        ResultsLANBENOR.VEL_HG = ResultsLANBENOR.RMF1 / ResultsLANBENOR.TH_CD_HG / ((Math.Pow(((ResultsLANBENOR.CollectorTubeOne.CoilDiameter - (2.0 * ResultsLANBENOR.CollectorTubeOne.SP_COLL)) / 1000.0), 2.0)) * Math.PI / 4);
 
         // VELOCITA COLLETTORE LIQUIDO
-        ResultsLANBENOR.VEL_LQ = ResultsLANBENOR.RMF1 / ResultsLANBENOR.TH_CD_LQ / ((Math.Pow(((ResultsLANBENOR.DM_DIA_C3 - ((double)2.0 * ResultsLANBENOR.CollectorTubeTwo.SP_COLL)) / 1000.0), 2.0)) * Math.PI / 4);
+        ResultsLANBENOR.VEL_LQ = ResultsLANBENOR.RMF1 / ResultsLANBENOR.TH_CD_LQ / ((Math.Pow(((ResultsLANBENOR.DM_DIA_C3 - (2.0 * ResultsLANBENOR.CollectorTubeTwo.SP_COLL)) / 1000.0), 2.0)) * Math.PI / 4);
 
         double DA, DZ, MM, DV;
 

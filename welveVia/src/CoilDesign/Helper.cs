@@ -34,7 +34,7 @@ namespace CoilDesign {
                     break;
             }
 
-            return (double)a * significance;
+            return a * significance;
         }
     }
 
