@@ -154,8 +154,7 @@ namespace CoilDesign
             catch (Exception ex)
             {
                 errorMessage = ex.Message;
-                bool result = false;
-                return result;
+                return false;
             }
         }
 
@@ -302,8 +301,7 @@ namespace CoilDesign
             catch (Exception ex)
             {
                 errorMessage = ex.Message;
-                bool result = false;
-                return result;
+                return false;
             }
         }
     }
