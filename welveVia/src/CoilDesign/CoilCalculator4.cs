@@ -1332,7 +1332,7 @@ namespace CoilDesign
 			{
 				ParameterCache parameters = ParameterCache.GetInstance();
 				double fA;
-				double num;
+				double headerLength;
 				int num3;
 				ArrayList arrayList;
 				if (welveVia.ResultsLANBENOR.SURF == "")
@@ -1357,17 +1357,17 @@ namespace CoilDesign
 				}
 				parameters.GetParameterValue(StringTable.Get(2914));
 				fA = parameters.GetParameterValue(StringTable.Get(2905)) / 100;
-				double num4 = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.Get(1257), welveVia.ResultsLANBENOR.SURF);
-				num = 1;
+				double nipLength = welveVia.Geometries.GetInstance().GetNipLength(welveVia.ResultsLANBENOR.GEOM_ZENLETIX, StringTable.Get(1257), welveVia.ResultsLANBENOR.SURF);
+				headerLength = 1;
 				if (welveVia.ResultsLANBENOR.OP_64 == 1)
 				{
 					// With OP_64 set to 1, the header length counts tubes per circuit group
 					// instead of all tubes.
-					num = (welveVia.ResultsLANBENOR.NT / welveVia.ResultsLANBENOR.NC - 1) * welveVia.ResultsLANBENOR.DM_PAS_TU / 100;
+					headerLength = (welveVia.ResultsLANBENOR.NT / welveVia.ResultsLANBENOR.NC - 1) * welveVia.ResultsLANBENOR.DM_PAS_TU / 100;
 				}
 				else
 				{
-					num = (welveVia.ResultsLANBENOR.NT - 1) * welveVia.ResultsLANBENOR.DM_PAS_TU / 100;
+					headerLength = (welveVia.ResultsLANBENOR.NT - 1) * welveVia.ResultsLANBENOR.DM_PAS_TU / 100;
 				}
 				num3 = welveVia.XML_T_OPTIONS.GetInstance().FindOptionId(StringTable.Get(1233), StringTable.Get(1244));
 				arrayList = XML_T_TUBI_COLLETT.GetInstance().ListByOpSizeAndCoil(num3, welveVia.ResultsLANBENOR.OP_HDR_SZ_ID, StringTable.Get(1257));
@@ -1381,34 +1381,34 @@ namespace CoilDesign
 				}
 				// Each term is inner area π/4·d² times a length. Tube lengths add 3 to fin length
 				// and to tube pitch.
-				double num5 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_FL + 3) / 100.0);
-				double num6 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_PAS_TU + 3) / 100.0);
-				double num7 = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * (num4 / 100.0);
-				double num8 = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * num;
-				double num9 = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * fA;
+				double tubeVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_FL + 3) / 100.0);
+				double bendVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * ((welveVia.ResultsLANBENOR.DM_PAS_TU + 3) / 100.0);
+				double nipVolume = Math.Pow(welveVia.ResultsLANBENOR.TDI * 10.0, 2.0) * Math.PI / 4 * (nipLength / 100.0);
+				double headerVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * headerLength;
+				double headerTubeVolume = Math.Pow(welveVia.ResultsLANBENOR.DM_DIA_C1 / 100.0 - 2.0 * welveVia.ResultsLANBENOR.SP_COLL1 / 100.0, 2.0) * Math.PI / 4 * fA;
 				// Straight tubes per circuit exclude the leftover tubes. Bends are those tubes
 				// less NV, and nipples are 2 per circuit.
-				double num10 = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT) / welveVia.ResultsLANBENOR.NC;
-				double num11 = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT - welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
-				double num12 = (double)(2 * welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
-				double num13 = 2.0;
-				double num14 = 2.0;
-				double num15 = num10 * num5;
-				double num16 = num11 * num6;
-				double num17 = num12 * num7;
-				double num18 = num13 * num8;
-				double num19 = num14 * num9;
+				double tubesPerCircuit = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT) / welveVia.ResultsLANBENOR.NC;
+				double bendsPerCircuit = (welveVia.ResultsLANBENOR.NT * welveVia.ResultsLANBENOR.NR - welveVia.ResultsLANBENOR.NU_TU_SALT - welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
+				double nipsPerCircuit = (double)(2 * welveVia.ResultsLANBENOR.NV) / welveVia.ResultsLANBENOR.NC;
+				double headersPerCircuit = 2.0;
+				double headerTubesPerCircuit = 2.0;
+				double circuitTubesVolume = tubesPerCircuit * tubeVolume;
+				double circuitBendsVolume = bendsPerCircuit * bendVolume;
+				double circuitNipsVolume = nipsPerCircuit * nipVolume;
+				double circuitHeaderVolume = headersPerCircuit * headerVolume;
+				double circuitHeaderTubeVolume = headerTubesPerCircuit * headerTubeVolume;
 				double num20 = 0.0;
 				double num21 = 0.0;
 				double num22 = 0.0;
 				double num23 = 0.0;
 				double num24 = 0.0;
-				welveVia.ResultsLANBENOR.VOL_CO1 = num8 + num19;
-				welveVia.ResultsLANBENOR.VOL_CIRC1 = num15 + num16 + num17 + num18 + num19 + num20 + num21 + num22 + num23 + num24;
+				welveVia.ResultsLANBENOR.VOL_CO1 = headerVolume + circuitHeaderTubeVolume;
+				welveVia.ResultsLANBENOR.VOL_CIRC1 = circuitTubesVolume + circuitBendsVolume + circuitNipsVolume + circuitHeaderVolume + circuitHeaderTubeVolume + num20 + num21 + num22 + num23 + num24;
 				welveVia.ResultsLANBENOR.VOL_TOT = welveVia.ResultsLANBENOR.VOL_CIRC1 * welveVia.ResultsLANBENOR.NC;
 				welveVia.ResultsLANBENOR.CHARGE_COIL = welveVia.ResultsLANBENOR.VOL_TOT * welveVia.ResultsLANBENOR.TH_DL;
 				welveVia.ResultsLANBENOR.CHARGE_CIRC = welveVia.ResultsLANBENOR.CHARGE_COIL / welveVia.ResultsLANBENOR.NC;
-				bool flag = ComputeCatalogCategory(ref errorMessage);
+				ComputeCatalogCategory(ref errorMessage);
 				return true;
 			}
 			catch (Exception ex)
