@@ -11,18 +11,15 @@ namespace CoilDesign
 		/// </summary>
 		private static void CopyResultsToVariables(ref Variables variables)
 		{
-			bool flag = variables.TH_AIR_SPD == -999999.0;
-			if (flag)
+			if (variables.TH_AIR_SPD == -999999.0)
 			{
 				variables.TH_AIR_SPD = ResultsLANBENOR.TH_AIR_SPD;
 			}
-			bool flag2 = variables.TH_REF_SLM == -999999.0;
-			if (flag2)
+			if (variables.TH_REF_SLM == -999999.0)
 			{
 				variables.TH_REF_SLM = ResultsLANBENOR.TH_REF_SLM;
 			}
-			bool flag3 = variables.TH_REF_AP == -999999.0;
-			if (flag3)
+			if (variables.TH_REF_AP == -999999.0)
 			{
 				variables.TH_REF_AP = ResultsLANBENOR.TH_A_PB;
 			}
@@ -36,63 +33,52 @@ namespace CoilDesign
 			variables.TH_LAT_DB = ResultsLANBENOR.TH_LAT_DB;
 			variables.TH_LAU_REL = ResultsLANBENOR.TH_LAU_REL;
 			variables.TH_LAU_ABS = ResultsLANBENOR.TH_LAU_ABS;
-			bool flag4 = variables.TH_LAT_WB == -999999.0;
-			if (flag4)
+			if (variables.TH_LAT_WB == -999999.0)
 			{
 				variables.TH_LAT_WB = ResultsLANBENOR.TH_LAT_WB;
 			}
-			bool flag5 = variables.TH_VOL_A_FL == -999999.0;
-			if (flag5)
+			if (variables.TH_VOL_A_FL == -999999.0)
 			{
 				variables.TH_VOL_A_FL = ResultsLANBENOR.TH_VOL_A_FL;
 			}
-			bool flag6 = variables.TH_MAS_MA_FL == -999999.0;
-			if (flag6)
+			if (variables.TH_MAS_MA_FL == -999999.0)
 			{
 				variables.TH_MAS_MA_FL = ResultsLANBENOR.TH_MAS_MA_FL;
 			}
-			bool flag7 = variables.TH_EAT_WB == -999999.0;
-			if (flag7)
+			if (variables.TH_EAT_WB == -999999.0)
 			{
 				variables.TH_EAT_WB = ResultsLANBENOR.TH_EAT_WB;
 			}
-			bool flag8 = variables.TH_EAU_ABS == -999999.0;
-			if (flag8)
+			if (variables.TH_EAU_ABS == -999999.0)
 			{
 				variables.TH_EAU_ABS = ResultsLANBENOR.TH_EAU_ABS;
 			}
-			bool flag9 = variables.TH_EAU_REL == -999999.0;
-			if (flag9)
+			if (variables.TH_EAU_REL == -999999.0)
 			{
 				variables.TH_EAU_REL = ResultsLANBENOR.TH_EAU_REL;
 			}
-			bool flag10 = variables.DM_DIA_C1 == -999999.0;
-			if (flag10)
+			if (variables.DM_DIA_C1 == -999999.0)
 			{
 				variables.DM_DIA_C1 = ResultsLANBENOR.DM_DIA_C1;
 			}
 			// A collector designation counts as unset when it is null, empty or one of three
 			// localized placeholder strings, so a placeholder shown in the UI is replaced like a
 			// blank one.
-			bool flag11 = variables.DN_COLL1 == null || variables.DN_COLL1 == "" || variables.DN_COLL1 == StringTable.GetString(2334) || variables.DN_COLL1 == StringTable.GetString(2339) || variables.DN_COLL1 == StringTable.GetString(2315);
-			if (flag11)
+			if (variables.DN_COLL1 == null || variables.DN_COLL1 == "" || variables.DN_COLL1 == StringTable.GetString(2334) || variables.DN_COLL1 == StringTable.GetString(2339) || variables.DN_COLL1 == StringTable.GetString(2315))
 			{
 				variables.DN_COLL1 = ResultsLANBENOR.DN_COLL1;
 			}
-			bool flag12 = variables.DM_DIA_C3 == -999999.0;
-			if (flag12)
+			if (variables.DM_DIA_C3 == -999999.0)
 			{
 				variables.DM_DIA_C3 = ResultsLANBENOR.DM_DIA_C3;
 			}
-			bool flag13 = variables.DN_COLL3 == null || variables.DN_COLL3 == "" || variables.DN_COLL3 == StringTable.GetString(2334) || variables.DN_COLL3 == StringTable.GetString(2339) || variables.DN_COLL3 == StringTable.GetString(2315);
-			if (flag13)
+			if (variables.DN_COLL3 == null || variables.DN_COLL3 == "" || variables.DN_COLL3 == StringTable.GetString(2334) || variables.DN_COLL3 == StringTable.GetString(2339) || variables.DN_COLL3 == StringTable.GetString(2315))
 			{
 				variables.DN_COLL3 = ResultsLANBENOR.DN_COLL3;
 			}
 			// A count of zero or less from the calculation leaves the existing CoilCount in place;
 			// a fractional count is truncated by the int cast, so 2.9 gives 2.
-			bool flag14 = ResultsLANBENOR.NC > 0.0;
-			if (flag14)
+			if (ResultsLANBENOR.NC > 0.0)
 			{
 				variables.CoilCount = (int)ResultsLANBENOR.NC;
 			}
@@ -111,13 +97,11 @@ namespace CoilDesign
 			variables.CHARGEC = ResultsLANBENOR.CHARGEC;
 			variables.CHARGESUR = ResultsLANBENOR.CHARGESUR;
 			variables.CHARGECC = ResultsLANBENOR.CHARGECC;
-			bool flag15 = variables.ThStartSuctionHg == -999999.0;
-			if (flag15)
+			if (variables.ThStartSuctionHg == -999999.0)
 			{
 				variables.ThStartSuctionHg = ResultsLANBENOR.TH_ST_HG;
 			}
-			bool flag16 = variables.ThermalCpHg == -999999.0;
-			if (flag16)
+			if (variables.ThermalCpHg == -999999.0)
 			{
 				variables.ThermalCpHg = ResultsLANBENOR.TH_CP_HG;
 			}
@@ -151,8 +135,7 @@ namespace CoilDesign
 			variables.TH_ES_SG = ResultsLANBENOR.TH_ES_SG;
 			variables.ThermalCtSc = ResultsLANBENOR.TH_CT_SC;
 			// Here zero is treated as unset as well as -999999.0.
-			bool flag17 = variables.TH_OVERSURF == 0.0 || variables.TH_OVERSURF == -999999.0;
-			if (flag17)
+			if (variables.TH_OVERSURF == 0.0 || variables.TH_OVERSURF == -999999.0)
 			{
 				variables.TH_OVERSURF = ResultsLANBENOR.TH_OVERSURF;
 			}
@@ -165,8 +148,7 @@ namespace CoilDesign
 			// The pass count is derived only when unset: turns times rows, less NU_TU_SALT,
 			// divided by NV. For example, 8 turns, 4 rows, 2 and NV of 6 gives 5. It uses the
 			// design's own geometry rather than calculation results.
-			bool flag18 = variables.NumberP == -999999.0;
-			if (flag18)
+			if (variables.NumberP == -999999.0)
 			{
 				variables.NumberP = (variables.TurnsNt * variables.NumberR - variables.NU_TU_SALT) / variables.NV;
 			}
