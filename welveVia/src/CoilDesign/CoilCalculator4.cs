@@ -1860,15 +1860,15 @@ namespace CoilDesign
 				// Inner flow areas use π/4·(OD - 2·wall)² with millimetres turned into metres.
 				// Velocity is the volume flow per second divided by the header area times the coil
 				// count, and by the nipple area times the circuits.
-				double num = 0.7853981633974483 * Math.Pow(variables.DM_DIA_C1 / 1000.0 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL / 1000.0, 2.0);
+				double headerArea = 0.7853981633974483 * Math.Pow(variables.DM_DIA_C1 / 1000.0 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL / 1000.0, 2.0);
 				XML_T_TUBO_COLLETT nipTube = XML_T_TUBI_COLLETT.GetInstance().FindTubeByCollName(variables.GEOMETRIA.PN_TU_NIP);
-				double num2 = 0.7853981633974483 * Math.Pow(nipTube.CoilDiameter / 1000.0 - 2.0 * nipTube.SP_COLL / 1000.0, 2.0);
-				double num3 = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (num * (double)variables.CoilCount);
-				double num4 = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (num2 * (double)variables.NV);
-				welveVia.ResultsLANBENOR.DPH1 = 1.036 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * welveVia.ResultsLANBENOR.DM_FH / 1000.0 / welveVia.ResultsLANBENOR.NC * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25);
-				welveVia.ResultsLANBENOR.DPH2 = 0.11474999999999999 * vlo / 1000.0 * Math.Pow(num4, 2.0);
-				welveVia.ResultsLANBENOR.DPH3 = 0.05610000000000000 * vlo / 1000.0 * Math.Pow(num3, 2.0);
-				welveVia.ResultsLANBENOR.DPH4 = 2.864 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(num3, 1.75) * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25) * 0.2;
+				double nipArea = 0.7853981633974483 * Math.Pow(nipTube.CoilDiameter / 1000.0 - 2.0 * nipTube.SP_COLL / 1000.0, 2.0);
+				double headerVelocity = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (headerArea * (double)variables.CoilCount);
+				double nipVelocity = welveVia.ResultsLANBENOR.TH_VOL_F_FL / 3600.0 / (nipArea * (double)variables.NV);
+				welveVia.ResultsLANBENOR.DPH1 = 1.036 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(headerVelocity, 1.75) * welveVia.ResultsLANBENOR.DM_FH / 1000.0 / welveVia.ResultsLANBENOR.NC * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25);
+				welveVia.ResultsLANBENOR.DPH2 = 0.11474999999999999 * vlo / 1000.0 * Math.Pow(nipVelocity, 2.0);
+				welveVia.ResultsLANBENOR.DPH3 = 0.05610000000000000 * vlo / 1000.0 * Math.Pow(headerVelocity, 2.0);
+				welveVia.ResultsLANBENOR.DPH4 = 2.864 * Math.Pow(wpo * 1000.0, 0.25) * Math.Pow(headerVelocity, 1.75) * Math.Pow(variables.DM_DIA_C1 - 2.0 * variables.TUBO_COLLETTORE.SP_COLL, -1.25) * 0.2;
 				return (welveVia.ResultsLANBENOR.DPH1 + welveVia.ResultsLANBENOR.DPH2 + welveVia.ResultsLANBENOR.DPH3 + welveVia.ResultsLANBENOR.DPH4) * 9806 / 1000.0 * 2;
 			}
 			catch (Exception)
