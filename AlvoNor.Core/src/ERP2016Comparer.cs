@@ -28,8 +28,8 @@ namespace AlvoNor.Core
             if (xSpec == null || ySpec == null)
                 return 0;
 
-            Boolean xIsSatisfying = AlvoNor.Products.Helper.ERPSatisfyingTypes.Contains(((Object)xSpec).GetType());
-            Boolean ySatisfying = AlvoNor.Products.Helper.ERPSatisfyingTypes.Contains(((Object)ySpec).GetType());
+            Boolean xIsSatisfying = AlvoNor.Products.Helper.ERPSatisfyingTypes.Contains(xSpec.GetType());
+            Boolean ySatisfying = AlvoNor.Products.Helper.ERPSatisfyingTypes.Contains(ySpec.GetType());
             // Arguments are swapped so true sorts before false, e.g. satisfying x against
             // non-satisfying y gives -1.
             return ySatisfying.CompareTo(xIsSatisfying);

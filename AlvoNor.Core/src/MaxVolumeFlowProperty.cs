@@ -68,7 +68,7 @@ namespace AlvoNor.Core
                         {
                             // The containment is expected to be an interval. ToValue is its upper
                             // end.
-                            value = (((LorsaRa.Common.Containments.ContainmentWithContainment<Flow, double>)ffValue).Containment as LorsaRa.Common.Containments.IInterval<double>).ToValue;
+                            value = (ffValue.Containment as LorsaRa.Common.Containments.IInterval<double>).ToValue;
                             return true;
                         }
                     }

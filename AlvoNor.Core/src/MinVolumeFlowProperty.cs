@@ -83,7 +83,7 @@ namespace AlvoNor.Core
                         {
                             // FromValue is the lower end of the interval on the first air-flow
                             // port.
-                            return (((LorsaRa.Common.Containments.ContainmentWithContainment<Flow, double>)ffValue).Containment as LorsaRa.Common.Containments.IInterval<double>).FromValue;
+                            return (ffValue.Containment as LorsaRa.Common.Containments.IInterval<double>).FromValue;
                         }
                     }
                 }

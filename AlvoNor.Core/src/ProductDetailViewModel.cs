@@ -299,7 +299,7 @@ namespace AlvoNor.Core
 			// Lowers negative minima toward zero to a multiple of 5, and leaves 10 K of headroom
 			// above the maximum.
 			minGradient -= minGradient % 5.0;
-			Interval<double> yRange = new Interval<double>((double)((int)minGradient), true, (int)maxGradient + 10, true, false);
+			Interval<double> yRange = new Interval<double>((int)minGradient, true, (int)maxGradient + 10, true, false);
 			graphCharacteristic.XAxis.Range = xRange;
 			graphCharacteristic.XAxis.Function = new LinearSplineInterpolation(new Vector2[]
 			{

@@ -35,7 +35,7 @@ public class SceneViewMode<V> : LorsaRa.Modelling.Scene.SceneViewMode<V> where V
     /// <summary>
     /// Pure green in sRGB, shared by every selected surface wire and curve.
     /// </summary>
-    ColorBrush _greeBrush = new(new ColorSRGB((byte)0, (byte)200, (byte)0));
+    ColorBrush _greeBrush = new(new ColorSRGB(0, 200, 0));
     
     public override IMaterial<V> SelectingMaterial(ISceneNodeView<V> sceneNodeView, IMaterial<V> material)
     {

@@ -70,7 +70,7 @@ namespace AlvoNor.Core
                     // back through the main viewer's viewport-to-world transform, so the overlay
                     // extent is expressed in the main scene's world units before it is merged.
                     var b = BoundingBox.FromPoints(box2D.Corners.Select(p => rw.SceneViewer.ViewportToWorld.TransformPoint(p)).ToArray());
-                    ((IBoundingRegion<Vector2>)box).Include(b);
+                    box.Include(b);
                 }
 
                 return box;
@@ -182,7 +182,7 @@ namespace AlvoNor.Core
                     {
                         if (node.IsEnabled && node.IsVisibleInStructure() && node is IGeometryNode<Vector2>)
                         {
-                            Product product = (node as ISceneNode<Vector2>).Tag as Product;
+                            Product product = node.Tag as Product;
 
                             if (product == null)  {
                                 // Geometry nodes without their own Product tag take the product of

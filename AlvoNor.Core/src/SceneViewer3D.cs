@@ -93,7 +93,7 @@ namespace AlvoNor.Core
                 // The trackball is limited to free rotation.
                 tb.AllowedModes.Clear();
                 tb.AllowedModes.Add(LorsaRa.Modelling.Scene.TrackballModes.Free);
-                (tb as LorsaRa.Modelling.Scene.ObserverBase<LorsaRa.Math.LinearAlgebra.Vector3>).Subscribe(this);
+                tb.Subscribe(this);
                 // Called while the render window may not exist yet; the method then returns
                 // without doing anything.
                 this.UpdateTrackballCenter();

@@ -46,9 +46,7 @@ public class SpecificationTypeComparer : IComparer<Product>
             return c;
         }
 
-        // The cast picks the common ISpecification Name, since the product interface shares the
-        // name ISpecification.
-        c = ((LorsaRa.Products.Specifications.ISpecification)xs).Name.CompareTo(((LorsaRa.Products.Specifications.ISpecification)ys).Name);
+        c = xs.Name.CompareTo(ys.Name);
 
         if(c != 0)
         {

@@ -2229,7 +2229,7 @@ namespace AlvoNor.Core.Project
         }
         else
         {
-          ((DynamicProperties)flow).ClearValue(LorsaRa.Physics.Flows.Helper.RequestedOutputTemperatureProperty);
+          flow.ClearValue(LorsaRa.Physics.Flows.Helper.RequestedOutputTemperatureProperty);
         }
       }
       else
@@ -2419,7 +2419,7 @@ namespace AlvoNor.Core.Project
     {
       // The domain is sampled in 20 equal steps, so a domain of 0 to 1 m³/s gives a step of 0.05.
       // A zero-length domain gives a zero step, and the sampling loops would then never advance.
-      return domain.Length() / (double)20;
+      return domain.Length() / 20;
     }
 
     static private double SumPressureGradient(IList<Tuple<ICharacteristic, double, double>> pressureCharacteristics, double volumeFlow)

@@ -40,7 +40,7 @@ namespace AlvoNor.Core.Project
         /// </summary>
         public static Product GetFlange(LorsaRa.Products.HVAC.Units.Universal.Specification unitSpecification, Product component, IConnectionPort port)
         {
-            var connectionDatas = ((UniversalCompoundSpecification)unitSpecification).Data.ProductConnectionData(port);
+            var connectionDatas = unitSpecification.Data.ProductConnectionData(port);
             if (connectionDatas != null)
             {
                 foreach (UniversalCompoundSpecificationData.ConnectionData connData in connectionDatas)
@@ -55,7 +55,7 @@ namespace AlvoNor.Core.Project
 
                     // The second level is checked before moving to the next direct connection, so
                     // a flange one step away can win over one directly on a later connection.
-                    var connectionDatas2 = ((UniversalCompoundSpecification)unitSpecification).Data.ProductConnectionData(connData.OtherPort(port));
+                    var connectionDatas2 = unitSpecification.Data.ProductConnectionData(connData.OtherPort(port));
                     if (connectionDatas2 != null)
                     {
                         foreach (UniversalCompoundSpecificationData.ConnectionData connData2 in connectionDatas2)

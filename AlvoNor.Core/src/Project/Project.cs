@@ -122,7 +122,7 @@ namespace AlvoNor.Core.Project
             Metadata.IsReadOnlyValue[LocationProperty.Metadata] = true;
             Metadata.IsReadOnly[LocationProperty.Metadata] = false;
             Metadata.Name[LocationProperty.Metadata] = Properties.Resources.AreaWeatherData;
-            ((IMetadataKey<string, object>)Metadata.Group)[LocationProperty.Metadata] = Properties.Resources.Project_EnvironmentProperties;
+            Metadata.Group[LocationProperty.Metadata] = Properties.Resources.Project_EnvironmentProperties;
         }
 
         /// <summary>

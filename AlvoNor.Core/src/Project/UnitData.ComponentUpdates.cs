@@ -602,7 +602,7 @@ namespace AlvoNor.Core.Project
 
         bool ReplaceInvalidComponents()
         {
-            var _connectionsData = (Specification as LorsaRa.Products.Specifications.UniversalCompoundSpecification).Data.ProductConnectionsData;
+            var _connectionsData = Specification.Data.ProductConnectionsData;
             // Nothing is checked when there are no connections, or when there is only one and it
             // is a singleton.
             if (_connectionsData.Count == 0 || (_connectionsData.Count == 1 && _connectionsData[0].IsSingleton))

@@ -77,7 +77,7 @@ namespace AlvoNor.Core.Project
 			// results computed here.
 			CancelFlowDistribution();
 
-			List<ConnectionPath> paths = LorsaRa.Common.Connections.Helper.FindConnectionPaths(((SpecificationWithPorts)Specification).Ports);
+			List<ConnectionPath> paths = LorsaRa.Common.Connections.Helper.FindConnectionPaths(Specification.Ports);
 			Type ownerType = typeof(DynamicProperties);
 			Dictionary<IConnection, PropertyValue[]> connectionValues = new Dictionary<IConnection, PropertyValue[]>();
 

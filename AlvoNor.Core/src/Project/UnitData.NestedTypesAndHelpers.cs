@@ -353,7 +353,7 @@ namespace AlvoNor.Core.Project
 				if (!string.IsNullOrEmpty(component.PriceListKey()))
 				{
 					// Sum
-					var comp = (IItemQuantityWritable<Product, double>)sumList.FirstOrDefault(i => ((Product)i.Item).Id == component.Id);
+					var comp = (IItemQuantityWritable<Product, double>)sumList.FirstOrDefault(i => i.Item.Id == component.Id);
 
 					// Components are matched by Id. The first occurrence takes its quantity from
 					// the content entry; each later occurrence adds its entry's quantity.

@@ -178,7 +178,7 @@ namespace AlvoNor.Core.Project
 
         public bool HasRoof => ((HVACUnit?.Specification as UnitRecuperatorSpecification)?.Roof) != null;
 
-        public string RoofType => (((HVACUnit?.Specification as UnitRecuperatorSpecification)?.Roof) as Product)?.Type.CurrentOrDefault();
+        public string RoofType => ((HVACUnit?.Specification as UnitRecuperatorSpecification)?.Roof)?.Type.CurrentOrDefault();
 
         public string[] UserRequests
         {
@@ -278,7 +278,7 @@ namespace AlvoNor.Core.Project
                                     {
                                         var property = new FlangeConnectorProperty(index++, this, product, port);
                                         Metadata.Name[property.Metadata] = Helper.GetComponentPortName(product, all, port);
-                                        ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = Core.Properties.Resources.FlangeConnectors_Group;
+                                        Metadata.Group[property.Metadata] = Core.Properties.Resources.FlangeConnectors_Group;
                                         Metadata.IsReadOnly[property.Metadata] = false;
                                         // The property itself can be edited while its value stays
                                         // read-only, so the value is changed only through the
@@ -322,7 +322,7 @@ namespace AlvoNor.Core.Project
                         {
                             var property = new WaterMixingValveProperty(Specification, product);
                             Metadata.Name[property.Metadata] = AlvoNor.Products.Properties.Resources.WaterMixingValve;
-                            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+                            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 
                             // Only coils placed directly in the universal unit can be set; nested
                             // coils show a fully read-only entry. A coil with no container would

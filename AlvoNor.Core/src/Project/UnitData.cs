@@ -91,12 +91,12 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 		Metadata.IsReadOnly[HumidityDataProperty.Metadata] = true;
 		Metadata.Name.SetValue(InputPower230VProperty.Metadata, LorsaRa.Common.Collections.Helper.MultiCultureFormat("{0} (230V)", new ResourceValue<string>(nameof(Resources.NominalOutputPower))));
 		Metadata.Quality[InputPower230VProperty.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Watt;
-		Metadata.DisplayQuality[InputPower230VProperty.Metadata] = (IQuality)LorsaRa.Common.Qualities.SI.Derived.Watt.Multiply(Kilo);
+		Metadata.DisplayQuality[InputPower230VProperty.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Watt.Multiply(Kilo);
 		Metadata.IsReadOnly[InputPower230VProperty.Metadata] = true;
 		Metadata.NumberFormat[InputPower230VProperty.Metadata] = "F1";
 		Metadata.Name.SetValue(InputPower400VProperty.Metadata, LorsaRa.Common.Collections.Helper.MultiCultureFormat("{0} (400V)", new ResourceValue<string>(nameof(Resources.NominalOutputPower))));
 		Metadata.Quality[InputPower400VProperty.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Watt;
-		Metadata.DisplayQuality[InputPower400VProperty.Metadata] = (IQuality)LorsaRa.Common.Qualities.SI.Derived.Watt.Multiply(Kilo);
+		Metadata.DisplayQuality[InputPower400VProperty.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Watt.Multiply(Kilo);
 		Metadata.IsReadOnly[InputPower400VProperty.Metadata] = true;
 		Metadata.NumberFormat[InputPower400VProperty.Metadata] = "F1";
 		Metadata.Name.SetValue(Current230VProperty.Metadata, LorsaRa.Common.Collections.Helper.MultiCultureFormat("{0} (230V)", new ResourceValue<string>(nameof(Resources.RatedCurrent))));
@@ -161,7 +161,7 @@ public partial class UnitData : NotifyPropertyChange, ISerializable, ICustomType
 		}
 		Contexts = contexts;
 		_currentContext = currentContext;
-		((ContextualSpecification)specification).Contexts = Contexts;
+		specification.Contexts = Contexts;
 		BranchesData = new Dictionary<string, BranchData[]>();
 		// The camera is placed on the diagonal (1, -1, 1) looking at the origin with Y up, giving
 		// a default isometric-like view.

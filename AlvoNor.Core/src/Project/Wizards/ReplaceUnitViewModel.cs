@@ -233,7 +233,7 @@ namespace AlvoNor.Core.Project.Wizards {
             // The condition and comparer are assigned before AutoLoadItems is switched on, so the
             // first load already runs with the full filter and sort order. The property change
             // handler is attached last and only reacts to load completion.
-            _dataSourceFilter.DataSource = DataSource.Instance as LorsaRa.Common.IDataSource;
+            _dataSourceFilter.DataSource = DataSource.Instance;
             _dataSourceFilter.Condition = CreateCondition();
             _dataSourceFilter.Comparer = new ProductMaxFlowComparer();
             _dataSourceFilter.AutoLoadItems = true;

@@ -310,7 +310,7 @@ namespace AlvoNor.Core.Report.ProductData
 		public static string GetPortDescription(IConnectionPort port, bool withName, bool withUnit)
 		{
 			var description = withName ? (port as INameDescription).Name + " " : string.Empty;
-			var region = ((IHaveDynamicProperties)port).DP["Region"] as IRegion;
+			var region = port.DP["Region"] as IRegion;
 			if (region is Rectangle)
 			{
 				var rectangle = region as Rectangle;

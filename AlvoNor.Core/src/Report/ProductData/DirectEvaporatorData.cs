@@ -200,7 +200,7 @@ namespace AlvoNor.Core.Report.ProductData
 				"LiquidTemperature",
 				new LorsaRa.Common.Collections.ResourceValue<string>("LiquidTemperature"));
 
-			((LorsaRa.Common.IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[localProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
+			LorsaRa.Common.Metadata.Group[localProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
 			// The value is held in kelvin and shown with no decimals.
 			LorsaRa.Common.Metadata.Quality[localProperty.Metadata] = LorsaRa.Common.Qualities.SI.Base.Kelvin;
 			LorsaRa.Common.Metadata.NumberFormat[localProperty.Metadata] = "F0";
@@ -231,7 +231,7 @@ namespace AlvoNor.Core.Report.ProductData
 				valuesProperty,
 				LorsaRa.Common.PropertyDefinitions.Helper.CloneWithForcedMetadata(
 					LorsaRa.Products.Helper.ImmediateInputPowerProperty.ForContext(Context).Property));
-			((LorsaRa.Common.IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[localProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
+			LorsaRa.Common.Metadata.Group[localProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
 			// The input power is shown under the name "TotalPower", in kilowatts with one decimal,
 			// and it is read-only.
 			LorsaRa.Common.Metadata.Name.SetValue(localProperty.Metadata, new LorsaRa.Common.Collections.ResourceValue<string>("TotalPower"));

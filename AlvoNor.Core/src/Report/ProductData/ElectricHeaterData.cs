@@ -40,8 +40,8 @@ namespace AlvoNor.Core.Report.ProductData
             // Same rule for the outlet: exactly one air outlet is used, otherwise null.
             var outlet = outlets.IsNullOrEmpty() || outlets.Count() > 1 ? null : outlets.FirstOrDefault();
             SetPorts(inlet, outlet);
-            ((INotifyPropertyChanged)InletInputPort).PropertyChanged += OnPortPortPropertyChanged;
-            ((INotifyPropertyChanged)InletOutputPort).PropertyChanged += OnPortPortPropertyChanged;
+            InletInputPort.PropertyChanged += OnPortPortPropertyChanged;
+            InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace AlvoNor.Core.Report.ProductData
             var outlets = ports.Where(p => !Value.IsInput(p) && p.IsAirFlowPort());
             var outlet = outlets.IsNullOrEmpty() || outlets.Count() > 1 ? null : outlets.FirstOrDefault();
             SetPorts(inlet, outlet);
-            ((INotifyPropertyChanged)InletInputPort).PropertyChanged += OnPortPortPropertyChanged;
+            InletInputPort.PropertyChanged += OnPortPortPropertyChanged;
         }
 
         /// <summary>

@@ -395,14 +395,14 @@ namespace AlvoNor.Core.Report.ProductData
 				// The group metadata is set through the general key interface so the resource
 				// value can be stored as an object.
 				property = new CondensationProperty(InletInputPort, InletOutputPort, firstContext);
-				((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Inlet"), null, null);
+				Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Inlet"), null, null);
 				if (isRotational)
 				{
 					Metadata.Name.SetValue(property.Metadata, new ResourceValue<string>("HumidityTransfer"), null, null);
 				}
 				contextualProperties.Add(property);
 				property = new CondensationProperty(ExhaustInputPort, ExhaustOutputPort, secondContext);
-				((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Outlet"), null, null);
+				Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Outlet"), null, null);
 				if (isRotational)
 				{
 					Metadata.Name.SetValue(property.Metadata, new ResourceValue<string>("HumidityTransfer"), null, null);

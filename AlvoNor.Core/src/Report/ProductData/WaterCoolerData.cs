@@ -33,7 +33,7 @@ public class WaterCoolerData : BaseItem
         // The temperature pair can be edited as a whole, but its value object is treated as
         // read-only.
         WaterTemperatureDataProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterCoolerData>(nameof(WaterTemperatureData), true, false, new ResourceValue<string>("WaterTemperatureDrop"));
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[WaterTemperatureDataProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
+        LorsaRa.Common.Metadata.Group[WaterTemperatureDataProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Technical;
         LorsaRa.Common.Metadata.IsReadOnly[WaterTemperatureDataProperty.Metadata] = false;
         LorsaRa.Common.Metadata.IsReadOnlyValue[WaterTemperatureDataProperty.Metadata] = true;
         LorsaRa.Common.Metadata.IsReadOnlyValueAccess[WaterTemperatureDataProperty.Metadata] = false;
@@ -187,7 +187,7 @@ public class WaterCoolerData : BaseItem
 
         property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterCoolerData>(nameof(WaterVolumeFlow), true);
         LorsaRa.Common.Metadata.Name[property.Metadata] = AlvoNor.Core.Properties.Resources.WaterVolumeFlow;
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
+        LorsaRa.Common.Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
         LorsaRa.Common.Metadata.Quality[property.Metadata] = SI.Derived.CubicMeterPerSecond;
         LorsaRa.Common.Metadata.IsReadOnly[property.Metadata] = true;
         LorsaRa.Common.Metadata.NumberFormat[property.Metadata] = "F2";
@@ -195,7 +195,7 @@ public class WaterCoolerData : BaseItem
 
         property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterCoolerData>(nameof(WaterPressureGradient), true);
         LorsaRa.Common.Metadata.Name[property.Metadata] = AlvoNor.Core.Properties.Resources.WaterPressureGradient;
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
+        LorsaRa.Common.Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
         LorsaRa.Common.Metadata.Quality[property.Metadata] = SI.Derived.Pascal;
         LorsaRa.Common.Metadata.DisplayQuality[property.Metadata] = SI.Derived.Pascal.Multiply(SI.Prefixes.Kilo);
         LorsaRa.Common.Metadata.NumberFormat[property.Metadata] = "F2";
@@ -218,7 +218,7 @@ public class WaterCoolerData : BaseItem
         properties.Add(property);
 
         property = valueProperty.SubProperty(AlvoNor.Products.Helper.FluidTypeProperty.Property);
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
+        LorsaRa.Common.Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
         properties.Add(property);
 
         property = valueProperty.SubProperty(AlvoNor.Products.Helper.GlycolConcentrationProperty.Property);

@@ -120,7 +120,7 @@ namespace AlvoNor.Core.Report.ProductData
 		{
 			IProperty property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("WaterTemperatureData", true, false, new ResourceValue<string>("WaterTemperatureDrop"), null);
 			WaterTemperatureDataProperty = property;
-			((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
+			Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
 			Metadata.IsReadOnly[property.Metadata] = false;
 			Metadata.IsReadOnlyValue[property.Metadata] = true;
 			Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -144,15 +144,15 @@ namespace AlvoNor.Core.Report.ProductData
 			_outputWaterPort = ((!enumerable.IsNullOrEmpty() && enumerable.Count() <= 1) ? enumerable.FirstOrDefault() : null);
 			if (InletOutputPort != null)
 			{
-				((INotifyPropertyChanged)InletOutputPort).PropertyChanged += OnPortPortPropertyChanged;
+				InletOutputPort.PropertyChanged += OnPortPortPropertyChanged;
 			}
 			if (_inputWaterPort != null)
 			{
-				((INotifyPropertyChanged)_inputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
+				_inputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
 			}
 			if (_outputWaterPort != null)
 			{
-				((INotifyPropertyChanged)_outputWaterPort).PropertyChanged += OnPortPortPropertyChanged;
+				_outputWaterPort.PropertyChanged += OnPortPortPropertyChanged;
 			}
 			((INotifyPropertyChanged)base.Value).PropertyChanged += OnProductPropertyChanged;
 			// Runs after the ports are set, because reading the temperature and setting the fluid
@@ -296,16 +296,16 @@ namespace AlvoNor.Core.Report.ProductData
 			properties.Add(InletInputRelativeHumidityProperties[base.Context]);
 			properties.Add(InletOutputRelativeHumidityProperties[base.Context]);
 			properties.Add(CreateAirStaticPressureDrop<WaterHeaterData>("AirStaticPressureDrop", null));
-			property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("WaterVolumeFlow", true, false, (MetadataCollection)null);
+			property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("WaterVolumeFlow", true, false, null);
 			Metadata.Name[property.Metadata] = Resources.WaterVolumeFlow;
-			((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
+			Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
 			Metadata.Quality[property.Metadata] = LorsaRa.Common.Qualities.SI.Derived.CubicMeterPerSecond;
 			Metadata.IsReadOnly[property.Metadata] = true;
 			Metadata.NumberFormat[property.Metadata] = "F2";
 			properties.Add(property);
-			property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("WaterPressureGradient", true, false, (MetadataCollection)null);
+			property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("WaterPressureGradient", true, false, null);
 			Metadata.Name[property.Metadata] = Resources.WaterPressureGradient;
-			((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
+			Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
 			Metadata.Quality[property.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Pascal;
 			// Stored in pascals but displayed in kilopascals; 2500 Pa shows as 2.50.
 			Metadata.DisplayQuality[property.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Pascal.Multiply(LorsaRa.Common.Qualities.SI.Prefixes.Kilo);
@@ -313,14 +313,14 @@ namespace AlvoNor.Core.Report.ProductData
 			Metadata.IsReadOnly[property.Metadata] = true;
 			properties.Add(property);
 			property = parentProperty.SubProperty(LorsaRa.Products.Helper.ImmediateInputPowerProperty.ForContext(Context).Property.CloneWithForcedMetadata());
-			((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
+			Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Computation"), null, null);
 			Metadata.NumberFormat[property.Metadata] = "F1";
 			Metadata.IsReadOnly[property.Metadata] = true;
 			Metadata.DisplayQuality[property.Metadata] = LorsaRa.Common.Qualities.SI.Derived.Watt.Multiply(LorsaRa.Common.Qualities.SI.Prefixes.Kilo);
 			properties.Add(property);
 			properties.Add(HumidityDataProperty);
 			property = parentProperty.SubProperty(AlvoNor.Products.Helper.FluidTypeProperty.Property);
-			((IMetadataKey<string, object>)Metadata.Group).SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
+			Metadata.Group.SetValue(property.Metadata, new ResourceValue<string>("Group_Technical"), null, null);
 			properties.Add(property);
 			property = parentProperty.SubProperty(AlvoNor.Products.Helper.GlycolConcentrationProperty.Property);
 			properties.Add(property);
@@ -338,7 +338,7 @@ namespace AlvoNor.Core.Report.ProductData
 			// The glycol row appears in the report only when the concentration is above zero.
 			if (Value.Value(AlvoNor.Products.Helper.GlycolConcentrationProperty) > 0.0)
 			{
-				ReportProperties.Add(LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("Value", true, false, (MetadataCollection)null).SubProperty(AlvoNor.Products.Helper.GlycolConcentrationProperty.Property));
+				ReportProperties.Add(LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<WaterHeaterData>("Value", true, false, null).SubProperty(AlvoNor.Products.Helper.GlycolConcentrationProperty.Property));
 			}
 		}
 

@@ -244,7 +244,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			using (base.SuppressChangeNotifications())
 			{
 				Condition = conditionGroup;
-				using (((NotifyPropertyChange)Condition).SuppressChangeNotifications())
+				using (Condition.SuppressChangeNotifications())
 				{
 					// PageOneData was already subscribed at line 205. That handler is removed here,
 					// because the setter sees a null field and adds its own.
@@ -775,9 +775,9 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			IDisposable disposable = null;
 			// Notifications are suppressed only when they are not already suppressed, so the
 			// constructor's outer suppression scope is not ended early by disposing here.
-			if (!((NotifyPropertyChange)Condition).SuppressingChangeNotifications)
+			if (!Condition.SuppressingChangeNotifications)
 			{
-				disposable = ((NotifyPropertyChange)Condition).SuppressChangeNotifications();
+				disposable = Condition.SuppressChangeNotifications();
 			}
 			((ICollection<ICondition<Product>>)Condition.Children).Clear();
 			switch (PageOneData.UnitCategory)
@@ -946,22 +946,22 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 		private MultiFlowData CreateFlowData()
 		{
 			MaterialInterval materialInterval = new MaterialInterval();
-			((ChildrenWritable<IContainment<DynamicProperties>>)materialInterval).Children.Add(LorsaRa.Physics.Materials.Intervals.Helper.ToMaterialContainment<double>(LorsaRa.Physics.Flows.Helper.TemperatureProperty, new DoubleToleranceContainment(5.0, double.MaxValue)));
-			((ChildrenWritable<IContainment<DynamicProperties>>)materialInterval).Children.Add(LorsaRa.Physics.Materials.Intervals.Helper.ToMaterialContainment<double>(LorsaRa.Physics.Flows.Helper.StaticPressureProperty, new DoubleToleranceContainment(5.0, double.MaxValue)));
-			FlowInterval flowInterval = new FlowInterval((IMaterialInterval)materialInterval);
-			((ChildrenWritable<IContainment<Flow>>)flowInterval).Children.Add(LorsaRa.Physics.Flows.Intervals.Helper.ToFlowContainment<double>(LorsaRa.Physics.Flows.Helper.VolumeFlowProperty, new DoubleToleranceContainment(0.01, double.MaxValue)));
+			materialInterval.Children.Add(LorsaRa.Physics.Materials.Intervals.Helper.ToMaterialContainment<double>(LorsaRa.Physics.Flows.Helper.TemperatureProperty, new DoubleToleranceContainment(5.0, double.MaxValue)));
+			materialInterval.Children.Add(LorsaRa.Physics.Materials.Intervals.Helper.ToMaterialContainment<double>(LorsaRa.Physics.Flows.Helper.StaticPressureProperty, new DoubleToleranceContainment(5.0, double.MaxValue)));
+			FlowInterval flowInterval = new FlowInterval(materialInterval);
+			flowInterval.Children.Add(LorsaRa.Physics.Flows.Intervals.Helper.ToFlowContainment<double>(LorsaRa.Physics.Flows.Helper.VolumeFlowProperty, new DoubleToleranceContainment(0.01, double.MaxValue)));
 			Flow inletFlow = CreateFlow(_project.DefaultInletInputMaterial(Contexts.WinterSummerContextId), InletVolumeFlow);
 			Flow outletFlow = CreateFlow(_project.DefaultOutletInputMaterial(Contexts.WinterSummerContextId), OutletVolumeFlow);
 			// Each flow is paired with a clone of itself, so the two are separate objects at the
 			// start.
-			OneFlowConditionData inletData = new OneFlowConditionData(inletFlow, ((NotifyPropertyChange)inletFlow).Clone() as Flow, (IFlowInterval)flowInterval);
-			OneFlowConditionData outletData = new OneFlowConditionData(outletFlow, ((NotifyPropertyChange)outletFlow).Clone() as Flow, (IFlowInterval)flowInterval);
+			OneFlowConditionData inletData = new OneFlowConditionData(inletFlow, inletFlow.Clone() as Flow, flowInterval);
+			OneFlowConditionData outletData = new OneFlowConditionData(outletFlow, outletFlow.Clone() as Flow, flowInterval);
 			var ret = new MultiFlowData
 			{
 				MultiData =
 				{
-					{ LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag, (IOneFlowData)inletData },
-					{ LorsaRa.Physics.Flows.Helper.AirOutletFlowConditionTag, (IOneFlowData)outletData }
+					{ LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag, inletData },
+					{ LorsaRa.Physics.Flows.Helper.AirOutletFlowConditionTag, outletData }
 				}
 			};
 
