@@ -216,7 +216,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			_project = project;
 			base.DataSource = AlvoNor.Core.DataSource.Instance;
 			// This temporary predicate ignores validation, tooltip, flow and text changes during
-			// construction. Line 243 replaces it with one that skips only tooltip changes.
+			// construction. Further down it is replaced with one that skips only tooltip changes.
 			base.SkipConditionChangePredicate = (string propertyName) => propertyName.EndsWith("IsValid") || propertyName.EndsWith("ToolTip") || propertyName.Contains(".Flow") || propertyName.EndsWith(".Text");
 			base.Comparer = new CompoundComparer();
 			_heatCondition = new HeatingTypeCondition();
@@ -246,7 +246,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 				Condition = conditionGroup;
 				using (Condition.SuppressChangeNotifications())
 				{
-					// PageOneData was already subscribed at line 205. That handler is removed here,
+					// PageOneData was already subscribed above. That handler is removed here,
 					// because the setter sees a null field and adds its own.
 					pageOneData.PropertyChanged -= OnPageOnePropertyChanged;
 					PageOneData = pageOneData;
