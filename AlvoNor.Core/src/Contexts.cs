@@ -69,7 +69,7 @@ namespace AlvoNor.Core
       // The combined winter/summer context gets a name built from both localized resources, the
       // two seasonal ones come from resources, and the three without recuperation use invariant
       // names that are not translated.
-      IContext<string>[] contexts = new MultiCultureContext<string>[]
+      return new MultiCultureContext<string>[]
         {
           // Zakladni kontexty.
           new MultiCultureContext<string>(WinterSummerContextId,
@@ -86,8 +86,6 @@ namespace AlvoNor.Core
           new MultiCultureContext<string>(WinterWithoutRecuperationAndDirectEvaporationId,
             LorsaRa.Common.Collections.Helper.Invariant("WinterWithoutRecuperationAndDirectEvaporation")),
         };
-
-      return contexts;
     }
   }
 }

@@ -263,8 +263,7 @@ namespace AlvoNor.Core
 		{
 			var edgeMaterial = new LorsaRa.Modelling.Scene.Materials.CurveMaterial<Vector3>(2, new ColorBrush(LorsaRa.Common.Colors.Colors.Black), null, AlvoNor.Products.Helper.SurfaceMeshParametes);
 			var surfaceMaterial = new LorsaRa.Modelling.Scene.Materials.SurfaceMaterial<Vector3>(SurfaceModes.Fill, new ColorBrush(LorsaRa.Common.Colors.Colors.White), Products.Helper.SurfaceMeshParametes, edgeMaterial);
-			var viewMode = new SceneViewMode<Vector3>() { DefaultMaterial = surfaceMaterial };
-			return viewMode;
+			return new SceneViewMode<Vector3>() { DefaultMaterial = surfaceMaterial };
 		}
 		/// <summary>
 		/// Creates the view mode for the schema scene.
@@ -274,8 +273,7 @@ namespace AlvoNor.Core
 		{
 			var edgeMaterial = new LorsaRa.Modelling.Scene.Materials.CurveMaterial<Vector2>(1, new ColorBrush(LorsaRa.Common.Colors.Colors.Black), null, AlvoNor.Products.Helper.SurfaceMeshParametes2D);
 			var surfaceMaterial = new LorsaRa.Modelling.Scene.Materials.SurfaceMaterial<Vector2>(SurfaceModes.Fill, new ColorBrush(LorsaRa.Common.Colors.Colors.Black), Products.Helper.SurfaceMeshParametes2D, edgeMaterial);
-			var viewMode = new SceneViewMode<Vector2>() { DefaultMaterial = surfaceMaterial };
-			return viewMode;
+			return new SceneViewMode<Vector2>() { DefaultMaterial = surfaceMaterial };
 		}
 		/// <summary>
 		/// Creates the 2D scene view mode.
@@ -286,8 +284,7 @@ namespace AlvoNor.Core
 			var backgroundMaterial = new LorsaRa.Modelling.Scene.Materials.CurveMaterial<Vector2>(1, new ColorBrush(LorsaRa.Common.Colors.Colors.Black), null, AlvoNor.Products.Helper.SurfaceMeshParametes2D);
 			var defaulMaterial = new LorsaRa.Modelling.Scene.Materials.SurfaceMaterial<Vector2>(SurfaceModes.Line, new ColorBrush(LorsaRa.Common.Colors.Colors.LightGray), Products.Helper.SurfaceMeshParametes2D, backgroundMaterial);
 			var textMaterial = new LorsaRa.Modelling.Scene.Materials.TextMaterial<Vector2>("Arial", 8, new ColorSRGB(0, 200, 0));
-			var sceneActivityMode = new LorsaRa.Modelling.Scene.SceneViewMode<Vector2>(defaulMaterial, textMaterial: textMaterial);
-			return sceneActivityMode;
+			return new LorsaRa.Modelling.Scene.SceneViewMode<Vector2>(defaulMaterial, textMaterial: textMaterial);
 		}
 		/// <summary>
 		/// Creates the inlet text material.
@@ -1934,7 +1931,7 @@ namespace AlvoNor.Core
 			// are scaled by 1.5 at the tip and 1.25 at the tail.
 			var s = AlvoNor.Products.Helper.SymbolSize / 3.0;
 			var s2 = s / 2.0;
-			Polygon arrow = new Polygon(
+			return new Polygon(
 					new Vector2[] {
 							new Vector2(0,s2 ),
 							new Vector2(0,s+s2 ),
@@ -1945,8 +1942,6 @@ namespace AlvoNor.Core
 							new Vector2((-s -s2)* 1.25,s2)
 					}
 					);
-
-			return arrow;
 		}
 		/// <summary>
 		/// Gets the center in world space.

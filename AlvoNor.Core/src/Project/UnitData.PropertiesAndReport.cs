@@ -598,10 +598,8 @@ namespace AlvoNor.Core.Project
                     return new BaseItem[0];
 
                 // Only actuators that drive a damper are listed.
-                var res = ReportItems.OfType<ActuatorData>().
+                return ReportItems.OfType<ActuatorData>().
                     Where(a => a.Value.Container?.Specification is DamperSpecification).ToArray();
-
-                return res;
             }
         }
 

@@ -956,7 +956,7 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 			// start.
 			OneFlowConditionData inletData = new OneFlowConditionData(inletFlow, inletFlow.Clone() as Flow, flowInterval);
 			OneFlowConditionData outletData = new OneFlowConditionData(outletFlow, outletFlow.Clone() as Flow, flowInterval);
-			var ret = new MultiFlowData
+			return new MultiFlowData
 			{
 				MultiData =
 				{
@@ -964,8 +964,6 @@ namespace AlvoNor.Core.Project.Wizards.NewUnitWizard
 					{ LorsaRa.Physics.Flows.Helper.AirOutletFlowConditionTag, outletData }
 				}
 			};
-
-			return ret;
 		}
 
 		private void CheckVolumeFlowOnConditionChanged(object sender, PropertyChangedEventArgs e)
