@@ -1405,7 +1405,7 @@ namespace AlvoNor.Core.Project
       double volumeFlowMax = domain.ToValue + step;
       for (double volumeFlow = volumeFlowMin; volumeFlow <= volumeFlowMax; volumeFlow += step)
       {
-        double pressureGradient = fanPressureCharacteristic.VolumeFlowToPressureGradient(1, volumeFlow);
+        double pressureGradient = fanPressureCharacteristic.VolumeFlowToPressureGradient(_stateOn, volumeFlow);
         if (pressureGradient < 0.0)
         {
           if (points.Count < 2)
@@ -1493,7 +1493,7 @@ namespace AlvoNor.Core.Project
 
       if (pressureCharacteristic.Page.SingleItem.SplineSets.TryGetValue("Power", out splineSetInterpolation))
       {
-        return splineSetInterpolation.Evaluate(1).Spline;
+        return splineSetInterpolation.Evaluate(_stateOn).Spline;
       }
       return null;
     }
@@ -2037,12 +2037,12 @@ namespace AlvoNor.Core.Project
 
       if (passiveComponents != null)
       {
-        externPressureLoss = passiveComponents.VolumeFlowToPressureGradient(1.0, volumeFlow);
+        externPressureLoss = passiveComponents.VolumeFlowToPressureGradient(_stateOn, volumeFlow);
       }
       double revolutions = Fan.Revolutions();
       // A regulator state of exactly 1.0 means no throttling, so the nominal revolutions apply
       // directly.
-      if ((Fan.Specification as LorsaRa.Products.HVAC.Components.Fan.Specification).Regulator.Specification.State(contextId) == 1.0)
+      if ((Fan.Specification as LorsaRa.Products.HVAC.Components.Fan.Specification).Regulator.Specification.State(contextId) == _stateOn)
 
       {
         Fan.SetImmediateRevolutions(contextId, revolutions);
@@ -2053,13 +2053,13 @@ namespace AlvoNor.Core.Project
         // The curves are compared at a fixed near-zero flow of 5 m³/h, given in m³/s, so that the
         // requested and achieved pressures are read at the same point close to shut-off.
         double requestedVolumeFlow = 5.0 / 3600.0;
-        double requestedPressureLoss = OriginalFanPressureCharacteristic.VolumeFlowToPressureGradient(1.0, requestedVolumeFlow) + externPressureLoss;
+        double requestedPressureLoss = OriginalFanPressureCharacteristic.VolumeFlowToPressureGradient(_stateOn, requestedVolumeFlow) + externPressureLoss;
 
         double alreadyAchievedPressureLoss = 0;
         IVolumeFlowDependantCharacteristic regulatedChar = this.GetRegulatedPressureCharacteristic(contextId);
         if (regulatedChar != null)
         {
-          alreadyAchievedPressureLoss = regulatedChar.VolumeFlowToPressureGradient(1, requestedVolumeFlow);
+          alreadyAchievedPressureLoss = regulatedChar.VolumeFlowToPressureGradient(_stateOn, requestedVolumeFlow);
         }
 
         // Fan similarity: pressure scales with the square of the revolutions, so n' =
