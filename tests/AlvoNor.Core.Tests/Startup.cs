@@ -5,7 +5,7 @@ using AlvoNor.Core.Bugs;
 namespace AlvoNor.Core.Tests
 {
     /// <summary>
-    /// The start-up state AlvoNor.Core.WPF's AlvoNorInitialization.OnInit leaves for 006: an initialization
+    /// The start-up state AlvoNor.Core.WPF's AlvoNorInitialization.OnInit leaves for AlvoNor.Core: an initialization
     /// with its task schedulers and the shipped catalogue as <see cref="DataSource.Instance"/>.
     /// </summary>
     internal sealed class Startup : AppInitialization
