@@ -92,7 +92,7 @@ namespace AlvoNor.Core.Tests
                 o => { o.UnitType = AlvoNor.Products.UnitType.Recuperation; o.DirectEvaporator = o.HorizontalConstruction = true; });
             var evaporator = Assert.Single(unit.ReportItems.OfType<Report.ProductData.DirectEvaporatorData>());
 
-            // as AlvoNor.Core.WPF's editor for NumberOfCircuits (WPFHelper.2.cs) makes its view model
+            // as AlvoNor.Core.WPF's editor for NumberOfCircuits (WPFHelper.Templates.cs) makes its view model
             var counts = ((AlvoNor.Products.ISpecificationWithValidDirectEvaporatorCircuitCounts)evaporator.Value.Container.Specification).ValidDirectEvaporatorCircuitCounts;
             var circuits = new NumberOfCircuitsViewModel { Model = AlvoNor.Products.Helper.Value<int>(evaporator.Value, AlvoNor.Products.Helper.NumberOfCircuitsProperty), OneEnabled = counts.Contains(1), TwoEnabled = counts.Contains(2) };
 

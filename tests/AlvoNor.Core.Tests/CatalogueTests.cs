@@ -143,7 +143,7 @@ namespace AlvoNor.Core.Tests
         [Fact]
         public void WeatherFiles_ReadAsTheProjectLocationsOfFourCountries()
         {
-            // as WPFHelper.2.cs reads them: "cs" culture, temperatures in °C shifted to K
+            // as WPFHelper.Templates.cs reads them: "cs" culture, temperatures in °C shifted to K
             var weather = new CsvDataSource(new CultureInfo("cs"));
             Func<object, object> kelvin = v => double.TryParse((string)v, out double t) ? 273.15 + t : 0.0;
             Func<object, object> number = v => double.TryParse((string)v, out double h) ? h : 0.0;
