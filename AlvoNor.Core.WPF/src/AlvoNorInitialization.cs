@@ -759,7 +759,7 @@ namespace AlvoNor.Core.WPF
 
             LorsaRa.Common.Metadata.Name.SetValue(LorsaRa.Data.ItemWithNameDescription.DescriptionProperty.Metadata, new ResourceValue<string>("Memo"));
 
-            var Group = (IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group;
+            var Group = LorsaRa.Common.Metadata.Group;
             var propertyGroup = new ResourceValue<string>("Group_Technical");
             Group.SetValue(LorsaRa.Products.Helper.DataSheetsUrisProperty.Metadata, propertyGroup);
             // int.MaxValue sorts data sheets last within their group.
@@ -1146,7 +1146,7 @@ namespace AlvoNor.Core.WPF
             // dispatcher. Dispatcher.CurrentDispatcher returns the dispatcher of whichever thread
             // runs this callback, creating one if that thread has none, so the lambda runs on that
             // thread's dispatcher.
-            Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.CurrentDispatcher.BeginInvoke(() =>
             {
                 if (success == false)
                 {
@@ -1184,7 +1184,7 @@ namespace AlvoNor.Core.WPF
                 {
                     ApplicationLog.Instance.AddException(ex);
                 }
-            }));
+            });
         }
     }
 

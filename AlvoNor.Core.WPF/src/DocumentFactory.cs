@@ -75,7 +75,7 @@ namespace AlvoNor.Core.WPF
                 }, "pack://application:,,,/Images/ReportLogo.png", logoUri)
             {
                 DataContext = document,
-                ReportSettings = (LorsaRa.Common.Reports.ReportSettingsData)(document.Data as Core.Project.Project).ReportSettings
+                ReportSettings = (document.Data as Core.Project.Project).ReportSettings
             };
         }
 
@@ -171,7 +171,7 @@ namespace AlvoNor.Core.WPF
             // Dash styles are compared by Equals rather than by reference when the writer compares
             // values.
             Writer.EqualityComparers[typeof(LorsaRa.Modelling.Materials.CurveDashStyle)] = (a, b) => a.Equals(b);
-            LorsaRa.Common.XML.Helper.UseEqualsForResourceComparison<StaticBaseAndDefaultUriContainer<IAppearance>>(Writer as LorsaRa.Common.XML.Writer);
+            LorsaRa.Common.XML.Helper.UseEqualsForResourceComparison<StaticBaseAndDefaultUriContainer<IAppearance>>(Writer);
         }
 
         /// <summary>

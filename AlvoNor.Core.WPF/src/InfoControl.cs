@@ -29,7 +29,7 @@ namespace AlvoNor.Core.WPF
 
         public object InfoKey
         {
-            get { return (object)GetValue(InfoKeyProperty); }
+            get { return GetValue(InfoKeyProperty); }
             set { SetValue(InfoKeyProperty, value); }
         }
 

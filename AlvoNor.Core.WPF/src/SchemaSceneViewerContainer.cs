@@ -122,7 +122,7 @@ namespace AlvoNor.Core.WPF
                 UnitData? unitData = schemaSceneViewerControl?.UnitData;
                 // If the unit, the editor setting or the scene is missing, both editors are
                 // removed rather than left at stale positions.
-                if (unitData == null || schemaSceneViewerControl!.ShowBranchInputEditors == false || ((LorsaRa.Modelling.Scene.SceneViewerHost<LorsaRa.Math.LinearAlgebra.Vector2>)schemaSceneViewerControl).SceneManager.Scene == null)
+                if (unitData == null || schemaSceneViewerControl!.ShowBranchInputEditors == false || schemaSceneViewerControl.SceneManager.Scene == null)
                 {
                     this.RemoveEditor(this.GetBranchEditor(LorsaRa.Physics.Flows.Helper.AirInletFlowConditionTag));
                     this.RemoveEditor(this.GetBranchEditor(LorsaRa.Physics.Flows.Helper.AirOutletFlowConditionTag));

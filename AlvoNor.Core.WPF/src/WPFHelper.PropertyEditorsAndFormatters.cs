@@ -163,7 +163,7 @@ public static partial class WPFHelper
 		{
 			return null;
 		}
-		var validCounts = (((BaseItem)evaporator).Value.Container.Specification as ISpecificationWithValidDirectEvaporatorCircuitCounts)?.ValidDirectEvaporatorCircuitCounts;
+		var validCounts = (evaporator.Value.Container.Specification as ISpecificationWithValidDirectEvaporatorCircuitCounts)?.ValidDirectEvaporatorCircuitCounts;
 		var viewModel = new NumberOfCircuitsViewModel();
 		viewModel.Model = numberOfCircuits;
 		// When the container's specification lists no valid counts, the enable flags stay at the

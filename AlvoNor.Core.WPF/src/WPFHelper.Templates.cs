@@ -546,7 +546,7 @@ namespace AlvoNor.Core.WPF
             // contact sealing text. A value that is not a byte yields null. This lambda is
             // repeated for each rotary model below and must stay in step with the Tuple list
             // passed to SetupListPropertyTemplate.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
@@ -588,7 +588,7 @@ namespace AlvoNor.Core.WPF
           new DelegateConverter(v => {
             // This is the same mapping as for the other rotary models: 1 shows special, any other
             // byte shows contact, and a non-byte gives null.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
@@ -651,7 +651,7 @@ namespace AlvoNor.Core.WPF
           new DelegateConverter(v => {
             // This is the same mapping as for the other rotary models: 1 shows special, any other
             // byte shows contact, and a non-byte gives null.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());

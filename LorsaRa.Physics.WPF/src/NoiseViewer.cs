@@ -163,7 +163,7 @@ namespace LorsaRa.Physics.WPF
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            ((Border)UI.WPF.Helper.FindChild<Border>(this)).Child = _chart;
+            UI.WPF.Helper.FindChild<Border>(this).Child = _chart;
         }
 
         protected virtual void Setup()

@@ -375,17 +375,17 @@ namespace AlvoNor.Core.WPF.Project
 
             if (LorsaRa.Data.Item.IsNotNull(oldValue))
             {
-                control.SceneViewer.SceneManager.SelectedNodes.Remove(node => (node as LorsaRa.Modelling.Scene.ISceneItem).Tag == oldValue);
+                control.SceneViewer.SceneManager.SelectedNodes.Remove(node => node.Tag == oldValue);
 
                 if (control2D != null)
                 {
-                    control2D.SelectedNodes.Remove(node => (node as LorsaRa.Modelling.Scene.ISceneItem).Tag == oldValue);
+                    control2D.SelectedNodes.Remove(node => node.Tag == oldValue);
                 }
             }
 
             if (LorsaRa.Data.Item.IsNotNull(newValue) && control.SceneViewer.SceneManager.Scene != null)
             {
-                var nodes = control.SceneViewer.SceneManager.Scene.ThisAndAllChildren().Where(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == newValue);
+                var nodes = control.SceneViewer.SceneManager.Scene.ThisAndAllChildren().Where(n => n.Tag == newValue);
                 if (nodes != null)
                 {
                     control.SceneViewer.SceneManager.SelectedNodes.AddNotContained(nodes);
@@ -393,7 +393,7 @@ namespace AlvoNor.Core.WPF.Project
                 
                 if (control2D != null)
                 {
-                    var nodes2D = control2D.Scene.ThisAndAllChildren().Where(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == newValue);
+                    var nodes2D = control2D.Scene.ThisAndAllChildren().Where(n => n.Tag == newValue);
                     if (nodes2D != null)
                     {
                         control2D.SelectedNodes.AddNotContained(nodes2D);
@@ -414,14 +414,14 @@ namespace AlvoNor.Core.WPF.Project
             _suppressSelectedNodesChange = true;
             if (oldValue != null)
             {
-                control.SceneViewer.SceneManager.SelectedNodes.Remove(node => (node as LorsaRa.Modelling.Scene.ISceneItem).Tag == oldValue);
+                control.SceneViewer.SceneManager.SelectedNodes.Remove(node => node.Tag == oldValue);
             }
 
             if (newValue != null && control.SceneViewer.SceneManager.Scene != null)
             {
                 // Only the scene's direct children are searched, unlike the product lookup, which
                 // walks ThisAndAllChildren; a port node nested deeper is not selected.
-                var node = control.SceneViewer.SceneManager.Scene.Children.FirstOrDefault(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == newValue);
+                var node = control.SceneViewer.SceneManager.Scene.Children.FirstOrDefault(n => n.Tag == newValue);
                 if (node != null)
                 {
                     control.SceneViewer.SceneManager.SelectedNodes.AddNotContained(node);
@@ -472,7 +472,7 @@ namespace AlvoNor.Core.WPF.Project
                 {
                     foreach (LorsaRa.Modelling.Scene.Nodes.ISceneNode<Vector3> node in e.NewItems)
                     {
-                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == (node as LorsaRa.Modelling.Scene.ISceneItem).Tag);
+                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => n.Tag == node.Tag);
                         if (n != null)
                         {
                             scene.HighlightedNodes.AddNotContained(n);
@@ -484,7 +484,7 @@ namespace AlvoNor.Core.WPF.Project
                 {
                     foreach (LorsaRa.Modelling.Scene.Nodes.ISceneNode<Vector3> node in e.OldItems)
                     {
-                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == (node as LorsaRa.Modelling.Scene.ISceneItem).Tag);
+                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => n.Tag == node.Tag);
                         if (n != null)
                         {
                             scene.HighlightedNodes.Remove(n);
@@ -512,7 +512,7 @@ namespace AlvoNor.Core.WPF.Project
                 {
                     foreach (LorsaRa.Modelling.Scene.Nodes.ISceneNode<Vector2> node in e.NewItems)
                     {
-                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == (node as LorsaRa.Modelling.Scene.ISceneItem).Tag);
+                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => n.Tag == node.Tag);
                         if (n != null)
                         {
                             scene.HighlightedNodes.AddNotContained(n);
@@ -524,7 +524,7 @@ namespace AlvoNor.Core.WPF.Project
                 {
                     foreach (LorsaRa.Modelling.Scene.Nodes.ISceneNode<Vector2> node in e.OldItems)
                     {
-                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => (n as LorsaRa.Modelling.Scene.ISceneItem).Tag == (node as LorsaRa.Modelling.Scene.ISceneItem).Tag);
+                        var n = scene.Scene.ThisAndAllChildren().FirstOrDefault(n => n.Tag == node.Tag);
                         if (n != null)
                         {
                             scene.HighlightedNodes.Remove(n);

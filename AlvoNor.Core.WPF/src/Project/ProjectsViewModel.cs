@@ -286,7 +286,7 @@ namespace AlvoNor.Core.WPF.Project
                         }
                     }, tokenSource.Token);
 
-                var taskmodel = BackgroundTaskViewModel.Create(ref task, ApplicationInfo.Instance.Name, Core.Properties.Resources.DownloadingDataFiles, tokenSource, ((AppInitialization)AppInitialization<AlvoNorInitialization>.Instance).BackgroundTaskScheduler, ((AppInitialization)AppInitialization<AlvoNorInitialization>.Instance).MainThreadTaskScheduler);
+                var taskmodel = BackgroundTaskViewModel.Create(ref task, ApplicationInfo.Instance.Name, Core.Properties.Resources.DownloadingDataFiles, tokenSource, AppInitialization<AlvoNorInitialization>.Instance.BackgroundTaskScheduler, AppInitialization<AlvoNorInitialization>.Instance.MainThreadTaskScheduler);
                 NavigationService.Current.NavigateTo(taskmodel, false);
                 try
                 {
@@ -323,7 +323,7 @@ namespace AlvoNor.Core.WPF.Project
             project.UpdateReportContent();
 
             ReportViewViewModel view = new ReportViewViewModel { JobDescription = GetFileName(Model.Current) };
-            view.ReportSettings = (ReportSettingsData)project.ReportSettings;
+            view.ReportSettings = project.ReportSettings;
             view.Model = project;
             view.Report = report;
             view.Exports.Add(new LorsaRa.UI.WPF.Reports.XpsReportExport());

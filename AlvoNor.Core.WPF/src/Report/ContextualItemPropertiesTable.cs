@@ -76,7 +76,7 @@ namespace AlvoNor.Core.WPF.Report
 				}
 
 				var value = LorsaRa.UI.WPF.PropertyDefinitions.Helper.GetPropertyValue(property, item, controlPath, true, null);
-				var paragraphAllocator = ((IMetadataKey<string, Func<object, Paragraph>>)LorsaRa.UI.WPF.Reports.Metadata.ParagraphAllocator).GetValue(metadata, Item, controlPath);
+				var paragraphAllocator = LorsaRa.UI.WPF.Reports.Metadata.ParagraphAllocator.GetValue(metadata, Item, controlPath);
 				tableRow.Cells.Add(SetupCellWithContent(CreateCell(property.Name, metadata, false, controlPath), ValueTemplate, value, null, paragraphAllocator));
 
 				if (++propertyIndex >= columnCount)

@@ -58,7 +58,7 @@ namespace AlvoNor.Core.WPF.Report
                 // Returns null when the data context is not a project document.
                 if (!(DataContext is Document<AlvoNor.Core.Project.Project> p))
                     return null;
-                return p.Data as AlvoNor.Core.Project.Project;
+                return p.Data;
             }
         }
 

@@ -58,7 +58,7 @@ public class UnitRenderWindowContainer
                     ISpecificationWithCameraViews)?.DelineationViewDimensionTags;
             SetupViewer(unitData, viewer,
                 CameraViewConverter.FrontViewConverter);
-            FlangeSelectorRenderWindowContainer.Setup(viewer, ((SceneViewerHost<Vector3>)viewer).CurrentRenderWindow);
+            FlangeSelectorRenderWindowContainer.Setup(viewer, viewer.CurrentRenderWindow);
         }
         else if (Index == 1)
         {
@@ -67,7 +67,7 @@ public class UnitRenderWindowContainer
                     ISpecificationWithCameraViews)?.ElevationViewDimensionTags;
             SetupViewer(unitData, viewer,
                 CameraViewConverter.RightViewConverter);
-            FlangeSelectorRenderWindowContainer.Setup(viewer, ((SceneViewerHost<Vector3>)viewer).CurrentRenderWindow);
+            FlangeSelectorRenderWindowContainer.Setup(viewer, viewer.CurrentRenderWindow);
         }
         else if (Index == 2)
         {
@@ -76,7 +76,7 @@ public class UnitRenderWindowContainer
                     ISpecificationWithCameraViews)?.FloorPlanViewDimensionTags;
             SetupViewer(unitData, viewer,
                 CameraViewConverter.TopViewConverter);
-            FlangeSelectorRenderWindowContainer.Setup(viewer, ((SceneViewerHost<Vector3>)viewer).CurrentRenderWindow);
+            FlangeSelectorRenderWindowContainer.Setup(viewer, viewer.CurrentRenderWindow);
         }
         else if (Index == 3)
         {
@@ -149,6 +149,6 @@ public class UnitRenderWindowContainer
                 ProductModelControl.AddPortArrows(scene, ports, null, 0.75);
             }
         }
-        ((SceneViewerHost<Vector3>)viewer).Scene = scene;
+        viewer.Scene = scene;
     }
 }

@@ -188,7 +188,7 @@ public static class Helper
             R = ((byte)(c.R * 255)),
             G = ((byte)(c.G * 255)),
             B = ((byte)(c.B * 255)),
-            A = ((byte)255)
+            A = 255
         };
     }
 

@@ -18,7 +18,7 @@ public class Editor : Control
     /// <summary>
     /// Defines the <see cref="StateToAdd"/> property.
     /// </summary>
-    public static readonly DependencyProperty StateToAddProperty = DependencyProperty.Register(nameof(StateToAdd), typeof(double), typeof(Editor), new UIPropertyMetadata((double)1.0));
+    public static readonly DependencyProperty StateToAddProperty = DependencyProperty.Register(nameof(StateToAdd), typeof(double), typeof(Editor), new UIPropertyMetadata(1.0));
 
     /// <summary>
     /// Defines the <see cref="NoiseDirectionTag"/> property.

@@ -40,8 +40,8 @@ namespace LorsaRa.Modelling.WPF.Scene.Viewers.D2
         protected override System.Windows.Media.Geometry CreateGeometry(LorsaRa.Modelling.Scene.Views.ISceneNodeView<Vector2> nodeView)
         {
             var rectangle = (nodeView.SceneNode as IGeometryNode<Vector2>).Geometry as Rectangle;
-            var halfSize = (rectangle as Rectangle<Vector2>).HalfSize;
-            var center = (rectangle as Rectangle<Vector2>).NonTransformMiddle;
+            var halfSize = rectangle.HalfSize;
+            var center = rectangle.NonTransformMiddle;
             // The rectangle is built from its untransformed middle; for a middle of (5, 3) and
             // half size 2 by 1 it spans x 3 to 7 and y 2 to 4.
             Rect r = new Rect(center.X1 - halfSize.Width, center.X2 - halfSize.Height, halfSize.Width * 2, halfSize.Height * 2);
@@ -55,7 +55,7 @@ namespace LorsaRa.Modelling.WPF.Scene.Viewers.D2
         protected override void FillMaterialData(Path path, ISceneNodeView<Vector2> nodeView)
         {
             var rectangle = (nodeView.SceneNode as IGeometryNode<Vector2>).Geometry as Rectangle;
-            SetupMaterialData(path, (nodeView as GeometryNodeView).ActualMaterial, Math.LinearAlgebra.Geometry.Helper.IsInterior((rectangle as Rectangle<Vector2>).Mode));
+            SetupMaterialData(path, (nodeView as GeometryNodeView).ActualMaterial, Math.LinearAlgebra.Geometry.Helper.IsInterior(rectangle.Mode));
             // The Viewbox is set only when the fill is a TileBrush; other fills ignore the texture
             // coordinates.
             if (rectangle.TextureCoordinates != null)
