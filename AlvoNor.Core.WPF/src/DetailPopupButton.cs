@@ -36,8 +36,7 @@ namespace AlvoNor.Core.WPF
         /// </summary>
         protected virtual FrameworkElement CreatePopup()
         {
-            var element = new ValueControl { IsReadOnly = true, IsReadOnlyValueAccess = true, Value = Tag };
-            return element;
+            return new ValueControl { IsReadOnly = true, IsReadOnlyValueAccess = true, Value = Tag };
         }
     }
 }

@@ -578,17 +578,13 @@ namespace AlvoNor.Core.WPF
             if (material is SurfaceMaterial<Vector2>)
             {
                 var surf2 = material as SurfaceMaterial<Vector2>;
-                var surf3 = new SurfaceMaterial<Vector3>(surf2.Mode, surf2.Fill, Products.Helper.SurfaceMeshParametes, ConvertTo3D(surf2.Wire) as CurveMaterial<Vector3>);
-
-                return surf3;
+                return new SurfaceMaterial<Vector3>(surf2.Mode, surf2.Fill, Products.Helper.SurfaceMeshParametes, ConvertTo3D(surf2.Wire) as CurveMaterial<Vector3>);
             }
 
             if (material is CurveMaterial<Vector2>)
             {
                 var curve2 = material as CurveMaterial<Vector2>;
-                var curve3 = new CurveMaterial<Vector3>(curve2.Thickness, curve2.Fill, curve2.Style, AlvoNor.Products.Helper.SurfaceMeshParametes);
-
-                return curve3;
+                return new CurveMaterial<Vector3>(curve2.Thickness, curve2.Fill, curve2.Style, AlvoNor.Products.Helper.SurfaceMeshParametes);
             }
 
             if (material is TextMaterial<Vector2>)
@@ -597,16 +593,14 @@ namespace AlvoNor.Core.WPF
                 var cb3 = new ContentBox<Vector3>(tm2.Box.Size, tm2.Box.Anchor, tm2.Box.HorizontalAlignment,
                     tm2.Box.VerticalAlignment, tm2.Box.Padding, ConvertTo3D(tm2.Box.Background) as SurfaceMaterial<Vector3>);
 
-                var tm3 = new TextMaterial<Vector3>(tm2.Family, tm2.Size, tm2.Stretch, tm2.Style, tm2.Weight,
+                return new TextMaterial<Vector3>(tm2.Family, tm2.Size, tm2.Stretch, tm2.Style, tm2.Weight,
                     tm2.Decoration, null, tm2.Color, cb3);
-                return tm3;
             }
 
             if (material is PointMaterial<Vector2>)
             {
                 var tm2 = material as PointMaterial<Vector2>;
-                var pm3 = new PointMaterial<Vector3>(tm2.Size, tm2.Shape, baseBrush);
-                return pm3;
+                return new PointMaterial<Vector3>(tm2.Size, tm2.Shape, baseBrush);
             }
 
             // Any material type not handled above is rejected rather than silently dropped.

@@ -392,12 +392,11 @@ namespace AlvoNor.Core.WPF
     {
         protected override FrameworkElement CreatePopup()
         {
-            var viewer = new HxDiagramViewer()
+            return new HxDiagramViewer()
             {
                 HumidityData = this.DataContext as HumidityData,
                 Margin = new Thickness(20, 0, 20, 0)
             };
-            return viewer;
         }
     }
 

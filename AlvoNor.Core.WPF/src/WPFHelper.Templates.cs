@@ -1126,12 +1126,11 @@ namespace AlvoNor.Core.WPF
 
       t = UI.MVVM.Helper.CreateViewHostTemplate<string>(null, (host, uri) =>
       {
-        var viewModel = new LorsaRa.Common.PathEditorViewModel
+        return new LorsaRa.Common.PathEditorViewModel
         {
           Model = uri,
           SelectFolderUri = true,
         };
-        return viewModel;
       });
       WPF.Metadata.AssigningEditorTemplate[Core.Helper.PersistentBackupsFolderProperty.Metadata] = t;
 
