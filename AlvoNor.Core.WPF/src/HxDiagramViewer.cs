@@ -371,7 +371,7 @@ namespace AlvoNor.Core.WPF
         {
             // Absolute humidity is computed at 100000 Pa from relative humidity and the
             // temperature in Kelvin; the axis expects g/kg, hence the factor 1000.
-            var hx = global::LorsaRa.Physics.Flows.Helper.HumidityRatioOfMoistAir(humidity, 100000, temperature + 273.15);
+            var hx = global::LorsaRa.Physics.Flows.Helper.HumidityRatioOfMoistAir(humidity, 100000, temperature + global::LorsaRa.Physics.Flows.Helper.ZeroCelsius);
             return hxDiagram.XAxis.GetValue(hx * 1000);
         }
 

@@ -95,14 +95,14 @@ public static partial class WPFHelper
 		{
 			if (double.TryParse(text, out var celsius))
 			{
-				return 273.15 + celsius;
+				return LorsaRa.Physics.Flows.Helper.ZeroCelsius + celsius;
 			}
 			// Second attempt after stripping every "v"; text that still fails to parse, and any
 			// other type, gives 0.
 			text = text.Replace("v", "");
 			if (double.TryParse(text, out celsius))
 			{
-				return 273.15 + celsius;
+				return LorsaRa.Physics.Flows.Helper.ZeroCelsius + celsius;
 			}
 			return 0d;
 		}

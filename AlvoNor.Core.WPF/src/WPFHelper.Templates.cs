@@ -928,11 +928,11 @@ namespace AlvoNor.Core.WPF
           // "cs" culture given to the data source. The decimal separator it accepts therefore
           // depends on the machine's settings.
           if (double.TryParse(tempString, out value))
-            return 273.15 + value;
+            return Physics.Flows.Helper.ZeroCelsius + value;
 
           tempString = tempString.Replace("v", "");
           if (double.TryParse(tempString, out value))
-            return 273.15 + value;
+            return Physics.Flows.Helper.ZeroCelsius + value;
 
           return 0.0;
         }
