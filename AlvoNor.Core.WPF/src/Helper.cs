@@ -599,8 +599,8 @@ namespace AlvoNor.Core.WPF
 
             if (material is PointMaterial<Vector2>)
             {
-                var tm2 = material as PointMaterial<Vector2>;
-                return new PointMaterial<Vector3>(tm2.Size, tm2.Shape, baseBrush);
+                var pm2 = material as PointMaterial<Vector2>;
+                return new PointMaterial<Vector3>(pm2.Size, pm2.Shape, baseBrush);
             }
 
             // Any material type not handled above is rejected rather than silently dropped.

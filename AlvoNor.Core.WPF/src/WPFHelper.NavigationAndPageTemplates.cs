@@ -46,11 +46,11 @@ namespace AlvoNor.Core.WPF
 		public static void InitWelcompePageTemplates()
 		{
 			var res = Application.Current.Resources;
-			var t0 = (DataTemplate)Application.Current.FindResource(
+			var versionListTemplate = (DataTemplate)Application.Current.FindResource(
 				new ComponentResourceKey(typeof(Project.ProjectViewModel), "VersionListTemplate"));
-			LorsaRa.UI.WPF.Helper.Add(res, t0, ValueControl.ViewerContext, typeof(ApplicationVersion[]));
-			LorsaRa.UI.WPF.Helper.Add(res, t0, ValueControl.ViewerContext, typeof(IEnumerable<ApplicationVersion>));
-			LorsaRa.UI.WPF.Helper.Add(res, t0, ValueControl.ViewerContext, typeof(ApplicationVersion));
+			LorsaRa.UI.WPF.Helper.Add(res, versionListTemplate, ValueControl.ViewerContext, typeof(ApplicationVersion[]));
+			LorsaRa.UI.WPF.Helper.Add(res, versionListTemplate, ValueControl.ViewerContext, typeof(IEnumerable<ApplicationVersion>));
+			LorsaRa.UI.WPF.Helper.Add(res, versionListTemplate, ValueControl.ViewerContext, typeof(ApplicationVersion));
 		}
 
 		/// <summary>
