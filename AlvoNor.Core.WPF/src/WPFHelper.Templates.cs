@@ -546,7 +546,7 @@ namespace AlvoNor.Core.WPF
             // contact sealing text. A value that is not a byte yields null. This lambda is
             // repeated for each rotary model below and must stay in step with the Tuple list
             // passed to SetupListPropertyTemplate.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
@@ -588,7 +588,7 @@ namespace AlvoNor.Core.WPF
           new DelegateConverter(v => {
             // This is the same mapping as for the other rotary models: 1 shows special, any other
             // byte shows contact, and a non-byte gives null.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
@@ -651,7 +651,7 @@ namespace AlvoNor.Core.WPF
           new DelegateConverter(v => {
             // This is the same mapping as for the other rotary models: 1 shows special, any other
             // byte shows contact, and a non-byte gives null.
-            return (v is byte) ? ((byte)v == (byte)1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
+            return (v is byte) ? ((byte)v == 1 ? Products.Properties.Resources.RotorSealing_Special : Products.Properties.Resources.RotorSealing_Contact) : null;
           });
 
       t = UI.Helper.CreateTemplate<ComboBox>(Selector.SelectedItemProperty, UI.ValueControl.CreateAssigningEditorBinding());
@@ -928,11 +928,11 @@ namespace AlvoNor.Core.WPF
           // "cs" culture given to the data source. The decimal separator it accepts therefore
           // depends on the machine's settings.
           if (double.TryParse(tempString, out value))
-            return 273.15 + value;
+            return Physics.Flows.Helper.ZeroCelsius + value;
 
           tempString = tempString.Replace("v", "");
           if (double.TryParse(tempString, out value))
-            return 273.15 + value;
+            return Physics.Flows.Helper.ZeroCelsius + value;
 
           return 0.0;
         }
@@ -1126,12 +1126,11 @@ namespace AlvoNor.Core.WPF
 
       t = UI.MVVM.Helper.CreateViewHostTemplate<string>(null, (host, uri) =>
       {
-        var viewModel = new LorsaRa.Common.PathEditorViewModel
+        return new LorsaRa.Common.PathEditorViewModel
         {
           Model = uri,
           SelectFolderUri = true,
         };
-        return viewModel;
       });
       WPF.Metadata.AssigningEditorTemplate[Core.Helper.PersistentBackupsFolderProperty.Metadata] = t;
 

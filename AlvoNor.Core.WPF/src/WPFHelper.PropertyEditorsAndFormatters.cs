@@ -95,14 +95,14 @@ public static partial class WPFHelper
 		{
 			if (double.TryParse(text, out var celsius))
 			{
-				return 273.15 + celsius;
+				return LorsaRa.Physics.Flows.Helper.ZeroCelsius + celsius;
 			}
 			// Second attempt after stripping every "v"; text that still fails to parse, and any
 			// other type, gives 0.
 			text = text.Replace("v", "");
 			if (double.TryParse(text, out celsius))
 			{
-				return 273.15 + celsius;
+				return LorsaRa.Physics.Flows.Helper.ZeroCelsius + celsius;
 			}
 			return 0d;
 		}
@@ -163,7 +163,7 @@ public static partial class WPFHelper
 		{
 			return null;
 		}
-		var validCounts = (((BaseItem)evaporator).Value.Container.Specification as ISpecificationWithValidDirectEvaporatorCircuitCounts)?.ValidDirectEvaporatorCircuitCounts;
+		var validCounts = (evaporator.Value.Container.Specification as ISpecificationWithValidDirectEvaporatorCircuitCounts)?.ValidDirectEvaporatorCircuitCounts;
 		var viewModel = new NumberOfCircuitsViewModel();
 		viewModel.Model = numberOfCircuits;
 		// When the container's specification lists no valid counts, the enable flags stay at the
