@@ -54,7 +54,7 @@ namespace AlvoNor.Products.G7.G1.MBE
             Cylinder cylinder = new Cylinder(new Size2(shape.A, shape.A), shape.C, true);
             cylinder.Transform(MatrixD3.Rotation(Vector3.E1, System.Math.PI / 2));
 
-            // The box was already moved at step 38, so this shifts the node up by a further box
+            // The box was already moved up by ctrlDeltaY, so this shifts the node up by a further box
             // height plus plate thickness, placing the manipulation space above the plate.
             GeometryNode<Cuboid> manipulationSpaceNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(manipulationCuboid, Helper.CreateManipulationSpaceMaterial());
             manipulationSpaceNode.Transform(MatrixD3.Translation(
