@@ -115,7 +115,7 @@ namespace AlvoNor.Products.RV
       // three keys.
       if (!interoptResultData.IsValid)
       {
-        outletOutputFlow = (Flow) null;
+        outletOutputFlow = null;
         RecuperationCharacteristic.AddDefaultPropertyValues(propertyValues);
         return false;
       }
@@ -131,16 +131,16 @@ namespace AlvoNor.Products.RV
       // still updated.
       if (propertyValues != null)
       {
-        propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivity", (object) interoptResultData.Efficiency));
-        propertyValues.Add(new PropertyValue("ImmediateHumidityEffectivity", (object) interoptResultData.HumidityEfficiency));
-        propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", (object) interoptResultData.EfficiencyWithoutCondensation));
+        propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivity", interoptResultData.Efficiency));
+        propertyValues.Add(new PropertyValue("ImmediateHumidityEffectivity", interoptResultData.HumidityEfficiency));
+        propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", interoptResultData.EfficiencyWithoutCondensation));
         // The class is taken from the combined efficiency, not the humidity or dry one.
-        propertyValues.Add(new PropertyValue("ImmediateEnergyEfficiencyClass", (object) RecuperationCharacteristic.GetEnergyEfficiencyClass(interoptResultData.Efficiency)));
+        propertyValues.Add(new PropertyValue("ImmediateEnergyEfficiencyClass", RecuperationCharacteristic.GetEnergyEfficiencyClass(interoptResultData.Efficiency)));
         IEnumerable<IHxDiagram> source = LorsaRa.Physics.Flows.Characteristics.HxDiagram.Provider.Instance.Diagrams;
         GraphHxDiagram diagram;
         if (source == null)
         {
-          diagram = (GraphHxDiagram) null;
+          diagram = null;
         }
         else
         {
@@ -153,16 +153,16 @@ namespace AlvoNor.Products.RV
         {
           double relativeHumidity = inletInputFlow.RelativeHumidity();
           double temperature1 = inletInputFlow.Temperature();
-          double num1 = graphHxDiagram.ComputeEnthalpy(temperature1, relativeHumidity);
+          double inletEnthalpy = graphHxDiagram.ComputeEnthalpy(temperature1, relativeHumidity);
           double temperature2 = inletOutputFlow.Temperature();
           double relativeHumidity1 = inletOutputFlow.RelativeHumidity();
-          double num2 = graphHxDiagram.ComputeEnthalpy(temperature2, relativeHumidity1);
+          double outletEnthalpy = graphHxDiagram.ComputeEnthalpy(temperature2, relativeHumidity1);
           // Wet recovery uses the enthalpy change of the supply air, outlet first then inlet; the
           // dry figure uses the temperature change only.
-          double num3 = LorsaRa.Physics.Flows.Characteristics.Helper.ComputeCoolingPower(inletInputFlow.VolumeFlow(), thermalCapacity, airDensity, num2, num1);
-          double num4 = LorsaRa.Physics.Flows.Characteristics.Helper.ComputePerceptibleCoolingPower(inletInputFlow.VolumeFlow(), thermalCapacity, airDensity, inletOutputFlow.Temperature(), inletInputFlow.Temperature());
-          propertyValues.Add(new PropertyValue("ImmediateInletHeatRecoveryWet", (object) num3));
-          propertyValues.Add(new PropertyValue("ImmediateInletHeatRecoveryDry", (object) num4));
+          double wetHeatRecovery = LorsaRa.Physics.Flows.Characteristics.Helper.ComputeCoolingPower(inletInputFlow.VolumeFlow(), thermalCapacity, airDensity, outletEnthalpy, inletEnthalpy);
+          double dryHeatRecovery = LorsaRa.Physics.Flows.Characteristics.Helper.ComputePerceptibleCoolingPower(inletInputFlow.VolumeFlow(), thermalCapacity, airDensity, inletOutputFlow.Temperature(), inletInputFlow.Temperature());
+          propertyValues.Add(new PropertyValue("ImmediateInletHeatRecoveryWet", wetHeatRecovery));
+          propertyValues.Add(new PropertyValue("ImmediateInletHeatRecoveryDry", dryHeatRecovery));
         }
       }
       return true;
@@ -189,9 +189,9 @@ namespace AlvoNor.Products.RV
     {
       if (propertyValues == null)
         return;
-      propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivity", (object) 0.0));
-      propertyValues.Add(new PropertyValue("ImmediateHumidityEffectivity", (object) 0.0));
-      propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", (object) 0.0));
+      propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivity", 0.0));
+      propertyValues.Add(new PropertyValue("ImmediateHumidityEffectivity", 0.0));
+      propertyValues.Add(new PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", 0.0));
     }
 
     private static EnergyEfficiencyClass GetEnergyEfficiencyClass(
@@ -217,7 +217,7 @@ namespace AlvoNor.Products.RV
     {
       public bool CanFillProperties => true;
 
-      public object CreateObject(IDeserializationData data) => (object) new RecuperationCharacteristic();
+      public object CreateObject(IDeserializationData data) => new RecuperationCharacteristic();
 
       public void FillProperties(IDeserializationData data, object item)
       {
