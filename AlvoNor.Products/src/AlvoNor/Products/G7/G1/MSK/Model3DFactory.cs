@@ -42,7 +42,7 @@ namespace AlvoNor.Products.G7.G1.MSK
             var toMeter = 0.0225;
             var wallThickness = 0.05;
 
-            var outerR = (double)D1 / 2.0;
+            var outerR = D1 / 2.0;
             // Height where a chord of half-width innerRadius meets the housing circle, so the box
             // sits on the curved shell. With D1 = 0.08: sqrt(0.04² - 0.022²) ≈ 0.0334. The 55%
             // factor keeps the root argument positive.
@@ -50,7 +50,7 @@ namespace AlvoNor.Products.G7.G1.MSK
 
             // Shaft node
             var shaftWidth = innerRadius / 5.0;
-            var shaftHeight = (double)toMeter * 2.0;
+            var shaftHeight = toMeter * 2.0;
             var shaft = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(new Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(shaftWidth, shaftWidth), shaftHeight, true), null);
             // The shaft centre is two toMeter steps above the chord and the box centre one step,
             // so the shaft stands on top of the box.
@@ -73,7 +73,7 @@ namespace AlvoNor.Products.G7.G1.MSK
             Helper.SetBoundingBoxDimesionsGroup(shaftNode, Helper.BoundingBoxGroup);
 
             // Manipulation space above the damper
-            var manipulationSpace = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(new Cuboid(innerRadius * 2.0, (double)toMeter * 2.0, 0.1), Helper.CreateManipulationSpaceMaterial());
+            var manipulationSpace = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(new Cuboid(innerRadius * 2.0, toMeter * 2.0, 0.1), Helper.CreateManipulationSpaceMaterial());
             // Three toMeter steps above the chord, just past the top of the shaft.
             manipulationSpace.Transform(MatrixD3.Translation(new Vector3(0, boxY + toMeter * 3.0, 0)));
             manipulationSpace.Layer = Helper.CreateManipulationSpaceLayer();
