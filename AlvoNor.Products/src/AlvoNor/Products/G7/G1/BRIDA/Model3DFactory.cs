@@ -61,9 +61,7 @@ namespace AlvoNor.Products.G7.G1.BRIDA
             endPlateNode.Transform(MatrixD3.Rotation(Vector3.E1, Math.PI / 2));
             endPlateNode.SetBoundingBoxDimesionsGroup(Helper.BoundingBoxGroup);
 
-            var group = new GroupNode(bodyNode, endPlateNode);
-
-            return group;
+            return new GroupNode(bodyNode, endPlateNode);
         }
 
         public override void AddDimensionsData(ISceneNode<Vector3> sceneNode)

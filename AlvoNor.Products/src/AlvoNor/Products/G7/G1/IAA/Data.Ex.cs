@@ -52,8 +52,7 @@ namespace AlvoNor.Products.G7.G1.IAA
         {
             List<ImageAppearance> images = new List<ImageAppearance>();
             ImageAppearance image = new ImageAppearance(new StaticBaseAndDefaultUriContainer<LorsaRa.Products.ShapeDescription>(new Uri("7/1/IAA/Images/Shape.png", UriKind.Relative)));
-            Shape shape = new Shape(image) { A = 1, B = 0.4, C = 0.42, D = 0.44, E = 0.2, F = 0.22, G = 0.24 };
-            return shape;
+            return new Shape(image) { A = 1, B = 0.4, C = 0.42, D = 0.44, E = 0.2, F = 0.22, G = 0.24 };
         }
 
         /// <summary>

@@ -33,9 +33,7 @@ namespace LorsaRa.Products.HVAC.Components.Conjunction
                     Vector2.E1);
 
             // The conjunction symbol has no drawn geometry, only port placement.
-            GroupNode nodes = new GroupNode();
-
-            return nodes;
+            return new GroupNode();
         }
     }
 }
