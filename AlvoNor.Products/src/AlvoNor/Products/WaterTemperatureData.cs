@@ -31,7 +31,7 @@ namespace AlvoNor.Products
         public override string ToString()
         {
             // Rounded to whole degrees, e.g. 343.15 and 333.15 K show as "70/60 °C".
-            return string.Format("{0:0}/{1:0} °C", this.InputTemperature - 273.15, this.OutputTemperature - 273.15);
+            return string.Format("{0:0}/{1:0} °C", this.InputTemperature - LorsaRa.Physics.Flows.Helper.ZeroCelsius, this.OutputTemperature - LorsaRa.Physics.Flows.Helper.ZeroCelsius);
         }
         public void Serialize(ISerializationData data)
         {

@@ -190,11 +190,11 @@ namespace AlvoNor.Products.ERI
             CacheKey key = new CacheKey
             {
                 S_Airflow = inletInputFlow.VolumeFlow() * 3600,
-                S_Temperature = inletInputFlow.Temperature() - 273.15,
+                S_Temperature = inletInputFlow.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius,
                 S_RelativeHumidity = inletInputFlow.RelativeHumidity(),
 
                 E_Airflow = outletInputFlow.VolumeFlow() * 3600,
-                E_Temperature = outletInputFlow.Temperature() - 273.15,
+                E_Temperature = outletInputFlow.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius,
                 E_RelativeHumidity = outletInputFlow.RelativeHumidity(),
 
                 ModelName = ModelName,
@@ -217,11 +217,11 @@ namespace AlvoNor.Products.ERI
                     ERICounterflowInputData data = new ERICounterflowInputData
                     {
                         S_Airflow = inletInputFlow.VolumeFlow() * 3600,
-                        S_Temperature = inletInputFlow.Temperature() - 273.15,
+                        S_Temperature = inletInputFlow.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius,
                         S_RelativeHumidity = inletInputFlow.RelativeHumidity(),
 
                         E_Airflow = outletInputFlow.VolumeFlow() * 3600,
-                        E_Temperature = outletInputFlow.Temperature() - 273.15,
+                        E_Temperature = outletInputFlow.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius,
                         E_RelativeHumidity = outletInputFlow.RelativeHumidity(),
 
                         ModelName = ModelName,
@@ -268,10 +268,10 @@ namespace AlvoNor.Products.ERI
 
                 outletOutputFlow.SetRelativeHumidityFast(result.OE_RelativeHumidityAfterHeatExchange.Value);
                 // The library returns °C, which is turned back into kelvin for the flows.
-                outletOutputFlow.SetTemperatureFast(result.OE_TemperatureAfterHeatExchange.Value + 273.15);
+                outletOutputFlow.SetTemperatureFast(result.OE_TemperatureAfterHeatExchange.Value + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
                 // The inlet output flow is written in place and must not be null here.
                 inletOutputFlow.SetRelativeHumidityFast(result.OS_RelativeHumidityAfterHeatExchange.Value);
-                inletOutputFlow.SetTemperatureFast(result.OS_TemperatureAfterHeatExchange.Value + 273.15);
+                inletOutputFlow.SetTemperatureFast(result.OS_TemperatureAfterHeatExchange.Value + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
                 if (propertyValues != null)
                 {

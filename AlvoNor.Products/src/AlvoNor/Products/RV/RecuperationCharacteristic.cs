@@ -108,7 +108,7 @@ namespace AlvoNor.Products.RV
         WaveHeight = this.WaveHeight,
         Diameter = this.WheelDiameter,
         Enthalpic = this.Enthalpic,
-        AtmosphericPressure = 101325.0
+        AtmosphericPressure = LorsaRa.Physics.Flows.Helper.StandardAtmosphericPressure
       });
       // On an invalid service result the exhaust output is set to null, replacing any flow the
       // caller passed in, and zero efficiencies are still added so every call leaves the same
