@@ -50,7 +50,7 @@ namespace AlvoNor.Products.G9.CORRIGO
         public static Data CreateData(string unitType, string type, string inletFanRegulatorType, string outletFanRegulatorType,
             string pressureSensorType_S9, string pressureSensorType_S11,
             string pressureSensorType_S6, string pressureSensorType_S7,
-            string externalInletOutputThermalSensorType_S13, string externalInletInputThermalSensorType_S1,
+            string externalInletInputThermalSensorType_S13, string externalInletOutputThermalSensorType_S1,
             string thermalSensorType_S2, string thermalSensorType_S4, string thermalSensorType_S5, string thermalSensorType_S10,
             string waterHeaterIcingSensorType_S3,
             string inletActuatorType, string exhaustActuatorType, string waterHeaterRegulatorType,
@@ -70,8 +70,8 @@ namespace AlvoNor.Products.G9.CORRIGO
                 PressureSensorType_S6 = pressureSensorType_S6,
                 PressureSensorType_S7 = pressureSensorType_S7,
 
-                ExternalInletInputThermalSensorType_S13 = externalInletOutputThermalSensorType_S13,
-                ExternalInletOutputThermalSensorType_S1 = externalInletInputThermalSensorType_S1,
+                ExternalInletInputThermalSensorType_S13 = externalInletInputThermalSensorType_S13,
+                ExternalInletOutputThermalSensorType_S1 = externalInletOutputThermalSensorType_S1,
                 //ThermalSensors
                 ThermalSensorType_S2 = thermalSensorType_S2,
                 ThermalSensorType_S4 = thermalSensorType_S4,
