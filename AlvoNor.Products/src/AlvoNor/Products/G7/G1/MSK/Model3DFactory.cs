@@ -84,7 +84,7 @@ namespace AlvoNor.Products.G7.G1.MSK
             // that place.
             if ((Specification as Specification).Actuator == null)
             {
-                var iris = MSKT.Model3DFactory.CreateMesh2(innerRadius + 0.01, toMeter, wallThickness / 4.0, shaftWidth);
+                var iris = MSKT.Model3DFactory.CreateProfileStripMesh(innerRadius + 0.01, toMeter, wallThickness / 4.0, shaftWidth);
                 var irisNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(iris, null);
                 // The extra 0.001 lifts the iris just off the shaft top so their faces do not
                 // overlap.

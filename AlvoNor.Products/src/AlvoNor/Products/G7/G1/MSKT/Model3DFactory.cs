@@ -90,7 +90,7 @@ namespace AlvoNor.Products.G7.G1.MSKT
             if (actuator == null)
             {
                 var cutout = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D(
-                    CreateMesh2(
+                    CreateProfileStripMesh(
                         grilleWidth + 0.01,
                         grilleHeight,
                         grilleDepth / 4,
@@ -135,7 +135,7 @@ namespace AlvoNor.Products.G7.G1.MSKT
         /// Open profile strip extruded along Z: a flat run along x = 0, a slope up to halfHeight,
         /// then a flat run out to 2.5 * halfWidth. It has three quads and no caps.
         /// </summary>
-        internal static PolygonMesh CreateMesh2(double halfWidth, double halfHeight, double halfDepth, double smallCylinderDiameter)
+        internal static PolygonMesh CreateProfileStripMesh(double halfWidth, double halfHeight, double halfDepth, double smallCylinderDiameter)
         {
             var positions = new NotifyChangeList<Vector3>(8, false);
 
