@@ -143,7 +143,7 @@ namespace AlvoNor.Products
                 if (_availableProperties == null)
                 {
                     _availableProperties = (from name in _values.Keys
-                                            select CreateProperty2(name)).ToArray<IProperty>();
+                                            select CreateLengthProperty(name)).ToArray<IProperty>();
                 }
                 return _availableProperties;
             }
@@ -200,7 +200,7 @@ namespace AlvoNor.Products
         /// <summary>
         /// Values are stored in metres but shown in millimetres, and every property is writable.
         /// </summary>
-        protected static IProperty CreateProperty2(string name)
+        protected static IProperty CreateLengthProperty(string name)
         {
             UniversalShapeDescription.Property property = new UniversalShapeDescription.Property(name);
             LorsaRa.Common.Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
