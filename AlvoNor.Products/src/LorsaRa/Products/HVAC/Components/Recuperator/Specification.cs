@@ -13,7 +13,7 @@ using LorsaRa.Physics.Flows.Connections;
 using LorsaRa.Products.Specifications;
 using LorsaRa.Products.Specifications.Flows;
 using DynamicProperty = LorsaRa.Common.Collections.DynamicProperty;
-using Helper2 = LorsaRa.Products.Connections.Helper;
+using ConnectionsHelper = LorsaRa.Products.Connections.Helper;
 using Resources = AlvoNor.Products.Properties.Resources;
 using LorsaRa.Common.Collections;
 using Flows = LorsaRa.Physics.Flows;
@@ -208,10 +208,10 @@ namespace LorsaRa.Products.HVAC.Components.Recuperator
             }
 
             // All four ports are locked against transformation in both branches.
-            Helper2.SetCanBeTransformed(ports[0], false);
-            Helper2.SetCanBeTransformed(ports[1], false);
-            Helper2.SetCanBeTransformed(ports[2], false);
-            Helper2.SetCanBeTransformed(ports[3], false);
+            ConnectionsHelper.SetCanBeTransformed(ports[0], false);
+            ConnectionsHelper.SetCanBeTransformed(ports[1], false);
+            ConnectionsHelper.SetCanBeTransformed(ports[2], false);
+            ConnectionsHelper.SetCanBeTransformed(ports[3], false);
         }
 
         /// <summary>
