@@ -13,7 +13,7 @@ using LorsaRa.Data;
 using LorsaRa.Products;
 using LorsaRa.Products.HVAC.Units.Recuperator;
 using LorsaRa.Products.Electrical.Components.Actuator;
-using RecuperatorUnitData = LorsaRa.Products.HVAC.Units.Recuperator.Specification;
+using RecuperatorUnitSpecification = LorsaRa.Products.HVAC.Units.Recuperator.Specification;
 using RecuperatorData = LorsaRa.Products.HVAC.Units.Recuperator.Data;
 using BoundingBox = LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox;
 
