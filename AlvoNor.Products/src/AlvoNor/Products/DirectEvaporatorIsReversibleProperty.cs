@@ -32,7 +32,7 @@ namespace AlvoNor.Products
                    typeof(Product),
                    new MetadataCollection())
         {
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[Metadata] = Resources.Inlet;
+            LorsaRa.Common.Metadata.Group[Metadata] = Resources.Inlet;
             LorsaRa.Common.Metadata.Name.SetValue(Metadata, new ResourceValue<string>("DirectEvaporatorIsReversible"));
         }
 

@@ -86,18 +86,18 @@ namespace AlvoNor.Products.G2.RM
         /// </summary>
         static Specification()
         {
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[HeaterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            LorsaRa.Common.Metadata.Group[HeaterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             LorsaRa.Common.Metadata.Name[HeaterProperty.Metadata] = Properties.Resources.Heater;
 
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[FilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            LorsaRa.Common.Metadata.Group[FilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             LorsaRa.Common.Metadata.Name[FilterProperty.Metadata] = Properties.Resources.Filter;
             LorsaRa.Common.Metadata.IsReadOnlyValueAccess[FilterProperty.Metadata] = false;
             LorsaRa.Common.Metadata.IsReadOnlyValue[FilterProperty.Metadata] = true;
             LorsaRa.Common.Metadata.IsReadOnly[FilterProperty.Metadata] = false;
 
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[ManipulationSpacePositionProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            LorsaRa.Common.Metadata.Group[ManipulationSpacePositionProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[OrientationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            LorsaRa.Common.Metadata.Group[OrientationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         }
 
         public Data Data

@@ -77,7 +77,7 @@ public class Specification : LorsaRa.Products.HVAC.Components.Damper.Specificati
         // Регистрация свойства PressureState.
         StateProperty = LorsaRa.Products.Product.SpecificationProperty.SubProperty(
             LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>("PressureState"));
-        ((IMetadataKey<string, object>)Metadata.Group)[StateProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        Metadata.Group[StateProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         Metadata.Name[StateProperty.Metadata] = Properties.Resources.G7_G1_IJK_PressureState;
         Metadata.IsReadOnly[StateProperty.Metadata] = false;
         Metadata.IsReadOnlyValue[StateProperty.Metadata] = true;

@@ -83,7 +83,7 @@ namespace LorsaRa.Products.HVAC.Components.Recuperator
 
         static Specification()
         {
-            ((IMetadataKey<string, object>)Metadata.Group)[HasBypassProperty.Metadata] =
+            Metadata.Group[HasBypassProperty.Metadata] =
                 LorsaRa.Common.Properties.Resources.Group_Settings;
         }
 

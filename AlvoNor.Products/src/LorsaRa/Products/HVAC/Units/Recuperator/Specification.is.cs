@@ -117,7 +117,7 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator
             LorsaRa.Common.Metadata.IsReadOnlyValueAccess[p.Metadata] = false;
             LorsaRa.Common.Metadata.IsReadOnlyValue[p.Metadata] = false;
             LorsaRa.Common.Metadata.IsReadOnly[p.Metadata] = false;
-            ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[p.Metadata] = Resources.Group_Settings;
+            LorsaRa.Common.Metadata.Group[p.Metadata] = Resources.Group_Settings;
             LorsaRa.Common.Metadata.Name.SetValue(p.Metadata, new ResourceValue<string>(nameof(Roof)), null, null);
         }
         #endregion
