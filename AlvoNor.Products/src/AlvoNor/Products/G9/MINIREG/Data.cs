@@ -165,25 +165,25 @@ namespace AlvoNor.Products.G9.MINIREG
         /// same instance again is reported as no change, while an equal but distinct object is
         /// reported as a change.
         /// </summary>
-        public Product ControlUnit { get => _controlUnit; set => SetValue(nameof(ControlUnit), (object)value != _controlUnit, value, ref _controlUnit, true); }
-        public Product InletFanRegulator { get => _inletFanRegulator; set => SetValue(nameof(InletFanRegulator), (object)value != _inletFanRegulator, value, ref _inletFanRegulator, true); }
-        public Product ExhaustFanRegulator { get => _exhaustFanRegulator; set => SetValue(nameof(ExhaustFanRegulator), (object)value != _exhaustFanRegulator, value, ref _exhaustFanRegulator, true); }
-        public Product ElectricHeaterRegulator { get => _electricHeaterRegulator; set => SetValue(nameof(ElectricHeaterRegulator), (object)value != _electricHeaterRegulator, value, ref _electricHeaterRegulator, true); }
-        public Product WaterHeaterRegulator { get => _waterHeaterRegulator; set => SetValue(nameof(WaterHeaterRegulator), (object)value != _waterHeaterRegulator, value, ref _waterHeaterRegulator, true); }
-        public Product WaterCoolerRegulator { get => _waterCoolerRegulator; set => SetValue(nameof(WaterCoolerRegulator), (object)value != _waterCoolerRegulator, value, ref _waterCoolerRegulator, true); }
-        public Product DirectEvaporatorRegulator { get => _directEvaporatorRegulator; set => SetValue(nameof(DirectEvaporatorRegulator), (object)value != _directEvaporatorRegulator, value, ref _directEvaporatorRegulator, true); }
-        public Product InletActuator { get => _inletActuator; set => SetValue(nameof(InletActuator), (object)value != _inletActuator, value, ref _inletActuator, true); }
-        public Product ExhaustActuator { get => _exhaustActuator; set => SetValue(nameof(ExhaustActuator), (object)value != _exhaustActuator, value, ref _exhaustActuator, true); }
-        public Product InletFanPressureSensor { get => _inletFanPressureSensor; set => SetValue(nameof(InletFanPressureSensor), (object)value != _inletFanPressureSensor, value, ref _inletFanPressureSensor, true); }
-        public Product InletFilterPressureSensor { get => _inletFilterPressureSensor; set => SetValue(nameof(InletFilterPressureSensor), (object)value != _inletFilterPressureSensor, value, ref _inletFilterPressureSensor, true); }
-        public Product ExhaustFilterPressureSensor { get => _exhaustFilterPressureSensor; set => SetValue(nameof(ExhaustFilterPressureSensor), (object)value != _exhaustFilterPressureSensor, value, ref _exhaustFilterPressureSensor, true); }
-        public Product ExternalInletOutputThermalSensor { get => _externalInletOutputThermalSensor; set => SetValue(nameof(ExternalInletOutputThermalSensor), (object)value != _externalInletOutputThermalSensor, value, ref _externalInletOutputThermalSensor, true); }
-        public Product InletInputThermalSensor { get => _inletInputThermalSensor; set => SetValue(nameof(InletInputThermalSensor), (object)value != _inletInputThermalSensor, value, ref _inletInputThermalSensor, true); }
-        public Product InletOutputThermalSensor { get => _inletOutputThermalSensor; set => SetValue(nameof(InletOutputThermalSensor), (object)value != _inletOutputThermalSensor, value, ref _inletOutputThermalSensor, true); }
-        public Product ExhaustInputThermalSensor { get => _exhaustInputThermalSensor; set => SetValue(nameof(ExhaustInputThermalSensor), (object)value != _exhaustInputThermalSensor, value, ref _exhaustInputThermalSensor, true); }
-        public Product ExhaustOutputThermalSensor { get => _exhaustOutputThermalSensor; set => SetValue(nameof(ExhaustOutputThermalSensor), (object)value != _exhaustOutputThermalSensor, value, ref _exhaustOutputThermalSensor, true); }
-        public Product WaterHeaterIcingSensor { get => _waterHeaterIcingSensor; set => SetValue(nameof(WaterHeaterIcingSensor), (object)value != _waterHeaterIcingSensor, value, ref _waterHeaterIcingSensor, true); }
-        public Product RecuperatorIcingSensor { get => _recuperatorIcingSensor; set => SetValue(nameof(RecuperatorIcingSensor), (object)value != _recuperatorIcingSensor, value, ref _recuperatorIcingSensor, true); }
+        public Product ControlUnit { get => _controlUnit; set => SetValue(nameof(ControlUnit), value != _controlUnit, value, ref _controlUnit, true); }
+        public Product InletFanRegulator { get => _inletFanRegulator; set => SetValue(nameof(InletFanRegulator), value != _inletFanRegulator, value, ref _inletFanRegulator, true); }
+        public Product ExhaustFanRegulator { get => _exhaustFanRegulator; set => SetValue(nameof(ExhaustFanRegulator), value != _exhaustFanRegulator, value, ref _exhaustFanRegulator, true); }
+        public Product ElectricHeaterRegulator { get => _electricHeaterRegulator; set => SetValue(nameof(ElectricHeaterRegulator), value != _electricHeaterRegulator, value, ref _electricHeaterRegulator, true); }
+        public Product WaterHeaterRegulator { get => _waterHeaterRegulator; set => SetValue(nameof(WaterHeaterRegulator), value != _waterHeaterRegulator, value, ref _waterHeaterRegulator, true); }
+        public Product WaterCoolerRegulator { get => _waterCoolerRegulator; set => SetValue(nameof(WaterCoolerRegulator), value != _waterCoolerRegulator, value, ref _waterCoolerRegulator, true); }
+        public Product DirectEvaporatorRegulator { get => _directEvaporatorRegulator; set => SetValue(nameof(DirectEvaporatorRegulator), value != _directEvaporatorRegulator, value, ref _directEvaporatorRegulator, true); }
+        public Product InletActuator { get => _inletActuator; set => SetValue(nameof(InletActuator), value != _inletActuator, value, ref _inletActuator, true); }
+        public Product ExhaustActuator { get => _exhaustActuator; set => SetValue(nameof(ExhaustActuator), value != _exhaustActuator, value, ref _exhaustActuator, true); }
+        public Product InletFanPressureSensor { get => _inletFanPressureSensor; set => SetValue(nameof(InletFanPressureSensor), value != _inletFanPressureSensor, value, ref _inletFanPressureSensor, true); }
+        public Product InletFilterPressureSensor { get => _inletFilterPressureSensor; set => SetValue(nameof(InletFilterPressureSensor), value != _inletFilterPressureSensor, value, ref _inletFilterPressureSensor, true); }
+        public Product ExhaustFilterPressureSensor { get => _exhaustFilterPressureSensor; set => SetValue(nameof(ExhaustFilterPressureSensor), value != _exhaustFilterPressureSensor, value, ref _exhaustFilterPressureSensor, true); }
+        public Product ExternalInletOutputThermalSensor { get => _externalInletOutputThermalSensor; set => SetValue(nameof(ExternalInletOutputThermalSensor), value != _externalInletOutputThermalSensor, value, ref _externalInletOutputThermalSensor, true); }
+        public Product InletInputThermalSensor { get => _inletInputThermalSensor; set => SetValue(nameof(InletInputThermalSensor), value != _inletInputThermalSensor, value, ref _inletInputThermalSensor, true); }
+        public Product InletOutputThermalSensor { get => _inletOutputThermalSensor; set => SetValue(nameof(InletOutputThermalSensor), value != _inletOutputThermalSensor, value, ref _inletOutputThermalSensor, true); }
+        public Product ExhaustInputThermalSensor { get => _exhaustInputThermalSensor; set => SetValue(nameof(ExhaustInputThermalSensor), value != _exhaustInputThermalSensor, value, ref _exhaustInputThermalSensor, true); }
+        public Product ExhaustOutputThermalSensor { get => _exhaustOutputThermalSensor; set => SetValue(nameof(ExhaustOutputThermalSensor), value != _exhaustOutputThermalSensor, value, ref _exhaustOutputThermalSensor, true); }
+        public Product WaterHeaterIcingSensor { get => _waterHeaterIcingSensor; set => SetValue(nameof(WaterHeaterIcingSensor), value != _waterHeaterIcingSensor, value, ref _waterHeaterIcingSensor, true); }
+        public Product RecuperatorIcingSensor { get => _recuperatorIcingSensor; set => SetValue(nameof(RecuperatorIcingSensor), value != _recuperatorIcingSensor, value, ref _recuperatorIcingSensor, true); }
 
         /// <summary>
         /// The flag uses value inequality. Writing the current value again raises no change.

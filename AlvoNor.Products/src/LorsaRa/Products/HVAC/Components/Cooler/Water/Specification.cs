@@ -92,7 +92,7 @@ namespace LorsaRa.Products.HVAC.Components.Cooler.Water
             }
             set
             {
-                if ((object)value != (object)_regulator)
+                if (value != _regulator)
                 {
                     LorsaRa.Products.Regulators.ISpecification specification = null;
                     if (value != null)
