@@ -112,7 +112,7 @@ namespace AlvoNor.Products
             new Collections.ResourceValue<string>("ERPData_SFP"));
             // The quality is W/(m³/s), derived by dividing watts by volume flow. For example, 500
             // W at 0.5 m³/s gives 1000.
-            Metadata.Quality[property.Metadata] = Watt.Instance.Divide(CubicMeterPerSecond.Instance) as IQuality;
+            Metadata.Quality[property.Metadata] = Watt.Instance.Divide(CubicMeterPerSecond.Instance);
 
             property = FlowRateProperty = PropertyDefinitions.Helper.PropertyOf<ErPData>("FlowRate", true, false,
             new Collections.ResourceValue<string>("ERPData_FlowRate"));

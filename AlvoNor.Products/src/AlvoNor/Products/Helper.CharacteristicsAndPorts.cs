@@ -358,7 +358,7 @@ namespace AlvoNor.Products
 
             // The property list is copied first because clearing values while enumerating the live
             // collection could change it.
-            var properties = ((IHaveDynamicProperties)specification).DP.Properties.ToArray();
+            var properties = specification.DP.Properties.ToArray();
             foreach (var property in properties)
             {
                 if (property.HasDefaultContext)
@@ -366,9 +366,9 @@ namespace AlvoNor.Products
                 if (!property.Name.StartsWith(stateString))
                     continue;
                 if (fast)
-                    ((IHaveDynamicProperties)specification).DP.ClearValueFast(property);
+                    specification.DP.ClearValueFast(property);
                 else
-                    ((IHaveDynamicProperties)specification).DP.ClearValue(property);
+                    specification.DP.ClearValue(property);
             }
         }
 
@@ -383,7 +383,7 @@ namespace AlvoNor.Products
             // regulator.
             if (regulatorSpecification != null && regulatorSpecification is Universal.Specification == false)
             {
-                placement = ((IHaveDynamicProperties)regulatorSpecification).Value<RegulatorPlacement>(RegulatorPlacementProperty);
+                placement = regulatorSpecification.Value<RegulatorPlacement>(RegulatorPlacementProperty);
                 return true;
             }
 

@@ -133,7 +133,7 @@ namespace AlvoNor.Products
                 MatrixD3 transformation = MatrixD3.Translation(orientation.Position);
                 // The rectangle's 2D corners are placed at z = 0 and moved to the port position,
                 // which builds them facing along E3.
-                IEnumerable<Vector3> port3dCorners = ((LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle)r).Corners.Select(v2 => transformation.TransformPoint((Vector3)new Vector3(v2, 0)));
+                IEnumerable<Vector3> port3dCorners = ((LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle)r).Corners.Select(v2 => transformation.TransformPoint(new Vector3(v2, 0)));
 
                 // A rotation from E3 is needed only when the port does not already face along plus
                 // or minus E3.
@@ -187,7 +187,7 @@ namespace AlvoNor.Products
             }
             // The box translation is applied first, and the optional caller transformation is
             // appended after it when one is given.
-            transformation = LorsaRa.Math.LinearAlgebra.Helper.AppendIfNotNull((ITransformation<Vector3, double>)MatrixD3.Translation(boundingBox.Position), transformation);
+            transformation = LorsaRa.Math.LinearAlgebra.Helper.AppendIfNotNull(MatrixD3.Translation(boundingBox.Position), transformation);
             // The box is passed as its half size, and the width, height and depth flags choose
             // which dimensions are produced.
             IEnumerable<Dimension2Data<Vector3>> dimension = LorsaRa.Modelling.Dimensions.D3.Helper.CuboidDimensionsData((LorsaRa.Math.LinearAlgebra.Size3)boundingBox.HalfSize, ValueDelegate, transformation, tag, width, height, depth);
@@ -352,8 +352,8 @@ namespace AlvoNor.Products
         private static void GetDimensionEdges(LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox first, LorsaRa.Math.LinearAlgebra.Geometry.D3.BoundingBox second, bool x1, out Vector3[] firstBBCorners, out Vector3[] secondBBCorners)
         {
             //Zistí mi najbližšie body
-            Vector3[] firstBBCorners_ = first.Corners.Where(c => c.X2 < ((LorsaRa.Math.LinearAlgebra.Geometry.BoundingBox<Vector3>)first).Position.X2).ToArray();
-            Vector3[] secondBBCorners_ = second.Corners.Where(c => c.X2 < ((LorsaRa.Math.LinearAlgebra.Geometry.BoundingBox<Vector3>)second).Position.X2).ToArray();
+            Vector3[] firstBBCorners_ = first.Corners.Where(c => c.X2 < first.Position.X2).ToArray();
+            Vector3[] secondBBCorners_ = second.Corners.Where(c => c.X2 < second.Position.X2).ToArray();
             Array.Sort(firstBBCorners_, ComparisonHelper.ToComparer<Vector3>((a, b) => a.DistanceSquared(second.Position).CompareTo(b.DistanceSquared(second.Position))));
             Array.Sort(secondBBCorners_, ComparisonHelper.ToComparer<Vector3>((a, b) => a.DistanceSquared(first.Position).CompareTo(b.DistanceSquared(first.Position))));
             // Resizing to 2 keeps the two nearest corners; if fewer are found, the missing slots

@@ -177,7 +177,7 @@ namespace AlvoNor.Products.ERI
             {
                 if (outletOutputFlow == null)
                 {
-                    outletOutputFlow = outletInputFlow.CloneOrDefault((LorsaRa.Physics.Flows.Flow)null);
+                    outletOutputFlow = outletInputFlow.CloneOrDefault(null);
                 }
 
                 AddDefaultPropertyValues(propertyValues);
@@ -263,7 +263,7 @@ namespace AlvoNor.Products.ERI
                 {
                     // The flow passed in for the outlet is cloned and never written to; the result
                     // goes only into the clone.
-                    outletOutputFlow = outletInputFlow.CloneOrDefault((LorsaRa.Physics.Flows.Flow)null);
+                    outletOutputFlow = outletInputFlow.CloneOrDefault(null);
                 }
 
                 outletOutputFlow.SetRelativeHumidityFast(result.OE_RelativeHumidityAfterHeatExchange.Value);

@@ -31,7 +31,7 @@ namespace AlvoNor.Products.G7.G1.TAA
 			Data data = Specification.Data as Data;
 
 			//// GET THIS PRODUCT SHAPE DESCRIPTION
-			Data.Shape shape = data.ShapeDescription as Data.Shape;
+			Data.Shape shape = data.ShapeDescription;
 
 			//// SHAPE DESCRIPTION VALUES
 			double depth = shape.A;                             // EXTERNAL DEPTH TOTAL
