@@ -108,7 +108,7 @@ namespace LorsaRa.Products.HVAC.Components.Damper
                 // The actuator shares this damper's contexts so its per-context values follow the
                 // damper's.
                 if (actuatorSpecification is not null)
-                    (actuatorSpecification as ContextualSpecification).Contexts = Contexts;
+                    actuatorSpecification.Contexts = Contexts;
 
                 // The final flag is passed as true; IsSetRequired also reports Actuator, so the
                 // change is always applied.

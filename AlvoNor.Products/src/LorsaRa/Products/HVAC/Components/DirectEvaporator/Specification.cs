@@ -274,16 +274,16 @@ namespace LorsaRa.Products.HVAC.Components.DirectEvaporator
 					foreach ( IContext<string> context in Contexts )
 					{
 						var
-							state = Physics.Flows.Helper.State( this, ( context as IId<string> ).Id );
+							state = Physics.Flows.Helper.State( this, context.Id );
 
 						Processor.SetDirectEvaporationState( 
 							connection1, 
-							( context as IId<string> ).Id,
+							context.Id,
 							state );
 
 						Processor.SetDirectEvaporationState(
 							connection2,
-							( context as IId<string> ).Id,
+							context.Id,
 							state );
 					}
 				}
@@ -425,7 +425,7 @@ namespace LorsaRa.Products.HVAC.Components.DirectEvaporator
 					foreach ( IContext<string> item in this.Contexts )
 					{
 						DP.ClearValue( Physics.Flows.Helper.StateProperty.ForContext(
-							(item as IId<string>).Id) );
+							item.Id) );
 					}
 				}
 			}
@@ -499,7 +499,7 @@ namespace LorsaRa.Products.HVAC.Components.DirectEvaporator
 					foreach ( IContext<string> context in Contexts )
 					{
 						Owner.DP[Helper.ImmediateInputPowerProperty.ForContext(
-							( context as IId<string> ).Id )] = inputPower;
+							context.Id )] = inputPower;
 					}
 				}
 				else
@@ -507,10 +507,10 @@ namespace LorsaRa.Products.HVAC.Components.DirectEvaporator
 					foreach ( IContext<string> context in Contexts )
 					{
 						var
-							state = Physics.Flows.Helper.State( Regulator.Specification, (context as IId<string>).Id );
+							state = Physics.Flows.Helper.State( Regulator.Specification, context.Id );
 
 						Owner.DP[Helper.ImmediateInputPowerProperty.ForContext(
-							( context as IId<string> ).Id )] = inputPower*state;
+							context.Id )] = inputPower*state;
 					}
 				}
 			}

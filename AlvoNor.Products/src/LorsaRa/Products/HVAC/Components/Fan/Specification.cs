@@ -146,7 +146,7 @@ namespace LorsaRa.Products.HVAC.Components.Fan
                         if (fanRevolutions != 0.0)
                         {
                             Double state = 1.0;
-                            Double immediateRevolutions = (Double)Helper.ImmediateRevolutions((IHaveDynamicProperties)base.Owner, context.Id);
+                            Double immediateRevolutions = (Double)Helper.ImmediateRevolutions(base.Owner, context.Id);
                             // A zero immediate speed keeps the ratio at 1.0. For example, 900
                             // immediate over 1200 nominal gives 0.75.
                             if (immediateRevolutions != 0.0)
@@ -167,7 +167,7 @@ namespace LorsaRa.Products.HVAC.Components.Fan
                     Double fanRevolutions = Helper.Revolutions(Owner);
                     if (fanRevolutions != 0.0)
                     {
-                        Double immediateRevolutions = (Double)Helper.ImmediateRevolutions((IHaveDynamicProperties)base.Owner, null);
+                        Double immediateRevolutions = (Double)Helper.ImmediateRevolutions(base.Owner, null);
                         if (immediateRevolutions != 0.0)
                         {
                             state = (Double)immediateRevolutions / fanRevolutions;

@@ -26,7 +26,7 @@ namespace LorsaRa.Products.HVAC.Components.Silencer
 		{
 			// Air is registered as writable in every read-only metadata flag, and its display name
 			// comes from the shared resources.
-			IProperty property = AirProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Air", true, false, (MetadataCollection)null);
+			IProperty property = AirProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Air", true, false, null);
 
 			LorsaRa.Common.Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
 			LorsaRa.Common.Metadata.IsReadOnlyValue[property.Metadata] = false;

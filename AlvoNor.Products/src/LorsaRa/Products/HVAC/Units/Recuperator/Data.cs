@@ -398,7 +398,7 @@ namespace LorsaRa.Products.HVAC.Units.Recuperator {
                 if(items[i] == null) {
                     itemsClone.Add(null);
                 } else {
-                    itemsClone.Add(((NotifyPropertyChange)items[i]).Clone(context) as Product);
+                    itemsClone.Add(items[i].Clone(context) as Product);
                 }
             }
             // The clone keeps the source list's item sub-change setting.

@@ -132,7 +132,7 @@ public class Model3DFactory : Products.Model3DFactory
           }
           // Clones are transformed so the source child's dimension data stays in local
           // coordinates.
-          IDimensionData<Vector3> clone = datum.Clone() as IDimensionData<Vector3>;
+          IDimensionData<Vector3> clone = datum.Clone();
           if (transformation != null)
           {
             clone.Transform(transformation);

@@ -158,7 +158,7 @@ namespace LorsaRa.Products.HVAC.Units.Universal
 				// both ends of each; nulls are skipped and duplicates are counted once. If no
 				// interval is found, null is written to both ends of the path.
 				foreach (IFlowInterval i in p.Connections
-												.SelectMany(c => ((IEnumerable<IFlowInterval>)c.Input.GetValidFlow().ToEnumerable()).Concat(new IFlowInterval[] { c.Output.GetValidFlow() })).NonNull().Distinct())
+												.SelectMany(c => c.Input.GetValidFlow().ToEnumerable().Concat(new IFlowInterval[] { c.Output.GetValidFlow() })).NonNull().Distinct())
 				{
 					if (interval == null)
 					{

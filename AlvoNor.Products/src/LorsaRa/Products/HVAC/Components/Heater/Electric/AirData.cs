@@ -50,7 +50,7 @@ public class AirData : PressureData
     {
         AirData clone = base.DoClone(context) as AirData;
         // A null HeatingCharacteristic stays null in the clone (CloneWithContext keeps null), as Processors allows.
-        clone.HeatingCharacteristic = HeatingCharacteristic.CloneWithContext(context) as ICharacteristic;
+        clone.HeatingCharacteristic = HeatingCharacteristic.CloneWithContext(context);
 
         return clone;
     }

@@ -19,8 +19,8 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Electric
     /// </summary>
     public abstract class Specification : LorsaRa.Products.HVAC.Components.Specification, ISpecificationWithRegulator
     {
-        public static readonly MultiCultureContext<Guid> AirInputPortContext = new LorsaRa.Common.Contexts.MultiCultureContext<Guid>(new System.Guid(0x7dc3f58c, 0x6619, 0x4264, 0x9d, 0x9f, 0xb3, 0x0e, 0xd6, 0xd7, 0x6a, 0x2f), (IMultiCulture<string>) new ResourceValue<string>("AirInputPort_Name"));
-        public static readonly MultiCultureContext<Guid> AirOutputPortContext = new MultiCultureContext<Guid>(new System.Guid(0x981db404, 0xed00, 0x43a4, 0xbb, 0xd9, 0x24, 0x18, 0x5d, 0x64, 0x7b, 0x69), (IMultiCulture<string>) new ResourceValue<string>("AirOutputPort_Name"));
+        public static readonly MultiCultureContext<Guid> AirInputPortContext = new LorsaRa.Common.Contexts.MultiCultureContext<Guid>(new System.Guid(0x7dc3f58c, 0x6619, 0x4264, 0x9d, 0x9f, 0xb3, 0x0e, 0xd6, 0xd7, 0x6a, 0x2f), new ResourceValue<string>("AirInputPort_Name"));
+        public static readonly MultiCultureContext<Guid> AirOutputPortContext = new MultiCultureContext<Guid>(new System.Guid(0x981db404, 0xed00, 0x43a4, 0xbb, 0xd9, 0x24, 0x18, 0x5d, 0x64, 0x7b, 0x69), new ResourceValue<string>("AirOutputPort_Name"));
         public abstract class Activator : LorsaRa.Products.Specifications.ContextualSpecification.Activator
         {
             #region IXmlRoot Members
@@ -162,8 +162,8 @@ namespace LorsaRa.Products.HVAC.Components.Heater.Electric
                 }
                 else
                 {
-                    Processor.SetElectricHeatingState(connection, null as string,
-                       Physics.Flows.Helper.State(this, null as string));
+                    Processor.SetElectricHeatingState(connection, null,
+                       Physics.Flows.Helper.State(this, null));
                 }
             }
         }
