@@ -191,7 +191,7 @@ namespace AlvoNor.Core
 			// The external pressure loss is accepted from 0 to 1500 Pa.
 			ExternPressureLossValidationRule = new RangeValidationRule<double>(0.0, 1500.0, false, true, null, null);
 			// -50 °C .. 50 °C
-			TemperatureValidationRule = new RangeValidationRule<double>(273.15 - 50.0, 273.15 + 50.0, false, true, Base.Kelvin, Derived.Celsius);
+			TemperatureValidationRule = new RangeValidationRule<double>(LorsaRa.Physics.Flows.Helper.ZeroCelsius - 50.0, LorsaRa.Physics.Flows.Helper.ZeroCelsius + 50.0, false, true, Base.Kelvin, Derived.Celsius);
 		}
 
 		/// <summary>
@@ -682,7 +682,7 @@ namespace AlvoNor.Core
 			}
 			// The value comes in kelvin and is shown in °C. For example, 295.15 is shown as "22.0
 			// °C".
-			return string.Format("{0} {1}", (temperature - 273.15).ToString("F1", CultureInfo.CurrentCulture), "°C");
+			return string.Format("{0} {1}", (temperature - LorsaRa.Physics.Flows.Helper.ZeroCelsius).ToString("F1", CultureInfo.CurrentCulture), "°C");
 		}
 		/// <summary>
 		/// Formats the voltage.

@@ -246,7 +246,7 @@ namespace AlvoNor.Core
 			graphCharacteristic.XAxisQuality = Units.CubicMeterPerHour;
 			graphCharacteristic.YAxisQuality = SI.Derived.CelsiusDifference;
 			Flow flow = new Flow();
-			flow.SetTemperature(273.15);
+			flow.SetTemperature(LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 			// Step of 10 m³/h expressed in m³/s (10/3600).
 			double step = 0.002777777777777778;
 			double minimalVolumeFlow = -1.0;

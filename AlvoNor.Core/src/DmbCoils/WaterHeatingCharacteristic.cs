@@ -57,10 +57,10 @@ namespace AlvoNor.Core.DmbCoils
             var input = new DBCoilsInputData();
             // The service works in degrees Celsius, so the kelvin flow temperatures are converted
             // here and converted back when ImmediatePower is recomputed.
-            input.AirInputTemperature = airInput.Temperature() - 273.15;
+            input.AirInputTemperature = airInput.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius;
             input.AirRelativeHumidity = airInput.RelativeHumidity();
             input.AirVolumeFlow = airInput.VolumeFlow();
-            input.WaterInputTemperature = waterInput.Temperature() - 273.15;
+            input.WaterInputTemperature = waterInput.Temperature() - LorsaRa.Physics.Flows.Helper.ZeroCelsius;
             // With the default NaN gradient the water output temperature sent to the service is
             // also NaN.
             input.WaterOutputTemperature = input.WaterInputTemperature + waterTemperatureGradient;
@@ -86,7 +86,7 @@ namespace AlvoNor.Core.DmbCoils
                 // flow are adjusted toward it instead of using the coil's full capacity.
                 if (airInput.Contains(LorsaRa.Physics.Flows.Helper.RequestedOutputTemperatureProperty))
                 {
-                    Products.Helper.ComputeImmediatePower(ref immedPwr, input.AirVolumeFlow, airInput.ValueOrDefault(LorsaRa.Physics.Flows.Helper.RequestedOutputTemperatureProperty, double.NaN), 273.15 + input.AirInputTemperature, 273.15 + input.AirInputTemperature + gradient, ref gradient, ref waterVolumeFlow, waterTemperatureGradient);
+                    Products.Helper.ComputeImmediatePower(ref immedPwr, input.AirVolumeFlow, airInput.ValueOrDefault(LorsaRa.Physics.Flows.Helper.RequestedOutputTemperatureProperty, double.NaN), LorsaRa.Physics.Flows.Helper.ZeroCelsius + input.AirInputTemperature, LorsaRa.Physics.Flows.Helper.ZeroCelsius + input.AirInputTemperature + gradient, ref gradient, ref waterVolumeFlow, waterTemperatureGradient);
                     // Zero power means the coil is idle, so every gradient and the water flow are
                     // reset to keep the result consistent.
                     if (immedPwr == 0)

@@ -56,7 +56,7 @@ namespace AlvoNor.Core.Heatex
             var input = new HeatexInputData();
             // Standard sea-level pressure in pascals; the same value is used to convert humidity
             // back after the call.
-            input.AtmosphericPressure = 101325.0;
+            input.AtmosphericPressure = LorsaRa.Physics.Flows.Helper.StandardAtmosphericPressure;
             input.ExchangerKey = ExchangerKey;
             input.BypassCode = BypassCode;
             input.TotalWidth = this.TotalWidth;
@@ -140,7 +140,7 @@ namespace AlvoNor.Core.Heatex
         /// </summary>
         public static double ComputeAbsoluteMoisture(double relativeHumidity, double temperature, double atmosphericPressure)
         {
-            var vaporPressure = Math.Exp(23.58 - 4044.2 / (235.6 + temperature - 273.15));
+            var vaporPressure = Math.Exp(23.58 - 4044.2 / (235.6 + temperature - LorsaRa.Physics.Flows.Helper.ZeroCelsius));
             var saturatedVaporPressure = relativeHumidity / 100 * vaporPressure;
             // If the vapour pressure reaches the atmospheric pressure the denominator is zero or
             // negative and the result is infinite or negative.
@@ -153,7 +153,7 @@ namespace AlvoNor.Core.Heatex
         /// </summary>
         public static double ComputeRelativeHumidity(double absoluteMoisture, double temperature, double atmosphericPressure)
         {
-            var vaporPressure = Math.Exp(23.58 - 4044.2 / (235.6 + temperature - 273.15));
+            var vaporPressure = Math.Exp(23.58 - 4044.2 / (235.6 + temperature - LorsaRa.Physics.Flows.Helper.ZeroCelsius));
 
             var numerator = absoluteMoisture * atmosphericPressure;
             var denominator = absoluteMoisture * vaporPressure + 0.622 * vaporPressure;

@@ -706,19 +706,19 @@ namespace AlvoNor.Core.Project
 
             DynamicProperties heaterInletMaterial = new DynamicProperties();
             heaterInletMaterial.SetStaticPressureFast(0);
-            heaterInletMaterial.SetTemperatureFast(80 + 273.15);
+            heaterInletMaterial.SetTemperatureFast(80 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData heaterBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.WaterFlowConditionTag, heaterInletMaterial);
 
             DynamicProperties coolerInletMaterial = new DynamicProperties();
             coolerInletMaterial.SetStaticPressureFast(0);
-            coolerInletMaterial.SetTemperatureFast(4 + 273.15);
+            coolerInletMaterial.SetTemperatureFast(4 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData coolerBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.WaterCoolingFlowConditionTag, coolerInletMaterial);
 
             DynamicProperties directEvInletMaterial = new DynamicProperties();
             directEvInletMaterial.SetStaticPressureFast(0);
-            directEvInletMaterial.SetTemperatureFast(50 + 273.15);
+            directEvInletMaterial.SetTemperatureFast(50 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData directEvBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.DirectEvaporationConditionTag, directEvInletMaterial);
 
@@ -750,19 +750,19 @@ namespace AlvoNor.Core.Project
 
             DynamicProperties heaterInletMaterial = new DynamicProperties();
             heaterInletMaterial.SetStaticPressureFast(0);
-            heaterInletMaterial.SetTemperatureFast(80 + 273.15);
+            heaterInletMaterial.SetTemperatureFast(80 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData heaterBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.WaterFlowConditionTag, heaterInletMaterial);
 
             DynamicProperties coolerInletMaterial = new DynamicProperties();
             coolerInletMaterial.SetStaticPressureFast(0);
-            coolerInletMaterial.SetTemperatureFast(4 + 273.15);
+            coolerInletMaterial.SetTemperatureFast(4 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData coolerBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.WaterCoolingFlowConditionTag, coolerInletMaterial);
 
             DynamicProperties directEvInletMaterial = new DynamicProperties();
             directEvInletMaterial.SetStaticPressureFast(0);
-            directEvInletMaterial.SetTemperatureFast(50 + 273.15);
+            directEvInletMaterial.SetTemperatureFast(50 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
 
             UnitData.BranchData directEvBranchData = new UnitData.BranchData(LorsaRa.Physics.Flows.Helper.DirectEvaporationConditionTag, directEvInletMaterial);
 
