@@ -54,8 +54,7 @@ namespace LorsaRa.Modelling.WPF.Scene.Viewers.D2
       double height = halfSize.Height * 2.0;
       // Corner radii at least as large as the half sizes make the rectangle's corners meet, so it
       // draws as a full ellipse centred on the origin.
-      RectangleGeometry res = new RectangleGeometry() { RadiusX = width, RadiusY = height, Rect = new Rect(-width / 2, -height / 2, width, height) };
-      return res;
+      return new RectangleGeometry() { RadiusX = width, RadiusY = height, Rect = new Rect(-width / 2, -height / 2, width, height) };
     }
 
     Geometry GenerateArc(Ellipse ellipse, MatrixD2 transformation)

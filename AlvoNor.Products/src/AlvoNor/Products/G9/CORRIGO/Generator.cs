@@ -56,7 +56,7 @@ namespace AlvoNor.Products.G9.CORRIGO
             string inletActuatorType, string exhaustActuatorType, string waterHeaterRegulatorType,
             Helper.RevolutionControl revolutionControl = Helper.RevolutionControl.VAV)
         {
-            var data = new Data()
+            return new Data()
             {
                 ControlUnitType = unitType,
                 Type = type,
@@ -92,7 +92,6 @@ namespace AlvoNor.Products.G9.CORRIGO
                 ActuatorsCalbeType = "JYTY 4x1",
                 RevolutionControl = revolutionControl
             };
-            return data;
         }
 
 				/// <summary>

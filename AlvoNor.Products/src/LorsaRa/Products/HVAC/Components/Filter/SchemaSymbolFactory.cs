@@ -52,13 +52,12 @@ namespace LorsaRa.Products.HVAC.Components.Filter
 
             var polylineNode = polylineMesh.Node2D();
 
-            var container = new GroupNode(new ISceneNode<Vector2>[] {
+            return new GroupNode(new ISceneNode<Vector2>[] {
 
                 AlvoNor.Products.Helper.CreateSymbolBorderNode(-portSize / 2, portSize/2),
                 centerNode,
                 polylineNode
             });
-            return container;
         }
 
         #endregion SchemaSymbolFactory

@@ -43,7 +43,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.SM
         {
             var shape = new ImageAppearance(new StaticBaseAndDefaultUriContainer<ShapeDescription>(new Uri(@"7/1/Belimo/SM/Images/Shape.png", UriKind.Relative)));
 
-            var result = new Shape(shape)
+            return new Shape(shape)
             {
                 A = 0.056,
                 B = 0.064,
@@ -53,7 +53,6 @@ namespace AlvoNor.Products.G7.G1.Belimo.SM
                 F = 0.109,
                 G = 0.041,
             };
-            return result;
         }
 
         /// <summary>

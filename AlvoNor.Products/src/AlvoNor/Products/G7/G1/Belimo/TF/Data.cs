@@ -44,7 +44,7 @@ namespace AlvoNor.Products.G7.G1.Belimo.TF
         {
             var shape = new ImageAppearance(new StaticBaseAndDefaultUriContainer<ShapeDescription>(new Uri(@"7/1/Belimo/TF/Images/Shape.png", UriKind.Relative)));
 
-            var result = new Shape(shape)
+            return new Shape(shape)
             {
                 A = 0.084,
                 B = 0.061,
@@ -55,7 +55,6 @@ namespace AlvoNor.Products.G7.G1.Belimo.TF
                 G = 0.077,
 
             };
-            return result;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace LorsaRa.Products.HVAC.Components.Cooler.Water
             // The circle is moved to the midpoint of the action line.
             ellipse.Transform(MatrixD2.Translation(action.Start + (action.Direction / 2)));
 
-            var group = new GroupNode(new ISceneNode<Vector2>[]
+            return new GroupNode(new ISceneNode<Vector2>[]
             {
                 AlvoNor.Products.Helper.CreateSymbolBorderNode(-smallSize/ 2, smallSize / 2),
                 body,
@@ -61,8 +61,6 @@ namespace LorsaRa.Products.HVAC.Components.Cooler.Water
                 action.Node2D(),
                 ellipse.Node2D()
             });
-
-            return group;
         }
     }
 }
