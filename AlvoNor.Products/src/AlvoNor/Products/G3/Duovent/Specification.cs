@@ -120,7 +120,7 @@ namespace AlvoNor.Products.G3.Duovent
         {
             get
             {
-                var heaterCondition = new ConditionGroup<Product>(new ICondition<Product>[]
+                return new ConditionGroup<Product>(new ICondition<Product>[]
                 {
                     ElectricHeaterCondition,
                     WaterHeaterCondition
@@ -128,7 +128,6 @@ namespace AlvoNor.Products.G3.Duovent
                 {
                     Operation = LogicalMultaryOperators.Or
                 };
-                return heaterCondition;
             }
         }
         

@@ -13,8 +13,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             {
                 // A missing size reads as 0. Such a specification matches none of the size tables.
                 int unitSize = data.GetPropertyValue<int>("UnitSize", 0);
-                Specification spec = new Specification(unitSize);
-                return spec;
+                return new Specification(unitSize);
             }
 
             /// <inheritdoc/>

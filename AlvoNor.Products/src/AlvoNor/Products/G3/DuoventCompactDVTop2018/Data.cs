@@ -160,8 +160,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018 {
 
 		public LorsaRa.Products.Product ExhaustFilter {
 			get {
-				var filter = FindComponents<Filter.Specification>(false).FirstOrDefault();
-				return filter;
+				return FindComponents<Filter.Specification>(false).FirstOrDefault();
 			}
 			set {
 				var old = ExhaustFilter;
@@ -220,15 +219,13 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018 {
 
 		public LorsaRa.Products.Product InletDamper {
 			get {
-				var damper = FindComponents<Damper.Specification>(true).FirstOrDefault();
-				return damper;
+				return FindComponents<Damper.Specification>(true).FirstOrDefault();
 			}
 		}
 
 		public LorsaRa.Products.Product ExhaustDamper {
 			get {
-				var damper = FindComponents<Damper.Specification>(false).FirstOrDefault();
-				return damper;
+				return FindComponents<Damper.Specification>(false).FirstOrDefault();
 			}
 		}
 

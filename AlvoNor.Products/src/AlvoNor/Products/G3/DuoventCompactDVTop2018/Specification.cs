@@ -299,11 +299,10 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 			{
 				// Either an electric heater of the size-specific power or a water heater for the
 				// same unit type satisfies the heater slot.
-				ConditionGroup<Product> group = new ConditionGroup<Product>(ElectricHeaterCondition, WaterHeaterCondition)
+				return new ConditionGroup<Product>(ElectricHeaterCondition, WaterHeaterCondition)
 				{
 					Operation = LogicalMultaryOperators.Or,
 				};
-				return group;
 			}
 		}
 

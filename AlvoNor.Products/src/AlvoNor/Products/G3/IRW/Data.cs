@@ -33,8 +33,7 @@ namespace AlvoNor.Products.G3.IRW
                 // Half the difference between C and A is added to two A widths plus H. For
                 // example, A=500, C=600 and H=100 give a width of 500*2 + 100 + 50 = 1150.
                 double diff = (ShapeDescription.C - ShapeDescription.A) / 2;
-                var width = ShapeDescription.A * 2 + ShapeDescription.H + diff;
-                return width; }
+                return ShapeDescription.A * 2 + ShapeDescription.H + diff; }
             }        
 
         public override double Height => ShapeDescription.F;

@@ -96,10 +96,7 @@ namespace AlvoNor.Products.G3.RRW
             exhaustBottom.Transform(MatrixD3.Translation(new Vector3(0, splitDistance, -octogonWidth + size.Depth + mediaThickness)));
 
 
-            GroupNode group = new GroupNode(housing, inletMediaTop, inletTop, inletMediaBottom, inletBottom, exhaustMediaTop, exhaustTop, exhaustMediabottom, exhaustBottom);
-
-
-            return group;
+            return new GroupNode(housing, inletMediaTop, inletTop, inletMediaBottom, inletBottom, exhaustMediaTop, exhaustTop, exhaustMediabottom, exhaustBottom);
         }
 
         /// <summary>

@@ -96,8 +96,7 @@ namespace AlvoNor.Products.G3.Duovent.Roof
             // both are 0.1 high.
             var horizontalShape = new Shape(horizontalShapeImageAppearance) { P = 1.66, L = 2.26, H = 0.1 };
             var verticalShape = new Shape(verticalShapeImageAppearance) { P = 1.49, L = 2.43, H = 0.1 };
-            var shapeDescription = new Shapes(horizontalShape, verticalShape);
-            return shapeDescription;
+            return new Shapes(horizontalShape, verticalShape);
         }
 
         protected override object DoClone(object context)

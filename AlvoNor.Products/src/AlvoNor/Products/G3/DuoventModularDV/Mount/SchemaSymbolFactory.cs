@@ -32,15 +32,13 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Mount
             };
             LorsaRa.Modelling.Scene.Nodes.D2.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle> rectangleNode = new LorsaRa.Modelling.Scene.Nodes.D2.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D2.Rectangle>(rectangle);
 
-            LorsaRa.Modelling.Scene.Nodes.D2.GroupNode groupNode = new LorsaRa.Modelling.Scene.Nodes.D2.GroupNode(
+            return new LorsaRa.Modelling.Scene.Nodes.D2.GroupNode(
                 new LorsaRa.Modelling.Scene.Nodes.ISceneNode<Vector2>[]
                 {
                     Helper.CreateSymbolBorderNode(-width / 2, width / 2),
                     rectangleNode,
                 }
                 );
-
-            return groupNode;
         }
     }
 }

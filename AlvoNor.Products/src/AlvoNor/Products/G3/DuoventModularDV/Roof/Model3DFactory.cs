@@ -133,12 +133,11 @@ namespace AlvoNor.Products.G3.DuoventModularDV.Roof
             points.Add(new(-w / 2, b + d, -l / 2));
 
             // The profile is extruded by the roof depth l.
-            GroupNode node = new GroupNode(new ISceneNode<Vector3>[]
+            return new GroupNode(new ISceneNode<Vector3>[]
                 {
                     LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<ExtrudedGeometryVector>(new ExtrudedGeometryVector(new Polygon(points.ToArray()), l, false), null),
                     
                 });
-            return node;
         }
         #endregion
     }

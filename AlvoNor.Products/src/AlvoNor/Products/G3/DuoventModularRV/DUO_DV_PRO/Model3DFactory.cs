@@ -106,9 +106,7 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
 			casingNode.Transform(rotationMatrix);
 		}
 
-		var group = new GroupNode(flangeNode, cuffNode, casingNode);
-
-		return group;
+		return new GroupNode(flangeNode, cuffNode, casingNode);
 	}
 
 	/// <summary>

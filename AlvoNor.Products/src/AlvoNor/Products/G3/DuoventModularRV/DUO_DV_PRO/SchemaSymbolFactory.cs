@@ -38,8 +38,6 @@ public class SchemaSymbolFactory : LorsaRa.Products.SchemaSymbolFactory
 		var symbol = new GeometryNode<Rectangle>(rectangle);
 
 		// The border spans a quarter of the symbol size on each side of the centre.
-		var groupNode = new GroupNode(Helper.CreateSymbolBorderNode(-halfSymbolSize / 2, halfSymbolSize / 2), symbol);
-
-		return groupNode;
+		return new GroupNode(Helper.CreateSymbolBorderNode(-halfSymbolSize / 2, halfSymbolSize / 2), symbol);
 	}
 }
