@@ -7,7 +7,7 @@ namespace AlvoNor.Products.G3.LORVILIA
 public class Model3DFactory : LorsaRa.Products.Model3DFactory
   {
     /// <inheritdoc />
-    public Model3DFactory(Specification specification) : base((LorsaRa.Products.Specifications.Specification) specification, true)
+    public Model3DFactory(Specification specification) : base(specification, true)
     {
     }
 
@@ -26,10 +26,10 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       // input/output, then exhaust input/output.
       List<PortDimensionData> portData1 = new List<PortDimensionData>()
       {
-        Helper.CreatePortDimensionData((LorsaRa.Products.Specifications.PortData) data.AirInletInputPortData, true, vector3Array),
-        Helper.CreatePortDimensionData((LorsaRa.Products.Specifications.PortData) data.AirInletOutputPortData, false, vector3Array),
-        Helper.CreatePortDimensionData((LorsaRa.Products.Specifications.PortData) data.AirExhaustInputPortData, true, vector3Array),
-        Helper.CreatePortDimensionData((LorsaRa.Products.Specifications.PortData) data.AirExhaustOutputPortData, false, vector3Array)
+        Helper.CreatePortDimensionData(data.AirInletInputPortData, true, vector3Array),
+        Helper.CreatePortDimensionData(data.AirInletOutputPortData, false, vector3Array),
+        Helper.CreatePortDimensionData(data.AirExhaustInputPortData, true, vector3Array),
+        Helper.CreatePortDimensionData(data.AirExhaustOutputPortData, false, vector3Array)
       };
       Func<double, string> fieldValue = Helper.ValueDelegate;
       Func<double, string> ellipseFieldValue = Helper.EllipseValueDelegate;
@@ -41,8 +41,8 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       Helper.AddPortsDimensionsData(dimDataList, portData1, fieldValue, ellipseFieldValue, rectFieldValue, unitTolTextGetter);
       // The bounding-box dimensions are appended to the same list after the port dimensions, and
       // the whole list is then stored on the node.
-      Helper.GenerateAllBoundingBoxDimensionData(sceneNode, (IList<LorsaRa.Modelling.Dimensions.IDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>>) dimDataList, true, true, true);
-      LorsaRa.Modelling.Scene.Nodes.Helper.SetDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>(sceneNode, (IList<LorsaRa.Modelling.Dimensions.IDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>>) dimDataList);
+      Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimDataList, true, true, true);
+      LorsaRa.Modelling.Scene.Nodes.Helper.SetDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>(sceneNode, dimDataList);
     }
 
     /// <inheritdoc />
@@ -51,10 +51,10 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       // Returns null when the specification is not this product's type, or when it carries no
       // data, so callers get no node rather than an exception.
       if (!(this.Specification is Specification specification))
-        return (LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) null;
+        return null;
       Data data = specification.Data;
       if (data == null)
-        return (LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) null;
+        return null;
       LorsaRa.Modelling.Scene.Nodes.D3.GroupNode groupNode1 = new LorsaRa.Modelling.Scene.Nodes.D3.GroupNode();
       // num1 is the length of every round duct stub, and also the gap between a body face and the
       // recorded port point, so the port lies at the outer end of the stub.
@@ -109,16 +109,16 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
         double bottom = -top;
         // This main body is the only node tagged as the bounding-box group. The service space and
         // duct stubs get no group tag.
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode2 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, height, a)), (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode2, Helper.BoundingBoxGroup);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode3 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x, height, a)), (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode2 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, height, a)), null);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode2, Helper.BoundingBoxGroup);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode3 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x, height, a)), null);
         // The shift is -(x + b)/2, so the space's +X face touches the body's -X face at -b/2. With
         // b = 0.9 and x = 0.55, the space spans -1.0 to -0.45, and the total footprint is 1.45.
-        groupNode3.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x + b) / 2.0, 0.0, 0.0)));
+        groupNode3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x + b) / 2.0, 0.0, 0.0)));
         groupNode3.Layer = Helper.CreateManipulationSpaceLayer();
         groupNode3.Material = Helper.CreateManipulationSpaceMaterial();
         // The roof mount point is the centre of the body's top face and points up (E2).
-        data.RoofMountPointPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, height / 2.0, 0.0), LorsaRa.Math.LinearAlgebra.Vector3.E2);
+        data.RoofMountPointPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, height / 2.0, 0.0), LorsaRa.Math.LinearAlgebra.Vector3.E2);
         LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode4;
         LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode5;
         LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode6;
@@ -131,23 +131,23 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
           // to every stub. The rotation about E1 turns its axis onto Z, the direction the ports
           // face.
           LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape1.D, horizontalShape1.D), num1, true);
-          cylinder.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E1, Math.PI / 2.0));
-          groupNode4 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          cylinder.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E1, Math.PI / 2.0));
+          groupNode4 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
           // The centre is set half a stub length outside the face, so the stub runs from the face
           // to top - num1, where the port point is recorded.
-          groupNode4.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1 / 2.0)));
-          groupNode5 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode5.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1 / 2.0)));
-          groupNode6 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode6.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1 / 2.0)));
-          groupNode7 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode7.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1 / 2.0)));
+          groupNode4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1 / 2.0)));
+          groupNode5 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          groupNode5.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1 / 2.0)));
+          groupNode6 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          groupNode6.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1 / 2.0)));
+          groupNode7 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          groupNode7.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1 / 2.0)));
           // The inlet ports point along +Z and the exhaust ports along -Z, which gives the two air
           // streams opposite directions through the unit.
-          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
-          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
         }
         else
         {
@@ -158,58 +158,58 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
           // opening's lower edge rather than to its centre.
           num5 = (-horizontalShape1.C / 2.0 - num2) + horizontalShape1.H + horizontalShape1.I / 2.0;
           LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle zxGeometry = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape1.J, horizontalShape1.I));
-          groupNode4 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode4.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top)));
-          groupNode5 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode5.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom)));
-          groupNode6 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode6.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom)));
-          groupNode7 = (LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3>) new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode7.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top)));
-          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
-          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          groupNode4 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          groupNode4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top)));
+          groupNode5 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          groupNode5.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom)));
+          groupNode6 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          groupNode6.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom)));
+          groupNode7 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          groupNode7.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top)));
+          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
         }
         // num7 insets each foot from the body's vertical edges.
         double num7 = 0.022;
         // One feet geometry is shared by all four foot nodes.
         LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, num7);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode8 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode8 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
         // The foot sits at the body's lower face, at the (-X, -Z) corner. This foot needs no
         // rotation.
-        groupNode8.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / -2.0 + num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode9 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
+        groupNode8.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / -2.0 + num7)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode9 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
         // Each rotation about Y comes before its translation, so the foot turns about its own
         // origin and then moves to its corner. Swapping the two steps would swing the foot around
         // the body centre.
-        groupNode9.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
-        groupNode9.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / -2.0 + num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode10 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode10.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
-        groupNode10.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / 2.0 - num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode11 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode11.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
-        groupNode11.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / 2.0 - num7)));
+        groupNode9.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
+        groupNode9.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / -2.0 + num7)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode10 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode10.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
+        groupNode10.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / 2.0 - num7)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode11 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode11.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
+        groupNode11.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / 2.0 - num7)));
         // Tagging the feet as a separate group lets the dimension pass treat them apart from the
         // body box.
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode8, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode9, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode10, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode11, Helper.FeetGroup);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode2);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode3);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode6);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode7);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode4);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode5);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode9);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode11);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode10);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode8);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode8, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode9, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode10, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode11, Helper.FeetGroup);
+        groupNode1.Children.Add(groupNode2);
+        groupNode1.Children.Add(groupNode3);
+        groupNode1.Children.Add(groupNode6);
+        groupNode1.Children.Add(groupNode7);
+        groupNode1.Children.Add(groupNode4);
+        groupNode1.Children.Add(groupNode5);
+        groupNode1.Children.Add(groupNode9);
+        groupNode1.Children.Add(groupNode11);
+        groupNode1.Children.Add(groupNode10);
+        groupNode1.Children.Add(groupNode8);
         // This runs after all four port orientations are written, because it reads them from the
         // port data. The last argument is true when the unit has circulation or air mixing.
-        Helper.GenerateInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, (LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode1, Helper.HasCirculation(specification) || Helper.HasAirMixing(specification));
+        Helper.GenerateInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, groupNode1, Helper.HasCirculation(specification) || Helper.HasAirMixing(specification));
       }
       else
       {
@@ -234,8 +234,8 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
         double y1 = num12 - verticalShape.H;
         double num13 = y1 - verticalShape.I;
         double y2 = num13 - verticalShape.H;
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode12 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, length1, length2)), (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode12, Helper.BoundingBoxGroup);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode12 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, length1, length2)), null);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode12, Helper.BoundingBoxGroup);
         // This uses the same per-size footprint table as the horizontal build. An unlisted size
         // again leaves x3 at 0.
         double x3 = 0.0;
@@ -260,63 +260,63 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
             x3 = 3.015 - b;
             break;
         }
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode13 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x3, length1, length2)), (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode13.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x3 + b) / 2.0, 0.0, 0.0)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode13 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x3, length1, length2)), null);
+        groupNode13.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x3 + b) / 2.0, 0.0, 0.0)));
         groupNode13.Layer = Helper.CreateManipulationSpaceLayer();
         groupNode13.Material = Helper.CreateManipulationSpaceMaterial();
         // The cylinder here is not rotated, so its axis stays vertical and the stubs stand on the
         // top face.
         LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(verticalShape.D, verticalShape.D), num1, true);
         LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode14 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode14.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y2)));
+        groupNode14.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y2)));
         LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode15 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode15.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num11, num12)));
+        groupNode15.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num11, num12)));
         LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode16 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode16.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y1)));
+        groupNode16.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y1)));
         LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode17 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode17.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num11, num13)));
+        groupNode17.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num11, num13)));
         // num14 is the stub tip, length1/2 + num1, where all four port points are recorded.
         double num14 = num11 + num1 / 2.0;
         // In the vertical build, the input ports point down (-Y) and the output ports point up
         // (E2). All four sit on the top face.
-        data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num9, num14, y2), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
-        data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num14, num12), LorsaRa.Math.LinearAlgebra.Vector3.E2);
-        data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num14, y1), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
-        data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = (object) new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num14, num13), LorsaRa.Math.LinearAlgebra.Vector3.E2);
+        data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num9, num14, y2), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
+        data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num14, num12), LorsaRa.Math.LinearAlgebra.Vector3.E2);
+        data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num14, y1), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
+        data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num14, num13), LorsaRa.Math.LinearAlgebra.Vector3.E2);
         // The feet use the same size and inset as in the horizontal build, placed at the vertical
         // body's lower face.
         double num15 = 0.022;
         LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, num15);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode19 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode19.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / -2.0 + num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode20 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode20.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
-        groupNode20.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / -2.0 + num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode21 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode21.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
-        groupNode21.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / 2.0 - num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode22 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, (LorsaRa.Modelling.Scene.Materials.IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>) null);
-        groupNode22.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
-        groupNode22.Transform((LorsaRa.Math.LinearAlgebra.ITransformation<LorsaRa.Math.LinearAlgebra.Vector3, double>) LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / 2.0 - num15)));
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode19, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode20, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode21, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode22, Helper.FeetGroup);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode12);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode13);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode16);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode17);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode14);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode15);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode20);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode22);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode21);
-        groupNode1.Children.Add((LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode19);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode19 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode19.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / -2.0 + num15)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode20 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode20.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
+        groupNode20.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / -2.0 + num15)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode21 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode21.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
+        groupNode21.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / 2.0 - num15)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode22 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        groupNode22.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
+        groupNode22.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / 2.0 - num15)));
+        Helper.SetBoundingBoxDimesionsGroup(groupNode19, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode20, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode21, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(groupNode22, Helper.FeetGroup);
+        groupNode1.Children.Add(groupNode12);
+        groupNode1.Children.Add(groupNode13);
+        groupNode1.Children.Add(groupNode16);
+        groupNode1.Children.Add(groupNode17);
+        groupNode1.Children.Add(groupNode14);
+        groupNode1.Children.Add(groupNode15);
+        groupNode1.Children.Add(groupNode20);
+        groupNode1.Children.Add(groupNode22);
+        groupNode1.Children.Add(groupNode21);
+        groupNode1.Children.Add(groupNode19);
         // The vertical build passes a branch line height of 80 % of the body height. For example,
         // length1 = 1.0 gives 0.8.
-        Helper.SetInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, (LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode1, length1 * 0.8);
+        Helper.SetInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, groupNode1, length1 * 0.8);
       }
-      return (LorsaRa.Modelling.Scene.Nodes.ISceneNode<LorsaRa.Math.LinearAlgebra.Vector3>) groupNode1;
+      return groupNode1;
     }
   }
 }
