@@ -396,7 +396,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 				},
 				Type = new InvariantValue<string>("DUO-DV-IJK-" + unitSize)
 			};
-			((LorsaRa.Data.ItemWithNameDescription)product).Name = new ResourceValue<string>("Damper");
+			product.Name = new ResourceValue<string>("Damper");
 			return product;
 		}
 

@@ -213,7 +213,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 
             // Draining
             var drainoutCylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(0.0256, _condensationDrainoutHeight, true);
-            ((LorsaRa.Math.LinearAlgebra.Geometry.Geometry<LorsaRa.Math.LinearAlgebra.Vector3>)drainoutCylinder).Transform(MatrixD3.Translation(0, _condensationDrainoutHeight / 2.0, 0));
+            drainoutCylinder.Transform(MatrixD3.Translation(0, _condensationDrainoutHeight / 2.0, 0));
             var node = Helper.Node(drainoutCylinder, null);
             node.Transform(MatrixD3.Translation(GetCondensationDrainoutPosition(shape)));
             result.Children.Add(node);
@@ -879,7 +879,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             double h3mk5 = (filterAccess == FilterAccess.None) ? shape["MF"] : shape["MF2"];
 
             LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid cuboid = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(h3mk5, height, shape["L"]);
-            ((LorsaRa.Math.LinearAlgebra.Geometry.Geometry<LorsaRa.Math.LinearAlgebra.Vector3>)cuboid).Transform(MatrixD3.Translation(-(width + h3mk5) / 2, 0, 0));
+            cuboid.Transform(MatrixD3.Translation(-(width + h3mk5) / 2, 0, 0));
 
             GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> manipulationSpace = Helper.Node3D(cuboid, Helper.CreateManipulationSpaceMaterial());
             Helper.SetBoundingBoxDimesionsGroup(manipulationSpace, Helper.ManipulationSpaceGroup);

@@ -5,7 +5,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.IAE
 {
     public class Model3DFactory : LorsaRa.Products.Model3DFactory
     {
-        public Model3DFactory(Specification specification) : base((LorsaRa.Products.Specifications.Specification)specification, true)
+        public Model3DFactory(Specification specification) : base(specification, true)
         {
 
         }

@@ -137,7 +137,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.Roof
             // Only roof type B has the narrow front part.
             if (specification.RoofType == RoofType.B)
             {
-                node2 = new Cuboid(shape["A1"], (double).35 /*height*/, bottomDepth).Node3D();
+                node2 = new Cuboid(shape["A1"], .35 /*height*/, bottomDepth).Node3D();
                 // The 0.35 high block is dropped by its half-height (0.175) below the container's
                 // top so it ends just beneath the cap's base.
                 node2.Transform(MatrixD3.Translation(0, -(ceilingHeight + 0.175), 0));
