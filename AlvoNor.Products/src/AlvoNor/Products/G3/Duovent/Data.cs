@@ -37,7 +37,7 @@ namespace AlvoNor.Products.G3.Duovent
     {
       IProperty property = PropertyDefinitions.Helper.PropertyOf<Data>("Heater");
       HeaterProperty = property;
-      ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = Resources.Group_Settings;
+      Metadata.Group[property.Metadata] = Resources.Group_Settings;
       Metadata.Name[property.Metadata] = Properties.Resources.Heater;
       Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
       Metadata.IsReadOnlyValue[property.Metadata] = false;
@@ -45,13 +45,13 @@ namespace AlvoNor.Products.G3.Duovent
 
       property = PropertyDefinitions.Helper.PropertyOf<Data>("InletFilter");
       InletFilterProperty = property;
-      ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = Resources.Group_Settings;
+      Metadata.Group[property.Metadata] = Resources.Group_Settings;
       Metadata.Name[property.Metadata] = Properties.Resources.InletFilter;
       Metadata.IsReadOnly[property.Metadata] = true;
 
       property = PropertyDefinitions.Helper.PropertyOf<Data>("ExhaustFilter");
       ExhaustFilterProperty = property;
-      ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = Resources.Group_Settings;
+      Metadata.Group[property.Metadata] = Resources.Group_Settings;
       Metadata.Name[property.Metadata] = Properties.Resources.ExhaustFilter;
       Metadata.IsReadOnly[property.Metadata] = true;
     }

@@ -76,7 +76,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         {
             FlangeConfigurationProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("FlangeConfiguration", true, false, new ResourceValue<string>("FlangeConfiguration"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[FlangeConfigurationProperty.Metadata] = AlvoNor.Products.Properties.Resources.Group_Construction;
+            Metadata.Group[FlangeConfigurationProperty.Metadata] = AlvoNor.Products.Properties.Resources.Group_Construction;
             Metadata.IsReadOnlyValueAccess[FlangeConfigurationProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[FlangeConfigurationProperty.Metadata] = true;
             Metadata.IsReadOnly[FlangeConfigurationProperty.Metadata] = false;
@@ -86,7 +86,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             Metadata.IsReadOnlyValueAccess[InletFilterProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[InletFilterProperty.Metadata] = true;
             Metadata.IsReadOnly[InletFilterProperty.Metadata] = false;
-            ((IMetadataKey<string, object>)Metadata.Group)[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
             Metadata.Name[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Filter;
 
             ExhaustFilterProperty = Helper.SubProperty(Product.SpecificationProperty,
@@ -94,26 +94,26 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             Metadata.IsReadOnlyValueAccess[ExhaustFilterProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[ExhaustFilterProperty.Metadata] = true;
             Metadata.IsReadOnly[ExhaustFilterProperty.Metadata] = false;
-            ((IMetadataKey<string, object>)Metadata.Group)[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
+            Metadata.Group[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
             Metadata.Name[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Filter;
 
             HasOutletDamperProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("HasInletDamper", true, false, new ResourceValue<string>("Damper"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[HasOutletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
+            Metadata.Group[HasOutletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
             HasInletDamperProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("HasOutletDamper", true, false, new ResourceValue<string>("Damper"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[HasInletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[HasInletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
             UsePrefilterProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("UsePreFilter", true, false, new ResourceValue<string>("UsePreFilterG4"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[UsePrefilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[UsePrefilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
             HeaterProperty = Helper.SubProperty(Product.SpecificationProperty, Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.HeaterProperty));
 
             CoolerProperty = Helper.SubProperty(Product.SpecificationProperty, Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.CoolerProperty));
 
-            ((IMetadataKey<string, object>)Metadata.Group)[HeaterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
-            ((IMetadataKey<string, object>)Metadata.Group)[CoolerProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[HeaterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[CoolerProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
             // Bypass is always part of this unit and cannot be edited; the variant generator sets
             // it to true.
             Metadata.IsReadOnly.SetValue(HasBypassProperty.Metadata, true, typeof(Specification), null);
@@ -129,7 +129,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             Use400VFanFor1800UnitProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("Use400VFanFor1800Unit"));
             Metadata.Name.SetValue(Use400VFanFor1800UnitProperty.Metadata, new ResourceValue<string>("FanVoltage"), null, null);
-            ((IMetadataKey<string, object>)Metadata.Group)[Use400VFanFor1800UnitProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[Use400VFanFor1800UnitProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
 
             // The weight table only has vertical entries with floor design, matching

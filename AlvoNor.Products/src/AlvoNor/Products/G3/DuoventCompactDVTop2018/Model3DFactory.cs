@@ -141,7 +141,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                 flangeHeight = 0.001;
             }
 
-            var mainBox = Helper.Node3D(LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper.CreateCuboidWithSlantEdges(w / 2.0, h / 2.0, d / 2.0, 0.01), null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var mainBox = Helper.Node3D(LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper.CreateCuboidWithSlantEdges(w / 2.0, h / 2.0, d / 2.0, 0.01), null);
             Helper.SetBoundingBoxDimesionsGroup(mainBox, Helper.BoundingBoxGroup);
             result.Children.Add(mainBox);
 
@@ -170,7 +170,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                 LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(circleConnection, flangeHeight, true);
                 for (int i = 0; i < connectionNodes.Length; i++)
                 {
-                    connectionNodes[i] = Helper.Node3D(cylinder, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                    connectionNodes[i] = Helper.Node3D(cylinder, null);
                 }
             }
             else
@@ -178,7 +178,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                 LorsaRa.Math.LinearAlgebra.Geometry.D3.PolygonMesh openBox = Helper.CreateOpenBoxNode(new LorsaRa.Math.LinearAlgebra.Size3(rectangularConnectionWidth / 2.0, flangeHeight / 2.0, rectangularConnectionHeight / 2.0), 0.02);
                 for (int i = 0; i < connectionNodes.Length; i++)
                 {
-                    connectionNodes[i] = Helper.Node3D(openBox, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                    connectionNodes[i] = Helper.Node3D(openBox, null);
                 }
             }
 
@@ -254,7 +254,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                             regulatorSize = vec;
                         }
                         var regulatorBox = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(regulatorSize);
-                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null);
                         Helper.SetBoundingBoxDimesionsGroup(regulator, Helper.MaRBoxGroup);
                         result.Children.Add(regulator);
 
@@ -272,7 +272,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                     else if (marBoxPosition == MarBoxPosition.SideUp)
                     {
                         var regulatorBox = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(regulatorSize);
-                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null);
                         Helper.SetBoundingBoxDimesionsGroup(regulator, Helper.MaRBoxGroup);
                         result.Children.Add(regulator);
 
@@ -288,7 +288,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                     else if (marBoxPosition == MarBoxPosition.SideDown)
                     {
                         var regulatorBox = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(regulatorSize);
-                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null);
                         Helper.SetBoundingBoxDimesionsGroup(regulator, Helper.MaRBoxGroup);
                         result.Children.Add(regulator);
 
@@ -314,7 +314,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                             regulatorSize = vec;
                         }
                         var regulatorBox = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(regulatorSize);
-                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                        GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> regulator = Helper.Node3D(regulatorBox, null);
                         Helper.SetBoundingBoxDimesionsGroup(regulator, Helper.MaRBoxGroup);
                         result.Children.Add(regulator);
 
@@ -505,8 +505,8 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 
                         // The label starts at the port origin and is pushed half the port length
                         // along the offset direction, rotated into the port frame.
-                        var position2 = ((MatrixD3)matrix).TransformPoint(LorsaRa.Math.LinearAlgebra.Vector3.Zero);
-                        position2 = position2 + ((MatrixD3)matrix).TransformVector(offsetDirection1 * flangeDimension * 0.5);
+                        var position2 = matrix.TransformPoint(LorsaRa.Math.LinearAlgebra.Vector3.Zero);
+                        position2 = position2 + matrix.TransformVector(offsetDirection1 * flangeDimension * 0.5);
 
                         // Copies the direction array, so transforming it into the port frame
                         // leaves the shared array for the next label unchanged.
@@ -537,7 +537,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
 
                         // Cooler labels take the same half-length offset, applied here as a point
                         // through the port matrix.
-                        var position2 = ((MatrixD3)matrix).TransformPoint(offsetDirection1 * flangeDimension * 0.5);
+                        var position2 = matrix.TransformPoint(offsetDirection1 * flangeDimension * 0.5);
 
                         var val = position.ToArray();
                         Helper.TransformVectors(val, matrix);
@@ -1060,18 +1060,18 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             double d = 0.15;
 
             var mesh = CreateFeetGeometry(width, thick, w, d);
-            var node1 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var node1 = Helper.Node3D(mesh, null);
             node1.Transform(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(width / 2, -height / 2, -depth / 2)));
 
             Helper.AddFeetNode(node, node1);
             if (!double.IsNaN(middlePartOffset))
             {
-                node1 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                node1 = Helper.Node3D(mesh, null);
                 node1.Transform(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(width / 2, -height / 2, middlePartOffset)));
                 Helper.AddFeetNode(node, node1);
             }
 
-            node1 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            node1 = Helper.Node3D(mesh, null);
             var offset = new LorsaRa.Math.LinearAlgebra.Vector3(-width / 2, -height / 2, depth / 2);
             node1.Transform(MatrixD3.Translation(offset));
             // The second foot is turned 180° about its own placement point, which mirrors it onto
@@ -1095,7 +1095,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             GeometryValueHashCacheKey cacheKey =
                 new GeometryValueHashCacheKey(hashCode, Helper.SurfaceMeshParametes.ValueHash, typeof(PolygonMesh));
 
-            PolygonMesh cachedMesh = MeshCache<PolygonMesh>.Instance.GetCachedMesh(cacheKey) as PolygonMesh;
+            PolygonMesh cachedMesh = MeshCache<PolygonMesh>.Instance.GetCachedMesh(cacheKey);
             PolygonMesh mesh = cachedMesh?.CloneOrDefault();
 
             // On a cache miss the mesh is built once and cached. This call then uses the mesh it
@@ -1106,24 +1106,24 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
                 MeshCache<PolygonMesh>.Instance.Add(cacheKey, mesh);
             }
 
-            var node1 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var node1 = Helper.Node3D(mesh, null);
             // Each corner foot is inset by half its footprint, so its outer edge meets the corner.
             // Every later foot is turned a further 90°.
             node1.Transform(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / -2, height / -2, (depth - d) / -2)));
 
             MatrixD3 matrix3d = MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI / 2);
             matrix3d.Append(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / 2, height / -2, (depth - d) / -2)));
-            var node2 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var node2 = Helper.Node3D(mesh, null);
             node2.Transform(matrix3d);
 
             matrix3d = MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI);
             matrix3d.Append(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / 2, height / -2, (depth - d) / 2)));
-            var node3 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var node3 = Helper.Node3D(mesh, null);
             node3.Transform(matrix3d);
 
             matrix3d = MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2);
             matrix3d.Append(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / -2, height / -2, (depth - d) / 2)));
-            var node4 = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+            var node4 = Helper.Node3D(mesh, null);
             node4.Transform(matrix3d);
 
             // Feet are added in this fixed order.
@@ -1136,13 +1136,13 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             // NaN means no middle feet. Any other value is the Z position of the extra pair.
             if (!double.IsNaN(middlePartOffset))
             {
-                var mesh2Node = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                var mesh2Node = Helper.Node3D(mesh, null);
                 matrix3d = MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI);
                 matrix3d.Append(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / 2, height / -2, middlePartOffset)));
                 mesh2Node.Transform(matrix3d);
                 node.Children.Add(mesh2Node);
 
-                mesh2Node = Helper.Node3D(mesh, null as IMaterial<LorsaRa.Math.LinearAlgebra.Vector3>);
+                mesh2Node = Helper.Node3D(mesh, null);
                 matrix3d = MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2);
                 matrix3d.Append(MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3((width - w) / -2, height / -2, middlePartOffset)));
                 mesh2Node.Transform(matrix3d);
@@ -1159,7 +1159,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             GeometryValueHashCacheKey cacheKey =
                 new GeometryValueHashCacheKey(hashCode, Helper.SurfaceMeshParametes.ValueHash, typeof(PolygonMesh));
 
-            PolygonMesh cachedMesh = MeshCache<PolygonMesh>.Instance.GetCachedMesh(cacheKey) as PolygonMesh;
+            PolygonMesh cachedMesh = MeshCache<PolygonMesh>.Instance.GetCachedMesh(cacheKey);
             PolygonMesh mesh = cachedMesh?.CloneOrDefault();
 
             // The cache stores an original mesh and hands out clones, so changes to a returned
@@ -1175,8 +1175,8 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             // The hole cylinder is 1.1 times the width so it passes fully through the foot strip
             // and leaves no skin at the ends.
             Cylinder planksHole = new Cylinder(0.1, width * 1.1, true);
-            ((Geometry<LorsaRa.Math.LinearAlgebra.Vector3>)planksHole).Transform(MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E3, Math.PI / 2f));
-            ((Geometry<LorsaRa.Math.LinearAlgebra.Vector3>)planksHole).Transform(MatrixD3.Translation(-width / 2f, -feetHeight / 2f, feetHeight / 2f));
+            planksHole.Transform(MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E3, Math.PI / 2f));
+            planksHole.Transform(MatrixD3.Translation(-width / 2f, -feetHeight / 2f, feetHeight / 2f));
 
             var feetUpperMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper.ToPolygons(feetUpper, Helper.SurfaceMeshParametes);
             var holeMesh = LorsaRa.Math.LinearAlgebra.Geometry.D3.Helper.ToPolygons(planksHole, Helper.SurfaceMeshParametes);

@@ -165,7 +165,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
             foreach (var flangePosition in waterPortsPositions)
             {
                 var node = LorsaRa.Modelling.Scene.Nodes.Helper.Node<Vector3>(cylinder);
-                node.Transform(MatrixD3.Translation((Vector3)flangePosition));
+                node.Transform(MatrixD3.Translation(flangePosition));
                 g.Children.Add(node);
             }
             GenerateWaterConnections(spec, g, width, height, depth);

@@ -38,7 +38,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
         public static readonly IProperty FlangeConfigurationProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>
             (nameof(FlangeConfiguration), true, false, new ResourceValue<string>(nameof(AlvoNor.Products.Properties.Resources.FlangeConfiguration))))
         .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Group_Construction)
-        .Set(Metadata.IsReadOnlyValueAccess, false).Set(Metadata.IsReadOnlyValue, true).Set(Metadata.IsReadOnly, false) as IProperty;
+        .Set(Metadata.IsReadOnlyValueAccess, false).Set(Metadata.IsReadOnlyValue, true).Set(Metadata.IsReadOnly, false);
 
         /// <summary>
         /// The inlet filter is exposed through the data path, shown under Inlet and labelled as a
@@ -47,34 +47,28 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
         public static readonly IProperty InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(
             LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Products.Specifications.Specification.DataProperty), Data.InletFilterProperty)
                 .Set(Metadata.IsReadOnlyValueAccess, false).Set(Metadata.IsReadOnlyValue, true).Set(Metadata.IsReadOnly, false)
-                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet).Set(Metadata.Name, AlvoNor.Products.Properties.Resources.Filter)
-            as IProperty;
+                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet).Set(Metadata.Name, AlvoNor.Products.Properties.Resources.Filter);
 
         public static readonly IProperty ExhaustFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty,
             LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.ExhaustFilterProperty))
                 .Set(Metadata.IsReadOnlyValueAccess, false).Set(Metadata.IsReadOnlyValue, true).Set(Metadata.IsReadOnly, false)
-                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Outlet).Set(Metadata.Name, AlvoNor.Products.Properties.Resources.Filter)
-            as IProperty;
+                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Outlet).Set(Metadata.Name, AlvoNor.Products.Properties.Resources.Filter);
 
         public static readonly IProperty HasOutletDamperProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>
             (nameof(HasInletDamper), true, false, new ResourceValue<string>(nameof(AlvoNor.Products.Properties.Resources.Damper))))
-        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Outlet)
-        as IProperty;
+        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Outlet);
 
         public static readonly IProperty HasInletDamperProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>
             (nameof(HasOutletDamper), true, false, new ResourceValue<string>(nameof(AlvoNor.Products.Properties.Resources.Damper))))
-        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet)
-        as IProperty;
+        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet);
 
         public static readonly IProperty HeaterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty,
             LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.HeaterProperty))
-                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet)
-            as IProperty;
+                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet);
 
         public static readonly IProperty CoolerProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty,
             LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.CoolerProperty))
-                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet)
-            as IProperty;
+                .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet);
 
         /// <summary>
         /// The label is the resource key "UsePreFilterG4", because the prefilter is always queried
@@ -82,8 +76,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP
         /// </summary>
         public static readonly IProperty UsePrefilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.SubProperty(LorsaRa.Products.Product.SpecificationProperty, LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Specification>
             (nameof(UsePreFilter), true, false, new ResourceValue<string>("UsePreFilterG4")))
-        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet)
-        as IProperty;
+        .Set(Metadata.Group, AlvoNor.Products.Properties.Resources.Inlet);
 
         #endregion //Public constants
 

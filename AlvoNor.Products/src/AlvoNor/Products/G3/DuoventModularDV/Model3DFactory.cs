@@ -158,7 +158,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
         protected override ISceneNode<Vector3> CreateNode()
         {
             var modularSpecification = (Specification as Specification);
-            var modularData = modularSpecification.Data as AlvoNor.Products.G3.DuoventModularDV.Data;
+            var modularData = modularSpecification.Data;
             var shape = modularData.ShapeDescription;
             var flangeConfiguration = modularSpecification.FlangeConfiguration;
 

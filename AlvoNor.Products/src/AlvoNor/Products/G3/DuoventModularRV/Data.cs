@@ -41,7 +41,7 @@ public class Data : LorsaRa.Products.HVAC.Units.Recuperator.Data
         PropertyWithDescriptor result = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Heater");
         property = result;
         HeaterProperty = result;
-        ((IMetadataKey<string, object>) Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         Metadata.Name[property.Metadata] = Properties.Resources.Heater;
 
         Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -51,7 +51,7 @@ public class Data : LorsaRa.Products.HVAC.Units.Recuperator.Data
         PropertyWithDescriptor result2 = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("InletFilter");
         property = result2;
         InletFilterProperty = result2;
-        ((IMetadataKey<string, object>) Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         Metadata.Name[property.Metadata] = Properties.Resources.InletFilter;
 
         Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -61,7 +61,7 @@ public class Data : LorsaRa.Products.HVAC.Units.Recuperator.Data
         PropertyWithDescriptor result3 = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("ExhaustFilter");
         property = result3;
         ExhaustFilterProperty = result3;
-        ((IMetadataKey<string, object>) Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         Metadata.Name[property.Metadata] = Properties.Resources.ExhaustFilter;
 
         Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
@@ -71,7 +71,7 @@ public class Data : LorsaRa.Products.HVAC.Units.Recuperator.Data
         PropertyWithDescriptor result4 = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Cooler");
         property = result4;
         CoolerProperty = result4;
-        ((IMetadataKey<string, object>) Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         Metadata.Name[property.Metadata] = Properties.Resources.Cooler;
 
         Metadata.IsReadOnlyValueAccess[property.Metadata] = false;

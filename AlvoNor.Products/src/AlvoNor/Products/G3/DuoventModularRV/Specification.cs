@@ -978,7 +978,7 @@ namespace AlvoNor.Products.G3.DuoventModularRV
 
             // Air mixing actuators are accepted only with a DIGIREG regulator and only for the
             // actuator type "NM24A-SR".
-            return Regulator.Specification is DIGIREG.Specification && string.Equals(((LorsaRa.Products.Specifications.Specification)specification).Owner.Type.CurrentOrDefault(), "NM24A-SR");
+            return Regulator.Specification is DIGIREG.Specification && string.Equals(specification.Owner.Type.CurrentOrDefault(), "NM24A-SR");
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace AlvoNor.Products.G3.EHR140
 		{
 			IProperty def = HeaterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(Heater));
 			var md = def.Metadata;
-			((IMetadataKey<string, object>)Metadata.Group)[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[md] = Products.Properties.Resources.Heater;
 			Metadata.IsReadOnlyValueAccess[md] = false;
 			Metadata.IsReadOnlyValue[md] = false;
@@ -43,7 +43,7 @@ namespace AlvoNor.Products.G3.EHR140
 
 			def = InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(InletFilter));
 			md = def.Metadata;
-			((IMetadataKey<string, object>)Metadata.Group)[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[md] = Products.Properties.Resources.InletFilter;
 			Metadata.IsReadOnlyValueAccess[md] = false;
 			Metadata.IsReadOnlyValue[md] = false;
@@ -51,14 +51,14 @@ namespace AlvoNor.Products.G3.EHR140
 
 			def = ExhaustFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(ExhaustFilter));
 			md = def.Metadata;
-			((IMetadataKey<string, object>)Metadata.Group)[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[md] = Products.Properties.Resources.ExhaustFilter;
 			// Marked read-only because the exhaust filter always follows the supply filter.
 			Metadata.IsReadOnly[md] = true;
 
 			def = UseRemoteControlerProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(UseRemoteControler));
 			md = def.Metadata;
-			((IMetadataKey<string, object>)Metadata.Group)[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[md] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[md] = Products.Properties.Resources.G3_EHR_RemoteControler_Name;
 			Metadata.IsReadOnlyValueAccess[md] = false;
 			Metadata.IsReadOnlyValue[md] = true;

@@ -31,7 +31,7 @@ namespace AlvoNor.Products.G3.EHR280
         static Data()
         {
             var heaterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Heater");
-            ((IMetadataKey<string, object>)Metadata.Group)[heaterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[heaterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[heaterProperty.Metadata] = Properties.Resources.Heater;
             Metadata.IsReadOnlyValueAccess[heaterProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[heaterProperty.Metadata] = false;
@@ -39,7 +39,7 @@ namespace AlvoNor.Products.G3.EHR280
             HeaterProperty = heaterProperty;
 
             var inletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("InletFilter");
-            ((IMetadataKey<string, object>)Metadata.Group)[inletFilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[inletFilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[inletFilterProperty.Metadata] = Properties.Resources.InletFilter;
             Metadata.IsReadOnlyValueAccess[inletFilterProperty.Metadata] = false;
             // The inlet filter value is editable here, unlike the EHR 300 setting.
@@ -48,14 +48,14 @@ namespace AlvoNor.Products.G3.EHR280
             InletFilterProperty = inletFilterProperty;
 
             var exhaustFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("ExhaustFilter");
-            ((IMetadataKey<string, object>)Metadata.Group)[exhaustFilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[exhaustFilterProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[exhaustFilterProperty.Metadata] = Properties.Resources.ExhaustFilter;
             // The exhaust filter can't be set directly. It always follows the inlet filter.
             Metadata.IsReadOnly[exhaustFilterProperty.Metadata] = true;
             ExhaustFilterProperty = exhaustFilterProperty;
 
             var useRemoteControlerProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("UseRemoteControler");
-            ((IMetadataKey<string, object>)Metadata.Group)[useRemoteControlerProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[useRemoteControlerProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[useRemoteControlerProperty.Metadata] = Properties.Resources.G3_EHR_RemoteControler_Name;
             Metadata.IsReadOnlyValueAccess[useRemoteControlerProperty.Metadata] = false;
             // Only the value is read-only, while the property stays editable.

@@ -72,7 +72,7 @@ public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specificati
         {
             var product = Original.CloneWithoutSpecification();
 
-            var spec = (Specification)((Specification)Original.Specification).CloneWithContext(CloningContext);
+            var spec = ((Specification)Original.Specification).CloneWithContext(CloningContext);
             // The flag is changed inside the suppression scope, before the clone is given to the
             // new product.
             using (spec.SuppressSpecificationSet())
@@ -114,13 +114,13 @@ public class Specification : LorsaRa.Products.HVAC.Units.Recuperator.Specificati
     /// </summary>
     static Specification()
     {
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[FlangeConfigurationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        LorsaRa.Common.Metadata.Group[FlangeConfigurationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         LorsaRa.Common.Metadata.Name[FlangeConfigurationProperty.Metadata] = Resources.FlangeConfiguration;
         LorsaRa.Common.Metadata.IsReadOnlyValueAccess[FlangeConfigurationProperty.Metadata] = false;
         LorsaRa.Common.Metadata.IsReadOnlyValue[FlangeConfigurationProperty.Metadata] = true;
         LorsaRa.Common.Metadata.IsReadOnly[FlangeConfigurationProperty.Metadata] = false;
 
-        ((IMetadataKey<string, object>)LorsaRa.Common.Metadata.Group)[OrientationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+        LorsaRa.Common.Metadata.Group[OrientationProperty.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
         LorsaRa.Common.Metadata.Name[OrientationProperty.Metadata] = Resources.Orientation;
         LorsaRa.Common.Metadata.IsReadOnlyValueAccess[OrientationProperty.Metadata] = false;
         LorsaRa.Common.Metadata.IsReadOnlyValue[OrientationProperty.Metadata] = true;

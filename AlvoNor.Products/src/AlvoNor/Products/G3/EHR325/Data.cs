@@ -35,7 +35,7 @@ namespace AlvoNor.Products.G3.EHR325
 		{
 			var heater = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(Heater), true, false);
 			HeaterProperty = heater;
-			((IMetadataKey<string, object>)Metadata.Group)[heater.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[heater.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[heater.Metadata] = AlvoNor.Products.Properties.Resources.Heater;
 			Metadata.IsReadOnlyValueAccess[heater.Metadata] = false;
 			Metadata.IsReadOnlyValue[heater.Metadata] = false;
@@ -43,7 +43,7 @@ namespace AlvoNor.Products.G3.EHR325
 
 			var inletFilter = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(InletFilter), true, false);
 			InletFilterProperty = inletFilter;
-			((IMetadataKey<string, object>)Metadata.Group)[inletFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[inletFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[inletFilter.Metadata] = AlvoNor.Products.Properties.Resources.InletFilter;
 			Metadata.IsReadOnlyValueAccess[inletFilter.Metadata] = false;
 			Metadata.IsReadOnlyValue[inletFilter.Metadata] = false;
@@ -51,14 +51,14 @@ namespace AlvoNor.Products.G3.EHR325
 
 			var exhaustFilter = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(ExhaustFilter), true, false);
 			ExhaustFilterProperty = exhaustFilter;
-			((IMetadataKey<string, object>)Metadata.Group)[exhaustFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[exhaustFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[exhaustFilter.Metadata] = AlvoNor.Products.Properties.Resources.ExhaustFilter;
 			// Exhaust filter is derived from components and cannot be set.
 			Metadata.IsReadOnly[exhaustFilter.Metadata] = true;
 
 			var secondInletFilter = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(SecondInletFilter), true, false);
 			SecondInletFilterProperty = secondInletFilter;
-			((IMetadataKey<string, object>)Metadata.Group)[secondInletFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+			Metadata.Group[secondInletFilter.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
 			Metadata.Name[secondInletFilter.Metadata] = $"{AlvoNor.Products.Properties.Resources.InletFilter} 2";
 			Metadata.IsReadOnlyValueAccess[secondInletFilter.Metadata] = false;
 			Metadata.IsReadOnlyValue[secondInletFilter.Metadata] = false;

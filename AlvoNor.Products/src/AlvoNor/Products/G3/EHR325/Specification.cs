@@ -157,7 +157,7 @@ namespace AlvoNor.Products.G3.EHR325
         {
             // Only an actuator whose owner type is exactly "LM24A" is accepted; the comparison is
             // case-sensitive.
-            return "LM24A".Equals(((LorsaRa.Products.Specifications.Specification)specification).Owner.Type.CurrentOrDefault());
+            return "LM24A".Equals(specification.Owner.Type.CurrentOrDefault());
         }
 
         /// <summary>

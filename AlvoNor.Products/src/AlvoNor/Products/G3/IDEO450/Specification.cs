@@ -155,7 +155,7 @@ namespace AlvoNor.Products.G3.IDEO450
         public override bool IsValidBypassActuator(LorsaRa.Products.Electrical.Components.Actuator.Specification specification)
         {
             // Only an actuator whose type is exactly LM24A is accepted; comparison is ordinal.
-            return string.Equals(((LorsaRa.Products.Specifications.Specification)specification).Owner.Type.CurrentOrDefault(), "LM24A");
+            return string.Equals(specification.Owner.Type.CurrentOrDefault(), "LM24A");
         }
 
         public override bool IsValidRoof(LorsaRa.Products.HVAC.Components.Roof.Specification specification)

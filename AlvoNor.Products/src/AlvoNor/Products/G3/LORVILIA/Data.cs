@@ -29,7 +29,7 @@ namespace AlvoNor.Products.G3.LORVILIA
               PropertyOf<Data>("Heater", true, false);
             IProperty item = propertyWithDescriptor;
             HeaterProperty = propertyWithDescriptor;
-            ((IMetadataKey<string, object>)Metadata.Group)[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[item.Metadata] = AlvoNor.Products.Properties.Resources.Heater;
             Metadata.IsReadOnlyValueAccess[item.Metadata] = false;
             Metadata.IsReadOnlyValue[item.Metadata] = false;
@@ -38,7 +38,7 @@ namespace AlvoNor.Products.G3.LORVILIA
               PropertyOf<Data>("InletFilter", true, false);
             item = propertyWithDescriptor;
             InletFilterProperty = propertyWithDescriptor;
-            ((IMetadataKey<string, object>)Metadata.Group)[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[item.Metadata] = AlvoNor.Products.Properties.Resources.InletFilter;
             Metadata.IsReadOnlyValueAccess[item.Metadata] = false;
             Metadata.IsReadOnlyValue[item.Metadata] = false;
@@ -47,7 +47,7 @@ namespace AlvoNor.Products.G3.LORVILIA
               PropertyOf<Data>("ExhaustFilter", true, false);
             item = propertyWithDescriptor;
             ExhaustFilterProperty = propertyWithDescriptor;
-            ((IMetadataKey<string, object>)Metadata.Group)[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[item.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[item.Metadata] = AlvoNor.Products.Properties.Resources.ExhaustFilter;
             Metadata.IsReadOnly[item.Metadata] = true;
         }
@@ -825,7 +825,7 @@ namespace AlvoNor.Products.G3.LORVILIA
             {
                 get
                 {
-                    return (HorizontalShape)this._horizontalShape;
+                    return _horizontalShape;
                 }
                 set
                 {
@@ -839,7 +839,7 @@ namespace AlvoNor.Products.G3.LORVILIA
             {
                 get
                 {
-                    return (VerticalShape)this._verticalShape;
+                    return _verticalShape;
                 }
                 set
                 {

@@ -373,19 +373,19 @@ namespace AlvoNor.Products.G3.RADB
             IProperty property;
 
             HeaterProperty = property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(Heater));
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.Heater;
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
             Metadata.IsReadOnlyValue[property.Metadata] = false;
             Metadata.IsReadOnly[property.Metadata] = false;
 
             InletFilterProperty = property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(InletFilter));
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.InletFilter;
             Metadata.IsReadOnly[property.Metadata] = true;
 
             ExhaustFilterProperty = property = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>(nameof(ExhaustFilter));
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.ExhaustFilter;
             Metadata.IsReadOnly[property.Metadata] = true;
 

@@ -35,7 +35,7 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018.IAE
                 if (Contexts != null)
                     foreach (var context in Contexts)
                         LorsaRa.Physics.Flows.Helper.SetState(this, context.Id, value);
-                LorsaRa.Physics.Flows.Helper.SetState(this, (string)null, value);
+                LorsaRa.Physics.Flows.Helper.SetState(this, null, value);
             }
         }
 

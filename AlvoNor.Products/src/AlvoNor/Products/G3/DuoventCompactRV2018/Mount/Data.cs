@@ -53,7 +53,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018.Mount
 
 		public override void UpdatePortRegions(LorsaRa.Products.HVAC.Components.Specification specification)
 		{
-            var shape = ShapeDescription as UniversalShapeDescription;
+            var shape = ShapeDescription;
 
             // Ports are left as they are until shape and both port data exist.
             if (shape == null || Air == null || Air.InputPortData == null || Air.OutputPortData == null)

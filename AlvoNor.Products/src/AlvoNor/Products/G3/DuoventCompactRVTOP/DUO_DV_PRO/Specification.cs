@@ -47,7 +47,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO
         public double PressureState
         {
             // The null context holds the default state used when no context applies.
-            get { return LorsaRa.Physics.Flows.Helper.State((IHaveDynamicProperties)this, null); }
+            get { return LorsaRa.Physics.Flows.Helper.State(this, null); }
 
             // Sets the state for every context and then the default, so all views see the same
             // value.
@@ -57,10 +57,10 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO
                 {
                     foreach (IContext<string> context in Contexts)
                     {
-                        LorsaRa.Physics.Flows.Helper.SetState((IHaveDynamicProperties)this, context.Id, value);
+                        LorsaRa.Physics.Flows.Helper.SetState(this, context.Id, value);
                     }
                 }
-                LorsaRa.Physics.Flows.Helper.SetState((IHaveDynamicProperties)this, null, value);
+                LorsaRa.Physics.Flows.Helper.SetState(this, null, value);
             }
         }
 
@@ -144,12 +144,12 @@ namespace AlvoNor.Products.G3.DuoventCompactRVTOP.DUO_DV_PRO
                 {
                     foreach (IContext<string> context in Contexts)
                     {
-                        LorsaRa.Physics.Flows.Characteristics.Pressure.Processor.SetPressureState((IHaveDynamicProperties)connection, context.Id, LorsaRa.Physics.Flows.Helper.State((IHaveDynamicProperties)this, context.Id));
+                        LorsaRa.Physics.Flows.Characteristics.Pressure.Processor.SetPressureState(connection, context.Id, LorsaRa.Physics.Flows.Helper.State(this, context.Id));
                     }
 
                     return;
                 };
-                LorsaRa.Physics.Flows.Characteristics.Pressure.Processor.SetPressureState((IHaveDynamicProperties)connection, null, LorsaRa.Physics.Flows.Helper.State((IHaveDynamicProperties)this, null));
+                LorsaRa.Physics.Flows.Characteristics.Pressure.Processor.SetPressureState(connection, null, LorsaRa.Physics.Flows.Helper.State(this, null));
             }
 
         }

@@ -236,28 +236,28 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             IProperty property;
 
             property = HeaterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Heater");
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.Heater;
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
             Metadata.IsReadOnlyValue[property.Metadata] = false;
             Metadata.IsReadOnly[property.Metadata] = false;
 
             property = InletFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("InletFilter");
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.InletFilter;
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
             Metadata.IsReadOnlyValue[property.Metadata] = false;
             Metadata.IsReadOnly[property.Metadata] = false;
 
             property = ExhaustFilterProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("ExhaustFilter");
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.ExhaustFilter;
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
             Metadata.IsReadOnlyValue[property.Metadata] = false;
             Metadata.IsReadOnly[property.Metadata] = false;
 
             property = CoolerProperty = LorsaRa.Common.PropertyDefinitions.Helper.PropertyOf<Data>("Cooler");
-            ((IMetadataKey<string, object>)Metadata.Group)[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
+            Metadata.Group[property.Metadata] = LorsaRa.Common.Properties.Resources.Group_Settings;
             Metadata.Name[property.Metadata] = Properties.Resources.Cooler;
             Metadata.IsReadOnlyValueAccess[property.Metadata] = false;
             Metadata.IsReadOnlyValue[property.Metadata] = false;

@@ -60,7 +60,7 @@ public class Specification : LorsaRa.Products.HVAC.Components.Recuperator.Specif
 		{
 			// Order matters: the characteristic is set first so that the type code reads the new
 			// design, then the unit is re-applied so it picks up both.
-			SetConfiguration( ( Data as Data ).AirInlet.RecuperationCharacteristic as Products.RV.RecuperationCharacteristic, value );
+			SetConfiguration( Data.AirInlet.RecuperationCharacteristic as Products.RV.RecuperationCharacteristic, value );
 			UpdateTypeAndPriceListKey();
 			if( Owner?.Container?.Specification is G3.DuoventModularRV.Specification unitSpecification )
 				unitSpecification.Set( unitSpecification.Owner, true );
