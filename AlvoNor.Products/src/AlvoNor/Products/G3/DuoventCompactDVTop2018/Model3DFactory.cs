@@ -876,10 +876,10 @@ namespace AlvoNor.Products.G3.DuoventCompactDVTop2018
             double height = shape["MH"];
             // The front clearance is wider when the filter has an access option (MF2 instead of
             // MF).
-            double h3mk5 = (filterAccess == FilterAccess.None) ? shape["MF"] : shape["MF2"];
+            double frontClearance = (filterAccess == FilterAccess.None) ? shape["MF"] : shape["MF2"];
 
-            LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid cuboid = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(h3mk5, height, shape["L"]);
-            cuboid.Transform(MatrixD3.Translation(-(width + h3mk5) / 2, 0, 0));
+            LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid cuboid = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(frontClearance, height, shape["L"]);
+            cuboid.Transform(MatrixD3.Translation(-(width + frontClearance) / 2, 0, 0));
 
             GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> manipulationSpace = Helper.Node3D(cuboid, Helper.CreateManipulationSpaceMaterial());
             Helper.SetBoundingBoxDimesionsGroup(manipulationSpace, Helper.ManipulationSpaceGroup);
