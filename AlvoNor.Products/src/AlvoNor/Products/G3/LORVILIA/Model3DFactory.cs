@@ -20,16 +20,16 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       base.AddDimensionsData(sceneNode);
       Data data = this.Specification.Data as Data;
       // The main box corners are the reference that each port dimension is measured from.
-      LorsaRa.Math.LinearAlgebra.Vector3[] vector3Array = Helper.MainBoxCorners(sceneNode);
+      LorsaRa.Math.LinearAlgebra.Vector3[] mainBoxCorners = Helper.MainBoxCorners(sceneNode);
       List<LorsaRa.Modelling.Dimensions.IDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>> dimDataList = new List<LorsaRa.Modelling.Dimensions.IDimensionData<LorsaRa.Math.LinearAlgebra.Vector3>>();
       // The bool marks input ports (true) against output ports (false). The list order pairs inlet
       // input/output, then exhaust input/output.
-      List<PortDimensionData> portData1 = new List<PortDimensionData>()
+      List<PortDimensionData> portDimensionsData = new List<PortDimensionData>()
       {
-        Helper.CreatePortDimensionData(data.AirInletInputPortData, true, vector3Array),
-        Helper.CreatePortDimensionData(data.AirInletOutputPortData, false, vector3Array),
-        Helper.CreatePortDimensionData(data.AirExhaustInputPortData, true, vector3Array),
-        Helper.CreatePortDimensionData(data.AirExhaustOutputPortData, false, vector3Array)
+        Helper.CreatePortDimensionData(data.AirInletInputPortData, true, mainBoxCorners),
+        Helper.CreatePortDimensionData(data.AirInletOutputPortData, false, mainBoxCorners),
+        Helper.CreatePortDimensionData(data.AirExhaustInputPortData, true, mainBoxCorners),
+        Helper.CreatePortDimensionData(data.AirExhaustOutputPortData, false, mainBoxCorners)
       };
       Func<double, string> fieldValue = Helper.ValueDelegate;
       Func<double, string> ellipseFieldValue = Helper.EllipseValueDelegate;
@@ -38,7 +38,7 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       Func<double, string> rectFieldValue = Helper.ValueDelegate;
       // No tolerance text getter is supplied, so none is passed on.
       string unitTolTextGetter = null;
-      Helper.AddPortsDimensionsData(dimDataList, portData1, fieldValue, ellipseFieldValue, rectFieldValue, unitTolTextGetter);
+      Helper.AddPortsDimensionsData(dimDataList, portDimensionsData, fieldValue, ellipseFieldValue, rectFieldValue, unitTolTextGetter);
       // The bounding-box dimensions are appended to the same list after the port dimensions, and
       // the whole list is then stored on the node.
       Helper.GenerateAllBoundingBoxDimensionData(sceneNode, dimDataList, true, true, true);
@@ -55,24 +55,24 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
       Data data = specification.Data;
       if (data == null)
         return null;
-      LorsaRa.Modelling.Scene.Nodes.D3.GroupNode groupNode1 = new LorsaRa.Modelling.Scene.Nodes.D3.GroupNode();
-      // num1 is the length of every round duct stub, and also the gap between a body face and the
+      LorsaRa.Modelling.Scene.Nodes.D3.GroupNode unitNode = new LorsaRa.Modelling.Scene.Nodes.D3.GroupNode();
+      // stubLength is the length of every round duct stub, and also the gap between a body face and the
       // recorded port point, so the port lies at the outer end of the stub.
-      double num1 = 0.1;
-      // num2 is taken off the body height; the horizontal build also uses it to shift the
+      double stubLength = 0.1;
+      // heightReduction is taken off the body height; the horizontal build also uses it to shift the
       // connection heights down.
-      double num2 = 0.1;
+      double heightReduction = 0.1;
       // Anything other than Horizontal falls to the vertical branch. Both branches centre the body
       // at the origin and put the service space on the -X side, so the port coordinates below rely
       // on that layout.
       if (specification.Construction == Construction.Horizontal)
       {
-        Data.HorizontalShape horizontalShape1 = data.ShapeDescription.HorizontalShape;
-        double b = horizontalShape1.B;
-        // Body height is C less num2. For example, C = 1.0 gives height 0.9, so the body spans y =
+        Data.HorizontalShape horizontalShape = data.ShapeDescription.HorizontalShape;
+        double b = horizontalShape.B;
+        // Body height is C less heightReduction. For example, C = 1.0 gives height 0.9, so the body spans y =
         // -0.45 to 0.45.
-        double height = horizontalShape1.C - num2;
-        double a = horizontalShape1.A;
+        double height = horizontalShape.C - heightReduction;
+        double a = horizontalShape.A;
         double x = 0.0;
         // Service space width is a fixed total footprint per unit size, less the body width. For
         // example, size 1300 with b = 0.9 gives x = 0.55. Any other UnitSize leaves x at 0, so the
@@ -98,31 +98,31 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
             x = 3.015 - b;
             break;
         }
-        // The inlet pair sits at height G, measured from -C/2 - num2. For example, C = 1.0 and G =
-        // 0.3 give num4 = -0.5 - 0.1 + 0.3 = -0.3.
-        double num4 = (-horizontalShape1.C / 2.0 - num2) + horizontalShape1.G;
+        // The inlet pair sits at height G, measured from -C/2 - heightReduction. For example, C = 1.0 and G =
+        // 0.3 give inletY = -0.5 - 0.1 + 0.3 = -0.3.
+        double inletY = (-horizontalShape.C / 2.0 - heightReduction) + horizontalShape.G;
         // The exhaust pair uses H in the same way. The large-unit branch below overwrites this
         // value.
-        double num5 = (-horizontalShape1.C / 2.0 - num2) + horizontalShape1.H;
+        double exhaustY = (-horizontalShape.C / 2.0 - heightReduction) + horizontalShape.H;
         // The ports sit on the two faces normal to Z, at z = -a/2 ("top") and z = +a/2 ("bottom").
         double top = -a / 2.0;
         double bottom = -top;
         // This main body is the only node tagged as the bounding-box group. The service space and
         // duct stubs get no group tag.
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode2 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, height, a)), null);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode2, Helper.BoundingBoxGroup);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode3 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x, height, a)), null);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> bodyNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, height, a)), null);
+        Helper.SetBoundingBoxDimesionsGroup(bodyNode, Helper.BoundingBoxGroup);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> serviceSpaceNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x, height, a)), null);
         // The shift is -(x + b)/2, so the space's +X face touches the body's -X face at -b/2. With
         // b = 0.9 and x = 0.55, the space spans -1.0 to -0.45, and the total footprint is 1.45.
-        groupNode3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x + b) / 2.0, 0.0, 0.0)));
-        groupNode3.Layer = Helper.CreateManipulationSpaceLayer();
-        groupNode3.Material = Helper.CreateManipulationSpaceMaterial();
+        serviceSpaceNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x + b) / 2.0, 0.0, 0.0)));
+        serviceSpaceNode.Layer = Helper.CreateManipulationSpaceLayer();
+        serviceSpaceNode.Material = Helper.CreateManipulationSpaceMaterial();
         // The roof mount point is the centre of the body's top face and points up (E2).
         data.RoofMountPointPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, height / 2.0, 0.0), LorsaRa.Math.LinearAlgebra.Vector3.E2);
-        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode4;
-        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode5;
-        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode6;
-        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> groupNode7;
+        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> inletInputNode;
+        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> inletOutputNode;
+        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> exhaustInputNode;
+        LorsaRa.Modelling.Scene.Nodes.IGeometryNode<LorsaRa.Math.LinearAlgebra.Vector3> exhaustOutputNode;
         // Units below size 6000 get round stubs of diameter D. Sizes 6000 and 8000 get flat
         // rectangular openings.
         if (specification.UnitSize < 6000)
@@ -130,112 +130,112 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
           // One cylinder instance is shared by all four stub nodes, so the rotation below applies
           // to every stub. The rotation about E1 turns its axis onto Z, the direction the ports
           // face.
-          LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape1.D, horizontalShape1.D), num1, true);
+          LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape.D, horizontalShape.D), stubLength, true);
           cylinder.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E1, Math.PI / 2.0));
-          groupNode4 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          inletInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
           // The centre is set half a stub length outside the face, so the stub runs from the face
-          // to top - num1, where the port point is recorded.
-          groupNode4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1 / 2.0)));
-          groupNode5 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode5.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1 / 2.0)));
-          groupNode6 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode6.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1 / 2.0)));
-          groupNode7 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-          groupNode7.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1 / 2.0)));
+          // to top - stubLength, where the port point is recorded.
+          inletInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletY, top - stubLength / 2.0)));
+          inletOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          inletOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletY, bottom + stubLength / 2.0)));
+          exhaustInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          exhaustInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, bottom + stubLength / 2.0)));
+          exhaustOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+          exhaustOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, top - stubLength / 2.0)));
           // The inlet ports point along +Z and the exhaust ports along -Z, which gives the two air
           // streams opposite directions through the unit.
-          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num4, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
-          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletY, top - stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletY, bottom + stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, bottom + stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, top - stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
         }
         else
         {
-          // The opening centre is F plus half the opening height I, from the same base as num4.
+          // The opening centre is F plus half the opening height I, from the same base as inletY.
           // For example, C = 1.0, F = 0.2 and I = 0.4 give -0.6 + 0.2 + 0.2 = -0.2.
-          double num6 = (-horizontalShape1.C / 2.0 - num2) + horizontalShape1.F + horizontalShape1.I / 2.0;
+          double inletOpeningY = (-horizontalShape.C / 2.0 - heightReduction) + horizontalShape.F + horizontalShape.I / 2.0;
           // The exhaust centre is recomputed with the I/2 term, so here H is measured to the
           // opening's lower edge rather than to its centre.
-          num5 = (-horizontalShape1.C / 2.0 - num2) + horizontalShape1.H + horizontalShape1.I / 2.0;
-          LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle zxGeometry = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape1.J, horizontalShape1.I));
-          groupNode4 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top)));
-          groupNode5 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode5.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom)));
-          groupNode6 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode6.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom)));
-          groupNode7 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
-          groupNode7.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top)));
-          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num6, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3);
-          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, bottom + num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
-          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, num5, top - num1), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          exhaustY = (-horizontalShape.C / 2.0 - heightReduction) + horizontalShape.H + horizontalShape.I / 2.0;
+          LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle zxGeometry = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle(new LorsaRa.Math.LinearAlgebra.Size2(horizontalShape.J, horizontalShape.I));
+          inletInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          inletInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletOpeningY, top)));
+          inletOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          inletOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletOpeningY, bottom)));
+          exhaustInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          exhaustInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, bottom)));
+          exhaustOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Rectangle>(zxGeometry);
+          exhaustOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, top)));
+          data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletOpeningY, top - stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, inletOpeningY, bottom + stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3);
+          data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, bottom + stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
+          data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(0.0, exhaustY, top - stubLength), LorsaRa.Math.LinearAlgebra.Vector3.E3Negated);
         }
-        // num7 insets each foot from the body's vertical edges.
-        double num7 = 0.022;
+        // feetInset insets each foot from the body's vertical edges.
+        double feetInset = 0.022;
         // One feet geometry is shared by all four foot nodes.
-        LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, num7);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode8 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, feetInset);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot1 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
         // The foot sits at the body's lower face, at the (-X, -Z) corner. This foot needs no
         // rotation.
-        groupNode8.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / -2.0 + num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode9 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot1.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + feetInset, height / -2.0, a / -2.0 + feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot2 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
         // Each rotation about Y comes before its translation, so the foot turns about its own
         // origin and then moves to its corner. Swapping the two steps would swing the foot around
         // the body centre.
-        groupNode9.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
-        groupNode9.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / -2.0 + num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode10 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode10.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
-        groupNode10.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num7, height / -2.0, a / 2.0 - num7)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode11 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode11.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
-        groupNode11.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num7, height / -2.0, a / 2.0 - num7)));
+        foot2.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
+        foot2.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - feetInset, height / -2.0, a / -2.0 + feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot3 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
+        foot3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - feetInset, height / -2.0, a / 2.0 - feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot4 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
+        foot4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + feetInset, height / -2.0, a / 2.0 - feetInset)));
         // Tagging the feet as a separate group lets the dimension pass treat them apart from the
         // body box.
-        Helper.SetBoundingBoxDimesionsGroup(groupNode8, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode9, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode10, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode11, Helper.FeetGroup);
-        groupNode1.Children.Add(groupNode2);
-        groupNode1.Children.Add(groupNode3);
-        groupNode1.Children.Add(groupNode6);
-        groupNode1.Children.Add(groupNode7);
-        groupNode1.Children.Add(groupNode4);
-        groupNode1.Children.Add(groupNode5);
-        groupNode1.Children.Add(groupNode9);
-        groupNode1.Children.Add(groupNode11);
-        groupNode1.Children.Add(groupNode10);
-        groupNode1.Children.Add(groupNode8);
+        Helper.SetBoundingBoxDimesionsGroup(foot1, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot2, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot3, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot4, Helper.FeetGroup);
+        unitNode.Children.Add(bodyNode);
+        unitNode.Children.Add(serviceSpaceNode);
+        unitNode.Children.Add(exhaustInputNode);
+        unitNode.Children.Add(exhaustOutputNode);
+        unitNode.Children.Add(inletInputNode);
+        unitNode.Children.Add(inletOutputNode);
+        unitNode.Children.Add(foot2);
+        unitNode.Children.Add(foot4);
+        unitNode.Children.Add(foot3);
+        unitNode.Children.Add(foot1);
         // This runs after all four port orientations are written, because it reads them from the
         // port data. The last argument is true when the unit has circulation or air mixing.
-        Helper.GenerateInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, groupNode1, Helper.HasCirculation(specification) || Helper.HasAirMixing(specification));
+        Helper.GenerateInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, unitNode, Helper.HasCirculation(specification) || Helper.HasAirMixing(specification));
       }
       else
       {
         Data.VerticalShape verticalShape = data.ShapeDescription.VerticalShape;
         double b = verticalShape.B;
-        // num8 is half the body width, which is the +X face coordinate.
-        double num8 = b / 2.0;
-        // In the vertical build, the body height is F less both num2 and one stub length num1,
+        // halfWidth is half the body width, which is the +X face coordinate.
+        double halfWidth = b / 2.0;
+        // In the vertical build, the body height is F less both heightReduction and one stubLength,
         // which leaves room for the stubs on the top face inside F.
-        double length1 = verticalShape.F - num2 - num1;
+        double length1 = verticalShape.F - heightReduction - stubLength;
         double length2 = verticalShape.A;
-        // The connections are set in from the +X face. num10 is N in from that face, and num9 is a
+        // The connections are set in from the +X face. outerConnectionX is N in from that face, and innerConnectionX is a
         // further G in.
-        double num9 = num8 - verticalShape.N - verticalShape.G;
-        double num10 = num8 - verticalShape.N;
-        double x1 = num10;
-        double x2 = num9;
-        // num11 places the stub centre half a stub length above the top face (length1/2). For
-        // example, length1 = 1.0 and num1 = 0.1 give 0.55.
-        double num11 = (length1 + num1) / 2.0;
-        double num12 = length2 / 2.0 - verticalShape.O;
-        double y1 = num12 - verticalShape.H;
-        double num13 = y1 - verticalShape.I;
-        double y2 = num13 - verticalShape.H;
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode12 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, length1, length2)), null);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode12, Helper.BoundingBoxGroup);
+        double innerConnectionX = halfWidth - verticalShape.N - verticalShape.G;
+        double outerConnectionX = halfWidth - verticalShape.N;
+        double x1 = outerConnectionX;
+        double x2 = innerConnectionX;
+        // stubCentreY places the stub centre half a stub length above the top face (length1/2). For
+        // example, length1 = 1.0 and stubLength = 0.1 give 0.55.
+        double stubCentreY = (length1 + stubLength) / 2.0;
+        double inletOutputZ = length2 / 2.0 - verticalShape.O;
+        double exhaustInputZ = inletOutputZ - verticalShape.H;
+        double exhaustOutputZ = exhaustInputZ - verticalShape.I;
+        double inletInputZ = exhaustOutputZ - verticalShape.H;
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> bodyNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(b, length1, length2)), null);
+        Helper.SetBoundingBoxDimesionsGroup(bodyNode, Helper.BoundingBoxGroup);
         // This uses the same per-size footprint table as the horizontal build. An unlisted size
         // again leaves x3 at 0.
         double x3 = 0.0;
@@ -260,63 +260,63 @@ public class Model3DFactory : LorsaRa.Products.Model3DFactory
             x3 = 3.015 - b;
             break;
         }
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> groupNode13 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x3, length1, length2)), null);
-        groupNode13.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x3 + b) / 2.0, 0.0, 0.0)));
-        groupNode13.Layer = Helper.CreateManipulationSpaceLayer();
-        groupNode13.Material = Helper.CreateManipulationSpaceMaterial();
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid> serviceSpaceNode = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid>(new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cuboid(new LorsaRa.Math.LinearAlgebra.Size3(x3, length1, length2)), null);
+        serviceSpaceNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(-(x3 + b) / 2.0, 0.0, 0.0)));
+        serviceSpaceNode.Layer = Helper.CreateManipulationSpaceLayer();
+        serviceSpaceNode.Material = Helper.CreateManipulationSpaceMaterial();
         // The cylinder here is not rotated, so its axis stays vertical and the stubs stand on the
         // top face.
-        LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(verticalShape.D, verticalShape.D), num1, true);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode14 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode14.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y2)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode15 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode15.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num11, num12)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode16 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode16.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num11, y1)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> groupNode17 = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
-        groupNode17.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num11, num13)));
-        // num14 is the stub tip, length1/2 + num1, where all four port points are recorded.
-        double num14 = num11 + num1 / 2.0;
+        LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder cylinder = new LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder(new LorsaRa.Math.LinearAlgebra.Size2(verticalShape.D, verticalShape.D), stubLength, true);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> inletInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+        inletInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, stubCentreY, inletInputZ)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> inletOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+        inletOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(outerConnectionX, stubCentreY, inletOutputZ)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> exhaustInputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+        exhaustInputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x2, stubCentreY, exhaustInputZ)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder> exhaustOutputNode = new LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.Cylinder>(cylinder);
+        exhaustOutputNode.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(x1, stubCentreY, exhaustOutputZ)));
+        // stubTipY is the stub tip, length1/2 + stubLength, where all four port points are recorded.
+        double stubTipY = stubCentreY + stubLength / 2.0;
         // In the vertical build, the input ports point down (-Y) and the output ports point up
         // (E2). All four sit on the top face.
-        data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num9, num14, y2), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
-        data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(num10, num14, num12), LorsaRa.Math.LinearAlgebra.Vector3.E2);
-        data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x2, num14, y1), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
-        data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x1, num14, num13), LorsaRa.Math.LinearAlgebra.Vector3.E2);
+        data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(innerConnectionX, stubTipY, inletInputZ), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
+        data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(outerConnectionX, stubTipY, inletOutputZ), LorsaRa.Math.LinearAlgebra.Vector3.E2);
+        data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x2, stubTipY, exhaustInputZ), new LorsaRa.Math.LinearAlgebra.Vector3(0.0, -1.0, 0.0));
+        data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty] = new LorsaRa.Products.PortOrientation<LorsaRa.Math.LinearAlgebra.Vector3>(new LorsaRa.Math.LinearAlgebra.Vector3(x1, stubTipY, exhaustOutputZ), LorsaRa.Math.LinearAlgebra.Vector3.E2);
         // The feet use the same size and inset as in the horizontal build, placed at the vertical
         // body's lower face.
-        double num15 = 0.022;
-        LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, num15);
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode19 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode19.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / -2.0 + num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode20 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode20.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
-        groupNode20.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / -2.0 + num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode21 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode21.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
-        groupNode21.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - num15, length1 / -2.0, length2 / 2.0 - num15)));
-        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> groupNode22 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
-        groupNode22.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
-        groupNode22.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + num15, length1 / -2.0, length2 / 2.0 - num15)));
-        Helper.SetBoundingBoxDimesionsGroup(groupNode19, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode20, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode21, Helper.FeetGroup);
-        Helper.SetBoundingBoxDimesionsGroup(groupNode22, Helper.FeetGroup);
-        groupNode1.Children.Add(groupNode12);
-        groupNode1.Children.Add(groupNode13);
-        groupNode1.Children.Add(groupNode16);
-        groupNode1.Children.Add(groupNode17);
-        groupNode1.Children.Add(groupNode14);
-        groupNode1.Children.Add(groupNode15);
-        groupNode1.Children.Add(groupNode20);
-        groupNode1.Children.Add(groupNode22);
-        groupNode1.Children.Add(groupNode21);
-        groupNode1.Children.Add(groupNode19);
+        double feetInset = 0.022;
+        LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector feetGeometry2 = Helper.CreateFeetGeometry2(0.152, 0.1, feetInset);
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot1 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot1.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + feetInset, length1 / -2.0, length2 / -2.0 + feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot2 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot2.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -(Math.PI / 2.0)));
+        foot2.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - feetInset, length1 / -2.0, length2 / -2.0 + feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot3 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, -Math.PI));
+        foot3.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / 2.0 - feetInset, length1 / -2.0, length2 / 2.0 - feetInset)));
+        LorsaRa.Modelling.Scene.Nodes.D3.GeometryNode<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector> foot4 = LorsaRa.Modelling.Scene.Nodes.Helper.Node3D<LorsaRa.Math.LinearAlgebra.Geometry.D3.ExtrudedGeometryVector>(feetGeometry2, null);
+        foot4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Rotation(LorsaRa.Math.LinearAlgebra.Vector3.E2, Math.PI / 2.0));
+        foot4.Transform(LorsaRa.Math.LinearAlgebra.MatrixD3.Translation(new LorsaRa.Math.LinearAlgebra.Vector3(b / -2.0 + feetInset, length1 / -2.0, length2 / 2.0 - feetInset)));
+        Helper.SetBoundingBoxDimesionsGroup(foot1, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot2, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot3, Helper.FeetGroup);
+        Helper.SetBoundingBoxDimesionsGroup(foot4, Helper.FeetGroup);
+        unitNode.Children.Add(bodyNode);
+        unitNode.Children.Add(serviceSpaceNode);
+        unitNode.Children.Add(exhaustInputNode);
+        unitNode.Children.Add(exhaustOutputNode);
+        unitNode.Children.Add(inletInputNode);
+        unitNode.Children.Add(inletOutputNode);
+        unitNode.Children.Add(foot2);
+        unitNode.Children.Add(foot4);
+        unitNode.Children.Add(foot3);
+        unitNode.Children.Add(foot1);
         // The vertical build passes a branch line height of 80 % of the body height. For example,
         // length1 = 1.0 gives 0.8.
-        Helper.SetInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, groupNode1, length1 * 0.8);
+        Helper.SetInletOutletBranchLinePoints(data.AirInletInputPortData, data.AirInletOutputPortData, data.AirExhaustInputPortData, data.AirExhaustOutputPortData, unitNode, length1 * 0.8);
       }
-      return groupNode1;
+      return unitNode;
     }
   }
 }
