@@ -125,7 +125,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             // Flange positions where the exhaust side gets the bigger filter.
             _biggerFilterFlangePositions2 = new TypeOfFlangeConfiguration[] { TypeOfFlangeConfiguration.A, TypeOfFlangeConfiguration.B, TypeOfFlangeConfiguration.C, TypeOfFlangeConfiguration.D, TypeOfFlangeConfiguration.E, TypeOfFlangeConfiguration.F, TypeOfFlangeConfiguration.G, TypeOfFlangeConfiguration.H, TypeOfFlangeConfiguration.A2, TypeOfFlangeConfiguration.B2, TypeOfFlangeConfiguration.C2, TypeOfFlangeConfiguration.D2, TypeOfFlangeConfiguration.G2, TypeOfFlangeConfiguration.H2, TypeOfFlangeConfiguration.E2, TypeOfFlangeConfiguration.F2 };
 
-            // T-21722 Add Fan 400V to 1800 unit
+            // Add Fan 400V to 1800 unit
             Use400VFanFor1800UnitProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("Use400VFanFor1800Unit"));
             Metadata.Name.SetValue(Use400VFanFor1800UnitProperty.Metadata, new ResourceValue<string>("FanVoltage"), null, null);
@@ -322,7 +322,6 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 yield return HasBypassProperty;
 
-                // T-18461
                 if (Data?.DirectEvaporator != null)
                     yield return DirectEvaporatorIsReversibleProperty.Instance;
 
@@ -337,7 +336,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 if(UnitSize == 1800)
                 {
-                    // T-21722 Add Fan 400V to 1800 unit
+                    // Add Fan 400V to 1800 unit
                     yield return Use400VFanFor1800UnitProperty;
                 }
             }
@@ -515,7 +514,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             {
                 if (Construction == Construction.Vertical && Roof != null)
                 {
-                    // Flange configurations removed from this list are prohibited for vertical units with a roof. (Source: T-14987#125047)
+                    // Flange configurations removed from this list are prohibited for vertical units with a roof.
                     var flangeConfigs = Enum.GetValues(typeof(TypeOfFlangeConfiguration)).OfType<TypeOfFlangeConfiguration>().ToList();
                     flangeConfigs.Remove(TypeOfFlangeConfiguration.B);
                     flangeConfigs.Remove(TypeOfFlangeConfiguration.C);
@@ -650,7 +649,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         {
             get
             {
-                // T-21722 Add Fan 400V to 1800 unit
+                // Add Fan 400V to 1800 unit
                 string fanType = Data?.InletFan?.Type?.Current;
                 if (fanType == "K3G250") return true;
                 if (fanType == "RH25C") return false;
@@ -1140,7 +1139,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         /// </summary>
         protected override Boolean IsSetRequired(EventArgs args, String propertyName)
         {
-            // T-21721 Calculated Weight
+            // Calculated Weight
             return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == "OpenBypass" ||
                    propertyName == Helper.UnitDesignProperty.Property.Name || propertyName == Helper.FilterAccessProperty.Property.Name || propertyName == Helper.IsDismountableProperty.Property.Name ||
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirQualitySensorProperty.Property.Name}" || 
@@ -1282,7 +1281,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 EnsureFilterContent();
 
-                // T-21472 Auto select roof
+                // Auto select roof
                 if (Roof == null && Helper.Value<bool>(this, Helper.ExteriorDesignProperty))
                 {
                     this.Roof = Helper.DataSource.Query<Product>().FirstOrDefault(p => this.IsValidRoof(p.Specification as LorsaRa.Products.HVAC.Components.Roof.Specification)).CloneOrDefault();
@@ -1378,11 +1377,11 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             }
             else if(property == Helper.UnitDesignProperty)
             {
-                // T-21446 - IsDismountable wird bei Unit Design = Fan mounted auf false gesetzt
+                // IsDismountable wird bei Unit Design = Fan mounted auf false gesetzt
                 if (Helper.Value<UnitDesign>(this, Helper.UnitDesignProperty) != UnitDesign.RegularDesign)
                     SetValue(Helper.IsDismountableProperty, false);
             }
-            // T-21472 Auto select roof
+            // Auto select roof
             else if (property == Helper.ExteriorDesignProperty)
             {
                 if(Helper.Value<bool>(this, Helper.ExteriorDesignProperty))
@@ -1434,7 +1433,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             // Ceiling mounting excludes exterior design and roof, so both are cleared.
             if (propertyName == nameof(ConstructionDesign) && ConstructionDesign == ConstructionDesign.CeilingDesign)
             {
-                // T - 21613: Ceiling mounting is possible only for horizontal units (source: T-21613#137180)
+                // Ceiling mounting is possible only for horizontal units
                 SetValue(Helper.ExteriorDesignProperty, false);
                 this.Roof = null;
             }
@@ -1590,13 +1589,13 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 return builder.ToString();
             }
 
-            //Append Air-Inlet-Mixer (T-18457)
+            //Append Air-Inlet-Mixer
             if(Helper.HasAirMixing(this))
             {
                 builder.Append(" MX");
             }
 
-            //Append Circulation (T-18459)
+            //Append Circulation
             if (Helper.HasCirculation(this))
             {
                 builder.Append(" C");
