@@ -53,7 +53,7 @@ namespace AlvoNor.Products.G3.RADB
 
             // All four ports share one flow interval instance. The temperature argument is 40 °C
             // expressed in kelvin (40 + 273.15 = 313.15).
-            AirExhaustInputPortData.ValidFlow = Helper.CreateDefaultAirFlowInterval(0.41666666666666666667, 40 + 273.15);
+            AirExhaustInputPortData.ValidFlow = Helper.CreateDefaultAirFlowInterval(0.41666666666666666667, 40 + LorsaRa.Physics.Flows.Helper.ZeroCelsius);
             AirExhaustOutputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
             AirInletInputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
             AirInletOutputPortData.ValidFlow = AirExhaustInputPortData.ValidFlow;
