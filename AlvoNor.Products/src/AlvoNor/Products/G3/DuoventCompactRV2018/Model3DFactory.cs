@@ -55,7 +55,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
 
             // Offset -0.07 is the full drain height below the casing floor, so the label points at
             // the drain's end. CreateNode uses half of it (-0.035) to place the drain's centre.
-            var waterPortsPositions = GetWaterExhaustPositions(width, height, depth * 0.2, -0.07);
+            var waterPortsPositions = GetWaterExhaustPositions(width, height, depth * 0.2, -_waterExhaustHeight);
 
             var waterOutlet = new PortData();
             waterOutlet.Region = new LorsaRa.Math.LinearAlgebra.Geometry.D2.Ellipse(_waterExhaustDiameter);
@@ -431,7 +431,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
                         var dimensions = new Dimension1Data<Vector3>();
                         dimensions.Value = "2x" + waterPortDescription;
                         dimensions.Tag = Helper.WaterPortsGroup;
-                        dimensions.Positions.Add(new Dimension1Position<Vector3>(point + directionTest * 0.07 * 0.5, dirs));
+                        dimensions.Positions.Add(new Dimension1Position<Vector3>(point + directionTest * _waterConnectionHeight * 0.5, dirs));
                         dimensionsData.Add(dimensions);
                         break;
                     }
@@ -448,7 +448,7 @@ namespace AlvoNor.Products.G3.DuoventCompactRV2018
                         var dimensions = new Dimension1Data<Vector3>();
                         dimensions.Value = "2x" + waterCoolerPortDescription;
                         dimensions.Tag = Helper.WaterPortsGroup;
-                        dimensions.Positions.Add(new Dimension1Position<Vector3>(point + directionTest * 0.07 * 0.5, dirs));
+                        dimensions.Positions.Add(new Dimension1Position<Vector3>(point + directionTest * _waterConnectionHeight * 0.5, dirs));
                         dimensionsData.Add(dimensions);
                         break;
                     }

@@ -52,7 +52,7 @@ namespace AlvoNor.Products.G3.DuoventModularDV
             // Only the vertical offset differs from the geometry call at line 187. Here it is
             // -0.07, the full drain length, so the label sits at the drain's lower end. The
             // geometry call uses half the length, which places the cylinder's centre.
-            var waterExhaustPositions = GetWaterExhaustPositions(modularSpecification, width, height, depth, modularData.ShapeDescription["X1"], modularData.ShapeDescription["X2"], -0.07);
+            var waterExhaustPositions = GetWaterExhaustPositions(modularSpecification, width, height, depth, modularData.ShapeDescription["X1"], modularData.ShapeDescription["X2"], -_waterExhaustHeight);
             foreach (var pos in waterExhaustPositions)
             {
                 // A single PortData instance is reoriented for each position. Its dimension data

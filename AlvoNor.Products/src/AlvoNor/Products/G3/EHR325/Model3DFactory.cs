@@ -151,22 +151,22 @@ namespace AlvoNor.Products.G3.EHR325
             // one without the other moves the connection away from its drawn stub.
             data.AirInletInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty]
                 = new PortOrientation<Vector3>(
-                    new Vector3(width / 2d - 0.14, height / 2d + 0.05, depth / 2d - 0.121),
+                    new Vector3(width / 2d - 0.14, height / 2d + sensorHeight, depth / 2d - 0.121),
                     Vector3.E2Negated);
 
             data.AirInletOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty]
                 = new PortOrientation<Vector3>(
-                    new Vector3(-width / 2d + 0.151, height / 2d + 0.05, depth / 2d - 0.111),
+                    new Vector3(-width / 2d + 0.151, height / 2d + sensorHeight, depth / 2d - 0.111),
                     Vector3.E2);
 
             data.AirExhaustInputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty]
                 = new PortOrientation<Vector3>(
-                    new Vector3(width / 2d - 0.14 - 0.233, height / 2d + 0.05, -depth / 2d + 0.165),
+                    new Vector3(width / 2d - 0.14 - 0.233, height / 2d + sensorHeight, -depth / 2d + 0.165),
                     Vector3.E2Negated);
 
             data.AirExhaustOutputPortData.AditionalPortProperties[LorsaRa.Products.Helper.Appearance3DModelPortDataProperty]
                 = new PortOrientation<Vector3>(
-                    new Vector3(-width / 2d + 0.119, height / 2d + 0.05, -depth / 2d + 0.165),
+                    new Vector3(-width / 2d + 0.119, height / 2d + sensorHeight, -depth / 2d + 0.165),
                     Vector3.E2);
 
             group.Children.Add(node);
