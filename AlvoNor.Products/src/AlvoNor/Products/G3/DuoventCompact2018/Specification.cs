@@ -303,7 +303,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 yield return Helper.ConstructionDesignProperty;
                 yield return Helper.SubProperty(Product.SpecificationProperty, Helper.FilterAccessProperty.Property);
 
-                // T_21446 - IsDismountable ausblenden, wenn Unit Design = mounted from fan
+                // IsDismountable ausblenden, wenn Unit Design = mounted from fan
                 if (Helper.Value<UnitDesign>(this, Helper.UnitDesignProperty) == UnitDesign.RegularDesign)
                     yield return Helper.SubProperty(Product.SpecificationProperty, Helper.IsDismountableProperty.Property);
 
