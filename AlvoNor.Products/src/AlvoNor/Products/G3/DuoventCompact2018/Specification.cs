@@ -76,7 +76,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         {
             FlangeConfigurationProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("FlangeConfiguration", true, false, new ResourceValue<string>("FlangeConfiguration"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[FlangeConfigurationProperty.Metadata] = AlvoNor.Products.Properties.Resources.Group_Construction;
+            Metadata.Group[FlangeConfigurationProperty.Metadata] = AlvoNor.Products.Properties.Resources.Group_Construction;
             Metadata.IsReadOnlyValueAccess[FlangeConfigurationProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[FlangeConfigurationProperty.Metadata] = true;
             Metadata.IsReadOnly[FlangeConfigurationProperty.Metadata] = false;
@@ -86,7 +86,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             Metadata.IsReadOnlyValueAccess[InletFilterProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[InletFilterProperty.Metadata] = true;
             Metadata.IsReadOnly[InletFilterProperty.Metadata] = false;
-            ((IMetadataKey<string, object>)Metadata.Group)[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
             Metadata.Name[InletFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Filter;
 
             ExhaustFilterProperty = Helper.SubProperty(Product.SpecificationProperty,
@@ -94,26 +94,26 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             Metadata.IsReadOnlyValueAccess[ExhaustFilterProperty.Metadata] = false;
             Metadata.IsReadOnlyValue[ExhaustFilterProperty.Metadata] = true;
             Metadata.IsReadOnly[ExhaustFilterProperty.Metadata] = false;
-            ((IMetadataKey<string, object>)Metadata.Group)[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
+            Metadata.Group[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
             Metadata.Name[ExhaustFilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Filter;
 
             HasOutletDamperProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("HasInletDamper", true, false, new ResourceValue<string>("Damper"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[HasOutletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
+            Metadata.Group[HasOutletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Outlet;
             HasInletDamperProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("HasOutletDamper", true, false, new ResourceValue<string>("Damper"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[HasInletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[HasInletDamperProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
             UsePrefilterProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("UsePreFilter", true, false, new ResourceValue<string>("UsePreFilterG4"), null));
-            ((IMetadataKey<string, object>)Metadata.Group)[UsePrefilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[UsePrefilterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
             HeaterProperty = Helper.SubProperty(Product.SpecificationProperty, Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.HeaterProperty));
 
             CoolerProperty = Helper.SubProperty(Product.SpecificationProperty, Helper.SubProperty(LorsaRa.Products.Specifications.Specification.DataProperty, Data.CoolerProperty));
 
-            ((IMetadataKey<string, object>)Metadata.Group)[HeaterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
-            ((IMetadataKey<string, object>)Metadata.Group)[CoolerProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[HeaterProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[CoolerProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
             // Bypass is always part of this unit and cannot be edited; the variant generator sets
             // it to true.
             Metadata.IsReadOnly.SetValue(HasBypassProperty.Metadata, true, typeof(Specification), null);
@@ -125,11 +125,11 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             // Flange positions where the exhaust side gets the bigger filter.
             _biggerFilterFlangePositions2 = new TypeOfFlangeConfiguration[] { TypeOfFlangeConfiguration.A, TypeOfFlangeConfiguration.B, TypeOfFlangeConfiguration.C, TypeOfFlangeConfiguration.D, TypeOfFlangeConfiguration.E, TypeOfFlangeConfiguration.F, TypeOfFlangeConfiguration.G, TypeOfFlangeConfiguration.H, TypeOfFlangeConfiguration.A2, TypeOfFlangeConfiguration.B2, TypeOfFlangeConfiguration.C2, TypeOfFlangeConfiguration.D2, TypeOfFlangeConfiguration.G2, TypeOfFlangeConfiguration.H2, TypeOfFlangeConfiguration.E2, TypeOfFlangeConfiguration.F2 };
 
-            // T-21722 Add Fan 400V to 1800 unit
+            // Add Fan 400V to 1800 unit
             Use400VFanFor1800UnitProperty = Helper.SubProperty(Product.SpecificationProperty,
                 Helper.PropertyOf<Specification>("Use400VFanFor1800Unit"));
             Metadata.Name.SetValue(Use400VFanFor1800UnitProperty.Metadata, new ResourceValue<string>("FanVoltage"), null, null);
-            ((IMetadataKey<string, object>)Metadata.Group)[Use400VFanFor1800UnitProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
+            Metadata.Group[Use400VFanFor1800UnitProperty.Metadata] = AlvoNor.Products.Properties.Resources.Inlet;
 
 
             // The weight table only has vertical entries with floor design, matching
@@ -303,7 +303,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 yield return Helper.ConstructionDesignProperty;
                 yield return Helper.SubProperty(Product.SpecificationProperty, Helper.FilterAccessProperty.Property);
 
-                // T_21446 - IsDismountable ausblenden, wenn Unit Design = mounted from fan
+                // IsDismountable ausblenden, wenn Unit Design = mounted from fan
                 if (Helper.Value<UnitDesign>(this, Helper.UnitDesignProperty) == UnitDesign.RegularDesign)
                     yield return Helper.SubProperty(Product.SpecificationProperty, Helper.IsDismountableProperty.Property);
 
@@ -322,7 +322,6 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 yield return HasBypassProperty;
 
-                // T-18461
                 if (Data?.DirectEvaporator != null)
                     yield return DirectEvaporatorIsReversibleProperty.Instance;
 
@@ -337,7 +336,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 if(UnitSize == 1800)
                 {
-                    // T-21722 Add Fan 400V to 1800 unit
+                    // Add Fan 400V to 1800 unit
                     yield return Use400VFanFor1800UnitProperty;
                 }
             }
@@ -515,7 +514,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             {
                 if (Construction == Construction.Vertical && Roof != null)
                 {
-                    // Flange configurations removed from this list are prohibited for vertical units with a roof. (Source: T-14987#125047)
+                    // Flange configurations removed from this list are prohibited for vertical units with a roof.
                     var flangeConfigs = Enum.GetValues(typeof(TypeOfFlangeConfiguration)).OfType<TypeOfFlangeConfiguration>().ToList();
                     flangeConfigs.Remove(TypeOfFlangeConfiguration.B);
                     flangeConfigs.Remove(TypeOfFlangeConfiguration.C);
@@ -650,7 +649,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         {
             get
             {
-                // T-21722 Add Fan 400V to 1800 unit
+                // Add Fan 400V to 1800 unit
                 string fanType = Data?.InletFan?.Type?.Current;
                 if (fanType == "K3G250") return true;
                 if (fanType == "RH25C") return false;
@@ -1140,7 +1139,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
         /// </summary>
         protected override Boolean IsSetRequired(EventArgs args, String propertyName)
         {
-            // T-21721 Calculated Weight
+            // Calculated Weight
             return propertyName == nameof(Construction) || propertyName == nameof(ConstructionDesign) || propertyName == nameof(FlangeConfiguration) || propertyName == "OpenBypass" ||
                    propertyName == Helper.UnitDesignProperty.Property.Name || propertyName == Helper.FilterAccessProperty.Property.Name || propertyName == Helper.IsDismountableProperty.Property.Name ||
                    propertyName == $"{Specification.RegulatorProperty.Name}.{Helper.AirQualitySensorProperty.Property.Name}" || 
@@ -1282,7 +1281,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
 
                 EnsureFilterContent();
 
-                // T-21472 Auto select roof
+                // Auto select roof
                 if (Roof == null && Helper.Value<bool>(this, Helper.ExteriorDesignProperty))
                 {
                     this.Roof = Helper.DataSource.Query<Product>().FirstOrDefault(p => this.IsValidRoof(p.Specification as LorsaRa.Products.HVAC.Components.Roof.Specification)).CloneOrDefault();
@@ -1378,11 +1377,11 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             }
             else if(property == Helper.UnitDesignProperty)
             {
-                // T-21446 - IsDismountable wird bei Unit Design = Fan mounted auf false gesetzt
+                // IsDismountable wird bei Unit Design = Fan mounted auf false gesetzt
                 if (Helper.Value<UnitDesign>(this, Helper.UnitDesignProperty) != UnitDesign.RegularDesign)
                     SetValue(Helper.IsDismountableProperty, false);
             }
-            // T-21472 Auto select roof
+            // Auto select roof
             else if (property == Helper.ExteriorDesignProperty)
             {
                 if(Helper.Value<bool>(this, Helper.ExteriorDesignProperty))
@@ -1434,7 +1433,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
             // Ceiling mounting excludes exterior design and roof, so both are cleared.
             if (propertyName == nameof(ConstructionDesign) && ConstructionDesign == ConstructionDesign.CeilingDesign)
             {
-                // T - 21613: Ceiling mounting is possible only for horizontal units (source: T-21613#137180)
+                // Ceiling mounting is possible only for horizontal units
                 SetValue(Helper.ExteriorDesignProperty, false);
                 this.Roof = null;
             }
@@ -1590,13 +1589,13 @@ namespace AlvoNor.Products.G3.DuoventCompact2018
                 return builder.ToString();
             }
 
-            //Append Air-Inlet-Mixer (T-18457)
+            //Append Air-Inlet-Mixer
             if(Helper.HasAirMixing(this))
             {
                 builder.Append(" MX");
             }
 
-            //Append Circulation (T-18459)
+            //Append Circulation
             if (Helper.HasCirculation(this))
             {
                 builder.Append(" C");
