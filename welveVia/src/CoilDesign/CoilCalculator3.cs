@@ -880,8 +880,9 @@ namespace CoilDesign
                 List<double> processedPitches = new List<double>();
                 List<string> triedCombinations = new List<string>();
                 // Example: 24 tubes per row times 4 rows gives 96 tubes. With OP_35 = 2 that
-                // allows at most 48 passes.
-                double tubeCount = variables.TurnsNt * RowCandidates[CurrentIndex];
+                // allows at most 48 passes. A start index of -1 reads no row, as the loop stops
+                // at once.
+                double tubeCount = CurrentIndex < 0 ? 0.0 : variables.TurnsNt * RowCandidates[CurrentIndex];
                 double maxPasses = Math.Truncate(tubeCount / variables.OP_35);
                 int minPasses = variables.OP_35;
                 bool noSolutionYet = true;
