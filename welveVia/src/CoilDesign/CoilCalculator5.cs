@@ -400,7 +400,7 @@ namespace CoilDesign
                         {
                             break;
                         }
-                        if (variables.NV < minCircuits && variables.NV > Math.Truncate(variables.NumberR * variables.TurnsNt / variables.OP_35))
+                        if (variables.NV < minCircuits || variables.NV > Math.Truncate(variables.NumberR * variables.TurnsNt / variables.OP_35))
                         {
                             variables.NV = bestCircuits;
                             variables.NumberR = bestRows;
