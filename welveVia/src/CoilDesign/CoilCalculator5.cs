@@ -543,8 +543,9 @@ namespace CoilDesign
         /// <summary>
         /// Rates the coil at the geometry held in ResultsLANBENOR: fluid properties, tube and fin
         /// ratios, then the circuit solver. When a fan is selected, the air flow is iterated until
-        /// the coil pressure drop matches the fan curve. Header drops and volumes follow. status is
-        /// −1 only when the fan cannot reach the coil pressure drop.
+        /// the coil pressure drop matches the fan curve or the flow stays clamped at a limit of the
+        /// fan's range. Header drops and volumes follow. status is −1 only when the fan cannot
+        /// reach the coil pressure drop.
         /// </summary>
         internal void InitializeGeometry(bool estimateFlow, out int status, out string errorMessage)
         {
@@ -749,7 +750,8 @@ namespace CoilDesign
                     }
                     iteration++;
                     // The first step is a fixed ±5 % change; after that a secant step on the
-                    // pressure error, clamped to the fan's Q_MIN–Q_MAX range.
+                    // pressure error, clamped to the fan's Q_MIN–Q_MAX range. A clamp back to the
+                    // flow just rated gives the secant no new point, so the match ends there.
                     if (iteration == 1)
                     {
                         previousFanFlow = fanFlow;
@@ -772,6 +774,10 @@ namespace CoilDesign
                         if (fanFlow < ResultsLANBENOR.Q_MIN / 3600d * ResultsLANBENOR.NU_VENT)
                         {
                             fanFlow = ResultsLANBENOR.Q_MIN / 3600d * ResultsLANBENOR.NU_VENT;
+                        }
+                        if (fanFlow == previousFanFlow)
+                        {
+                            break;
                         }
                     }
                     olderFanFlow = previousFanFlow;
@@ -829,6 +835,10 @@ namespace CoilDesign
                         if (fanFlow < ResultsLANBENOR.Q_MIN / 3600d * ResultsLANBENOR.NU_VENT)
                         {
                             fanFlow = ResultsLANBENOR.Q_MIN / 3600d * ResultsLANBENOR.NU_VENT;
+                        }
+                        if (fanFlow == previousFanFlow)
+                        {
+                            break;
                         }
                     }
                     olderFanFlow = previousFanFlow;
