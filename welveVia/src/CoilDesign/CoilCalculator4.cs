@@ -278,7 +278,11 @@ namespace CoilDesign
 			try
 			{
 
-				ApplyInputDefaults(ref variables);
+				if (!ApplyInputDefaults(ref variables))
+				{
+					errorMessage = StringTable.Get(1184);
+					return false;
+				}
 
 				// The geometry lookup sets SURF and the optimisation flag. Input validation runs
 				// only after these are known.
