@@ -73,7 +73,7 @@ namespace CoilDesign
 			{
 				name = name.Substring(0, index);
 			}
-			return name + '&';
+			return name;
 		}
 	}
 }
