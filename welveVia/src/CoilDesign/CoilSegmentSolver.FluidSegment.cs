@@ -272,9 +272,8 @@ namespace CoilDesign
                         // brina sulla superficie
                         frostHeat = airMassFlow * (inletHumidity - outletHumidity) * 335000d;
                         // The frost loop stops once the frost heat changes by less than 5% between
-                        // rounds. A frostHeat of 0 gives NaN here, which fails the test, so the
-                        // loop goes on.
-                        if (Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
+                        // rounds, or not at all, as with a frostHeat of 0 on the first round.
+                        if (frostHeat == previousFrostHeat || Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
                         {
                             break;
                         }

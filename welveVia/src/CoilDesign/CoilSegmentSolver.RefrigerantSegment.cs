@@ -231,9 +231,9 @@ namespace CoilDesign
                                 if (!(wetSurfaceTemp <= 0)) break;
 
                                 // Frost load uses 335000 J/kg of fusion on the condensed water.
-                                // The loop stops once it changes by less than 5%.
+                                // The loop stops once it changes by less than 5%, or not at all.
                                 latentHeat = airMassFlow * (humidityIn - humidityOut) * 335000;
-                                if (Math.Abs((latentHeat - previousLatentHeat) / latentHeat) < 0.05) break;
+                                if (latentHeat == previousLatentHeat || Math.Abs((latentHeat - previousLatentHeat) / latentHeat) < 0.05) break;
                                 previousLatentHeat = latentHeat;
                             }
 

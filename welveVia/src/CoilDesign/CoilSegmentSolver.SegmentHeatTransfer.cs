@@ -120,8 +120,8 @@ namespace CoilDesign
                 double surfaceTemp;
                 double wetCoefficient;
                 // The loop exits on a surface above 0 °C, or once the frost heat changes by less
-                // than 5 % between passes. frostHeat of zero gives NaN in the test, and the loop
-                // keeps running.
+                // than 5 % between passes, or not at all, as with a zero frost heat on the first
+                // pass.
                 while (true)
                 {
                     double meanEnthalpy = (inletEnthalpy + outletEnthalpy) / 2;
@@ -159,7 +159,7 @@ namespace CoilDesign
                     // 335000 J/kg is the latent heat of fusion, applied to the water removed from
                     // the air.
                     frostHeat = airMassFlow * (inletHumidityRatio - outletHumidityRatio) * 335000;
-                    if (Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
+                    if (frostHeat == previousFrostHeat || Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
                     {
                         break;
                     }
