@@ -173,9 +173,8 @@ namespace CoilDesign
 				double bestNP = 0;
 				double maxRows = 12;
 				double minRows = 0;
-				// The first value in the pressure list is taken whenever the list is not empty,
-				// even if the caller supplied PA.
-				if (variables.PA == -999999 || CoilCalculator3.PressureValues.Count > 0)
+				// An unset PA takes the first value in the pressure list, when the list has one.
+				if (variables.PA == -999999 && CoilCalculator3.PressureValues.Count > 0)
 				{
 					variables.PA = CoilCalculator3.PressureValues[0];
 				}
