@@ -213,7 +213,7 @@ namespace CoilDesign
 	    internal string CentimetersToFractionString(double centimeters)
 	    {
 	        double value = centimeters;
-	        return this.InchesToFractionString(value * 100);
+	        return this.InchesToFractionString(value * 10);
 	    }
 
 	    internal double CentimetersToFeet(double centimeters)
@@ -237,7 +237,7 @@ namespace CoilDesign
 	    internal string MillimetersToFractionString(double millimeters)
 	    {
 	        double value = millimeters;
-	        return this.InchesToFractionString(value * 10);
+	        return this.InchesToFractionString(value);
 	    }
 
 	    internal double MillimetersToFeetByCentiInches(double millimeters)
