@@ -173,10 +173,9 @@ namespace welveVia
                     }
                 }
                 // result starts as a fresh entry whose SP_COLL is 999999, and only a lower SP_COLL
-                // replaces it, so this check never filters anything out. When nothing matches,
-                // that fresh entry comes back, not null. Callers that need "no match" must look
-                // for SP_COLL equal to 999999.
-                if (result.SP_COLL != -999999)
+                // replaces it. When nothing matches, that fresh entry is still in place and null
+                // comes back.
+                if (result.SP_COLL != 999999)
                 {
                     return result;
                 }
