@@ -262,10 +262,13 @@ namespace CoilDesign
 						continue;
 					}
 					// After more than 20 passes without settling, the outlet pressure is set to
-					// the midpoint of the last two estimates and the pass counter restarts,
-					// damping oscillation between them.
+					// the midpoint of the last two estimates, damping oscillation between them.
+					// Still unsettled after 40 passes, the segment is given up with IFLAG 2.
 					refrigerantOutletPressure = (previousOutletPressure + newOutletPressure) / 2.0;
-					iteration = 0;
+					if (iteration >= 40)
+					{
+						break;
+					}
 					continue;
 				}
 				refrigerantOutletTemperature = computedOutletTemperature;

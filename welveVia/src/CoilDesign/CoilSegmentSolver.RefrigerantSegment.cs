@@ -299,12 +299,12 @@ namespace CoilDesign
                         if (Math.Abs(fluidTempOut - newFluidTempOut) > 0.1)
                         {
                             // After 20 passes the pressure is averaged between the last two values
-                            // to damp oscillation, and the counter restarts. No hard cap on passes
-                            // exists.
+                            // to damp oscillation. Still unsettled after 40 passes, the segment is
+                            // given up with IFLAG 2.
                             if (iteration > 20)
                             {
                                 pressureOut = (pressureBefore + pressureAfter) / 2;
-                                iteration = 0;
+                                if (iteration >= 40) break;
                             }
                             continue;
                         }
@@ -314,8 +314,8 @@ namespace CoilDesign
                 }
                 break;
             }
-            // Reached only through break: a reversed temperature or enthalpy difference, or
-            // refrigerant warmer than the air.
+            // Reached only through break: a reversed temperature or enthalpy difference,
+            // refrigerant warmer than the air, or an outlet temperature unsettled after 40 passes.
             welveVia.ResultsLANBENOR.IFLAG = 2;
         }
     }
