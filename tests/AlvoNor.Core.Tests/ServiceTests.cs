@@ -44,6 +44,21 @@ namespace AlvoNor.Core.Tests
         }
 
         [Fact]
+        public void HeatexRecuperator_ReportsItsDryEfficiencyAndNoHumidityRecovery()
+        {
+            var characteristic = new Heatex.RecuperationCharacteristic { ExchangerKey = "plates", TotalWidth = 0.6, NumberOfSteps = 200 };
+            var supply = Air(-10, 90, 1000 / 3600.0);
+            Flow exhaustOut = null;
+            var values = new List<PropertyValue>();
+
+            Assert.True(characteristic.Compute(supply, Air(22, 40, 1000 / 3600.0), supply.CloneOrDefault(), ref exhaustOut, 1, values));
+
+            // a plate exchanger passes no moisture to the supply air
+            Assert.InRange(Convert.ToDouble(values.Single(v => v.PropertyName == "ImmediateRecuperationEffectivityWithoutCondensation").Value), 45, 100);
+            Assert.Equal(0.0, Convert.ToDouble(values.Single(v => v.PropertyName == "ImmediateHumidityEffectivity").Value));
+        }
+
+        [Fact]
         public void HeatexRecuperator_InSummerTheExhaustKeepsItsOwnFlow()
         {
             var characteristic = new Heatex.RecuperationCharacteristic { ExchangerKey = "plates", TotalWidth = 0.6, NumberOfSteps = 200 };

@@ -113,9 +113,10 @@ namespace AlvoNor.Core.Heatex
             if (propertyValues != null)
             {
                 propertyValues.Add(new LorsaRa.Physics.Flows.Connections.PropertyValue("ImmediateRecuperationEffectivity", result.ColdAirEfficiency));
-                propertyValues.Add(new LorsaRa.Physics.Flows.Connections.PropertyValue("ImmediateHumidityEffectivity", result.ColdAirEfficiencyWithoutCondensation));
-                // This value is always reported as zero, even when the service succeeds.
-                propertyValues.Add(new LorsaRa.Physics.Flows.Connections.PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", 0.0));
+                // A plate exchanger passes no moisture (the service returns the cold air's moisture
+                // unchanged), so the humidity effectivity is reported as zero.
+                propertyValues.Add(new LorsaRa.Physics.Flows.Connections.PropertyValue("ImmediateHumidityEffectivity", 0.0));
+                propertyValues.Add(new LorsaRa.Physics.Flows.Connections.PropertyValue("ImmediateRecuperationEffectivityWithoutCondensation", result.ColdAirEfficiencyWithoutCondensation));
             }
 
             return true;
