@@ -192,7 +192,7 @@ namespace AlvoNor.Core.OemBat
 				new Tuple<short, string>(0, "Smooth"),
 				new Tuple<short, string>(1, "Grooved"),
 				new Tuple<short, string>(3, "Transport 0.39"),
-				new Tuple<short, string>(3, "Transport 0.35")
+				new Tuple<short, string>(4, "Transport 0.35")
 			};
 
 			TypesOfConnectToOut = new List<Tuple<short, string>>
@@ -277,8 +277,8 @@ namespace AlvoNor.Core.OemBat
 				tubeTypeCode = "S";
 			else if (tubeTypeCode == "R") 
 				tubeTypeCode = "G";
-			// Two entries share code 3, so whichever transport tube matches, the stored code is 3,
-			// and turning 3 back into a name always gives "Transport 0.39".
+			// A code field cannot hold the space in "Transport 0.35", so a transport tube always
+			// matches "Transport 0.39" first and is stored as 3.
 			this.TypeOfTube = TypesOfTube.First(i => i.Item2.StartsWith(tubeTypeCode)).Item1;
 		}
 
