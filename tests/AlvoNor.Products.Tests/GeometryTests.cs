@@ -3,6 +3,7 @@ using LorsaRa.Math.LinearAlgebra;
 using LorsaRa.Products;
 using LorsaRa.Products.Specifications.Flows;
 using Mount = AlvoNor.Products.G3.DuoventCompact2018.Mount;
+using Transition = AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO;
 
 namespace AlvoNor.Products.Tests
 {
@@ -58,6 +59,23 @@ namespace AlvoNor.Products.Tests
             Assert.True(input.Position.X1 < output.Position.X1);
         }
     
+        [Fact]
+        public void DuoventProTransitionModelHasTheShapeOfItsPorts()
+        {
+            // round D1 port on one end, E by D rectangle on the other, as UpdatePortRegions gives them
+            var data = new Transition.Data
+            {
+                ShapeDescription = new UniversalShapeDescription(new[] { "L", "D", "D1", "E" }, "400 300 250 500"),
+                Air = new PressureData { InputPortData = new PortData(), OutputPortData = new PortData() },
+            };
+            var piece = new Product { Type = "DUO-DV-PRO-500".Invariant(), Specification = new Transition.Specification { Data = data } };
+
+            var box = Helper.MainBoxBoundingBox(piece.Model3DNode());
+
+            Assert.Equal(0.5, box.Size.X1, 6);
+            Assert.Equal(0.3, box.Size.X2, 6);
+        }
+
         [Fact]
         public void ReversedLouvreOpensOnItsInputSide()
         {

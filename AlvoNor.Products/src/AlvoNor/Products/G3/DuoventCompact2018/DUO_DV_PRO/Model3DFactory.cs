@@ -62,9 +62,9 @@ namespace AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO
             // The modelled length is the shape length "L" plus 0.1 m, which is the length of the
             // round spigot extruded below; for example L = 0.4 gives 0.5.
             double airDuctLength = sh["L"] + 0.1;
-            double rectWidth = sh["D1"];
-            double rectHeight = sh["E"];
-            double ellipseDiameter = sh["D"];
+            double rectWidth = sh["E"];
+            double rectHeight = sh["D"];
+            double ellipseDiameter = sh["D1"];
             // The flange is 5 mm thick, given in metres like the other dimensions.
             double flangeThickness = 5 / 1000d;
             Vector3 ortInlet = Vector3.Zero;
@@ -81,7 +81,7 @@ namespace AlvoNor.Products.G3.DuoventCompact2018.DUO_DV_PRO
             // = 0.5 and D1 = 0.4 the offset is -(0.5 - 0.2)/2 + 0.2 = 0.05.
             if (Specification?.Owner?.Type?.Current == "DUO-DV-PRO-800")
             {
-                ellipseOffset.X1 = -(rectHeight - rectWidth / 2d) / 2d + rectWidth / 2d;
+                ellipseOffset.X1 = -(rectWidth - ellipseDiameter / 2d) / 2d + ellipseDiameter / 2d;
             }
 
 
