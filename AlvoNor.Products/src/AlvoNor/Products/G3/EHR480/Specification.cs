@@ -59,9 +59,13 @@ namespace AlvoNor.Products.G3.EHR480
 		{
 			get
 			{
-				yield return PreheaterProperty;
+				// No property backs the preheater and reheater of this unit yet: they are listed
+				// only once one is assigned.
+				if (PreheaterProperty != null)
+					yield return PreheaterProperty;
 				yield return InletFilterProperty;
-				yield return ReheaterProperty;
+				if (ReheaterProperty != null)
+					yield return ReheaterProperty;
 				yield return Helper.ConstructionDesignProperty;
 				yield return RegulatorProperty;
 				yield return HasBypassProperty;
