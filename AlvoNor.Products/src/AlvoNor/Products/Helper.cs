@@ -36,9 +36,9 @@ namespace AlvoNor.Products
     public static readonly DynamicProperty ImmediateEnergyEfficiencyClassProperty =
       new DynamicProperty("ImmediateEnergyEfficiencyClass", typeof(string));
     public static readonly DynamicProperty ImmediateInletHeatRecoveryDryProperty =
-      new DynamicProperty("ImmediateInletHeatRecoveryWet", typeof(double?));
-    public static readonly DynamicProperty ImmediateInletHeatRecoveryWetProperty =
       new DynamicProperty("ImmediateInletHeatRecoveryDry", typeof(double?));
+    public static readonly DynamicProperty ImmediateInletHeatRecoveryWetProperty =
+      new DynamicProperty("ImmediateInletHeatRecoveryWet", typeof(double?));
     public static readonly DynamicProperty ImmediateOutletWaterCondensationProperty =
       new DynamicProperty("ImmediateOutletWaterCondensation", typeof(string));
     /// <summary>
