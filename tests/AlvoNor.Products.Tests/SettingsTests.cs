@@ -9,6 +9,7 @@ namespace AlvoNor.Products.Tests
         public void EhrUnitListsOnlySettingsItHas()
         {
             Assert.DoesNotContain(null, new G3.EHR480.Specification().SettingsProperties);
+            Assert.DoesNotContain(null, new G3.EHR325.Specification().SettingsProperties);
         }
     }
 }

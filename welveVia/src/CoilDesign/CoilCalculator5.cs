@@ -1680,10 +1680,9 @@ namespace CoilDesign
                         break;
                     }
                     frostHeat = airFlow * (airHumidity - leavingHumidity) * 335000d;
-                    // The ratio is taken over frostHeat itself, so a zero frost heat (no moisture
-                    // removed) gives a result that is not a number. The test is then false and the
-                    // loop does not stop at this point.
-                    if (Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
+                    // The ratio is taken over frostHeat itself; an unchanged frost heat (as a zero
+                    // one, with no moisture removed) ends the loop before the ratio is taken.
+                    if (frostHeat == previousFrostHeat || Math.Abs((frostHeat - previousFrostHeat) / frostHeat) < 0.05)
                     {
                         break;
                     }

@@ -1204,7 +1204,8 @@ namespace CoilDesign
 				bool utilizzoTotaleMassimo = false;
 				List<double> louTemptyPA = new List<double>();
 				List<string> lOUTcheck = new List<string>();
-				double numtubiTot = variables.TurnsNt * RowCounts[rowIndex];
+				// A start index of -1 (row count not listed) reads no row, as the loop stops at once.
+				double numtubiTot = rowIndex < 0 ? 0 : variables.TurnsNt * RowCounts[rowIndex];
 				double numTubiMassMatProm = Math.Truncate(numtubiTot / variables.OP_35);
 				double numTubiMassMatProm2 = variables.OP_35;
 				double pastabassa = -999999;

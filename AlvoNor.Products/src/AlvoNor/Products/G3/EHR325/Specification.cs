@@ -52,8 +52,12 @@ namespace AlvoNor.Products.G3.EHR325
                 yield return SecondInletFilterProperty;
                 // The order of this sequence is the order in which settings are offered.
                 yield return Helper.ConstructionProperty;
-                yield return PreheaterProperty;
-                yield return ReheaterProperty;
+                // No property backs the preheater and reheater of this unit yet: they are listed
+                // only once one is assigned.
+                if (PreheaterProperty != null)
+                    yield return PreheaterProperty;
+                if (ReheaterProperty != null)
+                    yield return ReheaterProperty;
             }
         }
 
