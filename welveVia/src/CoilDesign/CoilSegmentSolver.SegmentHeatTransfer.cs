@@ -102,7 +102,7 @@ namespace CoilDesign
                         return;
                     }
                     if (Math.Abs(deltaIn / deltaOut - 1) > 0.001) { meanDelta = (deltaIn - deltaOut) / Math.Log(deltaIn / deltaOut); }
-                    dryHeatDuty = (waterBoundaryTemp - waterInletTemp) * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat; 
+                    dryHeatDuty = (waterOutlet - waterBoundaryTemp) * waterMassFlow * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat; 
                     double area = dryHeatDuty / meanDelta / overallCoefficient; 
                     dryArea = Math.Max(area, 0); 
                     double boundaryEnthalpy = inletEnthalpy - (waterOutlet - waterBoundaryTemp) * welveVia.ResultsLANBENOR.Helpers.LiquidSpecificHeat * waterMassFlow / airMassFlow; 
