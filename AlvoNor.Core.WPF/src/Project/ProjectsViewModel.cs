@@ -164,9 +164,9 @@ namespace AlvoNor.Core.WPF.Project
 
         /// <summary>
         /// Returns null only for a null document; otherwise it always returns a file name ending in
-        /// ".edv" that does not exist in the folder at the time of the call.
+        /// ".edv" that does not exist in any of the given folders at the time of the call.
         /// </summary>
-        public static string GenerateBackupFileName(IDocument document, string folder)
+        public static string GenerateBackupFileName(IDocument document, params string[] folders)
         {
             if (document == null)
             {
@@ -197,10 +197,10 @@ namespace AlvoNor.Core.WPF.Project
 
             // check if file name already exists
             int index = 2;
-            // The loop probes the folder until a free name is found, so an existing backup file of
-            // another project is never overwritten. The check and the later write are separate
-            // steps, so the name is only free at the moment of the check.
-            while (File.Exists(Path.Combine(folder, filename)))
+            // The loop probes the folders until a name free in all of them is found, so an existing
+            // backup file of another project is never overwritten. The check and the later write are
+            // separate steps, so the name is only free at the moment of the check.
+            while (folders.Any(folder => !string.IsNullOrEmpty(folder) && File.Exists(Path.Combine(folder, filename))))
             {
                 filename = $"{name}_{index++}.edv";
             }
@@ -546,7 +546,8 @@ namespace AlvoNor.Core.WPF.Project
                         string filename = project.Value<string>(Core.Helper.BackupFileNameProperty);
                         if (string.IsNullOrEmpty(filename))
                         {
-                            filename = GenerateBackupFileName(item, backupFolder);
+                            // Both backup folders keep the one stored name, so it must be free in both.
+                            filename = GenerateBackupFileName(item, DeploymentManager.Instance.BackupDirectory, ApplicationSettings.Instance.GetValue<string>(Core.Helper.PersistentBackupsFolderProperty));
                             project.SetValueFast(Core.Helper.BackupFileNameProperty, filename);
                         }
 

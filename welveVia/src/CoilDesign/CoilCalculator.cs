@@ -1406,10 +1406,6 @@ namespace CoilDesign
             welveVia.ResultsLANBENOR.TH_LAT_WB = psychro.WetBulbFromEnthalpy(leavingAirEnthalpy, welveVia.ResultsLANBENOR.TH_A_PB);
             welveVia.ResultsLANBENOR.TH_LAU_REL = psychro.SpecificVolume(welveVia.ResultsLANBENOR.TH_LAT_DB, welveVia.ResultsLANBENOR.TH_LAT_WB, welveVia.ResultsLANBENOR.TH_A_PB);
             double outletSaturationTemperature = stateTemperature + welveVia.ResultsLANBENOR.absoluteZero;
-            // The superheat difference is taken before TH_ST_SC is overwritten a few lines below.
-            // It therefore uses the TH_ST_SC left over from the previous state, which here is the
-            // 0 set at method entry.
-            welveVia.ResultsLANBENOR.TH_DTS = welveVia.ResultsLANBENOR.TH_ST_HG - welveVia.ResultsLANBENOR.TH_ST_SC;
             welveVia.ResultsLANBENOR.TH_TOT_PW = totalPower;
             welveVia.ResultsLANBENOR.TH_ST_SC = outletSaturationTemperature;
             welveVia.ResultsLANBENOR.TH_CDPD_TOT = refrigerantPressureDrop;
@@ -1423,6 +1419,8 @@ namespace CoilDesign
             // The dew temperature is built the same way as in RunSimulation: the saturation
             // temperature plus the helper's LatentHeat field plus absoluteZero.
             welveVia.ResultsLANBENOR.TH_ST_HG = stateTemperature + welveVia.ResultsLANBENOR.Helpers.LatentHeat + welveVia.ResultsLANBENOR.absoluteZero;
+            // The difference is taken once this solve has set both TH_ST_HG and TH_ST_SC.
+            welveVia.ResultsLANBENOR.TH_DTS = welveVia.ResultsLANBENOR.TH_ST_HG - welveVia.ResultsLANBENOR.TH_ST_SC;
             welveVia.ResultsLANBENOR.TH_CH_DW = welveVia.ResultsLANBENOR.Helpers.UpperTemperature;
             welveVia.ResultsLANBENOR.TH_CD_DW = welveVia.ResultsLANBENOR.Helpers.VaporDensity;
             stateTemperature = 0;

@@ -141,9 +141,9 @@ namespace CoilDesign
                 {
                     if (variables.TH_VOL_F_FL != -999999d)
                     {
-                        // A given volume flow is turned into a mass flow with the density just
-                        // found. A given mass flow is used as it is.
-                        ResultsLANBENOR.TH_MAS_F_FL_S = variables.TH_VOL_F_FL * density;
+                        // A given volume flow (m³/h) is turned into a mass flow (kg/s) with the
+                        // density just found. A given mass flow is used as it is.
+                        ResultsLANBENOR.TH_MAS_F_FL_S = variables.TH_VOL_F_FL / 3600d * density;
                         ResultsLANBENOR.TH_MAS_F_FL = ResultsLANBENOR.TH_MAS_F_FL_S;
                     }
                     else if (variables.TH_MAS_F_FL != -999999d)
@@ -156,7 +156,7 @@ namespace CoilDesign
                 {
                     if (variables.TH_VOL_F_FL != -999999d)
                     {
-                        ResultsLANBENOR.TH_MAS_F_FL_S = variables.TH_VOL_F_FL * density;
+                        ResultsLANBENOR.TH_MAS_F_FL_S = variables.TH_VOL_F_FL / 3600d * density;
                         ResultsLANBENOR.TH_MAS_F_FL = ResultsLANBENOR.TH_MAS_F_FL_S;
                     }
                     else if (variables.TH_MAS_F_FL != -999999d)
@@ -1463,6 +1463,7 @@ namespace CoilDesign
             int pass = 0;
             dryArea = 0d;
             wetArea = 0d;
+            frostHeat = 0d;
             double filmCoefficient = 0d;
             // The first area guess is the inside surface of four tube diameters of length plus the
             // area already covered. The fluid-side correlation needs a running length, so the

@@ -67,6 +67,7 @@ namespace CoilDesign
             {
                 dryArea = 0d;
                 wetArea = 0d;
+                frostHeat = 0d;
                 double specificHeat;
                 double dryHeat = 0d;
                 // This is a first guess for the outlet air temperature from an energy balance with

@@ -55,6 +55,7 @@ namespace CoilDesign
 				refrigerantOutletTemperature = saturationTemperature + ResultsLANBENOR.Helpers.LatentHeat * refrigerantOutletQuality + ResultsLANBENOR.absoluteZero;
 				dryArea = 0.0;
 				wetArea = 0.0;
+				latentLoad = 0.0;
 				double partialHeatLoad = 0.0;
 				airOutletDryBulb = airInletDryBulb - refrigerantMassFlow * (refrigerantOutletEnthalpy - inletEnthalpy) / (airMassFlow * 0.24 * 4186.0);
 				// Keeps the air outlet at least 0.1 above the refrigerant outlet so the

@@ -54,6 +54,7 @@ namespace CoilDesign
                 double qualityIn = (enthalpyIn - welveVia.ResultsLANBENOR.Helpers.LowerTemperature) / (welveVia.ResultsLANBENOR.Helpers.VaporEnthalpy - welveVia.ResultsLANBENOR.Helpers.LowerTemperature);
                 dryArea = 0;
                 wetArea = 0;
+                latentHeat = 0;
 
                 double dryHeat = 0;
 

@@ -25,6 +25,7 @@ namespace CoilDesign
             PsychrometricCoil g = new PsychrometricCoil(); 
             dryArea = 0; 
             wetArea = 0; 
+            frostHeat = 0;
             double dryHeatDuty = 0; 
 
             // Duty comes from the enthalpy difference held in the shared results times water flow.

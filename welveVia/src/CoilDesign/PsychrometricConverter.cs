@@ -770,10 +770,10 @@ namespace CoilDesign
 	        return (value - 7.5) * 22 / 35;
 	    }
 
-	    internal double ScaledThirtyThreeTwentyOnes(double degrees)
+	    internal double ScaledThirtyTwoTwentyOnes(double degrees)
 	    {
 	        double value = degrees;
-	        return (value - 7.5) * 33 / 21;
+	        return (value - 7.5) * 32 / 21;
 	    }
 
 	    /// <summary>
